@@ -1,0 +1,6 @@
+namespace VALNOTEC.BELROTIX.Estimator.Data.Collaboration
+{
+    public sealed class TaskActivitySnapshot : ActivityFeedSnapshot
+    {
+    }
+}

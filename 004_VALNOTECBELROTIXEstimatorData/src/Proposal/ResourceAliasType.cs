@@ -1,0 +1,7 @@
+namespace VALNOTEC.BELROTIX.Estimator.Data.Proposal
+{
+    public enum ResourceAliasType : byte
+    {
+        Direct = 0,
+    }
+}

@@ -1,0 +1,8 @@
+namespace VALNOTEC.BELROTIX.Estimator.Data.UserManagement
+{
+    public enum UserLoginType : byte
+    {
+        PROPRICER = 0,
+        Windows = 1
+    }
+}

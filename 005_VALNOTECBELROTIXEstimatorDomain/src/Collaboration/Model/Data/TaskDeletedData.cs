@@ -1,0 +1,20 @@
+using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
+{
+    /// <summary>
+    /// Task deletion event; its payload version is reported as 2 through GetCurrentVersion.
+    /// </summary>
+    public class TaskDeletedData : TaskData
+    {
+        public static readonly int CurrentVersion = 2;
+
+        public override EventType Type => EventType.TaskDeleted;
+
+        public string PBSName { get; set; }
+
+        public string PBS { get; set; }
+
+        public override int GetCurrentVersion() => CurrentVersion;
+    }
+}

@@ -1,0 +1,18 @@
+using VALNOTEC.BELROTIX.Estimator.Infrastructure.CQRS.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents
+{
+	/// <summary>
+	/// Raised when a task's workflow step assignment moves forward; it has no data of its own.
+	/// </summary>
+	public sealed class TaskActivityWorkflowStepAssignmentAdvanced : ProposalCollaborationEvent<Task, TaskEventInfo>
+	{
+		public TaskActivityWorkflowStepAssignmentAdvanced(Task task, StandardName userName, TaskEventInfo eventInfo, Proposal proposal)
+			: base(task, userName, eventInfo, proposal)
+		{
+			
+		}
+	}
+}

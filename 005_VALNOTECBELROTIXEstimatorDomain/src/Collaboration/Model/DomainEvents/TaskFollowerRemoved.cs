@@ -1,0 +1,31 @@
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using System;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents
+{
+    /// <summary>
+    /// Both the task feed and the follower are required.
+    /// </summary>
+    public class TaskFollowerRemoved : DomainEvent
+    {
+        public TaskActivityFeed ActivityFeed { get; private set; }
+        
+        public Follower Follower { get; private set; }
+
+        public TaskFollowerRemoved(TaskActivityFeed activityFeed, Follower follower)
+        {
+            if (activityFeed == null)
+            {
+                throw new ArgumentNullException(nameof(activityFeed));
+            }
+
+            if (follower == null)
+            {
+                throw new ArgumentNullException(nameof(follower));
+            }
+
+            ActivityFeed = activityFeed;
+            Follower = follower;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VALNOTEC.BELROTIX.Estimator.Domain.EditManager
+{
+    /// <summary>
+    /// The kind of change that an edit is started for.
+    /// </summary>
+    public enum EditAction
+    {
+        Create,
+        Update,
+        Delete
+    }
+}

@@ -1,0 +1,13 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Model
+{
+    /// <summary>
+    /// Adds the travel destination to the shared source data fields; it starts null as well.
+    /// </summary>
+    public sealed class TravelSourceDataInfo : SourceDataInfo
+    {
+        public DestinationInfo Destination;
+    }
+}

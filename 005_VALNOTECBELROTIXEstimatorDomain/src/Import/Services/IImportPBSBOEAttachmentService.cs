@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
+using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
+{
+    public interface IImportPBSBOEAttachmentService
+    {
+        /// <summary>
+        /// Imports attachments onto the breakdown item with the given id.
+        /// </summary>
+        Task<IEnumerable<PBSBOEAttachment>> ImportAsync(PBSAttachmentInfoCollection attachments, EntityId pbs, TaskCustomFieldTextLink textLinkType);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
+{
+    /// <summary>
+    /// Unlocks one breakdown element and returns the domain events this raises.
+    /// </summary>
+    public interface IUnlockPBSService
+    {
+        Task<IDomainEventRecorder> UnlockAsync(ProposalBreakdownStructure pbs);
+    }
+}

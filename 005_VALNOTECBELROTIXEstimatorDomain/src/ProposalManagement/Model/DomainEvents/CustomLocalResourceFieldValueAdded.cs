@@ -1,0 +1,19 @@
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents
+{
+    /// <summary>
+    /// Raised when a value is added to a custom field. It carries both the field definition and the
+    /// value.
+    /// </summary>
+    public sealed class CustomLocalResourceFieldValueAdded : DomainEvent
+    {
+        public CustomLocalResourceFieldValueAdded(LocalResourceCustomField definition, LocalResourceCustomFieldValue value)
+        {
+            Definition = definition;
+            Value = value;
+        }
+        public LocalResourceCustomField Definition { get; private set; }
+        public LocalResourceCustomFieldValue Value { get; private set; }
+    }
+}

@@ -1,0 +1,16 @@
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents
+{
+    /// <summary>
+    /// Raised when an indirect pool is added. It carries the pool.
+    /// </summary>
+    public sealed class IndirectPoolAdded : DomainEvent
+    {
+        public IndirectPoolAdded(IndirectPool indirectPool)
+        {
+            IndirectPool = indirectPool;
+        }
+        public IndirectPool IndirectPool { get; private set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents
+{
+    /// <summary>
+    /// Holds the alias's accounting calendar before the change. Both arguments are required.
+    /// </summary>
+    public sealed class ResourceAliasIdentityAccountingCalendarChanged : DomainEvent
+    {
+        public ResourceAliasIdentityAccountingCalendarChanged(ResourceAlias alias, AccountingCalendarInfo previous) {
+            this.Alias = alias ?? throw new ArgumentNullException(nameof(alias));
+            this.Previous = previous ?? throw new ArgumentNullException(nameof(previous));
+        }
+
+        public ResourceAlias Alias { get; }
+        public AccountingCalendarInfo Previous { get; }
+    }
+}

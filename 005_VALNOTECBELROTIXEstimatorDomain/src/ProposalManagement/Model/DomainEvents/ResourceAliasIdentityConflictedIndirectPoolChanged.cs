@@ -1,0 +1,27 @@
+using System;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents
+{
+    /// <summary>
+    /// Previous must be an indirect pool marked Conflicted, otherwise the constructor throws
+    /// ArgumentException.
+    /// </summary>
+    public sealed class ResourceAliasIdentityConflictedIndirectPoolChanged : DomainEvent
+    {
+        public ResourceAliasIdentityConflictedIndirectPoolChanged(
+            ResourceAlias alias,
+            IndirectPoolInfo previous
+        ) {
+            this.Alias = alias ?? throw new ArgumentNullException(nameof(alias));
+            this.Previous = previous ?? throw new ArgumentNullException(nameof(previous));
+
+            if (!previous.Conflicted) {
+                throw new ArgumentException(nameof(previous));
+            }
+        }
+
+        public ResourceAlias Alias { get; }
+        public IndirectPoolInfo Previous { get; }
+    }
+}

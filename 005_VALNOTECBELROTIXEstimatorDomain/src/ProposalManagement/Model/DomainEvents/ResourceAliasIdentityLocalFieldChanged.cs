@@ -1,0 +1,19 @@
+using System;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents
+{
+    /// <summary>
+    /// Holds the local field before the change. Both arguments are required.
+    /// </summary>
+    public sealed class ResourceAliasIdentityLocalFieldChanged : DomainEvent
+    {
+        public ResourceAliasIdentityLocalFieldChanged(ResourceAlias alias, LocalResourceFieldInfo previous) {
+            this.Alias = alias ?? throw new ArgumentNullException(nameof(alias));
+            this.Previous = previous ?? throw new ArgumentNullException(nameof(previous));
+        }
+
+        public ResourceAlias Alias { get; }
+        public LocalResourceFieldInfo Previous { get; }
+    }
+}

@@ -1,0 +1,44 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandlers
+{
+    /// <summary>
+    /// Drops the previous conflicted resource from the library once no alias other than the changed
+    /// one uses it.
+    /// </summary>
+    public sealed class OnResourceAliasIdentityResourceConflictedChanged : IDomainEventHandler<ResourceAliasIdentityConflictedResourceChanged>
+    {
+        private readonly IServiceProvider provider;
+
+        public OnResourceAliasIdentityResourceConflictedChanged(IServiceProvider provider)
+        {
+            this.provider = provider ?? throw new ArgumentNullException(nameof(provider));
+        }
+
+        public async Task<DomainEventResponse> HandleAsync(ResourceAliasIdentityConflictedResourceChanged @event, IDomainContext context)
+        {
+            IResourceAliasRepository aliasRepository = this.provider.GetService<IResourceAliasRepository>();
+            // The changed alias is excluded because it no longer holds this resource. Previous.Id
+            // must have a value or this throws.
+            var unusedResourceIds = await aliasRepository.GetUnusedResourceIdsAsync(@event.Alias.Proposal, new[] { @event.Previous.Id.Value }, @event.Alias.Id);
+            if (unusedResourceIds.Any())
+            {
+                IResourceLibraryRepository libraryRepository = this.provider.GetService<IResourceLibraryRepository>();
+                ResourceLibrary library = await libraryRepository.FindByProposalAsync(@event.Alias.Proposal);
+                // Only the previous id is removed. The returned ids are used only to decide
+                // whether to remove it.
+                library.RemoveConflictedResources(new[] { @event.Previous.Id.Value });
+                libraryRepository.Update(library);
+                // The updated library is returned so its recorded events are passed on.
+                return new DomainEventResponse(library);
+            }
+
+            return DomainEventResponse.Empty;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Results;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+	public interface ICreateBatchTaskSOWService
+	{
+		/// <summary>
+		/// Returns ContentBatchDomainResult.
+		/// </summary>
+		Task<ContentBatchDomainResult> CreateBatchAsync(CreateInnerBatchTaskSOWData[] sowItems);
+	}
+}

@@ -1,0 +1,13 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Clears the accounting calendar assigned to a resource alias.
+    /// </summary>
+    public interface IRemoveResourceAliasAccountingCalendarService
+    {
+        Task RemoveAsync(ResourceAlias alias);
+    }
+}

@@ -1,0 +1,17 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Clears the rate band of one expense on a travel.
+    /// </summary>
+    public interface IRemoveTravelExpenseRateBandService
+    {
+        /// <summary>
+        /// expense identifies the expense within the travel.
+        /// </summary>
+        Task Remove(Travel travel, EntityId expense);
+    }
+}

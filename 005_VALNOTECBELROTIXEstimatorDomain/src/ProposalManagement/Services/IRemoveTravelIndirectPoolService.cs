@@ -1,0 +1,16 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Clears the indirect pool of a travel.
+    /// </summary>
+    public interface IRemoveTravelIndirectPoolService
+    {
+        /// <summary>
+        /// Synchronous, unlike most removal services here.
+        /// </summary>
+        void Remove(Travel travel);
+    }
+}

@@ -1,0 +1,17 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Removes one local field from a travel.
+    /// </summary>
+    public interface IRemoveTravelLocalFieldService
+    {
+        /// <summary>
+        /// definition identifies the local field definition to remove.
+        /// </summary>
+        Task RemoveAsync(Travel travel, EntityId definition);
+    }
+}

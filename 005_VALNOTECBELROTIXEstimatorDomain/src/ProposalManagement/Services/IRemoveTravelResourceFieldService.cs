@@ -1,0 +1,21 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Removes one resource field from a travel.
+    /// </summary>
+    public interface IRemoveTravelResourceFieldService
+    {
+        #region Methods
+
+        /// <summary>
+        /// definition identifies the resource field definition to remove.
+        /// </summary>
+        Task RemoveAsync(Travel travel, EntityId definition);
+
+        #endregion  
+    }
+}

@@ -1,0 +1,13 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+   /// <summary>
+   /// Gives a task custom field definition a new name.
+   /// </summary>
+   public interface IRenameTaskCustomFieldService
+    {
+        Task RenameAsync(TaskCustomFieldDefinition definition, TaskCustomFieldName name);
+    }
+}

@@ -1,0 +1,17 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Sets the value of a local field on a resource alias.
+    /// </summary>
+    public interface IUpdateResourceAliasLocalFieldService
+    {
+        /// <summary>
+        /// The field definition and its value are both identified by id.
+        /// </summary>
+        Task UpdateAsync(ResourceAlias alias, EntityId definition, EntityId value);
+    }
+}

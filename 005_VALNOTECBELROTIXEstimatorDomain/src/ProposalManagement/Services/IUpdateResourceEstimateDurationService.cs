@@ -1,0 +1,17 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using System.Threading.Tasks;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Changes the period of a resource estimate.
+    /// </summary>
+    public interface IUpdateResourceEstimateDurationService
+    {
+        /// <summary>
+        /// The parameter named proposalId takes a Proposal entity, not an id.
+        /// </summary>
+        Task UpdatePeriodAsync(ResourceEstimate estimate, Period period, Proposal proposalId, bool isEquivalentHeads);
+    }
+}

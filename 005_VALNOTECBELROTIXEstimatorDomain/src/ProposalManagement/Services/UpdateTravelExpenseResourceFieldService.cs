@@ -1,0 +1,70 @@
+using System;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
+{
+    /// <summary>
+    /// Sets a resource field and its chosen value on one travel expense, checking expense, field
+    /// and value in that order.
+    /// </summary>
+    public sealed class UpdateTravelExpenseResourceFieldService : IUpdateTravelExpenseResourceFieldService
+    {
+        private readonly IServiceProvider provider;
+
+        public UpdateTravelExpenseResourceFieldService(IServiceProvider provider)
+        {
+            this.provider = provider ?? throw new System.ArgumentNullException(nameof(provider));
+        }
+  
+        public async System.Threading.Tasks.Task UpdateAsync(Model.Travel travel, EntityId expense, EntityId definition, EntityId value)
+        {
+            if (travel == null)
+            {
+                throw new System.ArgumentNullException(nameof(travel));
+            }
+
+            if (expense == null)
+            {
+                throw new System.ArgumentNullException(nameof(expense));
+            }
+
+            if (definition == null)
+            {
+                throw new System.ArgumentNullException(nameof(definition));
+            }
+
+            if (value == null)
+            {
+                throw new System.ArgumentNullException(nameof(value));
+            }
+
+            var expenseLibrary = await this.provider.GetService
+                <Model.ITravelExpenseLibraryRepository>()
+                .FindByProposalAsync(travel.Proposal);
+
+            // Each lookup throws its own not-found exception, so the first missing id decides
+            // which error the caller sees.
+            var expenseData = expenseLibrary.GetExpenseDefinitionBy(expense) ??
+                     throw new Model.TravelExpenseDefinitionNotFoundException(expense);
+
+            var resourceFieldLibrary = await this.provider.GetService
+                <Model.IResourceFieldLibraryRepository>().
+                FindByProposalAsync(travel.Proposal);
+
+            var resourceField = resourceFieldLibrary.GetResourceFieldBy(definition) ??
+                              throw new Model.ResourceFieldNotFoundException(definition);
+
+            // The value is looked up within the found field, so a value id of another field is
+            // rejected.
+            var resourceFieldValue = resourceField.GetValueBy(value) ??
+                                     throw new Model.ResourceFieldValueNotFoundException(value);
+
+            // Both ids come from library entries; false marks the choice as not a default.
+            travel.AssignResourceField(impactedExpenseNode : expenseData.Id, 
+                info : Model.ResourceFieldInfo.Create(resourceField : resourceField.Id,
+            resourceFieldInput : resourceFieldValue.Id,
+                @default : false));
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Exceptions;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
+{
+    public sealed class UserCantAdvanceByPermissionException : EstimatorException
+    {
+        /// <summary>
+        /// Count only picks singular or plural wording in the message.
+        /// </summary>
+        public UserCantAdvanceByPermissionException(int count)
+        {
+            Count = count;
+        }
+
+        public int Count { get; }
+
+        protected override string GetMessage()
+        {
+            // Any count of 1 or less, including zero or negative, reads as "item".
+            string quantifier = Count > 1 ? "items" : "item";
+
+            return $"Unable to advance the {quantifier}. Check your role's permissions and try again.";
+        }
+    }
+}

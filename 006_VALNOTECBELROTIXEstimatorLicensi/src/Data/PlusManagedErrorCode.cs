@@ -1,0 +1,7 @@
+namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Data
+{
+    enum PlusManagedErrorCode
+    {
+        WebServiceFailed = 9101, 
+    }
+}

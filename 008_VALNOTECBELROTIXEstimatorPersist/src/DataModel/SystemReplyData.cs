@@ -1,0 +1,19 @@
+using System;
+
+namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel
+{
+    /// <summary>
+    /// A reply to one system comment. The author may be null.
+    /// </summary>
+    public class SystemReplyData
+    {
+        public Guid Id { get; set; }
+        public Guid CommentId { get; set; }
+        public Guid? CollaboratorId { get; set; }
+        public string CollaboratorName { get; set; }
+        public string Content { get; set; }
+        public string Timestamp { get; set; }
+        public SystemCommentData Comment { get; set; }
+        public UserData User { get; set; }
+    }
+}

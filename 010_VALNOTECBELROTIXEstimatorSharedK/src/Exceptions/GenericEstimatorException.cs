@@ -1,0 +1,7 @@
+namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Exceptions
+{
+    public sealed class GenericEstimatorException : EstimatorException
+    {
+        public GenericEstimatorException(string message) : base(message) { }
+    }
+}

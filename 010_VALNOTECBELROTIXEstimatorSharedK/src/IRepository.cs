@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+
+namespace VALNOTEC.BELROTIX.Estimator.SharedKernel
+{
+    /// <summary>
+    /// Repository for one aggregate root type.
+    /// </summary>
+    public interface IRepository<T> : IRepository where T: AggregateRoot
+    {
+        /// <summary>
+        /// Completes with null when no aggregate has the given id.
+        /// </summary>
+        Task<T?> FindByAsync(EntityId id);
+        Task DeleteAsync(IEnumerable<T> aggregates);
+    }
+}

@@ -1,0 +1,3 @@
+namespace VALNOTEC.Registration.Key
+{
+}

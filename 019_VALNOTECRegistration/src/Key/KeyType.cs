@@ -1,0 +1,11 @@
+namespace VALNOTEC.Registration.Key
+{
+    public enum KeyType
+    {
+        Invalid = 0,
+        Evaluation = 10,
+        SecureSite = 12,
+        Lease = 14,
+        Full = 15
+    }
+}

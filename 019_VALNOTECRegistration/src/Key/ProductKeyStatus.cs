@@ -1,0 +1,10 @@
+namespace VALNOTEC.Registration.Key
+{
+    public enum ProductKeyStatus
+    {
+        Invalid = 0,
+        Valid = 1,
+        Expired = 2,
+        BuildMismatch = 3
+    }
+}

@@ -1,0 +1,26 @@
+using VALNOTEC.BelroTix.Data.Core;
+using System;
+
+namespace VALNOTEC.BelroTix.Data.Core.DTO
+{
+	[Serializable]
+	public sealed class FactorData : StandardEntityData, IAccessTagTargetData
+	{
+		internal AccessTagDataContainer AccessTags;
+
+		/// <summary>
+		/// Returns a reference so that tag edits apply to this record directly.
+		/// </summary>
+		ref AccessTagDataContainer IAccessTagTargetData.AccessTags
+		{
+			get
+			{
+				return ref this.AccessTags;
+			}
+		}
+
+		internal FactorData()
+		{
+		}
+	}
+}

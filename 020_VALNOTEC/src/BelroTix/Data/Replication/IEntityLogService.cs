@@ -1,0 +1,15 @@
+using VALNOTEC.BelroTix.Model.General;
+using System;
+
+namespace VALNOTEC.BelroTix.Data.Replication
+{
+    /// <summary>
+    /// Writes log entries for an entity and for its sub-items through the shared Log writer.
+    /// </summary>
+    internal interface IEntityLogService
+    {
+        LogWriter Log { get; }
+        void WriteLog(Object parent);
+        void WriteSubItemLog(Object item);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace VALNOTEC.BelroTix.General
+{
+    /// <summary>
+    /// Supplies macro variables. Keys come from GetVariableKeys, and a key is resolved to a display
+    /// name or to a value for a given source object.
+    /// </summary>
+    public interface IMacroProvider
+    {
+        IEnumerable<string> GetVariableKeys();
+        string GetVariableName(string key);
+        string GetVariableValue(string key, object source);
+    }
+}

@@ -1,0 +1,10 @@
+namespace VALNOTEC.BelroTix.General
+{
+    /// <summary>
+    /// Looks up text by key.
+    /// </summary>
+    public interface ITextProvider
+    {
+        string GetValue(string key);
+    }
+}

@@ -1,0 +1,19 @@
+using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.BelroTix.Registration;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// City text is limited to 40 characters; the id defaults to the shared City property id.
+    /// </summary>
+    public abstract class BOCityPropertyDescriptor<TObject> : BOPlainTextPropertyDescriptor<TObject> where TObject : IBOComponent
+    {
+        internal BOCityPropertyDescriptor(BOPropertyId id = null) : base(id ?? PropertyIds.City) { }
+
+        protected override int CoreGetMaxLength(IComponentContext context)
+        {
+            return 40;
+        }
+
+    }
+}

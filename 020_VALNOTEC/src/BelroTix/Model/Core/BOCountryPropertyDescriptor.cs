@@ -1,0 +1,16 @@
+using VALNOTEC.BelroTix.Data;
+using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.BelroTix.Registration;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// Country values come from the CountryCode enum; the id defaults to the shared Country
+    /// property id.
+    /// </summary>
+    public abstract class BOCountryPropertyDescriptor<TObject> : BOEnumPropertyDescriptor<TObject, CountryCode> where TObject : IBOComponent
+    {
+        internal BOCountryPropertyDescriptor(BOPropertyId id = null) : base(id ?? PropertyIds.Country) { }
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// Outcome of an edit operation. Abort is 0, the default value.
+    /// </summary>
+    public enum BOEditOperationResult
+    {
+        Abort,
+        Commit,
+        Cancel
+    }
+}

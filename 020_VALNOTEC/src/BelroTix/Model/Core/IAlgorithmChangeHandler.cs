@@ -1,0 +1,10 @@
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    internal interface IAlgorithmChangeHandler
+    {
+        /// <summary>
+        /// Called when an algorithm changes. The context object carries the change details.
+        /// </summary>
+        void OnAlgorithmChanged(AlgorithmChangedContext context);
+    }
+}

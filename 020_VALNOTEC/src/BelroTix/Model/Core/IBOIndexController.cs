@@ -1,0 +1,18 @@
+using VALNOTEC.BelroTix.Model.General;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// Stores and reads an index entry kept on each item, and supplies the hash used by the index.
+    /// </summary>
+    internal interface IBOIndexController<TObject> where TObject : BusinessObject
+    {
+        BOIndexEntry<TObject> GetEntry(TObject item);
+        void SetEntry(TObject item, BOIndexEntry<TObject> value);
+        /// <summary>
+        /// Hashes the item for the index. Items that are equal for the index must return the same
+        /// hash.
+        /// </summary>
+        int GetHashCode(TObject item);
+    }
+}

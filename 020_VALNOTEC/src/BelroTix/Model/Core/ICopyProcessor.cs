@@ -1,0 +1,14 @@
+using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.BelroTix.Model.Operations;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// The self-referencing constraint lets an entity copy into another instance of its own type,
+    /// with options of the matching CopyOptions type.
+    /// </summary>
+    internal interface ICopyProcessor<T, TOptions> : ICopyable<T> where T : BusinessEntity, ICopyProcessor<T, TOptions> where TOptions : CopyOptions
+    {
+        void CopyTo(T target, TOptions options);
+    }
+}

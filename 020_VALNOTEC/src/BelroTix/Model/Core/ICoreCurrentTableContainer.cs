@@ -1,0 +1,12 @@
+using VALNOTEC.BelroTix.Model.General;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// Class-constrained so the current table can be compared by reference and left null.
+    /// </summary>
+    internal interface ICoreCurrentTableContainer<TTable> : ICurrentTableContainer<TTable> where TTable : class, ICurrentTable
+    {
+        void UpdateCurrent(TTable item);
+    }
+}

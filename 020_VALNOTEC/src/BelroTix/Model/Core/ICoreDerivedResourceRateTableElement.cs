@@ -1,0 +1,17 @@
+using VALNOTEC.BelroTix.Data;
+using VALNOTEC.Core.Collections;
+using VALNOTEC.BelroTix.Model.General;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// Internal contract for a derived rate table element, which depends on a base table.
+    /// </summary>
+    internal interface ICoreDerivedResourceRateTableElement : IDerivedResourceRateTableElement, IResourceRateTableElement, IIdProvider, IRateContainer, IBusinessObject, ICoreEditableObject, ICoreObject, ICoreComponent, ITrackableComponent, ISecureComponent, IBOComponent, IRateProvider, IBTLPositionProvider, IRateInfoProvider, IRateTypeProvider, IRateCurrencyProvider, ICurrencyProvider, IEditableBurdenPoolProvider, IBurdenPoolProvider, IEffectiveDateProvider, IResourceClassProvider, IResourceFieldDefaultValueProvider
+    {
+        /// <summary>
+        /// Checks whether the base table may be switched to newTable before the switch is made.
+        /// </summary>
+        bool CanChangeBaseTable(IResourceRateTable newTable);
+    }
+}

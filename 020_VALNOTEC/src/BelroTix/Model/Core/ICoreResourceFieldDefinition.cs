@@ -1,0 +1,18 @@
+using VALNOTEC.Core;
+using VALNOTEC.BelroTix.Data;
+using VALNOTEC.BelroTix.Model.General;
+
+namespace VALNOTEC.BelroTix.Model.Core
+{
+    /// <summary>
+    /// Internal resource field definition.
+    /// </summary>
+    internal interface ICoreResourceFieldDefinition : IResourceFieldDefinition, IBusinessObject, ICoreEditableObject, ICoreObject, ICoreComponent, ITrackableComponent, ISecureComponent, IBOComponent, IIdProvider, IEditableNameProvider, INameProvider, IPositionProvider
+    {
+        bool AllowAddToList();
+        /// <summary>
+        /// Reports whether any value of the field uses a text pattern, the TextPattern filter kind.
+        /// </summary>
+        bool AnyTextPatterns();
+    }
+}

@@ -1,0 +1,29 @@
+using VALNOTEC.BelroTix.Data;
+using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.BelroTix.Model.Core.EditContexts;
+using System.Data;
+
+namespace VALNOTEC.BelroTix.Model.Core.Managers
+{
+    using DataTable = System.Data.DataTable;
+    using ActivityResourceEntity = VALNOTEC.BelroTix.Model.Core.EntityModels.BusinessEntity<Activity, ActivityResourceCollection, ActivityResource, VALNOTEC.BelroTix.Data.Core.DTO.ActivityResourceData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ActivityResourceDataBuffer, VALNOTEC.BelroTix.Model.Core.EditContexts.BOSpreadEditContext<ActivityResourceDataBuffer>>;
+
+    /// <summary>
+    /// Binds each activity's resources. It uses a spread edit context, unlike the plain context the
+    /// other managers here use.
+    /// </summary>
+    internal sealed class ActivityResourceManager:
+        ActivityResourceEntity.BMManager
+    {
+        /// <summary>
+        /// Private constructor, so instances come only from the base type's own creation path.
+        /// </summary>
+        private ActivityResourceManager() { }
+
+        protected override ActivityResourceCollection GetCollectionValue(Activity parent)
+        { return parent.resources; }
+        protected override void SetCollectionValue(Activity parent, ActivityResourceCollection value)
+        { parent.resources = value; }
+    }
+}

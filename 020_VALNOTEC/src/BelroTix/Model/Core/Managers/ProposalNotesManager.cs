@@ -1,0 +1,15 @@
+using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.BelroTix.Model.Core.Managers;
+
+namespace VALNOTEC.BelroTix.Model.Core.Managers
+{
+    internal sealed class ProposalNotesManager : NotesWithAttachmentsManager<Proposal, ProposalNotes>
+    {
+        /// <summary>
+        /// Returns the field by reference so the base manager can create or replace the single
+        /// notes item in place.
+        /// </summary>
+        protected override ref ProposalNotes GetItemRef(Proposal parent)
+        { return ref parent.notes; }
+    }
+}

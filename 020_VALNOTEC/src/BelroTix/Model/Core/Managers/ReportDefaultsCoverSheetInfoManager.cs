@@ -1,0 +1,14 @@
+using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.BelroTix.Model.Core.Managers;
+
+namespace VALNOTEC.BelroTix.Model.Core.Managers
+{
+    /// <summary>
+    /// Points the shared cover sheet manager at the cover sheet within report defaults.
+    /// </summary>
+    internal sealed class ReportDefaultsCoverSheetInfoManager : CoverSheetInfoManager<ReportDefaults, ReportDefaultsCoverSheetInfo>
+    {
+        protected override ref ReportDefaultsCoverSheetInfo GetItemRef(ReportDefaults parent)
+        { return ref parent.coverSheetInfo; }
+    }
+}

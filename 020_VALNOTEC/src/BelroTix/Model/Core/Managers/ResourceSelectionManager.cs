@@ -1,0 +1,26 @@
+using VALNOTEC.BelroTix.Data;
+using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.BelroTix.Model.Core.EditContexts;
+using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using System.Data;
+
+namespace VALNOTEC.BelroTix.Model.Core.Managers
+{
+    using DataTable = System.Data.DataTable;
+    
+    /// <summary>
+    /// Binds a proposal's resource selections. These share SelectionData and its buffer with task
+    /// selections and are told apart only by the collection field.
+    /// </summary>
+    internal sealed class ResourceSelectionManager:
+        BusinessEntity<Proposal, ResourceSelectionCollection, ResourceSelection, VALNOTEC.BelroTix.Data.Core.DTO.SelectionData, SelectionDataBuffer, SelectionEditContext<SelectionDataBuffer>>.BMManager
+    {
+        private ResourceSelectionManager() { }
+
+        protected override ResourceSelectionCollection GetCollectionValue(Proposal parent)
+        { return parent.resourceSelections; }
+        protected override void SetCollectionValue(Proposal parent, ResourceSelectionCollection value)
+        { parent.resourceSelections = value; }
+    }
+}

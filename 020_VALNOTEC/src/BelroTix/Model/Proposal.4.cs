@@ -1,0 +1,26 @@
+using VALNOTEC.BelroTix.Model.General;
+
+namespace VALNOTEC.BelroTix.Model
+{
+	public sealed partial class Proposal
+	{
+		/// <summary>
+		/// Groups a three-point estimate with the proposal and resource assignment it applies to;
+		/// providerValid says whether provider may be used.
+		/// </summary>
+		private struct ProviderContext
+		{
+			public bool providerValid;
+
+
+			public ThreePointEstimate provider;
+
+
+			public Proposal owner;
+
+
+			public IResourceAssignment target;
+		}
+
+	}
+}

@@ -1,0 +1,122 @@
+using VALNOTEC.BelroTix.Data;
+using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.BelroTix.Model.Core;
+using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.BelroTix.Model.Operations;
+using BMObject = VALNOTEC.BelroTix.Model.Core.EntityModels.ResourceAssignment<VALNOTEC.BelroTix.Model.Task, VALNOTEC.BelroTix.Model.ResourceAssignmentCollection, VALNOTEC.BelroTix.Model.ResourceAssignment, VALNOTEC.BelroTix.Data.Core.DTO.ResourceAssignmentData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ResourceAssignmentDataBuffer>.BMObject;
+
+namespace VALNOTEC.BelroTix.Model
+{
+    [BODescriptorType(typeof(Descriptor))]
+    public sealed partial class ResourceAssignment : BMObject, IResourceAssignmentSource, ICostActualsContainer, ICopyProcessor<ResourceAssignment, ResourceAssignmentCopyOptions>, ICopyable<ResourceAssignment>
+    {
+        internal abstract new class DataFlags : BMObject.DataFlags
+        {
+            /// <summary>
+            /// Cost actuals travel under the Detail1 flag, so All has to include Detail1 or a full
+            /// load or save would drop them.
+            /// </summary>
+            public const CoreDataFlags CostActuals = CoreDataFlags.Detail1;
+            internal new const CoreDataFlags All = CoreDataFlags.Master | CoreDataFlags.ResourceFields | CoreDataFlags.PrpResourceFields | CoreDataFlags.SpreadInfo | CoreDataFlags.Distribution | CoreDataFlags.Detail1;
+
+            protected DataFlags()
+            {
+            }
+        }
+
+        private sealed class Descriptor : BMObject.Descriptor
+        {
+            /// <summary>
+            /// Only Name and Comments are declared in this class; every other property id falls
+            /// through to the base descriptor.
+            /// </summary>
+            public override IBOPropertyDescriptor GetPropertyDescriptor(BOPropertyId propertyId)
+            {
+                if (propertyId == PropertyIds.Name)
+                    return Properties.NameProperty.GetDescriptor();
+                else if (propertyId == PropertyIds.Comments)
+                    return Properties.CommentsProperty.GetDescriptor();
+
+                return base.GetPropertyDescriptor(propertyId);
+            }
+        }
+
+        public new abstract class Properties : BMObject.Properties
+        {
+            #region Name
+
+            public sealed class NameProperty : BONamePropertyDescriptor<ResourceAssignment>
+            {
+                public static NameProperty GetDescriptor()
+                {
+                    return sharedDescriptor;
+                }
+
+                private static readonly NameProperty sharedDescriptor = new NameProperty();
+
+                private NameProperty() { }
+
+                protected override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context)
+                {
+                    return BOPropertyDescription.ResourceId.Value;
+                }
+
+                /// <summary>
+                /// When the proposal's resource id type is None, the name is undefined and is not
+                /// edited at all.
+                /// </summary>
+                protected override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context)
+                {
+                    return context.Proposal.ResourceIdTypeInternal.IsNone();
+                }
+
+                /// <summary>
+                /// Auto-numbered names are assigned by the parent task's counter, so users cannot
+                /// type one.
+                /// </summary>
+                protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
+                {
+                    return context.Proposal.ResourceIdTypeInternal.IsAutoNumber();
+                }
+
+                protected override BOPropertyValue<string> CoreGetValue(ResourceAssignment component)
+                {
+                    return component.dataBuffer.Name;
+                }
+
+                protected override void CoreSetValue(ResourceAssignment component, BOPropertyValue<string> value)
+                {
+                    component.dataBuffer.Name = value.Value;
+                }
+            }
+
+            #endregion
+
+            #region Comments
+
+            public sealed class CommentsProperty : BOCommentsPropertyDescriptor<ResourceAssignment>
+            {
+                public static CommentsProperty GetDescriptor()
+                {
+                    return sharedDescriptor;
+                }
+
+                private static readonly CommentsProperty sharedDescriptor = new CommentsProperty();
+
+                private CommentsProperty() { }
+
+                protected override BOPropertyValue<string> CoreGetValue(ResourceAssignment component)
+                {
+                    return component.dataBuffer.Comments;
+                }
+
+                protected override void CoreSetValue(ResourceAssignment component, BOPropertyValue<string> value)
+                {
+                    component.dataBuffer.Comments = value.Value;
+                }
+            }
+
+            #endregion
+        }
+    }
+}

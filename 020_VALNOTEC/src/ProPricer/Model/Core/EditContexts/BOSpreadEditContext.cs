@@ -1,0 +1,16 @@
+using System.Diagnostics.CodeAnalysis;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+
+namespace VALNOTEC.ProPricer.Model.Core.EditContexts
+{
+  [SuppressMessage(AppFxCop.CATEGORY_DESIGN, AppFxCop.CHECK_ID_NO_USELESS_ACCESS_MODIFIERS)]
+  [SuppressMessage(AppFxCop.CATEGORY_MAINTAINABILITY, AppFxCop.CHECK_ID_USE_SEALED_CLASSES)]
+  public class BOSpreadEditContext<TDataBuffer> : BOEditContext<TDataBuffer>
+    where TDataBuffer : BODataBuffer
+  {
+    internal SpreadEditContext SpreadEditContext;
+
+    internal BOSpreadEditContext()
+    {}
+  }
+}

@@ -1,0 +1,26 @@
+using VALNOTEC.Core.Internal;
+using VALNOTEC.Core.System;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Core.DataProviders;
+
+namespace VALNOTEC.ProPricer.Model.Core {
+    /// <summary>
+    /// Custom field property whose definitions come from the library's material field list.
+    /// </summary>
+    public abstract class MaterialFieldPropertyDescriptor<TDescriptor, TObject> :
+        CustomFieldPropertyDescriptor<TDescriptor, TObject>
+        where TDescriptor : MaterialFieldPropertyDescriptor<TDescriptor, TObject>
+        where TObject : class, IBusinessObject {
+
+        internal MaterialFieldPropertyDescriptor(BOPropertyId id)
+            : base(id) {
+        }
+
+        /// <summary>
+        /// Sealed so subclasses cannot point to another field list.
+        /// </summary>
+        internal sealed override ICustomFieldDefinitionCollection<ICustomFieldDefinition> CoreGetFieldDefinitions(Library target) {
+            return target.MaterialFieldDefinitions;
+        }
+    }
+}

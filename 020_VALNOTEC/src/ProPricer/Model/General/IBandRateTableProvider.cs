@@ -1,0 +1,10 @@
+namespace VALNOTEC.ProPricer.Model.General
+{
+    /// <summary>
+    /// Provides a band rate table.
+    /// </summary>
+    public interface IBandRateTableProvider
+    {
+        BandRateTable BandRateTable { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VALNOTEC.ProPricer.Model.Replication
+{
+    /// <summary>
+    /// Notes replication for purchase orders.
+    /// </summary>
+    internal class PurchaseOrderNotesReplicator : MaterialCostSourceNotesReplicator<PurchaseOrder>
+    {
+    }
+}

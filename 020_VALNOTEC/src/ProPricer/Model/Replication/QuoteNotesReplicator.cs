@@ -1,0 +1,9 @@
+namespace VALNOTEC.ProPricer.Model.Replication
+{
+    /// <summary>
+    /// Notes replication for quotes.
+    /// </summary>
+    internal class QuoteNotesReplicator : MaterialCostSourceNotesReplicator<Quote>
+    {
+    }
+}

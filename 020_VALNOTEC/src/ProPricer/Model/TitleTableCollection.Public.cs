@@ -1,0 +1,6 @@
+namespace VALNOTEC.ProPricer.Model
+{
+    public sealed partial class TitleTableCollection
+    {
+    }
+}

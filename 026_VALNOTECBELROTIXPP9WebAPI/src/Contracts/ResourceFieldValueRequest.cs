@@ -1,0 +1,10 @@
+namespace VALNOTEC.BELROTIX.PP9WebAPI.Contracts
+{
+    /// <summary>
+    /// Field name carried as bytes.
+    /// </summary>
+    public class ResourceFieldValueRequest : ConnectionInfoRequest
+    {
+        public byte[] ResourceFieldName { get; set; }
+    }
+}

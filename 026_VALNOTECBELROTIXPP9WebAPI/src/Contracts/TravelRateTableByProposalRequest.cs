@@ -1,0 +1,10 @@
+namespace VALNOTEC.BELROTIX.PP9WebAPI.Contracts
+{
+    /// <summary>
+    /// Proposal id carried as bytes.
+    /// </summary>
+    public class TravelRateTableByProposalRequest : ConnectionInfoRequest
+    {
+        public byte[] ProposalId { get; set; }
+    }
+}

@@ -1,0 +1,35 @@
+using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source.Configuration;
+
+using VALNOTEC.BELROTIX.Reports.Data.Runtime;
+using VALNOTEC.BELROTIX.Reports.Data.Source;
+
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Configuration
+{
+    public static partial class Configuration
+    {
+        /// <summary>
+        /// The data source is registered before the reader store and the source type. The reader
+        /// store is a single instance for the whole application.
+        /// </summary>
+        public static IServiceCollection AddEstimatorReportData(this IServiceCollection services, IConfiguration configuration)
+        {
+            Source.Configuration.Configuration.AddEstimatorReportDataSource(services, configuration);
+            services.AddSingleton<IDataGroupReaderStore, DataGroupReaderStore>();
+
+            AddDataSourceType(services, configuration);
+
+            return services;
+        }
+
+        /// <summary>
+        /// Always WebApi. The configuration section passed in is not read.
+        /// </summary>
+        private static SourceType GetSourceType(IConfigurationSection sourceInfo)
+        {
+            return SourceType.WebApi;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+
+namespace VALNOTEC.BELROTIX.Estimator.Reports.Authorization
+{
+    public interface IRequestAuthorizationService
+    {
+        Task Authorize(HttpRequest request);
+    }
+}

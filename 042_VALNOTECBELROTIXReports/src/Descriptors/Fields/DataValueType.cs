@@ -1,0 +1,20 @@
+namespace VALNOTEC.BELROTIX.Reports.Descriptors.Fields {
+
+    /// <summary>
+    /// The first three values match the SpecialValue sentinels.
+    /// </summary>
+    public enum DataValueType : byte {
+
+        Undefined = 0,
+        Undetermined,
+        Mixed,
+        Empty,
+        Text,
+        Int,
+        Double,
+        Bool,
+        Date
+
+    }
+
+}

@@ -1,0 +1,16 @@
+namespace VALNOTEC.BELROTIX.Reports.Parameters {
+
+    /// <summary>
+    /// Custom parameters are resolved through ICustomRuntimeReportParameterProvider.
+    /// </summary>
+    public enum ReportParamaterValueType {
+
+        Text,
+        Int,
+        Date,
+        Bool,
+        Custom
+
+    }
+
+}

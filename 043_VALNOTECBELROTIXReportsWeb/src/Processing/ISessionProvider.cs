@@ -1,0 +1,10 @@
+namespace VALNOTEC.BELROTIX.Reports.Web.Processing
+{
+    /// <summary>
+    /// Supplies the current session's identifier.
+    /// </summary>
+    public interface ISessionProvider
+    {
+        string GetSessionId();
+    }
+}
