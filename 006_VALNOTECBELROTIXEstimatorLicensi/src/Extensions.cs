@@ -111,7 +111,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core
         /// </summary>
         /// <param name="key">Product key instance.</param>
         /// <returns>True, if the license is a new format key.</returns>
-        internal static bool IsNewFormat(this BelroTixProductKey key)
+        internal static bool IsNewFormat(this ProPricerProductKey key)
         {
             return key.Info.IsNewFormat();
         }
@@ -121,7 +121,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core
         /// </summary>
         /// <param name="keyInfo">Product key information.</param>
         /// <returns>True, if the license is a new format key.</returns>
-        internal static bool IsNewFormat(this BelroTixProductInformation keyInfo)
+        internal static bool IsNewFormat(this ProPricerProductInformation keyInfo)
         {
             // Only Single and Concurrent count as new format; the PrevFormat license types do not.
             return (keyInfo.LicenseType == KeyLicenseType.Single ||
@@ -133,7 +133,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core
         /// </summary>
         /// <param name="key">Product key instance.</param>
         /// <returns>True, if the expiration type is expiration date.</returns>
-        internal static bool IsExpirationDate(this BelroTixProductKey key)
+        internal static bool IsExpirationDate(this ProPricerProductKey key)
         {
             return (key.Info.ExpirationType == KeyExpirationType.ExpirationDate);
         }
@@ -143,7 +143,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core
         /// </summary>
         /// <param name="key">Product key instance.</param>
         /// <returns>True, if the key is a SiteSecure key.</returns>
-        internal static bool IsSecureSite(this BelroTixProductKey key)
+        internal static bool IsSecureSite(this ProPricerProductKey key)
         {
             return (key.Info.Type == KeyType.SecureSite);
         }
@@ -154,7 +154,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core
         /// <param name="key">Product key instance.</param>
         /// <param name="edition">Key edition.</param>
         /// <returns>True, if the edition of the key matches with the specified one.</returns>
-        internal static bool IsEdition(this BelroTixProductKey key, KeyEditionType edition)
+        internal static bool IsEdition(this ProPricerProductKey key, KeyEditionType edition)
         {
             return (key.Info.Edition == edition);
         }

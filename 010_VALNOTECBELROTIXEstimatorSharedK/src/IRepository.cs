@@ -5,6 +5,13 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 namespace VALNOTEC.BELROTIX.Estimator.SharedKernel
 {
     /// <summary>
+    /// Marks a repository, whatever aggregate it holds.
+    /// </summary>
+    public interface IRepository
+    {
+    }
+
+    /// <summary>
     /// Repository for one aggregate root type.
     /// </summary>
     public interface IRepository<T> : IRepository where T: AggregateRoot

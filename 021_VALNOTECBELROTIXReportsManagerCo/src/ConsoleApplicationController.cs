@@ -120,6 +120,8 @@ namespace VALNOTEC.BELROTIX.Reports.Manager.ConsoleApp
         {
             // true makes unexpected arguments at the root level throw instead of being ignored.
             var app = new CommandLineApplication(true);
+            // Short names such as "-au" are whole option names, not clustered one-letter flags.
+            app.ClusterOptions = false;
             var assembly = GetType().GetTypeInfo().Assembly;
 
             app.Name = assembly.GetName().Name;

@@ -88,6 +88,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Configuration.ConsoleApp
         {
             // Unknown arguments throw instead of being ignored.
             var app = new CommandLineApplication(throwOnUnexpectedArg: true);
+            // Short names such as "-au" are whole option names, not clustered one-letter flags.
+            app.ClusterOptions = false;
             var assembly = this.GetType().GetTypeInfo().Assembly;
             app.Name = assembly.GetName().Name;
             app.FullName = "BELROTIX Connect for Web configuration tool.";

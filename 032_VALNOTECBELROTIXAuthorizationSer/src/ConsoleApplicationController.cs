@@ -104,6 +104,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp
         {
             // Unknown arguments cause a parse error rather than being ignored.
             var app = new CommandLineApplication(throwOnUnexpectedArg: true);
+            // Short names such as "-au" are whole option names, not clustered one-letter flags.
+            app.ClusterOptions = false;
 
             var assembly = GetType().GetTypeInfo().Assembly;
             app.Name = assembly.GetName().Name;

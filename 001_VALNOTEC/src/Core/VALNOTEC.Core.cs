@@ -8,7 +8,7 @@ namespace VALNOTEC.Core
 {
 	#region ICloneable<T>
 
-	public interface ICloneable<T>
+	public interface ICloneable<T> : ICloneable
 	{
 		T Clone();
 	}
@@ -38,6 +38,14 @@ namespace VALNOTEC.Core
 	public interface IKeyProvider<T>
 	{
 		T Key { get; }
+	}
+
+	#endregion
+
+	#region IKeyValueProvider<TKey,TValue>
+
+	public interface IKeyValueProvider<TKey, TValue> : IKeyProvider<TKey>, IValueProvider<TValue>
+	{
 	}
 
 	#endregion

@@ -111,12 +111,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Configuration
         /// <summary>
         /// Uses the information carried by the key.
         /// </summary>
-        public OptionConfiguration GetOptionConfiguration(BelroTixProductKey key)
+        public OptionConfiguration GetOptionConfiguration(ProPricerProductKey key)
         {
             return this.GetOptionConfiguration(key.Info);
         }
 
-        public OptionConfiguration GetOptionConfiguration(BelroTixProductInformation keyInfo)
+        public OptionConfiguration GetOptionConfiguration(ProPricerProductInformation keyInfo)
         {
             // Keys not in the new format all share the Invalid edition's Full option settings, so
             // the XML must define that entry.
@@ -129,12 +129,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Configuration
             return ProductConfigList[keyInfo.Edition].OptionConfigList[keyInfo.Type];
         }
 
-        public ProductConfiguration GetProductConfiguration(BelroTixProductKey key)
+        public ProductConfiguration GetProductConfiguration(ProPricerProductKey key)
         {
             return this.GetProductConfiguration(key.Info);
         }
 
-        public ProductConfiguration GetProductConfiguration(BelroTixProductInformation keyInfo)
+        public ProductConfiguration GetProductConfiguration(ProPricerProductInformation keyInfo)
         {
             // Keys not in the new format all fall back to the Invalid edition's settings.
             if (keyInfo.IsNewFormat() == false)

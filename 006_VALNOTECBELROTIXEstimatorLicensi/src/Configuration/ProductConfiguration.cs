@@ -16,7 +16,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Configuration
             string edtionCode = node.GetAttribute("edition");
             if (edtionCode.CompareTo("PREVFORMAT") != 0)
             {
-                productConfiguration.Edition = BelroTixProductInformation.GetEditionByCode(edtionCode);
+                productConfiguration.Edition = ProPricerProductInformation.GetEditionByCode(edtionCode);
             }
 
             productConfiguration.Id = Convert.ToInt32(node.GetAttribute("id"));

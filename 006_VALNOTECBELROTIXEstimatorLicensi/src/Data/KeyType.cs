@@ -9,5 +9,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Data
         SecureSite = 12,
         Lease = 14,
         Full = 15,
+
+        // The same key types under the names the authorization server checks.
+        Demo = Evaluation,
+        AbsoluteTimeRestriction = SecureSite,
+        Trial = Lease,
+        Offline = Lease,
+        UnLimitedOffline = Full,
+        trial = Lease,
+        workstation = Full,
+        additional_workstation = Lease,
+        standard = Full,
     }
 }

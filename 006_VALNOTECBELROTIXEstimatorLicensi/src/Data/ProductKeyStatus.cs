@@ -5,5 +5,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Data
         Invalid = 0,
         Valid = 1,
         Expired = 2,
+        OK = Valid,
     }
 }

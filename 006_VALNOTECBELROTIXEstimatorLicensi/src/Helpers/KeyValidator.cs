@@ -6,7 +6,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Helpers
 {
     public static class KeyValidator
     {
-        internal static ProductKeyStatus Validate(BelroTixProductKey key)
+        internal static ProductKeyStatus Validate(ProPricerProductKey key)
         {
             if (key == null) return ProductKeyStatus.Invalid;
             if (key.Info.GetEditionCode() != KeyEditionType.EstimatorFlex.GetCode()) return ProductKeyStatus.Invalid;

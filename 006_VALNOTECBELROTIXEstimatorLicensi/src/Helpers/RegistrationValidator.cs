@@ -6,7 +6,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Helpers
 {
     public static class RegistrationValidator
     {
-        internal static void Validate(RegistrationInfo registration, BelroTixProductKey ppKey)
+        internal static void Validate(RegistrationInfo registration, ProPricerProductKey ppKey)
         {
             KeyExpirationType expirationType = ppKey.Info.ExpirationType;
 

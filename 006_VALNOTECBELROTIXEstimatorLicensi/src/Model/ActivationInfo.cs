@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Interfaces;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 
 namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model

@@ -7,7 +7,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
     /// A class for managing the Plus-Managed requirements for activating a license.
     /// </summary>
     /// <seealso cref="com.softwarekey.Client.Licensing.License" />
-    public sealed class BelroTixActivation
+    public sealed class ProPricerActivation
     {
         /// <summary>
         /// Licencse update month period.
@@ -22,22 +22,22 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
         /// <summary>
         /// PRO.PRICER Estimator product key.
         /// </summary>
-        internal BelroTixProductKey key;
+        internal ProPricerProductKey key;
 
         /// <summary>
         /// PLUS-Managed license core instance.
         /// </summary>
-        internal BelroTixLicenseCore license;
+        internal ProPricerLicenseCore license;
 
         /// <summary>
         /// Current normal license.
         /// </summary>
-        internal IBelroTixLicense currentLicense;
+        internal IProPricerLicense currentLicense;
 
         /// <summary>
         /// Internal license to call validation methods.
         /// </summary>
-        internal BelroTixTriggerLicense offlineLicense;
+        internal ProPricerTriggerLicense offlineLicense;
 
         /// <summary>
         /// Internal variable to keep registration information.
@@ -58,11 +58,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
         /// The constructor loads license state right away, so every status property reflects the
         /// disk contents after construction.
         /// </summary>
-        public BelroTixActivation(BelroTixProductKey pKey, string data, RegistrationInfo registration, string algorithm)
+        public ProPricerActivation(ProPricerProductKey pKey, string data, RegistrationInfo registration, string algorithm)
         {
             // The concurrent license type is always used as the core, whatever the key's license
             // type.
-            license = new BelroTixConcurrentLicense(Configuration.LicenseConfiguration.GetInstance(),
+            license = new ProPricerConcurrentLicense(Configuration.LicenseConfiguration.GetInstance(),
                                                      pKey, data, new SchemaNameIdentifierAlgorithm(algorithm));
             key = pKey;
             this.registration = registration;
@@ -193,7 +193,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
                 // its counter.
                 if (offlineLicense == null)
                 {
-                    offlineLicense = new BelroTixTriggerLicense(null, 
+                    offlineLicense = new ProPricerTriggerLicense(null, 
                                                 Configuration.LicenseConfiguration.GetInstance(),
                                                 license, key);
                 }
@@ -211,7 +211,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
                     IsActivatedByCode = siteSecure;
                 }
             }
-            bool expirable = key.Info.ExpirationType != KeyExpirationType.NonExpiring;
+            bool expirable = key.Info.ExpirationType != KeyExpirationType.None;
             bool isAPIEdition = key.IsEdition(KeyEditionType.API);
             // Update intervals: 12 months for SecureSite and 6 for others. For example, a license
             // signed on 1 Jan with the 6-month period needs an update from 1 Jul onward.
@@ -387,7 +387,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
         /// </summary>
         /// <param name="code">Activation code.</param>
         /// <returns>True, if the activation was successful otherwise, an exception will be thrown.</returns>
-        public bool ActivateByCode(BelroTixActivationCode code)
+        public bool ActivateByCode(ProPricerActivationCode code)
         {
             EnsureIsNotActivated();
             
@@ -405,7 +405,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
             
             try
             {
-                offlineLicense = new BelroTixTriggerLicense(code, 
+                offlineLicense = new ProPricerTriggerLicense(code, 
                                                              Configuration.LicenseConfiguration.GetInstance(),
                                                              license, key);
                 // The trigger license file is written before reloading, because LoadLicense falls
@@ -448,7 +448,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
         /// </summary>
         /// <param name="code">The activation code.</param>
         /// <returns>True, if the refresh was successful otherwise, an exception will be thrown.</returns>
-        public bool RefreshLicenseByCode(BelroTixActivationCode code)
+        public bool RefreshLicenseByCode(ProPricerActivationCode code)
         {
             EnsureIsActivated();
             
@@ -469,7 +469,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
                 license.ClearLicenseContent();
                 if (offlineLicense == null)
                 {
-                    offlineLicense = new BelroTixTriggerLicense(code, 
+                    offlineLicense = new ProPricerTriggerLicense(code, 
                                                         Configuration.LicenseConfiguration.GetInstance(), 
                                                         license, key);
                 }

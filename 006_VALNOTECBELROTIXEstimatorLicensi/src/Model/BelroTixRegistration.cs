@@ -7,7 +7,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 {
     public static class BelroTixRegistration
     {
-        public static RegistrationInfo ChangeBelroTixKey(BelroTixProductKey ppKey)
+        public static RegistrationInfo ChangeBelroTixKey(ProPricerProductKey ppKey)
         {
             ProductKeyStatus keyStatus = KeyValidator.Validate(ppKey);
             if (keyStatus == ProductKeyStatus.Expired)
@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
             return registration;
         }
 
-        private static RegistrationInfo GetRegistration(BelroTixProductKey ppKey)
+        private static RegistrationInfo GetRegistration(ProPricerProductKey ppKey)
         {
             string key = ppKey.Key;
             int licenseCount = ppKey.Info.LicensesCount;

@@ -4,7 +4,7 @@ using com.softwarekey.Client.Licensing;
 
 namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 {
-    interface IBelroTixLicense
+    interface IProPricerLicense
     {
         bool LoadFile();
         bool IsValid();

@@ -302,13 +302,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
         {
             if (string.IsNullOrEmpty(responseCode))
             {
-                throw new ProPricerActivationException(RegistrationStrings.ActivationCode_Required);
+                throw new BelroTixActivationException(RegistrationStrings.ActivationCode_Required);
             }
 
             // The response code has to have a dash. Im using it to split the code.
             if (!responseCode.Contains("-"))
             {
-                throw new ProPricerActivationException(RegistrationStrings.ActivationCode_Invalid);
+                throw new BelroTixActivationException(RegistrationStrings.ActivationCode_Invalid);
             }
         }
 
@@ -323,7 +323,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 
             if (!isv9 && parts.Length != MaxActivationCodeParts)
             {
-                throw new ProPricerActivationException(RegistrationStrings.ActivationCode_Invalid);
+                throw new BelroTixActivationException(RegistrationStrings.ActivationCode_Invalid);
             }
 
             try
@@ -338,7 +338,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 
                 if (calculatedCheckSum != realCheckSum)
                 {
-                    throw new ProPricerActivationException(RegistrationStrings.ActivationCode_IntegrityCheckFailed);
+                    throw new BelroTixActivationException(RegistrationStrings.ActivationCode_IntegrityCheckFailed);
                 }
 
                 if (!isv9)
@@ -351,7 +351,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
             }
             catch (Exception e)
             {
-                throw new ProPricerActivationException(RegistrationStrings.ActivationCode_Invalid, e);
+                throw new BelroTixActivationException(RegistrationStrings.ActivationCode_Invalid, e);
             }
         }
 
@@ -367,7 +367,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 
             if (!isv9 && parts.Length != MaxInstallationCodeParts)
             {
-                throw new ProPricerActivationException(RegistrationStrings.ActivationCode_Invalid);
+                throw new BelroTixActivationException(RegistrationStrings.ActivationCode_Invalid);
             }
 
             try
@@ -380,7 +380,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 
                 if (calculatedCheckSum != realCheckSum)
                 {
-                    throw new ProPricerActivationException(RegistrationStrings.ActivationCode_IntegrityCheckFailed);
+                    throw new BelroTixActivationException(RegistrationStrings.ActivationCode_IntegrityCheckFailed);
                 }
 
                 this.installationIDMetaData = parts[InstallationResponseMetaDataCodePosition];
@@ -398,7 +398,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
             }
             catch (Exception e)
             {
-                throw new ProPricerActivationException(RegistrationStrings.ActivationCode_Invalid, e);
+                throw new BelroTixActivationException(RegistrationStrings.ActivationCode_Invalid, e);
             }
         }
 
@@ -459,12 +459,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
             {
                 if (this.installationIDMetaData != this.GetInstallationIDMetaData())
                 {
-                    throw new ProPricerActivationException(RegistrationStrings.InvalidInstallationID);
+                    throw new BelroTixActivationException(RegistrationStrings.InvalidInstallationID);
                 }
 
                 if (this.UserCode1 != this.UserCode2)
                 {
-                    throw new ProPricerActivationException(RegistrationStrings.InvalidSessionInformation);
+                    throw new BelroTixActivationException(RegistrationStrings.InvalidSessionInformation);
                 }
             }
 

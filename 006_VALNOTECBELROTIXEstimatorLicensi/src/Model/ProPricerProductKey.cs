@@ -171,7 +171,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
                     var day = DayValue.IndexOf(key.Substring(26, 1)) + 1;
                     this.information.ExpirationDate = new DateTime(year, month, day);
                 }
-                else if (this.information.ExpirationType != KeyExpirationType.NotApplicable)
+                else if (this.information.ExpirationType != KeyExpirationType.None)
                 {
                     this.information.ExpirationCount = this.FromHex(key.Substring(24, 3));
                 }

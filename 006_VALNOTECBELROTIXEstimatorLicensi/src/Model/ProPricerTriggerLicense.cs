@@ -100,7 +100,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
 
             this.licenseError = new LicenseError(
                 (int)PlusManagedErrorCode.LicenseInvalidated,
-                (int)ActivateLicenseErrorCode.InvalidLicenseFile);
+                (int)ActivateLicenseErrorCode.VerificationFailure);
 
             return false;
         }

@@ -22,7 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
         /// <param name="provider">An <see cref="IServiceProvider"/> instance that will resolve instances in demand.</param>
         public ActivateLicenseByCodeService(IServiceProvider provider)
         {
-            // The provider is kept so that a BelroTixActivationCode can be resolved each time
+            // The provider is kept so that a ProPricerActivationCode can be resolved each time
             // Activate is called.
             this.provider = provider ?? throw new ArgumentNullException("provider");
         }
@@ -42,11 +42,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
             }
             // A null content argument means the activation starts from whatever license file is on
             // disk.
-            var activation = new BelroTixActivation(BelroTixProductKey.Factory.Create(registration.Key),
+            var activation = new ProPricerActivation(ProPricerProductKey.Factory.Create(registration.Key),
                                          null, registration, algorithm);
             // The code instance comes from the provider, so its lifetime and any state shared with
             // the challenge service depend on how that type is registered.
-            var code = provider.GetService<BelroTixActivationCode>();
+            var code = provider.GetService<ProPricerActivationCode>();
             code.SetResponseActivationCode(response);
 
             // ActivateByCode throws for an already activated license or an invalid code; a false

@@ -26,7 +26,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
 
             // The activation is built with no stored content, so only the license file on disk
             // decides whether it already counts as activated.
-            var activation = new BelroTixActivation(BelroTixProductKey.Factory.Create(registration.Key),
+            var activation = new ProPricerActivation(ProPricerProductKey.Factory.Create(registration.Key),
 						     null, registration, algorithm);
             // ActivateOnline throws if the license is already active or was activated by code; a
             // false result becomes an exception here.

@@ -37,7 +37,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
         {
             // Parsing the type throws unless it names a CodeProcessType member exactly, since case
             // is not ignored.
-            var key = BelroTixProductKey.Factory.Create(registrationKey);
+            var key = ProPricerProductKey.Factory.Create(registrationKey);
             var registration = BelroTixRegistration.ChangeBelroTixKey(key);
             var processType = type.ToEnum<CodeProcessType>();
 
@@ -54,8 +54,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
                                     ? activation.Content
                                     : null;
 
-            var activation1 = new BelroTixActivation(key, content, registration, activation.Algorithm);
-            var code = provider.GetService<BelroTixActivationCode>();
+            var activation1 = new ProPricerActivation(key, content, registration, activation.Algorithm);
+            var code = provider.GetService<ProPricerActivationCode>();
 
             // The cached challenge is reused unless the key or process type has changed, or a new
             // activation challenge is asked for explicitly. When the code has no key, the

@@ -44,12 +44,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
                 throw new ArgumentNullException("activation");
             }
 
-            var key = BelroTixProductKey.Factory.Create(registration.Key);
-            var code = provider.GetService<BelroTixActivationCode>();
+            var key = ProPricerProductKey.Factory.Create(registration.Key);
+            var code = provider.GetService<ProPricerActivationCode>();
 
             // The stored content is passed in so that the license loads as activated;
             // DeactivateByCode throws otherwise.
-            var license = new BelroTixActivation(key,activation.Content,registration,activation.Algorithm);
+            var license = new ProPricerActivation(key,activation.Content,registration,activation.Algorithm);
 
             // The challenge must be built before the license content is cleared, because it is
             // derived from the still-active license.

@@ -27,7 +27,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
             }
             // Online deactivation needs a normal license that is activated; EnsureIsActivated and
             // EnsureIsNormalLicense throw otherwise.
-            var activation1 = new BelroTixActivation(BelroTixProductKey.Factory.Create(registration.Key), activation.Content,
+            var activation1 = new ProPricerActivation(ProPricerProductKey.Factory.Create(registration.Key), activation.Content,
                                           registration, activation.Algorithm);
             if(!activation1.DeactivateOnline())
             {

@@ -16,7 +16,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
         {
             // Parses the key and derives the registration details from it; an invalid key surfaces
             // from the factory.
-            var registration = BelroTixRegistration.ChangeBelroTixKey(BelroTixProductKey.Factory.Create(key));
+            var registration = BelroTixRegistration.ChangeBelroTixKey(ProPricerProductKey.Factory.Create(key));
             return registration;
         }
     }

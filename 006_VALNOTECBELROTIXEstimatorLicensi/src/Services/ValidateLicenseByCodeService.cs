@@ -45,9 +45,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
 
             // The stored content goes into the rebuilt activation so that RefreshLicenseByCode
             // sees an activated license.
-            var activation1 = new BelroTixActivation(BelroTixProductKey.Factory.Create(registration.Key), 
+            var activation1 = new ProPricerActivation(ProPricerProductKey.Factory.Create(registration.Key), 
 						      activation.Content, registration, activation.Algorithm);
-            var code = provider.GetService<BelroTixActivationCode>();
+            var code = provider.GetService<ProPricerActivationCode>();
             // The code must hold the refresh response before validation; ValidateEditionCode and
             // ValidateCode read it.
             code.SetResponseRefreshCode(response);

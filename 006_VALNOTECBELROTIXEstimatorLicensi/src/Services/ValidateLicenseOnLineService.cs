@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services
 
             // Rebuilding from the stored content lets the refresh check the activation and license
             // method before contacting the service.
-            var activation1 = new BelroTixActivation(BelroTixProductKey.Factory.Create(registration.Key), 
+            var activation1 = new ProPricerActivation(ProPricerProductKey.Factory.Create(registration.Key), 
                                           activation.Content, registration,  activation.Algorithm);
 
             // A false result, including for a deactivated installation, is raised as a sync

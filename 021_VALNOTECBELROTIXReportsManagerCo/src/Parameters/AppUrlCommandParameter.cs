@@ -7,7 +7,7 @@ namespace VALNOTEC.BELROTIX.Reports.Manager.ConsoleApp.Parameters
         public static readonly string Name = "AppURL";
         
         public AppUrlCommandParameter()
-            : base(Name, "EstimatorFLEX Web Application URL", description: "The EstimatorFLEX Web Application URL (Required).", template: "-a|--appurl <URL>")                
+            : base(Name, "EstimatorFLEX Web Application URL", description: "The EstimatorFLEX Web Application URL (Required).", optionTemplate: "-a|--appurl <URL>")                
         {}
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace VALNOTEC.BELROTIX.Reports.Manager.ConsoleApp.Parameters
         public static readonly string Name = "WebAPIURL";
 
         public WebAPIUrlCommandParameter()
-            : base(Name, "EstimatorFLEX Web API URL", description: "The EstimatorFLEX Web API URL (Required).", template: "-api|--apiurl <URL>")
+            : base(Name, "EstimatorFLEX Web API URL", description: "The EstimatorFLEX Web API URL (Required).", optionTemplate: "-api|--apiurl <URL>")
         {        }
 
         /// <summary>

@@ -10,10 +10,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "CertificateThumbprint";
 
         public CertificateThumbPrintCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Certificate Thumbprint",
-            cmdInfoContent: "The certificate thumbprint.",
-            cmdOptionTemplate: "-ct|--cthumbprint <thumbprint>")
+            name: Name,
+            displayName: "Certificate Thumbprint",
+            description: "The certificate thumbprint.",
+            optionTemplate: "-ct|--cthumbprint <thumbprint>")
         {
         }
 

@@ -10,10 +10,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "DatabaseName";
 
         public DatabaseNameCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Database Name",
-            cmdInfoContent: "The EstimatorFLEX Database Name (Required).",
-            cmdOptionTemplate: "-d|--dbname <databasename>")
+            name: Name,
+            displayName: "Database Name",
+            description: "The EstimatorFLEX Database Name (Required).",
+            optionTemplate: "-d|--dbname <databasename>")
         {
         }
 

@@ -10,10 +10,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "DatabaseServerName";
 
         public DatabaseServerNameCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Database Server Name",
-            cmdInfoContent: "The EstimatorFLEX Database Server Name (Required).",
-            cmdOptionTemplate: "-s|--dbserver <servername>")
+            name: Name,
+            displayName: "Database Server Name",
+            description: "The EstimatorFLEX Database Server Name (Required).",
+            optionTemplate: "-s|--dbserver <servername>")
         {
         }
 

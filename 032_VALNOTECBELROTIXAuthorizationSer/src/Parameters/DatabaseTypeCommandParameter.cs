@@ -12,10 +12,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "DatabaseType";
 
         public DatabaseTypeCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Database Type",
-            cmdInfoContent: $"The EstimatorFLEX Database Type ({DatabaseType.MSSQL} or {DatabaseType.Firebird}) (Required).",
-            cmdOptionTemplate: "-t|--dbtype <databasetype>")
+            name: Name,
+            displayName: "Database Type",
+            description: $"The EstimatorFLEX Database Type ({DatabaseType.SqlServer} or {DatabaseType.MySql}) (Required).",
+            optionTemplate: "-t|--dbtype <databasetype>")
         {
         }
 
@@ -32,8 +32,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
             }
 
             // Only an out target for the parse; its value is never used.
-            var type = DatabaseType.MSSQL;
-            // Accepts any enum name case-insensitively, so "firebird" and "MSSQL" both pass, and
+            var type = DatabaseType.SqlServer;
+            // Accepts any enum name case-insensitively, so "mysql" and "SqlServer" both pass, and
             // the raw text, not the parsed enum, is stored.
             if (Enum.TryParse(
                     value: value,

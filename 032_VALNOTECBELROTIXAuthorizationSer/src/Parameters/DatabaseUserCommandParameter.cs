@@ -12,10 +12,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "DbUser";
 
         public DatabaseUserCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Database User",
-            cmdInfoContent: "The EstimatorFLEX Database user login (Required if not Trusted Connection).",
-            cmdOptionTemplate: "-u|--dbuser <username>")
+            name: Name,
+            displayName: "Database User",
+            description: "The EstimatorFLEX Database user login (Required if not Trusted Connection).",
+            optionTemplate: "-u|--dbuser <username>")
         {
         }
 
@@ -23,13 +23,13 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         protected override bool GetIsSupported(
             ICommandContext context)
         {
-            // Supported for Firebird, or for MSSQL when the trusted-connection entry holds the
+            // Supported for MySql, or for SqlServer when the trusted-connection entry holds the
             // text "False"; if that entry is missing, the option stays unsupported. This depends
             // on the type and trusted-connection options being assigned first.
             return string.Equals(
                        a: context.GetContextData<string>(
                            DatabaseTypeCommandParameter.Name),
-                       b: DatabaseType.Firebird.ToString(),
+                       b: DatabaseType.MySql.ToString(),
                        comparisonType:StringComparison.CurrentCultureIgnoreCase) ||
                    string.Equals(
                        a: context.GetContextData<string>(
@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
             // User name rules are applied before the value is stored.
             ValidationHelpers.EnsureValidUserName(
                 value: value,
-                valueName: Name);               
+                propertyName: Name);               
             context.SetContextData(Name, value);
         }
     }

@@ -12,10 +12,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "DbPassword";
 
         public DatabaseUserPasswordCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Database Password",
-            cmdInfoContent: "The EstimatorFLEX Database user password (Required if not Trusted Connection).",
-            cmdOptionTemplate: "-p|--dbpass <password>")
+            name: Name,
+            displayName: "Database Password",
+            description: "The EstimatorFLEX Database user password (Required if not Trusted Connection).",
+            optionTemplate: "-p|--dbpass <password>")
         {
         }
 
@@ -37,12 +37,12 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         protected override bool GetIsSupported(
             ICommandContext context)
         {
-            // Same condition as the user option: Firebird, or a trusted-connection value of
+            // Same condition as the user option: MySql, or a trusted-connection value of
             // "False". Keep both in step so a user is never asked for without a password.
             return string.Equals(
                        a: context.GetContextData<string>(
                            DatabaseTypeCommandParameter.Name),
-                       b: DatabaseType.Firebird.ToString(),
+                       b: DatabaseType.MySql.ToString(),
                        comparisonType:StringComparison.CurrentCultureIgnoreCase) ||
                    string.Equals(
                        a: context.GetContextData<string>(
@@ -65,7 +65,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
             // Password rules are checked before the value is kept in the context.
             ValidationHelpers.EnsureValidPassword(
                 value: value,
-                valueName: Name);               
+                propertyName: Name);               
             context.SetContextData(Name, value);
         }
     }

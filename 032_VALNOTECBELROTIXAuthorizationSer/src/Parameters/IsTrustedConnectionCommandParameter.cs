@@ -5,7 +5,7 @@ using VALNOTEC.BELROTIX.DatabaseConfiguration;
 namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
 {
     /// <summary>
-    /// MSSQL-only option choosing Windows authentication; its stored text drives the user and
+    /// SqlServer-only option choosing Windows authentication; its stored text drives the user and
     /// password options.
     /// </summary>
     internal class IsTrustedConnectionCommandParameter : CommandParameter
@@ -13,10 +13,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         public static readonly string Name = "DbWinAuth";
 
         public IsTrustedConnectionCommandParameter() : base(
-            commandParameterName: Name,
-            cmdDisplayName: "Database Windows Authentication",
-            cmdInfoContent: "Uses a Windows Authentication for SQL Server Connection (True or False).",
-            cmdOptionTemplate: "-wa|--dbwinauth <true/false>")
+            name: Name,
+            displayName: "Database Windows Authentication",
+            description: "Uses a Windows Authentication for SQL Server Connection (True or False).",
+            optionTemplate: "-wa|--dbwinauth <true/false>")
         {
         }
 
@@ -50,11 +50,11 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
         /// <inheritdoc />
         protected override bool GetIsSupported(ICommandContext context)
         {
-            // Supported only when the stored database type equals "MSSQL" ignoring case; with no
+            // Supported only when the stored database type equals "SqlServer" ignoring case; with no
             // type stored, this is false.
             return string.Equals(
                 a: context.GetContextData<string>(DatabaseTypeCommandParameter.Name),
-                b: DatabaseType.MSSQL.ToString(),
+                b: DatabaseType.SqlServer.ToString(),
                 comparisonType: StringComparison.CurrentCultureIgnoreCase);
         }
 

@@ -420,6 +420,20 @@ namespace VALNOTEC.Core.Collections {
 			#region IEnumerator Members
 
 			object IEnumerator.Current { get { return Current; } }
+			public bool MoveNext() {
+				// Walks the chain of the criteria's bucket and stops on each entry whose key
+				// matches.
+				while(slot != MaxHashSize) {
+					int entry = slot;
+					slot = buffer.buffer[entry].NextEntry;
+					if(criteria.Equals(buffer.GetKey(entry))) {
+						current = new KeyValuePair<int, TEntry>(entry, buffer.buffer[entry].Entry);
+						return true;
+					}
+				}
+				current = new KeyValuePair<int, TEntry>(-1, default(TEntry));
+				return false;
+			}
 			public void Dispose() {
 			}
 

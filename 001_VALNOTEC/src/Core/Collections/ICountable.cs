@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace VALNOTEC.Core.Collections
 {
 	public interface ICountProvider
@@ -11,5 +13,12 @@ namespace VALNOTEC.Core.Collections
 	public interface IIndexable<T> : ICountProvider
 	{
 		T this[int index] { get; set; }
+	}
+
+	/// <summary>
+	/// A sequence that knows its item count without being enumerated.
+	/// </summary>
+	public interface ICountedEnumerable<T> : IReadOnlyCollection<T>
+	{
 	}
 }

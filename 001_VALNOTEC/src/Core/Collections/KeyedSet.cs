@@ -8,7 +8,7 @@ namespace VALNOTEC.Core.Collections
     
     [Serializable]
     [DebuggerDisplay("Count = {Count}")]
-    public sealed class KeyedSet<TKey, TItem> : ICountProvider, IVersionProvider, IReadOnlyList<TItem>, ICloneable<KeyedSet<TKey, TItem>>, IEquatable<KeyedSet<TKey, TItem>>, ICountedEnumerable<TItem>, IIndexable<TItem>
+    public sealed class KeyedSet<TKey, TItem> : ICountProvider, IVersionProvider, IReadOnlyList<TItem>, IList<TItem>, ICloneable<KeyedSet<TKey, TItem>>, IEquatable<KeyedSet<TKey, TItem>>, ICountedEnumerable<TItem>, IIndexable<TItem>
     {
         /// <summary>
         /// This field must not become readonly. KeyedSetBuffer is a mutable struct, so calls

@@ -8,7 +8,7 @@ namespace VALNOTEC.Core.Collections
 
     [Serializable]
     [DebuggerDisplay("Count = {Count}")]
-    public struct KeyedSetBuffer<TKey, TItem> : ICountProvider, IReadOnlyList<TItem>, ICloneable<KeyedSetBuffer<TKey, TItem>>, IEquatable<KeyedSetBuffer<TKey, TItem>>, ICountedEnumerable<TItem>, IIndexable<TItem>
+    public struct KeyedSetBuffer<TKey, TItem> : ICountProvider, IReadOnlyList<TItem>, IList<TItem>, ICloneable<KeyedSetBuffer<TKey, TItem>>, IEquatable<KeyedSetBuffer<TKey, TItem>>, ICountedEnumerable<TItem>, IIndexable<TItem>
     {
         private HashListBuffer<TItem, TKey> buffer;
 

@@ -48,6 +48,8 @@ namespace VALNOTEC.Core.IO
       FlagValue = 0x80,
       FlagSign = 0x40,
       FlagIndex = 0x20,
+      FlagPrimaryValue = FlagValue,
+      FlagNegativeValue = FlagSign,
     }
 
     internal CoreBinaryEncoder()

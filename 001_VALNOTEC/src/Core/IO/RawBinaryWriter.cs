@@ -106,10 +106,10 @@ namespace VALNOTEC.Core.IO {
       int ptr = 1;
       for (int i = 0; i < count; i++) {
         uint c = value[i];
-        // A character below 0x80 takes one byte. Below 0xC000 it takes two, with 7 low bits plus a
+        // A character below 0x80 takes one byte. Below 0x4000 it takes two, with 7 low bits plus a
         // continuation bit, then the high bits. Otherwise it takes three bytes.
         if (c < 0x80) encodeBuffer[ptr++] = (byte)(c);
-        else if (c < 0xC000) {
+        else if (c < 0x4000) {
           encodeBuffer[ptr + 0] = (byte)((c) | 0x80);
           encodeBuffer[ptr + 1] = (byte)((c) >> 7);
           ptr += 2;

@@ -9,7 +9,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.EditManager
     /// Base for edit managers that refuse edits when the user lacks the right tags on registered
     /// aggregates.
     /// </summary>
-    public abstract class AccessTagEditManager<TAggregate> : EditManager<TAggregate, AccessTagBeginEditResult>, IAccessTagEditManager
+    public abstract class AccessTagEditManager<TAggregate> : Domain.EditManager.EditManager<TAggregate, AccessTagBeginEditResult>, IAccessTagEditManager
             where TAggregate : AggregateRoot
     {
         public AccessTagEditManager(IServiceProvider provider) : base(provider)

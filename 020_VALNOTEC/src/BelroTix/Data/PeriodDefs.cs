@@ -1,8 +1,8 @@
 using System;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Data.Core;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Defines period types for schedule table period definitions.</summary>
 	[Serializable]
 	[EnumTextProvider(typeof(DataEnumDisplay))]

@@ -1,10 +1,10 @@
 using System;
-using VALNOTEC.BelroTix.General;
+using VALNOTEC.ProPricer.General;
 using VALNOTEC.Core.Diagnostics;
-using VALNOTEC.BelroTix.Model.Core.Security;
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.Security;
+using VALNOTEC.ProPricer.Data.Core;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Defines the permissions for an item or container of items.</summary>
 	[EnumTextProvider(typeof(SecurityDescription))]
 	[Flags]

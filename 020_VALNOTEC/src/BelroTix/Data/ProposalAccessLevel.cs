@@ -1,9 +1,9 @@
 using System;
 using VALNOTEC.Core.ComponentModel;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Data.Core;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Defines the access level to a proposal.</summary>
 	/// <remarks>
 	/// <para>Application users can access a proposal with full control, or with limited rights and permissions. The access depends on the proposal's

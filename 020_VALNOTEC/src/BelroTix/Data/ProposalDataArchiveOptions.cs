@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>
 	/// Options combine by bitwise OR. None is zero, so it is the empty set.
 	/// </summary>

@@ -1,8 +1,8 @@
 using System;
 using VALNOTEC.Core.Diagnostics;
-using VALNOTEC.BelroTix.Model.Core.Security;
+using VALNOTEC.ProPricer.Model.Core.Security;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Meaningful set of <see cref="PermissionSet"/> values for proposals.</summary>
 	/// <remarks>
 	/// This enumeration is similar to the <see cref="ProposalAccessLevel"/> enumeration, but it derives from the <see cref="PermissionSet"/> enumeration.

@@ -1,7 +1,8 @@
 using System;
-using VALNOTEC.BelroTix.DataModelSupport;
+using VALNOTEC.ProPricer.DataModelSupport;
+using VALNOTEC.ProPricer.Model;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Defines the internal process in which a proposal table is used.</summary>
 	/// <remarks>
 	/// 

@@ -1,8 +1,8 @@
 using System;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.General;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.General;
 
-namespace VALNOTEC.BelroTix.Data {
+namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Defines the conditions that must be met by a subcontractor in order to receive the associated resource fields data.</summary>
 	[Serializable]
 	[EnumTextProvider(typeof(DataEnumDisplay))]

@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.General
+namespace VALNOTEC.ProPricer.General
 {
     /// <summary>
     /// Serializable byte enum with implicit values. Generic is 0, and reordering members changes

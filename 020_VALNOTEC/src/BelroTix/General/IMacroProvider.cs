@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace VALNOTEC.BelroTix.General
+namespace VALNOTEC.ProPricer.General
 {
     /// <summary>
     /// Supplies macro variables. Keys come from GetVariableKeys, and a key is resolved to a display

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.General
+namespace VALNOTEC.ProPricer.General
 {
     /// <summary>
     /// Looks up text by key.

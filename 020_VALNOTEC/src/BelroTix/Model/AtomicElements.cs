@@ -2,26 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using VALNOTEC.Core.Base.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Data.Core.DTO.Attributes;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Replication;
-using VALNOTEC.BelroTix.Model.General;
-using Material = VALNOTEC.BelroTix.Model.General.Material;
-using VALNOTEC.BelroTix.Model.General.Uom;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO.Attributes;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Replication;
+using VALNOTEC.ProPricer.Model.General;
+using Material = VALNOTEC.ProPricer.Model.General.Material;
+using VALNOTEC.ProPricer.Model.General.Uom;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using System.Windows.Forms;
-using VALNOTEC.BelroTix.Model.Calculation;
-using VALNOTEC.BelroTix.Data.Replication;
-using VALNOTEC.BelroTix.Model.Business;
-using VALNOTEC.BelroTix.Model.US.Business;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Model.Calculation;
+using VALNOTEC.ProPricer.Data.Replication;
+using VALNOTEC.ProPricer.Model.Business;
+using VALNOTEC.ProPricer.Model.US.Business;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     #region Collection - ProductAssignmentCollection
 

@@ -2,20 +2,20 @@ using System;
 using System.Diagnostics;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.ServerCommand;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Handlers;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Handlers;
+using VALNOTEC.ProPricer.Model.Operations;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	/// <summary>
 	/// One row of a band rate table, keyed by its rate band, unique within the parent table. A
@@ -391,11 +391,11 @@ namespace VALNOTEC.BelroTix.Model
 					// another table.
 					var element = target.ParentCollection.Find(baseElement.DataBuffer.RateBand);
 					if (element == null)
-						throw new BelroTixException(BOExceptionMessage.BaseRateBandsMissingFromTable);
+						throw new ProPricerException(BOExceptionMessage.BaseRateBandsMissingFromTable);
 					if (element == target)
-						throw new BelroTixException(BOPropertyExceptionMessage.SelfReference_BandRate);
+						throw new ProPricerException(BOPropertyExceptionMessage.SelfReference_BandRate);
 					if (element.IsBasedOn(target))
-						throw new BelroTixException(BOPropertyExceptionMessage.CircularReference_BandRate);
+						throw new ProPricerException(BOPropertyExceptionMessage.CircularReference_BandRate);
 				}
 			}
 
@@ -406,7 +406,7 @@ namespace VALNOTEC.BelroTix.Model
 			if (currency != null && !target.Parent.MultiCurrency)
 			{
 				if (!isCostRate || currency != target.GetLibrary().Currency)
-					throw new BelroTixException(BOExceptionMessage.Currency_CannotCopyToMultiDisabled);
+					throw new ProPricerException(BOExceptionMessage.Currency_CannotCopyToMultiDisabled);
 			}
 
 			// Only an already persisted target can be in use; its rate currency or Hours type may

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Operations;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	[BODescriptorType(typeof(Descriptor))]
 	[BOBaseModelType(typeof(BOBaseModel.Element))]
@@ -267,7 +267,7 @@ namespace VALNOTEC.BelroTix.Model
 			// the values to the wrong periods or elements, so the copy is refused.
 			if (this.Parent.DataBuffer.Timescale != target.Parent.DataBuffer.Timescale
 				|| this.Parent.DataBuffer.Algorithm != target.Parent.DataBuffer.Algorithm)
-				throw new BelroTixException(BOExceptionMessage.InconsistentParents);
+				throw new ProPricerException(BOExceptionMessage.InconsistentParents);
 
 			// ImportContent overwrites the target's burden pool with the source's. The target's
 			// own pool is saved here and put back afterwards, so a copy never changes which pool

@@ -1,15 +1,15 @@
-namespace VALNOTEC.BelroTix.Model {
-	using ICorePermissionInfo = VALNOTEC.BelroTix.Model.Core.ICorePermissionInfo;
-	using IProposalChangeListener = VALNOTEC.BelroTix.Model.Core.IProposalChangeListener;
+namespace VALNOTEC.ProPricer.Model {
+	using ICorePermissionInfo = VALNOTEC.ProPricer.Model.Core.ICorePermissionInfo;
+	using IProposalChangeListener = VALNOTEC.ProPricer.Model.Core.IProposalChangeListener;
 
-	using DataFlags = VALNOTEC.BelroTix.Data.Core.CoreDataFlags;
+	using DataFlags = VALNOTEC.ProPricer.Data.Core.CoreDataFlags;
 
 	/// <summary>
 	/// Proposal-level default task permissions. While the proposal is locked, the defaults come
 	/// from the locked permission info instead of each user's own permissions.
 	/// </summary>
-	[global::VALNOTEC.BelroTix.Model.Core.BODescriptorType(typeof(global::VALNOTEC.BelroTix.Model.Core.EntityModels.TaskPermissionInfo<Proposal, DefaultTaskPermissionInfo>.Descriptor))]
-	public sealed class DefaultTaskPermissionInfo : global::VALNOTEC.BelroTix.Model.Core.EntityModels.TaskPermissionInfo<Proposal, DefaultTaskPermissionInfo>, IProposalChangeListener {
+	[global::VALNOTEC.ProPricer.Model.Core.BODescriptorType(typeof(global::VALNOTEC.ProPricer.Model.Core.EntityModels.TaskPermissionInfo<Proposal, DefaultTaskPermissionInfo>.Descriptor))]
+	public sealed class DefaultTaskPermissionInfo : global::VALNOTEC.ProPricer.Model.Core.EntityModels.TaskPermissionInfo<Proposal, DefaultTaskPermissionInfo>, IProposalChangeListener {
 
 		private bool active;
 		private bool applyLockedPermissions;
@@ -26,15 +26,15 @@ namespace VALNOTEC.BelroTix.Model {
 			if (parent.IsPersistent()) {
 				base.Initialize(PullContent(DataFlags.Master));
 			} else {
-				base.Initialize(new global::VALNOTEC.BelroTix.Data.Core.DTO.TaskPermissionInfoData() { DataFlags = DataFlags.Master });
+				base.Initialize(new global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData() { DataFlags = DataFlags.Master });
 			}
 			applyLockedPermissions = parent.Locked;
 			active = parent.ApplyTaskSecurityInternal;
 			parent.SubEntityManager.RegisterChangeListener(this);
 		}
 
-		protected override global::VALNOTEC.BelroTix.Data.Core.DTO.TaskPermissionInfoData PullContent(DataFlags flags) {
-			return DataManager.GetEntityData<DefaultTaskPermissionInfo, global::VALNOTEC.BelroTix.Data.Core.DTO.TaskPermissionInfoData>(id, flags);
+		protected override global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData PullContent(DataFlags flags) {
+			return DataManager.GetEntityData<DefaultTaskPermissionInfo, global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData>(id, flags);
 		}
 
 		/// <summary>
@@ -77,8 +77,8 @@ namespace VALNOTEC.BelroTix.Model {
 		/// The user's container permissions for the Task security target are masked by
 		/// ApplicablePermissions.
 		/// </summary>
-		protected override global::VALNOTEC.BelroTix.Data.PermissionSet GetDefaultPermissions(User user) {
-			return GetDefaultPermissionProvider(user).DataBuffer.GetContainerPermissions(global::VALNOTEC.BelroTix.Model.Core.Security.SecurityDescriptor.GetInfo(global::VALNOTEC.BelroTix.Model.General.SecurityTarget.Task)) & ApplicablePermissions;
+		protected override global::VALNOTEC.ProPricer.Data.PermissionSet GetDefaultPermissions(User user) {
+			return GetDefaultPermissionProvider(user).DataBuffer.GetContainerPermissions(global::VALNOTEC.ProPricer.Model.Core.Security.SecurityDescriptor.GetInfo(global::VALNOTEC.ProPricer.Model.General.SecurityTarget.Task)) & ApplicablePermissions;
 		}
 
 		internal override bool IsActive() {
@@ -138,7 +138,7 @@ namespace VALNOTEC.BelroTix.Model {
 				return lockedPermissionProvider.GetPermissionInfo(user, false);
 			}
 			var proposal = Parent;
-			if (global::VALNOTEC.BelroTix.Model.General.Extensions.IsCurrentUser(user)) {
+			if (global::VALNOTEC.ProPricer.Model.General.Extensions.IsCurrentUser(user)) {
 				return user.LockedProposalPermissionInfo.GetPermissionInfo(proposal, false);
 			}
 			return proposal.LockedPermissionInfo.GetPermissionInfo(user, false);

@@ -2,22 +2,22 @@ using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Data.Setup;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Collections;
-using VALNOTEC.BelroTix.Model.Core;
-using BOD = VALNOTEC.BelroTix.Model.Core.BOBaseModel.RateOverride;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Replication;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Setup;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Collections;
+using VALNOTEC.ProPricer.Model.Core;
+using BOD = VALNOTEC.ProPricer.Model.Core.BOBaseModel.RateOverride;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Replication;
 #pragma warning disable 1591, 0108, 0114
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     /// <summary>
     /// Exposes the <i>overridden</i> exchange rates and periods that are currently

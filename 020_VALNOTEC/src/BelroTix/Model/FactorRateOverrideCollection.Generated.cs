@@ -2,21 +2,21 @@ using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Data.Setup;
-using VALNOTEC.BelroTix.Model;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Collections.Core;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Replication;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Setup;
+using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Collections.Core;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Replication;
 #pragma warning disable 1591, 0108, 0114
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     /// <summary>
     /// <inheritdoc cref="FactorRateOverride"/>
@@ -125,7 +125,7 @@ namespace VALNOTEC.BelroTix.Model
                     // with no per-period rates can still be copied.
                     if (item.Timescale != targetOverride.Timescale && item.Rates.Count > 0)
                     {
-                        throw new BelroTixException(String.Format(BOPropertyExceptionMessage.FactorOverrideCollection_CannotCopyDifferentTimescale, currentFactor.Name));
+                        throw new ProPricerException(String.Format(BOPropertyExceptionMessage.FactorOverrideCollection_CannotCopyDifferentTimescale, currentFactor.Name));
                     }
 
                     FactorRateOverrideData data = item.ExportContent();
@@ -151,7 +151,7 @@ namespace VALNOTEC.BelroTix.Model
             // A factor absent from this proposal's factor table cannot receive an override.
             if (tableElement == null)
             {
-                throw new BelroTixException(String.Format(BOPropertyExceptionMessage.Factor_NotInFactorTable, factor.Name));
+                throw new ProPricerException(String.Format(BOPropertyExceptionMessage.Factor_NotInFactorTable, factor.Name));
             }
 
             return AddNew(null, tableElement);

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.General;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     /// <summary>
     /// Formula item under a Task. Text holds a space-separated expression; Result is its rounded
@@ -149,7 +149,7 @@ namespace VALNOTEC.BelroTix.Model
         {
             ValidationManager.Invalidate(PropertyIds.SpreadAmount);
         }
-        protected override global::VALNOTEC.BelroTix.Model.General.BOValidationRule[] GetValidationRules()
+        protected override global::VALNOTEC.ProPricer.Model.General.BOValidationRule[] GetValidationRules()
         {
             return rules;
         }
@@ -817,7 +817,7 @@ namespace VALNOTEC.BelroTix.Model
                     {
                         // Percent is a suffix, so nothing may follow it in the region.
                         if (region.End > opEnd)
-                            throw new BelroTixException(string.Format(BOExceptionMessage.
+                            throw new ProPricerException(string.Format(BOExceptionMessage.
                                     FormulaIncompleteMessage, region.RegionText));
                         region.End = opStart - 1;
                     }
@@ -864,7 +864,7 @@ namespace VALNOTEC.BelroTix.Model
                                 // "(". A positive count left after the loop is reported as a
                                 // missing ")".
                                 if (bracketCounter < 0)
-                                    throw new BelroTixException(string.Format(BOExceptionMessage.
+                                    throw new ProPricerException(string.Format(BOExceptionMessage.
                                         FormulaMissingBracketMessage, region.RegionText, "("));
                             }
                             else if (bracketCounter == 0)
@@ -875,7 +875,7 @@ namespace VALNOTEC.BelroTix.Model
                                 // position, as in "+ 5" or "2 * + 3", is rejected as incomplete.
                                 OperatorInfo op = TryGetOperator(text, IsUnaryOperator(region, fragmentStart), out bool misMatch);
                                 if (misMatch)
-                                    throw new BelroTixException(
+                                    throw new ProPricerException(
                                         string.Format(BOExceptionMessage.FormulaIncompleteMessage, region.RegionText));
                                 if (op != null)
                                 {
@@ -898,7 +898,7 @@ namespace VALNOTEC.BelroTix.Model
                         }
                     }
                     if (bracketCounter != 0)
-                        throw new BelroTixException(string.Format(BOExceptionMessage.
+                        throw new ProPricerException(string.Format(BOExceptionMessage.
                             FormulaMissingBracketMessage, region.RegionText, ")"));
                     return result;
                 }
@@ -951,7 +951,7 @@ namespace VALNOTEC.BelroTix.Model
                     // A function must open its region. Example: "2 Log( 100 )" has text before the
                     // function and no operator, so it is rejected as incomplete.
                     if (funcStart > region.Start)
-                        throw new BelroTixException(
+                        throw new ProPricerException(
                             string.Format(BOExceptionMessage.FormulaIncompleteMessage, region.RegionText));
 
                     container.Push(func);
@@ -1008,14 +1008,14 @@ namespace VALNOTEC.BelroTix.Model
                             if (GetConstant(text, out double constant))
                             {
                                 if (constantProcessed)
-                                    throw new BelroTixException(string.Format(BOExceptionMessage.
+                                    throw new ProPricerException(string.Format(BOExceptionMessage.
                                         FormulaInvalidNumericFormatMessage, region.RegionText));
                                 constantProcessed = true;
                                 container.Push(constant);
                             }
                             else if (TryGetOperator(text) != null ||
                                 TryGetFunction(text) != null)
-                                throw new BelroTixException(
+                                throw new ProPricerException(
                                     string.Format(BOExceptionMessage.FormulaIncompleteMessage, region.RegionText));
 
                             fragmentStart = i + 1;
@@ -1028,7 +1028,7 @@ namespace VALNOTEC.BelroTix.Model
                     if (!constantProcessed)
                     {
                         if (container.Count > 0)
-                            throw new BelroTixException(string.Format(BOExceptionMessage.
+                            throw new ProPricerException(string.Format(BOExceptionMessage.
                                 FormulaInvalidNumericFormatMessageWithPosition, region.Start + 1));
                         container.Push(0D);
                     }
@@ -1088,7 +1088,7 @@ namespace VALNOTEC.BelroTix.Model
             {
                 if (double.IsInfinity(result) || double.IsNaN(result))
                 {
-                    throw new BelroTixException(BOExceptionMessage.FormulaResultNotFiniteNumber);
+                    throw new ProPricerException(BOExceptionMessage.FormulaResultNotFiniteNumber);
                 }
             }
             static void Parse(Stack<object> container, Region region)
@@ -1256,7 +1256,7 @@ namespace VALNOTEC.BelroTix.Model
         }
         #endregion
         #region Descriptor class
-        sealed class Descriptor : global::VALNOTEC.BelroTix.Model.General.BODescriptor
+        sealed class Descriptor : global::VALNOTEC.ProPricer.Model.General.BODescriptor
         {
             public override IBOPropertyDescriptor GetPropertyDescriptor(BOPropertyId propertyId)
             {

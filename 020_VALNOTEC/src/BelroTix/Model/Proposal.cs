@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     using System;
     using System.Collections.Generic;
@@ -21,7 +21,7 @@ namespace VALNOTEC.BelroTix.Model
     using Data;
     using Data.Core;
     using Data.Core.DTO;
-    using Data.Core.ServerCommand;
+    using static Data.Core.ServerCommand;
 
     using General;
     using General.Rules;

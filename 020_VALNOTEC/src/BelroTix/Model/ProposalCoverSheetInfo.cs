@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	public sealed class ProposalCoverSheetInfo : CoverSheetInfo<Proposal, ProposalCoverSheetInfo>
 	{

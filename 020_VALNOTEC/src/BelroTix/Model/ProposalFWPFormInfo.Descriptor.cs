@@ -1,9 +1,9 @@
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Model.BOPropertyDescriptors;
-using VALNOTEC.BelroTix.Model.General;
-using static VALNOTEC.BelroTix.Model.General.PropertyIds;
+using VALNOTEC.ProPricer.Model.BOPropertyDescriptors;
+using VALNOTEC.ProPricer.Model.General;
+using static VALNOTEC.ProPricer.Model.General.PropertyIds;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	partial class ProposalFWPFormInfo
 	{

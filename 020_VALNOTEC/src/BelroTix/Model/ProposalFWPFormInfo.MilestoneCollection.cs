@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using PD = VALNOTEC.BelroTix.Model.ProposalFWPFormInfo.Properties;
+using PD = VALNOTEC.ProPricer.Model.ProposalFWPFormInfo.Properties;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	partial class ProposalFWPFormInfo
 	{

@@ -1,10 +1,10 @@
 using System.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.General;
-using static VALNOTEC.BelroTix.Model.General.PropertyIds;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.General;
+using static VALNOTEC.ProPricer.Model.General.PropertyIds;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	partial class ProposalFWPFormInfo
 	{

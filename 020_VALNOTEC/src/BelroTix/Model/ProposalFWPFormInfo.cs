@@ -2,18 +2,18 @@ using System;
 using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.BMModels;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Replication;
-using static VALNOTEC.BelroTix.Model.General.Extensions;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.BMModels;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Replication;
+using static VALNOTEC.ProPricer.Model.General.Extensions;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	[BODescriptorType(typeof(Descriptor))]
 	public sealed partial class ProposalFWPFormInfo : FWPFormInfo<Proposal, ProposalFWPFormInfo, ProposalFWPFormInfoDataBuffer>, ILibraryReferenceContainer

@@ -2,15 +2,15 @@ using System;
 using System.Diagnostics;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
 using System.Linq;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.Model.ServiceFramework;
+using VALNOTEC.ProPricer.Model.ServiceFramework;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     public sealed partial class Proposal : NamedEntity<Workspace, ProposalCollection, Proposal, Data.Core.DTO.ProposalData, Core.DataBuffers.ProposalDataBuffer, BOEditContext<Core.DataBuffers.ProposalDataBuffer>>.BMObject, IComponentContext, IFolderItem, IBusinessObject, ICoreEditableObject, ICoreObject, ICoreComponent, ITrackableComponent, ISecureComponent, IBOComponent, Data.INameProvider, Data.ITimescaleProvider, Data.ITimescaledPeriodProvider, Data.IPeriodProvider, Data.ITimescaledConstrainingPeriodProvider, Data.IConstrainingPeriodProvider, IAccountingHoursProvider, ICurrencyProvider, IFlexShiftTarget, IAccessTagTarget, IAccessTagNode
     {

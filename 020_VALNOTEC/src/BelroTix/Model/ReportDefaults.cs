@@ -5,22 +5,22 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Core.BOPresenter;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.Managers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Core.BOPresenter;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Serialization;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Serialization;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 #endregion
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
   /// <summary>
   /// Represents the configuration defaults related to generation of reports. This class cannot be inherited.

@@ -1,20 +1,20 @@
 using System;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Operations;
-using CoreDataFlags = VALNOTEC.BelroTix.Data.Core.CoreDataFlags;
-using ResourceAllocationData = VALNOTEC.BelroTix.Data.Core.DTO.ResourceAllocationData;
-using EntityId = VALNOTEC.BelroTix.Data.EntityId;
-using IPeriodProvider = VALNOTEC.BelroTix.Data.IPeriodProvider;
-using TimePeriod = VALNOTEC.BelroTix.Data.TimePeriod;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Operations;
+using CoreDataFlags = VALNOTEC.ProPricer.Data.Core.CoreDataFlags;
+using ResourceAllocationData = VALNOTEC.ProPricer.Data.Core.DTO.ResourceAllocationData;
+using EntityId = VALNOTEC.ProPricer.Data.EntityId;
+using IPeriodProvider = VALNOTEC.ProPricer.Data.IPeriodProvider;
+using TimePeriod = VALNOTEC.ProPricer.Data.TimePeriod;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     [BODescriptorType(typeof(Descriptor))]
     public sealed class ResourceAllocationItem

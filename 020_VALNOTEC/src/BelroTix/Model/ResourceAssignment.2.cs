@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     public partial class ResourceAssignment
     {

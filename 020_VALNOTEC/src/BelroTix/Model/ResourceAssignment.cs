@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Handlers;
-using VALNOTEC.BelroTix.Model.Operations;
-using BMObject = VALNOTEC.BelroTix.Model.Core.EntityModels.ResourceAssignment<VALNOTEC.BelroTix.Model.Task, VALNOTEC.BelroTix.Model.ResourceAssignmentCollection, VALNOTEC.BelroTix.Model.ResourceAssignment, VALNOTEC.BelroTix.Data.Core.DTO.ResourceAssignmentData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ResourceAssignmentDataBuffer>.BMObject;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Handlers;
+using VALNOTEC.ProPricer.Model.Operations;
+using BMObject = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceAssignment<VALNOTEC.ProPricer.Model.Task, VALNOTEC.ProPricer.Model.ResourceAssignmentCollection, VALNOTEC.ProPricer.Model.ResourceAssignment, VALNOTEC.ProPricer.Data.Core.DTO.ResourceAssignmentData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ResourceAssignmentDataBuffer>.BMObject;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     partial class ResourceAssignment
     {

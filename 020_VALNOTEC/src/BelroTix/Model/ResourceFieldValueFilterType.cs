@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     /// <summary>
     /// Byte enum for resource field filtering. Any is 0, the default when no filter is set.

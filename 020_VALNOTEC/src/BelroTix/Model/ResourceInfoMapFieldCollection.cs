@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     /// <summary>
     /// Represents a resource info map field collection.

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using VALNOTEC.Core.Collections;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     public sealed class ResourceInfoMapRelatedFieldCollection : IReadOnlyCollection<ResourceInfoMapField>, IEnumerable<ResourceInfoMapField>, IEnumerable
     {

@@ -1,28 +1,28 @@
 using System.Windows.Forms;
 using VALNOTEC.Core.Base.Collections;
-using VALNOTEC.BelroTix.Common.ServiceModel;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Data.Core.DTO.Attributes;
-using VALNOTEC.BelroTix.Data.Replication;
-using VALNOTEC.BelroTix.Model.Business;
-using VALNOTEC.BelroTix.Model.Calculation;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.Core.EntityModels.LibraryEntities;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
-using VALNOTEC.BelroTix.Model.Main;
-using VALNOTEC.BelroTix.Model.Replication;
-using VALNOTEC.BelroTix.Model.US.Business;
-using LibraryCategory = VALNOTEC.BelroTix.Model.General.LibraryCategory;
-using FloatingPropertyPanel = VALNOTEC.BelroTix.Model.General.FloatingPropertyPanel;
-using Material = VALNOTEC.BelroTix.Model.General.Material;
+using VALNOTEC.ProPricer.Common.ServiceModel;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO.Attributes;
+using VALNOTEC.ProPricer.Data.Replication;
+using VALNOTEC.ProPricer.Model.Business;
+using VALNOTEC.ProPricer.Model.Calculation;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core.EntityModels.LibraryEntities;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Main;
+using VALNOTEC.ProPricer.Model.Replication;
+using VALNOTEC.ProPricer.Model.US.Business;
+using LibraryCategory = VALNOTEC.ProPricer.Model.General.LibraryCategory;
+using FloatingPropertyPanel = VALNOTEC.ProPricer.Model.General.FloatingPropertyPanel;
+using Material = VALNOTEC.ProPricer.Model.General.Material;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     #region Collection - ResourceSelectionCollection
     /// <summary>

@@ -1,15 +1,15 @@
-namespace VALNOTEC.BelroTix.Model {
+namespace VALNOTEC.ProPricer.Model {
 
-	using DataFlags = VALNOTEC.BelroTix.Data.Core.CoreDataFlags;
+	using DataFlags = VALNOTEC.ProPricer.Data.Core.CoreDataFlags;
 
 	/// <summary>
 	/// Business entity holding a proposal's risk assessment factors. It has no id of its own: it
 	/// shares the parent proposal's id for loading, saving and locking, and it has no parent
 	/// collection.
 	/// </summary>
-	[global::VALNOTEC.BelroTix.Model.Core.BMRedirectParent]
-	[global::VALNOTEC.BelroTix.Model.Core.BODescriptorType(typeof(global::VALNOTEC.BelroTix.Model.RiskAssessments.Descriptor))]
-	public sealed class RiskAssessments : global::VALNOTEC.BelroTix.Model.Core.EntityModels.BusinessEntity<global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData, global::VALNOTEC.BelroTix.Model.Core.DataBuffers.RiskAssessmentsDataBuffer, global::VALNOTEC.BelroTix.Model.Core.BOEditContext<global::VALNOTEC.BelroTix.Model.Core.DataBuffers.RiskAssessmentsDataBuffer>>, global::VALNOTEC.BelroTix.Model.General.IParentContent, global::VALNOTEC.BelroTix.Model.General.INotifyChanged {
+	[global::VALNOTEC.ProPricer.Model.Core.BMRedirectParent]
+	[global::VALNOTEC.ProPricer.Model.Core.BODescriptorType(typeof(global::VALNOTEC.ProPricer.Model.RiskAssessments.Descriptor))]
+	public sealed class RiskAssessments : global::VALNOTEC.ProPricer.Model.Core.EntityModels.BusinessEntity<global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData, global::VALNOTEC.ProPricer.Model.Core.DataBuffers.RiskAssessmentsDataBuffer, global::VALNOTEC.ProPricer.Model.Core.BOEditContext<global::VALNOTEC.ProPricer.Model.Core.DataBuffers.RiskAssessmentsDataBuffer>>, global::VALNOTEC.ProPricer.Model.General.IParentContent, global::VALNOTEC.ProPricer.Model.General.INotifyChanged {
 
 		private Proposal parent;
 
@@ -24,11 +24,11 @@ namespace VALNOTEC.BelroTix.Model {
 			// This must run before the data is loaded, because PullContent reads id, which is only
 			// copied from the parent here.
 			OnPreinitialize(parent);
-			global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData data;
+			global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData data;
 			if (parent.IsPersistent()) {
 				data = PullContent(DataFlags.Master);
 			} else {
-				data = new global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData() { DataFlags = DataFlags.Master };
+				data = new global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData() { DataFlags = DataFlags.Master };
 				data.Data.Reset();
 			}
 			base.Initialize(data);
@@ -44,11 +44,11 @@ namespace VALNOTEC.BelroTix.Model {
 			id = parent.Id;
 		}
 
-		public static global::VALNOTEC.BelroTix.Model.General.BODescriptor GetDescriptor() {
-			return global::VALNOTEC.BelroTix.Model.General.BODescriptor.GetDescriptor<RiskAssessments>();
+		public static global::VALNOTEC.ProPricer.Model.General.BODescriptor GetDescriptor() {
+			return global::VALNOTEC.ProPricer.Model.General.BODescriptor.GetDescriptor<RiskAssessments>();
 		}
 
-		protected override global::VALNOTEC.BelroTix.Model.General.BODescriptor GetComponentDescriptor() {
+		protected override global::VALNOTEC.ProPricer.Model.General.BODescriptor GetComponentDescriptor() {
 			return GetDescriptor();
 		}
 
@@ -74,11 +74,11 @@ namespace VALNOTEC.BelroTix.Model {
 			}
 		}
 
-		protected sealed override global::VALNOTEC.BelroTix.Model.General.CoreObject GetParentObject() {
+		protected sealed override global::VALNOTEC.ProPricer.Model.General.CoreObject GetParentObject() {
 			return parent;
 		}
 
-		protected sealed override global::VALNOTEC.BelroTix.Model.General.CoreCollection GetParentCollection() {
+		protected sealed override global::VALNOTEC.ProPricer.Model.General.CoreCollection GetParentCollection() {
 			return null;
 		}
 
@@ -86,12 +86,12 @@ namespace VALNOTEC.BelroTix.Model {
 		/// The update command is keyed by the parent proposal's id, the same key used when the data
 		/// is loaded.
 		/// </summary>
-		internal sealed override global::VALNOTEC.BelroTix.Data.Core.Modification GetUpdateCommand(global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData data) {
-			return global::VALNOTEC.BelroTix.Data.Core.Modification.UpdateEntity<RiskAssessments, global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData>(id, data);
+		internal sealed override global::VALNOTEC.ProPricer.Data.Core.Modification GetUpdateCommand(global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData data) {
+			return global::VALNOTEC.ProPricer.Data.Core.Modification.UpdateEntity<RiskAssessments, global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData>(id, data);
 		}
 
-		protected override global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData PullContent(global::VALNOTEC.BelroTix.Data.Core.CoreDataFlags flags) {
-			return DataManager.GetEntityData<RiskAssessments, global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData>(id, flags);
+		protected override global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData PullContent(global::VALNOTEC.ProPricer.Data.Core.CoreDataFlags flags) {
+			return DataManager.GetEntityData<RiskAssessments, global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData>(id, flags);
 		}
 
 		protected override void OnInitializeNew() {
@@ -101,11 +101,11 @@ namespace VALNOTEC.BelroTix.Model {
 		/// These copy the whole data value between the buffer and the transfer object, not each
 		/// field one at a time.
 		/// </summary>
-		protected override void UpdateContent(global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData source) {
+		protected override void UpdateContent(global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData source) {
 			dataBuffer.Data = source.Data;
 		}
 
-		protected override void PushContent(global::VALNOTEC.BelroTix.Data.Core.DTO.RiskAssessmentsData target) {
+		protected override void PushContent(global::VALNOTEC.ProPricer.Data.Core.DTO.RiskAssessmentsData target) {
 			target.Data = dataBuffer.Data;
 		}
 
@@ -126,7 +126,7 @@ namespace VALNOTEC.BelroTix.Model {
 		protected override void OnChanged() {
 			base.OnChanged();
 			if (Changed != null) {
-				global::VALNOTEC.BelroTix.Model.General.Extensions.SafeInvoke(Changed, this);
+				global::VALNOTEC.ProPricer.Model.General.Extensions.SafeInvoke(Changed, this);
 			}
 		}
 
@@ -134,14 +134,14 @@ namespace VALNOTEC.BelroTix.Model {
 		/// The lock is keyed by the parent proposal's id, so there is one risk assessment lock per
 		/// proposal.
 		/// </summary>
-		protected override global::VALNOTEC.BelroTix.Data.Core.LockKey GetLockKey() {
-			return global::VALNOTEC.BelroTix.Data.Core.LockKey.Create<RiskAssessments>(parent.Id);
+		protected override global::VALNOTEC.ProPricer.Data.Core.LockKey GetLockKey() {
+			return global::VALNOTEC.ProPricer.Data.Core.LockKey.Create<RiskAssessments>(parent.Id);
 		}
 
 		/// <summary>
 		/// The same static rule array is shared by every instance.
 		/// </summary>
-		protected override global::VALNOTEC.BelroTix.Model.General.BOValidationRule[] GetValidationRules() {
+		protected override global::VALNOTEC.ProPricer.Model.General.BOValidationRule[] GetValidationRules() {
 			return rules;
 		}
 
@@ -229,7 +229,7 @@ namespace VALNOTEC.BelroTix.Model {
 		/// <summary>
 		/// The only rule is that the two weightings must add up to one.
 		/// </summary>
-		private static readonly global::VALNOTEC.BelroTix.Model.General.BOValidationRule[] rules = new global::VALNOTEC.BelroTix.Model.General.BOValidationRule[] {
+		private static readonly global::VALNOTEC.ProPricer.Model.General.BOValidationRule[] rules = new global::VALNOTEC.ProPricer.Model.General.BOValidationRule[] {
 			new WeightingsSumValidationRule()
 		};
 
@@ -237,25 +237,25 @@ namespace VALNOTEC.BelroTix.Model {
 		/// Maps each property id to its shared descriptor. Ids not listed here fall through to the
 		/// base descriptor.
 		/// </summary>
-		internal sealed class Descriptor : global::VALNOTEC.BelroTix.Model.General.BODescriptor {
-			public override global::VALNOTEC.BelroTix.Model.General.IBOPropertyDescriptor GetPropertyDescriptor(global::VALNOTEC.BelroTix.Model.General.BOPropertyId propertyId) {
-				if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.TechnicalConsiderationsValue) {
+		internal sealed class Descriptor : global::VALNOTEC.ProPricer.Model.General.BODescriptor {
+			public override global::VALNOTEC.ProPricer.Model.General.IBOPropertyDescriptor GetPropertyDescriptor(global::VALNOTEC.ProPricer.Model.General.BOPropertyId propertyId) {
+				if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsValue) {
 					return Properties.TechnicalConsiderationsValueProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.TechnicalConsiderationsWeighting) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsWeighting) {
 					return Properties.TechnicalConsiderationsWeightingProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.ManagementCostConsiderationsValue) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsValue) {
 					return Properties.ManagementCostConsiderationsValueProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.ManagementCostConsiderationsWeighting) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsWeighting) {
 					return Properties.ManagementCostConsiderationsWeightingProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.ContractRisk) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.ContractRisk) {
 					return Properties.ContractRiskProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.ProgressPaymentRate) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.ProgressPaymentRate) {
 					return Properties.ProgressPaymentRateProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.ContractLength) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.ContractLength) {
 					return Properties.ContractLengthProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.AssignedEquipmentValue) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.AssignedEquipmentValue) {
 					return Properties.AssignedEquipmentValueProperty.GetDescriptor();
-				} else if (propertyId == global::VALNOTEC.BelroTix.Model.General.PropertyIds.CostEfficiencyFactor) {
+				} else if (propertyId == global::VALNOTEC.ProPricer.Model.General.PropertyIds.CostEfficiencyFactor) {
 					return Properties.CostEfficiencyFactorProperty.GetDescriptor();
 				}
 				return base.GetPropertyDescriptor(propertyId);
@@ -266,12 +266,12 @@ namespace VALNOTEC.BelroTix.Model {
 		/// Checks that TechnicalConsiderationsWeighting and ManagementCostConsiderationsWeighting
 		/// add up to one. It is re-evaluated only when one of those two properties changes.
 		/// </summary>
-		private class WeightingsSumValidationRule : global::VALNOTEC.BelroTix.Model.General.BOValidationRule {
-			protected override bool CoreIsDependentOf(global::VALNOTEC.BelroTix.Model.General.BOPropertyId propertyId) {
-				return propertyId.IsAnyOf(global::VALNOTEC.BelroTix.Model.General.PropertyIds.TechnicalConsiderationsWeighting, global::VALNOTEC.BelroTix.Model.General.PropertyIds.ManagementCostConsiderationsWeighting);
+		private class WeightingsSumValidationRule : global::VALNOTEC.ProPricer.Model.General.BOValidationRule {
+			protected override bool CoreIsDependentOf(global::VALNOTEC.ProPricer.Model.General.BOPropertyId propertyId) {
+				return propertyId.IsAnyOf(global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsWeighting, global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsWeighting);
 			}
 
-			internal override bool Validate(global::VALNOTEC.BelroTix.Model.General.BusinessObject component, ref global::VALNOTEC.BelroTix.Model.Core.BOValidationRuleError errorInfo) {
+			internal override bool Validate(global::VALNOTEC.ProPricer.Model.General.BusinessObject component, ref global::VALNOTEC.ProPricer.Model.Core.BOValidationRuleError errorInfo) {
 				var data = ((RiskAssessments) component).DataBuffer;
 				// This is an exact comparison on doubles. For example, 0.5 + 0.5 passes and 0.3 +
 				// 0.7 passes, while 0.4 + 0.5 fails.
@@ -280,9 +280,9 @@ namespace VALNOTEC.BelroTix.Model {
 				}
 				// Both weightings are marked invalid together, since either one can be changed to
 				// correct the sum.
-				errorInfo.InvalidProperties.Add(global::VALNOTEC.BelroTix.Model.General.PropertyIds.TechnicalConsiderationsWeighting, global::VALNOTEC.BelroTix.Model.General.BOPropertyDescription.TechnicalConsiderationsWeighting);
-				errorInfo.InvalidProperties.Add(global::VALNOTEC.BelroTix.Model.General.PropertyIds.ManagementCostConsiderationsWeighting, global::VALNOTEC.BelroTix.Model.General.BOPropertyDescription.ManagementCostConsiderationsWeighting);
-				errorInfo.Message = global::VALNOTEC.BelroTix.Model.Core.BOPropertyExceptionMessage.RiskAssessments_InvalidWeightingsSum;
+				errorInfo.InvalidProperties.Add(global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsWeighting, global::VALNOTEC.ProPricer.Model.General.BOPropertyDescription.TechnicalConsiderationsWeighting);
+				errorInfo.InvalidProperties.Add(global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsWeighting, global::VALNOTEC.ProPricer.Model.General.BOPropertyDescription.ManagementCostConsiderationsWeighting);
+				errorInfo.Message = global::VALNOTEC.ProPricer.Model.Core.BOPropertyExceptionMessage.RiskAssessments_InvalidWeightingsSum;
 				return false;
 			}
 		}
@@ -291,104 +291,104 @@ namespace VALNOTEC.BelroTix.Model {
 		/// Each nested class is a descriptor singleton exposed through GetDescriptor. It reads and
 		/// writes one field of the data buffer.
 		/// </summary>
-		public abstract class Properties : global::VALNOTEC.BelroTix.Model.General.BusinessObject.Properties {
+		public abstract class Properties : global::VALNOTEC.ProPricer.Model.General.BusinessObject.Properties {
 
 			protected Properties() { }
 
-			public sealed class TechnicalConsiderationsValueProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class TechnicalConsiderationsValueProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static TechnicalConsiderationsValueProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private TechnicalConsiderationsValueProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.TechnicalConsiderationsValue) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsValue) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.TechnicalConsiderationsValue;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.TechnicalConsiderationsValue = value.Value;
 				}
 
 				private static readonly TechnicalConsiderationsValueProperty sharedDescriptor = new TechnicalConsiderationsValueProperty();
 			}
 
-			public sealed class TechnicalConsiderationsWeightingProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class TechnicalConsiderationsWeightingProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static TechnicalConsiderationsWeightingProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private TechnicalConsiderationsWeightingProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.TechnicalConsiderationsWeighting) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsWeighting) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.TechnicalConsiderationsWeighting;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.TechnicalConsiderationsWeighting = value.Value;
 				}
 
 				private static readonly TechnicalConsiderationsWeightingProperty sharedDescriptor = new TechnicalConsiderationsWeightingProperty();
 			}
 
-			public sealed class ManagementCostConsiderationsValueProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class ManagementCostConsiderationsValueProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static ManagementCostConsiderationsValueProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private ManagementCostConsiderationsValueProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.ManagementCostConsiderationsValue) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsValue) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.ManagementCostConsiderationsValue;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.ManagementCostConsiderationsValue = value.Value;
 				}
 
 				private static readonly ManagementCostConsiderationsValueProperty sharedDescriptor = new ManagementCostConsiderationsValueProperty();
 			}
 
-			public sealed class ManagementCostConsiderationsWeightingProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class ManagementCostConsiderationsWeightingProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static ManagementCostConsiderationsWeightingProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private ManagementCostConsiderationsWeightingProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.ManagementCostConsiderationsWeighting) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsWeighting) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.ManagementCostConsiderationsWeighting;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.ManagementCostConsiderationsWeighting = value.Value;
 				}
 
 				private static readonly ManagementCostConsiderationsWeightingProperty sharedDescriptor = new ManagementCostConsiderationsWeightingProperty();
 			}
 
-			public sealed class ContractRiskProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class ContractRiskProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static ContractRiskProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private ContractRiskProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.ContractRisk) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.ContractRisk) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.ContractRisk;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.ContractRisk = value.Value;
 				}
 
@@ -399,94 +399,94 @@ namespace VALNOTEC.BelroTix.Model {
 			/// Unlike the factor properties, this one uses the plain decimal descriptor and is
 			/// always required.
 			/// </summary>
-			public sealed class ProgressPaymentRateProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalPropertyDescriptor<RiskAssessments> {
+			public sealed class ProgressPaymentRateProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalPropertyDescriptor<RiskAssessments> {
 
 				public static ProgressPaymentRateProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private ProgressPaymentRateProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.ProgressPaymentRate) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.ProgressPaymentRate) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.ProgressPaymentRate;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.ProgressPaymentRate = value.Value;
 				}
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyAttribute<bool> CoreIsRequired(VALNOTEC.BelroTix.Model.General.IComponentContext context) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyAttribute<bool> CoreIsRequired(VALNOTEC.ProPricer.Model.General.IComponentContext context) {
 					return true;
 				}
 
 				private static readonly ProgressPaymentRateProperty sharedDescriptor = new ProgressPaymentRateProperty();
 			}
 
-			public sealed class ContractLengthProperty : global::VALNOTEC.BelroTix.Model.Core.BOIntegerPropertyDescriptor<RiskAssessments, int> {
+			public sealed class ContractLengthProperty : global::VALNOTEC.ProPricer.Model.Core.BOIntegerPropertyDescriptor<RiskAssessments, int> {
 
 				public static ContractLengthProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private ContractLengthProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.ContractLength) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.ContractLength) {
 				}
 
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<int> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<int> value) {
 					component.dataBuffer.Data.ContractLength = value.Value;
 				}
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<int> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<int> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.ContractLength;
 				}
 
 				/// <summary>
 				/// A contract length outside 0 to 100 is out of range. Both ends are inclusive.
 				/// </summary>
-				protected override VALNOTEC.BelroTix.Data.ValueRange<int> CoreGetRange(RiskAssessments component) {
-					return Range(0, 100, VALNOTEC.BelroTix.Data.RangeBounds.Inclusive);
+				protected override VALNOTEC.ProPricer.Data.ValueRange<int> CoreGetRange(RiskAssessments component) {
+					return Range(0, 100, VALNOTEC.ProPricer.Data.RangeBounds.Inclusive);
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyAttribute<bool> CoreIsRequired(VALNOTEC.BelroTix.Model.General.IComponentContext context) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyAttribute<bool> CoreIsRequired(VALNOTEC.ProPricer.Model.General.IComponentContext context) {
 					return true;
 				}
 
 				private static readonly ContractLengthProperty sharedDescriptor = new ContractLengthProperty();
 			}
 
-			public sealed class AssignedEquipmentValueProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class AssignedEquipmentValueProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static AssignedEquipmentValueProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private AssignedEquipmentValueProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.AssignedEquipmentValue) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.AssignedEquipmentValue) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.AssignedEquipmentValue;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.AssignedEquipmentValue = value.Value;
 				}
 
 				private static readonly AssignedEquipmentValueProperty sharedDescriptor = new AssignedEquipmentValueProperty();
 			}
 
-			public sealed class CostEfficiencyFactorProperty : global::VALNOTEC.BelroTix.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
+			public sealed class CostEfficiencyFactorProperty : global::VALNOTEC.ProPricer.Model.Core.BODecimalFactorPropertyDescriptor<RiskAssessments> {
 
 				public static CostEfficiencyFactorProperty GetDescriptor() {
 					return sharedDescriptor;
 				}
 
 				private CostEfficiencyFactorProperty()
-					: base(global::VALNOTEC.BelroTix.Model.General.PropertyIds.CostEfficiencyFactor) {
+					: base(global::VALNOTEC.ProPricer.Model.General.PropertyIds.CostEfficiencyFactor) {
 				}
 
-				protected override VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
+				protected override VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> CoreGetValue(RiskAssessments component) {
 					return component.dataBuffer.Data.CostEfficiencyFactor;
 				}
-				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.BelroTix.Model.General.BOPropertyValue<double> value) {
+				protected override void CoreSetValue(RiskAssessments component, VALNOTEC.ProPricer.Model.General.BOPropertyValue<double> value) {
 					component.dataBuffer.Data.CostEfficiencyFactor = value.Value;
 				}
 

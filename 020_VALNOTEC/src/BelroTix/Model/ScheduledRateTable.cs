@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Model.Operations;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	/// <summary>
 	/// Rate table whose content and elements can be copied to another table under copy options, and
@@ -61,11 +61,11 @@ namespace VALNOTEC.BelroTix.Model
 
 
 		#region Entity management
-        internal new BelroTix.Model.Core.Managers.ScheduledRateTableManager SubEntityManager
+        internal new ProPricer.Model.Core.Managers.ScheduledRateTableManager SubEntityManager
         {
             // The cast assumes the parent collection's manager is always a
             // ScheduledRateTableManager; any other manager throws InvalidCastException.
-            get { return (BelroTix.Model.Core.Managers.ScheduledRateTableManager)parentCollection.Manager; }
+            get { return (ProPricer.Model.Core.Managers.ScheduledRateTableManager)parentCollection.Manager; }
         }
 		#endregion
 

@@ -1,13 +1,13 @@
-namespace VALNOTEC.BelroTix.Model {
+namespace VALNOTEC.ProPricer.Model {
 
-	using ICopyProcessor = VALNOTEC.BelroTix.Model.Core.ICopyProcessor<TaskPermissionInfo, VALNOTEC.BelroTix.Model.Operations.CopyOptions>;
+	using ICopyProcessor = VALNOTEC.ProPricer.Model.Core.ICopyProcessor<TaskPermissionInfo, VALNOTEC.ProPricer.Model.Operations.CopyOptions>;
 
 	/// <summary>
 	/// Permission info for a single task. Its default rights come from the proposal's
 	/// DefaultTaskPermissionInfo and are masked by ApplicablePermissions.
 	/// </summary>
-	[global::VALNOTEC.BelroTix.Model.Core.BODescriptorType(typeof(global::VALNOTEC.BelroTix.Model.Core.EntityModels.TaskPermissionInfo<Task, TaskPermissionInfo>.Descriptor))]
-	public sealed class TaskPermissionInfo : global::VALNOTEC.BelroTix.Model.Core.EntityModels.TaskPermissionInfo<Task, TaskPermissionInfo>, ICopyProcessor, global::VALNOTEC.BelroTix.Model.Operations.ICopyable<TaskPermissionInfo> {
+	[global::VALNOTEC.ProPricer.Model.Core.BODescriptorType(typeof(global::VALNOTEC.ProPricer.Model.Core.EntityModels.TaskPermissionInfo<Task, TaskPermissionInfo>.Descriptor))]
+	public sealed class TaskPermissionInfo : global::VALNOTEC.ProPricer.Model.Core.EntityModels.TaskPermissionInfo<Task, TaskPermissionInfo>, ICopyProcessor, global::VALNOTEC.ProPricer.Model.Operations.ICopyable<TaskPermissionInfo> {
 
 		private DefaultTaskPermissionInfo defaultPermissionProvider;
 
@@ -16,12 +16,12 @@ namespace VALNOTEC.BelroTix.Model {
 		/// <summary>
 		/// When no data is passed in, the entity starts from an empty master record.
 		/// </summary>
-		internal void Initialize(Task parent, global::VALNOTEC.BelroTix.Data.Core.DTO.TaskPermissionInfoData data = null) {
+		internal void Initialize(Task parent, global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData data = null) {
 			OnPreinitialize(parent);
 			var ownData = data;
 			if (data == null) {
-				ownData = new global::VALNOTEC.BelroTix.Data.Core.DTO.TaskPermissionInfoData();
-				ownData.DataFlags = global::VALNOTEC.BelroTix.Data.Core.CoreDataFlags.Master;
+				ownData = new global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData();
+				ownData.DataFlags = global::VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master;
 			}
 			base.Initialize(ownData);
 		}
@@ -30,7 +30,7 @@ namespace VALNOTEC.BelroTix.Model {
 		/// This prevents users from changing their own rights on a task.
 		/// </summary>
 		protected override bool CanSetPermissionsCore(User user) {
-			return !global::VALNOTEC.BelroTix.Model.General.Extensions.IsCurrentUser(user);
+			return !global::VALNOTEC.ProPricer.Model.General.Extensions.IsCurrentUser(user);
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace VALNOTEC.BelroTix.Model {
 			ContentChanged();
 		}
 
-		protected override global::VALNOTEC.BelroTix.Data.PermissionSet GetDefaultPermissions(User user) {
+		protected override global::VALNOTEC.ProPricer.Data.PermissionSet GetDefaultPermissions(User user) {
 			return GetDefaultPermissionProvider().GetActualPermissions(user) & ApplicablePermissions;
 		}
 
@@ -115,24 +115,24 @@ namespace VALNOTEC.BelroTix.Model {
 			p.Close();
 		}
 		public void CopyTo(TaskPermissionInfo target) {
-			global::VALNOTEC.BelroTix.Model.Core.Extensions.DoCopyTo<TaskPermissionInfo, global::VALNOTEC.BelroTix.Model.Operations.CopyOptions>(this, target, global::VALNOTEC.BelroTix.Model.Operations.CopyOptions.Default);
+			global::VALNOTEC.ProPricer.Model.Core.Extensions.DoCopyTo<TaskPermissionInfo, global::VALNOTEC.ProPricer.Model.Operations.CopyOptions>(this, target, global::VALNOTEC.ProPricer.Model.Operations.CopyOptions.Default);
 		}
 
-		public void CopyTo(TaskPermissionInfo target, global::VALNOTEC.BelroTix.Model.Operations.CopyOptions options) {
-			global::VALNOTEC.BelroTix.Model.Core.Extensions.DoCopyTo<TaskPermissionInfo, global::VALNOTEC.BelroTix.Model.Operations.CopyOptions>(this, target, options);
+		public void CopyTo(TaskPermissionInfo target, global::VALNOTEC.ProPricer.Model.Operations.CopyOptions options) {
+			global::VALNOTEC.ProPricer.Model.Core.Extensions.DoCopyTo<TaskPermissionInfo, global::VALNOTEC.ProPricer.Model.Operations.CopyOptions>(this, target, options);
 		}
 
 		/// <summary>
 		/// Only content is copied, and only when options.Content is set. The import uses no data
 		/// flags.
 		/// </summary>
-		void ICopyProcessor.CopyTo(TaskPermissionInfo target, global::VALNOTEC.BelroTix.Model.Operations.CopyOptions options) {
+		void ICopyProcessor.CopyTo(TaskPermissionInfo target, global::VALNOTEC.ProPricer.Model.Operations.CopyOptions options) {
 			if (!options.Content) {
 				return;
 			}
-			global::VALNOTEC.BelroTix.Model.Operations.CopyUtils.EnsureCorrectContext<TaskPermissionInfo>(global::VALNOTEC.BelroTix.Model.General.Extensions.GetService<global::VALNOTEC.BelroTix.Model.Operations.TaskCopyOperation>(target.editContext), this, target);
+			global::VALNOTEC.ProPricer.Model.Operations.CopyUtils.EnsureCorrectContext<TaskPermissionInfo>(global::VALNOTEC.ProPricer.Model.General.Extensions.GetService<global::VALNOTEC.ProPricer.Model.Operations.TaskCopyOperation>(target.editContext), this, target);
 			var data = ExportContent();
-			target.ImportContent(data, global::VALNOTEC.BelroTix.Data.Core.CoreDataFlags.None);
+			target.ImportContent(data, global::VALNOTEC.ProPricer.Data.Core.CoreDataFlags.None);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     /// <summary>
     /// Holds the travel rate tables of a library and tracks which one is current, which only a

@@ -1,16 +1,16 @@
 using System;
 
-using VALNOTEC.BelroTix.Model.Core;
+using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     partial class TravelRateTableElement
     {

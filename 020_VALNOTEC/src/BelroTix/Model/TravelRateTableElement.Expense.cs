@@ -2,23 +2,23 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-using VALNOTEC.BelroTix.Model.Core;
+using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.Core;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.General;
 
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Handlers;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Handlers;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     partial class TravelRateTableElement
     {

@@ -4,26 +4,26 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-using VALNOTEC.BelroTix.Model.Core;
+using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
 
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Data.Core.ServerCommand;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
 
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Handlers;
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Handlers;
+using VALNOTEC.ProPricer.Data.Core;
 
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
     [BODescriptorType(typeof(Descriptor))]
     [BOBaseModelType(typeof(BOBaseModel.Element))]
@@ -671,14 +671,14 @@ namespace VALNOTEC.BelroTix.Model
             this.EnsureSameComponentContext(target);
             var currency = this.Currency;
             if (currency != null && currency != target.GetLibrary().Currency && !target.Parent.MultiCurrency)
-                throw new BelroTixException(BOExceptionMessage.Currency_CannotCopyToMultiDisabled);
+                throw new ProPricerException(BOExceptionMessage.Currency_CannotCopyToMultiDisabled);
             var library = target.GetLibrary().Currency;
             var needsNoCurrency = !target.Parent.MultiCurrency;
             foreach (var expense in this.Expenses)
             {
                 currency = expense.Currency;
                 if (needsNoCurrency && currency != library)
-                    throw new BelroTixException(BOExceptionMessage.Currency_CannotCopyToMultiDisabled);
+                    throw new ProPricerException(BOExceptionMessage.Currency_CannotCopyToMultiDisabled);
                 if (!target.IsNew() && currency != target.Expenses[expense.Index].Currency)
                     Expense.Properties.CurrencyProperty.EnsureCanSwitch(target, expense.Definition, currency);
             }

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model
+namespace VALNOTEC.ProPricer.Model
 {
 	using System;
 	using System.Collections;
@@ -6,21 +6,21 @@ namespace VALNOTEC.BelroTix.Model
 	using System.Diagnostics;
 	using System.Diagnostics.CodeAnalysis;
 	using System.Linq;
-	using VALNOTEC.BelroTix;
-	using VALNOTEC.BelroTix.Data;
-	using VALNOTEC.BelroTix.Data.Core;
-	using VALNOTEC.BelroTix.Data.Core.DTO;
-	using VALNOTEC.BelroTix.Data.ORM;
-	using VALNOTEC.BelroTix.General;
-	using VALNOTEC.BelroTix.Model.Core;
-	using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-	using VALNOTEC.BelroTix.Model.Core.EntityModels;
-	using VALNOTEC.BelroTix.Model.General;
-	using VALNOTEC.BelroTix.Model.General.Rules;
-	using VALNOTEC.BelroTix.Model.Operations;
-	using EntityChild = VALNOTEC.BelroTix.Model.Core.EntityModels.ChildEntity<WorkScheduleTableElement, WorkScheduleRateModifierCollection, WorkScheduleRateModifier, VALNOTEC.BelroTix.Data.Core.DTO.WorkScheduleTableElementData.RateModifier, VALNOTEC.BelroTix.Model.Core.DataBuffers.RateModifierDataBuffer, VALNOTEC.BelroTix.Model.Core.BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.RateModifierDataBuffer>>.BMCollection;
-	using RateModifierDescriptor = VALNOTEC.BelroTix.Data.Core.DTO.WorkScheduleTableElementData.RateModifier;
-	using HoursBuffer = VALNOTEC.BelroTix.Model.Core.DataBuffers.WorkScheduleTableElementDataBuffer.AnnualInfo;
+	using VALNOTEC.ProPricer;
+	using VALNOTEC.ProPricer.Data;
+	using VALNOTEC.ProPricer.Data.Core;
+	using VALNOTEC.ProPricer.Data.Core.DTO;
+	using VALNOTEC.ProPricer.Data.ORM;
+	using VALNOTEC.ProPricer.General;
+	using VALNOTEC.ProPricer.Model.Core;
+	using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+	using VALNOTEC.ProPricer.Model.Core.EntityModels;
+	using VALNOTEC.ProPricer.Model.General;
+	using VALNOTEC.ProPricer.Model.General.Rules;
+	using VALNOTEC.ProPricer.Model.Operations;
+	using EntityChild = VALNOTEC.ProPricer.Model.Core.EntityModels.ChildEntity<WorkScheduleTableElement, WorkScheduleRateModifierCollection, WorkScheduleRateModifier, VALNOTEC.ProPricer.Data.Core.DTO.WorkScheduleTableElementData.RateModifier, VALNOTEC.ProPricer.Model.Core.DataBuffers.RateModifierDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.RateModifierDataBuffer>>.BMCollection;
+	using RateModifierDescriptor = VALNOTEC.ProPricer.Data.Core.DTO.WorkScheduleTableElementData.RateModifier;
+	using HoursBuffer = VALNOTEC.ProPricer.Model.Core.DataBuffers.WorkScheduleTableElementDataBuffer.AnnualInfo;
 	using VALNOTEC.Core;
 	using VALNOTEC.Core.Collections;
 
@@ -601,7 +601,7 @@ namespace VALNOTEC.BelroTix.Model
 			// Algorithm positions are only comparable between tables that share one algorithm, so
 			// a copy across differing algorithms is refused.
 			if (Parent.DataBuffer.Algorithm != target.Parent.DataBuffer.Algorithm)
-				throw new BelroTixException(BOExceptionMessage.InconsistentParents);
+				throw new ProPricerException(BOExceptionMessage.InconsistentParents);
 
 			var itemsTarget = target.RateModifiers.items;
 			var items = RateModifiers.items;

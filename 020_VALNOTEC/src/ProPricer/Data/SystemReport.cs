@@ -3,6 +3,7 @@ using DataModelSupport;
 using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Client.Model.Core.Features;
 using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model;
 
 namespace VALNOTEC.ProPricer.Data {
   /// <summary>

@@ -3,7 +3,7 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Selection;
+using static VALNOTEC.ProPricer.Model.General.Selection;
 using DTO = VALNOTEC.ProPricer.Data.Core.DTO;
 using Sel = VALNOTEC.ProPricer.Model.General.Selection;
 

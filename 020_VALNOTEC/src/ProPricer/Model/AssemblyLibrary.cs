@@ -6,7 +6,7 @@ using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.EditClient;
+using static VALNOTEC.ProPricer.Model.General.EditClient;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -6,7 +6,7 @@ using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.DTO.AssetTableData;
+using static VALNOTEC.ProPricer.Data.Core.DTO.AssetTableData;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;

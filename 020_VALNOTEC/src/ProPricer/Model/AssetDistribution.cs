@@ -9,7 +9,7 @@ namespace VALNOTEC.ProPricer.Model
 	using Core.EntityModels;
 	using Core.Integrations;
 	using VALNOTEC.ProPricer.Data;
-	using VALNOTEC.ProPricer.Data.Core.DTO.AssetTableData;
+	using static VALNOTEC.ProPricer.Data.Core.DTO.AssetTableData;
 	using General;
 	using General.Collections;
 	using General.Rules;

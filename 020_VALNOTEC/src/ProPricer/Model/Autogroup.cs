@@ -10,7 +10,7 @@ namespace VALNOTEC.ProPricer.Model
 	using General;
 	using Data;
 	using Data.Core.DTO;
-	using General.ResourceGroupAssignmentDefinition.Rules;
+	using static General.ResourceGroupAssignmentDefinition.Rules;
 	using Core.Security;
 	using General.Rules;
 	using Core;

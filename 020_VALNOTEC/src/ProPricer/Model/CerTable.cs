@@ -6,7 +6,7 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.BusinessEntity;
+using static VALNOTEC.ProPricer.Model.General.BusinessEntity;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.Core.Collections;

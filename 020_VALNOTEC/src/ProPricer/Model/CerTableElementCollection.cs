@@ -5,7 +5,7 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.BusinessEntity;
+using static VALNOTEC.ProPricer.Model.General.BusinessEntity;
 using System;
 using System.Collections.Generic;
 

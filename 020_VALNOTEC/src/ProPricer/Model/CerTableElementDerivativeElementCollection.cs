@@ -3,6 +3,7 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using DataBuffer = VALNOTEC.ProPricer.Model.Core.DataBuffers.CerTableElementDataBuffer.DerivativeElement;
 using DataContract = VALNOTEC.ProPricer.Data.Core.DTO.CerTableElementData.DerivativeElement;
+using VALNOTEC.ProPricer.Model.Core;
 
 
 namespace VALNOTEC.ProPricer.Model

@@ -11,6 +11,7 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Resources;
+using VALNOTEC.ProPricer.Data.Core;
 
 namespace VALNOTEC.ProPricer.Model
 {

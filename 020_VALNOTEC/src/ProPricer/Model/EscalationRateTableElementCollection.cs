@@ -1,6 +1,7 @@
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model
 {

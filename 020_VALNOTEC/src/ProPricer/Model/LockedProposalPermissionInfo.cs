@@ -8,7 +8,8 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.BusinessObject;
+using static VALNOTEC.ProPricer.Model.General.BusinessObject;
+using VALNOTEC.Core;
 
 namespace VALNOTEC.ProPricer.Model
 {

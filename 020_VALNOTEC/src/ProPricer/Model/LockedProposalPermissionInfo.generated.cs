@@ -6,7 +6,8 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Core.Managers;
-using VALNOTEC.ProPricer.Model.General.BusinessObject;
+using static VALNOTEC.ProPricer.Model.General.BusinessObject;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
 namespace VALNOTEC.ProPricer.Model
 {

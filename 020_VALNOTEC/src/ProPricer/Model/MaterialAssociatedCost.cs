@@ -4,7 +4,7 @@ using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.DTO.MaterialData;
+using static VALNOTEC.ProPricer.Data.Core.DTO.MaterialData;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core;

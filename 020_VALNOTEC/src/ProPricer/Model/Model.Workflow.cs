@@ -4,7 +4,7 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Data;
     using VALNOTEC.ProPricer.Data.Core;
     using VALNOTEC.ProPricer.Data.Core.DTO;
-    using VALNOTEC.ProPricer.Data.Core.ServerCommand;
+    using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
     using VALNOTEC.ProPricer.General;
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;

@@ -13,9 +13,9 @@ using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.BOProperty;
-using VALNOTEC.ProPricer.Model.General.Material;
-using VALNOTEC.ProPricer.Model.General.Material.Properties;
+using static VALNOTEC.ProPricer.Model.General.BOProperty;
+using static VALNOTEC.ProPricer.Model.General.Material;
+using static VALNOTEC.ProPricer.Model.General.Material.Properties;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
 

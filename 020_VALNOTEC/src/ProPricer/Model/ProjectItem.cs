@@ -8,7 +8,7 @@ using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Extensions;
+using static VALNOTEC.ProPricer.Model.Core.Extensions;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model

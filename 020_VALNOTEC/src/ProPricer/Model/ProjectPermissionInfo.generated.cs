@@ -5,7 +5,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.BusinessObject;
+using static VALNOTEC.ProPricer.Model.General.BusinessObject;
 
 namespace VALNOTEC.ProPricer.Model
 {

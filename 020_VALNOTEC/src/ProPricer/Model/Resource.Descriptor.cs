@@ -5,7 +5,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Data.Core.ServerCommand;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
 using VALNOTEC.ProPricer.Data.Core.ServerException;
 using VALNOTEC.ProPricer.Data.VersionPolicy;
 using VALNOTEC.ProPricer.Model.Core.ValidationException;

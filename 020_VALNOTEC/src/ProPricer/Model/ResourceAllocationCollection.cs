@@ -1,4 +1,5 @@
 using System;
+using VALNOTEC.ProPricer.Data;
 
 namespace VALNOTEC.ProPricer.Model
 {

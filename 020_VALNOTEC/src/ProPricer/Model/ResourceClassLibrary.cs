@@ -1,5 +1,5 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Data.Core.ServerCommand;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;

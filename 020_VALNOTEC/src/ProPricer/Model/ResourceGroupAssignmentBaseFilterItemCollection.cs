@@ -1,3 +1,4 @@
+using VALNOTEC.ProPricer.Model.Core;
 namespace VALNOTEC.ProPricer.Model
 {
 	using Core.DataBuffers;

@@ -8,7 +8,7 @@ using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Selection;
+using static VALNOTEC.ProPricer.Model.General.Selection;
 
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;

@@ -9,7 +9,7 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using VALNOTEC.ProPricer.Model.General.Selection;
+using static VALNOTEC.ProPricer.Model.General.Selection;
 
 namespace VALNOTEC.ProPricer.Model
 {

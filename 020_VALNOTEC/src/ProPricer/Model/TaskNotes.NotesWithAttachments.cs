@@ -6,7 +6,7 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Data;
 	using VALNOTEC.ProPricer.Data.Core;
 	using VALNOTEC.ProPricer.Data.Core.DTO;
-	using VALNOTEC.ProPricer.Data.Core.Modification;
+	using static VALNOTEC.ProPricer.Data.Core.Modification;
 	using VALNOTEC.ProPricer.Model.Core;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.Operations;

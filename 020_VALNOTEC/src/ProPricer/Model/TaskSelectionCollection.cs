@@ -4,13 +4,14 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.BOPropertyIdGenerators;
-using VALNOTEC.ProPricer.Model.General.Selection;
+using static VALNOTEC.ProPricer.Model.General.Selection;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.Core.Data;
 using VALNOTEC.Resources;
 using System;
 using System.Collections.Generic;
+using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -12,6 +12,7 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Security;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Replication;
+using VALNOTEC.ProPricer.Data.Core;
 
 namespace VALNOTEC.ProPricer.Model
 {

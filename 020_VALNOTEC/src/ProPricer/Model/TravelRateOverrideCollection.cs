@@ -6,6 +6,7 @@ using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -2,8 +2,8 @@ namespace VALNOTEC.ProPricer.Model
 {
 	using System;
 	using VALNOTEC.ProPricer.Data;
-	using VALNOTEC.ProPricer.Data.Core.DTO.WorkScheduleTableElementData;
-	using VALNOTEC.ProPricer.Data.Core.ServerCommand;
+	using static VALNOTEC.ProPricer.Data.Core.DTO.WorkScheduleTableElementData;
+	using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
 	using VALNOTEC.ProPricer.General;
 	using VALNOTEC.ProPricer.Model.Core;
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;

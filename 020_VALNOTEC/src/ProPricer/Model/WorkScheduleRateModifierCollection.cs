@@ -1,7 +1,8 @@
+using VALNOTEC.ProPricer.Model.Core;
 namespace VALNOTEC.ProPricer.Model
 {
 	using VALNOTEC.Core.Collections;
-	using VALNOTEC.ProPricer.Data.Core.DTO.WorkScheduleTableElementData;
+	using static VALNOTEC.ProPricer.Data.Core.DTO.WorkScheduleTableElementData;
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 

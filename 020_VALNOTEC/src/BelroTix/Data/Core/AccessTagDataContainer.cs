@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core {
+namespace VALNOTEC.ProPricer.Data.Core {
 	/// <summary>
 	/// The DataFlags attribute ties this container to the AccessTags selector, so it is used only
 	/// when that flag is requested.

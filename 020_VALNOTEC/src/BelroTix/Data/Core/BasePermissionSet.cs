@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core {
+namespace VALNOTEC.ProPricer.Data.Core {
 	/// <summary>
 	/// Item permissions use the low byte and container permissions the high byte. Each container
 	/// bit is its item bit shifted left by 8, for example ItemAccess 1 and ContainerAccess 256.

@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core {
+namespace VALNOTEC.ProPricer.Data.Core {
 	/// <summary>
 	/// Scope flags combine by bitwise OR, so a test for one operation must mask the bit rather than
 	/// compare for equality.

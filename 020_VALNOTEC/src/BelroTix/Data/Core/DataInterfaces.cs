@@ -1,8 +1,8 @@
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Data.Core {
+namespace VALNOTEC.ProPricer.Data.Core {
 	/// <summary>
 	/// The property returns by reference, so callers can change the stored container in place
 	/// without copying the struct.

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
-namespace VALNOTEC.BelroTix.Data.Core {
+namespace VALNOTEC.ProPricer.Data.Core {
     /// <summary>
     /// The generic members take the entity type as a type argument, and the flags limit which
     /// containers are loaded.

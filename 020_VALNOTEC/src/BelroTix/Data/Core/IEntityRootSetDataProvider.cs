@@ -1,7 +1,7 @@
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Contract for loading every record under a root entity. TEntity is not used in the signature;

@@ -1,7 +1,7 @@
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Contract for loading a set of records of one entity type, optionally limited to a parent.

@@ -1,10 +1,10 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.General;
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Server-side change operations that sit outside the regular modification list, such as

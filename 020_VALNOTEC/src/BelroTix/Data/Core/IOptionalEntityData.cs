@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Implemented by optional data parts so a caller can tell a filled part from an empty one.

@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Entry point for one client's server session. It gives access to locks, data, usage info and

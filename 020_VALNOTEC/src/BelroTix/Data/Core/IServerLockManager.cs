@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Manages the server locks held by this client.

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Receives undo commands; each pushed command becomes a step that can be undone.

@@ -1,9 +1,9 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Serializable holder for proposal resource field ids. The DataFlags attribute ties this

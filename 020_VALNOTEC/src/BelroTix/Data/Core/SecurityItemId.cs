@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Identifiers for secured items. Values are implicit and start at 0 in declaration order.

@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core
+namespace VALNOTEC.ProPricer.Data.Core
 {
     /// <summary>
     /// Bit flags, so values combine with bitwise OR. Default is 0 and means no flag is set.

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Data.Replication
+namespace VALNOTEC.ProPricer.Data.Replication
 {
     /// <summary>
     /// Values are stored in one byte and numbered implicitly from 0, so the declaration order fixes

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Data.Replication
+namespace VALNOTEC.ProPricer.Data.Replication
 {
     /// <summary>
     /// Public option for handling duplicates, stored in one byte. Undefined is 0, the default when

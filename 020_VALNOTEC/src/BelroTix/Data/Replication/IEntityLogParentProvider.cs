@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Data.Replication
+namespace VALNOTEC.ProPricer.Data.Replication
 {
     /// <summary>
     /// Resolves the object under which a business entity's log entry is written.

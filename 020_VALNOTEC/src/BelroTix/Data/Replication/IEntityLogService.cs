@@ -1,7 +1,7 @@
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Replication
+namespace VALNOTEC.ProPricer.Data.Replication
 {
     /// <summary>
     /// Writes log entries for an entity and for its sub-items through the shared Log writer.

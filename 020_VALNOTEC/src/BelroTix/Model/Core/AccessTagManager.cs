@@ -1,7 +1,7 @@
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Interns tag sequences as paths in a tree, so equal sequences resolve to the same set object.

@@ -1,7 +1,7 @@
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Registration;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Registration;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// City text is limited to 40 characters; the id defaults to the shared City property id.

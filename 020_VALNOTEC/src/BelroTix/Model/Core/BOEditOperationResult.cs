@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Outcome of an edit operation. Abort is 0, the default value.

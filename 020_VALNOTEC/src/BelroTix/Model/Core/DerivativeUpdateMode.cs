@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Full is 0, the default. FirstPass and SecondPass split one update into two steps.

@@ -1,20 +1,20 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.Options;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.Options;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 using System.ComponentModel.Design;
 using System.ComponentModel;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Registration;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Data.Exceptions;
-using VALNOTEC.BelroTix.Model.Core.Security;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Registration;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Data.Exceptions;
+using VALNOTEC.ProPricer.Model.Core.Security;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     internal static class Extensions
     {

@@ -1,8 +1,8 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// An access tag is identified by an id and ordered by its position.

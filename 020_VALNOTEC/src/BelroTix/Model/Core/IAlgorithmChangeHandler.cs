@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     internal interface IAlgorithmChangeHandler
     {

@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// A reference owned by one business object that can veto or react to deletion of its target.

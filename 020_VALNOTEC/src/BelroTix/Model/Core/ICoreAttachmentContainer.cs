@@ -1,8 +1,8 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Internal attachment container that exposes its raw data buffer and its large-object

@@ -1,9 +1,9 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.Core.Collections;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Internal custom field definition. Values are kept per owning data buffer in ValueBuffer.

@@ -1,9 +1,9 @@
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
 using System.Collections.Generic;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Covariant in TObject because of out, so a collection of a derived definition type can be

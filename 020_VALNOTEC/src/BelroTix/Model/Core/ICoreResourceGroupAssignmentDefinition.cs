@@ -1,8 +1,8 @@
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Internal resource group assignment definition.

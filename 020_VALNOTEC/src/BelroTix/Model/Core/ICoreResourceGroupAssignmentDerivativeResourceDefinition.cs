@@ -1,9 +1,9 @@
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Replication;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Replication;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Internal derivative resource definition inside a group assignment.

@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Exposes the cost actuals buffer.

@@ -1,10 +1,10 @@
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Replication;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Replication;
 
-namespace VALNOTEC.BelroTix.Model.Core
+namespace VALNOTEC.ProPricer.Model.Core
 {
     /// <summary>
     /// Internal material contract that adds direct access to the cost source collection.

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>
     /// Represents a structure that provides basic concrete type-related information about an

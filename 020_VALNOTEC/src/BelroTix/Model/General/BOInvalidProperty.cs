@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using VALNOTEC.Core.Collections;
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>
     /// Represents a structure that encapsulates a detailed reporion of a broken

@@ -1,10 +1,10 @@
 using System;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Calculation;
-using VALNOTEC.BelroTix.Model.Core;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Calculation;
+using VALNOTEC.ProPricer.Model.Core;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
 	/// <summary>
 	/// Represents a collection of metadata information for a business object value.

@@ -1,7 +1,7 @@
 using System;
-using VALNOTEC.BelroTix.Model.Core;
+using VALNOTEC.ProPricer.Model.Core;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>
     /// Base for rules that validate a business object and report the outcome through errorInfo.

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using VALNOTEC.Core;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>
     /// Represents a value of an amount based on a specific currency.

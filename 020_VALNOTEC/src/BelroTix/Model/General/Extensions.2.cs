@@ -1,19 +1,19 @@
 using VALNOTEC.Core.Collections;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Persistent.Core;
-using VALNOTEC.BelroTix.Data.Rules;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Services;
-using VALNOTEC.BelroTix.Model.Localization;
-using VALNOTEC.BelroTix.Model.Persistent.Core;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Persistent.Core;
+using VALNOTEC.ProPricer.Data.Rules;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Services;
+using VALNOTEC.ProPricer.Model.Localization;
+using VALNOTEC.ProPricer.Model.Persistent.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     public static partial class Extensions
     {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Pricing;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Pricing;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     // Cost
 

@@ -1,14 +1,14 @@
 using System;
 using System.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.Rules;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.General.Rules;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
 	/// <summary>
 	/// Represents a cost source for a material.

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>
     /// Represents proposal totals for the hours, cost and pricing po tables.

@@ -1,8 +1,8 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-namespace VALNOTEC.BelroTix.Model.General
+namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>
     /// Immutable pair of a unit cost and whether escalation has already been applied to it, so

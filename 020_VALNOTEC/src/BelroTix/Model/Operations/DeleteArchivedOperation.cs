@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Operations
+namespace VALNOTEC.ProPricer.Model.Operations
 {
     public sealed class DeleteArchivedOperation : LoggableEditClient
     {

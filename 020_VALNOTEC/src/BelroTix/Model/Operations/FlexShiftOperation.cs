@@ -5,11 +5,11 @@ using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Operations
+namespace VALNOTEC.ProPricer.Model.Operations
 {
     // Not a user operation but a software batch requiring manipulations with the Edit mode.
     // It could be folded into the Proposal. However opening the Edit mode manually involves

@@ -2,12 +2,12 @@ using System.Diagnostics;
 
 using VALNOTEC.Core;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Handlers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Handlers;
 
-namespace VALNOTEC.BelroTix.Model.Operations
+namespace VALNOTEC.ProPricer.Model.Operations
 {
     internal sealed class LibraryCurrencyChangeOperation : CurrencyChangeOperation
     {

@@ -1,12 +1,12 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.IO;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Replication;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Replication;
 
-namespace VALNOTEC.BelroTix.Model.Operations
+namespace VALNOTEC.ProPricer.Model.Operations
 {
     public sealed class ProposalLockOptions
     {

@@ -5,11 +5,11 @@ using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Operations
+namespace VALNOTEC.ProPricer.Model.Operations
 {
     /// <exclude />
     public class CompositeRateTableCopyOptions : CopyOptions

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model.Operations;
+namespace VALNOTEC.ProPricer.Model.Operations;
 
 using System;
 using System.Collections.Generic;
@@ -6,12 +6,12 @@ using System.Globalization;
 using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.General;
-using static VALNOTEC.BelroTix.Data.DataExtensions;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.General;
+using static VALNOTEC.ProPricer.Data.DataExtensions;
 
 
 class TaskCopyOperation : EditClient, ISuppressPropertySecurity
@@ -83,7 +83,7 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
             // A null target name takes part in no uniqueness check. Such a task gets an
             // auto-numbered new task later.
             if (targetName != null && !names.Put(targetName))
-                throw new BelroTixException(string.Format(BOExceptionMessage.CannotCopyTasks_UniquenessViolated, targetName));
+                throw new ProPricerException(string.Format(BOExceptionMessage.CannotCopyTasks_UniquenessViolated, targetName));
             queue.Add(task);
             target.Add(targetName);
         }
@@ -99,7 +99,7 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
             foreach (var task in queue)
             {
                 if (names.Contains(task.Name))
-                    throw new BelroTixException(
+                    throw new ProPricerException(
                         string.Format(BOExceptionMessage.CannotCopyTask_UsedAsSource, task.Name));
             }
         }
@@ -135,7 +135,7 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
                 if (dest == null)
                 {
                     if (!options.Content)
-                        throw new BelroTixException(
+                        throw new ProPricerException(
                             string.Format(BOExceptionMessage.CannotCopy_NoDestinationTask, name));
                     // The provider passes the requested name on, or nothing when it is null. The
                     // provider then numbers the task itself.

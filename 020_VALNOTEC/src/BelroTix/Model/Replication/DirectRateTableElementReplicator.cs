@@ -1,7 +1,8 @@
 using System;
 using System.Linq;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Replication
+namespace VALNOTEC.ProPricer.Model.Replication
 {
     using DataTransferObject = Data.Core.DTO.DirectRateTableElementData;
     using ParentEntity = Data.Core.DTO.DirectRateTableData;

@@ -1,6 +1,7 @@
 using System;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Replication
+namespace VALNOTEC.ProPricer.Model.Replication
 {
     using DataTransferObject = Data.Core.DTO.FactorRateTableElementData;
     using ParentEntity = Data.Core.DTO.FactorRateTableData;

@@ -1,8 +1,8 @@
 using System;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Replication
+namespace VALNOTEC.ProPricer.Model.Replication
 {
     /// <summary>
     /// Copies factors into the target library, treating a same-named factor there as the existing

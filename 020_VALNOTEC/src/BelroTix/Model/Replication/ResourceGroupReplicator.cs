@@ -1,8 +1,8 @@
 using System;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Replication
+namespace VALNOTEC.ProPricer.Model.Replication
 {
     /// <summary>
     /// Copies resource groups into the target library, using a same-named group there as the

@@ -1,9 +1,9 @@
 using System;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Replication
+namespace VALNOTEC.ProPricer.Model.Replication
 {
     /// <summary>
     /// Copies resources and remaps the ids they point to so the copy refers to entries in the

@@ -1,8 +1,8 @@
 using System;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Replication
+namespace VALNOTEC.ProPricer.Model.Replication
 {
     /// <summary>
     /// Copies business codes into the target library. An existing code with the same name there is

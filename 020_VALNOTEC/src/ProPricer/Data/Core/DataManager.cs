@@ -12,7 +12,7 @@ using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Registration;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Collections.Algorithms;
+using static VALNOTEC.Core.Collections.Algorithms;
 using VALNOTEC.ProPricer.Model;
 
 namespace VALNOTEC.ProPricer.Data.Core

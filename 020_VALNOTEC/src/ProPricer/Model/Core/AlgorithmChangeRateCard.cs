@@ -1,8 +1,8 @@
 using System;
 
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Collections.Algorithms;
-using VALNOTEC.Core.Mappers;
+using static VALNOTEC.Core.Collections.Algorithms;
+using static VALNOTEC.Core.Mappers;
 
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Data;

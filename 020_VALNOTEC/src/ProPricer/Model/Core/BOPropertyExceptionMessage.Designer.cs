@@ -202,6 +202,14 @@ namespace VALNOTEC.ProPricer.Model.Core
             }
         }
 
+        public static TextEntry SelfReference
+        {
+            get
+            {
+                return GetEntry("SelfReference");
+            }
+        }
+
         public static TextEntry SelfReference_Assembly
         {
             get

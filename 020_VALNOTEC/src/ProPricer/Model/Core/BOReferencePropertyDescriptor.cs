@@ -73,5 +73,13 @@ namespace VALNOTEC.ProPricer.Model.Core
 					throw new InvalidOperationException(AssertionMessage.ReferenceProposalToDifferentLibraryObject);
 			}
 		}
+
+		/// <summary>
+		/// Message for a value that refers to its own owner; descriptors of self-typed references give their own.
+		/// </summary>
+		protected virtual TextEntry CoreGetMessage_SelfReference()
+		{
+			return BOPropertyExceptionMessage.SelfReference;
+		}
 	}
 }

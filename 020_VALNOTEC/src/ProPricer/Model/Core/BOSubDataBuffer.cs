@@ -1,3 +1,4 @@
+using VALNOTEC.ProPricer.Model.General;
 namespace VALNOTEC.ProPricer.Model.Core {
 	public abstract class BOSubDataBuffer : BOCoreDataBuffer {
 		BOCoreDataBuffer parentDataBuffer;

@@ -9,7 +9,7 @@ using VALNOTEC.ProPricer.Data.BusinessLogic;
 using VALNOTEC.ProPricer.Data.Parsing;
 
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.General.Selection;
+using static VALNOTEC.ProPricer.Model.General.Selection;
 
 using Field = VALNOTEC.ProPricer.Model.General.Selection.Field;
 

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.ServerCommand;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 

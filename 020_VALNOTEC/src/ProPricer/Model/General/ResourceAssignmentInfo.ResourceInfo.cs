@@ -3,6 +3,7 @@ using System;
 using VALNOTEC.Core;
 
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

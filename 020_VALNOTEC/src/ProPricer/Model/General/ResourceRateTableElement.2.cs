@@ -2,7 +2,7 @@ using System;
 using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.ServerCommand;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 

@@ -1,6 +1,6 @@
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.DataModelSupport;
+using static VALNOTEC.ProPricer.Data.DataModelSupport;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core.Security;
 

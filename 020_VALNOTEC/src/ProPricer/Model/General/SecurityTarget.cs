@@ -1,7 +1,7 @@
 using VALNOTEC.ProPricer.Client.Model.Core.Features;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.DataModelSupport;
+using static VALNOTEC.ProPricer.Data.DataModelSupport;
 using VALNOTEC.ProPricer.Data.Localization;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.General.Entities;

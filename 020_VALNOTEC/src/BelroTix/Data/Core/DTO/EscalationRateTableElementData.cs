@@ -1,8 +1,8 @@
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model;
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core.DTO
+namespace VALNOTEC.ProPricer.Data.Core.DTO
 {
 	[Serializable]
 	[DataDescriptorType(typeof(StandardRateDefinitionData.Descriptor<EscalationRateTableElement>))]

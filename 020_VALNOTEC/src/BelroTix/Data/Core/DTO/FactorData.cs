@@ -1,7 +1,7 @@
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.Data.Core;
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core.DTO
+namespace VALNOTEC.ProPricer.Data.Core.DTO
 {
 	[Serializable]
 	public sealed class FactorData : StandardEntityData, IAccessTagTargetData

@@ -2,7 +2,7 @@ using VALNOTEC.Core;
 using System;
 using System.Reflection;
 
-namespace VALNOTEC.BelroTix.Data.Core.DTO
+namespace VALNOTEC.ProPricer.Data.Core.DTO
 {
 	[Serializable]
 	[DataDescriptorType(typeof(SummaryFieldTextElementData.Descriptor))]

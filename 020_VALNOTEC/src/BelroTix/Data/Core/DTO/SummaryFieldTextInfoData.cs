@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data.Core.DTO
+namespace VALNOTEC.ProPricer.Data.Core.DTO
 {
 	[Serializable]
 	public sealed class SummaryFieldTextInfoData : CoreEntityData

@@ -1,20 +1,20 @@
 using System;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 	/// <summary>
 	/// Base for a cover sheet that belongs to exactly one parent entity and shares that parent's
 	/// id; it has no parent collection.
 	/// </summary>
 	public abstract class CoverSheetInfo<TParent, TObject>
-		: VALNOTEC.BelroTix.Model.General.CoverSheetInfo
-		where TParent : VALNOTEC.BelroTix.Model.General.BusinessEntity
+		: VALNOTEC.ProPricer.Model.General.CoverSheetInfo
+		where TParent : VALNOTEC.ProPricer.Model.General.BusinessEntity
 		where TObject : CoverSheetInfo<TParent, TObject> {
 		TParent parent;
 		
@@ -25,7 +25,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
 			OnPreinitialize(parent);
 			// A parent that is not yet persistent has nothing stored, so an empty Master record is
 			// used instead of a round trip to the data manager.
-			var data = !parent.IsPersistent() ? new VALNOTEC.BelroTix.Data.Core.DTO.CoverSheetInfoData {DataFlags = VALNOTEC.BelroTix.Data.Core.CoreDataFlags.Master} : PullContent(VALNOTEC.BelroTix.Data.Core.CoreDataFlags.Master);
+			var data = !parent.IsPersistent() ? new VALNOTEC.ProPricer.Data.Core.DTO.CoverSheetInfoData {DataFlags = VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master} : PullContent(VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master);
 			Initialize(data);
 		}
 		/// <summary>
@@ -64,17 +64,17 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
 			return null;
 		}
 
-		protected override VALNOTEC.BelroTix.Data.Core.DTO.CoverSheetInfoData PullContent(VALNOTEC.BelroTix.Data.Core.CoreDataFlags flags) {
-			return DataManager.GetEntityData<TObject, VALNOTEC.BelroTix.Data.Core.DTO.CoverSheetInfoData>(id, flags);
+		protected override VALNOTEC.ProPricer.Data.Core.DTO.CoverSheetInfoData PullContent(VALNOTEC.ProPricer.Data.Core.CoreDataFlags flags) {
+			return DataManager.GetEntityData<TObject, VALNOTEC.ProPricer.Data.Core.DTO.CoverSheetInfoData>(id, flags);
 		}
-		internal override sealed VALNOTEC.BelroTix.Data.Core.Modification GetUpdateCommand(VALNOTEC.BelroTix.Data.Core.DTO.CoverSheetInfoData data) {
-			return VALNOTEC.BelroTix.Data.Core.Modification.UpdateEntity<TObject, VALNOTEC.BelroTix.Data.Core.DTO.CoverSheetInfoData>(id, data);
+		internal override sealed VALNOTEC.ProPricer.Data.Core.Modification GetUpdateCommand(VALNOTEC.ProPricer.Data.Core.DTO.CoverSheetInfoData data) {
+			return VALNOTEC.ProPricer.Data.Core.Modification.UpdateEntity<TObject, VALNOTEC.ProPricer.Data.Core.DTO.CoverSheetInfoData>(id, data);
 		}
 
-		protected override VALNOTEC.BelroTix.Data.Core.LockKey GetLockKey() {
+		protected override VALNOTEC.ProPricer.Data.Core.LockKey GetLockKey() {
 			// The lock is keyed by this type and the parent's id, so id must already hold a Guid;
 			// any other value makes the cast throw.
-			return VALNOTEC.BelroTix.Data.Core.LockKey.Create<TObject>((Guid)id, null);
+			return VALNOTEC.ProPricer.Data.Core.LockKey.Create<TObject>((Guid)id, null);
 		}
 	}
 }

@@ -1,12 +1,12 @@
 using System.Linq ;
 
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {
 	/// <summary>
 	/// Base for custom field definitions of one field type, owned by a Library and kept in a
 	/// name-unique, ordered list.
 	/// </summary>
-	public abstract class CustomFieldDefinition <TCollection, TObject> : UniqueNamedEntity <Library, TCollection, TObject, VALNOTEC.BelroTix.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>
+	public abstract class CustomFieldDefinition <TCollection, TObject> : UniqueNamedEntity <Library, TCollection, TObject, VALNOTEC.ProPricer.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>
 			where TCollection :
 				CustomFieldDefinition <TCollection, TObject>.
 					BMCollection
@@ -18,18 +18,18 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 		/// The field type comes from the descriptor of the concrete object type, so every
 		/// collection and object of one TObject reports the same type.
 		/// </summary>
-		private static VALNOTEC.BelroTix.Data.CustomFieldType EntityType
+		private static VALNOTEC.ProPricer.Data.CustomFieldType EntityType
 		{
 			get
 			{
-				return VALNOTEC.BelroTix.Model.General.CustomFieldDefinitionEntityDescriptor <TObject>.EntityType ;
+				return VALNOTEC.ProPricer.Model.General.CustomFieldDefinitionEntityDescriptor <TObject>.EntityType ;
 			}
 		}
 		
 		protected CustomFieldDefinition ( )
 		{}
 		
-		public abstract class BMCollection : UniqueNamedEntity <Library, TCollection, TObject, VALNOTEC.BelroTix.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>.BMCollection , ICoreCustomFieldDefinitionCollection <TObject>
+		public abstract class BMCollection : UniqueNamedEntity <Library, TCollection, TObject, VALNOTEC.ProPricer.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>.BMCollection , ICoreCustomFieldDefinitionCollection <TObject>
 		{
 			public TObject this [ int index ]
 			{
@@ -46,7 +46,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				// message carries the limit and the entity's default description.
 				if ( items.Count == 20 )
 				{
-					throw new VALNOTEC.BelroTix.Model.General.BCException ( this , VALNOTEC.BelroTix.General.ExceptionMessage.Format ( BOExceptionMessage.MaxItemsLimit.Value , 20 , BusinessEntity <Library, TCollection, TObject, VALNOTEC.BelroTix.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>.BMObject.GetDescriptor ( ).DefaultDescription.Value ) ) ;
+					throw new VALNOTEC.ProPricer.Model.General.BCException ( this , VALNOTEC.ProPricer.General.ExceptionMessage.Format ( BOExceptionMessage.MaxItemsLimit.Value , 20 , BusinessEntity <Library, TCollection, TObject, VALNOTEC.ProPricer.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>.BMObject.GetDescriptor ( ).DefaultDescription.Value ) ) ;
 				}
 			}
 			
@@ -59,7 +59,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				return true ;
 			}
 			
-			VALNOTEC.BelroTix.Data.CustomFieldType VALNOTEC.BelroTix.Model.General.ICustomFieldDefinitionComponent.Type
+			VALNOTEC.ProPricer.Data.CustomFieldType VALNOTEC.ProPricer.Model.General.ICustomFieldDefinitionComponent.Type
 			{
 				get
 				{
@@ -69,10 +69,10 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			
 			System.Collections.Generic.IEnumerable < TObject > ICoreCustomFieldDefinitionCollection < TObject >.GetInternalIterator ( )
 			{
-				return VALNOTEC.BelroTix.Model.General.CoreEnumerable.GetUnsafeIterator < TObject > ( this ) ;
+				return VALNOTEC.ProPricer.Model.General.CoreEnumerable.GetUnsafeIterator < TObject > ( this ) ;
 			}
 			
-			TObject ICoreCustomFieldDefinitionCollection < TObject >.Resolve ( VALNOTEC.BelroTix.Data.EntityId id )
+			TObject ICoreCustomFieldDefinitionCollection < TObject >.Resolve ( VALNOTEC.ProPricer.Data.EntityId id )
 			{
 				return Resolve ( id ) ;
 			}
@@ -82,14 +82,14 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 		}
 		
 		[ BOBaseModelType ( typeof ( BOBaseModel.List ) ) ]
-		[ BODescriptorType ( typeof ( VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Descriptor ) ) ]
-		public abstract class BMObject : UniqueNamedEntity <Library, TCollection, TObject, VALNOTEC.BelroTix.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.BelroTix.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>.BMObject , ICoreCustomFieldDefinition
+		[ BODescriptorType ( typeof ( VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Descriptor ) ) ]
+		public abstract class BMObject : UniqueNamedEntity <Library, TCollection, TObject, VALNOTEC.ProPricer.Data.Core.DTO.CustomFieldDefinitionData, VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer, BOEditContext <VALNOTEC.ProPricer.Model.Core.DataBuffers.CustomFieldDefinitionDataBuffer>>.BMObject , ICoreCustomFieldDefinition
 		{
 			/// <summary>
 			/// Values stored per record, keyed by the record's data buffer; a buffer with no entry
 			/// has no value for this field.
 			/// </summary>
-			private VALNOTEC.Core.Collections.Map <BODataBuffer, VALNOTEC.BelroTix.Model.General.CustomFieldValue> ValueBuffer = new VALNOTEC.Core.Collections.Map < BODataBuffer , VALNOTEC.BelroTix.Model.General.CustomFieldValue > ( 0 ) ;
+			private VALNOTEC.Core.Collections.Map <BODataBuffer, VALNOTEC.ProPricer.Model.General.CustomFieldValue> ValueBuffer = new VALNOTEC.Core.Collections.Map < BODataBuffer , VALNOTEC.ProPricer.Model.General.CustomFieldValue > ( 0 ) ;
 			
 			internal abstract ICoreCustomFieldStandardValueList < ICoreCustomFieldStandardValue > GetValueList ( ) ;
 			
@@ -100,12 +100,12 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				dataBuffer.InitializeDefaults ( ) ;
 			}
 			
-			protected sealed override void UpdateContent ( VALNOTEC.BelroTix.Data.Core.DTO.CustomFieldDefinitionData source )
+			protected sealed override void UpdateContent ( VALNOTEC.ProPricer.Data.Core.DTO.CustomFieldDefinitionData source )
 			{
 				dataBuffer.UpdateContent ( source ) ;
 			}
 			
-			protected sealed override void PushContent ( VALNOTEC.BelroTix.Data.Core.DTO.CustomFieldDefinitionData target )
+			protected sealed override void PushContent ( VALNOTEC.ProPricer.Data.Core.DTO.CustomFieldDefinitionData target )
 			{
 				dataBuffer.PushContent ( target ) ;
 			}
@@ -116,36 +116,36 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			/// </summary>
 			protected override void UpdateModificationFlags ( )
 			{
-				editContext.SetModificationFlags ( VALNOTEC.BelroTix.Data.Core.CoreDataFlags.Master , ! dataBuffer.MasterDataEquals ( editContext.OriginalDataBuffer ) ) ;
-				editContext.SetModificationFlags ( VALNOTEC.BelroTix.Data.Core.CoreDataFlags.Master1 , ! dataBuffer.DefaultValueEquals ( editContext.OriginalDataBuffer ) ) ;
+				editContext.SetModificationFlags ( VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master , ! dataBuffer.MasterDataEquals ( editContext.OriginalDataBuffer ) ) ;
+				editContext.SetModificationFlags ( VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master1 , ! dataBuffer.DefaultValueEquals ( editContext.OriginalDataBuffer ) ) ;
 			}
 			
-			protected override VALNOTEC.BelroTix.Model.General.BOValidationRule [ ] GetValidationRules ( )
+			protected override VALNOTEC.ProPricer.Model.General.BOValidationRule [ ] GetValidationRules ( )
 			{
-				return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Rules.GetRules ( ) ;
+				return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Rules.GetRules ( ) ;
 			}
 			
 			public string Name
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.NameProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.NameProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.NameProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.NameProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
-			public VALNOTEC.BelroTix.Data.CustomFieldDataType DataType
+			public VALNOTEC.ProPricer.Data.CustomFieldDataType DataType
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DataTypeProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DataTypeProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DataTypeProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DataTypeProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
@@ -153,11 +153,11 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.MaxLengthProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.MaxLengthProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.MaxLengthProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.MaxLengthProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
@@ -165,11 +165,11 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DecimalsProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DecimalsProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DecimalsProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DecimalsProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
@@ -177,11 +177,11 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.AddToListProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.AddToListProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.AddToListProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.AddToListProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
@@ -189,23 +189,23 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.PromptToAddProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.PromptToAddProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.PromptToAddProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.PromptToAddProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
-			public VALNOTEC.BelroTix.Model.General.ICustomFieldStandardValue DefaultValue
+			public VALNOTEC.ProPricer.Model.General.ICustomFieldStandardValue DefaultValue
 			{
 				get
 				{
-					return VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DefaultValueProperty.GetDescriptor ( ).GetValue ( this ) ;
+					return VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DefaultValueProperty.GetDescriptor ( ).GetValue ( this ) ;
 				}
 				set
 				{
-					VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DefaultValueProperty.GetDescriptor ( ).SetValue ( this , value ) ;
+					VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DefaultValueProperty.GetDescriptor ( ).SetValue ( this , value ) ;
 				}
 			}
 			
@@ -225,7 +225,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				}
 			}
 			
-			VALNOTEC.BelroTix.Data.CustomFieldType VALNOTEC.BelroTix.Model.General.ICustomFieldDefinitionComponent.Type
+			VALNOTEC.ProPricer.Data.CustomFieldType VALNOTEC.ProPricer.Model.General.ICustomFieldDefinitionComponent.Type
 			{
 				get
 				{
@@ -233,15 +233,15 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				}
 			}
 			
-			VALNOTEC.BelroTix.Model.General.ICustomFieldDefinitionCollection < VALNOTEC.BelroTix.Model.General.ICustomFieldDefinition > VALNOTEC.BelroTix.Model.General.ICustomFieldDefinition.ParentCollection
+			VALNOTEC.ProPricer.Model.General.ICustomFieldDefinitionCollection < VALNOTEC.ProPricer.Model.General.ICustomFieldDefinition > VALNOTEC.ProPricer.Model.General.ICustomFieldDefinition.ParentCollection
 			{
 				get
 				{
-					return ( VALNOTEC.BelroTix.Model.General.ICustomFieldDefinitionCollection < VALNOTEC.BelroTix.Model.General.ICustomFieldDefinition > )parentCollection ;
+					return ( VALNOTEC.ProPricer.Model.General.ICustomFieldDefinitionCollection < VALNOTEC.ProPricer.Model.General.ICustomFieldDefinition > )parentCollection ;
 				}
 			}
 			
-			VALNOTEC.BelroTix.Model.General.ICustomFieldStandardValueList < VALNOTEC.BelroTix.Model.General.ICustomFieldStandardValue > VALNOTEC.BelroTix.Model.General.ICustomFieldDefinition.ValueList
+			VALNOTEC.ProPricer.Model.General.ICustomFieldStandardValueList < VALNOTEC.ProPricer.Model.General.ICustomFieldStandardValue > VALNOTEC.ProPricer.Model.General.ICustomFieldDefinition.ValueList
 			{
 				get
 				{
@@ -257,17 +257,17 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				}
 			}
 			
-			System.Nullable < VALNOTEC.BelroTix.Model.General.CustomFieldValue > ICoreCustomFieldDefinition.GetValue ( BODataBuffer owner )
+			System.Nullable < VALNOTEC.ProPricer.Model.General.CustomFieldValue > ICoreCustomFieldDefinition.GetValue ( BODataBuffer owner )
 			{
 				return GetValue ( owner ) ;
 			}
 			
-			void ICoreCustomFieldDefinition.SetValue ( BODataBuffer owner , System.Nullable < VALNOTEC.BelroTix.Model.General.CustomFieldValue > value )
+			void ICoreCustomFieldDefinition.SetValue ( BODataBuffer owner , System.Nullable < VALNOTEC.ProPricer.Model.General.CustomFieldValue > value )
 			{
 				SetValue ( owner , value ) ;
 			}
 			
-			VALNOTEC.Core.Collections.Map < BODataBuffer , VALNOTEC.BelroTix.Model.General.CustomFieldValue > ICoreCustomFieldDefinition.ValueBuffer
+			VALNOTEC.Core.Collections.Map < BODataBuffer , VALNOTEC.ProPricer.Model.General.CustomFieldValue > ICoreCustomFieldDefinition.ValueBuffer
 			{
 				get
 				{
@@ -279,13 +279,13 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			/// Switching away from List is refused while the list still has standard values; a
 			/// persisted definition must in addition not be in use.
 			/// </summary>
-			void ICoreCustomFieldDefinition.EnsureCanChangeDataType ( VALNOTEC.BelroTix.Data.CustomFieldDataType value )
+			void ICoreCustomFieldDefinition.EnsureCanChangeDataType ( VALNOTEC.ProPricer.Data.CustomFieldDataType value )
 			{
-				if ( dataBuffer.DataType == VALNOTEC.BelroTix.Data.CustomFieldDataType.List )
+				if ( dataBuffer.DataType == VALNOTEC.ProPricer.Data.CustomFieldDataType.List )
 				{
 					if ( GetValueList ( ).Count != 0 )
 					{
-						throw VALNOTEC.BelroTix.Model.General.BOPropertyExceptions.InvalidValue ( this , VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties.DataTypeProperty.GetDescriptor ( ) , value , (string) BOPropertyExceptionMessage.InvalidValue_CannotChangeValueListDataType , false ) ;
+						throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue ( this , VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties.DataTypeProperty.GetDescriptor ( ) , value , (string) BOPropertyExceptionMessage.InvalidValue_CannotChangeValueListDataType , false ) ;
 					}
 				}
 				if ( IsPersistent ( ) )
@@ -301,9 +301,9 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			byte ICoreCustomFieldDefinition.GetMinLength ( )
 			{
 				var minLength = ( byte ) 1 ;
-				if ( dataBuffer.DataType == VALNOTEC.BelroTix.Data.CustomFieldDataType.Text )
+				if ( dataBuffer.DataType == VALNOTEC.ProPricer.Data.CustomFieldDataType.Text )
 				{
-					foreach ( VALNOTEC.BelroTix.Model.General.CustomFieldValue i in GetUsedBufferValues ( ) )
+					foreach ( VALNOTEC.ProPricer.Model.General.CustomFieldValue i in GetUsedBufferValues ( ) )
 					{
 						// Text longer than 255 wraps in the byte cast, so a 300-character value
 						// counts as 44.
@@ -325,9 +325,9 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				}
 				// For non-text types the bound comes from the standard value list rather than from
 				// record values.
-				foreach ( ICoreCustomFieldStandardValue i in VALNOTEC.BelroTix.Model.General.Extensions.ItemsCore < ICoreCustomFieldStandardValue > ( GetValueList ( ) ) )
+				foreach ( ICoreCustomFieldStandardValue i in VALNOTEC.ProPricer.Model.General.Extensions.ItemsCore < ICoreCustomFieldStandardValue > ( GetValueList ( ) ) )
 				{
-					var length = ( byte ) ( ( VALNOTEC.BelroTix.Model.General.ICustomFieldStandardValue )i ).Value.Length ;
+					var length = ( byte ) ( ( VALNOTEC.ProPricer.Model.General.ICustomFieldStandardValue )i ).Value.Length ;
 					if ( minLength < length )
 					{
 						if ( ( minLength = length ) >= 0xFF )
@@ -346,7 +346,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			byte ICoreCustomFieldDefinition.GetMinPrecision ( )
 			{
 				var minPrecision = ( byte ) 0 ;
-				foreach ( VALNOTEC.BelroTix.Model.General.CustomFieldValue i in GetUsedBufferValues ( ) )
+				foreach ( VALNOTEC.ProPricer.Model.General.CustomFieldValue i in GetUsedBufferValues ( ) )
 				{
 					// Every active value is assumed to hold a number; a value with no number makes
 					// Value throw.
@@ -377,7 +377,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				{
 					return new byte? ( ) ;
 				}
-				var command = new VALNOTEC.BelroTix.Data.Core.ServerCommand.GetCustomFieldMinLengthOrPrecision ( )
+				var command = new VALNOTEC.ProPricer.Data.Core.ServerCommand.GetCustomFieldMinLengthOrPrecision ( )
 				{
 					FieldType = CustomFieldDefinition <TCollection, TObject>.EntityType ,
 					Id = Id
@@ -391,28 +391,28 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				return ( byte ) result.GetValueOrDefault ( ) ;
 			}
 			
-			private VALNOTEC.BelroTix.Model.General.CustomFieldValue ? GetValue ( BODataBuffer owner )
+			private VALNOTEC.ProPricer.Model.General.CustomFieldValue ? GetValue ( BODataBuffer owner )
 			{
-				VALNOTEC.BelroTix.Model.General.CustomFieldValue value ;
+				VALNOTEC.ProPricer.Model.General.CustomFieldValue value ;
 				if ( ValueBuffer.TryGetValue ( owner , out value ) )
 				{
 					return value ;
 				}
-				return new VALNOTEC.BelroTix.Model.General.CustomFieldValue? ( ) ;
+				return new VALNOTEC.ProPricer.Model.General.CustomFieldValue? ( ) ;
 			}
 			
 			/// <summary>
 			/// Keeps the value map and the owner's reference to the standard value in step; setting
 			/// an equal value does nothing.
 			/// </summary>
-			private void SetValue ( BODataBuffer owner , VALNOTEC.BelroTix.Model.General.CustomFieldValue ? value )
+			private void SetValue ( BODataBuffer owner , VALNOTEC.ProPricer.Model.General.CustomFieldValue ? value )
 			{
 				var index = ValueBuffer.IndexOfKey ( owner ) ;
-				var oldValue = index < 0 ? new VALNOTEC.BelroTix.Model.General.CustomFieldValue? ( ) : ValueBuffer.GetAt ( index ).Value ;
+				var oldValue = index < 0 ? new VALNOTEC.ProPricer.Model.General.CustomFieldValue? ( ) : ValueBuffer.GetAt ( index ).Value ;
 				if ( oldValue != value )
 				{
-					VALNOTEC.BelroTix.Model.General.ICustomFieldStandardValue oldReference = oldValue != null ? oldValue.Value.StandardValue : null ;
-					VALNOTEC.BelroTix.Model.General.ICustomFieldStandardValue newReference = value != null ? value.Value.StandardValue : null ;
+					VALNOTEC.ProPricer.Model.General.ICustomFieldStandardValue oldReference = oldValue != null ? oldValue.Value.StandardValue : null ;
+					VALNOTEC.ProPricer.Model.General.ICustomFieldStandardValue newReference = value != null ? value.Value.StandardValue : null ;
 					// The reference on the owner is swapped before the map changes, so it follows
 					// the old and new standard value.
 					owner.SetReferenceField ( ref  oldReference , newReference ) ;
@@ -425,17 +425,17 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 					}
 					if ( index >= 0 )
 					{
-						ValueBuffer.SetValueAt ( index , value != null ? value .Value : default ( VALNOTEC.BelroTix.Model.General.CustomFieldValue ) ) ;
+						ValueBuffer.SetValueAt ( index , value != null ? value .Value : default ( VALNOTEC.ProPricer.Model.General.CustomFieldValue ) ) ;
 						return ;
 					}
-					ValueBuffer.Add ( owner , value != null ? value .Value : default ( VALNOTEC.BelroTix.Model.General.CustomFieldValue ) ) ;
+					ValueBuffer.Add ( owner , value != null ? value .Value : default ( VALNOTEC.ProPricer.Model.General.CustomFieldValue ) ) ;
 				}
 			}
 			
 			/// <summary>
 			/// Only values of active buffers count toward the minimum length and precision.
 			/// </summary>
-			private System.Collections.Generic.IEnumerable < VALNOTEC.BelroTix.Model.General.CustomFieldValue > GetUsedBufferValues ( )
+			private System.Collections.Generic.IEnumerable < VALNOTEC.ProPricer.Model.General.CustomFieldValue > GetUsedBufferValues ( )
 			{
 				return ValueBuffer.Where ( item => item.Key.IsActive ).Select ( item => item.Value ) ;
 			}
@@ -443,25 +443,25 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 			protected BMObject ( )
 			{}
 			
-			internal abstract class DataFlags : VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.DataFlags
+			internal abstract class DataFlags : VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.DataFlags
 			{
 				protected DataFlags ( )
 				{}
 			}
 			
-			public class Descriptor : VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Descriptor
+			public class Descriptor : VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Descriptor
 			{
 				public Descriptor ( )
 				{}
 			}
 			
-			public abstract class Rules : VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Rules
+			public abstract class Rules : VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Rules
 			{
 				protected Rules ( )
 				{}
 			}
 			
-			public sealed class Properties : VALNOTEC.BelroTix.Model.General.CustomFieldDefinition.Properties
+			public sealed class Properties : VALNOTEC.ProPricer.Model.General.CustomFieldDefinition.Properties
 			{
 				private Properties ( )
 				{}

@@ -1,20 +1,20 @@
 using System;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 	/// <summary>
 	/// Adds a typed data buffer and edit context to the FWP form base so that modification can be
 	/// detected by comparing buffers.
 	/// </summary>
 	public abstract class FWPFormInfo<TParent, TObject, TDataBuffer>
 		: FWPFormInfo<TParent, TObject>
-		where TParent : VALNOTEC.BelroTix.Model.General.BusinessEntity
+		where TParent : VALNOTEC.ProPricer.Model.General.BusinessEntity
 		where TObject : FWPFormInfo<TParent, TObject>
 		where TDataBuffer : FWPFormInfoDataBuffer {
 		

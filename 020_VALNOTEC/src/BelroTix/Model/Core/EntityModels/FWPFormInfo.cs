@@ -1,20 +1,20 @@
 using System;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.Managers;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 	/// <summary>
 	/// Base for an FWP form record owned by one parent and stored under the parent's id; it has no
 	/// parent collection.
 	/// </summary>
 	public abstract class FWPFormInfo<TParent, TObject>
-		: VALNOTEC.BelroTix.Model.General.FWPFormInfo
-		where TParent : VALNOTEC.BelroTix.Model.General.BusinessEntity
+		: VALNOTEC.ProPricer.Model.General.FWPFormInfo
+		where TParent : VALNOTEC.ProPricer.Model.General.BusinessEntity
 		where TObject : FWPFormInfo<TParent, TObject> {
 		TParent parent;
 		
@@ -24,8 +24,8 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
 		internal void Initialize(TParent parent) {
 			OnPreinitialize(parent);
 			// Loaded is set only after Initialize succeeds with the pulled data.
-			Initialize(PullContent(VALNOTEC.BelroTix.Data.Core.CoreDataFlags.Master));
-			SetStateFlags(VALNOTEC.BelroTix.Model.General.StateFlags.Loaded, true);
+			Initialize(PullContent(VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master));
+			SetStateFlags(VALNOTEC.ProPricer.Model.General.StateFlags.Loaded, true);
 		}
 		void OnPreinitialize(TParent parent) {
 			this.parent = parent;
@@ -35,11 +35,11 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
 			id = parent.Id;
 		}
 
-		public static VALNOTEC.BelroTix.Model.General.BODescriptor GetDescriptor() {
-			return VALNOTEC.BelroTix.Model.General.BODescriptor.GetDescriptor<TObject>();
+		public static VALNOTEC.ProPricer.Model.General.BODescriptor GetDescriptor() {
+			return VALNOTEC.ProPricer.Model.General.BODescriptor.GetDescriptor<TObject>();
 		}
 
-		protected override VALNOTEC.BelroTix.Model.General.BODescriptor GetComponentDescriptor() {
+		protected override VALNOTEC.ProPricer.Model.General.BODescriptor GetComponentDescriptor() {
 			return FWPFormInfo<TParent, TObject>.GetDescriptor();
 		}
 
@@ -69,21 +69,21 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
 			return null;
 		}
 
-		protected override VALNOTEC.BelroTix.Data.Core.LockKey GetLockKey() {
-			return VALNOTEC.BelroTix.Data.Core.LockKey.Create<TObject>((Guid)id, null);
+		protected override VALNOTEC.ProPricer.Data.Core.LockKey GetLockKey() {
+			return VALNOTEC.ProPricer.Data.Core.LockKey.Create<TObject>((Guid)id, null);
 		}
-		protected override VALNOTEC.BelroTix.Data.Core.DTO.FWPFormInfoData PullContent(VALNOTEC.BelroTix.Data.Core.CoreDataFlags flags) {
+		protected override VALNOTEC.ProPricer.Data.Core.DTO.FWPFormInfoData PullContent(VALNOTEC.ProPricer.Data.Core.CoreDataFlags flags) {
 			// Stored data is read only for a persistent parent; when nothing is stored, the code
 			// below returns an empty record with the requested flags.
-			var data = parent.IsPersistent() ? DataManager.GetEntityData<TObject, VALNOTEC.BelroTix.Data.Core.DTO.FWPFormInfoData>(id, flags) : null;
+			var data = parent.IsPersistent() ? DataManager.GetEntityData<TObject, VALNOTEC.ProPricer.Data.Core.DTO.FWPFormInfoData>(id, flags) : null;
 			if (data == null) {
-				data = new VALNOTEC.BelroTix.Data.Core.DTO.FWPFormInfoData();
+				data = new VALNOTEC.ProPricer.Data.Core.DTO.FWPFormInfoData();
 				data.DataFlags = flags;
 			}
 			return data;
 		}
-		internal override sealed VALNOTEC.BelroTix.Data.Core.Modification GetUpdateCommand(VALNOTEC.BelroTix.Data.Core.DTO.FWPFormInfoData data) {
-			return VALNOTEC.BelroTix.Data.Core.Modification.UpdateEntity<TObject, VALNOTEC.BelroTix.Data.Core.DTO.FWPFormInfoData>(id, data);
+		internal override sealed VALNOTEC.ProPricer.Data.Core.Modification GetUpdateCommand(VALNOTEC.ProPricer.Data.Core.DTO.FWPFormInfoData data) {
+			return VALNOTEC.ProPricer.Data.Core.Modification.UpdateEntity<TObject, VALNOTEC.ProPricer.Data.Core.DTO.FWPFormInfoData>(id, data);
 		}
 	}
 }

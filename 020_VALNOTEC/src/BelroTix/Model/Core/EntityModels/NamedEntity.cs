@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {
 	/// <summary>
 	/// Adds a name index over the collection's items on top of the business entity base.
@@ -6,15 +6,15 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 	public abstract class NamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext> : BusinessEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>
 			where TParent :
 				class ,
-				VALNOTEC.BelroTix.Model.General.ICoreObject ,
-				VALNOTEC.BelroTix.Data.IIdProvider
+				VALNOTEC.ProPricer.Model.General.ICoreObject ,
+				VALNOTEC.ProPricer.Data.IIdProvider
 			where TCollection :
 				NamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>.
 					BMCollection
 			where TObject :
 				NamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>.
 					BMObject
-			where TData : VALNOTEC.BelroTix.Data.Core.CoreEntityData
+			where TData : VALNOTEC.ProPricer.Data.Core.CoreEntityData
 			where TDataBuffer : BONameDataBuffer
 			where TEditContext : BOEditContext <TDataBuffer>
 	{

@@ -1,12 +1,12 @@
 using System;
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
 
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels {
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 	/// <summary>
 	/// Base for rate overrides kept as a collection under a Proposal.
 	/// </summary>

@@ -1,4 +1,5 @@
-namespace VALNOTEC.BelroTix.Model.Core.EntityModels
+using VALNOTEC.ProPricer.Model.General;
+namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {
 	/// <summary>
 	/// Named entity whose names must be unique within the parent collection.
@@ -6,15 +7,15 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 	public abstract class UniqueNamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext> : NamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>
 			where TParent :
 				class ,
-				VALNOTEC.BelroTix.Model.General.ICoreObject ,
-				VALNOTEC.BelroTix.Data.IIdProvider
+				VALNOTEC.ProPricer.Model.General.ICoreObject ,
+				VALNOTEC.ProPricer.Data.IIdProvider
 			where TCollection :
 				UniqueNamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>.
 					BMCollection
 			where TObject :
 				UniqueNamedEntity <TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>.
 					BMObject
-			where TData : VALNOTEC.BelroTix.Data.Core.CoreEntityData
+			where TData : VALNOTEC.ProPricer.Data.Core.CoreEntityData
 			where TDataBuffer : BONameDataBuffer
 			where TEditContext : BOEditContext <TDataBuffer>
 	{
@@ -59,7 +60,7 @@ namespace VALNOTEC.BelroTix.Model.Core.EntityModels
 				return false ;
 			}
 			
-			internal override bool ValidateUniqueKeyRule ( VALNOTEC.BelroTix.Model.General.Rules.BOUniqueKeyRule sender , ref BOValidationRuleError errorInfo )
+			internal override bool ValidateUniqueKeyRule ( VALNOTEC.ProPricer.Model.General.Rules.BOUniqueKeyRule sender , ref BOValidationRuleError errorInfo )
 			{
 				if ( IgnoreUniqueKeyRule ( ) )
 				{

@@ -1,8 +1,8 @@
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
 	/// <summary>
 	/// BO#0050 : AccessTag を扱う BO#0050 のブロックを管理するリソースコレクタの機能を提供します。
@@ -29,7 +29,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
 			VALNOTEC.Core.Collections.Algorithms.Sort(dataSet.Items, OrderComparer<TDataRecord>.Instance);
 		}
 
-		sealed class OrderComparer<TDataRecord> : System.Collections.Generic.IComparer<TDataRecord> where TDataRecord : struct, IDataRecord<AccessTagData>, VALNOTEC.BelroTix.Data.IIdProvider, IDataUnit
+		sealed class OrderComparer<TDataRecord> : System.Collections.Generic.IComparer<TDataRecord> where TDataRecord : struct, IDataRecord<AccessTagData>, VALNOTEC.ProPricer.Data.IIdProvider, IDataUnit
 		{
 			public static readonly OrderComparer<TDataRecord> Instance = new OrderComparer<TDataRecord>();
 

@@ -1,12 +1,12 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -15,7 +15,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// resources.
     /// </summary>
     internal sealed class ActivityManager:
-        BusinessEntity<Task, ActivityCollection, Activity, VALNOTEC.BelroTix.Data.Core.DTO.ActivityData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ActivityDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.ActivityDataBuffer>>.BMManager
+        BusinessEntity<Task, ActivityCollection, Activity, VALNOTEC.ProPricer.Data.Core.DTO.ActivityData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ActivityDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ActivityDataBuffer>>.BMManager
     {
         /// <summary>
         /// This field is filled lazily by GetSubManager through the ref argument. Don't assign it

@@ -1,13 +1,13 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
-    using ActivityResourceEntity = VALNOTEC.BelroTix.Model.Core.EntityModels.BusinessEntity<Activity, ActivityResourceCollection, ActivityResource, VALNOTEC.BelroTix.Data.Core.DTO.ActivityResourceData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ActivityResourceDataBuffer, VALNOTEC.BelroTix.Model.Core.EditContexts.BOSpreadEditContext<ActivityResourceDataBuffer>>;
+    using ActivityResourceEntity = VALNOTEC.ProPricer.Model.Core.EntityModels.BusinessEntity<Activity, ActivityResourceCollection, ActivityResource, VALNOTEC.ProPricer.Data.Core.DTO.ActivityResourceData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ActivityResourceDataBuffer, VALNOTEC.ProPricer.Model.Core.EditContexts.BOSpreadEditContext<ActivityResourceDataBuffer>>;
 
     /// <summary>
     /// Binds each activity's resources. It uses a spread edit context, unlike the plain context the

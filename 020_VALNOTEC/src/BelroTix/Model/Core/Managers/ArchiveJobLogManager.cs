@@ -1,7 +1,7 @@
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -9,7 +9,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// Binds the archive job logs of a workspace to their collection field.
     /// </summary>
     internal sealed class ArchiveJobLogManager:
-        BusinessEntity<Workspace, ArchiveJobLogCollection, ArchiveJobLog, VALNOTEC.BelroTix.Data.Core.DTO.ArchiveJobLogData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ArchiveJobLogDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.ArchiveJobLogDataBuffer>>.BMManager
+        BusinessEntity<Workspace, ArchiveJobLogCollection, ArchiveJobLog, VALNOTEC.ProPricer.Data.Core.DTO.ArchiveJobLogData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ArchiveJobLogDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ArchiveJobLogDataBuffer>>.BMManager
     {
         private ArchiveJobLogManager() { }
 

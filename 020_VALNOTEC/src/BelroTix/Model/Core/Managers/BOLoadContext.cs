@@ -1,8 +1,8 @@
 using System;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
   /// <summary>
   /// Queue of loaders run front to back. Dispose drains and disposes any loaders that never ran.

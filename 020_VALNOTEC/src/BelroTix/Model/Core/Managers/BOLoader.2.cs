@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.General;
-using BusinessEntity = VALNOTEC.BelroTix.Model.General.BusinessEntity;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.General;
+using BusinessEntity = VALNOTEC.ProPricer.Model.General.BusinessEntity;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
   /// <summary>
   /// Each record is handed to the target at most once, either sequentially by ExecuteCore or on

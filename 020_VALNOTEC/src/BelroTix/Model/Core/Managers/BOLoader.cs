@@ -1,9 +1,9 @@
-using VALNOTEC.BelroTix.Model.General;
-  using BusinessEntity = VALNOTEC.BelroTix.Model.General.BusinessEntity;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
+using VALNOTEC.ProPricer.Model.General;
+  using BusinessEntity = VALNOTEC.ProPricer.Model.General.BusinessEntity;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
   /// <summary>
   /// Loader bound to one manager. It registers itself with the manager while active so single items

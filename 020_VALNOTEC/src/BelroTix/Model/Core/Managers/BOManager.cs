@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.Operations;
-using VALNOTEC.BelroTix.Model.Replication;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.Model.Replication;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
   /// <summary>
   /// Base of a tree of managers. Only the root owns an item and a context. Children reach the data

@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     /// <summary>
     /// Manages the workspace's single default permission info for locked proposals.

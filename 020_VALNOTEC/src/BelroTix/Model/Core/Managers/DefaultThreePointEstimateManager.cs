@@ -1,10 +1,10 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
 	/// <summary>
 	/// BO#0048 : DefaultThreePointEstimate を扱う BO#0048 のブロックを管理するリソースコレクタの機能を提供します。
@@ -26,7 +26,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
 			Algorithms.Sort(dataSet.Items, PriorityComparer<TDataRecord>.Instance);
 		}
 
-		sealed class PriorityComparer<TDataRecord> : System.Collections.Generic.IComparer<TDataRecord> where TDataRecord : struct, IDataRecord<DefaultThreePointEstimateData>, VALNOTEC.BelroTix.Data.IIdProvider, IDataUnit
+		sealed class PriorityComparer<TDataRecord> : System.Collections.Generic.IComparer<TDataRecord> where TDataRecord : struct, IDataRecord<DefaultThreePointEstimateData>, VALNOTEC.ProPricer.Data.IIdProvider, IDataUnit
 		{
 			public static readonly PriorityComparer<TDataRecord> Instance = new PriorityComparer<TDataRecord>();
 

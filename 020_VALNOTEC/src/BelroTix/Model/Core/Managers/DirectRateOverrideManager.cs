@@ -1,11 +1,11 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.Core.Managers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core.Managers;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -14,7 +14,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// does the loading and editing and reaches the collection only through these two accessors.
     /// </summary>
     internal sealed class DirectRateOverrideManager:
-        BusinessEntity<Proposal, DirectRateOverrideCollection, DirectRateOverride, VALNOTEC.BelroTix.Data.Core.DTO.DirectRateOverrideData, VALNOTEC.BelroTix.Model.Core.DataBuffers.DirectRateOverrideDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.DirectRateOverrideDataBuffer>>.BMManager
+        BusinessEntity<Proposal, DirectRateOverrideCollection, DirectRateOverride, VALNOTEC.ProPricer.Data.Core.DTO.DirectRateOverrideData, VALNOTEC.ProPricer.Model.Core.DataBuffers.DirectRateOverrideDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.DirectRateOverrideDataBuffer>>.BMManager
     {
         /// <summary>
         /// Private constructor, so instances come only from the base type's own creation path.

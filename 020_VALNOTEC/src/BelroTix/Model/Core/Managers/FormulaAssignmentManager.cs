@@ -1,12 +1,12 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -15,7 +15,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// resources and its justification notes.
     /// </summary>
     internal sealed class FormulaAssignmentManager:
-        BusinessEntity<Task, FormulaAssignmentCollection, FormulaAssignment, VALNOTEC.BelroTix.Data.Core.DTO.FormulaAssignmentData, VALNOTEC.BelroTix.Model.Core.DataBuffers.FormulaAssignmentDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.FormulaAssignmentDataBuffer>>.BMManager
+        BusinessEntity<Task, FormulaAssignmentCollection, FormulaAssignment, VALNOTEC.ProPricer.Data.Core.DTO.FormulaAssignmentData, VALNOTEC.ProPricer.Model.Core.DataBuffers.FormulaAssignmentDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.FormulaAssignmentDataBuffer>>.BMManager
     {
         /// <summary>
         /// These fields are filled lazily by GetSubManager through the ref argument. Don't assign

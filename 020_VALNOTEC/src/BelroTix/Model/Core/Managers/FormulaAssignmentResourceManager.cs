@@ -1,12 +1,12 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
-    using FormulaAssignmentResourceEntity = VALNOTEC.BelroTix.Model.Core.EntityModels.BusinessEntity<FormulaAssignment, FormulaAssignmentResourceCollection, FormulaAssignmentResource, VALNOTEC.BelroTix.Data.Core.DTO.FormulaAssignmentResourceData, VALNOTEC.BelroTix.Model.Core.DataBuffers.FormulaAssignmentResourceDataBuffer, VALNOTEC.BelroTix.Model.Core.EditContexts.FormulaAssignmentResourceEditContext>;
+    using FormulaAssignmentResourceEntity = VALNOTEC.ProPricer.Model.Core.EntityModels.BusinessEntity<FormulaAssignment, FormulaAssignmentResourceCollection, FormulaAssignmentResource, VALNOTEC.ProPricer.Data.Core.DTO.FormulaAssignmentResourceData, VALNOTEC.ProPricer.Model.Core.DataBuffers.FormulaAssignmentResourceDataBuffer, VALNOTEC.ProPricer.Model.Core.EditContexts.FormulaAssignmentResourceEditContext>;
 
     /// <summary>
     /// Binds the resource collection held by each formula assignment. Its parent is a

@@ -1,10 +1,10 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -12,7 +12,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// Binds a proposal's product assignments, using a dedicated edit context.
     /// </summary>
     internal sealed class ProductAssignmentManager:
-        BusinessEntity<Proposal, ProductAssignmentCollection, ProductAssignment, VALNOTEC.BelroTix.Data.Core.DTO.ProductAssignmentData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ProductAssignmentDataBuffer, ProductAssignmentEditContext>.BMManager
+        BusinessEntity<Proposal, ProductAssignmentCollection, ProductAssignment, VALNOTEC.ProPricer.Data.Core.DTO.ProductAssignmentData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ProductAssignmentDataBuffer, ProductAssignmentEditContext>.BMManager
     {
         /// <summary>
         /// Private constructor, so instances come only from the base type's own creation path.

@@ -1,7 +1,7 @@
 using VALNOTEC.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
 	/// <summary>
 	/// BO#0049 : ProposalDefaults を扱う BO#0049 のエンティティを管理するリソースコレクタの機能を提供します。

@@ -1,16 +1,16 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.General;
 using System;
 using System.Collections.Generic;
-using T = VALNOTEC.BelroTix.Data.Core.DTO.ProposalPermissionInfoData;
-using EM = VALNOTEC.BelroTix.Data.Core.IEntityModificationService<VALNOTEC.BelroTix.Model.Core.Managers.ProposalPermissionInfo, VALNOTEC.BelroTix.Data.Core.DTO.ProposalPermissionInfoData>;
-using S = VALNOTEC.BelroTix.Data.ProposalPermissionSet;
+using T = VALNOTEC.ProPricer.Data.Core.DTO.ProposalPermissionInfoData;
+using EM = VALNOTEC.ProPricer.Data.Core.IEntityModificationService<VALNOTEC.ProPricer.Model.Core.Managers.ProposalPermissionInfo, VALNOTEC.ProPricer.Data.Core.DTO.ProposalPermissionInfoData>;
+using S = VALNOTEC.ProPricer.Data.ProposalPermissionSet;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
 	/// <summary>
 	/// BO#0038 : ProposalPermissionInfo を扱う BO#0038 のエンティティを管理するリソースコレクタの機能を提供します。

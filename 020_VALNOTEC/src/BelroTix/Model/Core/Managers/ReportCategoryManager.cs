@@ -1,10 +1,10 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -12,7 +12,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// Binds the report categories kept under a workspace's report defaults.
     /// </summary>
     internal sealed class ReportCategoryManager:
-        BusinessEntity<ReportDefaults, ReportCategoryCollection, ReportCategory, VALNOTEC.BelroTix.Data.Core.DTO.ReportCategoryData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ReportCategoryDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.ReportCategoryDataBuffer>>.BMManager
+        BusinessEntity<ReportDefaults, ReportCategoryCollection, ReportCategory, VALNOTEC.ProPricer.Data.Core.DTO.ReportCategoryData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ReportCategoryDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ReportCategoryDataBuffer>>.BMManager
     {
         private ReportCategoryManager() { }
 

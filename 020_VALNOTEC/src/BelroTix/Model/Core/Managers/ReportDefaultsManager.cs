@@ -1,7 +1,7 @@
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 using System.Diagnostics;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     /// <summary>
     /// Manages the single report defaults item of a workspace, along with lazily created

@@ -1,10 +1,10 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 using System.Threading.Tasks;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -13,7 +13,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// resource collection and item types that each group carries.
     /// </summary>
     internal sealed class ResourceGroupAssignmentManager :
-        ResourceGroupAssignmentDefinition<Task, ResourceGroupAssignmentCollection, ResourceGroupAssignment, VALNOTEC.BelroTix.Data.Core.DTO.ResourceGroupAssignmentData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ResourceGroupAssignmentDataBuffer, VALNOTEC.BelroTix.Model.Core.EditContexts.ResourceGroupAssignmentDefinitionEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.ResourceGroupAssignmentDataBuffer>,
+        ResourceGroupAssignmentDefinition<Task, ResourceGroupAssignmentCollection, ResourceGroupAssignment, VALNOTEC.ProPricer.Data.Core.DTO.ResourceGroupAssignmentData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ResourceGroupAssignmentDataBuffer, VALNOTEC.ProPricer.Model.Core.EditContexts.ResourceGroupAssignmentDefinitionEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ResourceGroupAssignmentDataBuffer>,
             ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource>.BMManager
     {
         /// <summary>

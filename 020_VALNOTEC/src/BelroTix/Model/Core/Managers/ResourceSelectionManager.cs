@@ -1,11 +1,11 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -14,7 +14,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// selections and are told apart only by the collection field.
     /// </summary>
     internal sealed class ResourceSelectionManager:
-        BusinessEntity<Proposal, ResourceSelectionCollection, ResourceSelection, VALNOTEC.BelroTix.Data.Core.DTO.SelectionData, SelectionDataBuffer, SelectionEditContext<SelectionDataBuffer>>.BMManager
+        BusinessEntity<Proposal, ResourceSelectionCollection, ResourceSelection, VALNOTEC.ProPricer.Data.Core.DTO.SelectionData, SelectionDataBuffer, SelectionEditContext<SelectionDataBuffer>>.BMManager
     {
         private ResourceSelectionManager() { }
 

@@ -1,16 +1,16 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.EditContexts;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System.Data;
 using System.Threading.Tasks;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
-    using ResourceSetAssignmentData = VALNOTEC.BelroTix.Data.Core.DTO.ResourceSetAssignmentData;
+    using ResourceSetAssignmentData = VALNOTEC.ProPricer.Data.Core.DTO.ResourceSetAssignmentData;
     using ResourceSetAssignmentEntity =
-        BusinessEntity<Task, ResourceSetAssignmentCollection, ResourceSetAssignment, VALNOTEC.BelroTix.Data.Core.DTO.ResourceSetAssignmentData, DataBuffers.ResourceSetAssignmentDataBuffer, ResourceSetAssignmentEditContext>;
+        BusinessEntity<Task, ResourceSetAssignmentCollection, ResourceSetAssignment, VALNOTEC.ProPricer.Data.Core.DTO.ResourceSetAssignmentData, DataBuffers.ResourceSetAssignmentDataBuffer, ResourceSetAssignmentEditContext>;
 
     /// <summary>
     /// Binds a task's resource set assignments. Sets can nest, so loaded rows form a tree, not a

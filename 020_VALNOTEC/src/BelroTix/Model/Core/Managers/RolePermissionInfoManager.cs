@@ -1,6 +1,6 @@
-using VALNOTEC.BelroTix.Data.Core.DTO;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
 	/// <summary>
 	/// BO#0068 : RolePermissionInfo を扱う BO#0032 のエンティティを管理するリソースコレクタの機能を提供します。

@@ -1,11 +1,11 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
-using VALNOTEC.BelroTix.Model.Core.Managers;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Model.Core.Managers;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
     
@@ -14,7 +14,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// does the loading and editing and reaches the collection only through these two accessors.
     /// </summary>
     internal sealed class ScheduledRateOverrideManager:
-        BusinessEntity<Proposal, ScheduledRateOverrideCollection, ScheduledRateOverride, VALNOTEC.BelroTix.Data.Core.DTO.ScheduledRateOverrideData, VALNOTEC.BelroTix.Model.Core.DataBuffers.ScheduledRateOverrideDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.ScheduledRateOverrideDataBuffer>>.BMManager
+        BusinessEntity<Proposal, ScheduledRateOverrideCollection, ScheduledRateOverride, VALNOTEC.ProPricer.Data.Core.DTO.ScheduledRateOverrideData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ScheduledRateOverrideDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ScheduledRateOverrideDataBuffer>>.BMManager
     {
         /// <summary>
         /// Private constructor, so instances come only from the base type's own creation path.

@@ -1,7 +1,7 @@
-using VALNOTEC.BelroTix.Data.Core.DTO;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
 	/// <summary>
 	/// BO#0062 : User を扱う BO#0062 のエンティティを管理するリソースコレクタの機能を提供します。

@@ -1,14 +1,14 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using System;
 using System.Collections.Generic;
 using System.Data;
 
-namespace VALNOTEC.BelroTix.Model.Core.Managers
+namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
     using DataTable = System.Data.DataTable;
 
@@ -17,7 +17,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
     /// within each type.
     /// </summary>
     internal sealed class WorkflowStepManager :
-        BusinessEntity<Proposal, WorkflowStepCollection, WorkflowStep, VALNOTEC.BelroTix.Data.Core.DTO.WorkflowStepData, VALNOTEC.BelroTix.Model.Core.DataBuffers.WorkflowStepDataBuffer, BOEditContext<VALNOTEC.BelroTix.Model.Core.DataBuffers.WorkflowStepDataBuffer>>.BMManager
+        BusinessEntity<Proposal, WorkflowStepCollection, WorkflowStep, VALNOTEC.ProPricer.Data.Core.DTO.WorkflowStepData, VALNOTEC.ProPricer.Model.Core.DataBuffers.WorkflowStepDataBuffer, BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.WorkflowStepDataBuffer>>.BMManager
     {
         private WorkflowStepManager() { }
 
@@ -45,7 +45,7 @@ namespace VALNOTEC.BelroTix.Model.Core.Managers
         /// Orders workflow step records by step type, then by position.
         /// </summary>
         private sealed class OrderComparer<TDataRecord>: IComparer<TDataRecord>
-            where TDataRecord: struct, IDataRecord<VALNOTEC.BelroTix.Data.Core.DTO.WorkflowStepData>, IIdProvider, IDataUnit
+            where TDataRecord: struct, IDataRecord<VALNOTEC.ProPricer.Data.Core.DTO.WorkflowStepData>, IIdProvider, IDataUnit
         {
             private OrderComparer() { }
 

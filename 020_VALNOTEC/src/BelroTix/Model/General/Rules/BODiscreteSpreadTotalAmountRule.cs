@@ -1,10 +1,10 @@
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Registration;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.General;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Registration;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.General;
 
-namespace VALNOTEC.BelroTix.Model.General.Rules
+namespace VALNOTEC.ProPricer.Model.General.Rules
 {
 	/// <summary>
 	/// For discrete spreads, the spread total must equal the target amount given by the subclass,

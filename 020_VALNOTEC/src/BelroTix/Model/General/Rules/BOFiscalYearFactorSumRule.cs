@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Registration;
-using VALNOTEC.BelroTix.General;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Registration;
+using VALNOTEC.ProPricer.General;
 
-namespace VALNOTEC.BelroTix.Model.General.Rules
+namespace VALNOTEC.ProPricer.Model.General.Rules
 { 
 	/// <summary>
 	/// Requires user-entered fiscal-year factors to add up to 1 after rounding to the spread's

@@ -1,8 +1,8 @@
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Registration;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Registration;
 
-namespace VALNOTEC.BelroTix.Model.General.Rules
+namespace VALNOTEC.ProPricer.Model.General.Rules
 {
 	/// <summary>
 	/// Requires the rate modifier to exist in the work schedule that the same component currently

@@ -1,10 +1,10 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Exceptions;
-using VALNOTEC.BelroTix.Model.Core;
-using VALNOTEC.BelroTix.Model.Core.DataBuffers;
-using VALNOTEC.BelroTix.Registration;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Exceptions;
+using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Registration;
 
-namespace VALNOTEC.BelroTix.Model.General.Rules
+namespace VALNOTEC.ProPricer.Model.General.Rules
 { 
 	/// <summary>
 	/// Accepts a work schedule only when it is one of the elements of the owning proposal's work

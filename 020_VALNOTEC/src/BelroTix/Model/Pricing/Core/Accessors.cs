@@ -1,11 +1,11 @@
-using VALNOTEC.BelroTix.Model.Pricing.Excel;
-using VALNOTEC.BelroTix.Model.Pricing.Formula;
+using VALNOTEC.ProPricer.Model.Pricing.Excel;
+using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Reflection.Emit;
 
-namespace VALNOTEC.BelroTix.Model.Pricing.Core
+namespace VALNOTEC.ProPricer.Model.Pricing.Core
 {
 	/// <summary>
 	/// Exposes a context field of integer type to formulas through three paths: direct evaluation,
@@ -14,7 +14,7 @@ namespace VALNOTEC.BelroTix.Model.Pricing.Core
 	/// </summary>
 	internal sealed class IntegerParameterAccessor : IntegerAccessor, IParameterAccessor
 	{
-		public VALNOTEC.BelroTix.Model.Pricing.Formula.ParameterInfo Parameter { get; private set; }
+		public VALNOTEC.ProPricer.Model.Pricing.Formula.ParameterInfo Parameter { get; private set; }
 
 		public IntegerParameterAccessor(ParameterType type, Expression<Func<PricingContext, int>> accessor, Func<ExcelPricingContext, ExcelIntegerExpression> excelEvaluator)
 		{
@@ -68,7 +68,7 @@ namespace VALNOTEC.BelroTix.Model.Pricing.Core
 	/// </summary>
 	internal class DecimalParameterAccessor : DecimalAccessor, IParameterAccessor
 	{
-		public VALNOTEC.BelroTix.Model.Pricing.Formula.ParameterInfo Parameter { get; private set; }
+		public VALNOTEC.ProPricer.Model.Pricing.Formula.ParameterInfo Parameter { get; private set; }
 
 		public DecimalParameterAccessor(ParameterType type, Expression<Func<PricingContext, double>> accessor, Func<ExcelPricingContext, ExcelDecimalExpression> excelEvaluator)
 		{
@@ -227,22 +227,22 @@ namespace VALNOTEC.BelroTix.Model.Pricing.Core
 
 			public override int Evaluate(PricingContext context)
 			{
-				throw VALNOTEC.BelroTix.Model.Pricing.Core.Expression.InvalidOperationException();
+				throw VALNOTEC.ProPricer.Model.Pricing.Core.Expression.InvalidOperationException();
 			}
 
 			public override ExcelIntegerExpression Evaluate(ExcelPricingContext context)
 			{
-				throw VALNOTEC.BelroTix.Model.Pricing.Core.Expression.InvalidOperationException();
+				throw VALNOTEC.ProPricer.Model.Pricing.Core.Expression.InvalidOperationException();
 			}
 
 			internal override void Emit(CodeGenerator generator)
 			{
-				throw VALNOTEC.BelroTix.Model.Pricing.Core.Expression.InvalidOperationException();
+				throw VALNOTEC.ProPricer.Model.Pricing.Core.Expression.InvalidOperationException();
 			}
 
 			public override void Accept(CodeNodeVisitor visitor)
 			{
-				throw VALNOTEC.BelroTix.Model.Pricing.Core.Expression.InvalidOperationException();
+				throw VALNOTEC.ProPricer.Model.Pricing.Core.Expression.InvalidOperationException();
 			}
 		}
 	}

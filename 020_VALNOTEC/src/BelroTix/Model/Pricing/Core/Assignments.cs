@@ -1,9 +1,9 @@
-using VALNOTEC.BelroTix.Model.Pricing.Excel;
-using VALNOTEC.BelroTix.Model.Pricing.Formula;
+using VALNOTEC.ProPricer.Model.Pricing.Excel;
+using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using System;
 using System.Reflection.Emit;
 
-namespace VALNOTEC.BelroTix.Model.Pricing.Core
+namespace VALNOTEC.ProPricer.Model.Pricing.Core
 {
 	/// <summary>
 	/// A statement that writes one PricingContext field. The emitted code looks the field up by

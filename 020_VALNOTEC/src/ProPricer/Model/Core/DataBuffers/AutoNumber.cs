@@ -12,7 +12,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
   using VALNOTEC.ProPricer.Data;
   using VALNOTEC.ProPricer.Data.Core;
   using VALNOTEC.ProPricer.Data.Core.DTO;
-  using VALNOTEC.ProPricer.Model.General.CustomFieldDefinition;
+  using static VALNOTEC.ProPricer.Model.General.CustomFieldDefinition;
   using VALNOTEC.ProPricer.Model.General.Rules;
   using VALNOTEC.Core.Collections;
 

@@ -8,7 +8,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using System.ServiceModel;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.CustomFieldStandardValue;
+using static VALNOTEC.ProPricer.Model.General.CustomFieldStandardValue;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.Core.Collections;
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels

@@ -11,7 +11,7 @@ using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Report;
+using static VALNOTEC.ProPricer.Model.General.Report;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.Core.Collections;
 using OpCode = VALNOTEC.Core.Protocol.OpCode;

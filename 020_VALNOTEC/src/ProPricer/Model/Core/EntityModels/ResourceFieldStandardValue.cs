@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {

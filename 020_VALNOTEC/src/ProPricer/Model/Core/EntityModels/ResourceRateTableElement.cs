@@ -1,3 +1,4 @@
+using VALNOTEC.ProPricer.Model.General.Rules;
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {
     using System;

@@ -8,7 +8,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Selection;
+using static VALNOTEC.ProPricer.Model.General.Selection;
 using VALNOTEC.ProPricer.Model.Operations;
 
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels

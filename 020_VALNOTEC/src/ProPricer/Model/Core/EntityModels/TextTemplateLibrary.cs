@@ -7,7 +7,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.TextTemplate;
+using static VALNOTEC.ProPricer.Model.General.TextTemplate;
 using TextTemplateLibraryProperties = VALNOTEC.ProPricer.Model.General.TextTemplate.Properties;
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels;
 

@@ -12,7 +12,7 @@ using VALNOTEC.ProPricer.Model.Core.EditContexts ;
 using VALNOTEC.ProPricer.Data ;
 using VALNOTEC.ProPricer.Data.Core ;
 using VALNOTEC.ProPricer.Data.Core.DTO ;
-using VALNOTEC.ProPricer.Data.Core.ServerCommand ;
+using static VALNOTEC.ProPricer.Data.Core.ServerCommand ;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {

@@ -2,7 +2,7 @@ using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Pricing.Formula;
-using VALNOTEC.ProPricer.Model.Pricing.Formula.Functions;
+using static VALNOTEC.ProPricer.Model.Pricing.Formula.Functions;
 using System;
 using System.Globalization;
 using System.Text;

@@ -4,7 +4,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Source
     using VALNOTEC.Core.Collections;
     using VALNOTEC.Core.ServiceModel;
     using VALNOTEC.ProPricer.Data;
-    using VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData;
+    using static VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData;
     using VALNOTEC.ProPricer.General;
     using VALNOTEC.ProPricer.Model.Core;
     using System;

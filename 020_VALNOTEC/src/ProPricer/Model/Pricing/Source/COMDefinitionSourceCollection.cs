@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData;
+using static VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;

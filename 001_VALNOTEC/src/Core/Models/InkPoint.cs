@@ -1,0 +1,9 @@
+namespace VALNOTEC.Core.Models
+{
+    /// <summary>
+    /// 马赛克点位
+    /// </summary>
+    public class InkPoint
+    {
+    }
+}

@@ -1,0 +1,98 @@
+// Stands in for the report parameters of DevExpress.XtraReports.Parameters (DevExpress.XtraReports): Parameter,
+// its collection, look-up settings (static and dynamic lists) and ParameterHelper.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using DevExpress.Data;
+
+namespace DevExpress.XtraReports.Parameters
+{
+    public class Parameter : IParameter
+    {
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public Type Type { get; set; } = typeof(string);
+
+        public object Value { get; set; }
+
+        public bool AllowNull { get; set; }
+
+        public bool MultiValue { get; set; }
+
+        public bool Visible { get; set; } = true;
+
+        public LookUpSettings LookUpSettings { get; set; }
+
+        public override string ToString() => Name;
+    }
+
+    public class ParameterCollection : Collection<Parameter>
+    {
+        public Parameter this[string name] =>
+            this.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.Ordinal));
+
+        public void AddRange(Parameter[] parameters)
+        {
+            foreach (var parameter in parameters)
+            {
+                Add(parameter);
+            }
+        }
+    }
+
+    public abstract class LookUpSettings
+    {
+    }
+
+    public class LookUpValue
+    {
+        public LookUpValue()
+        {
+        }
+
+        public LookUpValue(object value, string description)
+        {
+            Value = value;
+            Description = description;
+        }
+
+        public object Value { get; set; }
+
+        public string Description { get; set; }
+    }
+
+    public class LookUpValueCollection : Collection<LookUpValue>
+    {
+    }
+
+    public class StaticListLookUpSettings : LookUpSettings
+    {
+        public LookUpValueCollection LookUpValues { get; } = new LookUpValueCollection();
+    }
+
+    public class DynamicListLookUpSettings : LookUpSettings
+    {
+        public object DataSource { get; set; }
+
+        public string DataMember { get; set; }
+
+        public string DisplayMember { get; set; }
+
+        public string ValueMember { get; set; }
+
+        public string SortMember { get; set; }
+
+        public ColumnSortOrder SortOrder { get; set; }
+    }
+
+    public static class ParameterHelper
+    {
+        public static IParameter GetByName(IEnumerable<IParameter> parameters, string name)
+        {
+            return parameters?.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.Ordinal));
+        }
+    }
+}
