@@ -3,6 +3,26 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 
+# Debian packages the tests use, installed when missing.
+missing=()
+command -v mariadbd >/dev/null || missing+=(mariadb-server)
+if [ ${#missing[@]} -gt 0 ]; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
+fi
+
+# The Estimator database: MariaDB on 127.0.0.1:3306, database and user "estimator".
+if ! mariadb-admin -uroot ping >/dev/null 2>&1; then
+    service mariadb start >/dev/null
+fi
+mariadb -uroot <<'SQL'
+CREATE DATABASE IF NOT EXISTS estimator;
+CREATE USER IF NOT EXISTS 'estimator'@'127.0.0.1' IDENTIFIED BY 'estimator';
+CREATE USER IF NOT EXISTS 'estimator'@'localhost' IDENTIFIED BY 'estimator';
+GRANT ALL PRIVILEGES ON *.* TO 'estimator'@'127.0.0.1';
+GRANT ALL PRIVILEGES ON *.* TO 'estimator'@'localhost';
+SQL
+
 dotnet build VALNOTEC.BELROTIX.slnx -nologo -v q
 log=$(mktemp)
 status=0
