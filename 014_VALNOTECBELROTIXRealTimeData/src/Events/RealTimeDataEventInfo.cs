@@ -4,6 +4,16 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Events
 {
     public class RealTimeDataEventInfo
     {
+        public RealTimeDataEventInfo(string source, object data)
+            : this(source, data, RealTimeDataEventType.Standard)
+        {
+        }
+
+        public RealTimeDataEventInfo(string sourceId, string source, object data)
+            : this(sourceId, Guid.Empty, source, data, RealTimeDataEventType.Standard)
+        {
+        }
+
         /// <summary>
         /// Leaves SourceId null and TargetId empty, so update and id-only delete messages carry an
         /// empty id.
