@@ -39,7 +39,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
             var userId = GetUserId(context.Subject);
 
             var user = await userService.GetUser(userId);
-            context.IsActive = (user != null && !user.IsDisabled);
+            context.IsActive = (user != null && !user.Disabled);
         }
       
         private bool TryParseUserId(ClaimsPrincipal subject, out Guid userId)

@@ -29,22 +29,22 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Authorization
 
         public async Task<bool> CanAccess(AccessControlContext context)
         {
-            return await this.UserHasPermission(context, PermissionSet.VIEW);
+            return await this.UserHasPermission(context, PermissionSet.Access);
         }
 
         public async Task<bool> CanAdd(AccessControlContext context)
         {
-            return await this.UserHasPermission(context, PermissionSet.ADD);
+            return await this.UserHasPermission(context, PermissionSet.Add);
         }
 
         public async Task<bool> CanDelete(AccessControlContext context)
         {
-            return await this.UserHasPermission(context, PermissionSet.DELETE);
+            return await this.UserHasPermission(context, PermissionSet.Delete);
         }
 
         public async Task<bool> CanEdit(AccessControlContext context)
         {
-            return await this.UserHasPermission(context, PermissionSet.EDIT);
+            return await this.UserHasPermission(context, PermissionSet.Edit);
         }
 
         public async Task<Guid> GetUserByHandler(string tokenHandler)

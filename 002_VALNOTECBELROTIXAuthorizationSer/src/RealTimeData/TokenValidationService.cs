@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace VALNOTEC.BELROTIX.AuthorizationServer.RealTimeData
 {
-    public class TokenValidationService : ITokenValidationService
+    public class TokenValidationService : ITokenValidationService, VALNOTEC.BELROTIX.RealTimeData.Incoming.Services.ITokenValidationService
     {
         private readonly IServiceProvider provider;
 

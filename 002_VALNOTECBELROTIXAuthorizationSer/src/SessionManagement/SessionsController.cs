@@ -6,6 +6,7 @@ using VALNOTEC.BELROTIX.AuthorizationServer.Authorization;
 using VALNOTEC.BELROTIX.AuthorizationServer.Configuration;
 using VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services;
 using VALNOTEC.BELROTIX.AuthorizationServer.Infrastructure;
+using VALNOTEC.BELROTIX.AuthorizationServer.Infrastructure.Extensions;
 using VALNOTEC.BELROTIX.AuthorizationServer.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Data;
 using IdentityServer4.Models;
@@ -181,6 +182,6 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.SessionManagement
             return View("Index", viewModel);
         }
 
-        protected override string FeatureName => FeatureId.ManageSessions.ToString();
+        protected override string FeatureName => FeatureId.ActiveSessions.ToString();
     }
 }

@@ -15,6 +15,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.RealTimeData.Configuration
             // Registers the shared real-time services with this server's source repository.
             global::VALNOTEC.BELROTIX.RealTimeData.Configuration.RealTimeDataConfiguration.AddRealTimeData<RealTimeDataSourceRepository>(services, configuration);
             services.AddTransient<ITokenValidationService, TokenValidationService>();
+            // The /events socket checks its tokens through the same service.
+            services.AddTransient<VALNOTEC.BELROTIX.RealTimeData.Incoming.Services.ITokenValidationService, TokenValidationService>();
             return services;
         }
 
