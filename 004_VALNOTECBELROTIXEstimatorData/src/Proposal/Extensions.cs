@@ -1,5 +1,5 @@
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 
 namespace VALNOTEC.BELROTIX.Estimator.Data.Proposal
 {

@@ -25,6 +25,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Data.Proposal
         /// <summary>
         /// Fully qualified because this namespace has its own Data types.
         /// </summary>
-        public VALNOTEC.BelroTix.Data.TimeUnit DateType;
+        public VALNOTEC.ProPricer.Data.TimeUnit DateType;
     }
 }

@@ -8,5 +8,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Data.Proposal
         //--- System constants.
         Year                = 2,
         Month               = 4,
+        Monthly             = Month,
     }
 }

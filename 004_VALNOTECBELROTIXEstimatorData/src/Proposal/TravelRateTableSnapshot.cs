@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 
 namespace VALNOTEC.BELROTIX.Estimator.Data.Proposal
 {

@@ -1,4 +1,4 @@
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using System;
 using System.Collections.Generic;
 

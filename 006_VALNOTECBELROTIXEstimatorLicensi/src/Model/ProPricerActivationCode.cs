@@ -468,7 +468,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model
                 }
             }
 
-            return true;
+            return this.ProcessType == CodeProcessType.Validation;
         }
 
         /// <summary>

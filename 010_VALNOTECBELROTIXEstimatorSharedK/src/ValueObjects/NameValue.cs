@@ -44,7 +44,7 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
         {
             // Virtual and called from the constructor; overrides must not rely on derived-class
             // state.
-            int maxLength = GetMaxLength();
+            byte maxLength = GetMaxLength();
 
             if (CommonPropertySpecifications.GetTextValueIsNullOrEmptySpecification().IsSatisfiedBy(value))
                 throw new ArgumentNullException("Text value can not be null or empty.");

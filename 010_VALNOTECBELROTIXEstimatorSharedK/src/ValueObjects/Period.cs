@@ -10,21 +10,21 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
     /// </summary>
     public sealed class Period : ValueObject<Period>
     {
-        BelroTix.Data.TimePeriod timePeriod;
+        ProPricer.Data.TimePeriod timePeriod;
         
-        public Period(DateTime startDate, DateTime endDate, BelroTix.Data.TimeUnit dateType)
+        public Period(DateTime startDate, DateTime endDate, ProPricer.Data.TimeUnit dateType)
         {
             // Validation comes before building the time frames so reversed dates never reach them.
             Validate(startDate, endDate);
 
-            timePeriod = new BelroTix.Data.TimePeriod(
+            timePeriod = new ProPricer.Data.TimePeriod(
                 dateType,
-                new BelroTix.Data.TimeFrame(startDate, dateType),
-                new BelroTix.Data.TimeFrame(endDate, dateType)
+                new ProPricer.Data.TimeFrame(startDate, dateType),
+                new ProPricer.Data.TimeFrame(endDate, dateType)
             );
         }
 
-        Period(BelroTix.Data.TimePeriod timePeriod) => this.timePeriod = timePeriod;
+        Period(ProPricer.Data.TimePeriod timePeriod) => this.timePeriod = timePeriod;
 
         #region Base Properties
 
@@ -36,9 +36,9 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
 
         public DateTime EndDate => timePeriod.End.Value.End;
 
-        public BelroTix.Data.TimeUnit DateType => timePeriod.Unit;
+        public ProPricer.Data.TimeUnit DateType => timePeriod.Unit;
 
-        public BelroTix.Data.TimePeriod TimePeriod => timePeriod;
+        public ProPricer.Data.TimePeriod TimePeriod => timePeriod;
 
         #endregion
         
@@ -78,8 +78,8 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
         /// <summary>
         /// Position into the yearly or monthly slots; null when out of range.
         /// </summary>
-        public DateTime? GetDate(int position, BelroTix.Data.TimeUnit timescale, int offset) =>
-            timescale == BelroTix.Data.TimeUnit.Annual ?
+        public DateTime? GetDate(int position, ProPricer.Data.TimeUnit timescale, int offset) =>
+            timescale == ProPricer.Data.TimeUnit.Year ?
                 GetAnnualDate(position, offset) : GetMonthlyDate(position);
         
         DateTime? GetAnnualDate(int position, int offset)
@@ -124,8 +124,8 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
         /// <summary>
         /// Returns -1 when the date falls in no slot.
         /// </summary>
-        public int GetPosition(DateTime date, BelroTix.Data.TimeUnit timescale, int offset) =>
-            timescale == BelroTix.Data.TimeUnit.Annual
+        public int GetPosition(DateTime date, ProPricer.Data.TimeUnit timescale, int offset) =>
+            timescale == ProPricer.Data.TimeUnit.Year
                 ? GetAnnualPosition(date, offset)
                 : GetMonthlyPosition(date);
 
@@ -155,14 +155,14 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
         /// Months between starts for a monthly other period, otherwise whole days, truncated.
         /// </summary>
         public DeltaAdjustment GetDelta(Period other) => 
-            other.DateType == BelroTix.Data.TimeUnit.Monthly ? 
+            other.DateType == ProPricer.Data.TimeUnit.Monthly ? 
             (other.StartDate.Year - StartDate.Year) * 12 + other.StartDate.Month - StartDate.Month :
             (int)(other.StartDate - StartDate).TotalDays;
         /// <summary>
         /// Difference in calendar years only; month and day are ignored.
         /// </summary>
-        public DeltaAdjustment GetDelta(Period other, BelroTix.Data.TimeUnit timescale) =>
-            timescale == BelroTix.Data.TimeUnit.Monthly ?
+        public DeltaAdjustment GetDelta(Period other, ProPricer.Data.TimeUnit timescale) =>
+            timescale == ProPricer.Data.TimeUnit.Monthly ?
                 (other.StartDate.Year - StartDate.Year) * 12 + other.StartDate.Month - StartDate.Month :
                 (other.StartDate.Year - StartDate.Year);
 
@@ -261,7 +261,7 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
             return new Period(startDate, endDate, DateType);
 		}
 
-        public Period ConvertTo(BelroTix.Data.TimeUnit unit)
+        public Period ConvertTo(ProPricer.Data.TimeUnit unit)
         {
 			// Uses the private constructor, so no start-before-end check is made.
 			return new Period(timePeriod.ConvertTo(unit));
@@ -271,7 +271,7 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
 		{
 			// Null unit marks an empty intersection, reported as null.
 			var result = new Period(timePeriod.Intersect(period.TimePeriod));
-			return result.DateType == BelroTix.Data.TimeUnit.Null ? null : result;
+			return result.DateType == ProPricer.Data.TimeUnit.Undefined ? null : result;
 		}
 
         /// <summary>
@@ -280,15 +280,15 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
         /// </summary>
         public Period ShiftMonths(int months)
         {
-            if (timePeriod.Unit != BelroTix.Data.TimeUnit.Monthly 
-                && timePeriod.Unit != BelroTix.Data.TimeUnit.MonthlyEndDate)
+            if (timePeriod.Unit != ProPricer.Data.TimeUnit.Monthly 
+                && timePeriod.Unit != ProPricer.Data.TimeUnit.MonthlyEndDate)
                 throw new NotSupportedException();
 
-            if(timePeriod.Unit == BelroTix.Data.TimeUnit.Monthly)
+            if(timePeriod.Unit == ProPricer.Data.TimeUnit.Monthly)
                 timePeriod = timePeriod.Shift(months);
             else if(months != 0)
-                timePeriod = new BelroTix.Data.TimePeriod(
-                    BelroTix.Data.TimeUnit.MonthlyEndDate,
+                timePeriod = new ProPricer.Data.TimePeriod(
+                    ProPricer.Data.TimeUnit.MonthlyEndDate,
                     ShiftMonths(timePeriod.Start, months),
                     ShiftMonths(timePeriod.End, months)
                 );
@@ -296,23 +296,23 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
             return new Period(timePeriod);
         }
 
-        BelroTix.Data.TimeFrame? ShiftMonths(BelroTix.Data.TimeFrame? timeFrame, int months)
+        ProPricer.Data.TimeFrame? ShiftMonths(ProPricer.Data.TimeFrame? timeFrame, int months)
         {
             if (timeFrame == null)
                 return null;
 
-            if (timeFrame.Value.Unit != BelroTix.Data.TimeUnit.MonthlyEndDate && timeFrame.Value.Unit != BelroTix.Data.TimeUnit.Monthly)
+            if (timeFrame.Value.Unit != ProPricer.Data.TimeUnit.MonthlyEndDate && timeFrame.Value.Unit != ProPricer.Data.TimeUnit.Monthly)
                 throw new NotSupportedException();
 
-            if(timeFrame.Value.Unit == BelroTix.Data.TimeUnit.Monthly)
+            if(timeFrame.Value.Unit == ProPricer.Data.TimeUnit.Monthly)
                 return timeFrame.Value.Shift(months);
 
-            var mthFirst = timeFrame.Value.ConvertTo(BelroTix.Data.TimeUnit.Monthly);
+            var mthFirst = timeFrame.Value.ConvertTo(ProPricer.Data.TimeUnit.Monthly);
             var shifted = mthFirst.Shift(months);
             // Scales the day position to the target month length: day 31 of 31 moved into a 30-day
             // month gives round(30*30/31) = 29 days shifted.
             var day = (int)Math.Round((timeFrame.Value.Day - 1) * (double)shifted.End.Day / timeFrame.Value.End.Day);
-            var result = new BelroTix.Data.TimeFrame(shifted.Start, BelroTix.Data.TimeUnit.MonthlyEndDate);
+            var result = new ProPricer.Data.TimeFrame(shifted.Start, ProPricer.Data.TimeUnit.MonthlyEndDate);
 
             return result.Shift(day);
         }

@@ -17,7 +17,6 @@ namespace com.softwarekey.Client.Licensing
         private readonly AuthorEncryptionKey authorKey;
         private readonly bool verifySignature;
         private readonly List<SystemIdentifierAlgorithm> identifierAlgorithms;
-        private readonly List<string> timeServers = new List<string>();
         private LicenseError error = new LicenseError();
 
         public License(AuthorEncryptionKey key, bool verifySignature, bool encrypted, int thisProductID, string thisProductVersion,
@@ -25,7 +24,6 @@ namespace com.softwarekey.Client.Licensing
         {
             this.authorKey = key;
             this.verifySignature = verifySignature;
-            this.Encrypted = encrypted;
             this.ThisProductID = thisProductID;
             this.ThisProductVersion = thisProductVersion;
             this.identifierAlgorithms = new List<SystemIdentifierAlgorithm>(identifierAlgorithms ?? new List<SystemIdentifierAlgorithm>());
@@ -33,8 +31,6 @@ namespace com.softwarekey.Client.Licensing
             this.AuthorizedIdentifiers = new List<SystemIdentifier>();
             ResetSessionCode();
         }
-
-        public bool Encrypted { get; private set; }
 
         public string EncryptionKeyID { get; set; }
 
@@ -52,8 +48,6 @@ namespace com.softwarekey.Client.Licensing
 
         public int LicenseID { get; protected set; }
 
-        public int ProductID { get; protected set; }
-
         public int LicenseCounter { get; protected set; }
 
         public DateTime SignatureDate { get; protected set; }
@@ -62,20 +56,10 @@ namespace com.softwarekey.Client.Licensing
 
         public string CurrentSessionCode { get; set; }
 
-        public IList<string> TimeServers
-        {
-            get { return timeServers.AsReadOnly(); }
-        }
-
         public virtual LicenseError LastError
         {
             get { return error; }
             set { error = value ?? new LicenseError(); }
-        }
-
-        protected AuthorEncryptionKey AuthorKey
-        {
-            get { return authorKey; }
         }
 
         public void AddIdentifierAlgorithm(SystemIdentifierAlgorithm algorithm)
@@ -92,9 +76,9 @@ namespace com.softwarekey.Client.Licensing
             }
         }
 
+        /// <summary>This client contacts no time server: the system clock is taken as it is.</summary>
         public void AddTimeServerCheck(string server)
         {
-            timeServers.Add(server);
         }
 
         public void ResetSessionCode()
@@ -126,7 +110,6 @@ namespace com.softwarekey.Client.Licensing
                 }
 
                 LicenseID = int.Parse(Read(license, "LicenseID"), CultureInfo.InvariantCulture);
-                ProductID = int.Parse(Read(license, "ProductID"), CultureInfo.InvariantCulture);
                 LicenseCounter = int.Parse(Read(license, "LicenseCounter"), CultureInfo.InvariantCulture);
                 InstallationID = Read(license, "InstallationID");
                 InstallationName = Read(license, "InstallationName");

@@ -10,10 +10,7 @@ namespace com.softwarekey.Client.Licensing
     {
         protected SystemIdentifierAlgorithm(string algorithmId)
         {
-            AlgorithmId = algorithmId;
         }
-
-        public string AlgorithmId { get; private set; }
 
         public abstract List<SystemIdentifier> GetIdentifiers();
     }

@@ -18,17 +18,11 @@ namespace com.softwarekey.Client.Utils
             if (string.IsNullOrWhiteSpace(envelopeKey)) throw new ArgumentNullException(nameof(envelopeKey));
             if (string.IsNullOrWhiteSpace(envelope)) throw new ArgumentNullException(nameof(envelope));
 
-            EnvelopeKey = envelopeKey.Trim();
-            Envelope = envelope.Trim();
             using (var sha = SHA256.Create())
             {
-                sealKey = sha.ComputeHash(Encoding.UTF8.GetBytes(EnvelopeKey + "\n" + Envelope));
+                sealKey = sha.ComputeHash(Encoding.UTF8.GetBytes(envelopeKey.Trim() + "\n" + envelope.Trim()));
             }
         }
-
-        public string EnvelopeKey { get; private set; }
-
-        public string Envelope { get; private set; }
 
         internal string Seal(string text)
         {

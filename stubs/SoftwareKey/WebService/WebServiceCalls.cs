@@ -11,14 +11,8 @@ namespace com.softwarekey.Client.WebService
     {
         protected WebServiceCall(string url, AuthorEncryptionKey key)
         {
-            Url = url;
-            AuthorKey = key;
             LastError = new LicenseError();
         }
-
-        public string Url { get; private set; }
-
-        protected AuthorEncryptionKey AuthorKey { get; private set; }
 
         public LicenseError LastError { get; private set; }
 

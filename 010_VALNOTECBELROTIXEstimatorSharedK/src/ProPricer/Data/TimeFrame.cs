@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data
+namespace VALNOTEC.ProPricer.Data
 {
 	/// <summary>
 	/// One unit of time (a year, quarter, month or day), held as its unit and its offset in units

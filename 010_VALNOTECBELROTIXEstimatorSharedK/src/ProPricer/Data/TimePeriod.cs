@@ -1,6 +1,6 @@
 using System;
 
-namespace VALNOTEC.BelroTix.Data
+namespace VALNOTEC.ProPricer.Data
 {
 	/// <summary>
 	/// Represents a period in time defined by a start and end time frame of one unit.

@@ -1,4 +1,4 @@
-namespace VALNOTEC.BelroTix.Data
+namespace VALNOTEC.ProPricer.Data
 {
 	/// <summary>
 	/// Date/time unit of a time frame or period, stored as a byte. The order matters: a smaller
