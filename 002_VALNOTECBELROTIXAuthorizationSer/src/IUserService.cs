@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Security.Claims;
 using System.Threading.Tasks;
+using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 
 
 namespace VALNOTEC.BELROTIX.AuthorizationServer
