@@ -6,6 +6,7 @@ cd "$(dirname "$0")"
 # Debian packages the tests use, installed when missing.
 missing=()
 command -v mariadbd >/dev/null || missing+=(mariadb-server)
+command -v mono >/dev/null || missing+=(mono-complete)
 if [ ${#missing[@]} -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null

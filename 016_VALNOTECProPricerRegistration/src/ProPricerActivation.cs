@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using com.softwarekey.Client;
-using com.softwarekey.Client.Exceptions;
 using com.softwarekey.Client.Licensing;
 using VALNOTEC.ProPricer.Registration.Configuration;
 using VALNOTEC.Registration.Key;

@@ -6,7 +6,7 @@ namespace VALNOTEC.Registration
     {
         static Random r = new Random(DateTime.UtcNow.Millisecond * DateTime.UtcNow.Second);
 
-        public static string RandomPosition<T>(T[] array)
+        public static string RandomPosition<T>(this T[] array)
         {
             for (int i = 0; i < 10; i++)
             {

@@ -5,6 +5,11 @@ namespace VALNOTEC.Registration.Key
         None = 0,
         FromStartDay = 3,
         ExpirationDate = 6,
-        ByUsage = 9
+        ByUsage = 9,
+        Days = FromStartDay,
+        LicensesCountWithDayCounts = FromStartDay,
+        Date = ExpirationDate,
+        Count = ByUsage,
+        Counter = ByUsage
     }
 }

@@ -8,6 +8,11 @@ namespace VALNOTEC.Registration.Key
         ConcurrentBuildSpecific = 12,
         Single = 8,
         PrevFormatSingle = 9,
-        SingleBuildSpecific = 11
+        SingleBuildSpecific = 11,
+        EvaluationInternal = 10,
+        ConcurrentNew = Concurrent,
+        ConcurrentPrev = PrevFormatConcurrent,
+        SingleNew = Single,
+        SinglePrev = PrevFormatSingle
     }
 }

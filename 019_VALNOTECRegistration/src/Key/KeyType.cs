@@ -6,6 +6,10 @@ namespace VALNOTEC.Registration.Key
         Evaluation = 10,
         SecureSite = 12,
         Lease = 14,
-        Full = 15
+        Full = 15,
+        Register = 11,
+        ProPricer_Enterprise = 13,
+        BetaLease = Lease,
+        Commercial = Full
     }
 }

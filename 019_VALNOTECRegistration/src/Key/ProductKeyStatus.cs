@@ -5,6 +5,10 @@ namespace VALNOTEC.Registration.Key
         Invalid = 0,
         Valid = 1,
         Expired = 2,
-        BuildMismatch = 3
+        BuildMismatch = 3,
+        MasterKey = 4,
+        InvalidKey = Invalid,
+        Corrupted = Invalid,
+        WrongVersion = BuildMismatch
     }
 }
