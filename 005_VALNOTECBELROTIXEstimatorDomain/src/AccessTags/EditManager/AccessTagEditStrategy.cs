@@ -3,7 +3,6 @@ using VALNOTEC.BELROTIX.Estimator.Domain.EditManager;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Utils;
 using VALNOTEC.BELROTIX.Estimator.Data.AccessTags;
 using System;
 using System.Collections.Generic;

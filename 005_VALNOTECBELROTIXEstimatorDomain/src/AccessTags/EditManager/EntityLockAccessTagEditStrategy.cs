@@ -85,14 +85,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.EditManager
         }
 
         /// <summary>
-        /// Only proposal and task locks carry access tags; resource lock types throw
+        /// Only PBS and task locks carry access tags; resource lock types throw
         /// NotSupportedException.
         /// </summary>
         private ComponentType GetComponentType(LockAggregateType lockType)
         {
             switch (lockType)
             {
-                case LockAggregateType.ProposalBreakdownStructure: return ComponentType.Proposal;
+                case LockAggregateType.PBS: return ComponentType.PBS;
                 case LockAggregateType.Task: return ComponentType.Task;
                 default: throw new NotSupportedException();
             }

@@ -26,15 +26,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
             // other type without them throws here, so restored snapshots are checked too.
             switch (type)
             {
-                case ComponentType.ProposalTaggableComponent:
-                case ComponentType.ProposalTemplateTaggableComponent: break;
+                case ComponentType.Proposal:
+                case ComponentType.ProposalTemplate: break;
                 default: if (container == null) throw new ArgumentNullException(nameof(container)); break;
             }
 
             switch (type)
             {
-                case ComponentType.ProposalTaggableComponent:
-                case ComponentType.ProposalTemplateTaggableComponent: break;
+                case ComponentType.Proposal:
+                case ComponentType.ProposalTemplate: break;
                 default: if (proposal == null) throw new ArgumentNullException(nameof(proposal)); break;
             }
 
@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
         public void UpdateContainer(EntityId newContainer)
         {
             // Proposals and templates never have a container, so moving one is rejected.
-            if (Type == ComponentType.ProposalTaggableComponent || Type == ComponentType.ProposalTemplateTaggableComponent)
+            if (Type == ComponentType.Proposal || Type == ComponentType.ProposalTemplate)
                 throw new ArgumentException();
             // This checks the current container, not the argument, so a null newContainer passes
             // and clears the container.
@@ -81,10 +81,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
         /// </summary>
         public void OnTaggableComponentCreated(EntityId actualContainer = null, IEnumerable<TagInfo> actualTags = null)
         {
-            if (type == ComponentType.ProposalTaggableComponent) Record(new DomainEvents.ProposalTaggableComponentCreated(this));
-            else if (type == ComponentType.PBSTaggableComponent) Record(new DomainEvents.PBSTaggableComponentCreated(this, actualTags.ToArray(), actualContainer));
-            else if (type == ComponentType.TaskTaggableComponent) Record(new DomainEvents.TaskTaggableComponentCreated(this, actualTags.ToArray(), actualContainer));
-            else if (type == ComponentType.ProposalTemplateTaggableComponent) Record(new DomainEvents.ProposalTemplateTaggableComponentCreated(this));
+            if (type == ComponentType.Proposal) Record(new DomainEvents.ProposalTaggableComponentCreated(this));
+            else if (type == ComponentType.PBS) Record(new DomainEvents.PBSTaggableComponentCreated(this, actualTags.ToArray(), actualContainer));
+            else if (type == ComponentType.Task) Record(new DomainEvents.TaskTaggableComponentCreated(this, actualTags.ToArray(), actualContainer));
+            else if (type == ComponentType.ProposalTemplate) Record(new DomainEvents.ProposalTemplateTaggableComponentCreated(this));
         }
 
         public TaggableComponentSnapshot GetSnapshot()
@@ -122,24 +122,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
             {
                 // Only the proposal factory records a creation event. Template, PBS and task
                 // creations rely on OnTaggableComponentCreated.
-                var component = new TaggableComponent(id, source, null, null, ComponentType.ProposalTaggableComponent, tags, created: true);
+                var component = new TaggableComponent(id, source, null, null, ComponentType.Proposal, tags, created: true);
                 component.Record(new DomainEvents.ProposalTaggableComponentCreated(component));
                 return component;
             }
 
             public static TaggableComponent CreateProposalTemplate(EntityId id, EntityId source, IEnumerable<TagInfo> tags)
             {
-                return new TaggableComponent(id, source, null, null, ComponentType.ProposalTemplateTaggableComponent, tags, created: true);
+                return new TaggableComponent(id, source, null, null, ComponentType.ProposalTemplate, tags, created: true);
             }
 
-            public static TaggableComponent CreatePBS(EntityId id, EntityId source, EntityId container, EntityId proposal, IEnumerable<TagInfo> tags)
+            public static TaggableComponent CreatePBS(EntityId id, EntityId source, EntityId container, EntityId proposal, IEnumerable<TagInfo> tags = null)
             {
-                return new TaggableComponent(id, source, container, proposal, ComponentType.PBSTaggableComponent, tags, created: true);
+                return new TaggableComponent(id, source, container, proposal, ComponentType.PBS, tags, created: true);
             }
 
-            public static TaggableComponent CreateTask(EntityId id, EntityId source, EntityId container, EntityId proposal, IEnumerable<TagInfo> tags)
+            public static TaggableComponent CreateTask(EntityId id, EntityId source, EntityId container, EntityId proposal, IEnumerable<TagInfo> tags = null)
             {
-                return new TaggableComponent(id, source, container, proposal, ComponentType.TaskTaggableComponent, tags, created: true);
+                return new TaggableComponent(id, source, container, proposal, ComponentType.Task, tags, created: true);
             }
 
             /// <summary>
@@ -166,13 +166,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
         {
             public static DomainEvent CreateTagsUpdated(TaggableComponent component, TagInfo[] previous, EntityId actualContainer = null, IEnumerable<TagInfo> actualTags = null)
             {
-                if (component.Type == ComponentType.ProposalTaggableComponent)
+                if (component.Type == ComponentType.Proposal)
                     return new DomainEvents.ProposalTagsUpdated(component, previous);
-                else if (component.Type == ComponentType.PBSTaggableComponent)
+                else if (component.Type == ComponentType.PBS)
                     return new DomainEvents.PBSTagsUpdated(component, actualTags.ToArray(), previous, actualContainer);
-                else if (component.Type == ComponentType.TaskTaggableComponent)
+                else if (component.Type == ComponentType.Task)
                     return new DomainEvents.TaskTagsUpdated(component, actualTags.ToArray(), previous, actualContainer);
-                else if (component.Type == ComponentType.ProposalTemplateTaggableComponent)
+                else if (component.Type == ComponentType.ProposalTemplate)
                     return new DomainEvents.ProposalTemplateTagsUpdated(component, previous);
 
                 // Reached only if a new ComponentType value is added without an event mapping
@@ -182,9 +182,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
 
             public static DomainEvent CreateTagsDeleted(TaggableComponent component, TagInfo[] previous)
             {
-                if (component.Type == ComponentType.ProposalTaggableComponent)
+                if (component.Type == ComponentType.Proposal)
                     return new DomainEvents.ProposalTagsDeleted(component, previous);
-                else if (component.Type == ComponentType.ProposalTemplateTaggableComponent)
+                else if (component.Type == ComponentType.ProposalTemplate)
                     return new DomainEvents.ProposalTemplateTagsDeleted(component, previous);
 
                 throw new InvalidOperationException();

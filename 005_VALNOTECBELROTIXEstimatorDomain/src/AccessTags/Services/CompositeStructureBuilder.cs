@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
                         component
                     );
                 }
-                else if(component.Type == ComponentType.ProposalBreakdownStructure)
+                else if(component.Type == ComponentType.PBS)
                 {
                     return PBSNode.Factory.Create(
                         component
@@ -144,7 +144,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
             {
                 return ProposalNode.Factory.Create(component);
             }
-            if(component.Type == ComponentType.ProposalBreakdownStructure)
+            if(component.Type == ComponentType.PBS)
             {
                 return PBSNode.Factory.Create(component);
             }

@@ -1,14 +1,13 @@
 using VALNOTEC.BELROTIX.Estimator.Data.AccessTags;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Validation;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.DomainNotificationManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Results;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
 {

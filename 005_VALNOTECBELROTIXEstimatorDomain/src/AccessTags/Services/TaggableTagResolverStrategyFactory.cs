@@ -11,7 +11,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
     {
         public static ITaggableTagResolverStrategy GetStrategy(ComponentType type, IServiceProvider provider)
         {
-            if (type == ComponentType.Proposal || type == ComponentType.Estimate)
+            if (type == ComponentType.Proposal || type == ComponentType.ProposalTemplate)
             {
                 return new TaggableProposalTagResolverStrategy(provider);
             }

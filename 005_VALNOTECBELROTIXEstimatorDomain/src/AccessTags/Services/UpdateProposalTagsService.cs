@@ -77,11 +77,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
                 {
                     component.OnTagsUpdated(null, null);
                 }
-                else if (component.Type == ComponentType.Work)
+                else if (component.Type == ComponentType.PBS)
                 {
                     component.OnTagsUpdated(proposal, tags);
                 }
-                else if (component.Type == ComponentType.Planning)
+                else if (component.Type == ComponentType.Task)
                 {
                     // A planning record reports the source of its container as the parent
                     // proposal.

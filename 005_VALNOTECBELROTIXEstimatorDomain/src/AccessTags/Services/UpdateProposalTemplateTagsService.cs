@@ -65,7 +65,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
                 }
                 // Only template components raise the tags-updated event; child components are
                 // persisted without one.
-                if (component.Type == Data.AccessTags.ComponentType.Template)
+                if (component.Type == Data.AccessTags.ComponentType.ProposalTemplate)
                 {
                     component.OnTagsUpdated(null, null);
                 }

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.RequestModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Task = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.Task;
 

@@ -108,6 +108,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Data
 		ProposalBreakdownStructureLock,
 		[FeatureCategory(FeatureCategory.Estimates), PermissionMask(PermissionSet.Access)]
 		TaskLock,
+		[FeatureCategory(FeatureCategory.Admin)]
+		RegisterApplication,
 	}
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Estimator.Data.Authorization;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;

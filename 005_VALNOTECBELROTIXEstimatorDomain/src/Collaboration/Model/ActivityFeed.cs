@@ -44,11 +44,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (source == null)
             {
-                throw new System.ArgumentNullException("source");
+                throw new global::System.ArgumentNullException("source");
             }
             if (followers == null)
             {
-                throw new System.ArgumentNullException("followers");
+                throw new global::System.ArgumentNullException("followers");
             }
             Source = source;
             Followers.Initialize(followers);
@@ -74,7 +74,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (follower == null)
             {
-                throw new System.ArgumentNullException("follower");
+                throw new global::System.ArgumentNullException("follower");
             }
             Followers.Add(follower);
             OnFollowerAdded(follower);
@@ -87,7 +87,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (follower == null)
             {
-                throw new System.ArgumentNullException("follower");
+                throw new global::System.ArgumentNullException("follower");
             }
             Followers.Remove(follower);
             OnFollowerRemoved(follower);

@@ -37,7 +37,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if ((id == null) && (name == null))
             {
-                throw new System.ArgumentNullException("id, name");
+                throw new global::System.ArgumentNullException("id, name");
             }
             Id = id;
             Name = name;

@@ -32,15 +32,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (activityFeed == null)
             {
-                throw new System.ArgumentNullException("activityFeed");
+                throw new global::System.ArgumentNullException("activityFeed");
             }
             if (collaborator == null)
             {
-                throw new System.ArgumentNullException("collaborator");
+                throw new global::System.ArgumentNullException("collaborator");
             }
             if (zone == null)
             {
-                throw new System.ArgumentNullException("zone");
+                throw new global::System.ArgumentNullException("zone");
             }
             replies = new Dictionary<EntityId, TReply>();
             Collaborator = collaborator;
@@ -56,15 +56,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (activityFeed == null)
             {
-                throw new System.ArgumentNullException("activityFeed");
+                throw new global::System.ArgumentNullException("activityFeed");
             }
             if (collaborator == null)
             {
-                throw new System.ArgumentNullException("collaborator");
+                throw new global::System.ArgumentNullException("collaborator");
             }
             if (timestamp == null)
             {
-                throw new System.ArgumentNullException("timestamp");
+                throw new global::System.ArgumentNullException("timestamp");
             }
             replies = new Dictionary<EntityId, TReply>();
             Collaborator = collaborator;
@@ -136,7 +136,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (reply == null)
             {
-                throw new System.ArgumentNullException("reply");
+                throw new global::System.ArgumentNullException("reply");
             }
             replies.Add(reply.Id, reply);
             OnReplyAdded(reply);
@@ -148,7 +148,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (reply == null)
             {
-                throw new System.ArgumentNullException("reply");
+                throw new global::System.ArgumentNullException("reply");
             }
             TReply removed = null;
             if (!replies.TryGetValue(reply, out removed))

@@ -1,14 +1,11 @@
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
-using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Validation;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.DataValidation;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Validation;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Results;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model

@@ -88,6 +88,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
 
         public static class Factory
         {
+            /// <summary>
+            /// For events that belong to no proposal, such as those of the system feed.
+            /// </summary>
+            public static Notification Create(EntityId id, EntityId follower, EventInfo eventInfo)
+            {
+                return Create(id, follower, eventInfo, null);
+            }
+
             public static Notification Create(EntityId id, EntityId follower, EventInfo eventInfo, Proposal proposal)
             {
                 // Follower is checked by the constructor, but id and proposal go through

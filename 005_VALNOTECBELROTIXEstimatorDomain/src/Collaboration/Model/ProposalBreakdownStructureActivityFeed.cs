@@ -196,7 +196,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
         }
 
-        public override ActivityType Type => ActivityType.ProposalBreakdownStructure;
+        public override ActivityType Type => ActivityType.PBS;
 
         protected override IFollowerManager CreateFollowerManager() => new StandardFollowerManager();
 

@@ -22,7 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
         }
 
-        public override ActivityType ActivityType => ActivityType.ProposalBreakdownStructure;
+        public override ActivityType ActivityType => ActivityType.PBS;
 
         protected override void OnReplyAdded(ProposalBreakdownStructureReply reply)
         {
@@ -70,7 +70,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
                 }
                 // Rejects snapshots from other activity types so one kind of comment is not loaded
                 // as another.
-                if(snapshot.ActivityType != ActivityType.ProposalBreakdownStructure) {
+                if(snapshot.ActivityType != ActivityType.PBS) {
                     throw new ArgumentException("ActivityType");
                 }
 

@@ -21,7 +21,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model {
         /// <summary>
         /// Activity type
         /// </summary>
-        public override ActivityType ActivityType => ActivityType.Proposal_BreakdownStructure;
+        public override ActivityType ActivityType => ActivityType.PBS;
  
         /// <summary>
         /// Deletes the specified event information

@@ -22,11 +22,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (collaborator == null)
             {
-                throw new System.ArgumentNullException("collaborator");
+                throw new global::System.ArgumentNullException("collaborator");
             }
             if (zone == null)
             {
-                throw new System.ArgumentNullException("zone");
+                throw new global::System.ArgumentNullException("zone");
             }
             Content = content;
             Collaborator = collaborator;
@@ -40,11 +40,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         {
             if (collaborator == null)
             {
-                throw new System.ArgumentNullException("collaborator");
+                throw new global::System.ArgumentNullException("collaborator");
             }
             if (timestamp == null)
             {
-                throw new System.ArgumentNullException("timestamp");
+                throw new global::System.ArgumentNullException("timestamp");
             }
             Content = content;
             Collaborator = collaborator;

@@ -1,7 +1,6 @@
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
 {
     using VALNOTEC.BELROTIX.Estimator.Domain.Import.Core;
-    using VALNOTEC.BELROTIX.Utils;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Core;
-using VALNOTEC.BELROTIX.Utils;
-using VALNOTEC.BELROTIX.Client;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Import.VALNOTEC;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
 {

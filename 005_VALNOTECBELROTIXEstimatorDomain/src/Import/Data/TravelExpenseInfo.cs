@@ -1,6 +1,5 @@
 using System;
 using Core = VALNOTEC.BELROTIX.Estimator.Domain.Import.Core;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Import.VALNOTEC;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
 {

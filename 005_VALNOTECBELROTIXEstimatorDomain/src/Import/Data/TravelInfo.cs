@@ -2,7 +2,6 @@ using System;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Core;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Import.VALNOTEC;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
 {

@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Estimator.Domain.Import.Manager;
 using System.Collections.Generic;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Model

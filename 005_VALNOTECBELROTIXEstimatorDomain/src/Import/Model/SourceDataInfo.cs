@@ -1,6 +1,10 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using System.Collections.Generic;
+using ResourceInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.ResourceInfo;
+using IndirectPoolInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.IndirectPoolInfo;
+using RateBandInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.RateBandInfo;
+using AccountingCalendarInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.AccountingCalendarInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Model
 {

@@ -1,5 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using DestinationInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DestinationInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Model
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
@@ -340,7 +341,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
                         assignment.Value.Update(value.Id.Value);
                     }
 
-                    assignment.Value.MarkAsProcessed(conflicted: false);
+                    assignment.Value.MarkAsProcessed(isConflicted: false);
                 }
 
                 customFieldValues.Add(LocalResourceFieldInfo.Create(new EntityId(assignment.Definition), new EntityId(assignment.Value.Id)));

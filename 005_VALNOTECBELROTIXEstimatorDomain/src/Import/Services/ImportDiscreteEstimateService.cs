@@ -9,6 +9,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using CurveInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.CurveInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {
@@ -49,7 +50,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             // Create estimate entity
             var verificationService = this.provider.GetService<IVerifyResourceEstimateService>();
-            // The spread uses an empty curve, proportional method and zero amount with no offset,
+            // The spread uses an empty curve, the None method and zero amount with no offset,
             // spanning the whole task, because the actual figures come from the explicit values
             // below.
             var spreadInfo = GetSpreadInfo(estimate);
@@ -80,7 +81,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
             // Create SpreadInfo for the estimate
             return SpreadInfo.Factory.Create(
                 CurveInfo.Empty,
-                SpreadMethod.Proportional,
+                SpreadMethod.None,
                 0,
                 new Duration(
                     new DurationValue(estimate.Task.Duration),

@@ -7,6 +7,10 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using ResourceInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.ResourceInfo;
+using IndirectPoolInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.IndirectPoolInfo;
+using RateBandInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.RateBandInfo;
+using AccountingCalendarInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.AccountingCalendarInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {
@@ -51,7 +55,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             // The model is built before the skip check, but only the success path returns it; a
             // skipped alias yields no model.
-            var aliasModel = ResourceAlias.Factory.Import(new EntityId(alias.Id), proposal.Id, new EntityId(alias.PBS.Id), (StandardName)alias.AliasName, identity, ResourceAliasType.Alias);
+            var aliasModel = ResourceAlias.Factory.Import(new EntityId(alias.Id), proposal.Id, new EntityId(alias.PBS.Id), (StandardName)alias.AliasName, identity, ResourceAliasType.Direct);
 
             if (processResult.Skipped)
             {

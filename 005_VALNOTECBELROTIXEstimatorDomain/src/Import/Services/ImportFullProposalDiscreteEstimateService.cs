@@ -6,6 +6,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using CurveInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.CurveInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {
@@ -35,11 +36,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
         /// <summary>
         /// The spread always covers the whole task: offset 0 and duration equal to the task length,
-        /// with an even method and amount 0.
+        /// with the None method and amount 0.
         /// </summary>
         private static SpreadInfo GetSpreadInfo(ImportFullProposalDiscreteEstimateInfo estimate)
         {
-            return SpreadInfo.Factory.Import(CurveInfo.Empty, SpreadMethod.Even, 0,
+            return SpreadInfo.Factory.Import(CurveInfo.Empty, SpreadMethod.None, 0,
                 new Duration(new DurationValue(estimate.Task.Duration), new DurationOffset(0), new DurationConstraint(estimate.Task.Duration)));
         }
 

@@ -2,7 +2,6 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;

@@ -6,6 +6,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CurveInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.CurveInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {
@@ -102,7 +103,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
         {
             return SpreadInfo.Factory.Create(
                 CurveInfo.Empty,
-                VALNOTEC.BELROTIX.Estimator.Data.Proposal.SpreadMethod.Lumpsum,
+                VALNOTEC.BELROTIX.Estimator.Data.Proposal.SpreadMethod.None,
                 0.0,
                 new Duration(new DurationValue(estimate.Task.Duration), new DurationOffset(0), new DurationConstraint(estimate.Task.Duration))
                 );

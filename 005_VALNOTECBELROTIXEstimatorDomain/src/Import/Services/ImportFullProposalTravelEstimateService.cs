@@ -6,6 +6,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Collections.Generic;
+using CurveInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.CurveInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {

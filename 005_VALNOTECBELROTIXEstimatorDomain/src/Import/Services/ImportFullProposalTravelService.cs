@@ -9,6 +9,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services {
     using SharedKernel;
     using SharedKernel.ValueObjects;
     using DestinationInfo = ProposalManagement.Model.DestinationInfo;
+    using ResourceInfo = ProposalManagement.Model.ResourceInfo;
+    using IndirectPoolInfo = ProposalManagement.Model.IndirectPoolInfo;
+    using RateBandInfo = ProposalManagement.Model.RateBandInfo;
+    using AccountingCalendarInfo = ProposalManagement.Model.AccountingCalendarInfo;
 
     /// <summary>
     /// Resolves one travel entry of a full proposal against the source libraries and builds the

@@ -39,7 +39,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             // Any other text-link setting imports nothing and returns an empty list, after still
             // checking that both arguments are non-null.
-            if (textLinkType == TaskCustomFieldTextLink.Yes_GrabAsAttachment)
+            if (textLinkType == TaskCustomFieldTextLink.PBS)
             {
                 foreach (PBSAttachmentInfo attachment in attachments)
                 {

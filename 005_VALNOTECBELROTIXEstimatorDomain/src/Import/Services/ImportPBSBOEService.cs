@@ -42,7 +42,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             // An empty string skips the update, but a whitespace-only one does not; it stores the
             // empty array from GetContent.
-            if (textLinkType == TaskCustomFieldTextLink.Yes_GrabAsAttachment
+            if (textLinkType == TaskCustomFieldTextLink.PBS
                 && !string.IsNullOrEmpty(pbsInfo.BOE))
             {
                 await boeRepository.UpdateAsync(new PBSBOEContent(pbsBOE.Id, content));

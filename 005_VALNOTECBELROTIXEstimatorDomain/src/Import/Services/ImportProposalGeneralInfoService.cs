@@ -87,7 +87,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
                 TaskIdName = (TaskIdName)defaultsInfo.TaskIdName,
                 ResourceDecimalPrecision = new ProposalResourceDecimalPrecision(defaultsInfo.ProposalResourceDecimalPrecision),
                 TaskIdSortType = defaultsInfo.TaskSortOrder.AsEnum<TaskIdSortOrder>().Value,
-                TextLinkType = defaultsInfo.TaskCustomFieldTextLink == defaultsInfo.PBSName ? TaskCustomFieldTextLink.PBS : TaskCustomFieldTextLink.CWA,
+                TextLinkType = defaultsInfo.TaskCustomFieldTextLink == defaultsInfo.PBSName ? TaskCustomFieldTextLink.PBS : TaskCustomFieldTextLink.Task,
                 PBSSortOrder = defaultsInfo.PBSSortOrder.AsEnum<PBSSortOrder>().Value,
                 PBSName = (PBSName)defaultsInfo.PBSName,
                 DefaultAccountHours = new DefaultAccountHours(defaultsInfo.DefaultAccountHours),

@@ -36,7 +36,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             var resultList = new List<TaskBOEAttachment>();
 
-            if (textLinkType == TaskCustomFieldTextLink.BOE)
+            if (textLinkType == TaskCustomFieldTextLink.Task)
             {
                 foreach (var attachment in attachments)
                 {

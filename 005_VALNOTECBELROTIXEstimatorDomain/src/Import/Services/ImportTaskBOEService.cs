@@ -36,7 +36,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             // Text is stored only for BOE links with non-blank text; otherwise the record stays
             // without content.
-            if ((textLinkType == TaskCustomFieldTextLink.BOE) && (!string.IsNullOrWhiteSpace(task.BOE)))
+            if ((textLinkType == TaskCustomFieldTextLink.Task) && (!string.IsNullOrWhiteSpace(task.BOE)))
                 await boeRepository.UpdateAsync(new TaskBOEContent(boe.Id, content));
 
             return boe;

@@ -45,7 +45,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 			// passed its checks.
 			var fieldDefinitions = new List<TaskCustomFieldDefinition>();
 
-			VariableTaskFieldValues fieldValues = sharedInfo.TaskFieldValues;
+			CustomTaskFieldValueInfoCollection fieldValues = sharedInfo.TaskFieldValues;
 
 			CustomTaskFieldValueInfo[] values = fieldValues.GetValues();
 			CustomTaskFieldDefinitionInfo[] definitions = sharedInfo.TaskFieldDefinitions.GetDefinitions();
@@ -84,7 +84,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
 				// Only List fields carry values; every other data type is imported as a date
 				// definition, and an unknown data type throws on Value.
-				if (dataType.Value == TaskCustomFieldDataType.List)
+				if (dataType.Value == TaskCustomFieldDataType.Text)
 				{
 					field = TaskCustomFieldDefinition.Factory.ImportTextDefinition(fieldDefinitionId, proposalId, newName,
 						EnumUtils.AsEnum<TaskCustomFieldSortOrder>(fieldDefinition.SortOrder).Value, newOrderIndex, newRequired);

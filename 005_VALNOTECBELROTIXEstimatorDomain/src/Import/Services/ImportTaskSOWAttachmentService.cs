@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
             var resultList = new List<TaskSOWAttachment>();
 
             // Criteria: Only import SOW attachments, if the text link type is set to SOW.
-            if (textLinkType == TaskCustomFieldTextLink.SOW)
+            if (textLinkType == TaskCustomFieldTextLink.Task)
             {
                 // Each attachment is created and then its content is added before moving on, so a
                 // failure part-way leaves earlier attachments already stored.

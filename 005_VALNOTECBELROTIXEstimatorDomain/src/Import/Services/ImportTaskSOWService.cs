@@ -36,7 +36,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 
             // A blank SOW text leaves the created record without content, matching GetContent
             // returning an empty array for it.
-            if (textLinkType == TaskCustomFieldTextLink.SOW && !string.IsNullOrWhiteSpace(task.SOW))
+            if (textLinkType == TaskCustomFieldTextLink.Task && !string.IsNullOrWhiteSpace(task.SOW))
             {
                 await sowRepository.UpdateAsync(new TaskSOWContent(sow.Id, content));
             }

@@ -5,11 +5,13 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using VALNOTEC.ProPricer.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using CurveInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.CurveInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {
@@ -57,7 +59,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
             var expenses = new List<TravelEstimateExpense>();
             // With a timescaled rate table, rates not marked as overridden are sent as null rather
             // than copied from the import.
-            bool travelHasTimescale = targetInfo.TravelRateTable.Timescale != TravelDriverTimescale.NONE;
+            bool travelHasTimescale = targetInfo.TravelRateTable.Timescale != TimeUnit.None;
             foreach (var costDetail in estimate.CostDetailInfo.CostDetails)
             {
                 // Expenses whose name does not resolve in the proposal's library are skipped
@@ -159,7 +161,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
         {
             return SpreadInfo.Factory.Create(
                             CurveInfo.Empty,
-                            SpreadMethod.FirstLast,
+                            SpreadMethod.None,
                             0,
                             new Duration(new DurationValue(estimate.Task.Duration), new DurationOffset(0),
                                 new DurationConstraint(estimate.Task.Duration)));

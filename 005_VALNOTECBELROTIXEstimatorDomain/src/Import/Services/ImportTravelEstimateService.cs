@@ -4,11 +4,13 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using VALNOTEC.ProPricer.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using CurveInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.CurveInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {
@@ -70,7 +72,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
             var spreadInfo = GetSpreadInfo(estimate, curve);
 
             var expenses = new List<TravelEstimateExpense>();
-            bool travelHasTimescale = targetInfo.TravelRateTable.Timescale != TravelDriverTimescale.NONE;
+            bool travelHasTimescale = targetInfo.TravelRateTable.Timescale != TimeUnit.None;
             // Same rate and unit rules as the discrete import, but expenses resolve against the
             // target's own expense library.
             foreach (var costDetail in estimate.CostDetailInfo.CostDetails)

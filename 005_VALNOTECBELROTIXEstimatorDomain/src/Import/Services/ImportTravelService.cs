@@ -3,11 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using AccountingCalendarInfo = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.AccountingCalendarInfo;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 {

@@ -41,8 +41,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
 			DomainContext domainContext = provider.GetService<IDomainDispatcher>().Context.GetDomainContext();
 
 			// Unlike the other imports, the workflow gets a fresh id instead of one from the
-			// source, and is always linked as a bid workflow.
-			Workflow workflow = Workflow.Factory.Create(EntityId.NextId(), proposalId, WorkflowLinkType.Bid, new WorkflowAdmin(domainContext.UserId));
+			// source, and is always created with its link disabled.
+			Workflow workflow = Workflow.Factory.Create(EntityId.NextId(), proposalId, WorkflowLinkType.Disabled, new[] { new WorkflowAdmin(domainContext.UserId) });
 
 			IWorkflowRepository repository = provider.GetService<IWorkflowRepository>();
 			// Each call creates a new workflow, so importing twice for one proposal stores two.

@@ -1,5 +1,4 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalRequestM.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;

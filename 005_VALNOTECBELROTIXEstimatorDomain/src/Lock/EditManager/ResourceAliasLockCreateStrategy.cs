@@ -56,7 +56,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.EditManager
 
         protected override LockAggregateType GetLockSearchType()
         {
-            return LockAggregateType.ResourceAlias;
+            return LockAggregateType.Alias;
         }
     }
 }

@@ -3,15 +3,10 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Transactions;
-using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Manager;
 using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Repository;
-using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model.UserAggregate;
-using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Repository;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Data.Lock;
-using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Exceptions;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Exceptions;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 

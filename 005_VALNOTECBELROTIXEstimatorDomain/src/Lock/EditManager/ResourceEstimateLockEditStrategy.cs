@@ -1,7 +1,6 @@
 using System;
 using VALNOTEC.BELROTIX.Estimator.Data.Lock;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Repository;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.EditManager {
     /// <summary>

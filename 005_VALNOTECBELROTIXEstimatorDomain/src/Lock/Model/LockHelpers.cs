@@ -24,11 +24,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model
             public static LockAggregateType? GetType(Type type)
             {
                 if (type == typeof(ProposalBreakdownStructure))
-                    return LockAggregateType.ProposalBreakdownStructure;
+                    return LockAggregateType.PBS;
                 if (type == typeof(Task))
                     return LockAggregateType.Task;
                 if (type == typeof(ResourceAlias))
-                    return LockAggregateType.ResourceAlias;
+                    return LockAggregateType.Alias;
                 if (type == typeof(ResourceEstimate))
                     return LockAggregateType.ResourceEstimate;
 

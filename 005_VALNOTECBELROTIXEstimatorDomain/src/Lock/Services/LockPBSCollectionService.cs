@@ -60,7 +60,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
             {
                 var userInfo = LockUserInfo.Factory.Create(context.User);
                 var lockObject =
-                    LockObject.Factory.CreateRoot(pbs.Id, Data.Lock.LockAggregateType.ProposalBreakdownStructure);
+                    LockObject.Factory.CreateRoot(pbs.Id, Data.Lock.LockAggregateType.PBS);
                 var @lock = EntityLock.Factory.Create(EntityId.NextId(), pbs.Proposal, new ZoneTimestamp(context.Zone), userInfo, lockObject);
                 // The new lock also covers the related aggregates resolved for this PBS, so they
                 // are locked together with the root.
@@ -73,7 +73,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
                     await repository.CreateAsync(@lock);
                     succeed.Add(new DomainSuccessResult(@lock));
                 }
-                catch (EditManager.EditCollectionException e)
+                catch (Domain.EditManager.EditCollectionException e)
                 {
                     failed.Add(new DomainFailResult(pbs.Id, e.Message));
                 }

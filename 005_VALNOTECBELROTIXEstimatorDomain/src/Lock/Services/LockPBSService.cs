@@ -43,7 +43,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
             foreach (var @lock in locks)
                 await EntityLock.DeleteAsync(@lock, async l => { await repository.DeleteAsync(l); });
             var userInfo = LockUserInfo.Factory.Create(context.User);
-            var lockObject = LockObject.Factory.CreateRoot(pbs.Id, LockAggregateType.ProposalBreakdownStructure);
+            var lockObject = LockObject.Factory.CreateRoot(pbs.Id, LockAggregateType.PBS);
             var @lockEntity = EntityLock.Factory.Create(EntityId.NextId(), pbs.Proposal, new ZoneTimestamp(context.Zone), userInfo, lockObject);
             var aggregates = await provider.GetService<IResolveRelatedPBSAggregatesService>().ResolveAsync(new[] { pbs });
             foreach (var j in aggregates.GetLocksFrom(pbs.Id))

@@ -11,7 +11,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
 
     using Model;
     using Context;
-    using EditManager;
+    using Domain.EditManager;
      
     using ProposalManagement.Model;
     using SharedKernel.Dispatcher;

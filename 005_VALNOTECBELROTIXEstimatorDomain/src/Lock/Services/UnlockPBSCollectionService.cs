@@ -55,7 +55,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
                 .ToArray();
 
             // 4) Load related locks for those root PBS ids
-            var locks = await repository.FindByRootAsync(LockAggregateType.ProposalBreakdownStructure, collection);
+            var locks = await repository.FindByRootAsync(LockAggregateType.PBS, collection);
 
             // 5) Report success for PBS without locks
             succeed.AddRange(

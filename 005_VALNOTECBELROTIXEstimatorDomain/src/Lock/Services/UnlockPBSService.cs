@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services
         public async Task<IDomainEventRecorder> UnlockAsync(ProposalBreakdownStructure pbs)
         {
             var repository = provider.GetService<ILockRepository>();
-            var @lock = await repository.FindByRootAsync(pbs.Id, LockAggregateType.ProposalBreakdownStructure);
+            var @lock = await repository.FindByRootAsync(pbs.Id, LockAggregateType.PBS);
 
             if (@lock == null)
             {

@@ -74,12 +74,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             var curve = GetCurveBy(key);
 
             if (curve != null)
-                return CurveInfo.Create(curve.Id, isConflicted: false);
+                return CurveInfo.Create(curve.Id, conflicted: false);
 
             curve = GetConflictedCurveBy(key);
 
             if (curve != null)
-                return CurveInfo.Create(curve.Id, isConflicted: true);
+                return CurveInfo.Create(curve.Id, conflicted: true);
 
             return CurveInfo.Empty;
         }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VALNOTEC.BELROTIX.Estimator.Data.Proposal.TravelSnapshot;
+using static VALNOTEC.BELROTIX.Estimator.Data.Proposal.TravelSnapshot;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model

@@ -1,6 +1,5 @@
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 {
-    using VALNOTEC.BELROTIX.Estimator.SharedKernel.Common;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -214,9 +214,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         ///     You must take care of repositories operations in this method.
         /// </param>
         /// <returns>The <see cref="Task" />.</returns>
-        public static async Task DeleteAsync(
+        public static async System.Threading.Tasks.Task DeleteAsync(
             PBSBOEAttachment boeAttachment,
-            Func<PBSBOEAttachment, Task> onDelete)
+            Func<PBSBOEAttachment, System.Threading.Tasks.Task> onDelete)
         {
             // onDelete may be null, in which case only the deletion event is recorded.
             if (boeAttachment == null)
@@ -225,7 +225,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             }
 
             // The callback runs to completion first; if it throws, no deletion event is recorded.
-            await (onDelete?.Invoke(boeAttachment) ?? Task.CompletedTask);
+            await (onDelete?.Invoke(boeAttachment) ?? System.Threading.Tasks.Task.CompletedTask);
 
             // Recorded after the repository work, so the event marks a deletion that has already
             // gone through.

@@ -50,7 +50,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// The callback runs first and is awaited, so the deleted event is recorded only if
         /// onDelete finishes without throwing.
         /// </summary>
-        public static async Task DeleteAsync(PBSSOWAttachment sowAttachment, Func<PBSSOWAttachment, Task> onDelete)
+        public static async System.Threading.Tasks.Task DeleteAsync(PBSSOWAttachment sowAttachment, Func<PBSSOWAttachment, System.Threading.Tasks.Task> onDelete)
         {
             if (sowAttachment == null)
             {

@@ -417,13 +417,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         }
 
         /// <summary>
-        /// Zero when there is no timescale or the fiscal year starts in January. Otherwise the base
-        /// is 1 for a Consecutive definition and 13 for any other, minus the month's enum value.
+        /// Zero for the Month timescale or when the fiscal year starts in January. Otherwise the base
+        /// is 1 for a FirstMonth definition and 13 for any other, minus the month's enum value.
         /// For a month value of 10, that gives 1 - 10 = -9 or 13 - 10 = 3.
         /// </summary>
         public int FiscalOffset =>
-            !(Timescale == Timescale.None || FiscalStartMonth == FiscalStartMonth.January)
-                ? ((FiscalYearDefinition == FiscalYearDefinition.Consecutive) ? 1 : 13) -
+            !(Timescale == Timescale.Month || FiscalStartMonth == FiscalStartMonth.JanThruDec)
+                ? ((FiscalYearDefinition == FiscalYearDefinition.FirstMonth) ? 1 : 13) -
                   (int) FiscalStartMonth
                 : 0;
 
@@ -497,11 +497,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// The delete callback runs first, and ProposalDeleted is recorded only after it completes.
         /// If the callback throws, no event is recorded; a null callback is skipped.
         /// </summary>
-        public static async Task DeleteAsync(Proposal proposal, Func<Proposal, Task> onDelete)
+        public static async System.Threading.Tasks.Task DeleteAsync(Proposal proposal, Func<Proposal, System.Threading.Tasks.Task> onDelete)
         {
             if (proposal is null) throw new ArgumentNullException(nameof(proposal));
 
-            await (onDelete?.Invoke(proposal) ?? Task.CompletedTask);
+            await (onDelete?.Invoke(proposal) ?? System.Threading.Tasks.Task.CompletedTask);
 
             proposal.Record(new ProposalDeleted(proposal));
         }

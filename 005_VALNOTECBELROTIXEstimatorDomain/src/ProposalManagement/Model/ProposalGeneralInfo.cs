@@ -83,7 +83,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
       this.proposal = proposal;
 
-      status = ProposalStatus.Draft;
+      status = ProposalStatus.New;
     }
     #endregion
 

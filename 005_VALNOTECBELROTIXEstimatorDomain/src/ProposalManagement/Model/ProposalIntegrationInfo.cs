@@ -24,7 +24,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             // A null server becomes an empty OptionalName so HasDataServer never dereferences
             // null.
-            this.dataServer = dataServer ?? new OptionalName();
+            this.dataServer = dataServer ?? new OptionalName(null);
         }
 
         public EntityId Proposal { get { return proposal; } }

@@ -4,7 +4,6 @@ using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal.Sync;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.ValueObjects;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 

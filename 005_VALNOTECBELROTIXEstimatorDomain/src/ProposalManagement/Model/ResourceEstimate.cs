@@ -27,7 +27,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 EntityId alias,
                 bool equivalentHeads,
                 SpreadInfo spread,
-                IEnumerable<SpreadValue> values)
+                params SpreadValue[] values)
             {
                 return new ResourceEstimate(id, proposalBreakdownStructure, task, alias, equivalentHeads, spread, values);
             }
@@ -649,7 +649,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// Delete callback runs first; the deleted event is recorded only if it completes without
         /// throwing.
         /// </summary>
-        public static async Task DeleteAsync(ResourceEstimate estimate, Func<ResourceEstimate, Task> onDelete)
+        public static async System.Threading.Tasks.Task DeleteAsync(ResourceEstimate estimate, Func<ResourceEstimate, System.Threading.Tasks.Task> onDelete)
         {
             if (estimate is null)
             {

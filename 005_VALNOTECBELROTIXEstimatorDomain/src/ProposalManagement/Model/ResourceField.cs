@@ -9,7 +9,6 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 {
-    using static VALNOTEC.BELROTIX.Estimator.Data.Proposal.GetProposalData.Response;
 
     /// <summary>
     /// A typed field of a cost proposal. Values that match the source list live in values; values

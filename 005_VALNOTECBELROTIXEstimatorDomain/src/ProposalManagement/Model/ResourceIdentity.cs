@@ -363,24 +363,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// The field lists are copied into List instances so the lazy iterators run once, at this
         /// point, against the current dictionaries.
         /// </summary>
-        public Proposal.ResourceIdentitySnapshot GetSnapshot()
+        public Data.Proposal.ResourceIdentitySnapshot GetSnapshot()
         {
-            var snapshot = new Proposal.ResourceIdentitySnapshot
+            var snapshot = new Data.Proposal.ResourceIdentitySnapshot
             {
                 Resource = GetResourceSnapshot(),
                 IndirectPool = GetIndirectPoolSnapshot(),
                 RateBand = GetRateBandSnapshot(),
                 AccountingCalendar = GetAccountingCalendarSnapshot(),
-                ResourceFields = new List<Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot>(GetResourceFieldSnapshots()),
-                LocalFields = new List<Proposal.ResourceIdentitySnapshot.LocalResourceFieldSnapshot>(GetLocalResourceFieldSnapshots())
+                ResourceFields = new List<Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot>(GetResourceFieldSnapshots()),
+                LocalFields = new List<Data.Proposal.ResourceIdentitySnapshot.LocalResourceFieldSnapshot>(GetLocalResourceFieldSnapshots())
             };
 
             return snapshot;
         }
 
-        private Proposal.ResourceIdentitySnapshot.ResourceSnapshot GetResourceSnapshot()
+        private Data.Proposal.ResourceIdentitySnapshot.ResourceSnapshot GetResourceSnapshot()
         {
-            var isnapshot = new Proposal.ResourceIdentitySnapshot.ResourceSnapshot
+            var isnapshot = new Data.Proposal.ResourceIdentitySnapshot.ResourceSnapshot
             {
                 Id = resource.Id.Nullable,
                 InputType = resource.InputType?.Value,
@@ -390,9 +390,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             return isnapshot;
         }
 
-        private Proposal.ResourceIdentitySnapshot.IndirectPoolSnapshot GetIndirectPoolSnapshot()
+        private Data.Proposal.ResourceIdentitySnapshot.IndirectPoolSnapshot GetIndirectPoolSnapshot()
         {
-            var isnapshot = new Proposal.ResourceIdentitySnapshot.IndirectPoolSnapshot
+            var isnapshot = new Data.Proposal.ResourceIdentitySnapshot.IndirectPoolSnapshot
             {
                 Id = indirectPool.Id.Nullable,
                 Conflicted = indirectPool.Conflicted
@@ -401,9 +401,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             return isnapshot;
         }
 
-        private Proposal.ResourceIdentitySnapshot.RateBandSnapshot GetRateBandSnapshot()
+        private Data.Proposal.ResourceIdentitySnapshot.RateBandSnapshot GetRateBandSnapshot()
         {
-            var isnapshot = new Proposal.ResourceIdentitySnapshot.RateBandSnapshot
+            var isnapshot = new Data.Proposal.ResourceIdentitySnapshot.RateBandSnapshot
             {
                 Id = rateBand.Id.Nullable,
                 InputType = rateBand.InputType?.Value,
@@ -413,9 +413,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             return isnapshot;
         }
 
-        private Proposal.ResourceIdentitySnapshot.AccountingCalendarSnapshot GetAccountingCalendarSnapshot()
+        private Data.Proposal.ResourceIdentitySnapshot.AccountingCalendarSnapshot GetAccountingCalendarSnapshot()
         {
-            var isnapshot = new Proposal.ResourceIdentitySnapshot.AccountingCalendarSnapshot
+            var isnapshot = new Data.Proposal.ResourceIdentitySnapshot.AccountingCalendarSnapshot
             {
                 Id = accountingCalendar.Id.Nullable,
                 Conflicted = accountingCalendar.Conflicted
@@ -424,11 +424,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             return isnapshot;
         }
 
-        private IEnumerable<Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot> GetResourceFieldSnapshots()
+        private IEnumerable<Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot> GetResourceFieldSnapshots()
         {
             foreach (var entity in resourceFields.Values)
             {
-                yield return new Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot
+                yield return new Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot
                 {
                     Definition = entity.Definition.Value,
                     Value = entity.Value.Value,
@@ -440,11 +440,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// <summary>
         /// Local field snapshots carry no conflict flag. Only resource fields record one.
         /// </summary>
-        private IEnumerable<Proposal.ResourceIdentitySnapshot.LocalResourceFieldSnapshot> GetLocalResourceFieldSnapshots()
+        private IEnumerable<Data.Proposal.ResourceIdentitySnapshot.LocalResourceFieldSnapshot> GetLocalResourceFieldSnapshots()
         {
             foreach (var entity in localFields.Values)
             {
-                yield return new Proposal.ResourceIdentitySnapshot.LocalResourceFieldSnapshot
+                yield return new Data.Proposal.ResourceIdentitySnapshot.LocalResourceFieldSnapshot
                 {
                     Definition = entity.Definition,
                     Value = entity.Value
@@ -625,7 +625,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             /// throws there, while a null part snapshot is handed on to that part's CreateFrom. The
             /// resulting identity has no listener.
             /// </summary>
-            public static ResourceIdentity CreateFrom(Proposal.ResourceIdentitySnapshot snapshot)
+            public static ResourceIdentity CreateFrom(Data.Proposal.ResourceIdentitySnapshot snapshot)
             {
                 if (snapshot == null)
                 {
@@ -651,7 +651,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 return new ResourceIdentity(resource, indirectPool, rateBand, resourceFields, localFields, accountingCalendar);
             }
 
-            private static IEnumerable<ResourceFieldInfo> GetResourceFieldsFrom(Proposal.ResourceIdentitySnapshot snapshot)
+            private static IEnumerable<ResourceFieldInfo> GetResourceFieldsFrom(Data.Proposal.ResourceIdentitySnapshot snapshot)
             {
                 foreach (var item in snapshot.ResourceFields)
                 {
@@ -661,7 +661,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 }
             }
 
-            private static IEnumerable<LocalResourceFieldInfo> GetLocalFieldsFrom(Proposal.ResourceIdentitySnapshot snapshot)
+            private static IEnumerable<LocalResourceFieldInfo> GetLocalFieldsFrom(Data.Proposal.ResourceIdentitySnapshot snapshot)
             {
                 foreach (var item in snapshot.LocalFields)
                 {

@@ -16,18 +16,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
         private SpreadInfo(CurveInfo curve, SpreadMethod method, double amount, Duration duration)
         {
-            // A method other than LoadingClient or None needs a curve; without one the method is
+            // A method other than Load or None needs a curve; without one the method is
             // rejected.
-            if (!curve.HasValue && method != SpreadMethod.LoadingClient
+            if (!curve.HasValue && method != SpreadMethod.Load
                                 && method != SpreadMethod.None)
             {
                 throw new ArgumentException(nameof(method));
             }
-            // The reverse rule: a curve may not be combined with LoadingClient or None, so curve
+            // The reverse rule: a curve may not be combined with Load or None, so curve
             // presence and method always agree.
             if (curve.HasValue)
             {
-                if (method == SpreadMethod.LoadingClient || method == SpreadMethod.None)
+                if (method == SpreadMethod.Load || method == SpreadMethod.None)
                 {
                     throw new ArgumentException("curve cannot have load or none methods");
                 }
@@ -93,11 +93,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         }
 
         /// <summary>
-        /// Clears the curve first, because LoadingClient may not carry a curve.
+        /// Clears the curve first, because Load may not carry a curve.
         /// </summary>
         public SpreadInfo UpdateToLoadMethod()
         {
-            return new SpreadInfo(CurveInfo.Empty, SpreadMethod.LoadingClient, Amount, Duration);
+            return new SpreadInfo(CurveInfo.Empty, SpreadMethod.Load, Amount, Duration);
         }
 
         /// <summary>

@@ -218,13 +218,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
         /// <summary>
         /// Returns null when the task has no value for this definition. The definition must belong
-        /// to the same proposal and be a multiple-value field.
+        /// to the same proposal and be a Text (list value) field.
         /// </summary>
         public TaskCustomFieldDefinitionListValue GetText(TaskCustomFieldDefinition definition)
         {
             if (definition == null) throw new ArgumentNullException(nameof(definition));
             if (definition.Proposal != proposal) throw new ArgumentException("Definition's Proposal Id mismatch.");
-            if (definition.DataType != TaskCustomFieldDataType.MultipleValue) throw new InvalidOperationException("Invalid Data Type.");
+            if (definition.DataType != TaskCustomFieldDataType.Text) throw new InvalidOperationException("Invalid Data Type.");
 
             if (!taskCustomFieldValues.TryGetValue(definition.Id, out var value)) return null;
             return definition.GetValueBy(value.ListValue);
@@ -339,7 +339,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 EntityId porposalBreakdownStructure,
                 StandardName name,
                 Duration duration,
-                IEnumerable<TaskCustomFieldValue> fieldValues)
+                IEnumerable<TaskCustomFieldValue> fieldValues = null)
             {
                 if (name == null) throw new ArgumentNullException(nameof(name));
                 if (duration == null) throw new ArgumentNullException(nameof(duration));

@@ -117,7 +117,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// <summary>
         /// A null onDelete is skipped; the event is still recorded.
         /// </summary>
-        public static async Task DeleteAsync(TaskBOEAttachment boeAttachment, Func<TaskBOEAttachment, Task> onDelete)
+        public static async System.Threading.Tasks.Task DeleteAsync(TaskBOEAttachment boeAttachment, Func<TaskBOEAttachment, System.Threading.Tasks.Task> onDelete)
         {
             if (boeAttachment == null) { throw new ArgumentNullException("boeAttachment"); }
 

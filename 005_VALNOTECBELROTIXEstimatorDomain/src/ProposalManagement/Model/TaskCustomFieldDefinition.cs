@@ -45,7 +45,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
         public TaskCustomFieldName Name { get { return this.name; } }
         public TaskCustomFieldDataType DataType { get { return this.dataType; } }
         /// <summary>
-        /// Throws for Date fields instead of returning the forced ByName order.
+        /// Throws for Date fields instead of returning the forced Alphabetic order.
         /// </summary>
         public TaskCustomFieldSortOrder SortOrder { get { this.ValidateTextSupport(); return this.sortOrder; } }
         public byte Position { get { return this.position; } }
@@ -75,7 +75,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
         }
         /// <summary>
         /// Switching type is refused while list values exist, so Date fields never keep values.
-        /// Switching to Date forces ByName; switching back to Text keeps ByName until
+        /// Switching to Date forces Alphabetic; switching back to Text keeps Alphabetic until
         /// UpdateSortOrder is called.
         /// </summary>
         public void UpdateDataType(TaskCustomFieldDataType newDataType) {
@@ -83,7 +83,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
             if (this.HasValues) {throw new CustomTaskFieldDataTypeHasValuesException(this); }
 
             this.dataType = newDataType;
-            if (newDataType == TaskCustomFieldDataType.Date) {this.sortOrder = TaskCustomFieldSortOrder.ByName;}
+            if (newDataType == TaskCustomFieldDataType.Date) {this.sortOrder = TaskCustomFieldSortOrder.Alphabetic;}
 
         this.RaiseOnChanged();
     }
@@ -287,7 +287,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
                 return definition;
             }
             public static TaskCustomFieldDefinition CreateDateDefinition(EntityId id, EntityId proposalId, TaskCustomFieldName name, byte position, bool required) {
-                var definition = new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Date,position, required) { sortOrder = TaskCustomFieldSortOrder.ByName };
+                var definition = new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Date,position, required) { sortOrder = TaskCustomFieldSortOrder.Alphabetic };
                 definition.Record(new DomainEvents.CustomTaskFieldDefinitionCreated(definition));
                 return definition;
             }
@@ -302,7 +302,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
                 TaskCustomFieldDefinition definition = null;
                 if (snapshot.DataType == TaskCustomFieldDataType.Date) {
                     definition = new TaskCustomFieldDefinition(snapshot.Id, snapshot.Proposal, snapshot.Name, TaskCustomFieldDataType.Date, snapshot.Position, snapshot.Required) {
-                        sortOrder = TaskCustomFieldSortOrder.ByName
+                        sortOrder = TaskCustomFieldSortOrder.Alphabetic
                     };
                 }
                 else {
@@ -329,7 +329,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
                 return definition;
             }
             public static TaskCustomFieldDefinition ImportDateDefinition(EntityId id, EntityId proposalId, TaskCustomFieldName name, byte position, bool required) {
-                var definition = new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Date, position, required) { sortOrder = TaskCustomFieldSortOrder.ByName };
+                var definition = new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Date, position, required) { sortOrder = TaskCustomFieldSortOrder.Alphabetic };
                 return definition;
             }
         }

@@ -107,7 +107,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         /// <summary>
         /// A null onDelete is skipped; the event is still recorded.
         /// </summary>
-        public static async Task DeleteAsync(TaskSOWAttachment sowAttachment, Func<TaskSOWAttachment, Task> onDelete)
+        public static async System.Threading.Tasks.Task DeleteAsync(TaskSOWAttachment sowAttachment, Func<TaskSOWAttachment, System.Threading.Tasks.Task> onDelete)
         {
             if (sowAttachment == null) { throw new ArgumentNullException("sowAttachment"); }
 

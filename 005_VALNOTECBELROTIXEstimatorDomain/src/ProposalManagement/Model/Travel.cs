@@ -284,6 +284,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         {
         }
 
+        /// <summary>
+        /// Travels take no accounting calendar, so no event is recorded.
+        /// </summary>
+        public void OnAccountingCalendarChanged(AccountingCalendarInfo value, AccountingCalendarInfo previous)
+        {
+        }
+
         #endregion
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
@@ -146,11 +145,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             }
         }
         public void UpdateExpenseQuantity(EntityId expense, double quantity) => GetExpense(expense).UpdateQuantity(quantity);
-        public bool UpdateExpenseRate(EntityId expense, double? rate) => GetExpense(expense).UpdateRate(rate);
+        public bool UpdateExpenseRate(EntityId expense, double? rate = null) => GetExpense(expense).UpdateRate(rate);
         public void UpdateExpenseQuantity2(EntityId expense, double? quantity) => GetExpense(expense).UpdateQuantity2(quantity);
         public void UpdateExpenseQuantity3(EntityId expense, double? quantity) => GetExpense(expense).UpdateQuantity3(quantity);
-        public bool UpdateExpenseRate2(EntityId expense, double? rate) => GetExpense(expense).UpdateRate2(rate);
-        public bool UpdateExpenseRate3(EntityId expense, double? rate) => GetExpense(expense).UpdateRate3(rate);
+        public bool UpdateExpenseRate2(EntityId expense, double? rate = null) => GetExpense(expense).UpdateRate2(rate);
+        public bool UpdateExpenseRate3(EntityId expense, double? rate = null) => GetExpense(expense).UpdateRate3(rate);
 
 
         // SpreadedContainer interface implementation (delegation to SpreadInfo)
@@ -618,7 +617,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             }
         }
 
-        public static async Task DeleteAsync(TravelEstimate estimate, Func<TravelEstimate, Task> onDelete)
+        public static async System.Threading.Tasks.Task DeleteAsync(TravelEstimate estimate, Func<TravelEstimate, System.Threading.Tasks.Task> onDelete)
         {
             if (estimate == null)
                 throw new ArgumentNullException(nameof(estimate));
@@ -641,26 +640,26 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                     return (short)People;
                 case TravelExpenseQtyFormula.Days:
                     return (double)Days;
-                case TravelExpenseQtyFormula.Total:
+                case TravelExpenseQtyFormula.PeopleDays:
                     // Person-days. For example, 3 people and 2.5 days give 7.5.
                     return ((short)People) * (double)Days;
-                case TravelExpenseQtyFormula.NightsOutOfTown:
+                case TravelExpenseQtyFormula.PeopleDaysExceptLast:
                     // Nights are one fewer than days, per person, and never negative. For example,
                     // 3 days and 2 people give (3 - 1) * 2 = 4, and 0.5 days gives 0.
                     return Math.Max((double)Days - 1, 0) * ((short)People);
-                case TravelExpenseQtyFormula.MealsInTown:
+                case TravelExpenseQtyFormula.FirstAndLastDays:
                     // At most two meal days count as in town. For example, 5 days give 2, and 1.5
                     // days give 1.5.
                     return Math.Min((double)Days, 2);
-                case TravelExpenseQtyFormula.MealsOutOfTown:
+                case TravelExpenseQtyFormula.DaysExceptFirstAndLast:
                     // Days beyond the first two count as out of town. For example, 5 days give 3,
                     // and 2 or fewer give 0.
                     return Math.Max((double)Days - 2, 0);
-                case TravelExpenseQtyFormula.MealsInTownTotal:
+                case TravelExpenseQtyFormula.PeopleFirstAndLastDays:
                     // The in-town meal count per person times people. For example, 4 people and 5
                     // days give 4 * 2 = 8.
                     return (short)People * Math.Min((double)Days, 2);
-                case TravelExpenseQtyFormula.MealsOutOfTownTotal:
+                case TravelExpenseQtyFormula.PeopleDaysExceptFirstAndLast:
                     // The out-of-town meal count per person times people. For example, 4 people
                     // and 5 days give 4 * 3 = 12.
                     return (short)People * Math.Max((double)Days - 2, 0);
@@ -677,7 +676,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             // passed in by the caller.
             if (expenseDefinition.Type.IsMiscellaneous())
             {
-                return miscQtyFormula;
+                return (TravelExpenseQtyFormula)miscQtyFormula;
             }
             return expenseDefinition.DefaultQuantityFormula;
         }

@@ -13,8 +13,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 	{
 		#region Methods
 
-		Task CreateBatchAsync(IEnumerable<Travel> travels);
-		Task CreateAsync(Travel travel);
+		System.Threading.Tasks.Task CreateBatchAsync(IEnumerable<Travel> travels);
+		System.Threading.Tasks.Task CreateAsync(Travel travel);
 		/// <summary>
 		/// Names are matched within a single breakdown element, so two elements may each hold a
 		/// travel item with the same name.
@@ -40,8 +40,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 		/// Counts travel items under one breakdown element rather than across the whole proposal.
 		/// </summary>
 		Task<int> GetTravelCountAsync(EntityId pbs);
-		Task UpdateAsync(Travel travel);
-		Task UpdateBatchAsync(IEnumerable<Travel> travels);
+		System.Threading.Tasks.Task UpdateAsync(Travel travel);
+		System.Threading.Tasks.Task UpdateBatchAsync(IEnumerable<Travel> travels);
 
 		#endregion
 	}

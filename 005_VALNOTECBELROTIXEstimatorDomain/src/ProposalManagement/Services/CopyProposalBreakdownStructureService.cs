@@ -86,13 +86,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 events.Add(taskActivitiesCopied);
             }
 
-            // The structures-copied event is raised only when no result failed and at least one
-            // element was added; renamed elements are then included alongside the added ones.
-            if (results.All(r => r.ResultType != CopyResultType.Failed)
-                && results.Any(r => r.ResultType == CopyResultType.Added))
+            // The structures-copied event is raised only when at least one structure was copied;
+            // copied tasks are then included alongside the structures.
+            if (results.Any(r => r.ResultType == CopyResultType.PBS))
             {
                 events.Add(new ProposalBreakdownStructuresCopied(
-                    results.Where(r => r.ResultType == CopyResultType.Added || r.ResultType == CopyResultType.Renamed), targetProposal.Id
+                    results.Where(r => r.ResultType == CopyResultType.PBS || r.ResultType == CopyResultType.Task), targetProposal.Id
                 ));
             }
 
@@ -110,7 +109,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             @event = null;
             // Each copied feed result is tied to its element through OldParentId, which must match
             // the OldId of exactly one result.
-            var activityFeedsCopied = results.Where(r => r.ResultType == CopyResultType.ActivityFeedCopied);
+            var activityFeedsCopied = results.Where(r => r.ResultType == CopyResultType.PBSActivityFeed);
             if (activityFeedsCopied.Count() == 0)
             {
                 return false;
@@ -140,7 +139,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 var copiedFeed = ProposalBreakdownStructureActivityFeed.Factory.CopyFrom(
                     result.NewId,
                     newPbs,
-                    new Follower(user.Id, user.Name)
+                    new Follower[] { new Follower(user.Id, user.Name) }
                 );
 
                 copiedFeeds.Add(new ProposalBreakdownStructureActivityFeedCopied(copiedFeed, oldPbs, newPbs));
@@ -159,7 +158,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         )
         {
             @event = null;
-            var activityFeedsCopied = results.Where(r => r.ResultType == CopyResultType.TaskActivityFeedCopied);
+            var activityFeedsCopied = results.Where(r => r.ResultType == CopyResultType.TaskActivityFeed);
             if (activityFeedsCopied.Count() == 0)
             {
                 return false;

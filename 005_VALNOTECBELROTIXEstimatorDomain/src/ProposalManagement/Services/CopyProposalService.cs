@@ -69,7 +69,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             @event = null;
             // SingleOrDefault throws if more than one activity feed copy result is present, so at
             // most one is allowed per copy.
-            var result = results.SingleOrDefault(r => r.ResultType == CopyResultType.ProposalActivityFeedCopied);
+            var result = results.SingleOrDefault(r => r.ResultType == CopyResultType.ProposalActivityFeed);
 
             if (result == null)
             {

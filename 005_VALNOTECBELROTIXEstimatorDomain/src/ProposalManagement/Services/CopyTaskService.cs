@@ -92,9 +92,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 if ((int)sourceTask.Duration.Offset + (int)sourceTask.Duration.Value > (int)targetProposal.Duration)
                 {
                     throw new TaskDurationOutsideOfProposalDurationException(
-                        targetProposal: targetProposal,
-                        sourceTaskDurationOffset: sourceTask.Duration.Offset,
-                        sourceTaskDurationValue: sourceTask.Duration.Value);
+                        proposal: targetProposal,
+                        offset: sourceTask.Duration.Offset,
+                        value: sourceTask.Duration.Value);
                 }
             }
 
@@ -104,7 +104,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 proposal: targetPBS.Proposal,
                 pbs: targetPBS.Id,
                 name: targetName,
-                customTaskFieldValues: customTaskFieldValues);
+                values: customTaskFieldValues);
             targetTask.Update(description);
 
             // The task is stored before its dependent records, which are keyed by the new task id.
@@ -204,10 +204,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     var targetEstimate = ResourceEstimate.Factory.CopyFrom(
                         source: estimate,
                         id: EntityId.NextId(),
-                        info: estimate.Info,
+                        targetSpread: (SpreadInfo)estimate.Info,
                         alias: aliasId,
-                        task: targetTask.Id,
-                        cascadeInfo: null);
+                        task: targetTask.Id);
                     await estimateRepository.CreateAsync(targetEstimate);
                 }
             }
@@ -242,10 +241,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     var targetEstimate = TravelEstimate.Factory.CopyFrom(
                         source: estimate,
                         id: EntityId.NextId(),
-                        info: estimate.Info,
-                        expenses: estimate.Expenses,
-                        travel: travelId,
-                        task: targetTask.Id,
+                        targetSpread: (SpreadInfo)estimate.Info,
+                        targetExpenses: estimate.Expenses,
+                        targetTravel: travelId,
+                        targetTask: targetTask.Id,
                         targetPBS: targetPBS.Id);
                     await travelEstimateRepository.CreateAsync(targetEstimate);
                 }

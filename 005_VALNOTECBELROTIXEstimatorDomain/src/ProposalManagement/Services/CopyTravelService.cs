@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -126,7 +127,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             {
                 var copyEstimate = TravelEstimate.Factory.CopyFrom(estimate,
                                                                    EntityId.NextId(),
-                                                                   estimate.Info,
+                                                                   (SpreadInfo)estimate.Info,
                                                                    estimate.Expenses,
                                                                    targetTravel.Id,
                                                                    estimate.Task,

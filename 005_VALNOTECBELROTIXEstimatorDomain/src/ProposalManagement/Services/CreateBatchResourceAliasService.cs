@@ -98,7 +98,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                     ResourceIdentity identity = CreateIdentity(identityData);
 
-                    ResourceAlias alias = await service.CreateAsync(item.Id, new ResourceAliasAggregateInfo(proposal, pbs), new StandardName(item.Name), identity, Data.Proposal.ResourceAliasType.Regular);
+                    ResourceAlias alias = await service.CreateAsync(item.Id, new ResourceAliasAggregateInfo(proposal, pbs), new StandardName(item.Name), identity, Data.Proposal.ResourceAliasType.Direct);
                     await repository.CreateAsync(alias);
                     success.Add(new DomainSuccessResult(alias));
                 }

@@ -78,7 +78,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     var duration = new Duration(task.Duration.Value, new DurationConstraint(task.Duration.Value.Value));
 
                     var curve = CurveInfo.Empty;
-                    var method = SpreadMethod.Arithmetic;
+                    var method = SpreadMethod.None;
                     var value = 0d;
                     var parameters = duration;
                     var spread = SpreadInfo.Factory.Create(curve, method, value, parameters);
@@ -125,7 +125,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// </summary>
         private void ValidateSpreads(SpreadValue[] spreads, Model.Task task, ResourceEstimate resourceEstimate, Timescale timescale)
         {
-            if (timescale == Timescale.Week)
+            if (timescale == Timescale.Month)
             {
                 for (var i = 0; i < spreads.Length; i++)
                 {

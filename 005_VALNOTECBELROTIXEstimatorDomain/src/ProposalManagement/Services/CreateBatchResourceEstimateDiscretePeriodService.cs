@@ -86,13 +86,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     // The access check runs only after the task lookup succeeds, because it needs
                     // the task id.
                     if (hasToValidateTags && !(HasAccess(task.Id, userTags, taggables)))
-                        throw new UserHasNoAccessException(ComponentType.Estimate);
+                        throw new UserHasNoAccessException(ComponentType.Task);
 
                     // The discrete spread is built from the task's own duration, with the
                     // constraint set to that same value, so the estimate covers exactly the task
                     // length.
                     var d = new SharedKernel.ValueObjects.Duration(task.Duration.Value, new SharedKernel.ValueObjects.DurationConstraint(task.Duration.Value.Value));
-                    var i = SpreadInfo.Factory.Create(CurveInfo.Empty, SpreadMethod.Discrete, 0, d);
+                    var i = SpreadInfo.Factory.Create(CurveInfo.Empty, SpreadMethod.None, 0, d);
                     var timespan = converter.ConvertFrom(task.Duration, proposal.Period);
 
                     // Equivalent heads is kept only when the input type is "Hours". The rate

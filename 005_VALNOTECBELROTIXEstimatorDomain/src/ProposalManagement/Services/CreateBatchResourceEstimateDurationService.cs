@@ -104,9 +104,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     bool isEquivalentHeads = isResourceInHours ? estimate.IsEquivalentHeads : false;
 
                     SpreadInfo spreadInfo;
-                    // An even spread needs no curve, so Curve and CurveType are ignored and the
+                    // A loading spread needs no curve, so Curve and CurveType are ignored and the
                     // library is not searched.
-                    if (estimate.Method == SpreadMethod.EvenlySpread)
+                    if (estimate.Method == SpreadMethod.Load)
                     {
                         spreadInfo = SpreadInfo.Factory.Create(CurveInfo.Empty, estimate.Method, estimate.Amount, task.Duration);
                     }

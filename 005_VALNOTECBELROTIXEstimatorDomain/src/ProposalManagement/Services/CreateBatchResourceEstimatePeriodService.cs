@@ -118,9 +118,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                     SpreadInfo spreadInfo;
 
-                    // The Empty spread method needs no curve, so the curve library is not looked
+                    // The Load spread method needs no curve, so the curve library is not looked
                     // up.
-                    if (estimate.Method == SpreadMethod.Empty)
+                    if (estimate.Method == SpreadMethod.Load)
                         spreadInfo = SpreadInfo.Factory.Create(CurveInfo.Empty, estimate.Method, estimate.Amount, estimateDuration);
 
                     else

@@ -59,9 +59,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                             throw new TaskBOENotFoundException(boe.Task);
                         }
 
-                        // CreateNew replaces the stored content outright. Every other option
+                        // Replace replaces the stored content outright. Every other option
                         // appends the new bytes after the existing bytes.
-                        if (boe.Option == BOEFormOption.CreateNew)
+                        if (boe.Option == CreateInnerBatchTaskBOEData.DuplicateOption.Replace)
                         {
                             await repository.UpdateAsync(new TaskBOEContent(entity.Id, boe.Content));
                         }

@@ -59,7 +59,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                             throw new TaskSOWNotFoundException(sow.Task);
                         }
 
-                        if (sow.Option == AddTasksSOWOption.CreateOrReplace)
+                        if (sow.Option == CreateInnerBatchTaskSOWData.DuplicateOption.Replace)
                         {
                             await repository.UpdateAsync(new TaskSOWContent(element.Id, sow.Content));
                         }

@@ -168,7 +168,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
             switch (customtaskfield.DataType)
             {
-                case Data.Proposal.TaskCustomFieldDataType.ListValue:
+                case Data.Proposal.TaskCustomFieldDataType.Text:
                     // A list value that parses as a Guid must name an existing item; a non-Guid
                     // string is treated as a new value name.
                     if (Guid.TryParse(info.Value.ToString(), out Guid tid))

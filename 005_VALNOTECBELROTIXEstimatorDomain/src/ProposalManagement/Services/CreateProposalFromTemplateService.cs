@@ -45,8 +45,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
         private ProposalCreated GetProposalCreatedDomainEvent(Proposal targetProposal)
         {
-            // isTemplate is always true for proposals made by this service.
-            return new ProposalCreated(targetProposal, isTemplate: true);
+            // fromTemplate is always true for proposals made by this service.
+            return new ProposalCreated(targetProposal, fromTemplate: true);
         }
     }
 }

@@ -1,7 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using System.Threading.Tasks;
 using System;
 

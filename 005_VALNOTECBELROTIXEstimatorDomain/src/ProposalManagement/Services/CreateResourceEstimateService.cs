@@ -4,7 +4,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using System;
 using System.Threading.Tasks;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -39,9 +39,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             var verificationService = provider.GetService<IVerifyResourceEstimateService>();
             // Throws CurveLibraryDataNotFoundException when the proposal has no curve library.
             var curve = await GetCurveAsync(aggregateInfo.Task.Proposal,
-                new CurveKey("EVEN", CurveType.Profile));
+                new CurveKey("EVEN", CurveType.System));
 
-            var spread = SpreadInfo.Factory.Create(curve, SpreadMethod.Total, amount,
+            var spread = SpreadInfo.Factory.Create(curve, SpreadMethod.Even, amount,
                 new Duration(aggregateInfo.Task.Duration.Value,
                 new DurationConstraint(aggregateInfo.Task.Duration.Value.Value)));
 

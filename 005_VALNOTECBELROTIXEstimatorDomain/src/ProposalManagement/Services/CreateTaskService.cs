@@ -146,7 +146,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         {
           // List values arrive as the GUID text of a list item; a malformed GUID makes the Guid
           // constructor throw a FormatException.
-          if (definition.DataType == TaskCustomFieldDataType.List)
+          if (definition.DataType == TaskCustomFieldDataType.Text)
           {
             var entityId = new EntityId(new Guid(value));
             var item = definition.GetValueBy(entityId);

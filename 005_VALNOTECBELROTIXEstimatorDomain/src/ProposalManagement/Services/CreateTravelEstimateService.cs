@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
@@ -55,12 +55,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
             var verificationService = provider.GetService<IVerifyTravelEstimateService>();
 
-            var evenCurve = await GetCurveAsync(aggregateInfo.Task.Proposal, new CurveKey((StandardName)"EVEN", CurveType.Standard));
+            var evenCurve = await GetCurveAsync(aggregateInfo.Task.Proposal, new CurveKey((StandardName)"EVEN", CurveType.System));
 
             var duration = new VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects.Duration(aggregateInfo.Task.Duration.Value, new DurationConstraint(aggregateInfo.Task.Duration.Value.Value));
 
             // The amount is rounded to a whole number before spreading, so 1234.6 becomes 1235.
-            var spread = SpreadInfo.Factory.Create(evenCurve, SpreadMethod.Times, PPMath.Round(amount, 0), duration);
+            var spread = SpreadInfo.Factory.Create(evenCurve, SpreadMethod.Even, PPMath.Round(amount, 0), duration);
 
             // The rate table, travel info and expense library are used without null checks, so
             // each must exist for the proposal.
@@ -71,9 +71,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             var calculator = new TravelEstimateCalculationService();
             calculator.Load(aggregateInfo.Task.Proposal, trt.GetSnapshot(), expenseLibrary.GetSnapshot(), proposalTravelInfo.GetSnapshot());
 
-            // Rates are copied onto expenses only when the rate table's timescale is weeks.
+            // Rates are copied onto expenses only when the rate table has no timescale.
             // Otherwise each expense holds quantities only.
-            var expenses = GetExpenses(aggregateInfo.Travel.Destination.Id.Value, days, people, calculator, trt.Timescale == TimeUnit.Week)
+            var expenses = GetExpenses(aggregateInfo.Travel.Destination.Id.Value, days, people, calculator, trt.Timescale == TimeUnit.None)
                 .Select(e => TravelEstimateExpense.Factory.CreateFrom(e));
 
             var travelEstimate = TravelEstimate.Factory.Create(
@@ -139,7 +139,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
             // An empty curve with an undefined method and a zero amount leaves the explicit spread
             // value as the only source of the total.
-            var spread = SpreadInfo.Factory.Create(CurveInfo.Empty, SpreadMethod.Undefined, 0, duration);
+            var spread = SpreadInfo.Factory.Create(CurveInfo.Empty, SpreadMethod.None, 0, duration);
 
             var trt = await trtRepository.FindByProposalAsync(aggregateInfo.Task.Proposal);
             var proposalTravelInfo = await travelInfoRepository.FindByAsync(aggregateInfo.Task.Proposal);
@@ -148,7 +148,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             var calculator = new TravelEstimateCalculationService();
             calculator.Load(aggregateInfo.Task.Proposal, trt.GetSnapshot(), expenseLibrary.GetSnapshot(), proposalTravelInfo.GetSnapshot());
 
-            var expenses = GetExpenses(aggregateInfo.Travel.Destination.Id.Value, days, people, calculator, trt.Timescale == TimeUnit.Week)
+            var expenses = GetExpenses(aggregateInfo.Travel.Destination.Id.Value, days, people, calculator, trt.Timescale == TimeUnit.None)
                 .Select(e => TravelEstimateExpense.Factory.CreateFrom(e));
 
             var travelEstimate = TravelEstimate.Factory.Create(
@@ -197,7 +197,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             //even but will be overridden for the given value
             var duration = new VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects.Duration(aggregateInfo.Task.Duration.Value, new DurationConstraint(aggregateInfo.Task.Duration.Value.Value));
 
-            var spread = SpreadInfo.Factory.Create(CurveInfo.Empty, SpreadMethod.Undefined, 0, duration);
+            var spread = SpreadInfo.Factory.Create(CurveInfo.Empty, SpreadMethod.None, 0, duration);
 
             var trt = await trtRepository.FindByProposalAsync(aggregateInfo.Task.Proposal);
             var proposalTravelInfo = await travelInfoRepository.FindByAsync(aggregateInfo.Task.Proposal);
@@ -206,7 +206,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             var calculator = new TravelEstimateCalculationService();
             calculator.Load(aggregateInfo.Task.Proposal, trt.GetSnapshot(), expenseLibrary.GetSnapshot(), proposalTravelInfo.GetSnapshot());
 
-            var expenses = GetExpenses(aggregateInfo.Travel.Destination.Id.Value, days, people, calculator, trt.Timescale == TimeUnit.Week)
+            var expenses = GetExpenses(aggregateInfo.Travel.Destination.Id.Value, days, people, calculator, trt.Timescale == TimeUnit.None)
                 .Select(e => TravelEstimateExpense.Factory.CreateFrom(e));
 
             var travelEstimate = TravelEstimate.Factory.Create(

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using VALNOTEC.BELROTIX.Estimator.Default;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 

@@ -21,9 +21,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// <inheritdoc/>
         protected override void EnsureCanDelete(System.Func<FeatureId, PermissionSet, bool> permissionResolver)
         {
-            // Deleting travels needs write permission on the travel feature; any single check
+            // Deleting travels needs delete permission on the travel feature; any single check
             // failure stops the whole multiple delete before anything is removed.
-            if (!permissionResolver(FeatureId.Travels, PermissionSet.CanWrite))
+            if (!permissionResolver(FeatureId.Travels, PermissionSet.Delete))
             {
                 throw new EstimatorActivityForbiddenException();
             }

@@ -4,6 +4,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using System.Threading.Tasks;
     using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
     using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+    using Task = System.Threading.Tasks.Task;
 
     /// Defines the <see cref="DeleteTaskCustomFieldValueService" />. </summary>
     public sealed class DeleteTaskCustomFieldValueService : IDeleteTaskCustomFieldValueService

@@ -1,5 +1,5 @@
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using System;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services

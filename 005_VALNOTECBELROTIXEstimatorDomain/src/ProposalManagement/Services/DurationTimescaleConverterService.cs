@@ -1,6 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using System;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             return new Duration(timePeriod.Duration, (int)shiftedPeriod.GetDuration() - 1, constraintTimePeriod.Duration);            
         }
 
-        public Period ConvertFrom(Duration duration, Period constraintPeriod, int fiscalOffset, bool isNoneMethod, Timescale timescale = Timescale.None)
+        public Period ConvertFrom(Duration duration, Period constraintPeriod, int fiscalOffset, bool isNoneMethod, Timescale timescale = Timescale.Month)
         {
             if (duration == null)
             {
@@ -49,9 +49,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 throw new ArgumentNullException(nameof(constraintPeriod));
             }
 
-            // The annual fiscal path is used only when a timescale is set and isNoneMethod is
+            // The annual fiscal path is used only for the Year timescale when isNoneMethod is
             // true; otherwise this is plain offset arithmetic.
-            return timescale == Timescale.None || isNoneMethod == false ? durationService.ConvertFrom(duration, constraintPeriod) : GetAnnualPeriod(duration, constraintPeriod, fiscalOffset);
+            return timescale == Timescale.Month || isNoneMethod == false ? durationService.ConvertFrom(duration, constraintPeriod) : GetAnnualPeriod(duration, constraintPeriod, fiscalOffset);
         }
 
         /// <summary>

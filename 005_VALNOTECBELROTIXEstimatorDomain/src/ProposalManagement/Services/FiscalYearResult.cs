@@ -6,7 +6,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     /// </summary>
     public sealed class FiscalYearResult
     {
-        public FiscalYearResult(bool validate, int? positionToValidate, bool? increase)
+        public FiscalYearResult(bool validate, int? positionToValidate, bool? increase = null)
         {
             Validate = validate;
             PositionToValidate = positionToValidate;

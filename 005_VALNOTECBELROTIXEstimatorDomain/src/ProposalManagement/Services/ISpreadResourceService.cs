@@ -1,6 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using System.Collections.Generic;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 

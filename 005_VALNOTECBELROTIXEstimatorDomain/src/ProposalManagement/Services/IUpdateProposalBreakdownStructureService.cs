@@ -1,5 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {

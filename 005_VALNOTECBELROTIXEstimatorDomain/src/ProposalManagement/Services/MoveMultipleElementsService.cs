@@ -1,7 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Extensions;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Exceptions;
@@ -12,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
     public sealed class MoveMultipleElementsService : IMoveMultipleElementsService {
@@ -141,13 +141,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
             return result;
         }
         private void EnsureCanMoveTasks(Func<FeatureId, PermissionSet, bool> permissionResolver, bool hasAliasEstimates, bool hasTravelEstimates) {
-            bool noTasksPermission = !permissionResolver(FeatureId.Tasks, PermissionSet.Modify | PermissionSet.Replace);
-            bool noAliasEstimatesPermission = hasAliasEstimates && !permissionResolver(FeatureId.ResourceEstimates, PermissionSet.Create |
-                                                                                                                    PermissionSet.Modify |
-                                                                                                                    PermissionSet.Replace);
-            bool noTravelEstimatesPermission = hasTravelEstimates && !permissionResolver(FeatureId.TravelEstimates, PermissionSet.Create |
-                                                                                                                    PermissionSet.Modify |
-                                                                                                                    PermissionSet.Replace);
+            bool noTasksPermission = !permissionResolver(FeatureId.Tasks, PermissionSet.Edit | PermissionSet.Delete);
+            bool noAliasEstimatesPermission = hasAliasEstimates && !permissionResolver(FeatureId.ResourceEstimates, PermissionSet.Add |
+                                                                                                                    PermissionSet.Edit |
+                                                                                                                    PermissionSet.Delete);
+            bool noTravelEstimatesPermission = hasTravelEstimates && !permissionResolver(FeatureId.TravelEstimates, PermissionSet.Add |
+                                                                                                                    PermissionSet.Edit |
+                                                                                                                    PermissionSet.Delete);
             if(noTasksPermission ||
                 noAliasEstimatesPermission ||
                 noTravelEstimatesPermission)
@@ -236,7 +236,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
             return result;
         }
         private void EnsureCanMoveAliases(Func<FeatureId, PermissionSet, bool> permissionResolver) {
-            if(!permissionResolver(FeatureId.Resources, PermissionSet.Create | PermissionSet.Modify | PermissionSet.Replace))
+            if(!permissionResolver(FeatureId.Resources, PermissionSet.Add | PermissionSet.Edit | PermissionSet.Delete))
                 throw new EstimatorActivityForbiddenException();
         }
 
@@ -308,7 +308,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
             return result;
         }
         private void EnsureCanMoveTrips(Func<FeatureId, PermissionSet, bool> permissionResolver) {
-            if(!permissionResolver(FeatureId.Travels, PermissionSet.Create | PermissionSet.Modify | PermissionSet.Replace))
+            if(!permissionResolver(FeatureId.Travels, PermissionSet.Add | PermissionSet.Edit | PermissionSet.Delete))
                 throw new EstimatorActivityForbiddenException();
         }
 

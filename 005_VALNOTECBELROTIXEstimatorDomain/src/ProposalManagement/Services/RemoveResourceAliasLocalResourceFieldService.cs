@@ -4,6 +4,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {

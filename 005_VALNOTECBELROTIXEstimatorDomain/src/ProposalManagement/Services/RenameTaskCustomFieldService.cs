@@ -3,6 +3,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using System;
     using System.Threading.Tasks;
     using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+    using Task = System.Threading.Tasks.Task;
 
     /// <summary>Defines the <see cref="RenameTaskCustomFieldService" /></summary>
     public sealed class RenameTaskCustomFieldService : IRenameTaskCustomFieldService

@@ -45,7 +45,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
       if (!string.IsNullOrEmpty(value))
       {
-        if (taskCustomFieldDefinition.DataType == TaskCustomFieldDataType.List)
+        if (taskCustomFieldDefinition.DataType == TaskCustomFieldDataType.Text)
         {
           // List values are the GUID of an item of the definition; invalid GUID text throws a
           // FormatException.

@@ -10,7 +10,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     /// </summary>
     public sealed class SpreadCalculationInfo
     {
-        public SpreadCalculationInfo(ProposalResourceDecimalPrecision precision, ISpreadContainer spreadContainer, int taskOffset, Timescale timescale, Period period, VALNOTEC.BelroTix.Data.TimeUnit dateType)
+        public SpreadCalculationInfo(ProposalResourceDecimalPrecision precision, ISpreadContainer spreadContainer, int taskOffset, Timescale timescale, Period period, VALNOTEC.ProPricer.Data.TimeUnit dateType)
         {
             Precision = precision;
             Spread = spreadContainer;
@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// run.
         /// </summary>
         public bool HasPeriod => Period != null;
-        public VALNOTEC.BelroTix.Data.TimeUnit DateType { get; private set; }
+        public VALNOTEC.ProPricer.Data.TimeUnit DateType { get; private set; }
 
         /// <summary>
         /// Precision and period may be replaced after creation; the other values are fixed once

@@ -68,15 +68,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             return ConvertFrom(estimatePeriod.Shift(proposal.FiscalOffset));
         }
 
-        private VALNOTEC.BelroTix.Data.TimePeriod ConvertFrom(Period source, VALNOTEC.BelroTix.Data.TimeUnit dateType)
+        private VALNOTEC.ProPricer.Data.TimePeriod ConvertFrom(Period source, VALNOTEC.ProPricer.Data.TimeUnit dateType)
         {
-            var start = new VALNOTEC.BelroTix.Data.TimeFrame(source.StartDate, dateType);
-            var end = new VALNOTEC.BelroTix.Data.TimeFrame(source.EndDate, dateType);
+            var start = new VALNOTEC.ProPricer.Data.TimeFrame(source.StartDate, dateType);
+            var end = new VALNOTEC.ProPricer.Data.TimeFrame(source.EndDate, dateType);
 
-            return new VALNOTEC.BelroTix.Data.TimePeriod(unit: dateType, start: start, end: end);
+            return new VALNOTEC.ProPricer.Data.TimePeriod(unit: dateType, start: start, end: end);
         }
 
-        private Period ConvertFrom(VALNOTEC.BelroTix.Data.TimePeriod source)
+        private Period ConvertFrom(VALNOTEC.ProPricer.Data.TimePeriod source)
         {
             return new Period(source.Start.Value.Value, source.End.Value.Value, source.Unit);
         }

@@ -3,7 +3,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services.PPImplementation;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Utils;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
             // Only these four methods are accepted; any other value is rejected before any amount
             // is read.
-            if (!info.Spread.Info.Method.IsIn(SpreadMethod.Even, SpreadMethod.Repeating, SpreadMethod.RepeatingAverage, SpreadMethod.WeightedAverage))
+            if (!info.Spread.Info.Method.IsIn(SpreadMethod.Even, SpreadMethod.Repeating, SpreadMethod.RepeatingAvg, SpreadMethod.LoadingCurve))
             {
                 throw new ArgumentOutOfRangeException("Spread Method");
             }
@@ -67,7 +67,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                         // amount times duration, e.g. 2.5 over 4 periods gives 10.
                         return amount * durationInPeriods;
                     }
-                case SpreadMethod.RepeatingAverage:
+                case SpreadMethod.RepeatingAvg:
                     {
                         var weights = GetWeights(info.Spread.Info.Curve.Id.Value);
                         // Only the first min(duration, weight count) weights are checked; if all
@@ -82,7 +82,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                         return 0;
                     }
-                case SpreadMethod.WeightedAverage:
+                case SpreadMethod.LoadingCurve:
                     {
                         double sum = 0;
                         var key = weightService.GetCurveKey(info.Spread.Info.Curve.Id.Value);
@@ -124,7 +124,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 throw new ArgumentNullException(nameof(info));
             }
 
-            if (!info.Spread.Info.Method.IsIn(SpreadMethod.Even, SpreadMethod.Repeating, SpreadMethod.RepeatingAverage, SpreadMethod.WeightedAverage))
+            if (!info.Spread.Info.Method.IsIn(SpreadMethod.Even, SpreadMethod.Repeating, SpreadMethod.RepeatingAvg, SpreadMethod.LoadingCurve))
             {
                 throw new ArgumentOutOfRangeException("Spread Method");
             }
@@ -138,8 +138,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // The spread's own offset and constraint are shifted by the task offset so the periods
             // line up with the task's timeline.
             Duration duration = new Duration(
-                durationInPeriods: info.Spread.Info.Duration.Value,
-                offsetInPeriods: info.Spread.Info.Duration.Offset.Value + info.TaskOffset,
+                value: info.Spread.Info.Duration.Value,
+                offset: info.Spread.Info.Duration.Offset.Value + info.TaskOffset,
                 constraint: (DurationConstraint)info.Spread.Info.Duration.Constraint + info.TaskOffset);
 
             double amount = PPMath.Round(info.Spread.Info.Amount, (int)info.Precision.Value);
@@ -154,7 +154,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // Past this point the method is never Repeating, so the check above guarantees a curve
             // id is present.
             var key = weightService.GetCurveKey(info.Spread.Info.Curve.Id.Value);
-            if (method == SpreadMethod.WeightedAverage)
+            if (method == SpreadMethod.LoadingCurve)
             {
                 return LoadingCurveDistribution(
                     amount,

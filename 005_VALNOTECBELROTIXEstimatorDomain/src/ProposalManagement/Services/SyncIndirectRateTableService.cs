@@ -37,7 +37,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     }
                     elements[i] = new IndirectRateTableElement(
                     indirectPool: indirectPool,
-                    rateInfo: rateInfos);
+                    ratesInfo: rateInfos);
                 }
 
                 // A new table gets a fresh id and is assigned to the proposal; an existing one is

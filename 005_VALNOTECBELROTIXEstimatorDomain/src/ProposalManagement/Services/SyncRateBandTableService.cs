@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     elements[i] = new RateBandTableElement(
                         rateBand: rateBand,
                         bandType: source.Elements[i].BandType,
-                        rateInfo: rateInfo);
+                        ratesInfo: rateInfo);
                 }
 
                 // A new table gets a fresh id and is assigned to the proposal; an existing one is

@@ -4,6 +4,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {

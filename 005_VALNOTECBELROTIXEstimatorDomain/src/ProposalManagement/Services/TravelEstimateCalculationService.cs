@@ -72,7 +72,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// <param name="fiscalOffset"> Fiscal offset </param>
         public void SetProposalProperties(DateTime proposalStart, DateTime proposalEnd, int fiscalOffset)
         {
-            proposalPeriod = new Period(proposalStart, proposalEnd);
+            proposalPeriod = new Period(proposalStart, proposalEnd, TimeUnit.Day);
             this.fiscalOffset = fiscalOffset;
         }
 
@@ -160,6 +160,51 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // has to deal with.
             var element = travelRateTable.Destinations.FirstOrDefault(d => d.Destination.Id == destination);
             return GetCostInfo(estimate, element, trips);
+        }
+
+        /// <summary>
+        /// Get estimate information for <paramref name="estimate"/> with the rates of <paramref name="element"/>.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">
+        /// travel rate table element was null.
+        /// </exception>
+        public TravelEstimateCostInfo GetCostInfo(TravelEstimateSnapshot estimate, TravelRateTableSnapshot.DestinationElementSnapshot element, double trips = 0d)
+        {
+            this.EnsureCanCalculate();
+
+            if (element == null)
+            {
+                throw new InvalidOperationException("No travel rate table element for the destination.");
+            }
+
+            calculator.Set(estimate, element);
+
+            var result = calculator.GetCostInfo();
+            result.Trips = trips;
+
+            return result;
+        }
+
+        /// <summary>
+        /// Get travel estimate cost info for <paramref name="people"/> and <paramref name="days"/> at
+        /// the destination, with no estimate values.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">
+        /// travel rate table element was null for <paramref name="destinationId"/>.
+        /// </exception>
+        public TravelEstimateCostInfo GetCostInfoByDestination(Guid destinationId, short people = 1, double days = 1, double trips = 0)
+        {
+            this.EnsureCanCalculate();
+
+            var element = travelRateTable.Destinations.FirstOrDefault(d => d.Destination.Id == destinationId) ??
+                throw new InvalidOperationException("No travel rate table element for the destination.");
+
+            calculator.Set(element, people, days);
+
+            var result = calculator.GetCostInfo();
+            result.Trips = trips;
+
+            return result;
         }
 
         /// <summary>

@@ -305,7 +305,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// <param name="fiscalOffset"> Fiscal offset </param>
         public void SetProposalProperties(DateTime proposalStart, DateTime proposalEnd, int fiscalOffset)
         {
-            this.proposalPeriod = new Period(proposalStart, proposalEnd);
+            this.proposalPeriod = new Period(proposalStart, proposalEnd, TimeUnit.Day);
             this.fiscalOffset = fiscalOffset;
         }
 
@@ -320,6 +320,36 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// </summary>
         /// <returns>A <see cref="double"/> that contains the days.</returns>
         internal double Days { get; private set; }
+
+        /// <summary>
+        /// Costs one trip: every expense of the library, with the element's rates for it and the
+        /// estimate's entered values when an estimate was set.
+        /// </summary>
+        public TravelEstimateCostInfo GetCostInfo()
+        {
+            if (this.resultCache != null)
+            {
+                return this.resultCache;
+            }
+
+            var result = new TravelEstimateCostInfo { People = this.People, Days = this.Days };
+
+            this.expenseCostCalculator.SetTimeFrame(this.timeFrame);
+            if (this.proposalPeriod != null)
+            {
+                this.expenseCostCalculator.SetProposalProperties(this.proposalPeriod.StartDate, this.proposalPeriod.EndDate, this.fiscalOffset);
+            }
+
+            foreach (var definition in this.expenseLibrary.ExpenseDefinitions)
+            {
+                var elementExpense = this.element?.ElementExpenses.FirstOrDefault(e => e.ExpenseId == definition.Id);
+
+                this.expenseCostCalculator.Set(this.GetExpenseEstimate(definition.Id), elementExpense, definition, this.People, this.Days);
+                result.AddExpense(this.expenseCostCalculator.GetCostInfo());
+            }
+
+            return this.resultCache = result;
+        }
 
         /// <summary>
         /// Get <see cref="TravelEstimateExpenseSnapshot"/> of the travel estimate based on the <paramref name="expense"/>.

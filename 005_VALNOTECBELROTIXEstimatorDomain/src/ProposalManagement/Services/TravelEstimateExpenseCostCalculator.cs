@@ -50,7 +50,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
     public void SetProposalProperties(DateTime proposalStart, DateTime proposalEnd, int fiscalOffset)
     {
-      this.proposalTimePeriod = new TimePeriod(unit: TimeUnit.Period, start: new TimeFrame(proposalStart), end: new TimeFrame(proposalEnd));
+      this.proposalTimePeriod = new TimePeriod(unit: TimeUnit.Day, start: new TimeFrame(proposalStart), end: new TimeFrame(proposalEnd));
       this.fiscalOffset = fiscalOffset;
     }
     #endregion
@@ -286,7 +286,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     {
       switch (GetFormula())
       {
-        case TravelExpenseQtyFormula.None:
+        case TravelExpenseQtyFormula.Zero:
           return 0;
         case TravelExpenseQtyFormula.One:
           return 1;
@@ -294,17 +294,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
           return People;
         case TravelExpenseQtyFormula.Days:
           return Days;
-        case TravelExpenseQtyFormula.PeopleTimesDays:
+        case TravelExpenseQtyFormula.PeopleDays:
           return People * Days;
-        case TravelExpenseQtyFormula.PeopleTimesDaysMinusOne:
+        case TravelExpenseQtyFormula.PeopleDaysExceptLast:
           return Math.Max(Days - 1, 0) * People;
-        case TravelExpenseQtyFormula.FirstTwoDays:
+        case TravelExpenseQtyFormula.FirstAndLastDays:
           return Math.Min(Days, 2);
-        case TravelExpenseQtyFormula.DaysAfterTwo:
+        case TravelExpenseQtyFormula.DaysExceptFirstAndLast:
           return Math.Max(Days - 2, 0);
-        case TravelExpenseQtyFormula.PeopleTimesFirstTwoDays:
+        case TravelExpenseQtyFormula.PeopleFirstAndLastDays:
           return People * Math.Min(Days, 2);
-        case TravelExpenseQtyFormula.PeopleTimesDaysAfterTwo:
+        case TravelExpenseQtyFormula.PeopleDaysExceptFirstAndLast:
           return People * Math.Max(Days - 2, 0);
         default:
           // Any formula value not listed here throws.
@@ -320,7 +320,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     {
       if (expenseDefinition.Type.IsMiscellaneous())
       {
-        return settings.MiscQtyFormula;
+        return (TravelExpenseQtyFormula)settings.MiscQtyFormula;
       }
 
       return expenseDefinition.DefaultQuantityFormula;
@@ -443,6 +443,32 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     /// weekly rates are enabled, otherwise to the daily rate.
     /// </summary>
     internal double ActualMonthlyRate3 => elementExpense?.RateInfo3?.DefaultRate ?? (EnableWeeklyRate ? ActualWeeklyRate2 : ActualRate);
+
+    /// <summary>
+    /// When the rate table has a timescale and a time frame is set, the rate of the table period
+    /// holding that frame (fiscal years for a yearly table) replaces the default.
+    /// </summary>
+    private double GetRate(double? rate, double? defaultRate, System.Collections.Generic.IList<RateSnapshot> rates, ExpenseRateType rateType)
+    {
+      if (rate.HasValue)
+      {
+        return rate.Value;
+      }
+
+      if (rates != null && rateTable.Timescale != TimeUnit.Undefined && timeFrame != TimeFrame.Undefined)
+      {
+        var month = new TimeFrame(timeFrame.Start, TimeUnit.Month);
+        var period = (rateTable.Timescale == TimeUnit.Year ? month + fiscalOffset : month).ConvertTo(rateTable.Timescale);
+        var periodRate = rates.FirstOrDefault(r => new TimeFrame(r.Period, rateTable.Timescale) == period);
+
+        if (periodRate != null)
+        {
+          return periodRate.Value;
+        }
+      }
+
+      return defaultRate ?? 0;
+    }
     #endregion
 
     private double CalcRentalCarTotalQty() => CalcRentalCarQty(Days);

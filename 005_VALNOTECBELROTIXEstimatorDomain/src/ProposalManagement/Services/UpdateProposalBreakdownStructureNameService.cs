@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {

@@ -1,8 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {

@@ -5,6 +5,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -44,9 +45,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             if (proposal.Timescale==Timescale.Year)
             {
                 //calculate new offset
-                var diff = fiscalStartMonth == FiscalStartMonth.January ? 0 : (proposal.FiscalYearDefinition == FiscalYearDefinition.StartingYear ? 1 : 13) - (int)fiscalStartMonth;
+                var diff = fiscalStartMonth == FiscalStartMonth.JanThruDec ? 0 : (proposal.FiscalYearDefinition == FiscalYearDefinition.FirstMonth ? 1 : 13) - (int)fiscalStartMonth;
                 // Compares year boundaries under the current offset against the new one. Example:
-                // StartingYear with month 4 gives 1 - 4 = -3; EndingYear gives 13 - 4 = 9; January
+                // FirstMonth with month 4 gives 1 - 4 = -3; LastMonth gives 13 - 4 = 9; January
                 // always gives 0.
                 var result = GetChangesResult(proposal.Period, proposal.FiscalOffset, diff);
                 //validate User inputs and estimates
@@ -86,9 +87,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                 // Increase is set only when whole years shift; it is passed on so estimates with
                 // discretes move with the new year numbering.
-                if (result.Increase is int)
+                if (result.Increase is bool)
                 {
-                    proposal.OnProposalEstimatesWithDiscretesFiscalYearUpdated(result.Increase??0);
+                    proposal.OnProposalEstimatesWithDiscretesFiscalYearUpdated(result.Increase??false);
                 }
 
             }

@@ -5,6 +5,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -44,10 +45,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             if (proposal.Timescale == Timescale.Year)
             {
                 //calculate new offset
-                var diff = proposal.FiscalStartMonth == FiscalStartMonth.January ? 0 : (fiscalYearDefinition == FiscalYearDefinition.StartingYear ? 1 : 13) - (int)proposal.FiscalStartMonth;
+                var diff = proposal.FiscalStartMonth == FiscalStartMonth.JanThruDec ? 0 : (fiscalYearDefinition == FiscalYearDefinition.FirstMonth ? 1 : 13) - (int)proposal.FiscalStartMonth;
                 // The new offset uses the incoming definition with the stored start month.
-                // Example: month 7 gives 1 - 7 = -6 for StartingYear and 13 - 7 = 6 for
-                // EndingYear; January always gives 0.
+                // Example: month 7 gives 1 - 7 = -6 for FirstMonth and 13 - 7 = 6 for
+                // LastMonth; January always gives 0.
                 var result = GetChangesResult(proposal.Period, proposal.FiscalOffset, diff);
                 // Validate means a year position is lost by the shift, so any discrete value
                 // stored there blocks the change.
@@ -86,9 +87,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                 // Increase is set only when whole years shift; estimates with discretes are moved
                 // to the new numbering.
-                if (result.Increase is int)
+                if (result.Increase is bool)
                 {
-                    proposal.OnProposalEstimatesWithDiscretesFiscalYearUpdated(result.Increase??0);
+                    proposal.OnProposalEstimatesWithDiscretesFiscalYearUpdated(result.Increase??false);
                 }
 
             }

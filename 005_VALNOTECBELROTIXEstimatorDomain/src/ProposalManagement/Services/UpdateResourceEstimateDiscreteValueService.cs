@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -85,7 +86,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // Position arrives relative to the proposal start; subtracting the estimate's offset
             // makes it relative to the estimate. Example: offset 3, position 5 gives index 2.
             position -= valueOffset;
-            if (estimate.HasCurve || estimate.Method == SpreadMethod.AnnualFigures)
+            if (estimate.HasCurve || estimate.Method == SpreadMethod.Load)
             {
                 var curveLibrary = await provider.GetService<ICurveLibraryRepository>().FindByProposalAsync(proposalId);
                 var spreadService = new SpreadResourceService(new DefaultCurveWeightService(curveLibrary.GetSnapshot()));
@@ -196,7 +197,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             DurationConverterService durationConverter = new DurationConverterService();
             var calculatedDuration = durationConverter.ConvertFrom(duration, taskPeriod);
 
-            if (timescale != Timescale.Months)
+            if (timescale != Timescale.Month)
             {
                 // For yearly timescales the offset is counted in whole years.
                 return calculatedDuration.StartDate.Year - taskPeriod.StartDate.Year;

@@ -5,6 +5,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using Estimator.SharedKernel;
     using Estimator.SharedKernel.ValueObjects;
     using Estimator.Domain.ProposalManagement.Model;
+    using Task = System.Threading.Tasks.Task;
 
 
     public sealed class UpdateResourceEstimateDurationService : IUpdateResourceEstimateDurationService

@@ -2,10 +2,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
     using System;
     using System.Threading.Tasks;
-    using Estimator.Default;
     using Estimator.SharedKernel;
     using Estimator.SharedKernel.ValueObjects;
     using Estimator.Domain.ProposalManagement.Model;
+    using Task = System.Threading.Tasks.Task;
 
     public sealed class UpdateResourceEstimateToSpreadLoadService : IUpdateResourceEstimateToSpreadLoadService
     {

@@ -3,13 +3,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using Estimator.Default;
     using Estimator.SharedKernel;
     using Estimator.SharedKernel.ValueObjects;
     using Estimator.Domain.ProposalManagement.Model;
     using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
-    using VALNOTEC.BELROTIX.Estimator.Domain.Apportion;
     using VALNOTEC.ProPricer.Data;
+    using Task = System.Threading.Tasks.Task;
 
     public sealed class UpdateResourceEstimateToSpreadNoneService : IUpdateResourceEstimateToSpreadNoneService
     {
@@ -100,9 +99,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// </summary>
         private int GetOffset(Duration duration, Period taskPeriod, VALNOTEC.BELROTIX.Estimator.Data.Proposal.Timescale timescale)
         {
-            // With by-project dates there are no calendar dates to compare, so the stored offset
+            // With month dates there are no days to compare, so the stored offset
             // is kept.
-            if (taskPeriod == null || taskPeriod.DateType == TimeUnit.ByProject)
+            if (taskPeriod == null || taskPeriod.DateType == TimeUnit.Month)
             {
                 return (int)duration.Offset;
             }

@@ -4,6 +4,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using System.Threading.Tasks;
     using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
     using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+    using Task = System.Threading.Tasks.Task;
 
     /// Defines the <see cref="UpdateTaskCustomFieldDataTypeService" />. </summary>
     public sealed class UpdateTaskCustomFieldDataTypeService : IUpdateTaskCustomFieldDataTypeService
@@ -39,9 +40,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             if (definition is null)
                 throw new ArgumentNullException(nameof(definition));
 
-            // Only a change away from TextMultipleLines is guarded; changing to the same type, or
+            // Only a change away from Text is guarded; changing to the same type, or
             // from any other type, is applied without checks.
-            if (definition.DataType != dataType && definition.DataType == TaskCustomFieldDataType.TextMultipleLines)
+            if (definition.DataType != dataType && definition.DataType == TaskCustomFieldDataType.Text)
             {
                 // The task existence check comes first, so the use check runs only for proposals
                 // that have tasks.

@@ -3,6 +3,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using System;
     using System.Threading.Tasks;
     using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+    using Task = System.Threading.Tasks.Task;
 
     /// Defines the <see cref="UpdateTaskCustomFieldRequiredService" />. </summary>
     public sealed class UpdateTaskCustomFieldRequiredService : IUpdateTaskCustomFieldRequiredService

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using Task = System.Threading.Tasks.Task;
 
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services

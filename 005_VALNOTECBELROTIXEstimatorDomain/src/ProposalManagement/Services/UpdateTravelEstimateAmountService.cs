@@ -51,14 +51,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                 // The EVEN curve must exist in the proposal's curve library, otherwise the update
                 // fails and the estimate is left unchanged.
-                var evenCurve = curveLibrary.GetCurveInfoBy(new CurveKey((StandardName)"EVEN", CurveType.Expense));
+                var evenCurve = curveLibrary.GetCurveInfoBy(new CurveKey((StandardName)"EVEN", CurveType.System));
 
                 if (!evenCurve.HasValue)
                 {
                     throw new CurveNotFoundException((StandardName)"EVEN");
                 }
 
-                estimate.SetAmount(PPMath.Round(amount, 0), evenCurve, SpreadMethod.Curve);
+                estimate.SetAmount(PPMath.Round(amount, 0), evenCurve, SpreadMethod.Even);
             }
         }
     }

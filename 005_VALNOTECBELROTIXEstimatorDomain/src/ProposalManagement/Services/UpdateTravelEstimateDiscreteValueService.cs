@@ -6,7 +6,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Utils;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
@@ -102,7 +102,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// </summary>
         private int GetOffset(Duration duration, Period taskPeriod, Timescale timescale)
         {
-            if (taskPeriod == null || taskPeriod.DateType == TimeUnit.NA)
+            if (taskPeriod == null || taskPeriod.DateType == TimeUnit.Month)
             {
                 return (int)duration.Offset;
             }

@@ -4,7 +4,7 @@ using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
@@ -54,8 +54,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             Boolean isWeeklyRC = (travelRateTable != null) && (travelRateTable.EnableWeeklyRentalCarRate && !travelRateTable.EnableWeeklyRentalCarQuantity);
             Boolean isMonthlyRC = (travelRateTable != null) && (travelRateTable.EnableMonthlyRentalCarRate && !travelRateTable.EnableMonthlyRentalCarQuantity);
             // The daily rental car rate is refreshed only when a day count changes, a weekly or
-            // monthly rental car rate applies, and the rate table is daily.
-            var hardLClosedOrDaily = updateRate && (isWeeklyRC || isMonthlyRC) && (travelRateTable.Timescale == TimeUnit.Daily);
+            // monthly rental car rate applies, and the rate table has no timescale.
+            var hardLClosedOrDaily = updateRate && (isWeeklyRC || isMonthlyRC) && (travelRateTable.Timescale == TimeUnit.None);
 
             var service = provider.GetService<TravelEstimateCalculationService>();
 

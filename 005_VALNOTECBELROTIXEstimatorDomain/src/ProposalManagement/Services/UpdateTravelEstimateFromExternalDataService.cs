@@ -237,7 +237,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
                     // Monthly tables pass each default rate explicitly. Other timescales call the
                     // overloads without a rate.
-                    if (travelRateTable.Timescale == VALNOTEC.BelroTix.Data.TimeUnit.Monthly)
+                    if (travelRateTable.Timescale == VALNOTEC.ProPricer.Data.TimeUnit.Monthly)
                     {
                         // The || short-circuits: once the first rate reports a change, rates 2 and
                         // 3 are not attempted for that expense. Rates 2 and 3 apply only to

@@ -41,8 +41,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 throw new ArgumentNullException(nameof(curveKey));
             }
 
-            // Manual and Internal are rejected because this path always assigns a library curve.
-            if (method == SpreadMethod.Manual || method == SpreadMethod.Internal)
+            // None and Load are rejected because this path always assigns a library curve.
+            if (method == SpreadMethod.None || method == SpreadMethod.Load)
             {
                 throw new InvalidOperationException("Invalid Spread Method");
             }

@@ -60,11 +60,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             var resourceFieldValue = resourceField.GetValueBy(value) ??
                                      throw new Model.ResourceFieldValueNotFoundException(value);
 
-            // Both ids come from library entries; false marks the choice as not a default.
-            travel.AssignResourceField(impactedExpenseNode : expenseData.Id, 
-                info : Model.ResourceFieldInfo.Create(resourceField : resourceField.Id,
-            resourceFieldInput : resourceFieldValue.Id,
-                @default : false));
+            // Both ids come from library entries, so the assignment is not conflicted.
+            travel.AssignResourceField(expenseData.Id, 
+                Model.ResourceFieldInfo.Create(resourceField.Id,
+            resourceFieldValue.Id,
+                conflicted : false));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -43,9 +44,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // The value must belong to the field found above; a value id from another field is
             // reported as not found.
             ResourceFieldValue resourceFieldValue = resourceField.GetValueBy(value) ?? throw new ResourceFieldValueNotFoundException(value);
-            // Assigned unlocked; the field and value ids come from the library objects, not the
-            // caller's ids.
-            travel.AssignResourceField(ResourceFieldInfo.Create(resourceField.Id, resourceFieldValue.Id, isLocked: false));
+            // Assigned not conflicted; the field and value ids come from the library objects, not
+            // the caller's ids.
+            travel.AssignResourceField(ResourceFieldInfo.Create(resourceField.Id, resourceFieldValue.Id, conflicted: false));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 {
@@ -34,8 +35,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // resource.
             Resource other = (await provider.GetService<IResourceLibraryRepository>().FindByProposalAsync(travel.Proposal)).GetResourceBy(resource) ?? throw new ResourceNotFoundException(resource);
             // The input type is copied from the library resource, and the assignment is marked as
-            // not defined at task level.
-            travel.AssignResource(ResourceInfo.Create(other.Id.Value, other.InputType.Value, isDefinedAtTask: false));
+            // not conflicted.
+            travel.AssignResource(ResourceInfo.Create(other.Id.Value, other.InputType.Value, conflicted: false));
         }
     }
 }

@@ -4,6 +4,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     using System.Threading.Tasks;
     using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
     using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+    using Task = System.Threading.Tasks.Task;
 
     /// <summary>Defines the <see cref="ValidateCustomTaskFieldNameService" /></summary>
     public sealed class ValidateCustomTaskFieldNameService : IValidateCustomTaskFieldNameService

@@ -10,6 +10,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model
     /// </summary>
     public sealed class EmailAddress : ValueObject<EmailAddress>
     {
+        private const byte MAX_LENGTH_255 = 255;
 
         public EmailAddress(string value)
         {

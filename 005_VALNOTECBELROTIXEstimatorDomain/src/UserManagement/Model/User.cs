@@ -177,11 +177,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
         }
 
         public static IUserPasswordStrategy GetUserPasswordStrategyFor(UserLoginType loginType) {
-            return loginType == UserLoginType.Database ? new UserWithPasswordStrategy() : (IUserPasswordStrategy)new UserWithNoPasswordStrategy();
+            return loginType == UserLoginType.PROPRICER ? new UserWithPasswordStrategy() : (IUserPasswordStrategy)new UserWithNoPasswordStrategy();
         }
 
         private static IUserExternalIdStrategy GetUserExternalIdStrategyFor(UserLoginType loginType) {
-            return loginType == UserLoginType.External ? new UserWithExternalIdStrategy() : (IUserExternalIdStrategy)new UserWithNoExternalIdStrategy();
+            return loginType == UserLoginType.Windows ? new UserWithExternalIdStrategy() : (IUserExternalIdStrategy)new UserWithNoExternalIdStrategy();
         }
 
         EntityId ITaggableSource.Id { get { return base.Id; } }
@@ -190,8 +190,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
             public static User Create(EntityId id, EmailAddress email, StandardName name, Password password, EntityId securityRoleId, bool disabled) {
                 // New users start with no last login and a zero count, which satisfies the
                 // constructor pairing rule.
-                var user = new User(id, email, name, securityRoleId, null, 0, disabled, UserLoginType.Database);
-                // The password goes through the database strategy chosen for the Database login
+                var user = new User(id, email, name, securityRoleId, null, 0, disabled, UserLoginType.PROPRICER);
+                // The password goes through the database strategy chosen for the PROPRICER login
                 // type.
                 user.Update(password);
                 user.Record(new UserCreated(user));
@@ -199,7 +199,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
             }
 
             public static User CreateExternal(EntityId id, EmailAddress email, StandardName name, UserExternalId externalId, EntityId securityRoleId, bool disabled) {
-                var user = new User(id, email, name, securityRoleId, null, 0, disabled, UserLoginType.External);
+                var user = new User(id, email, name, securityRoleId, null, 0, disabled, UserLoginType.Windows);
                 user.Update(externalId);
                 user.Record(new UserCreated(user));
                 return user;
@@ -213,11 +213,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
 
                 var user = new User(snapshot.Id, snapshot.Email, snapshot.Name, snapshot.SecurityRoleId, snapshot.LastLogin, snapshot.LoginCount, snapshot.Disabled, snapshot.LoginType);
 
-                if(user.LoginType == UserLoginType.Database) {
+                if(user.LoginType == UserLoginType.PROPRICER) {
                     // Load skips hashing and validation of plain text; it throws if the stored
                     // hash or salt is null.
                     user.password = Domain.UserManagement.Model.Password.Load(snapshot.Password, snapshot.Salt);
-                } else if(user.LoginType == UserLoginType.External) {
+                } else if(user.LoginType == UserLoginType.Windows) {
                     // Assigned directly, bypassing the external id strategy; the implicit
                     // conversion validates the stored string.
                     user.externalId = snapshot.ExternalId;

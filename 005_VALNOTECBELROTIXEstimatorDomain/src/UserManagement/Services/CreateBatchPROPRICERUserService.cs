@@ -12,7 +12,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services
     /// Input for one entry of an internal-user batch; Id is chosen by the caller and is echoed in
     /// the fail result if this entry fails.
     /// </summary>
-    public sealed class CreateInnerBatchPROPRICERUserData
+    public sealed class CreateInnerBatchBELROTIXUserData
     {
         public EntityId Id { get; private set; }
 
@@ -26,7 +26,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services
 
         public bool Disabled { get; private set; }
 
-        public CreateInnerBatchPROPRICERUserData(
+        public CreateInnerBatchBELROTIXUserData(
             EntityId id,
             EmailAddress email,
             StandardName name,
@@ -43,17 +43,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services
         }
     }
 
-    public sealed class CreateBatchPROPRICERUserService : ICreateBatchPROPRICERUserService
+    public sealed class CreateBatchBELROTIXUserService : ICreateBatchBELROTIXUserService
     {
         private readonly IServiceProvider provider;
 
-        public CreateBatchPROPRICERUserService(IServiceProvider provider)
+        public CreateBatchBELROTIXUserService(IServiceProvider provider)
         {
             this.provider = provider ?? throw new ArgumentNullException(nameof(provider));
         }
 
         public async Task<BatchDomainResult> CreateBatchAsync(
-            CreateInnerBatchPROPRICERUserData[] users)
+            CreateInnerBatchBELROTIXUserData[] users)
         {
             if (users == null)
             {
@@ -67,7 +67,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services
 
             // Entries run one at a time, in array order; each fails on its own without stopping
             // the rest.
-            foreach (CreateInnerBatchPROPRICERUserData user in users)
+            foreach (CreateInnerBatchBELROTIXUserData user in users)
             {
                 try
                 {

@@ -9,11 +9,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services
     /// Checks for uniqueness and builds an internal user but does not store it; the caller persists
     /// the returned user.
     /// </summary>
-    public sealed class CreatePROPRICERUserService : ICreatePROPRICERUserService
+    public sealed class CreateBELROTIXUserService : ICreateBELROTIXUserService
     {
         private readonly IUserRepository repository;
 
-        public CreatePROPRICERUserService(IUserRepository repository)
+        public CreateBELROTIXUserService(IUserRepository repository)
         {
             if (repository == null)
             {

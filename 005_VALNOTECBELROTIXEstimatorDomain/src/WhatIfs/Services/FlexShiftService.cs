@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.Offerings.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Model;
@@ -183,19 +182,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 		}
 
 		private void EnsureCanEditProposalProperties() {
-			if (!parameters.PermissionResolver(FeatureId.ProposalProperties, PermissionSet.Change)) {
+			if (!parameters.PermissionResolver(FeatureId.ProposalProperties, PermissionSet.Edit)) {
 				throw new EstimatorActivityForbiddenException();
 			}
 		}
 
 		private void EnsureCanEditTasks() {
-			if (!parameters.PermissionResolver(FeatureId.Tasks, PermissionSet.Change)) {
+			if (!parameters.PermissionResolver(FeatureId.Tasks, PermissionSet.Edit)) {
 				throw new EstimatorActivityForbiddenException();
 			}
 		}
 
 		private void EnsureCanEditEstimates() {
-			if (!parameters.PermissionResolver(FeatureId.ResourceEstimates, PermissionSet.Change)) {
+			if (!parameters.PermissionResolver(FeatureId.ResourceEstimates, PermissionSet.Edit)) {
 				throw new EstimatorActivityForbiddenException();
 			}
 		}
@@ -308,7 +307,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 							status = WhatIfStatus.Success;
 
 							if (newEstimatePeriod != null) {
-								var toSpreadPeriod = info.Timescale != Data.Proposal.Timescale.Continuous
+								var toSpreadPeriod = info.Timescale != Data.Proposal.Timescale.Month
 									 ? ConvertFrom(ToTimescaled(ConvertFrom(newEstimatePeriod, proposal.DateType), proposal.FiscalOffset, proposal.Timescale.Unit()))
 									 : newEstimatePeriod;
 
@@ -354,7 +353,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 					var completePreviosPeriod = timescaledService.ConvertFrom(estimate.Duration, oldConstraintPeriod, proposal.FiscalOffset, estimate.Method == SpreadMethod.Variable, proposal.Timescale);
 
 					IEnumerable<SpreadValue> values;
-					if (estimate.Info.HasCurve || estimate.Info.Method == SpreadMethod.External) {
+					if (estimate.Info.HasCurve || estimate.Info.Method == SpreadMethod.Load) {
 						var resultValues = spreadService.GetSpreadDistribution(info);
 						values = resultValues;
 					} else {
@@ -380,7 +379,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 							status = WhatIfStatus.Success;
 
 							if (newEstimatePeriod != null) {
-								var toSpreadPeriod = info.Timescale != Data.Proposal.Timescale.Continuous
+								var toSpreadPeriod = info.Timescale != Data.Proposal.Timescale.Month
 									? ConvertFrom(ToTimescaled(ConvertFrom(newEstimatePeriod, proposal.DateType), proposal.FiscalOffset, TimeUnit.Year))
 									: newEstimatePeriod;
 
@@ -423,7 +422,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 				// timescale is fiscal, and their discretes are shifted back by the delta and cut
 				// to the new length.
 				var constrain = newConstraintPeriod.ConvertTo(TimeUnit.Month);
-				if (timescale == Data.Proposal.Timescale.Fiscal) {
+				if (timescale == Data.Proposal.Timescale.Year) {
 					constrain = constrain.Shift(fiscalOffset).ConvertTo(TimeUnit.Year);
 				}
 				delta = oldConstraintPeriod.GetDelta(constrain, timescale.Unit());
@@ -498,6 +497,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 			return estimatePeriod;
 		}
 
+		// Spread methods are first turned into their per-period values (method None), so the
+		// values can follow the constraint as discretes; values before the new start are cut by
+		// the shift and those past its end are cleared after it.
+		private void ClearOutsidePeriods(ISpreadContainer container, Period oldConstraintPeriod, Period newConstraintPeriod, ProposalResourceDecimalPrecision precision, SpreadCalculationInfo info, int fiscalOffset, Period oldEstimatePeriod, Period estimatePeriod) {
+			if (container.Info.Method != SpreadMethod.Variable) {
+				var spread = spreadService.GetSpreadDistribution(info);
+				container.AssignNoneMethod(spread, GetOffset(container.Info.Duration, oldConstraintPeriod, info.Timescale));
+			}
+
+			AdjustEstimateDuration(container, oldConstraintPeriod, newConstraintPeriod, info.Timescale, fiscalOffset, true);
+
+			var constrain = newConstraintPeriod.ConvertTo(TimeUnit.Month);
+			if (info.Timescale == Data.Proposal.Timescale.Year) {
+				constrain = constrain.Shift(fiscalOffset).ConvertTo(TimeUnit.Year);
+			}
+			container.ClearOutside(0, (int)constrain.GetDuration());
+		}
+
 		private Period RelocateDistribution(SpreadCalculationInfo info, ISpreadContainer container, Period oldEstimatePeriod, Period oldConstraintPeriod, Period newConstraintPeriod, Proposal proposal) {
 			// (8) It's not possible to show outside values so relocating.
 			var newEstimatePeriod = RelocatePeriod(oldEstimatePeriod, newConstraintPeriod, proposal.Timescale, container.DiscreteAmount > 0);
@@ -506,7 +523,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 			// before the curve is applied.
 			if (!parameters.KeepOriginalDistribution && parameters.CurveInfo != null && container.Info.Method.IsCurveMethod()) {
 				double amount = GetTotalSpreadAmount(info, spreadService);
-				container.SetAmount(amount, parameters.CurveInfo, SpreadMethod.Sigmoidal);
+				container.SetAmount(amount, parameters.CurveInfo, SpreadMethod.WeightedAvg);
 			}
 
 			// (8.2) The old estimated time period is inside the new time period limits.
@@ -681,11 +698,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 		private static double GetTotalSpreadAmount(SpreadCalculationInfo info, ISpreadResourceService spreadService) {
 			double totalSpreadAmount;
 
-			if (info.Spread.Info.Method == SpreadMethod.External) {
+			if (info.Spread.Info.Method == SpreadMethod.Load) {
 				// External spreads charge their amount once per month of a continuous period, or
 				// once per calendar year touched otherwise; for example Nov 2020 to Feb 2021
 				// counts as 2 years.
-				double duration = (info.Timescale == Data.Proposal.Timescale.Continuous)
+				double duration = (info.Timescale == Data.Proposal.Timescale.Month)
 					 ? info.Period.ConvertTo(TimeUnit.Month).GetDuration().Value
 					 : info.Period.EndDate.Year - info.Period.StartDate.Year + 1;
 				totalSpreadAmount = duration * info.Spread.Info.Amount;
@@ -757,7 +774,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 			var durationConverter = new DurationConverterService();
 			var calendarPeriod = durationConverter.ConvertFrom(duration, taskPeriod);
 
-			if (timescale != Data.Proposal.Timescale.Continuous) {
+			if (timescale != Data.Proposal.Timescale.Month) {
 				return calendarPeriod.StartDate.Year - taskPeriod.StartDate.Year;
 			} else {
 				return ((calendarPeriod.StartDate.Year - taskPeriod.StartDate.Year) * 12) + calendarPeriod.StartDate.Month - taskPeriod.StartDate.Month;

@@ -519,7 +519,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services
             if (info.Spread.Info.Method == SpreadMethod.Even)
             {
                 int multiplier = info.Spread.Info.Duration.Value.Value;
-                if (info.Timescale == Timescale.Annual)
+                if (info.Timescale == Timescale.Year)
                 {
                     // Annual even spreads count calendar years touched, inclusive of both ends.
                     // For example, a period from Dec 2020 to Jan 2022 gives 3 years. When there is
@@ -723,12 +723,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services
 
             // Converts calendar months to fiscal years by shifting each date forward before
             // reading its year. A January fiscal start means no shift. Otherwise the shift is 1 or
-            // 13 minus the start month, depending on FiscalYearDefinition. For example, with an
-            // Included definition and a start-month value of 10, the offset is 1 - 10 = -9, so
+            // 13 minus the start month, depending on FiscalYearDefinition. For example, with a
+            // FirstMonth definition and a start-month value of 10, the offset is 1 - 10 = -9, so
             // October 2021 moves to January 2021 and counts as fiscal year 2021. With the other
             // definition the offset is 13 - 10 = 3, so October 2021 moves to January 2022 and
             // counts as fiscal year 2022.
-            int offset = proposal.FiscalStartMonth == FiscalStartMonth.Jan ? 0 : (proposal.FiscalYearDefinition == FiscalYearDefinition.Included ? 1 : 13) - (int) proposal.FiscalStartMonth;
+            int offset = proposal.FiscalStartMonth == FiscalStartMonth.JanThruDec ? 0 : (proposal.FiscalYearDefinition == FiscalYearDefinition.FirstMonth ? 1 : 13) - (int) proposal.FiscalStartMonth;
             int annualStart = period.StartDate.AddMonths(offset).Year;
             int annualEnd = period.EndDate.AddMonths(offset).Year;
 

@@ -82,7 +82,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
         public WorkflowLinkType LinkType => linkType;
 
         /// <summary>
-        /// Records the link type change first. Switching to NOT_BLOCKING also records
+        /// Records the link type change first. Switching to Disabled also records
         /// WorkflowDisabled, so listeners see both events in that order.
         /// </summary>
         public void UpdateLinkType(WorkflowLinkType linkType)
@@ -94,7 +94,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
             this.linkType = linkType;
 
             Record(new WorkflowLinkTypeUpdated(this, oldCurrencLinkType));
-            if (linkType == WorkflowLinkType.NOT_BLOCKING)
+            if (linkType == WorkflowLinkType.Disabled)
                 Record(new WorkflowDisabled(this));
         }
 

@@ -30,15 +30,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
             public static WorkflowAggregateType? GetType(Type type)
             {
                 if (type == typeof(ProposalBreakdownStructure))
-                    return WorkflowAggregateType.ProposalBreakdownStructure;
+                    return WorkflowAggregateType.PBS;
                 if (type == typeof(PBSBOE))
-                    return WorkflowAggregateType.BOE;
+                    return WorkflowAggregateType.PBSBOE;
                 if (type == typeof(PBSSOW))
-                    return WorkflowAggregateType.SOW;
+                    return WorkflowAggregateType.PBSSOW;
                 if (type == typeof(PBSBOEAttachment))
-                    return WorkflowAggregateType.BOEAttachment;
+                    return WorkflowAggregateType.PBSBOEAttachment;
                 if (type == typeof(PBSSOWAttachment))
-                    return WorkflowAggregateType.SOWAttachment;
+                    return WorkflowAggregateType.PBSSOWAttachment;
                 if (type == typeof(Task))
                     return WorkflowAggregateType.Task;
                 if (type == typeof(TaskBOE))
@@ -50,15 +50,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
                 if (type == typeof(TaskSOWAttachment))
                     return WorkflowAggregateType.TaskSOWAttachment;
                 if (type == typeof(ResourceAlias))
-                    return WorkflowAggregateType.ResourceAlias;
+                    return WorkflowAggregateType.Alias;
                 if (type == typeof(ResourceEstimate))
-                    return WorkflowAggregateType.ResourceEstimate;
+                    return WorkflowAggregateType.Estimate;
                 if (type == typeof(Travel))
-                    return WorkflowAggregateType.Travel;
+                    return WorkflowAggregateType.Trip;
                 if (type == typeof(TravelEstimate))
                     return WorkflowAggregateType.TravelEstimate;
                 if (type == typeof(EntityLock))
-                    return WorkflowAggregateType.Lock;
+                    return WorkflowAggregateType.LockEntity;
                 if (type == typeof(WorkflowStepOverride))
                     return WorkflowAggregateType.WorkflowStepOverride;
 

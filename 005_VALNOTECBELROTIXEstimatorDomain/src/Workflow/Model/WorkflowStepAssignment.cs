@@ -22,8 +22,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
             this.source = source ?? throw new ArgumentNullException(nameof(source));
             this.currentStep = currentStep ?? throw new ArgumentNullException(nameof(currentStep));
 
-            // None is rejected so every assignment maps to exactly one event family below.
-            if (assignmentType == WorkflowLinkType.None)
+            // Disabled is rejected so every assignment maps to exactly one event family below.
+            if (assignmentType == WorkflowLinkType.Disabled)
             {
                 throw new InvalidOperationException(nameof(assignmentType));
             }
@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
             currentStep = step;
 
             // Any type other than PBS is treated as Task, which holds because the constructor
-            // refuses None.
+            // refuses Disabled.
             if (AssignmentType == WorkflowLinkType.PBS)
             {
                 Record(new PBSWorkflowStepAssignmentAdvanced(this, previousStep, advanceComment));
@@ -145,7 +145,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
 
             public static WorkflowStepAssignment CreateFrom(WorkflowStepAssignmentSnapshot snapshot)
             {
-                // Snapshot values pass through the constructor, so a stored None type or null ids
+                // Snapshot values pass through the constructor, so a stored Disabled type or null ids
                 // still throw here.
                 return new WorkflowStepAssignment(snapshot.Id, snapshot.Source, snapshot.CurrentStep, snapshot.AssignmentType);
             }

@@ -34,7 +34,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model
             this.source = source ?? throw new ArgumentNullException(nameof(source));
             this.step = step ?? throw new ArgumentNullException(nameof(step));
 
-            if (type == WorkflowLinkType.None)
+            if (type == WorkflowLinkType.Disabled)
             {
                 throw new InvalidOperationException(nameof(type));
             }

@@ -70,7 +70,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                         throw new PBSNotFoundException( advance.PBS );
                     }
 
-                    var stepAssignment = await assignmentRepository.FindBySourceIdAsync( pbs.Id, WorkflowLinkType.ProposalBreakdownStructure );
+                    var stepAssignment = await assignmentRepository.FindBySourceIdAsync( pbs.Id, WorkflowLinkType.PBS );
 
                     if( stepAssignment == null ) {
                         throw new WorkflowStepAssignmentNotFoundException( pbs.Id );
@@ -83,7 +83,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                         throw new WorkflowStepNotFoundException( stepAssignment.CurrentStep );
                     }
 
-                    var stepOverride = await stepOverrideRepository.FindBySourceAsync( currentStep.Id, pbs.Id, WorkflowLinkType.ProposalBreakdownStructure );
+                    var stepOverride = await stepOverrideRepository.FindBySourceAsync( currentStep.Id, pbs.Id, WorkflowLinkType.PBS );
                     // A step override for this item replaces the step's own assigned users, but
                     // only when the override has a user list. Otherwise the step's list applies.
                     var associatedUsers = stepOverride?.AssociatedUsers != null ? stepOverride.AssociatedUsers : currentStep.AssociatedUsers;

@@ -87,7 +87,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                         throw new PBSNotFoundException(data.PBS);
                     }
 
-                    WorkflowStepAssignment stepAssignment = await assignmentRepository.FindBySourceIdAsync(pbs.Id, WorkflowLinkType.ProposalBreakdownStructure);
+                    WorkflowStepAssignment stepAssignment = await assignmentRepository.FindBySourceIdAsync(pbs.Id, WorkflowLinkType.PBS);
                     if (stepAssignment == null) {
                         throw new WorkflowStepAssignmentNotFoundException(pbs.Id);
                     }
@@ -104,7 +104,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                         throw new InvalidOperationException("PBS is not assigned to this workflow");
                     }
 
-                    WorkflowStepOverride stepOverride = await stepOverrideRepository.FindBySourceAsync(currentStep.Id, pbs.Id, WorkflowLinkType.ProposalBreakdownStructure);
+                    WorkflowStepOverride stepOverride = await stepOverrideRepository.FindBySourceAsync(currentStep.Id, pbs.Id, WorkflowLinkType.PBS);
 
                     // A per-PBS override's user list replaces the step's own users only when it is
                     // non-null; an empty override list still replaces them and so blocks every
@@ -140,7 +140,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                                 throw new Exception("This item is still unlocked and editable." +
                                 "To use Auto-lock in a Workflow step, your role needs permission to lock PBS.");
                             }
-                            ProposalBreakdownStructure lockedPBS = await lockService.LockAsync(pbs);
+                            IDomainEventRecorder lockedPBS = await lockService.LockAsync(pbs);
 
                             // Lock events go to the context's recorder so they are raised along
                             // with the rest of the unit of work.

@@ -99,7 +99,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                         throw new PBSNotFoundException(data.PBS);
                     }
 
-                    WorkflowStepAssignment stepAssignment = await assignmentRepository.FindBySourceIdAsync(pbs.Id, WorkflowLinkType.ProposalBreakdownStructure);
+                    WorkflowStepAssignment stepAssignment = await assignmentRepository.FindBySourceIdAsync(pbs.Id, WorkflowLinkType.PBS);
                     if (stepAssignment == null) {
                         throw new WorkflowStepAssignmentNotFoundException(pbs.Id);
                     }
@@ -120,7 +120,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                         throw new InvalidOperationException("Step in position 1 can't be rejected");
                     }
 
-                    WorkflowStepOverride stepOverride = await stepOverrideRepository.FindBySourceAsync(currentStep.Id, pbs.Id, WorkflowLinkType.ProposalBreakdownStructure);
+                    WorkflowStepOverride stepOverride = await stepOverrideRepository.FindBySourceAsync(currentStep.Id, pbs.Id, WorkflowLinkType.PBS);
 
                     // A non-null override user list fully replaces the step's users, even when it
                     // is empty.
@@ -152,7 +152,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                                 throw new Exception("This item is still unlocked and editable." + 
                                 "To use Auto-lock in a Workflow step, your role needs permission to lock PBS.");
                             }
-                            ProposalBreakdownStructure lockedPBS = await lockService.LockAsync(pbs);
+                            IDomainEventRecorder lockedPBS = await lockService.LockAsync(pbs);
 
                             // Events from locking are recorded on the context rather than
                             // dispatched here.

@@ -62,7 +62,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
 
                     // The assignment holds the task's current step, and rejecting moves it to the
                     // previous step.
-                    var stepAssignment = await assignmentRepository.FindBySourceIdAsync(task.Id, Data.Workflow.WorkflowLinkType.ProposalTask);
+                    var stepAssignment = await assignmentRepository.FindBySourceIdAsync(task.Id, Data.Workflow.WorkflowLinkType.Task);
                     if (stepAssignment == null) throw new WorkflowStepAssignmentNotFoundException(task.Id);
 
                     var stepRepository = provider.GetService<IWorkflowStepRepository>();
@@ -72,7 +72,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
                     // rather than looking up position 0.
                     if (currentStep.Position == 1) throw new System.InvalidOperationException("Step in position 1 can't be rejected");
 
-                    var workflowOverride = await stepOverrideRepository.FindBySourceAsync(currentStep.Id, task.Id, Data.Workflow.WorkflowLinkType.ProposalTask);
+                    var workflowOverride = await stepOverrideRepository.FindBySourceAsync(currentStep.Id, task.Id, Data.Workflow.WorkflowLinkType.Task);
 
                     // An override only replaces the step's user list when it sets one; an override
                     // with only a due date still falls back to the step's own users.

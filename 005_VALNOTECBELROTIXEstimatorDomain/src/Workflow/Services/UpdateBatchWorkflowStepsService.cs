@@ -37,7 +37,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
             }
 
             // Steps may only be rewritten while the workflow is not linked.
-            if (workflow.LinkType != Data.Workflow.WorkflowLinkType.LinkDisabled)
+            if (workflow.LinkType != Data.Workflow.WorkflowLinkType.Disabled)
             {
                 throw new Exception("Worklfow needs to be disabled");
             }

@@ -12,7 +12,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.DomainEvents
     {
         public PBSTaggableComponentCreated(TaggableComponent component, TagInfo[] actualTags, EntityId proposal)
         {
-            if (component.Type != ComponentType.ProposalBreakdownStructure)
+            if (component.Type != ComponentType.PBS)
                 throw new InvalidOperationException();
             Component = component;
             ActualTags = actualTags;

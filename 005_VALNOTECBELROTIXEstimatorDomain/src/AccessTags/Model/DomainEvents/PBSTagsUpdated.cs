@@ -16,7 +16,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.DomainEvents
         /// </summary>
         public PBSTagsUpdated(TaggableComponent component, TagInfo[] actualTags, TagInfo[] previous, EntityId proposal)
         {
-            if (component.Type != ComponentType.ProposalBreakdownStructure)
+            if (component.Type != ComponentType.PBS)
                 throw new InvalidOperationException();
             Component = component;
             ActualTags = actualTags;

@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
             var repository = provider.GetService<ITaggableComponentRepository>();
             // Only breakdown structure copies can carry tags here, so a copy holding only tasks
             // skips the repository lookup.
-            var hasTags = @event.CopiedResults.Any(c => c.ResultType == CopyResultType.BreakdownStructure);
+            var hasTags = @event.CopiedResults.Any(c => c.ResultType == CopyResultType.PBS);
             if (hasTags)
             {
                 hasTags = await repository.HasTagsAsync(@event.Proposal);
@@ -61,7 +61,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
 
         private async Task<IEnumerable<TaggableComponent>> GetNewPBSTaggables(ProposalBreakdownStructuresCopied @event, ITaggableComponentRepository repository, IDictionary<EntityId, IEnumerable<TagInfo>> pbsTagsDictionary)
         {
-            var pbsCopies = @event.CopiedResults.Where(c => c.ResultType == CopyResultType.BreakdownStructure).ToList();
+            var pbsCopies = @event.CopiedResults.Where(c => c.ResultType == CopyResultType.PBS).ToList();
             // The top copy is one with no old or new parent; failing that, the one whose new
             // parent is not itself among the copies.
             var topCopiedPBS = pbsCopies.FirstOrDefault(c => !c.NewParentId.HasValue || !c.OldParentId.HasValue);
@@ -75,7 +75,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
             // component is the container.
             var targetContainerComponent = topCopiedPBS.NewParentId is null
                 ? await repository.FindBySourceAsync(@event.Proposal, ComponentType.Proposal)
-                : await repository.FindBySourceAsync((EntityId)topCopiedPBS.NewParentId.Value, ComponentType.BreakDownStructure);
+                : await repository.FindBySourceAsync((EntityId)topCopiedPBS.NewParentId.Value, ComponentType.PBS);
 
             TaggableComponent newContainerComponent;
             if (targetContainerComponent.Type == ComponentType.Proposal)
@@ -87,7 +87,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
                 newContainerComponent = await repository.FindBySourceAsync(@event.Proposal, ComponentType.Proposal);
             }
 
-            var sourceComponents = await repository.FindManyBySourceAsync(pbsCopies.Select(c => new EntityId(c.OldId)), ComponentType.BreakDownStructure);
+            var sourceComponents = await repository.FindManyBySourceAsync(pbsCopies.Select(c => new EntityId(c.OldId)), ComponentType.PBS);
             // A copy that had no parent before takes the proposal's tags as its fallback.
             var sourceMaster = topCopiedPBS.OldParentId is null
                 ? newContainerComponent

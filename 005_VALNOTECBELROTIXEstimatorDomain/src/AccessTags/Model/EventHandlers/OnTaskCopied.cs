@@ -57,7 +57,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
                 if (targetMasterComponent.Type == ComponentType.Proposal)
                 {
                     proposalComponent = targetMasterComponent;
-                    pbsComponent = await repository.FindBySourceAsync(@event.Target.ProposalBreakdownStructure, ComponentType.ProposalBreakdownStructure);
+                    pbsComponent = await repository.FindBySourceAsync(@event.Target.ProposalBreakdownStructure, ComponentType.PBS);
                 }
                 else
                 {
@@ -68,7 +68,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
                     }
                     else
                     {
-                        pbsComponent = await repository.FindBySourceAsync(@event.Target.ProposalBreakdownStructure, ComponentType.ProposalBreakdownStructure);
+                        pbsComponent = await repository.FindBySourceAsync(@event.Target.ProposalBreakdownStructure, ComponentType.PBS);
                     }
                 }
                 var newComponent = TaggableComponent.Factory.CreateTask(EntityId.NextId(), @event.Target.Id, pbsComponent.Id, proposalComponent.Id, sourceTags);

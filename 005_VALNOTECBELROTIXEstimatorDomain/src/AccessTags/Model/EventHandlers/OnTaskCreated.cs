@@ -47,7 +47,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
                 if (masterComponent.Type == ComponentType.Proposal)
                 {
                     proposalComponent = masterComponent;
-                    pbsComponent = await repository.FindBySourceAsync(@event.Task.ProposalBreakdownStructure, ComponentType.ProposalBreakdownStructure);
+                    pbsComponent = await repository.FindBySourceAsync(@event.Task.ProposalBreakdownStructure, ComponentType.PBS);
                 }
                 else
                 {
@@ -58,7 +58,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
                     }
                     else
                     {
-                        pbsComponent = await repository.FindBySourceAsync(@event.Task.ProposalBreakdownStructure, ComponentType.ProposalBreakdownStructure);
+                        pbsComponent = await repository.FindBySourceAsync(@event.Task.ProposalBreakdownStructure, ComponentType.PBS);
                     }
                 }
                 var newComponent = TaggableComponent.Factory.CreateTask(EntityId.NextId(), @event.Task.Id, pbsComponent.Id, proposalComponent.Id, assignedTags);

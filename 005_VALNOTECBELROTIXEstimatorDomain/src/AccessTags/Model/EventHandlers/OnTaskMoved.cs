@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model.EventHandlers
                 }
                 // The user must hold one of the task's effective tags to move it.
                 if (!user.HasAny(taskComponent.Tags.Select(t => t.Tag))) throw new UserCantAssignTagsException();
-                var targetPBS = await repository.FindBySourceAsync(@event.TargetPBS, ComponentType.ProposalBreakdownStructure);
+                var targetPBS = await repository.FindBySourceAsync(@event.TargetPBS, ComponentType.PBS);
                 var targetTags = targetPBS;
                 // A target structure with no tags of its own defers to its master for comparison.
                 if (targetTags.Tags.Count() == 0)

@@ -8,6 +8,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.Utils;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common
 {

@@ -28,20 +28,20 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
         /// until they reach this number.
         /// </summary>
         public static readonly int CurrentVersion = 2;
-        public override EventType Type => EventType.PBSCreated;
+        public override EventType Type => EventType.ProposalBreakdownStructureCreated;
         public override int GetCurrentVersion() => CurrentVersion;
     }
 
     public class ProposalBreakdownStructureDeletedData : ProposalBreakdownStructureData
     {
         public static readonly int CurrentVersion = 2;
-        public override EventType Type => EventType.PBSDeleted;
+        public override EventType Type => EventType.ProposalBreakdownStructureDeleted;
         public override int GetCurrentVersion() => CurrentVersion;
     }
 
     public class ProposalBreakdownStructureImportedData : ProposalBreakdownStructureData
     {
-        public override EventType Type => EventType.PBSImported;
+        public override EventType Type => EventType.ProposalBreakdownStructureImported;
     }
 
     /// <summary>
@@ -50,7 +50,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
     public class ProposalBreakdownStructureCopiedData : ProposalBreakdownStructureData
     {       
         public string FromPBS { get; set; }
-        public override EventType Type => EventType.PBSCopied;
+        public override EventType Type => EventType.ProposalBreakdownStructureCopied;
     }
 
     /// <summary>
@@ -61,7 +61,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
         public static readonly int CurrentVersion = 2;
         public string Previous { get; set; }
 
-        public override EventType Type => EventType.PBSRenamed;
+        public override EventType Type => EventType.ProposalBreakdownStructureRenamed;
         public override int GetCurrentVersion() => CurrentVersion;
     }
 
@@ -74,14 +74,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
         
         public string Parent { get; set; }
 
-        public override EventType Type => EventType.PBSMoved;
+        public override EventType Type => EventType.ProposalBreakdownStructureMoved;
         public override int GetCurrentVersion() => CurrentVersion;
     }
 
     public sealed class ProposalBreakdownStructureMovedAsRootData : ProposalBreakdownStructureData
     {
         public static readonly int CurrentVersion = 2;
-        public override EventType Type => EventType.PBSMovedAsRoot;
+        public override EventType Type => EventType.ProposalBreakdownStructureMovedAsRoot;
         public override int GetCurrentVersion() => CurrentVersion;
     }
 
@@ -93,7 +93,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
     {
         public static readonly int CurrentVersion = 2;
         public Guid Comment;
-        public override EventType Type => EventType.PBSCommentCreated;
+        public override EventType Type => EventType.ProposalBreakdownStructureCommentCreated;
         /// <summary>
         /// Comment and reply entries are marked internal, unlike the structural change entries.
         /// </summary>
@@ -104,7 +104,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
     public sealed class ProposalBreakdownStructureCommentDeletedData : ProposalBreakdownStructureData
     {
         public Guid Comment { get; set; }
-        public override EventType Type => EventType.PBSCommentDeleted;
+        public override EventType Type => EventType.ProposalBreakdownStructureCommentDeleted;
         public override bool IsInternal => true;
     }
 
@@ -113,7 +113,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
         public static readonly int CurrentVersion = 2;
         public Guid Comment { get; set; }
         public Guid Reply { get; set; }
-        public override EventType Type => EventType.PBSReplyAdded;
+        public override EventType Type => EventType.ProposalBreakdownStructureReplyAdded;
         public override bool IsInternal => true;
         public override int GetCurrentVersion() => CurrentVersion;
     }
@@ -122,7 +122,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
     {
         public Guid Comment { get; set; }
         public Guid Reply { get; set; }
-        public override EventType Type => EventType.PBSReplyRemoved;
+        public override EventType Type => EventType.ProposalBreakdownStructureReplyRemoved;
         public override bool IsInternal => true;
     }
 
@@ -142,27 +142,27 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
 
     public sealed class PBSWorkflowStepAssignmentAdvancedData : PBSWorkflowStepAssignmentUpdatedData
     {
-        public override EventType Type => EventType.PBSWorkflowStepAdvanced;
+        public override EventType Type => EventType.PBSWorkflowStepAssignmentAdvanced;
     }
 
     public sealed class PBSWorkflowStepAssignmentRejectedData : PBSWorkflowStepAssignmentUpdatedData
     {
-        public override EventType Type => EventType.PBSWorkflowStepRejected;
+        public override EventType Type => EventType.PBSWorkflowStepAssignmentRejected;
     }
 
     public sealed class PBSWorkflowStepAssignmentOverridenData : PBSWorkflowStepAssignmentUpdatedData
     {
-        public override EventType Type => EventType.PBSWorkflowStepOverriden;
+        public override EventType Type => EventType.PBSWorkflowStepAssignmentOverriden;
     }
 
     public sealed class ProposalBreakdownStructureLockedData : ProposalBreakdownStructureData
     {
-        public override EventType Type => EventType.PBSLocked;
+        public override EventType Type => EventType.ProposalBreakdownStructureLocked;
     }
 
     public sealed class ProposalBreakdownStructureUnlockedData : ProposalBreakdownStructureData
     {
-        public override EventType Type => EventType.PBSUnlocked;
+        public override EventType Type => EventType.ProposalBreakdownStructureUnlocked;
     }
 
     /// <summary>
@@ -184,7 +184,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
 
         public string Name { get; set; }
 
-        public override EventType Type => EventType.PBSFollowerAdded;
+        public override EventType Type => EventType.ProposalBreakdownStructureFollowerAdded;
     }
 
     public sealed class ProposalBreakdownStructureFollowerRemovedData : ProposalBreakdownStructureData
@@ -193,7 +193,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
 
         public string Name { get; set; }
 
-        public override EventType Type => EventType.PBSFollowerRemoved;
+        public override EventType Type => EventType.ProposalBreakdownStructureFollowerRemoved;
     }
 
 }

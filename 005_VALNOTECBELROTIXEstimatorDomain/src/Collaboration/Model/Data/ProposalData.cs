@@ -139,19 +139,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
     {
         public bool IsLocked { get; set; }
 
-        public override EventType Type => EventType.ProposalLockUpdated;
+        public override EventType Type => EventType.ProposalLockStatusUpdated;
     }
 
     public class ProposalTimescaleUpdatedData : ProposalData
     {
         public string Timescale { get; set; }
 
-        public override EventType Type => EventType.ProposalTimescaleUpdated;
+        public override EventType Type => EventType.ProposalTimescaleChanged;
     }
 
     public class WorkflowDisabledData : ProposalData
     {
-        public override EventType Type => EventType.ProposalWorkflowDisabled;
+        public override EventType Type => EventType.WorkflowDisabled;
     }
 
     public class WorkflowStepRenamedData : ProposalData
@@ -159,7 +159,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data
         public string PreviousName { get; set; }
         public string Name { get; set; }
 
-        public override EventType Type => EventType.ProposalWorkflowStepRenamed;
+        public override EventType Type => EventType.WorkflowStepRenamed;
     }
 
     /// <summary>

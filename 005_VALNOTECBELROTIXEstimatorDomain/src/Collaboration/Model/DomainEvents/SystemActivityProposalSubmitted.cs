@@ -1,5 +1,4 @@
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
-using VALNOTEC.BELROTIX.Estimator.Infrastructure.CQRS.Events;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents

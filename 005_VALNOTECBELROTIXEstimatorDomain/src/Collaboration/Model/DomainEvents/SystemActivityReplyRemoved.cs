@@ -1,5 +1,4 @@
 using System;
-using VALNOTEC.BELROTIX.Estimator.Infrastructure.CQRS.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents

@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Estimator.Infrastructure.CQRS.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 

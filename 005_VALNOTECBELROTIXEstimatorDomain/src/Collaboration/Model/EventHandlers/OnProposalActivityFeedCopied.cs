@@ -5,6 +5,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 {

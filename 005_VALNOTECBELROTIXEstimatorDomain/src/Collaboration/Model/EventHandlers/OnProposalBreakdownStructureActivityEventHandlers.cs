@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -35,7 +36,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 			// A handler bound to a breakdown-structure event refuses any event that carries a
 			// different activity type. A mismatch throws rather than attaching a notification to
 			// the wrong feed.
-			if (@event.EventInfo.ActivityType != ActivityType.ProposalBreakdownStructure)
+			if (@event.EventInfo.ActivityType != ActivityType.PBS)
 			{
 				throw new InvalidOperationException();
 			}
@@ -231,7 +232,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 			EventRecorder eventRecorder = new EventRecorder();
 
 			IEnumerable<Notification> notifications = repository.FindByReplyAsync(@event.Comment.ActivityFeed,
-				ActivityType.ProposalBreakdownStructure, @event.Reply.Id);
+				ActivityType.PBS, @event.Reply.Id);
 
 			// Each deletion is recorded as its own NotificationDeleted event, unlike comment
 			// deletion, which records a single batch.
@@ -266,7 +267,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 			EventRecorder eventRecorder = new EventRecorder();
 
 			IEnumerable<Notification> notifications = repository.FindByCommentAsync(@event.Comment.ActivityFeed,
-				ActivityType.ProposalBreakdownStructure,
+				ActivityType.PBS,
 				@event.Comment.Id);
 
 			NotificationDeletedBatch batch = new NotificationDeletedBatch();

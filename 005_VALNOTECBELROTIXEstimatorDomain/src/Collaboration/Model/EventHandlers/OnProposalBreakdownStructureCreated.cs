@@ -31,7 +31,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             Workflow.Model.Workflow workflow = await Provider.GetService<IWorkflowRepository>().FindByProposalAsync(@event.PBS.Proposal);
             // Only step-linked workflows contribute step users; any other link type yields a feed
             // followed by the current user alone.
-            if (workflow.LinkType == WorkflowLinkType.Step)
+            if (workflow.LinkType == WorkflowLinkType.PBS)
             {
                 followers.AddRange(await this.GetFollowers(@event.PBS.Id, workflow.Id, user));
             }
@@ -54,7 +54,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             // ToDictionary throws on a duplicate key, so this relies on at most one override per
             // step for a given structure.
             IDictionary<EntityId, WorkflowStepOverride> stepsOverrides = (await Provider.GetService<IWorkflowStepOverrideRepository>()
-                .FindAllBySourceAsync(pbsId, WorkflowLinkType.Step)).ToDictionary(s => s.Step);
+                .FindAllBySourceAsync(pbsId, WorkflowLinkType.PBS)).ToDictionary(s => s.Step);
             
             return await this.GetNewFollowers(steps, stepsOverrides, currentUser);
         }

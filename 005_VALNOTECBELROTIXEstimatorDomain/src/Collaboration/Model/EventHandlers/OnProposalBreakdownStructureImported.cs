@@ -32,7 +32,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             Workflow.Model.Workflow workflow = await Provider.GetService<IWorkflowRepository>().FindByProposalAsync(@event.PBS.Proposal);
             // Only step-linked workflows contribute step users; otherwise the current user is the
             // sole follower.
-            if (workflow.LinkType == WorkflowLinkType.Step)
+            if (workflow.LinkType == WorkflowLinkType.PBS)
             {
                 followers.AddRange(await this.GetFollowers(workflow.Id, user));
             }

@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             if (innerEvent != null)
             {
                 Workflow.Model.Workflow workflow = await Provider.GetService<IWorkflowRepository>().FindByProposalAsync(innerEvent.PBS.Proposal);
-                if (workflow.LinkType == WorkflowLinkType.Step)
+                if (workflow.LinkType == WorkflowLinkType.PBS)
                 {
                     followers.AddRange(await this.GetFollowers(workflow.Id, user));
                 }

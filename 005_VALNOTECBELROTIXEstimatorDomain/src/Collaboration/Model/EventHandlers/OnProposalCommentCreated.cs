@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -13,7 +14,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalCommentCreated : ProposalDomainEventHandlerBase<ProposalCommentCreated, ProposalCommentCreatedData>, IDomainEventHandler<ProposalCommentCreated>
     {
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}(IServiceProvider)" />
-        public OnProposalCommentCreated(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalCommentCreated(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}.GetSourceAsync{TEvent}" />
         protected override async Task<Proposal> GetSourceAsync(ProposalCommentCreated @event)

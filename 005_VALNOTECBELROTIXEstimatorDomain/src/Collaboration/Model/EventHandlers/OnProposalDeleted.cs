@@ -22,14 +22,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalDeleted : DomainEventHandlerBase, IDomainEventHandler<MultipleProposalDeleted>
     {
         /// <see cref="DomainEventHandlerBase(IServiceProvider)" />
-        public OnProposalDeleted(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalDeleted(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <see cref="IDomainEventHandler{TDomainEvent}.HandleAsync{TDomainEvent}" />
         public async Task<DomainEventResponse> HandleAsync(MultipleProposalDeleted @event, IDomainContext context)
         {
             // Reading the user forces the domain context to resolve a user before any feed is
             // deleted.
-            _ = GetDomainContext(context).User;
+            _ = context.GetDomainContext().User;
 
             var repository = Provider.GetService<IProposalActivityRepository>();
             var service = Provider.GetService<IDeleteMultipleProposalActivityFeedService>();

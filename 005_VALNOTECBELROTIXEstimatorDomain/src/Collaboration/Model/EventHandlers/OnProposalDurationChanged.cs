@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -14,7 +15,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalDurationChanged : ProposalDomainEventHandlerBase<ProposalDurationChanged, ProposalDurationChangedData>, IDomainEventHandler<ProposalDurationChanged>
     {
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}(IServiceProvider)" />
-        public OnProposalDurationChanged(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalDurationChanged(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}.Skip" />
         protected override bool Skip(ProposalDurationChanged @event, Proposal proposal)

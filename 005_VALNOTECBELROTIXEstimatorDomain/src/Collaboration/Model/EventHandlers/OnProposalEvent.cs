@@ -1,6 +1,7 @@
 using System;
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -14,7 +15,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalFlexShiftCompleted : ProposalDomainEventHandlerBase<FlexShiftProposalCompleted, ProposalFlexShiftCompletedData>, IDomainEventHandler<FlexShiftProposalCompleted>
     {
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}(IServiceProvider)" />
-        public OnProposalFlexShiftCompleted(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalFlexShiftCompleted(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}.GetCollaborationEvent" />
         protected override CollaborationEvent GetCollaborationEvent(CollaborationEventArgs args)

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -13,7 +14,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalFollowerAdded : ProposalDomainEventHandlerBase<ProposalFollowerAdded, ProposalFollowerAddedData>, IDomainEventHandler<ProposalFollowerAdded>
     {
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}(IServiceProvider)" />
-        public OnProposalFollowerAdded(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalFollowerAdded(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <summary>
         /// The follower event carries the activity feed, and the proposal is resolved from that

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -13,7 +14,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalFollowerRemoved : ProposalDomainEventHandlerBase<ProposalFollowerRemoved, ProposalFollowerRemovedData>, IDomainEventHandler<ProposalFollowerRemoved>
     {
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}(IServiceProvider)" />
-        public OnProposalFollowerRemoved(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalFollowerRemoved(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <summary>
         /// The proposal is resolved from the source of the feed the follower was removed from.

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
@@ -14,7 +15,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
     public sealed class OnProposalImportCompleted : ProposalDomainEventHandlerBase<ProposalImportCompleted, ProposalImportCompletedData>, IDomainEventHandler<ProposalImportCompleted>
     {
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}(IServiceProvider)" />
-        public OnProposalImportCompleted(System.IServiceProvider provider) : base(provider) { }
+        public OnProposalImportCompleted(global::System.IServiceProvider provider) : base(provider) { }
 
         /// <see cref="ProposalDomainEventHandlerBase{TEvent,TData}.GetCollaborationEvent" />
         protected override CollaborationEvent GetCollaborationEvent(CollaborationEventArgs args)

@@ -117,7 +117,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             var eventRecorder = new EventRecorder();
             // The lookup is filtered by feed, activity type and reply id, so a reply with the same
             // id under another activity type is not touched.
-            var notifications = notificationRepository.FindByReplyAsync(@event.Comment.ActivityFeed, Data.Collaboration.ActivityType.System, @event.Reply.Id);
+            var notifications = notificationRepository.FindByReplyAsync(@event.Comment.ActivityFeed, Estimator.Data.Collaboration.ActivityType.System, @event.Reply.Id);
             foreach (var notification in notifications)
             {
                 eventRecorder.Record(new NotificationDeleted(notification));
@@ -144,7 +144,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
         {
             var notificationRepository = Provider.GetService<INotificationRepository>();
             var eventRecorder = new EventRecorder();
-            var notifications = notificationRepository.FindByCommentAsync(@event.Comment.ActivityFeed, Data.Collaboration.ActivityType.System, @event.Comment.Id);
+            var notifications = notificationRepository.FindByCommentAsync(@event.Comment.ActivityFeed, Estimator.Data.Collaboration.ActivityType.System, @event.Comment.Id);
             var multipleNotificationDeleted = new NotificationDeletedBatch();
             foreach (var notification in notifications)
             {

@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
         {
             // A task handler only accepts ProjectTask activity. Any other activity type is treated
             // as a misrouted event and throws instead of notifying the wrong feed.
-            if (@event.EventInfo.ActivityType != Data.Collaboration.ActivityType.ProjectTask)
+            if (@event.EventInfo.ActivityType != Estimator.Data.Collaboration.ActivityType.Task)
             {
                 throw new InvalidOperationException();
             }
@@ -145,7 +145,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             var notificationRepository = Provider.GetService<INotificationRepository>();
             var eventRecorder = new EventRecorder();
             // The filter uses the parent comment's feed together with the reply id.
-            var notifications = notificationRepository.FindByReplyAsync(@event.Comment.ActivityFeed, Data.Collaboration.ActivityType.ProjectTask, @event.Reply.Id);
+            var notifications = notificationRepository.FindByReplyAsync(@event.Comment.ActivityFeed, Estimator.Data.Collaboration.ActivityType.Task, @event.Reply.Id);
             foreach (var notification in notifications)
             {
                 eventRecorder.Record(new NotificationDeleted(notification));
@@ -173,7 +173,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             var notificationRepository = Provider.GetService<INotificationRepository>();
             var eventRecorder = new EventRecorder();
             // The lookup is filtered by the comment's feed, ProjectTask and the comment id.
-            var notifications = notificationRepository.FindByCommentAsync(@event.Comment.ActivityFeed, Data.Collaboration.ActivityType.ProjectTask, @event.Comment.Id);
+            var notifications = notificationRepository.FindByCommentAsync(@event.Comment.ActivityFeed, Estimator.Data.Collaboration.ActivityType.Task, @event.Comment.Id);
             var multipleNotificationDeleted = new NotificationDeletedBatch();
             foreach (var notification in notifications)
             {

@@ -36,9 +36,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
                         .GetService<IWorkflowRepository>()
                         .FindByProposalAsync(@event.Target.Proposal);
 
-            // Step assignments decide the followers only for DefaultTask workflows. Any other link
+            // Step assignments decide the followers only for workflows linked to tasks. Any other link
             // type gets just the current user.
-            if(workflow.LinkType == WorkflowLinkType.DefaultTask)
+            if(workflow.LinkType == WorkflowLinkType.Task)
             {
                 followers.AddRange(await GetFollowers(@event.Source.Id, workflow.Id, currentUser));
             }
@@ -70,7 +70,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             // ToDictionary throws if the source has two overrides for the same step.
             var stepsOverrides = (await Provider
                         .GetService<IWorkflowStepOverrideRepository>()
-                        .FindAllBySourceAsync(sourceTaskId, WorkflowLinkType.DefaultTask)).ToDictionary(s => s.Step);
+                        .FindAllBySourceAsync(sourceTaskId, WorkflowLinkType.Task)).ToDictionary(s => s.Step);
 
             return await GetNewFollowers(steps, stepsOverrides, currentUser);
         }

@@ -34,9 +34,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
                         .GetService<IWorkflowRepository>()
                         .FindByProposalAsync(@event.Task.Proposal);
 
-            // Step assignments decide the followers only for DefaultTask workflows. Any other link
+            // Step assignments decide the followers only for workflows linked to tasks. Any other link
             // type gets just the current user.
-            if(workflow.LinkType == WorkflowLinkType.DefaultTask)
+            if(workflow.LinkType == WorkflowLinkType.Task)
             {
                 followers.AddRange(await GetFollowers(@event.Task.Id, workflow.Id, currentUser));
             }
@@ -68,7 +68,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             // for the same step.
             var stepsOverrides = (await Provider
                         .GetService<IWorkflowStepOverrideRepository>()
-                        .FindAllBySourceAsync(taskId, WorkflowLinkType.DefaultTask)).ToDictionary(s => s.Step);
+                        .FindAllBySourceAsync(taskId, WorkflowLinkType.Task)).ToDictionary(s => s.Step);
 
             return await GetNewFollowers(steps, stepsOverrides, currentUser);
         }

@@ -33,9 +33,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 
             var repository = Provider.GetService<IWorkflowRepository>();
             var wf = await repository.FindByProposalAsync(@event.Task.Proposal);
-            // Unlike the batch handler, this adds workflow step users only when the link type is
-            // PREVIOUS_WF; every other link type gives the importing user alone.
-            if (wf.LinkType == WorkflowLinkType.PREVIOUS_WF)
+            // Like the batch handler, this adds workflow step users only when the workflow is
+            // linked to tasks; every other link type gives the importing user alone.
+            if (wf.LinkType == WorkflowLinkType.Task)
             {
                 followers.AddRange(await GetFollowers(wf.Id, user));
             }

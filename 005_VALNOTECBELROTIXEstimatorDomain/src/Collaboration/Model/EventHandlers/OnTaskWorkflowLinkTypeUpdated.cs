@@ -14,7 +14,7 @@ using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
 namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 {
     /// <summary>
-    /// When a workflow switches to CURRENT_WF, adds every step user as a follower on each existing
+    /// When a workflow switches to Task, adds every step user as a follower on each existing
     /// task feed of that proposal.
     /// </summary>
     public sealed class OnTaskWorkflowLinkTypeUpdated : DomainEventHandlerBase, IDomainEventHandler<WorkflowLinkTypeUpdated>
@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
         public async Task<DomainEventResponse> HandleAsync(WorkflowLinkTypeUpdated @event, IDomainContext context)
         {
             // Any other link type changes no feeds and returns an empty response.
-            if (@event.Workflow.LinkType == WorkflowLinkType.CURRENT_WF)
+            if (@event.Workflow.LinkType == WorkflowLinkType.Task)
             {
                 // Followers are resolved once, before the feed loop, so each user is fetched once
                 // whatever the number of feeds.

@@ -14,7 +14,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 {
     /// <summary>
     /// When a workflow step gains users, adds those users as followers on the proposal's task
-    /// feeds, but only for a workflow linked as CURRENT_WF.
+    /// feeds, but only for a workflow linked to tasks.
     /// </summary>
     public sealed class OnTaskWorkflowStepAssociatedUsersUpdated : DomainEventHandlerBase, IDomainEventHandler<WorkflowStepAssociatedUsersUpdated>
     {
@@ -30,11 +30,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             if (newAssociatedUsers.Any())
             {
                 var workflow = await Provider.GetService<IWorkflowRepository>().FindByIdAsync(@event.WorkflowStep.Workflow);
-                if (workflow.LinkType == WorkflowLinkType.CURRENT_WF)
+                if (workflow.LinkType == WorkflowLinkType.Task)
                 {
                     var newFollowers = await GetFollowers(newAssociatedUsers);
                     var ssteps = await Provider.GetService<IWorkflowStepOverrideRepository>()
-                        .FindAllByStepAsync(@event.WorkflowStep.Id,  WorkflowLinkType.CURRENT_WF);
+                        .FindAllByStepAsync(@event.WorkflowStep.Id,  WorkflowLinkType.Task);
                     // Tasks whose override of this step has its own users are skipped, so the new
                     // step users reach only tasks that still use the step's default users. An
                     // override with no users does not cause a skip.

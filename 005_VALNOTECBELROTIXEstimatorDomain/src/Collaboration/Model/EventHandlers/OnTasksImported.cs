@@ -36,9 +36,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             {
                 var repository = Provider.GetService<IWorkflowRepository>();
                 var wf = await repository.FindByProposalAsync(first.Task.Proposal);
-                // Workflow step users are added as followers only for CURRENT_WF here; any other
+                // Workflow step users are added as followers only for a workflow linked to tasks; any other
                 // link type leaves the importing user as the sole follower.
-                if (wf.LinkType == WorkflowLinkType.CURRENT_WF)
+                if (wf.LinkType == WorkflowLinkType.Task)
                 {
                     followers.AddRange(await GetFollowers(wf.Id, user));
                 }

@@ -1,12 +1,13 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.DomainEvents;
+using WorkflowStepRenamed = VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.DomainEvents.WorkflowStepRenamed;
 using System;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.Query;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 

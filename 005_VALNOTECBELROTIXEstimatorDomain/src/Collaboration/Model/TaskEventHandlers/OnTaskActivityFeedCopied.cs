@@ -21,10 +21,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// The copied task comes with the event, so no load is needed.
         /// </summary>
         protected override Task<Task> GetSourceAsync(Collaboration.Model.DomainEvents.TaskActivityFeedCopied @event) =>
-            System.Threading.Tasks.Task.FromResult(@event.Task);
+            global::System.Threading.Tasks.Task.FromResult(@event.Task);
 
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, Collaboration.Model.DomainEvents.TaskActivityFeedCopied @event) =>
-            System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
 
         /// <summary>
         /// Records source and target task names as text along with the breakdown structure name and

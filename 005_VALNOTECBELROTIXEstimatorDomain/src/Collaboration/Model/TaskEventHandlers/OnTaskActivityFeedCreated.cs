@@ -18,13 +18,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         public OnTaskActivityFeedCreated(IServiceProvider provider) : base(provider) { }
 
         protected override Task<Task> GetSourceAsync(Collaboration.Model.DomainEvents.TaskActivityFeedCreated @event) =>
-            System.Threading.Tasks.Task.FromResult(@event.Task);
+            global::System.Threading.Tasks.Task.FromResult(@event.Task);
 
         /// <summary>
         /// The feed comes straight from the event and no cache lookup is made.
         /// </summary>
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, Collaboration.Model.DomainEvents.TaskActivityFeedCreated @event) =>
-            System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
 
         /// <summary>
         /// The PBS label comes from the proposal's general info, so each event needs one extra

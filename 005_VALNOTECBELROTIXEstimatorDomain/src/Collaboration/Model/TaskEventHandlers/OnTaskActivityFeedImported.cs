@@ -26,7 +26,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
 
         protected override Task<Task> GetSourceAsync(TaskActivityFeedImported @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.Task);
+            return global::System.Threading.Tasks.Task.FromResult(@event.Task);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, TaskActivityFeedImported @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            return global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
         }
 
         /// <summary>

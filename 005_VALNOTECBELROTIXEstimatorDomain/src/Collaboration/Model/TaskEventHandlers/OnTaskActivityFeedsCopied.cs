@@ -27,10 +27,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// The copied task comes from the event itself, so no lookup is needed.
         /// </summary>
         protected override Task<Task> GetSourceAsync(Collaboration.Model.DomainEvents.TaskActivityFeedCopied @event) =>
-            System.Threading.Tasks.Task.FromResult(@event.Task);
+            global::System.Threading.Tasks.Task.FromResult(@event.Task);
 
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, Collaboration.Model.DomainEvents.TaskActivityFeedCopied @event) =>
-            System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
 
         /// <summary>
         /// Needs general info for the container's proposal for the PBS label, so it does one extra

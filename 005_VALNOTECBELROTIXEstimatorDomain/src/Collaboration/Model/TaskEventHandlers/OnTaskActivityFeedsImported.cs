@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<Task> GetSourceAsync(TaskActivityFeedImported @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.Task);
+            return global::System.Threading.Tasks.Task.FromResult(@event.Task);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, TaskActivityFeedImported @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            return global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
         }
 
         /// <summary>

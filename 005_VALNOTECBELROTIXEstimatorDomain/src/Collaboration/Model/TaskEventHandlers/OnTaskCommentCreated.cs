@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskCommentCreatedData> GetData(Task source, ProposalBreakdownStructure container, TaskCommentCreated @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskCommentCreatedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskCommentCreatedData
             {
                 Task = source.Name,
                 Comment = @event.Comment.Id.Value,

@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskCommentDeletedData> GetData(Task source, ProposalBreakdownStructure container, TaskCommentDeleted @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskCommentDeletedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskCommentDeletedData
             {
                 Task = source.Name,
                 Comment = @event.Comment.Id.Value,

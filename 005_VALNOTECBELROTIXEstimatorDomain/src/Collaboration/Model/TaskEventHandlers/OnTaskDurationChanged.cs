@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
 
         protected override Task<Task> GetSourceAsync(DomainEvents.TaskDurationChanged @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.Task);
+            return global::System.Threading.Tasks.Task.FromResult(@event.Task);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskDurationChangedData> GetData(Task source, ProposalBreakdownStructure container, DomainEvents.TaskDurationChanged @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskDurationChangedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskDurationChangedData
             {
                 Task = @event.Task.Name,
                 Duration = @event.Task.Duration.Value,

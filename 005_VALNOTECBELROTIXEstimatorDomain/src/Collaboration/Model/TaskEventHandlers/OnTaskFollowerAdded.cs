@@ -34,7 +34,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, TaskFollowerAdded @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            return global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskFollowerAddedData> GetData(Task source, ProposalBreakdownStructure container, TaskFollowerAdded @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskFollowerAddedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskFollowerAddedData
                 {
                     Task = source.Name,
                     Follower = @event.Follower.User.Value,

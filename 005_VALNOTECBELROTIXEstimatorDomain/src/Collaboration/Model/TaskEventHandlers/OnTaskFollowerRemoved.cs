@@ -34,7 +34,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskActivityFeed> GetActivityAsync(Task source, TaskFollowerRemoved @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
+            return global::System.Threading.Tasks.Task.FromResult(@event.ActivityFeed);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskFollowerRemovedData> GetData(Task source, ProposalBreakdownStructure container, TaskFollowerRemoved @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskFollowerRemovedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskFollowerRemovedData
                 {
                     Task = source.Name,
                     Follower = @event.Follower.User.Value,

@@ -28,7 +28,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
 
         protected override Task<TaskLockedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskLocked @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskLockedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskLockedData
             {
                 Task = source.Name
             });

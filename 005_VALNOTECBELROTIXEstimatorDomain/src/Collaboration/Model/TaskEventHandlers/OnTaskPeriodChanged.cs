@@ -19,12 +19,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
 
         protected override Task<ProposalManagement.Model.Task> GetSourceAsync(TaskPeriodChanged @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.Task);
+            return global::System.Threading.Tasks.Task.FromResult(@event.Task);
         }
 
         protected override Task<TaskPeriodChangedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskPeriodChanged @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskPeriodChangedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskPeriodChangedData
             {
                 Task = @event.Task.Name,
                 Period = new PeriodData { Start = @event.Current.StartDate, End = @event.Current.EndDate },

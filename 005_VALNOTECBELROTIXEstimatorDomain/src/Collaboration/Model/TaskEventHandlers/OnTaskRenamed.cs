@@ -18,7 +18,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
 
         protected override Task<ProposalManagement.Model.Task> GetSourceAsync(TaskRenamed @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.Task);
+            return global::System.Threading.Tasks.Task.FromResult(@event.Task);
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskRenamedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskRenamed @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskRenamedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskRenamedData
             {
                 Task = @event.Task.Name,
                 Previous = @event.Previous

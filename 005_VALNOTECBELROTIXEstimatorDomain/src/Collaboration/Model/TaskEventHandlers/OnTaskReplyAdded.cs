@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskReplyAddedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskReplyAdded @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskReplyAddedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskReplyAddedData
             {
                 Task = source.Name,
                 Comment = @event.Comment.Id.Value,

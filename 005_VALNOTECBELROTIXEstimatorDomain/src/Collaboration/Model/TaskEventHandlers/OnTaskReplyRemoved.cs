@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<TaskReplyRemovedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskReplyRemoved @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskReplyRemovedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskReplyRemovedData
             {
                 Task = source.Name,
                 Comment = @event.Comment.Id.Value,

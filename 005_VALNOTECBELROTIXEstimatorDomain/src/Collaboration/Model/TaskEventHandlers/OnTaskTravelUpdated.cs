@@ -22,12 +22,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
         /// </summary>
         protected override Task<ProposalManagement.Model.Task> GetSourceAsync(TaskTravelUpdated @event)
         {
-            return System.Threading.Tasks.Task.FromResult(@event.Task);
+            return global::System.Threading.Tasks.Task.FromResult(@event.Task);
         }
 
         protected override Task<TaskTravelUpdatedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskTravelUpdated @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskTravelUpdatedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskTravelUpdatedData
             {
                 Task = @event.Task.Name
             });

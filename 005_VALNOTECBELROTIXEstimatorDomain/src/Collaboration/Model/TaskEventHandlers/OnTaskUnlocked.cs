@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.TaskEventHandle
 
         protected override Task<TaskUnlockedData> GetData(ProposalManagement.Model.Task source, ProposalBreakdownStructure container, TaskUnlocked @event)
         {
-            return System.Threading.Tasks.Task.FromResult(new TaskUnlockedData
+            return global::System.Threading.Tasks.Task.FromResult(new TaskUnlockedData
             {
                 Task = source.Name
             });

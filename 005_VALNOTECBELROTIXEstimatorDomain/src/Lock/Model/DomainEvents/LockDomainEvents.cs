@@ -1,6 +1,4 @@
-using VALNOTEC.BELROTIX.Estimator.Domain.PartnerManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalRequestM.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;

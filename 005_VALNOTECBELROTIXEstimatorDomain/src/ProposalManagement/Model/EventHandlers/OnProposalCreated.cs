@@ -177,16 +177,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             // there too, or proposals and templates start with different defaults.
             return new ProposalDefaults
             {
-                ResourceDecimalPrecision = ProposalResourceDecimalPrecision._2,
+                ResourceDecimalPrecision = new ProposalResourceDecimalPrecision(2),
                 PBSName = (PBSName)"WBS",
-                PBSSortOrder = PBSSortOrder.TaskID,
+                PBSSortOrder = PBSSortOrder.Alphabetic,
                 TaskIdName = (TaskIdName)"TASK ID",
                 TaskIdLength = (StandardMaxLength)20,
-                TaskIdSortType = TaskIdSortOrder.Alphanumeric,
-                TextLinkType = TaskCustomFieldTextLink.TaskLevel,
+                TaskIdSortType = TaskIdSortOrder.Alphabetic,
+                TextLinkType = TaskCustomFieldTextLink.Task,
                 DefaultAccountHours = new DefaultAccountHours(160),
-                EquivalentHeadDecimalPrecision = EquivalentHeadDecimalPrecision._2,
-                FeeBase = FeeBaseType.ProposedDirectLabor,
+                EquivalentHeadDecimalPrecision = new EquivalentHeadDecimalPrecision(2),
+                FeeBase = FeeBaseType.Cost,
             };
         }
 
@@ -198,8 +198,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
         {
             return new ProposalTravelInfoDefaults
             {
-                PeoplePerCar = TravelInfoPeoplePerCar._1,
-                MiscQtyFormula = TravelMiscQtyFormula.DurationOnly,
+                PeoplePerCar = new TravelInfoPeoplePerCar(1),
+                MiscQtyFormula = TravelMiscQtyFormula.Days,
                 PerDiemSingleDayPercent = (PerDiemRateFactor)1d,
                 PerDiemFirstDayPercent = (PerDiemRateFactor)1d,
                 PerDiemLastDayPercent = (PerDiemRateFactor)1d,

@@ -40,7 +40,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             // A template made from a proposal gets no records here and returns an empty response;
             // only a template made from scratch gets settings, notes and text.
             if(@event.FromProposal)
-               return await Task.FromResult(new DomainEventResponse());
+               return await Task.FromResult(DomainEventResponse.Empty);
 
             var reportDefaultsSettingRepository = provider.GetService<IReportDefaultsRepository>();
 
@@ -88,7 +88,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             proTextRepository.Create(proText);
 
             // The response lists the five records in the same order they were created.
-            return await Task.FromResult(new DomainEventResponse(proposalGeneralInfo, propIntInfo, triInfo, proNot, proText));
+            return await Task.FromResult(new DomainEventResponse(new IDomainEventRecorder[] { proposalGeneralInfo, propIntInfo, triInfo, proNot, proText }));
         }
 
         /// <summary>
@@ -100,16 +100,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             // These defaults must stay identical to those in OnProposalCreated.
             return new ProposalDefaults
             {
-                ResourceDecimalPrecision = ProposalResourceDecimalPrecision._2,
+                ResourceDecimalPrecision = new ProposalResourceDecimalPrecision(2),
                 PBSName = (PBSName)"WBS",
-                PBSSortOrder = PBSSortOrder.TaskID,
+                PBSSortOrder = PBSSortOrder.Alphabetic,
                 TaskIdName = (TaskIdName)"TASK ID",
                 TaskIdLength = (StandardMaxLength)20,
-                TaskIdSortType = TaskIdSortOrder.Alphanumeric,
-                TextLinkType = TaskCustomFieldTextLink.TaskLevel,
+                TaskIdSortType = TaskIdSortOrder.Alphabetic,
+                TextLinkType = TaskCustomFieldTextLink.Task,
                 DefaultAccountHours = new DefaultAccountHours(160),
-                EquivalentHeadDecimalPrecision = EquivalentHeadDecimalPrecision._2,
-                FeeBase = FeeBaseType.ProposedDirectLabor,
+                EquivalentHeadDecimalPrecision = new EquivalentHeadDecimalPrecision(2),
+                FeeBase = FeeBaseType.Cost,
             };
         }
 
@@ -120,8 +120,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
         {
             return new ProposalTravelInfoDefaults
             {
-                PeoplePerCar = TravelInfoPeoplePerCar._1,
-                MiscQtyFormula = TravelMiscQtyFormula.DurationOnly,
+                PeoplePerCar = new TravelInfoPeoplePerCar(1),
+                MiscQtyFormula = TravelMiscQtyFormula.Days,
                 PerDiemSingleDayPercent = (PerDiemRateFactor)1d,
                 PerDiemFirstDayPercent = (PerDiemRateFactor)1d,
                 PerDiemLastDayPercent = (PerDiemRateFactor)1d,

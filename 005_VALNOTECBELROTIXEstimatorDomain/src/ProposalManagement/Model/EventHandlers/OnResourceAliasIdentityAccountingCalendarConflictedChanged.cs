@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -25,14 +26,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             IResourceAliasRepository aliasRepository = this.provider.GetService<IResourceAliasRepository>();
             // The changed alias is excluded from the check because it has just moved off the
             // previous value. Previous.Id must have a value or this throws.
-            var unusedHourIds = await aliasRepository.GetUnusedAccountingCalendarIdsAsync(@event.Alias.Proposal, new[] { @event.Previous.Id.Value }, @event.Alias.Id);
+            var unusedHourIds = await aliasRepository.GetUnusedAccountingCalendarIdsAsync(@event.Alias.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.Alias.Id);
             if (unusedHourIds.Any())
             {
                 IAccountingCalendarLibraryRepository libraryRepository = this.provider.GetService<IAccountingCalendarLibraryRepository>();
                 AccountingCalendarLibrary library = await libraryRepository.FindByProposalAsync(@event.Alias.Proposal);
                 // Only the previous id is removed. The returned ids are used only to decide
                 // whether to remove it.
-                library.RemoveConflictedAccountingCalendarHours(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedAccountingCalendarHours(new EntityId[] { @event.Previous.Id.Value });
                 libraryRepository.Update(library);
                 // The updated library is returned so its recorded events are passed on.
                 return new DomainEventResponse(library);

@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -25,14 +26,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             IResourceAliasRepository aliasRepository = this.provider.GetService<IResourceAliasRepository>();
             // The changed alias is excluded because it no longer holds this pool. Previous.Id must
             // have a value or this throws.
-            var unusedPoolIds = await aliasRepository.GetUnusedIndirectPoolIdsAsync(@event.Alias.Proposal, new[] { @event.Previous.Id.Value }, @event.Alias.Id);
+            var unusedPoolIds = await aliasRepository.GetUnusedIndirectPoolIdsAsync(@event.Alias.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.Alias.Id);
             if (unusedPoolIds.Any())
             {
                 IIndirectPoolLibraryRepository libraryRepository = this.provider.GetService<IIndirectPoolLibraryRepository>();
                 IndirectPoolLibrary library = await libraryRepository.FindByProposalAsync(@event.Alias.Proposal);
                 // Only the previous id is removed. The returned ids are used only to decide
                 // whether to remove it.
-                library.RemoveConflictedElements(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedElements(new EntityId[] { @event.Previous.Id.Value });
                 libraryRepository.Update(library);
                 // The updated library is returned so its recorded events are passed on.
                 return new DomainEventResponse(library);

@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -25,14 +26,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             IResourceAliasRepository aliasRepository = this.provider.GetService<IResourceAliasRepository>();
             // The changed alias is excluded because it no longer holds this resource. Previous.Id
             // must have a value or this throws.
-            var unusedResourceIds = await aliasRepository.GetUnusedResourceIdsAsync(@event.Alias.Proposal, new[] { @event.Previous.Id.Value }, @event.Alias.Id);
+            var unusedResourceIds = await aliasRepository.GetUnusedResourceIdsAsync(@event.Alias.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.Alias.Id);
             if (unusedResourceIds.Any())
             {
                 IResourceLibraryRepository libraryRepository = this.provider.GetService<IResourceLibraryRepository>();
                 ResourceLibrary library = await libraryRepository.FindByProposalAsync(@event.Alias.Proposal);
                 // Only the previous id is removed. The returned ids are used only to decide
                 // whether to remove it.
-                library.RemoveConflictedResources(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedResources(new EntityId[] { @event.Previous.Id.Value });
                 libraryRepository.Update(library);
                 // The updated library is returned so its recorded events are passed on.
                 return new DomainEventResponse(library);

@@ -28,14 +28,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
 
             // The current estimate's id is passed so its own old reference does not count as a
             // use; an empty result means the curve is still in use and nothing changes.
-            if ((await repository.GetUnusedCurveIdsAsync(proposal, new[] { @event.Previous.Id.Value }, @event.Estimate.Id)).Any())
+            if ((await repository.GetUnusedCurveIdsAsync(proposal, new EntityId[] { @event.Previous.Id.Value }, @event.Estimate.Id)).Any())
             {
                 var sourceRepository = provider.GetService<ICurveLibraryRepository>();
                 var library = await sourceRepository.FindByProposalAsync(proposal);
 
                 // Only the previous curve is removed, even if other conflicted curves in the
                 // library are also unused.
-                library.RemoveConflictedCurves(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedCurves(new EntityId[] { @event.Previous.Id.Value });
                 sourceRepository.Update(library);
 
                 // The changed library is returned so the caller can act on it; the unchanged path

@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -24,13 +25,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
 
             // The travel's own id is excluded so the reference being replaced does not count; an
             // empty result leaves the library untouched.
-            if((await repository.GetUnusedDestinationIdsAsync(@event.Travel.Proposal, new[] { @event.Previous.Id.Value }, @event.Travel.Id)).Any())
+            if((await repository.GetUnusedDestinationIdsAsync(@event.Travel.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.Travel.Id)).Any())
             {
                 var sourceRepository = provider.GetService<IDestinationLibraryRepository>();
                 var library = await sourceRepository.FindByProposalAsync(@event.Travel.Proposal);
 
                 // Only the single previous destination is removed, not every conflicted one.
-                library.RemoveConflictedDestinations(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedDestinations(new EntityId[] { @event.Previous.Id.Value });
                 sourceRepository.Update(library);
 
                 return new DomainEventResponse(library);

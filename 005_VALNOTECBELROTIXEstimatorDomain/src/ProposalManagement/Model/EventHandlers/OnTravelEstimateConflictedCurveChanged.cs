@@ -27,12 +27,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
 
             // The estimate's own id is excluded from the usage check, so its previous reference
             // does not keep the curve alive.
-            if ((await repository.GetUnusedCurveIdsAsync(proposal, new[] { @event.Previous.Id.Value }, @event.Estimate.Id)).Any())
+            if ((await repository.GetUnusedCurveIdsAsync(proposal, new EntityId[] { @event.Previous.Id.Value }, @event.Estimate.Id)).Any())
             {
                 var sourceRepository = provider.GetService<ICurveLibraryRepository>();
                 var library = await sourceRepository.FindByProposalAsync(proposal);
 
-                library.RemoveConflictedCurves(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedCurves(new EntityId[] { @event.Previous.Id.Value });
                 sourceRepository.Update(library);
 
                 // A non-empty response is returned only when the library was changed and updated.

@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -24,14 +25,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
 
             // The event's SourceId, not the travel id, is excluded from the usage check, so the
             // identity that changed does not count as a user.
-            if((await repository.GetUnusedIndirectPoolIdsAsync(@event.Travel.Proposal, new[] { @event.Previous.Id.Value }, @event.SourceId)).Any())
+            if((await repository.GetUnusedIndirectPoolIdsAsync(@event.Travel.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.SourceId)).Any())
             {
                 var sourceRepository = provider.GetService<IIndirectPoolLibraryRepository>();
                 var library = await sourceRepository.FindByProposalAsync(@event.Travel.Proposal);
 
                 // Only the previous pool is removed; the library is saved and returned only on
                 // this path.
-                library.RemoveConflictedElements(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedElements(new EntityId[] { @event.Previous.Id.Value });
                 sourceRepository.Update(library);
 
                 return new DomainEventResponse(library);

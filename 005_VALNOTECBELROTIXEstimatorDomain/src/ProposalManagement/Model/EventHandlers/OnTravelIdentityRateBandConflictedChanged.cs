@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -24,14 +25,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
 
             // SourceId is excluded so the changed identity's old reference does not keep the band
             // alive; no result means it is still used.
-            if((await repository.GetUnusedRateBandIdsAsync(@event.Travel.Proposal, new[] { @event.Previous.Id.Value }, @event.SourceId)).Any())
+            if((await repository.GetUnusedRateBandIdsAsync(@event.Travel.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.SourceId)).Any())
             {
                 var sourceRepository = provider.GetService<IRateBandLibraryRepository>();
                 var library = await sourceRepository.FindByProposalAsync(@event.Travel.Proposal);
 
                 // Only the previous rate band is removed, and only then is the library updated and
                 // returned.
-                library.RemoveConflictedRateBands(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedRateBands(new EntityId[] { @event.Previous.Id.Value });
                 sourceRepository.Update(library);
 
                 return new DomainEventResponse(library);

@@ -1,6 +1,7 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -24,13 +25,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
 
             // SourceId is excluded from the usage check; an empty result leaves the resource
             // library unchanged.
-            if ((await repository.GetUnusedResourceIdsAsync(@event.Travel.Proposal, new[] { @event.Previous.Id.Value }, @event.SourceId)).Any())
+            if ((await repository.GetUnusedResourceIdsAsync(@event.Travel.Proposal, new EntityId[] { @event.Previous.Id.Value }, @event.SourceId)).Any())
             {
                 var sourceRepository = provider.GetService<IResourceLibraryRepository>();
                 var library = await sourceRepository.FindByProposalAsync(@event.Travel.Proposal);
 
                 // Only the previous resource is removed before the library is saved and returned.
-                library.RemoveConflictedResources(new[] { @event.Previous.Id.Value });
+                library.RemoveConflictedResources(new EntityId[] { @event.Previous.Id.Value });
                 sourceRepository.Update(library);
 
                 return new DomainEventResponse(library);

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
@@ -37,8 +37,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
       // Set Proposal Dates
       report.Set(result.ProposalPreviousPeriod, failProcess ? result.ProposalPreviousPeriod : result.Proposal.Period);
       // A failure anywhere overrides per-task changes: the proposal period is reported as the
-      // previous one and the status becomes InternalError.
-      report.Data.Status =  failProcess ? WhatIfStatus.InternalError : result.HasChanges ? WhatIfStatus.Complete : WhatIfStatus.Unchanged;
+      // previous one and the status becomes Error.
+      report.Data.Status =  failProcess ? WhatIfStatus.Error : result.HasChanges ? WhatIfStatus.Success : WhatIfStatus.NoChange;
       report.Data.HasOnlyRespreadChanges = !failProcess && result.HasOnlyRespreadChanges;
       report.Data.DateType = result.Proposal.DateType.ToString();
 
@@ -179,7 +179,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
           // With a fiscal-year proposal and a monthly or yearly rate table, pricing also needs the
           // task dates and fiscal offset; previous pricing uses the previous dates, current
           // pricing the current dates.
-          if (proposal.Timescale == VALNOTEC.BELROTIX.Estimator.Data.Proposal.Timescale.FiscalYear &&
+          if (proposal.Timescale == VALNOTEC.BELROTIX.Estimator.Data.Proposal.Timescale.Year &&
               (travelRateTable.Timescale == TimeUnit.Month || travelRateTable.Timescale == TimeUnit.Year))
           {
             this.calculator.SetProposalProperties(record.PreviousStartDate, record.PreviousEndDate,
@@ -203,7 +203,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
         {
           this.calculator.SetTimeFrame(new TimeFrame(d.Key, proposalTimeUnit));
 
-          if (proposal.Timescale == VALNOTEC.BELROTIX.Estimator.Data.Proposal.Timescale.FiscalYear &&
+          if (proposal.Timescale == VALNOTEC.BELROTIX.Estimator.Data.Proposal.Timescale.Year &&
               (travelRateTable.Timescale == TimeUnit.Month || travelRateTable.Timescale == TimeUnit.Year))
           {
             this.calculator.SetProposalProperties(record.CurrentStartDate, record.CurrentEndDate,
@@ -242,7 +242,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
 
       // Curve-based and no-spread estimates are redistributed over the new period with a
       // zero-decimal precision; other estimates keep their stored discrete values.
-      if (estimate.HasCurve || estimate.Info.Method == SpreadMethod.NoSpread)
+      if (estimate.HasCurve || estimate.Info.Method == SpreadMethod.Load)
       {
         var curveLibraryRepository = this.provider.GetService<ICurveLibraryRepository>();
         CurveLibrary library = curveLibraryRepository.FindByProposalAsync(proposal.Id).Result;
@@ -311,12 +311,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
     {
       // For no spread, trips are the duration length times the amount per period, for example 4
       // periods at 2 trips give 8.
-      if (estimate.Method == SpreadMethod.NoSpread)
+      if (estimate.Method == SpreadMethod.Load)
       {
         return estimate.Duration.Value.Value * estimate.Amount;
       }
 
-      if (estimate.Method != SpreadMethod.Unknown)
+      if (estimate.Method != SpreadMethod.None)
       {
         return estimate.Info.Amount;
       }
@@ -335,7 +335,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
         PreviousEndDate = task.PreviousPeriod.EndDate,
         CurrentStartDate = failProcess ? task.PreviousPeriod.StartDate : task.Period.StartDate,
         CurrentEndDate = failProcess ? task.PreviousPeriod.EndDate : task.Period.EndDate,
-        Status = task.HasError || !failProcess ? task.Status : WhatIfStatus.Unchanged,
+        Status = task.HasError || !failProcess ? task.Status : WhatIfStatus.NoChange,
         Reason = task.Error,
         CurrentHUC = new FlexShiftTaskTotalAmount(),
         PreviousHUC = new FlexShiftTaskTotalAmount()

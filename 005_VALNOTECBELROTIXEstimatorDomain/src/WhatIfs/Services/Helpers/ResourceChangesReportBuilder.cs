@@ -33,11 +33,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
         proposalId);
 
       // Errors outrank changes: a run that both changed rows and hit errors is reported as
-      // Warning, and only a run with neither stays NoChange.
+      // Error, and only a run with neither stays NoChange.
       report.Data.Status = (
-        result.HasErrors ? WhatIfStatus.Warning
+        result.HasErrors ? WhatIfStatus.Error
         :
-        result.HasChanges ? WhatIfStatus.Updated
+        result.HasChanges ? WhatIfStatus.Success
         :
         WhatIfStatus.NoChange
       );

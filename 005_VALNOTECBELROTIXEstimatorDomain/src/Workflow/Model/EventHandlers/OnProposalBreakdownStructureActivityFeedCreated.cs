@@ -26,7 +26,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
         {
             // GetService returns null when ILockRepository is not registered, and the call would
             // then throw.
-            EntityLock @lock = await provider.GetService<ILockRepository>().FindByRootAsync(@event.PBS.Id, VALNOTEC.BELROTIX.Estimator.Data.Lock.LockAggregateType.Pbs);
+            EntityLock @lock = await provider.GetService<ILockRepository>().FindByRootAsync(@event.PBS.Id, VALNOTEC.BELROTIX.Estimator.Data.Lock.LockAggregateType.PBS);
 
             EventRecorder recorder = new EventRecorder();
 

@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
                 // Only structures that accept estimates are looked up, so locks or assignments on
                 // other structures are never reported here.
-                var locks = await provider.GetService<ILockRepository>().FindByRootAsync(LockAggregateType.ProposalBreakdownStructure, pbsArray);
+                var locks = await provider.GetService<ILockRepository>().FindByRootAsync(LockAggregateType.PBS, pbsArray);
 
                 var recorder = new EventRecorder();
 
@@ -49,7 +49,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
                 // Assignment events are recorded after the lock events, so the response lists
                 // locks first.
-                var stepAssignmentRecords = await provider.GetService<IWorkflowStepAssignmentRepository>().FindBySourcesAsync(pbsArray, WorkflowLinkType.Proposal);
+                var stepAssignmentRecords = await provider.GetService<IWorkflowStepAssignmentRepository>().FindBySourcesAsync(pbsArray, WorkflowLinkType.PBS);
                 foreach (var item in stepAssignmentRecords)
                 {
                     recorder.Record(new WorkflowPBSStepAssignmentCreated(item));

@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
                 var workflow = await provider.GetService<IWorkflowRepository>().FindByProposalAsync(@event.PBS.Proposal);
 
                 // Workflows linked to anything other than the proposal get no assignment.
-                if (workflow.LinkType == WorkflowLinkType.Proposal)
+                if (workflow.LinkType == WorkflowLinkType.PBS)
                 {
                     var step = await provider.GetService<IWorkflowStepRepository>().FindByPositionAsync(workflow.Id, WorkflowStepPosition.First);
 

@@ -31,7 +31,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
         {
             var workflow = await provider.GetService<IWorkflowRepository>().FindByProposalAsync(@event.PBS.Proposal);
 
-            if (workflow.LinkType == WorkflowLinkType.Proposal)
+            if (workflow.LinkType == WorkflowLinkType.PBS)
             {
                 var stepAssignmentRepository = provider.GetService<IWorkflowStepAssignmentRepository>();
 
@@ -77,7 +77,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
                 // Turning estimates off requires an existing assignment; a missing one throws
                 // instead of treating the switch as a no-op.
-                var assignmentToDelete = await stepAssignmentRepository.FindBySourceIdAsync(@event.PBS.Id, WorkflowLinkType.Proposal);
+                var assignmentToDelete = await stepAssignmentRepository.FindBySourceIdAsync(@event.PBS.Id, WorkflowLinkType.PBS);
 
                 if (assignmentToDelete == null)
                 {
@@ -88,9 +88,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
                 // Overrides are read before anything is deleted, so the lookup still sees the
                 // assignment's source.
-                var stepOverrideRecords = await stepOverrideRepostory.FindAllBySourceAsync(@event.PBS.Id, WorkflowLinkType.Proposal);
+                var stepOverrideRecords = await stepOverrideRepostory.FindAllBySourceAsync(@event.PBS.Id, WorkflowLinkType.PBS);
 
-                stepAssignmentRepository.Delete(assignmentToDelete);
+                stepAssignmentRepository.Delete(new[] { assignmentToDelete });
                 await stepOverrideRepostory.DeleteAsync(stepOverrideRecords);
             }
 

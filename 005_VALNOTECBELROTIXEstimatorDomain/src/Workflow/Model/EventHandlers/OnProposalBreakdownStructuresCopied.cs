@@ -28,11 +28,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
         {
             var workflow = await provider.GetService<IWorkflowRepository>().FindByProposalAsync(@event.Proposal);
 
-            if (workflow.LinkType == WorkflowLinkType.Proposal)
+            if (workflow.LinkType == WorkflowLinkType.PBS)
             {
-                // Only copy results of type New are reported; other result types are left out.
+                // Only copy results of type PBS are reported; other result types are left out.
                 var changedPBSes = @event.CopiedResults
-                                        .Where(c => c.ResultType == CopyResultType.New)
+                                        .Where(c => c.ResultType == CopyResultType.PBS)
                                         .ToList();
 
                 // When nothing new was copied, no assignment lookup is made and the response is
@@ -41,7 +41,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
                 {
                     // NewId is the id of the copy, so assignments are found for the new
                     // structures, not the sources.
-                    var stepAssignmentRecords = await provider.GetService<IWorkflowStepAssignmentRepository>().FindBySourcesAsync(changedPBSes.Select(e => new EntityId(e.NewId)), WorkflowLinkType.Proposal);
+                    var stepAssignmentRecords = await provider.GetService<IWorkflowStepAssignmentRepository>().FindBySourcesAsync(changedPBSes.Select(e => new EntityId(e.NewId)), WorkflowLinkType.PBS);
 
                     var recorder = new EventRecorder();
 

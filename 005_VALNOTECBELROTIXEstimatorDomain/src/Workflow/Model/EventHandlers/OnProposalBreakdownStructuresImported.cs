@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
@@ -37,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
             {
                 var workflow = await provider.GetService<IWorkflowRepository>().FindByProposalAsync(firstEvent.PBS.Proposal);
 
-                if (workflow.LinkType == WorkflowLinkType.Proposal)
+                if (workflow.LinkType == WorkflowLinkType.PBS)
                 {
                     var step = await provider.GetService<IWorkflowStepRepository>().FindByPositionAsync(workflow.Id, WorkflowStepPosition.First);
 

@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
             // A workflow with no link type has no assignments to report, so nothing is recorded
             // and the response is empty.
-            if (workflow.LinkType != WorkflowLinkType.None)
+            if (workflow.LinkType != WorkflowLinkType.Disabled)
             {
                 var assignmentRepository = provider.GetService<IWorkflowStepAssignmentRepository>();
                 var assignments = await assignmentRepository.FindByProposalAsync(@event.Proposal.Id, workflow.LinkType);

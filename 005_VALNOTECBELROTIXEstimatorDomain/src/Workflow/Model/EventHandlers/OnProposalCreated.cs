@@ -40,7 +40,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
                 var admin = new WorkflowAdmin(context.UserId);
                 // Every new workflow starts unlinked, so no step assignments exist until the link
                 // type changes.
-                var workflow = Workflow.Factory.Create(EntityId.NextId(), @event.Proposal.Id, WorkflowLinkType.None, new[] { admin });
+                var workflow = Workflow.Factory.Create(EntityId.NextId(), @event.Proposal.Id, WorkflowLinkType.Disabled, new[] { admin });
 
                 repository.Create(workflow);
             }

@@ -39,7 +39,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
                 var repository = provider.GetService<IWorkflowRepository>();
                 // A template workflow starts unlinked and with no admins, because no user is tied
                 // to it yet.
-                var workflow = Workflow.Factory.Create(EntityId.NextId(), @event.Template.Id, WorkflowLinkType.None, Enumerable.Empty<WorkflowAdmin>());
+                var workflow = Workflow.Factory.Create(EntityId.NextId(), @event.Template.Id, WorkflowLinkType.Disabled, Enumerable.Empty<WorkflowAdmin>());
 
                 repository.Create(workflow);
             }

@@ -44,7 +44,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
             // Tasks get step assignments only while the workflow links per task; under any other
             // link type the import leaves assignments alone.
-            if (workflow.LinkType != WorkflowLinkType.PerTask)
+            if (workflow.LinkType != WorkflowLinkType.Task)
             {
                 return DomainEventResponse.Empty;
             }

@@ -30,18 +30,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 		{
 			IWorkflowStepAssignmentRepository workflowStepAssignmentRepository = provider.GetService<IWorkflowStepAssignmentRepository>();
 
-			// Switching to None removes the assignments and overrides kept under the previous link
+			// Switching to Disabled removes the assignments and overrides kept under the previous link
 			// type and creates nothing new.
-			if (@event.Workflow.LinkType == WorkflowLinkType.None)
+			if (@event.Workflow.LinkType == WorkflowLinkType.Disabled)
 			{
 				await DeleteAssignments(@event.Workflow.Proposal, @event.Previous, workflowStepAssignmentRepository);
 				await DeleteOverrides(@event.Workflow.Proposal, @event.Previous);
 			}
-			else if (@event.Workflow.LinkType == WorkflowLinkType.PerPBS)
+			else if (@event.Workflow.LinkType == WorkflowLinkType.PBS)
 			{
-				// The old per-task data is cleared only when coming from PerTask. If the previous
-				// type was None, no per-task data is left to remove.
-				if (@event.Previous == WorkflowLinkType.PerTask)
+				// The old per-task data is cleared only when coming from Task. If the previous
+				// type was Disabled, no per-task data is left to remove.
+				if (@event.Previous == WorkflowLinkType.Task)
 				{
 					await DeleteAssignments(@event.Workflow.Proposal, @event.Previous, workflowStepAssignmentRepository);
 					await DeleteOverrides(@event.Workflow.Proposal, @event.Previous);
@@ -79,11 +79,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 
 				return new DomainEventResponse(recorder);
 			}
-			else if (@event.Workflow.LinkType == WorkflowLinkType.PerTask)
+			else if (@event.Workflow.LinkType == WorkflowLinkType.Task)
 			{
-				// This mirrors the PerPBS branch: per-PBS data is cleared only when coming from
-				// PerPBS.
-				if (@event.Previous == WorkflowLinkType.PerPBS)
+				// This mirrors the PBS branch: per-PBS data is cleared only when coming from
+				// PBS.
+				if (@event.Previous == WorkflowLinkType.PBS)
 				{
 					await DeleteAssignments(@event.Workflow.Proposal, @event.Previous, workflowStepAssignmentRepository);
 					await DeleteOverrides(@event.Workflow.Proposal, @event.Previous);
@@ -119,7 +119,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.EventHandlers
 				return new DomainEventResponse(recorder);
 			}
 
-			// A link type other than None, PerPBS or PerTask changes nothing.
+			// A link type other than Disabled, PBS or Task changes nothing.
 			return DomainEventResponse.Empty;
 		}
 

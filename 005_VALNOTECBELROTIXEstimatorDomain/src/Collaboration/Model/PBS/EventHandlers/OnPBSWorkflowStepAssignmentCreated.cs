@@ -5,7 +5,6 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.Domain.Context;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.ManagementStatus;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;

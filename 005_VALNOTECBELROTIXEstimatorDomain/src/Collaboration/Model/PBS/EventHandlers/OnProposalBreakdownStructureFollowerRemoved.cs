@@ -2,6 +2,7 @@ using Common = VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using Data = VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;

@@ -2,6 +2,7 @@ using Common = VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using Data = VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
@@ -40,7 +41,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.PBS.EventHandle
 		/// <summary>
 		/// No parent is passed, because a root has none.
 		/// </summary>
-		protected override CollaborationEvent GetCollaborationEvent(CollaborationEventArgs args) =>
+		protected override Dom.CollaborationEvent GetCollaborationEvent(CollaborationEventArgs args) =>
 			new Dom.ProposalBreakdownStructureActivityMovedAsRoot(args.Event.PBS, args.User.Name, args.EventInfo, args.Proposal);
 	}
 }

@@ -2,6 +2,7 @@ using Common = VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
 using Data = VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.DomainEvents;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Common;
@@ -42,7 +43,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.PBS.EventHandle
 		/// The source carries the new name while Previous keeps the old one, so both values reach
 		/// the recorded event.
 		/// </summary>
-		protected override CollaborationEvent GetCollaborationEvent(CollaborationEventArgs args) =>
+		protected override Dom.CollaborationEvent GetCollaborationEvent(CollaborationEventArgs args) =>
 			new Dom.ProposalBreakdownStructureActivityRenamed(args.Source, args.Event.Previous, args.User.Name, args.EventInfo, args.Proposal);
 	}
 }

@@ -1,0 +1,13 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.DomainEvents
+{
+	/// <summary>
+	/// Notification raised when a breakdown structure item's workflow step is overridden.
+	/// </summary>
+	public sealed class PBSWorkflowStepAssignmentOverridenNotification : NotificationEvent<ProposalBreakdownStructureEventInfo>
+	{
+		public PBSWorkflowStepAssignmentOverridenNotification(Notification notification, ProposalBreakdownStructureEventInfo eventInfo, Proposal proposal)
+			: base(notification, eventInfo, proposal) { }
+	}
+}

@@ -1,0 +1,8 @@
+using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Services
+{
+    public interface IRemoveTaskFollowerService : IRemoveFollowerService<TaskActivityFeed>
+    {
+    }
+}

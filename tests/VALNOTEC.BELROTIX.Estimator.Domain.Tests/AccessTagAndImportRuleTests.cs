@@ -1,0 +1,43 @@
+using System;
+using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Import.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using Xunit;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
+{
+    public class AccessTagAndImportRuleTests
+    {
+        [Fact]
+        public void A_proposal_tag_edit_is_refused_when_the_user_keeps_none_of_its_tags()
+        {
+            var userTag = EntityId.NextId();
+            var proposalTag = EntityId.NextId();
+            var otherTag = EntityId.NextId();
+            var component = TaggableComponent.Factory.CreateProposal(EntityId.NextId(), EntityId.NextId(), new[] { new TagInfo(proposalTag) });
+            var tree = ProposalNode.Factory.Create(component);
+            var visitor = new ProposalVisitor(new UpdateInfo(component, new[] { userTag }, add: new[] { otherTag }), new TaggableEditContext());
+
+            Assert.Throws<AssignNotSupportedByUserTagsException>(() => tree.Accept(visitor));
+        }
+
+        [Fact]
+        public void An_imported_task_field_may_not_take_the_breakdown_name()
+        {
+            var sharedInfo = new ImportFullProposalSharedInfo();
+            sharedInfo.TaskFieldDefinitions.Add(Guid.NewGuid(), "wbs", "Text", "Alphabetic", false);
+            var generalInfo = ProposalGeneralInfo.Factory.Import(EntityId.NextId(), EntityId.NextId(),
+                new ProposalDefaults { PBSName = new PBSName("WBS"), TaskIdName = new TaskIdName("Task ID") });
+            var service = new ImportTaskCustomFieldsService(new ServiceProviderStub());
+
+            Assert.Throws<CustomTaskFieldNameExistsAsPBSNameException>(() => service.Import(sharedInfo, EntityId.NextId(), generalInfo));
+        }
+
+        private sealed class ServiceProviderStub : IServiceProvider
+        {
+            public object GetService(Type serviceType) => null;
+        }
+    }
+}
