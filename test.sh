@@ -7,6 +7,7 @@ cd "$(dirname "$0")"
 missing=()
 command -v mariadbd >/dev/null || missing+=(mariadb-server)
 command -v mono >/dev/null || missing+=(mono-complete)
+ldconfig -p | grep -q libgdiplus || missing+=(libgdiplus)
 if [ ${#missing[@]} -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null

@@ -4,7 +4,7 @@ using VALNOTEC.BELROTIX.Reports.Parameters.Runtime;
 namespace VALNOTEC.BELROTIX.Estimator.Reports
 {
     using DevExpress.Data;
-    using DevExpress.DataAccess.ObjectBinding;
+    using ObjectDataSource = DevExpress.DataAccess.ObjectBinding.ObjectDataSource;
     using DevExpress.XtraReports.UI;
     using DevExpress.XtraReports.Parameters;
 

@@ -5,7 +5,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports
 	using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 	using VALNOTEC.BELROTIX.Reports.Descriptors.Fields;
 	using VALNOTEC.BELROTIX.Reports.Descriptors.Groups;
-	using VALNOTEC.BELROTIX.Reports.Descriptors.Parameters;
 	using VALNOTEC.BELROTIX.Reports.Parameters;
 
 	/// <summary>

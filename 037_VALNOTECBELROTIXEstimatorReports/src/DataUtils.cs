@@ -1,9 +1,8 @@
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Data {
 	using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
-	using VALNOTEC.BELROTIX.Utils;
 	using System;
 
-	public static class DataUtils {
+	public static partial class DataUtils {
 		/// <summary>
 		/// Returns an empty string for a null proposal, so callers such as ToString never see a
 		/// null.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Data
 {
-    public static class DataUtils
+    public static partial class DataUtils
     {
         /// <summary>
         /// Returns null when the context is null; otherwise yields whatever the context holds under

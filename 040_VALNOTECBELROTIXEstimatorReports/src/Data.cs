@@ -42,6 +42,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
 
         public static String ProposalRFQ = "Proposal RFQ";
 
+        public static String ProposalTitleLine1 = "Proposal Title";
+        public static String ProposalTitleLine2 = "Cost Volume";
+        public static String CompanyName = "Company Name";
+        public static byte ProposalDateType = 3;
+
         /// <summary>
         /// Copied as is into Proposal.TextLink.
         /// </summary>
@@ -316,6 +321,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
         public static String T6Description = "Description T6";
 
         public static Period T6Period = new Period(new DateTime(2018, 1, 1), new DateTime(2020, 1, 1), TimeUnit.Year);
+
+        #endregion
+
+        #region Travel
+
+        public static String TravelRateTableName = "Travel Rates";
+        public static String TravelRateTableDescription = "Travel Rates Description";
+        public static Guid TravelId = Guid.NewGuid();
+        public static String TravelName = "Trip 1";
+        public static String TravelDestinationName = "Headquarters";
+        public static String TravelDestinationDescription = "Headquarters Description";
 
         #endregion
 

@@ -31,7 +31,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
             Add(result, Data.PBS211Id, Data.PBS21Id, Data.ProposalId, Data.PBS211Name, Data.PBS211description, Data.PBS211SupportsEstimates);
 
             // Returns a finished result because nothing here waits on I/O.
-            return Task.FromResult(result.AsEnumerable());
+            return System.Threading.Tasks.Task.FromResult(result.AsEnumerable());
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
             tcfDefinitions.Add(TCFBidder);
 
             // Dates and duration come from one Period, so they always agree with each other.
-            return Task.FromResult(new Proposal
+            return System.Threading.Tasks.Task.FromResult(new Proposal
             {
                 Id = Data.ProposalId,
                 Name = Data.ProposalName,
@@ -47,6 +47,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
                 RFQ = Data.ProposalRFQ,
                 TextLink = Data.ProposalTextLink,
                 TaskCustomFieldDefinitions = tcfDefinitions,
+                UserTitleDefinition = new UserTitleDefinition { Line1 = Data.ProposalTitleLine1, Line2 = Data.ProposalTitleLine2 },
+                CompanyName = Data.CompanyName,
+                DateType = Data.ProposalDateType,
             });
         }
     }

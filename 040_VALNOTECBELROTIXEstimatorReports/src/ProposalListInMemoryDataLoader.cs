@@ -22,7 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
                                        Version = Data.ProposalVersion
                                    };
             // Always a list with exactly one item.
-            return Task.FromResult(new List<ProposalInfo>{proposalInfo}.AsEnumerable());
+            return System.Threading.Tasks.Task.FromResult(new List<ProposalInfo>{proposalInfo}.AsEnumerable());
         }
     }
 }

@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
             Add(result, Data.R7AliasId, Data.R7Name, Data.R7Description, Data.R7RateType, Data.R7Type, Data.R7Class, Data.PBS122Id);
             Add(result, Data.R8AliasId, Data.R8Name, Data.R8Description, Data.R8RateType, Data.R8Type, Data.R8Class, Data.PBS211Id);
 
-            return Task.FromResult(result.AsEnumerable());
+            return System.Threading.Tasks.Task.FromResult(result.AsEnumerable());
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 namespace VALNOTEC.BELROTIX.Reports
 {
-    using VALNOTEC.BELROTIX.Utils;
     using Microsoft.Extensions.Logging;
     using System;
 

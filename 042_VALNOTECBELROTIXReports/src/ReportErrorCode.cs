@@ -8,6 +8,9 @@ namespace VALNOTEC.BELROTIX.Reports {
         Unexpected = (int)ReportErrorCodeType.Error + 1,
         Unauthorized,
         Integrity,
+        GenericException,
+        AccessDenied,
+        FailLogin,
 
         NotFound = (int)ReportErrorCodeType.Warning + 2,
 
@@ -33,7 +36,10 @@ namespace VALNOTEC.BELROTIX.Reports {
         RuntimeData,
         Parameter,
         Authorization,
-        Other
+        Other,
+        Server,
+        Web,
+        DataSource
 
     }
 }

@@ -1,6 +1,6 @@
 namespace VALNOTEC.BELROTIX.Reports.Parameters
 {
-    using DevExpress.DataAccess.ObjectBinding;
+    using ObjectDataSource = DevExpress.DataAccess.ObjectBinding.ObjectDataSource;
     using DevExpress.XtraReports.Parameters;
     using DevExpress.XtraReports.UI;
     using VALNOTEC.BELROTIX.Reports.Data;

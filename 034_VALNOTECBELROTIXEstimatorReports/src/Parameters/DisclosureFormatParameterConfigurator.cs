@@ -2,7 +2,7 @@ using DevExpress.Data;
 using DevExpress.XtraReports.Parameters;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Reports.Parameters;
-using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
 {

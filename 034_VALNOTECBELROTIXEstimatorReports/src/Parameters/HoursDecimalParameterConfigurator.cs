@@ -1,4 +1,4 @@
-using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using DevExpress.XtraReports.Parameters;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Reports.Parameters;

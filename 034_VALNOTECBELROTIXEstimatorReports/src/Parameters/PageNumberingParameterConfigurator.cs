@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DevExpress.XtraReports.Parameters;
 
 using VALNOTEC.BELROTIX.Reports.Parameters;
-using static VALNOTEC.BELROTIX.GlobalConstants;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters {
 

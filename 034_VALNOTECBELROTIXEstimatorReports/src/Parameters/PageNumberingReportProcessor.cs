@@ -1,5 +1,4 @@
 using VALNOTEC.BELROTIX.Reports.Processing;
-using static VALNOTEC.BELROTIX.GlobalConstants;
 
 using DevExpress.Data;
 using DevExpress.XtraReports.UI;

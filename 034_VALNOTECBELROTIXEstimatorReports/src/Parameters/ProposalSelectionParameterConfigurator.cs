@@ -4,7 +4,6 @@ using DevExpress.XtraReports.Parameters;
 
 using VALNOTEC.BELROTIX.Reports.Parameters;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data;
-using static VALNOTEC.BELROTIX.Estimator.Core.EstimatorGlobals;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters {

@@ -2,19 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using DevExpress.Data;
 using DevExpress.Utils;
 using DevExpress.Utils.Serializing.Helpers;
 using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UI;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
-using VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
+using static VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
 using VALNOTEC.BELROTIX.Reports.Parameters;
 using VALNOTEC.BELROTIX.Reports.Processing;
 using VALNOTEC.BELROTIX.Reports.Utils;
-using VALNOTEC.BELROTIX.Utils;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
 {

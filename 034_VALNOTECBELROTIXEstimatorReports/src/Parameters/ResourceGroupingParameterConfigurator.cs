@@ -1,12 +1,11 @@
 using System.Threading.Tasks;
 
 using DevExpress.Data;
-using DevExpress.DataAccess.ObjectBinding;
+using ObjectDataSource = DevExpress.DataAccess.ObjectBinding.ObjectDataSource;
 using DevExpress.XtraReports.Parameters;
 
 using VALNOTEC.BELROTIX.Reports.Parameters;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
-using VALNOTEC.BELROTIX.Estimator.Core;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters {
 

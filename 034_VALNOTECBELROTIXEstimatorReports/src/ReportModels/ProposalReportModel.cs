@@ -1,5 +1,5 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Schema;
-using VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
+using static VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
 using VALNOTEC.BELROTIX.Reports.Data.Schema;
 using VALNOTEC.BELROTIX.Reports.Model;
 using VALNOTEC.BELROTIX.Reports.Parameters;

@@ -4,7 +4,7 @@ using VALNOTEC.BELROTIX.Reports.Data;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Data
 {
-	public static class DataUtils
+	public static partial class DataUtils
 	{
 		public static EstimatorDataRuntimeContext ToEstimatorContext(this IDataContext context)
 		{

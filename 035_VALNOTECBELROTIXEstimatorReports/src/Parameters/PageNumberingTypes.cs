@@ -18,6 +18,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
         /// <summary>
         /// Page # of ##.
         /// </summary>
-        PageNofM
+        PageNofM,
+
+        NumberOfTotal = PageN,
+
+        PageXY = PageNofM
     }
 }

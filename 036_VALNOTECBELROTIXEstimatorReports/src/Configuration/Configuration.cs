@@ -1,7 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source.Configuration;
 
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
-using VALNOTEC.BELROTIX.Reports.Data.Source;
 
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -16,7 +15,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Configuration
         /// </summary>
         public static IServiceCollection AddEstimatorReportData(this IServiceCollection services, IConfiguration configuration)
         {
-            Source.Configuration.Configuration.AddEstimatorReportDataSource(services, configuration);
+            services.AddEstimatorReportDataSource(configuration);
             services.AddSingleton<IDataGroupReaderStore, DataGroupReaderStore>();
 
             AddDataSourceType(services, configuration);
@@ -25,11 +24,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Configuration
         }
 
         /// <summary>
-        /// Always WebApi. The configuration section passed in is not read.
+        /// The section's SourceType (WebApi or InMemory); WebApi when the section does not say.
         /// </summary>
         private static SourceType GetSourceType(IConfigurationSection sourceInfo)
         {
-            return SourceType.WebApi;
+            return sourceInfo.GetValue("SourceType", SourceType.WebApi);
         }
     }
 }

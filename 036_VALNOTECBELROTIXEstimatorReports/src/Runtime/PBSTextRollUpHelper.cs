@@ -18,8 +18,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
 		public Dictionary<ProposalBreakdownStructure, PBSTextBuilder> RollUp(
 			Dictionary<Guid, ProposalBreakdownStructure> pbsList,
 			IComparer<string> pbsNameComparer,
-			ILookup<ProposalBreakdownStructure, Task> pbsTasks,
-			IComparer<string> taskNameComparer)
+			ILookup<ProposalBreakdownStructure, Task> pbsTasks = null,
+			IComparer<string> taskNameComparer = null)
 		{
 			Dictionary<ProposalBreakdownStructure, PBSTextBuilder> result = new Dictionary<ProposalBreakdownStructure, PBSTextBuilder>(PBSComparer.Instance);
 			{

@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source;
+using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
+using VALNOTEC.BELROTIX.Reports.Parameters.Runtime;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
 {
@@ -45,6 +47,38 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
         }
 
         private bool CanRollUpText { get; }
+
+        /// <summary>
+        /// Reads the report settings (task grouping, show empty, SOW/BOE printing, summarization
+        /// level) and the proposal's text and sort settings of the proposal being read.
+        /// </summary>
+        public void Initialize(IDataReaderContext dataReaderContext, EstimatorDataRuntimeContext context)
+        {
+            this.TaskGroupingParameter = context.GetParameter<TaskGroupingParameter>();
+            this.showEmpty = context.GetParameter<BoolRuntimeReportParameter>("ShowEmpty")?.Value ?? false;
+            this.printSOW = context.GetParameter<BoolRuntimeReportParameter>("PrintSOW")?.Value ?? false;
+            this.printBOE = context.GetParameter<BoolRuntimeReportParameter>("PrintBOE")?.Value ?? false;
+            this.reportLevelMask = context.GetParameter<SummarizationLevelParameter>()?.Value ?? 0;
+            this.canRollUpText = this.CanRollUpText && (this.printSOW || this.printBOE);
+            this.titleTableMaskRollUp = this.TaskGroupingParameter.IsPBS;
+
+            var proposal = dataReaderContext.GetTopGroupCurrentData<Proposal>();
+            this.isTextLevelPBS = proposal != null && proposal.TextLink == DataConsts.Proposal.TextLinkPBS;
+            this.isPBSNumeric = proposal != null && proposal.PBSSortOrder == DataConsts.Proposal.PBSSortOrderNumeric;
+            this.isTaskNumeric = proposal != null && proposal.TaskSortOrder == DataConsts.Proposal.TaskSortOrderNumeric;
+
+            if (this.TaskGroupingParameter.IsCustomField)
+            {
+                this.selectedDefinition = proposal?.TaskCustomFieldDefinitions?.FirstOrDefault(IsGroupingPosition);
+                this.isNumericText = this.selectedDefinition != null && !this.selectedDefinition.IsSortOrderAlphabetic();
+            }
+            else
+            {
+                this.isNumericText = this.TaskGroupingParameter.IsPBS ? this.isPBSNumeric : this.isTaskNumeric;
+            }
+
+            this.comparer = this.GetComparer(this.isNumericText);
+        }
 
         public void SetData(IEnumerable<ProposalEstimateData> dataCache, IEnumerable<ProposalEstimateData> filteredDataCache)
         {

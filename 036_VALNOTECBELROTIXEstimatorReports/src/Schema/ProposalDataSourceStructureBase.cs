@@ -1,6 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime;
-using VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
+using static VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Schema;
 using VALNOTEC.BELROTIX.Reports.Descriptors.Groups;

@@ -1,6 +1,6 @@
 using System;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime;
-using VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
+using static VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
 using VALNOTEC.BELROTIX.Reports.Data.Schema;
 using VALNOTEC.BELROTIX.Reports.Descriptors;
 using VALNOTEC.BELROTIX.Reports.Descriptors.Fields;

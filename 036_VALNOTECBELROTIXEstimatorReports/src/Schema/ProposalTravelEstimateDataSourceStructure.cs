@@ -1,7 +1,7 @@
 using System;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime;
-using VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
+using static VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
 using VALNOTEC.BELROTIX.Reports.Descriptors.Fields;
 using VALNOTEC.BELROTIX.Reports.Descriptors.Groups;
 

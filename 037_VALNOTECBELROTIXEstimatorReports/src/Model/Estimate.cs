@@ -22,4 +22,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Model {
 		public Double AccountingHours { get; set; }
 		public Double EquivalentHeads { get; set; }
 	}
+
+	public class TravelEstimate : Estimate {
+		public DateTime? StartDate { get; set; }
+		public DateTime? EndDate { get; set; }
+		public Double Trips { get; set; }
+	}
 }

@@ -9,6 +9,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Model {
 		Input = 0,
 		DirectCost,
 		TotalPrice,
+
+		Cost = Input,
+		Simple = Input,
+		None = Input,
+		Summary = DirectCost,
+		Detail = TotalPrice,
 	}
 
 	/// <summary>

@@ -8,7 +8,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Model {
 	public enum ResourceFieldType {
 		Other = 0,
 		Local,
-		External
+		External,
+		Entity,
+
+		Unknown = Other,
+		Undefined = Entity
 	}
 
 	public class Resource {

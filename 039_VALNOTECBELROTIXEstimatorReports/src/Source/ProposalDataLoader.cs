@@ -1,7 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Reports.Core;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Source
 {

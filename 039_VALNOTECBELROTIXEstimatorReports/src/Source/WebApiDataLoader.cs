@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.WebApi;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Reports.Core;
 using Newtonsoft.Json;
 using ReportException = VALNOTEC.BELROTIX.Reports.ReportException;
 

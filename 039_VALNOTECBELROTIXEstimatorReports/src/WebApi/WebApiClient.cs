@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Reports;
-using VALNOTEC.BELROTIX.Utils;
 using Microsoft.Extensions.Options;
 using ReportException = VALNOTEC.BELROTIX.Reports.ReportException;
 

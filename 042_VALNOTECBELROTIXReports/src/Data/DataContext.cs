@@ -31,7 +31,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data {
     /// </summary>
     public interface IDataContextCreator {
 
-        IDataContext Create(ReportModel model, Dictionary<string, object> parameterValues, Dictionary<string, string> settings);
+        IDataContext Create(ReportModel model, Dictionary<string, object> parameterValues = null, Dictionary<string, string> settingData = null);
 
     }
 

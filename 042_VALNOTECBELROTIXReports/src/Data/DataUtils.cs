@@ -211,7 +211,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data
             return readerContext.GetCurrentData<TData>(readerContext.DataStructure.TopGroup.Name);
         }
 
-        public static VALNOTEC.BELROTIX.Reports.Data.Schema.DataSourceStructureDTO GetStructureDTO<T>(this string name, IDataContext context) where T : Schema.DataSourceStructure
+        public static VALNOTEC.BELROTIX.Reports.Data.Schema.DataSourceStructureDTO GetStructureDTO<T>(this string name, IDataContext context = null) where T : Schema.DataSourceStructure
         {
             // T must have a public constructor taking the name string; the structure is loaded,
             // which checks it, before it is converted.

@@ -1,6 +1,5 @@
 namespace VALNOTEC.BELROTIX.Reports.Parameters
 {
-    using VALNOTEC.BELROTIX.Utils;
     using System;
 
     [AttributeUsage(AttributeTargets.Class)]

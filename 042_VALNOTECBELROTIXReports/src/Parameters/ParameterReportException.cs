@@ -1,6 +1,5 @@
 namespace VALNOTEC.BELROTIX.Reports.Parameters
 {
-    using VALNOTEC.BELROTIX.Utils;
 
     public class ParameterReportException : ReportException
     {

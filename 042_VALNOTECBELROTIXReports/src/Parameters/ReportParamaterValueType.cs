@@ -9,7 +9,13 @@ namespace VALNOTEC.BELROTIX.Reports.Parameters {
         Int,
         Date,
         Bool,
-        Custom
+        Custom,
+
+        String = Text,
+        Integer = Int,
+        DateTime = Date,
+        Boolean = Bool,
+        Enumeration = Custom
 
     }
 

@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Utils;
 
 namespace VALNOTEC.BELROTIX.Reports.Storage
 {

@@ -1,7 +1,5 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source;
-using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source.WebAPI.Models;
-using VALNOTEC.BELROTIX.Estimator.Reports.Data.SourceModel;
 using VALNOTEC.BELROTIX.Estimator.Reports.Parameters;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;

@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                     // The id is returned as text rather than as its own type.
                     return source.Id.ToString();
                 case "ProposalFullName":
-                    return DataUtils.GetFullName(source);
+                    return source.GetFullName();
                 default:
                     break;
             }

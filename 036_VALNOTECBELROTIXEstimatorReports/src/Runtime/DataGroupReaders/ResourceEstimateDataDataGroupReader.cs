@@ -59,19 +59,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 case "Date":
                     return source?.Date;
                 case "Hours":
-                    if (resourceData == null || !DataUtils.IsRateTypeHours(resourceData))
+                    if (resourceData == null || !resourceData.IsRateTypeHours())
                     {
                         return DataValue.Empty;
                     }
                     return source?.Amount;
                 case "Units":
-                    if (resourceData == null || !DataUtils.IsRateTypeUnits(resourceData))
+                    if (resourceData == null || !resourceData.IsRateTypeUnits())
                     {
                         return DataValue.Empty;
                     }
                     return source?.Amount;
                 case "Cost":
-                    if (resourceData == null || !DataUtils.IsRateTypeCost(resourceData))
+                    if (resourceData == null || !resourceData.IsRateTypeCost())
                     {
                         return DataValue.Empty;
                     }
@@ -79,21 +79,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 // These counters give 1 or 0 per row so a summary can count entries of each rate
                 // type; a missing estimate counts as 0.
                 case "ResourceEstimateRateTypeHoursCount":
-                    return resourceData == null || source == null || !DataUtils.IsRateTypeHours(resourceData) ? 0 : 1;
+                    return resourceData == null || source == null || !resourceData.IsRateTypeHours() ? 0 : 1;
                 case "ResourceEstimateRateTypeUnitsCount":
-                    return resourceData == null || source == null || !DataUtils.IsRateTypeUnits(resourceData) ? 0 : 1;
+                    return resourceData == null || source == null || !resourceData.IsRateTypeUnits() ? 0 : 1;
                 case "ResourceEstimateRateTypeCostCount":
-                    return resourceData == null || source == null || !DataUtils.IsRateTypeCost(resourceData) ? 0 : 1;
+                    return resourceData == null || source == null || !resourceData.IsRateTypeCost() ? 0 : 1;
 
                 // Accounting hours and equivalent heads are shown only for hours-rated resources.
                 case "AccountingHours":
-                    if (resourceData == null || !DataUtils.IsRateTypeHours(resourceData))
+                    if (resourceData == null || !resourceData.IsRateTypeHours())
                     {
                         return DataValue.Empty;
                     }
                     return source?.AccountingHours;
                 case "EquivalentHeads":
-                    if (resourceData == null || !DataUtils.IsRateTypeHours(resourceData))
+                    if (resourceData == null || !resourceData.IsRateTypeHours())
                     {
                         return DataValue.Empty;
                     }

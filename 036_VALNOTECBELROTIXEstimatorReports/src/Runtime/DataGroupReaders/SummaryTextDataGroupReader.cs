@@ -1,6 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Source;
-using VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
+using static VALNOTEC.BELROTIX.Estimator.Reports.ReportItemDefinitions;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
 

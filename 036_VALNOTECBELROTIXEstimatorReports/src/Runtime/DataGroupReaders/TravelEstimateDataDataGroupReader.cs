@@ -1,7 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.Reports.Data.Model;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
-using VALNOTEC.BELROTIX.Utils;
 using System;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders

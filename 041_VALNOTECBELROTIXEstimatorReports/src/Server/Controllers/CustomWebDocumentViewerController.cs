@@ -39,7 +39,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Controllers
             try
             {
                 var collection = await GetRequestValueCollection();
-                var context = await hookService.ProcessHook(ReportWebHookType.BeforeWebRequest, collection);
+                var context = await hookService.ProcessHook(ReportWebHookType.WebDocumentViewer, collection);
                 var actionResult = context.GetResult();
                 if (actionResult != null)
                 {

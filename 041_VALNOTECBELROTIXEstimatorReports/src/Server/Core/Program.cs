@@ -23,7 +23,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Core
                 .ConfigureWebHostDefaults(webBuilder =>
                 {
                     webBuilder.UseConfiguration(config);
-                    webBuilder.UsePropricerLogging();
+                    webBuilder.UseBelrotixLogging();
                     webBuilder.UseStartup<Startup>();
                 });
         }

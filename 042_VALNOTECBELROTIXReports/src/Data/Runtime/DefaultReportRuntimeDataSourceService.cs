@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Reports.Data;
-using VALNOTEC.BELROTIX.Reports.Exceptions;
 using VALNOTEC.BELROTIX.Reports.Model;
 
 namespace VALNOTEC.BELROTIX.Reports.Data.Runtime

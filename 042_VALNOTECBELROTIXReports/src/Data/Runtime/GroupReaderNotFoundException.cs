@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Utils.Exceptions;
 
 namespace VALNOTEC.BELROTIX.Reports.Data.Runtime {
 

@@ -20,7 +20,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
 		/// <summary>
 		/// The bound database name is shown in preference to the field name.
 		/// </summary>
-		public override string DisplayName => field.Binding?.Name ?? field.Name;
+		public override string DisplayName => this.field.Binding?.Name ?? this.field.Name;
 
 		public override Type ComponentType => typeof(RuntimeGroupData);
 

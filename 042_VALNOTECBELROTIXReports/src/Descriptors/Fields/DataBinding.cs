@@ -1,6 +1,5 @@
 namespace VALNOTEC.BELROTIX.Reports.Descriptors.Fields
 {
-    using VALNOTEC.BELROTIX.Utils;
     using System;
 
     /// <summary>

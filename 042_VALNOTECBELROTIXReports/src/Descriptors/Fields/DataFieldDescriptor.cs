@@ -4,7 +4,7 @@ namespace VALNOTEC.BELROTIX.Reports.Descriptors.Fields
 
     public class DataFieldDescriptor
     {
-        public DataFieldDescriptor(string name, string displayName, DataValueType valueType, object defaultValue=null, DataBinding binding = null)
+        public DataFieldDescriptor(string name, string displayName, DataValueType valueType = DataValueType.Text, object defaultValue=null, DataBinding binding = null)
         {
             this.Name = name;
             this.DisplayName = displayName;

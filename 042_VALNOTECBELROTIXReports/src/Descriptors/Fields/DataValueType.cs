@@ -13,7 +13,13 @@ namespace VALNOTEC.BELROTIX.Reports.Descriptors.Fields {
         Int,
         Double,
         Bool,
-        Date
+        Date,
+
+        String = Text,
+        Integer = Int,
+        Decimal = Double,
+        Boolean = Bool,
+        DateTime = Date
 
     }
 

@@ -1,7 +1,6 @@
 namespace VALNOTEC.BELROTIX.Reports.Descriptors.Groups
 {
     using VALNOTEC.BELROTIX.Reports.Descriptors.Fields;
-    using VALNOTEC.BELROTIX.Utils;
     using System;
     using System.Collections.Generic;
 

@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace VALNOTEC.BELROTIX.Reports.Parameters.Runtime
 {
-    using VALNOTEC.BELROTIX.Utils;
     using System;
     using System.Collections.Generic;
     using System.Reflection;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace VALNOTEC.BELROTIX.Reports.Parameters.Runtime
 {
-    using VALNOTEC.BELROTIX.Utils;
     using System;
     using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 namespace VALNOTEC.BELROTIX.Reports.Parameters.Runtime
 {
-    using VALNOTEC.BELROTIX.Utils;
 
     public class TextRuntimeReportParameter : RuntimeReportParameter<string>
     {

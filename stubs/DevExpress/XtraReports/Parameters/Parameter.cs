@@ -16,7 +16,17 @@ namespace DevExpress.XtraReports.Parameters
 
         public Type Type { get; set; } = typeof(string);
 
-        public object Value { get; set; }
+        private object value;
+
+        /// <summary>
+        /// The value, converted to the parameter's type when it is a simple value of another type. A
+        /// parameter of a value type that allows no null has that type's default until one is set.
+        /// </summary>
+        public object Value
+        {
+            get => value ?? (Type != null && Type.IsValueType && !AllowNull && !MultiValue ? Activator.CreateInstance(Type) : null);
+            set => this.value = Coerce(value);
+        }
 
         public bool AllowNull { get; set; }
 
@@ -27,11 +37,29 @@ namespace DevExpress.XtraReports.Parameters
         public LookUpSettings LookUpSettings { get; set; }
 
         public override string ToString() => Name;
+
+        private object Coerce(object source)
+        {
+            if (source == null || Type == null || Type == typeof(object) || Type.IsInstanceOfType(source) || !(source is IConvertible))
+            {
+                return source;
+            }
+            try
+            {
+                return Type.IsEnum ? Enum.ToObject(Type, source) : Convert.ChangeType(source, Type, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
+            {
+                return source;
+            }
+        }
     }
 
     public class ParameterCollection : Collection<Parameter>
     {
-        public Parameter this[string name] =>
+        public Parameter this[string name] => GetByName(name);
+
+        public Parameter GetByName(string name) =>
             this.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.Ordinal));
 
         public void AddRange(Parameter[] parameters)
