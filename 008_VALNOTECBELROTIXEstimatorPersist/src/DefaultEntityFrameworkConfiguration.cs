@@ -40,6 +40,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF
             services.AddTransient<IProposalNotesRepository, ProposalNotesRepository>();
             services.AddTransient<IProposalTextRepository, ProposalTextRepository>();
             services.AddTransient<IProposalTemplateRepository, ProposalTemplateRepository>();
+            // The domain's checks against stored proposal data.
+            services.AddTransient<Domain.ProposalManagement.Services.IEnsureProposalIsUnlockedVerificationService, Services.EnsureProposalIsUnlockedVerificationService>();
+            services.AddTransient<Domain.ProposalManagement.Services.IEntityUseVerificationService, Services.EntityUseVerificationService>();
+            services.AddTransient<Domain.ProposalManagement.Services.ITextLinkTypeVerificationService, Services.TextLinkTypeVerificationService>();
+            services.AddTransient<Domain.ProposalManagement.Services.ITaskConstraintChangePersistenceService, Services.TaskConstraintChangePersistenceService>();
+            services.AddTransient<Domain.ProposalManagement.Services.IEstimateConstraintChangePersistenceService, Services.EstimateConstraintChangePersistenceService>();
+            services.AddTransient<Domain.ProposalManagement.Services.ITravelEstimateConstraintChangePersistenceService, Services.TravelEstimateConstraintChangePersistenceService>();
         }
 
         /// <summary>
@@ -417,6 +424,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF
             services.AddTransient<IAccessTagRepository, AccessTagRepository>();
             services.AddTransient<ITaggableComponentRepository, TaggableComponentRepository>();
             services.AddTransient<ITaggableUserRepository, TaggableUserRepository>();
+            services.AddTransient<Domain.WhatIfs.Services.IGetTaskFilterByUserTagsService, Services.GetTaskFilterByUserTagsService>();
         }
 
         /// <summary>
@@ -426,6 +434,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF
         /// </summary>
         protected override void AddLockRepositories(IServiceCollection services)
         {
+            // The lock services find what a lock covers from the stored data.
+            services.AddTransient<Domain.Lock.Services.IResolveLocksToPromoteService, Services.Lock.ResolveLocksToPromoteService>();
+            services.AddTransient<Domain.Lock.Services.IResolveRelatedPBSAggregatesService, Services.Lock.ResolveRelatedPBSAggregatesService>();
+            services.AddTransient<Domain.Lock.Services.IResolveRelatedTaskAggregatesService, Services.Lock.ResolveRelatedTaskAggregatesService>();
             services.AddTransient<ILockRepository, EntityLockRootEditManager>(p =>
             {
                 EstimatorDatabaseContext dbContext = p.GetService<EstimatorDatabaseContext>();

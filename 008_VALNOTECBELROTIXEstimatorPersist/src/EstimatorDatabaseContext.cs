@@ -4,13 +4,14 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.Mapping;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF
 {
     /// <summary>
     /// Represents the Estimator database context.
     /// </summary>
-    public abstract class EstimatorDatabaseContext : DbContext
+    public abstract class EstimatorDatabaseContext : DbContext, IRepositoryContext
     {
         #region Constructors...
 

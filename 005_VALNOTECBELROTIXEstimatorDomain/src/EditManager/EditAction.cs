@@ -7,6 +7,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.EditManager
     {
         Create,
         Update,
-        Delete
+        Delete,
+        /// <summary>
+        /// A follow-up change made after the edit that caused it.
+        /// </summary>
+        DeferredPostAction
     }
 }

@@ -1,5 +1,6 @@
 using VALNOTEC.BELROTIX.Estimator.DatabaseSetup.Abstractions;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer;
+using VALNOTEC.BELROTIX.Estimator.Persistence.EF.MySql;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
@@ -19,9 +20,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Configuration
             DatabaseOptions databaseOptions = services.BuildServiceProvider().GetRequiredService<DatabaseOptions>();
 
             // Registers nothing for any other database type.
-            if (databaseOptions.DatabaseType == DatabaseType.SQLSERVER)
+            if (databaseOptions.DatabaseType == DatabaseType.SqlServer)
             {
                 services.ConfigureSqlServer(databaseOptions.ConnectionString);
+            }
+            else if (databaseOptions.DatabaseType == DatabaseType.MySql)
+            {
+                services.ConfigureMySql(databaseOptions.ConnectionString);
             }
         }
     }

@@ -10,7 +10,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Mapping
     /// mapping. All six link tables follow one pattern: a key on (LockId, SourceId), a client-side
     /// cascade from the lock, and a database cascade from the source row.
     /// </summary>
-    public class DefaultMappingStrategy : IMappingStrategy
+    public partial class DefaultMappingStrategy : IMappingStrategy
     {
         public virtual void Configure(EntityTypeBuilder<EntityLockData> builder)
         {

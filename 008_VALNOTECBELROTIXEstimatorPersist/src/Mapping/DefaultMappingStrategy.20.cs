@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Base;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 

@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Enum;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Mapping
 {

@@ -290,5 +290,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return (from c in Context.AccountingCalendarSet.Local where c.AccountingCalendarLibraryId == accountingCalendarLibraryId select c).Union(from c in Context.AccountingCalendarSet where c.AccountingCalendarLibraryId == accountingCalendarLibraryId select c, new AccountingCalendarDataComparer()).ToList();
         }
         #endregion
+
+        /// <summary>
+        /// Throws when no stored row has this id, or when it belongs to another proposal.
+        /// </summary>
+        public virtual void Delete(AccountingCalendarLibrary library)
+        {
+            if (library == null)
+            {
+                throw new ArgumentNullException(nameof(library));
+            }
+
+            var data = Context.AccountingCalendarLibrarySet.Single(i => i.Id == library.Id.Value);
+            if (data.ProposalId != library.Proposal.Value)
+            {
+                throw new ArgumentException("Invalid argument", nameof(library.Proposal));
+            }
+
+            Context.AccountingCalendarLibrarySet.Remove(data);
+        }
     }
 }

@@ -243,5 +243,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         }
 
         #endregion
+
+        /// <summary>
+        /// Throws when no stored row has this id, or when it belongs to another proposal.
+        /// </summary>
+        public virtual void Delete(CurveLibrary library)
+        {
+            if (library == null)
+            {
+                throw new ArgumentNullException(nameof(library));
+            }
+
+            var data = Context.CurveLibrarySet.Single(i => i.Id == library.Id.Value);
+            if (data.ProposalId != library.Proposal.Value)
+            {
+                throw new ArgumentException("Invalid argument", nameof(library.Proposal));
+            }
+
+            Context.CurveLibrarySet.Remove(data);
+        }
     }
 }

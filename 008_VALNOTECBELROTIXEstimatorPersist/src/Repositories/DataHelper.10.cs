@@ -1,30 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.BELROTIX.Estimator.Domain;
-using VALNOTEC.BELROTIX.Estimator.Domain.Timesheets.Model.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.Thresholds.Model.Data; 
-using VALNOTEC.BELROTIX.Estimator.Domain.Folders.Model.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.Resources.Model.Data; 
-using VALNOTEC.BELROTIX.Estimator.Domain.ServiceTasks.Model.Data; 
-using VALNOTEC.BELROTIX.Estimator.Domain.Outcomes.Model.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.Proposals.Model.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model.Data;
-using VALNOTEC.BELROTIX.Estimator.Domain.Warehouses.Model.Data;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.Data;
-using VALNOTEC.BELROTIX.Estimator.Data.Common;
-using VALNOTEC.BELROTIX.Estimator.Data.Warehouses;
-using VALNOTEC.BELROTIX.Estimator.Data.ServiceTasks;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal; 
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration; 
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
-using VALNOTEC.BELROTIX.Estimator.Data.ServiceTypes; 
-using VALNOTEC.BELROTIX.Estimator.Data.Reports;
+using TaskData = VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel.TaskData;
 
-using VALNOTEC.BELROTIX.Estimator.Domain.Rates.Model.Data;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
@@ -109,7 +96,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Copies the three rate and quantity pairs and the fee field by field, with no
         /// calculation. Any totals are computed elsewhere from these raw values.
         /// </summary>
-        public static TravelEstimateExpenseSnapshot GetSnapshot(TravelEstimateExpenseData source)
+        public static TravelEstimateExpenseSnapshot GetSnapshot(this TravelEstimateExpenseData source)
         {
             return
                 new TravelEstimateExpenseSnapshot
@@ -208,18 +195,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             ActivityFeedSnapshot.FollowerSnapshot[] followers = new ActivityFeedSnapshot.FollowerSnapshot[dto.Followers.Count];
             for (Int32 index = 0; index < dto.Followers.Count; index++)
             {
-                SystemActivityFeedFollowerData follow = dto.Followers[index];
+                var follow = dto.Followers.ElementAt(index);
                 // Each collaborator name is awaited one at a time, in follower order. The resolver
                 // is therefore called once per follower, sequentially, and this method finishes
                 // only after every name has been resolved.
                 followers[index] = new ActivityFeedSnapshot.FollowerSnapshot
                 {
-                    Id = follow.Id,
-                    Collaborator = new ActivityFeedSnapshot.FollowerSnapshot.CollaboratorSnapshot
-                    {
-                        Id = follow.CollaboratorId,
-                        Name = await resolveUser(follow.CollaboratorId)
-                    }
+                    Id = follow.FollowerId,
+                    Name = await resolveUser(follow.FollowerId)
                 };
             }
             return followers;
@@ -272,15 +255,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             ActivityFeedSnapshot.FollowerSnapshot[] followers = new ActivityFeedSnapshot.FollowerSnapshot[dto.Followers.Count];
             for (Int32 index = 0; index < dto.Followers.Count; index++)
             {
-                ProposalActivityFeedFollowerData follow = dto.Followers[index];
+                var follow = dto.Followers.ElementAt(index);
                 followers[index] = new ActivityFeedSnapshot.FollowerSnapshot
                 {
-                    Id = follow.Id,
-                    Collaborator = new ActivityFeedSnapshot.FollowerSnapshot.CollaboratorSnapshot
-                    {
-                        Id = follow.CollaboratorId,
-                        Name = await resolveUser(follow.CollaboratorId)
-                    }
+                    Id = follow.FollowerId,
+                    Name = await resolveUser(follow.FollowerId)
                 };
             }
             return followers;
@@ -327,15 +306,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             ActivityFeedSnapshot.FollowerSnapshot[] followers = new ActivityFeedSnapshot.FollowerSnapshot[dto.Followers.Count];
             for (Int32 index = 0; index < dto.Followers.Count; index++)
             {
-                ProposalBreakdownStructureActivityFeedFollowerData follow = dto.Followers[index];
+                var follow = dto.Followers.ElementAt(index);
                 followers[index] = new ActivityFeedSnapshot.FollowerSnapshot
                 {
-                    Id = follow.Id,
-                    Collaborator = new ActivityFeedSnapshot.FollowerSnapshot.CollaboratorSnapshot
-                    {
-                        Id = follow.CollaboratorId,
-                        Name = await resolveUser(follow.CollaboratorId)
-                    }
+                    Id = follow.FollowerId,
+                    Name = await resolveUser(follow.FollowerId)
                 };
             }
             return followers;
@@ -381,15 +356,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             ActivityFeedSnapshot.FollowerSnapshot[] followers = new ActivityFeedSnapshot.FollowerSnapshot[dto.Followers.Count];
             for (Int32 index = 0; index < dto.Followers.Count; index++)
             {
-                TaskActivityFeedFollowerData follow = dto.Followers[index];
+                var follow = dto.Followers.ElementAt(index);
                 followers[index] = new ActivityFeedSnapshot.FollowerSnapshot
                 {
-                    Id = follow.Id,
-                    Collaborator = new ActivityFeedSnapshot.FollowerSnapshot.CollaboratorSnapshot
-                    {
-                        Id = follow.CollaboratorId,
-                        Name = await resolveUser(follow.CollaboratorId)
-                    }
+                    Id = follow.FollowerId,
+                    Name = await resolveUser(follow.FollowerId)
                 };
             }
             return followers;
@@ -456,7 +427,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static IEventData DeserializeEventData(SystemEventInfoData dto)
+        public static IEventData DeserializeEventData(this SystemEventInfoData dto)
         {
             // The stored payload is upgraded using its stored DataType before the switch reads it,
             // so each case below receives JSON already in the shape its target type expects, even
@@ -496,7 +467,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Reads a proposal-level stored event. The upgrade step runs first, for the same reason as
         /// in the system-level overload.
         /// </summary>
-        public static IEventData DeserializeEventData(ProposalEventInfoData dto)
+        public static IEventData DeserializeEventData(this ProposalEventInfoData dto)
         {
             // The upgrade is keyed on the stored DataType and runs before deserialization, so
             // older payloads reach the typed deserializer in their current shape.
@@ -534,7 +505,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 case EventType.ProposalCopied: eventData = DataHelper.DeserializeJSONToData<ProposalCopiedData>(decodedData); break;
                 case EventType.FullProposalImportCompleted: eventData = DataHelper.DeserializeJSONToData<FullProposalImportCompletedData>(decodedData); break;
                 case EventType.ProposalLockStatusUpdated: eventData = DataHelper.DeserializeJSONToData<ProposalLockStatusUpdatedData>(decodedData); break;
-                case EventType.ProposalTimescaleUpdated: eventData = DataHelper.DeserializeJSONToData<ProposalTimescaleUpdatedData>(decodedData); break;
+                case EventType.ProposalTimescaleChanged: eventData = DataHelper.DeserializeJSONToData<ProposalTimescaleUpdatedData>(decodedData); break;
                 case EventType.WorkflowDisabled: eventData = DataHelper.DeserializeJSONToData<WorkflowDisabledData>(decodedData); break;
                 case EventType.WorkflowStepRenamed: eventData = DataHelper.DeserializeJSONToData<WorkflowStepRenamedData>(decodedData); break;
 

@@ -12,7 +12,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
     public static partial class DataHelper
     {
-        public static IEventData DeserializeEventData(ProposalBreakdownStructureEventInfoData dto)
+        public static IEventData DeserializeEventData(this ProposalBreakdownStructureEventInfoData dto)
         {
             // Stored payloads may have been written in an older shape, so the raw JSON always goes
             // through the upgrade step for its event type before it is read; deserializing
@@ -24,40 +24,40 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // new breakdown event type needs a case here, or reading it throws below.
             switch (dto.DataType)
             {
-                case EventType.ProposalBreakDownStructureCreated:
+                case EventType.ProposalBreakdownStructureCreated:
                     return DeserializeJSONToData<ProposalBreakdownStructureCreatedData>(upgradedData);
                     
-                case EventType.ProposalBreakDownStructureCommentCreated:
+                case EventType.ProposalBreakdownStructureCommentCreated:
                     return DeserializeJSONToData<ProposalBreakdownStructureCommentCreatedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureCommentDeleted:
+                case EventType.ProposalBreakdownStructureCommentDeleted:
                     return DeserializeJSONToData<ProposalBreakdownStructureCommentDeletedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureReplyAdded:
+                case EventType.ProposalBreakdownStructureReplyAdded:
                     return DeserializeJSONToData<ProposalBreakdownStructureReplyAddedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureReplyRemoved:
+                case EventType.ProposalBreakdownStructureReplyRemoved:
                     return DeserializeJSONToData<ProposalBreakdownStructureReplyRemovedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureFollowerAdded:
+                case EventType.ProposalBreakdownStructureFollowerAdded:
                     return DeserializeJSONToData<ProposalBreakdownStructureFollowerAddedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureFollowerRemoved:
+                case EventType.ProposalBreakdownStructureFollowerRemoved:
                     return DeserializeJSONToData<ProposalBreakdownStructureFollowerRemovedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureRenamed:
+                case EventType.ProposalBreakdownStructureRenamed:
                     return DeserializeJSONToData<ProposalBreakdownStructureRenamedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureMoved:
+                case EventType.ProposalBreakdownStructureMoved:
                     return DeserializeJSONToData<ProposalBreakdownStructureMovedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureMovedAsRoot:
+                case EventType.ProposalBreakdownStructureMovedAsRoot:
                     return DeserializeJSONToData<ProposalBreakdownStructureMovedAsRootData>(upgradedData);
 
-                case EventType.ProposalBreakDownStructureImported:
+                case EventType.ProposalBreakdownStructureImported:
                     return DeserializeJSONToData<ProposalBreakdownStructureImportedData>(upgradedData);
 
-                case EventType.ProposalBreakDownStructureCopied:
+                case EventType.ProposalBreakdownStructureCopied:
                     return DeserializeJSONToData<ProposalBreakdownStructureCopiedData>(upgradedData);
 
                 // Task creation, import and copy events can also be stored against a breakdown, so
@@ -75,22 +75,22 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 case EventType.TaskCopied:
                     return DeserializeJSONToData<TaskCopiedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureLocked:
+                case EventType.ProposalBreakdownStructureLocked:
                     return DeserializeJSONToData<ProposalBreakdownStructureLockedData>(upgradedData);
 
-                case EventType.ProposalBreakDownStructureUnlocked:
+                case EventType.ProposalBreakdownStructureUnlocked:
                     return DeserializeJSONToData<ProposalBreakdownStructureUnlockedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureStepWorkflowAssignmentAdvanced:
+                case EventType.PBSWorkflowStepAssignmentAdvanced:
                     return DeserializeJSONToData<PBSWorkflowStepAssignmentAdvancedData>(upgradedData);
                 
-                case EventType.ProposalBreakDownStructureStepWorkflowAssignmentRejected:
+                case EventType.PBSWorkflowStepAssignmentRejected:
                     return DeserializeJSONToData<PBSWorkflowStepAssignmentRejectedData>(upgradedData);
                     
-                case EventType.ProposalBreakDownStructureStepWorkflowAssignmentOverriden:
+                case EventType.PBSWorkflowStepAssignmentOverriden:
                     return DeserializeJSONToData<PBSWorkflowStepAssignmentOverridenData>(upgradedData);
 
-                case EventType.ProposalBreakDownStructureStepWorkflowAssignmentCreated:
+                case EventType.PBSWorkflowStepAssignmentCreated:
                     return DeserializeJSONToData<PBSWorkflowStepAssignmentCreatedData>(upgradedData);
                     
                 // Unknown or unhandled event types fail loudly rather than returning null, so one
@@ -104,7 +104,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Task counterpart of the breakdown overload. It has its own set of event types, and a
         /// breakdown-only type such as a rename of a breakdown is rejected here.
         /// </summary>
-        public static IEventData DeserializeEventData(TaskEventInfoData dto)
+        public static IEventData DeserializeEventData(this TaskEventInfoData dto)
         {
             // Upgraded with the same helper and for the same reason as breakdown events: older
             // payloads are brought to the current shape before binding.
@@ -226,7 +226,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// matching Map overload, so the mapping rules live in Map. The overload is chosen by the
         /// snapshot type at compile time.
         /// </summary>
-        public static AccountingCalendarLibraryData GetData(Estimator.Data.Proposal.AccountingCalendarLibrarySnapshot snapshot)
+        public static AccountingCalendarLibraryData GetData(this Estimator.Data.Proposal.AccountingCalendarLibrarySnapshot snapshot)
         {
             var data = new AccountingCalendarLibraryData();
             
@@ -235,7 +235,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static CurveLibraryData GetData(Estimator.Data.Proposal.CurveLibrarySnapshot snapshot)
+        public static CurveLibraryData GetData(this Estimator.Data.Proposal.CurveLibrarySnapshot snapshot)
         {
             var data = new CurveLibraryData();
 
@@ -244,7 +244,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static IndirectPoolLibraryData GetData(Estimator.Data.Proposal.IndirectPoolLibrarySnapshot snapshot)
+        public static IndirectPoolLibraryData GetData(this Estimator.Data.Proposal.IndirectPoolLibrarySnapshot snapshot)
         {
             var data = new IndirectPoolLibraryData();
 
@@ -253,7 +253,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static RateBandLibraryData GetData(Estimator.Data.Proposal.RateBandLibrarySnapshot snapshot)
+        public static RateBandLibraryData GetData(this Estimator.Data.Proposal.RateBandLibrarySnapshot snapshot)
         {
             var data = new RateBandLibraryData();
 
@@ -262,7 +262,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static ResourceFieldLibraryData GetData(Estimator.Data.Proposal.ResourceFieldLibrarySnapshot snapshot)
+        public static ResourceFieldLibraryData GetData(this Estimator.Data.Proposal.ResourceFieldLibrarySnapshot snapshot)
         {
             var data = new ResourceFieldLibraryData();
 
@@ -271,7 +271,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static ResourceLibraryData GetData(Estimator.Data.Proposal.ResourceLibrarySnapshot snapshot)
+        public static ResourceLibraryData GetData(this Estimator.Data.Proposal.ResourceLibrarySnapshot snapshot)
         {
             var data = new ResourceLibraryData();
 
@@ -280,7 +280,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelExpenseDefinitionLibraryData GetData(Estimator.Data.Proposal.TravelExpenseLibrarySnapshot snapshot)
+        public static TravelExpenseDefinitionLibraryData GetData(this Estimator.Data.Proposal.TravelExpenseLibrarySnapshot snapshot)
         {
             var data = new TravelExpenseDefinitionLibraryData();
 
@@ -289,7 +289,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DestinationLibraryData GetData(Estimator.Data.Proposal.DestinationLibrarySnapshot snapshot)
+        public static DestinationLibraryData GetData(this Estimator.Data.Proposal.DestinationLibrarySnapshot snapshot)
         {
             var data = new DestinationLibraryData();
 
@@ -298,7 +298,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static AccountingCalendarData GetData(Estimator.Data.Proposal.AccountingCalendarSnapshot snapshot)
+        public static AccountingCalendarData GetData(this Estimator.Data.Proposal.AccountingCalendarSnapshot snapshot)
         {
             var data = new AccountingCalendarData();
 
@@ -307,7 +307,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static CurveData GetData(Estimator.Data.Proposal.CurveSnapshot snapshot)
+        public static CurveData GetData(this Estimator.Data.Proposal.CurveSnapshot snapshot)
         {
             var data = new CurveData();
 
@@ -316,7 +316,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static IndirectPoolData GetData(Estimator.Data.Proposal.IndirectPoolSnapshot snapshot)
+        public static IndirectPoolData GetData(this Estimator.Data.Proposal.IndirectPoolSnapshot snapshot)
         {
             var indirectPoolData = new IndirectPoolData();
 
@@ -325,7 +325,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return indirectPoolData;
         }
 
-        public static RateBandData GetData(Estimator.Data.Proposal.RateBandSnapshot snapshot)
+        public static RateBandData GetData(this Estimator.Data.Proposal.RateBandSnapshot snapshot)
         {
             var data = new RateBandData();
 
@@ -334,7 +334,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static ResourceFieldData GetData(Estimator.Data.Proposal.ResourceFieldSnapshot snapshot)
+        public static ResourceFieldData GetData(this Estimator.Data.Proposal.ResourceFieldSnapshot snapshot)
         {
             var data = new ResourceFieldData();
 
@@ -343,7 +343,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static ResourceFieldValueData GetData(Estimator.Data.Proposal.ResourceFieldValueSnapshot snapshot)
+        public static ResourceFieldValueData GetData(this Estimator.Data.Proposal.ResourceFieldValueSnapshot snapshot)
         {
             var data = new ResourceFieldValueData();
 
@@ -352,7 +352,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static ResourceData GetData(Estimator.Data.Proposal.ResourceSnapshot snapshot)
+        public static ResourceData GetData(this Estimator.Data.Proposal.ResourceSnapshot snapshot)
         {
             var data = new ResourceData();
 
@@ -361,7 +361,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelExpenseDefinitionData GetData(Estimator.Data.Proposal.TravelExpenseDefinitionSnapshot snapshot)
+        public static TravelExpenseDefinitionData GetData(this Estimator.Data.Proposal.TravelExpenseDefinitionSnapshot snapshot)
         {
             var data = new TravelExpenseDefinitionData();
 
@@ -370,7 +370,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DestinationData GetData(Estimator.Data.Proposal.DestinationSnapshot snapshot)
+        public static DestinationData GetData(this Estimator.Data.Proposal.DestinationSnapshot snapshot)
         {
             var data = new DestinationData();
 
@@ -379,7 +379,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DirectRateTableData GetData(Estimator.Data.Proposal.DirectRateTableSnapshot snapshot)
+        public static DirectRateTableData GetData(this Estimator.Data.Proposal.DirectRateTableSnapshot snapshot)
         {
             var data = new DirectRateTableData();
 
@@ -392,7 +392,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The parent table ID is passed in and not read from the element snapshot, so the caller
         /// decides which rate table the element row belongs to.
         /// </summary>
-        public static DirectRateTableElementData GetData(Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid directRateTableId)
+        public static DirectRateTableElementData GetData(this Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid directRateTableId)
         {
             var data = new DirectRateTableElementData();
 
@@ -406,7 +406,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// row carries both the resource and the table ID so it can be keyed to that pair. An empty
         /// field list gives an empty array.
         /// </summary>
-        public static DefaultResourceFieldInfoData[] GetData(Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid resourceId, Guid directRateTableId)
+        public static DefaultResourceFieldInfoData[] GetData(this Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid resourceId, Guid directRateTableId)
         {
             var length = snapshot.ResourceFields.Count;
             var data = new DefaultResourceFieldInfoData[length];
@@ -421,7 +421,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DefaultResourceFieldInfoData GetData(Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid resourceId, Guid directRateTableId)
+        public static DefaultResourceFieldInfoData GetData(this Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid resourceId, Guid directRateTableId)
         {
             var data = new DefaultResourceFieldInfoData();
 
@@ -430,7 +430,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static IndirectRateTableData GetData(Estimator.Data.Proposal.IndirectRateTableSnapshot snapshot)
+        public static IndirectRateTableData GetData(this Estimator.Data.Proposal.IndirectRateTableSnapshot snapshot)
         {
             var data = new IndirectRateTableData();
 
@@ -439,7 +439,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static IndirectRateTableElementData GetData(Estimator.Data.Proposal.IndirectRateTableSnapshot.IndirectRateTableElementSnapshot snapshot, Guid directRateTableId)
+        public static IndirectRateTableElementData GetData(this Estimator.Data.Proposal.IndirectRateTableSnapshot.IndirectRateTableElementSnapshot snapshot, Guid directRateTableId)
         {
             var data = new IndirectRateTableElementData();
 
@@ -453,7 +453,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// the input. For example, three snapshots where one has no rates give two records. Indexes
         /// in the result therefore do not line up with indexes in the input.
         /// </summary>
-        public static IndirectRateInfoData[] GetData(IList<Estimator.Data.Proposal.IndirectRateInfoSnapshot> snapshots, Guid indirectPoolId, Guid indirectRateTableId)
+        public static IndirectRateInfoData[] GetData(this IList<Estimator.Data.Proposal.IndirectRateInfoSnapshot> snapshots, Guid indirectPoolId, Guid indirectRateTableId)
         {
             var rates = new List<IndirectRateInfoData>();
 
@@ -476,7 +476,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Unlike the list overload, this one does not check Rates and always returns a record,
         /// even when Rates is null or empty. What happens then depends on Map.
         /// </summary>
-        public static IndirectRateInfoData GetData(Estimator.Data.Proposal.IndirectRateInfoSnapshot snapshot, Guid indirectPoolId, Guid indirectRateTableId)
+        public static IndirectRateInfoData GetData(this Estimator.Data.Proposal.IndirectRateInfoSnapshot snapshot, Guid indirectPoolId, Guid indirectRateTableId)
         {
             var data = new IndirectRateInfoData();
 
@@ -485,7 +485,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static RateBandTableData GetData(Estimator.Data.Proposal.RateBandTableSnapshot snapshot)
+        public static RateBandTableData GetData(this Estimator.Data.Proposal.RateBandTableSnapshot snapshot)
         {
             var data = new RateBandTableData();
 
@@ -494,7 +494,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static RateBandTableElementData GetData(Estimator.Data.Proposal.RateBandTableSnapshot.RateBandTableElementSnapshot snapshot, Guid rateBandTableId)
+        public static RateBandTableElementData GetData(this Estimator.Data.Proposal.RateBandTableSnapshot.RateBandTableElementSnapshot snapshot, Guid rateBandTableId)
         {
             var data = new RateBandTableElementData();
 
@@ -503,7 +503,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelRateTableData GetData(Estimator.Data.Proposal.TravelRateTableSnapshot snapshot)
+        public static TravelRateTableData GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot snapshot)
         {
             var data = new TravelRateTableData();
 
@@ -512,7 +512,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelRateTableElementData GetData(Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid travelRateTableId)
+        public static TravelRateTableElementData GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid travelRateTableId)
         {
             var data = new TravelRateTableElementData();
 
@@ -526,7 +526,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// destination element, keyed by destination and travel rate table. Empty input gives an
         /// empty array.
         /// </summary>
-        public static DefaultTravelResourceFieldInfoData[] GetData(Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static DefaultTravelResourceFieldInfoData[] GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var length = snapshot.ResourceFields.Count;
             var data = new DefaultTravelResourceFieldInfoData[length];
@@ -545,7 +545,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Has its own name rather than being another GetData overload, because its parameter list
         /// matches GetData(ResourceFieldSnapshot, Guid, Guid) and returns a different record type.
         /// </summary>
-        public static DefaultTravelResourceFieldInfoData GetTravelDefaultResourceFieldData(Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static DefaultTravelResourceFieldInfoData GetTravelDefaultResourceFieldData(this Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var data = new DefaultTravelResourceFieldInfoData();
 
@@ -557,7 +557,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Builds one expense row per element expense, in snapshot order, each with its default
         /// resource fields attached.
         /// </summary>
-        public static TravelRateTableElementExpenseData[] GetElementExpensesData(Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static TravelRateTableElementExpenseData[] GetElementExpensesData(this Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var length = snapshot.ElementExpenses.Count;
             var data = new TravelRateTableElementExpenseData[length];
@@ -575,7 +575,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelRateTableElementExpenseData GetData(Estimator.Data.Proposal.TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static TravelRateTableElementExpenseData GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var data = new TravelRateTableElementExpenseData();
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VALNOTEC.BELROTIX.Estimator.Domain.Enums;
 using Microsoft.EntityFrameworkCore;
 
 using NodaTime;
@@ -9,25 +8,12 @@ using NodaTime;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.Data;
 using VALNOTEC.BELROTIX.Estimator.Data.AccessTags;
-using VALNOTEC.BELROTIX.Estimator.Data.Admin;
-using VALNOTEC.BELROTIX.Estimator.Data.Estimate;
-using VALNOTEC.BELROTIX.Estimator.Data.Import;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
-using VALNOTEC.BELROTIX.Estimator.Domain.EventDetails;
-using VALNOTEC.BELROTIX.Estimator.Domain.Exceptions;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Estimator.Domain.Objects;
-using VALNOTEC.BELROTIX.Estimator.Domain.Services;
-using VALNOTEC.BELROTIX.Estimator.Domain.Objects.Approval;
-using VALNOTEC.BELROTIX.Client;
 using Newtonsoft.Json;
-using VALNOTEC.BELROTIX.Estimator.Data.TimeCost;
-using VALNOTEC.BELROTIX.Estimator.Domain.Objects.Import;
 using System.Xml.Serialization;
 using VALNOTEC.BELROTIX.Estimator.Licensing.Core;
-using VALNOTEC.BELROTIX.Estimator.Licensing.Core.Settings;
-using VALNOTEC.BELROTIX.Estimator.Licensing.Core.Sources.Commands;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {

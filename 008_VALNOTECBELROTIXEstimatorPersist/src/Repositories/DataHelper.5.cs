@@ -220,7 +220,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         private static void MergeResourceAliasLockObjects(EntityLockData dto, EntityLockSnapshot snapshot)
         {
-            var resourceAliases = snapshot.Locks.Where(l => l.Type == LockAggregateType.ResourceAlias).ToArray();
+            var resourceAliases = snapshot.Locks.Where(l => l.Type == LockAggregateType.Alias).ToArray();
             if (dto.ResourceAliasLockObjects == null && resourceAliases.Length == 0) // Cupboard is bare, nothing to change
                 return;
 
@@ -256,7 +256,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         private static void MergeTravelLockObjects(EntityLockData dto, EntityLockSnapshot snapshot)
         {
-            var snapshotLockObjects = snapshot.Locks.Where(l => l.Type == LockAggregateType.Travel).ToArray();
+            var snapshotLockObjects = snapshot.Locks.Where(l => l.Type == LockAggregateType.Trip).ToArray();
             if (dto.TravelLockObjects == null && snapshotLockObjects.Length == 0) // Cupboard is bare, nothing to change
                 return;
 

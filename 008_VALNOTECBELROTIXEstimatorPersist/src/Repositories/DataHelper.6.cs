@@ -189,7 +189,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="target">The data transfer object.</param>
     /// <param name="source">The snapshot.</param>
-    public static void Map(ImportReportData target, Domain.Import.Model.ImportReportSnapshot source)
+    public static void Map(this ImportReportData target, Domain.Import.Model.ImportReportSnapshot source)
     {
         target.Id = source.Id;
         target.ProposalDataId = source.Proposal;
@@ -201,7 +201,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="target">The data transfer object.</param>
     /// <param name="source">The snapshot.</param>
-    public static void Map(WhatIfReportData target, Domain.WhatIfs.Model.WhatIfReportSnapshot source)
+    public static void Map(this WhatIfReportData target, Domain.WhatIfs.Model.WhatIfReportSnapshot source)
     {
         target.Id = source.Id;
         target.ProposalDataId = source.Proposal;
@@ -215,7 +215,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="target">The data transfer object.</param>
     /// <param name="source">The snapshot.</param>
-    public static void Map(RegistrationData target, Data.Licensing.RegistrationSnapshot source)
+    public static void Map(this RegistrationData target, Data.Licensing.RegistrationSnapshot source)
     {
         target.Id = source.Id;
 
@@ -232,14 +232,14 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="target">The data transfer object.</param>
     /// <param name="source">The snapshot.</param>
-    public static void Map(ActivationData target, Data.Licensing.ActivationSnapshot source)
+    public static void Map(this ActivationData target, Data.Licensing.ActivationSnapshot source)
     {
         target.Id = source.Id;
 
         // Only the algorithm is encrypted here; source.Content is put into the JSON wrapper as
         // given. The wrapper itself is stored as ASCII bytes, so any non-ASCII character in the
         // JSON becomes '?' and cannot be recovered.
-        var algorithm = Licensing.Core.Helpers.EncryptionSecurity.EncryptData(source.Algorithm, Licensing.Core.Data.LicenseContentType.Activation);
+        var algorithm = Licensing.Core.Helpers.EncryptionSecurity.EncryptData(source.Algorithm, Licensing.Core.Data.LicenseContentType.Algorithm);
         var json = SerializeDataToJSON(new Licensing.Core.Model.ActivationDataInfo(source.Content, algorithm));
 
         target.Content = System.Text.Encoding.ASCII.GetBytes(json);
@@ -274,7 +274,7 @@ public static partial class DataHelper
         var list = dto.Permissions;
         // This query is lazy and is evaluated once, by the foreach below.
         var array = from p in snapshot.PermissionsInfo
-                    where p.PermissionSet != Domain.Authorization.PermissionSet.None
+                    where p.PermissionSet != Domain.Authorization.Data.PermissionSet.Empty
                     select p;
         var dictionary = list.ToDictionary(v => v.Feature);
         foreach (var entry in array)
@@ -310,7 +310,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.AccountingCalendarLibrarySnapshot GetSnapshot(AccountingCalendarLibraryData dto)
+    public static Data.Proposal.AccountingCalendarLibrarySnapshot GetSnapshot(this AccountingCalendarLibraryData dto)
     {
         return new Data.Proposal.AccountingCalendarLibrarySnapshot
         {
@@ -325,7 +325,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.CurveLibrarySnapshot GetSnapshot(CurveLibraryData dto)
+    public static Data.Proposal.CurveLibrarySnapshot GetSnapshot(this CurveLibraryData dto)
     {
         return new Data.Proposal.CurveLibrarySnapshot
         {
@@ -340,7 +340,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.IndirectPoolLibrarySnapshot GetSnapshot(IndirectPoolLibraryData dto)
+    public static Data.Proposal.IndirectPoolLibrarySnapshot GetSnapshot(this IndirectPoolLibraryData dto)
     {
         return new Data.Proposal.IndirectPoolLibrarySnapshot
         {
@@ -355,7 +355,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.RateBandLibrarySnapshot GetSnapshot(RateBandLibraryData dto)
+    public static Data.Proposal.RateBandLibrarySnapshot GetSnapshot(this RateBandLibraryData dto)
     {
         return new Data.Proposal.RateBandLibrarySnapshot
         {
@@ -370,7 +370,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.ResourceFieldLibrarySnapshot GetSnapshot(ResourceFieldLibraryData dto)
+    public static Data.Proposal.ResourceFieldLibrarySnapshot GetSnapshot(this ResourceFieldLibraryData dto)
     {
         return new Data.Proposal.ResourceFieldLibrarySnapshot
         {
@@ -385,7 +385,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.ResourceLibrarySnapshot GetSnapshot(ResourceLibraryData dto)
+    public static Data.Proposal.ResourceLibrarySnapshot GetSnapshot(this ResourceLibraryData dto)
     {
         return new Data.Proposal.ResourceLibrarySnapshot
         {
@@ -400,7 +400,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.TravelExpenseLibrarySnapshot GetSnapshot(TravelExpenseDefinitionLibraryData dto)
+    public static Data.Proposal.TravelExpenseLibrarySnapshot GetSnapshot(this TravelExpenseDefinitionLibraryData dto)
     {
         return new Data.Proposal.TravelExpenseLibrarySnapshot
         {
@@ -415,7 +415,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.DestinationLibrarySnapshot GetSnapshot(DestinationLibraryData dto)
+    public static Data.Proposal.DestinationLibrarySnapshot GetSnapshot(this DestinationLibraryData dto)
     {
         return new Data.Proposal.DestinationLibrarySnapshot
         {
@@ -430,7 +430,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.AccountingCalendarSnapshot GetSnapshot(AccountingCalendarData dto)
+    public static Data.Proposal.AccountingCalendarSnapshot GetSnapshot(this AccountingCalendarData dto)
     {
         return new Data.Proposal.AccountingCalendarSnapshot
         {
@@ -446,7 +446,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.CurveSnapshot GetSnapshot(CurveData dto)
+    public static Data.Proposal.CurveSnapshot GetSnapshot(this CurveData dto)
     {
         return new Data.Proposal.CurveSnapshot
         {
@@ -463,7 +463,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.IndirectPoolSnapshot GetSnapshot(IndirectPoolData dto)
+    public static Data.Proposal.IndirectPoolSnapshot GetSnapshot(this IndirectPoolData dto)
     {
         return new Data.Proposal.IndirectPoolSnapshot
         {
@@ -478,7 +478,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.RateBandSnapshot GetSnapshot(RateBandData dto)
+    public static Data.Proposal.RateBandSnapshot GetSnapshot(this RateBandData dto)
     {
         return new Data.Proposal.RateBandSnapshot
         {
@@ -494,7 +494,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.ResourceFieldSnapshot GetSnapshot(ResourceFieldData dto)
+    public static Data.Proposal.ResourceFieldSnapshot GetSnapshot(this ResourceFieldData dto)
     {
         return new Data.Proposal.ResourceFieldSnapshot
         {
@@ -510,7 +510,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.ResourceFieldValueSnapshot GetSnapshot(ResourceFieldValueData dto)
+    public static Data.Proposal.ResourceFieldValueSnapshot GetSnapshot(this ResourceFieldValueData dto)
     {
         return new Data.Proposal.ResourceFieldValueSnapshot
         {
@@ -525,7 +525,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.ResourceSnapshot GetSnapshot(ResourceData dto)
+    public static Data.Proposal.ResourceSnapshot GetSnapshot(this ResourceData dto)
     {
         return new Data.Proposal.ResourceSnapshot
         {
@@ -543,7 +543,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.TravelExpenseDefinitionSnapshot GetSnapshot(TravelExpenseDefinitionData dto)
+    public static Data.Proposal.TravelExpenseDefinitionSnapshot GetSnapshot(this TravelExpenseDefinitionData dto)
     {
         return new Data.Proposal.TravelExpenseDefinitionSnapshot
         {
@@ -560,7 +560,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.DestinationSnapshot GetSnapshot(DestinationData dto)
+    public static Data.Proposal.DestinationSnapshot GetSnapshot(this DestinationData dto)
     {
         return new Data.Proposal.DestinationSnapshot
         {
@@ -575,7 +575,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.DirectRateTableSnapshot GetSnapshot(DirectRateTableData dto)
+    public static Data.Proposal.DirectRateTableSnapshot GetSnapshot(this DirectRateTableData dto)
     {
         return new Data.Proposal.DirectRateTableSnapshot
         {
@@ -594,7 +594,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static IList<Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot> GetSnapshots(DirectRateTableData dto)
+    public static IList<Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot> GetSnapshots(this DirectRateTableData dto)
     {
         // A null or empty element collection yields a new empty list, never null, so callers can
         // enumerate Elements without a check.

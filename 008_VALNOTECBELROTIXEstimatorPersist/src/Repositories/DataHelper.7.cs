@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 
@@ -60,7 +60,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static IndirectRateTableSnapshot GetSnapshot(IndirectRateTableData dto)
+        public static IndirectRateTableSnapshot GetSnapshot(this IndirectRateTableData dto)
         {
             var result = new IndirectRateTableSnapshot
             {
@@ -83,7 +83,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Null Elements returns an empty list. Each element dereferences IndirectPool, so the pool
         /// navigation must be loaded along with the elements.
         /// </summary>
-        public static IList<IndirectRateTableSnapshot.IndirectRateTableElementSnapshot> GetSnapshots(IndirectRateTableData dto)
+        public static IList<IndirectRateTableSnapshot.IndirectRateTableElementSnapshot> GetSnapshots(this IndirectRateTableData dto)
         {
             var result = new List<IndirectRateTableSnapshot.IndirectRateTableElementSnapshot>();
 
@@ -150,7 +150,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // What comes back for a null or empty Rates string depends on DeserializeCustomData.
             return DeserializeCustomData<RateSnapshot>(dto.Rates);
         }
-        public static RateBandTableSnapshot GetSnapshot(RateBandTableData dto)
+        public static RateBandTableSnapshot GetSnapshot(this RateBandTableData dto)
         {
             var result = new RateBandTableSnapshot
             {
@@ -168,7 +168,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Null or empty Elements returns a fresh empty list, never null.
         /// </summary>
-        public static IList<RateBandTableSnapshot.RateBandTableElementSnapshot> GetSnapshots(RateBandTableData dto)
+        public static IList<RateBandTableSnapshot.RateBandTableElementSnapshot> GetSnapshots(this RateBandTableData dto)
         {
             if (dto.Elements == null || dto.Elements.Count == 0)
             {
@@ -207,7 +207,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Rates = dto.Rates != null ? DeserializeCustomData<RateSnapshot>(dto.Rates) : Array.Empty<RateSnapshot>()
             };
         }
-        public static TravelRateTableSnapshot GetSnapshot(TravelRateTableData dto)
+        public static TravelRateTableSnapshot GetSnapshot(this TravelRateTableData dto)
         {
             TravelRateTableSnapshot result = new TravelRateTableSnapshot
             {
@@ -232,7 +232,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Null or empty Elements returns a fresh empty list, never null.
         /// </summary>
-        public static IList<TravelRateTableSnapshot.DestinationElementSnapshot> GetSnapshots(TravelRateTableData dto)
+        public static IList<TravelRateTableSnapshot.DestinationElementSnapshot> GetSnapshots(this TravelRateTableData dto)
         {
             if (dto.Elements == null || dto.Elements.Count == 0)
             {
@@ -381,7 +381,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The numeric columns are cast straight to their enums, so out-of-range stored numbers
         /// pass through as undefined enum values.
         /// </summary>
-        public static ProposalSnapshot GetSnapshot(ProposalData dto)
+        public static ProposalSnapshot GetSnapshot(this ProposalData dto)
         {
             return new ProposalSnapshot()
             {
@@ -401,7 +401,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalIntegrationInfoSnapshot GetSnapshot(ProposalIntegrationInfoData dto)
+        public static ProposalIntegrationInfoSnapshot GetSnapshot(this ProposalIntegrationInfoData dto)
         {
             return new ProposalIntegrationInfoSnapshot()
             {
@@ -411,7 +411,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalGeneralInfoSnapshot GetSnapshot(ProposalGeneralInfoData dto)
+        public static ProposalGeneralInfoSnapshot GetSnapshot(this ProposalGeneralInfoData dto)
         {
             return new ProposalGeneralInfoSnapshot()
             {
@@ -439,7 +439,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalTravelInfoSnapshot GetSnapshot(ProposalTravelInfoData dto)
+        public static ProposalTravelInfoSnapshot GetSnapshot(this ProposalTravelInfoData dto)
         {
             return new ProposalTravelInfoSnapshot()
             {
@@ -453,7 +453,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalNotesSnapshot GetSnapshot(ProposalNotesData dto)
+        public static ProposalNotesSnapshot GetSnapshot(this ProposalNotesData dto)
         {
             return new ProposalNotesSnapshot()
             {
@@ -463,7 +463,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalTextSnapshot GetSnapshot(ProposalTextData dto)
+        public static ProposalTextSnapshot GetSnapshot(this ProposalTextData dto)
         {
             return new ProposalTextSnapshot()
             {
@@ -477,7 +477,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Only the identity and text fields are copied; the template carries no dates, timescale
         /// or lock state.
         /// </summary>
-        public static ProposalTemplateSnapshot GetProposalTemplateSnapshot(ProposalData dto)
+        public static ProposalTemplateSnapshot GetProposalTemplateSnapshot(this ProposalData dto)
         {
             return new ProposalTemplateSnapshot()
             {
@@ -487,7 +487,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static LocalResourceCustomFieldSnapshot GetSnapshot(LocalResourceCustomFieldData dto)
+        public static LocalResourceCustomFieldSnapshot GetSnapshot(this LocalResourceCustomFieldData dto)
         {
             return new LocalResourceCustomFieldSnapshot()
             {
@@ -500,7 +500,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static TaskCustomFieldDefinitionSnapshot GetSnapshot(TaskCustomFieldDefinitionData dto)
+        public static TaskCustomFieldDefinitionSnapshot GetSnapshot(this TaskCustomFieldDefinitionData dto)
         {
             var result = new TaskCustomFieldDefinitionSnapshot()
             {
@@ -517,7 +517,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return result;
         }
 
-        public static ProposalBreakdownStructureSnapshot GetSnapshot(ProposalBreakdownStructureData dto)
+        public static ProposalBreakdownStructureSnapshot GetSnapshot(this ProposalBreakdownStructureData dto)
         {
             return new ProposalBreakdownStructureSnapshot()
             {

@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Type is a plain numeric cast to ContentType, so a stored value outside the enum is kept
         /// as an undefined enum value rather than rejected.
         /// </summary>
-        public static PBSContentSnapshot GetSnapshot(PBSContentData dto)
+        public static PBSContentSnapshot GetSnapshot(this PBSContentData dto)
         {
             return new PBSContentSnapshot
             {
@@ -36,7 +36,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static PBSAttachmentContentSnapshot GetSnapshot(PBSAttachmentContentData dto)
+        public static PBSAttachmentContentSnapshot GetSnapshot(this PBSAttachmentContentData dto)
         {
             return new PBSAttachmentContentSnapshot
             {
@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Proposal is read through the ProposalBreakdownStructure navigation, so that relation
         /// must be loaded with the task or the mapping fails on a null reference.
         /// </summary>
-        public static TaskSnapshot GetSnapshot(TaskData dto)
+        public static TaskSnapshot GetSnapshot(this TaskData dto)
         {
             return new TaskSnapshot
             {
@@ -68,7 +68,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static TaskContentSnapshot GetSnapshot(TaskContentData dto)
+        public static TaskContentSnapshot GetSnapshot(this TaskContentData dto)
         {
             return new TaskContentSnapshot
             {
@@ -79,7 +79,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static TaskAttachmentContentSnapshot GetSnapshot(TaskAttachmentContentData dto)
+        public static TaskAttachmentContentSnapshot GetSnapshot(this TaskAttachmentContentData dto)
         {
             return new TaskAttachmentContentSnapshot
             {
@@ -97,7 +97,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Copies the stored password and salt values unchanged into the snapshot; nothing is
         /// hashed or verified here.
         /// </summary>
-        public static UserSnapshot GetSnapshot(UserData dto)
+        public static UserSnapshot GetSnapshot(this UserData dto)
         {
             return new UserSnapshot
             {
@@ -121,7 +121,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Proposal is read through the ProposalBreakdownStructure navigation, which must be loaded
         /// along with the alias.
         /// </summary>
-        public static ResourceAliasSnapshot GetSnapshot(ResourceAliasData dto)
+        public static ResourceAliasSnapshot GetSnapshot(this ResourceAliasData dto)
         {
             return new ResourceAliasSnapshot
             {
@@ -139,7 +139,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The breakdown-structure id is taken from the related Task, so the Task navigation must
         /// be loaded; the estimate has no direct link of its own.
         /// </summary>
-        public static ResourceEstimateSnapshot GetSnapshot(ResourceEstimateData dto)
+        public static ResourceEstimateSnapshot GetSnapshot(this ResourceEstimateData dto)
         {
             return new ResourceEstimateSnapshot
             {
@@ -162,7 +162,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Followers are resolved through the supplied resolveUser callback, which is awaited, so
         /// this overload is asynchronous while the plain record mappings are not.
         /// </summary>
-        public static async Task<SystemActivitySnapshot> GetSnapshotAsync(SystemActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<SystemActivitySnapshot> GetSnapshotAsync(this SystemActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new SystemActivitySnapshot
             {
@@ -176,7 +176,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Comments from every feed kind map to one CommentSnapshot; ActivityType records which
         /// kind of feed the comment came from, since ActivityFeed alone is only an id.
         /// </summary>
-        public static CommentSnapshot GetSnapshot(SystemCommentData dto)
+        public static CommentSnapshot GetSnapshot(this SystemCommentData dto)
         {
             return new CommentSnapshot
             {
@@ -198,7 +198,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Event records from every feed kind share EventInfoSnapshot; ActivityType is fixed per
         /// overload to mark the feed kind.
         /// </summary>
-        public static EventInfoSnapshot GetSnapshot(SystemEventInfoData dto)
+        public static EventInfoSnapshot GetSnapshot(this SystemEventInfoData dto)
         {
             return new EventInfoSnapshot
             {
@@ -215,7 +215,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Source is the proposal id, so the feed is keyed to the proposal it follows.
         /// </summary>
-        public static async Task<ProposalActivitySnapshot> GetSnapshotAsync(ProposalActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<ProposalActivitySnapshot> GetSnapshotAsync(this ProposalActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new ProposalActivitySnapshot
             {
@@ -225,7 +225,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static CommentSnapshot GetSnapshot(ProposalCommentData dto)
+        public static CommentSnapshot GetSnapshot(this ProposalCommentData dto)
         {
             return new CommentSnapshot
             {
@@ -243,7 +243,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static EventInfoSnapshot GetSnapshot(ProposalEventInfoData dto)
+        public static EventInfoSnapshot GetSnapshot(this ProposalEventInfoData dto)
         {
             return new EventInfoSnapshot
             {
@@ -260,7 +260,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Source is the breakdown-structure id of the feed.
         /// </summary>
-        public static async Task<ProposalBreakdownStructureActivitySnapshot> GetSnapshotAsync(ProposalBreakdownStructureActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<ProposalBreakdownStructureActivitySnapshot> GetSnapshotAsync(this ProposalBreakdownStructureActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new ProposalBreakdownStructureActivitySnapshot
             {
@@ -270,13 +270,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static CommentSnapshot GetSnapshot(ProposalBreakdownStructureCommentData dto)
+        public static CommentSnapshot GetSnapshot(this ProposalBreakdownStructureCommentData dto)
         {
             return new CommentSnapshot
             {
                 Id = dto.Id,
                 ActivityFeed = dto.PBSActivityId,
-                ActivityType = ActivityType.ProposalBreakdownStructure,
+                ActivityType = ActivityType.PBS,
                 Collaborator = new CommentSnapshot.CollaboratorSnapshot
                 {
                     Id = dto.CollaboratorId,
@@ -288,13 +288,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static EventInfoSnapshot GetSnapshot(ProposalBreakdownStructureEventInfoData dto)
+        public static EventInfoSnapshot GetSnapshot(this ProposalBreakdownStructureEventInfoData dto)
         {
             return new EventInfoSnapshot
             {
                 Id = dto.Id,
                 ActivityFeed = dto.PBSActivityId,
-                ActivityType = ActivityType.ProposalBreakdownStructure,
+                ActivityType = ActivityType.PBS,
                 User = dto.UserId,
                 UserName = dto.UserName,
                 Data = DeserializeEventData(dto),
@@ -306,7 +306,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         #region System Settings
 
-        public static CompanyDataSnapshot GetSnapshot(CompanyData dto)
+        public static CompanyDataSnapshot GetSnapshot(this CompanyData dto)
         {
             return new CompanyDataSnapshot
             {
@@ -319,7 +319,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Report settings are stored as a JSON string and parsed into ReportOptionsSnapshot on
         /// every read.
         /// </summary>
-        public static ReportDefaultsSnapshot GetSnapshot(ReportDefaultsData dto)
+        public static ReportDefaultsSnapshot GetSnapshot(this ReportDefaultsData dto)
         {
             return new ReportDefaultsSnapshot
             {
@@ -333,7 +333,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Source is the task id of the feed.
         /// </summary>
-        public static async Task<TaskActivitySnapshot> GetSnapshotAsync(TaskActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<TaskActivitySnapshot> GetSnapshotAsync(this TaskActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new TaskActivitySnapshot
             {
@@ -343,7 +343,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static CommentSnapshot GetSnapshot(TaskCommentData dto)
+        public static CommentSnapshot GetSnapshot(this TaskCommentData dto)
         {
             return new CommentSnapshot
             {
@@ -361,7 +361,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static EventInfoSnapshot GetSnapshot(TaskEventInfoData dto)
+        public static EventInfoSnapshot GetSnapshot(this TaskEventInfoData dto)
         {
             return new EventInfoSnapshot
             {
@@ -379,7 +379,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Unlike comments and events, the activity type is stored on the notification record and
         /// copied rather than fixed per overload.
         /// </summary>
-        public static NotificationSnapshot GetSnapshot(NotificationData dto)
+        public static NotificationSnapshot GetSnapshot(this NotificationData dto)
         {
             return new NotificationSnapshot
             {
@@ -396,7 +396,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Permissions are built by a separate helper from the role record; the role's own fields
         /// are copied directly.
         /// </summary>
-        public static SecurityRoleSnapshot GetSnapshot(SecurityRoleData dto)
+        public static SecurityRoleSnapshot GetSnapshot(this SecurityRoleData dto)
         {
             return new SecurityRoleSnapshot
             {
@@ -407,7 +407,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static RegistrationSnapshot GetSnapshot(RegistrationData dto)
+        public static RegistrationSnapshot GetSnapshot(this RegistrationData dto)
         {
             // The stored registration content is encrypted as a whole, so it must be decrypted
             // with the Registration content type before it can be parsed as JSON; the order cannot
@@ -421,7 +421,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ActivationSnapshot GetSnapshot(ActivationData dto)
+        public static ActivationSnapshot GetSnapshot(this ActivationData dto)
         {
             // Activation content is stored the other way round from registration: the outer JSON
             // is plain and only its Algorithm field is encrypted, so parsing comes first and
@@ -431,7 +431,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return new ActivationSnapshot
             {
                 Id = dto.Id,
-                Algorithm = EncryptionSecurity.DecryptData(info.Algorithm, LicenseContentType.Activation),
+                Algorithm = EncryptionSecurity.DecryptData(info.Algorithm, LicenseContentType.Algorithm),
                 Content = info.Content
             };
         }
@@ -442,7 +442,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Needs both the ProposalBreakdownStructure and Destination navigations loaded: the
         /// proposal id and the destination's Conflicted flag are read through them.
         /// </summary>
-        public static TravelSnapshot GetSnapshot(TravelData dto)
+        public static TravelSnapshot GetSnapshot(this TravelData dto)
         {
             return new TravelSnapshot
             {
@@ -465,7 +465,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The breakdown-structure id comes from the related Task, which must be loaded with the
         /// estimate.
         /// </summary>
-        public static TravelEstimateSnapshot GetSnapshot(TravelEstimateData dto)
+        public static TravelEstimateSnapshot GetSnapshot(this TravelEstimateData dto)
         {
             return new TravelEstimateSnapshot
             {
@@ -490,7 +490,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Copies a tag definition; which components carry the tag is held in the TagInfo records,
         /// not here.
         /// </summary>
-        public static AccessTagSnapshot GetSnapshot(AccessTagData dto)
+        public static AccessTagSnapshot GetSnapshot(this AccessTagData dto)
         {
             return new AccessTagSnapshot
             {
@@ -505,7 +505,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// share this record type and are told apart only by IsTemplate, so the Proposal navigation
         /// must be loaded.
         /// </summary>
-        public static TaggableComponentSnapshot GetSnapshot(ProposalTaggableComponentData dto)
+        public static TaggableComponentSnapshot GetSnapshot(this ProposalTaggableComponentData dto)
         {
             return new TaggableComponentSnapshot()
             {
@@ -521,7 +521,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// component stands in as the container, so Container is filled whenever
         /// ProposalComponentId is.
         /// </summary>
-        public static TaggableComponentSnapshot GetSnapshot(PBSTaggableComponentData dto)
+        public static TaggableComponentSnapshot GetSnapshot(this PBSTaggableComponentData dto)
         {
             return new TaggableComponentSnapshot()
             {
@@ -529,7 +529,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Source = dto.SourceId,
                 Container = dto.ContainerId ?? dto.ProposalComponentId,
                 Proposal = dto.ProposalComponentId,
-                ComponentType = ComponentType.ProposalBreakdown,
+                ComponentType = ComponentType.PBS,
                 Tags = GetSnapshots(dto)
             };
         }
@@ -538,7 +538,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Unlike the breakdown-structure overload, ContainerId is copied as is here, so Container
         /// may stay null for a task.
         /// </summary>
-        public static TaggableComponentSnapshot GetSnapshot(TaskTaggableComponentData dto)
+        public static TaggableComponentSnapshot GetSnapshot(this TaskTaggableComponentData dto)
         {
             return new TaggableComponentSnapshot()
             {
@@ -551,7 +551,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static TaggableUserSnapshot GetSnapshot(UserTaggableData dto)
+        public static TaggableUserSnapshot GetSnapshot(this UserTaggableData dto)
         {
             return new TaggableUserSnapshot()
             {
@@ -565,7 +565,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// A null or empty tag collection yields a new empty list rather than null, so callers can
         /// enumerate the result without a check. The same rule holds for the three overloads below.
         /// </summary>
-        public static IList<TagInfoSnapshot> GetSnapshots(ProposalTaggableComponentData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(this ProposalTaggableComponentData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {
@@ -575,7 +575,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return dto.Tags.Select(t => GetSnapshot(t)).ToList();
         }
 
-        public static IList<TagInfoSnapshot> GetSnapshots(PBSTaggableComponentData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(this PBSTaggableComponentData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {
@@ -585,7 +585,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return dto.Tags.Select(t => GetSnapshot(t)).ToList();
         }
 
-        public static IList<TagInfoSnapshot> GetSnapshots(TaskTaggableComponentData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(this TaskTaggableComponentData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {
@@ -595,7 +595,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return dto.Tags.Select(t => GetSnapshot(t)).ToList();
         }
 
-        public static IList<TagInfoSnapshot> GetSnapshots(UserTaggableData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(this UserTaggableData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {

@@ -19,7 +19,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The entity lock.</param>
         /// <returns>The snapshot.</returns>
-        public static EntityLockSnapshot GetSnapshot(EntityLockData dto)
+        public static EntityLockSnapshot GetSnapshot(this EntityLockData dto)
         {
             // A user id means the linked user row supplies the name, so the User navigation must
             // be loaded whenever UserId has a value, or this line throws. With no user id, the
@@ -71,7 +71,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 foreach (ResourceAliasLockObjectData t in dto.ResourceAliasLockObjects)
                 {
-                    snapshot.Add(GetLockObjectSnapshot(t.SourceId, LockAggregateType.ResourceAlias));
+                    snapshot.Add(GetLockObjectSnapshot(t.SourceId, LockAggregateType.Alias));
                 }
             }
 
@@ -87,7 +87,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 foreach (TravelLockObjectData t in dto.TravelLockObjects)
                 {
-                    snapshot.Add(GetLockObjectSnapshot(t.SourceId, LockAggregateType.Travel));
+                    snapshot.Add(GetLockObjectSnapshot(t.SourceId, LockAggregateType.Trip));
                 }
             }
 
@@ -122,7 +122,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow.</param>
         /// <returns>The snapshot.</returns>
-        public static WorkflowSnapshot GetSnapshot(WorkflowData dto)
+        public static WorkflowSnapshot GetSnapshot(this WorkflowData dto)
         {
             return new WorkflowSnapshot
             {
@@ -138,7 +138,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepSnapshot GetSnapshot(WorkflowStepData dto)
+        public static WorkflowStepSnapshot GetSnapshot(this WorkflowStepData dto)
         {
             // Proposal comes through the parent workflow, so the Workflow navigation must be
             // loaded for a step.
@@ -162,7 +162,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step assignment.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepAssignmentSnapshot GetSnapshot(WorkflowStepPBSAssignmentData dto)
+        public static WorkflowStepAssignmentSnapshot GetSnapshot(this WorkflowStepPBSAssignmentData dto)
         {
             // The assignment type is fixed by the record kind, not read from storage. This is the
             // PBS case.
@@ -180,7 +180,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step override.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepOverrideSnapshot GetSnapshot(WorkflowStepPBSOverrideData dto)
+        public static WorkflowStepOverrideSnapshot GetSnapshot(this WorkflowStepPBSOverrideData dto)
         {
             // The override type comes from the record kind: PBS.
             return new WorkflowStepOverrideSnapshot
@@ -199,7 +199,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step assignment.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepAssignmentSnapshot GetSnapshot(WorkflowStepTaskAssignmentData dto)
+        public static WorkflowStepAssignmentSnapshot GetSnapshot(this WorkflowStepTaskAssignmentData dto)
         {
             // The assignment type comes from the record kind: task.
             return new WorkflowStepAssignmentSnapshot
@@ -216,7 +216,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step override.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepOverrideSnapshot GetSnapshot(WorkflowStepTaskOverrideData dto)
+        public static WorkflowStepOverrideSnapshot GetSnapshot(this WorkflowStepTaskOverrideData dto)
         {
             // The override type comes from the record kind: task.
             return new WorkflowStepOverrideSnapshot
@@ -541,7 +541,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The resource estimate data.</param>
         /// <returns>The snapshot.</returns>
-        public static SpreadSnapshot GetSpreadSnapshot(ResourceEstimateData dto)
+        public static SpreadSnapshot GetSpreadSnapshot(this ResourceEstimateData dto)
         {
             // A missing curve navigation reports as not conflicted, while its id is still copied.
             // The spread method is an unchecked cast from the stored integer.
@@ -563,7 +563,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The travel estimate data.</param>
         /// <returns>The snapshot.</returns>
-        public static SpreadSnapshot GetSpreadSnapshot(TravelEstimateData dto)
+        public static SpreadSnapshot GetSpreadSnapshot(this TravelEstimateData dto)
         {
             // Same mapping as for resource estimates: a null curve reads as not conflicted, and
             // the method is cast unchecked.

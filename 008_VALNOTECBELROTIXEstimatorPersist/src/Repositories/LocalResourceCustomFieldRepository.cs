@@ -236,5 +236,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             DataHelper.Map(customFieldData, customField.GetSnapshot());
         }
+
+        /// <summary>
+        /// Throws when no stored row has this id, or when it belongs to another proposal.
+        /// </summary>
+        public virtual void Delete(LocalResourceCustomField resource)
+        {
+            if (resource == null)
+            {
+                throw new ArgumentNullException(nameof(resource));
+            }
+
+            var data = Context.LocalResourceCustomFieldSet.Single(i => i.Id == resource.Id.Value);
+            if (data.ProposalDataId != resource.Proposal.Value)
+            {
+                throw new ArgumentException("Invalid argument", nameof(resource.Proposal));
+            }
+
+            Context.LocalResourceCustomFieldSet.Remove(data);
+        }
     }
 }

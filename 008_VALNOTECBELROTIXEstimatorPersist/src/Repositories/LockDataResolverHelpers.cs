@@ -20,7 +20,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     return new PBSDataResolver();
                 case LockAggregateType.Task:
                     return new TaskDataResolver();
-                case LockAggregateType.ResourceAlias:
+                case LockAggregateType.Alias:
                     return new ResourceAliasDataResolver();
                 case LockAggregateType.ResourceEstimate:
                     return new ResourceEstimateDataResolver();

@@ -28,7 +28,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (notificationData == null)
                 return null;
-            Data.Collaboration.Notification snapshot = DataHelper.GetSnapshot(notificationData);
+            Data.Collaboration.NotificationSnapshot snapshot = DataHelper.GetSnapshot(notificationData);
             return Notification.Factory.CreateFrom(snapshot);
         }
         /// <summary>
@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         public virtual void Create(Notification notification)
         {
             if (notification == null) throw new ArgumentNullException(nameof(notification));
-            Data.Collaboration.Notification snapshot = notification.GetSnapshot();
+            Data.Collaboration.NotificationSnapshot snapshot = notification.GetSnapshot();
             this.Context.NotificationSet.Add(DataHelper.GetNotificationData(snapshot));
         }
 

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
@@ -52,7 +54,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             var content = await Context.PBSAttachmentContentSet
                 .AsNoTracking()
-                .AnyAsync(ta => ta.PBSDataId == pbs && ta.Type == (int)AttachmentTypes.BOE && ta.FileName == fileName);
+                .AnyAsync(ta => ta.PBSDataId == pbs && ta.Type == (int)ContentType.BOE && ta.FileName == fileName);
 
             // The database query cannot see attachments added in this context but not yet saved,
             // so the change tracker's Added entries are checked too. Without this, two unsaved
@@ -62,7 +64,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             else
                 return Context.ChangeTracker.Entries<PBSAttachmentContentData>().Any(e => e.State == EntityState.Added
                                                                                                && e.Entity.PBSDataId == pbs 
-                                                                                               && e.Entity.Type == (int)AttachmentTypes.BOE 
+                                                                                               && e.Entity.Type == (int)ContentType.BOE 
                                                                                                && e.Entity.FileName == fileName);
         }
 
@@ -119,7 +121,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         ProposalDataId = x.ProposalBreakdownStructureData.ProposalDataId
                     },
                 })
-                .Where(boe => boe.ProposalBreakdownStructureData.ProposalDataId == proposal && boe.Type == (int)AttachmentTypes.BOE)
+                .Where(boe => boe.ProposalBreakdownStructureData.ProposalDataId == proposal && boe.Type == (int)ContentType.BOE)
                 .Select(boe => PBSBOEAttachment.Factory.CreateFrom(boe.GetSnapshot()))
                 .ToListAsync();
         }
@@ -138,7 +140,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     FileName = x.FileName,
                     Size = x.Size
                 })
-                .Where(boe => boe.PBSDataId == pbsId && boe.Type == (int)AttachmentTypes.BOE)
+                .Where(boe => boe.PBSDataId == pbsId && boe.Type == (int)ContentType.BOE)
                 .Select(boe => PBSBOEAttachment.Factory.CreateFrom(boe.GetSnapshot()))
                 .ToListAsync();
         }

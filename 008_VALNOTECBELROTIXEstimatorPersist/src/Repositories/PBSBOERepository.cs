@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VALNOTEC.BELROTIX.Estimator.Domain.BaseEstimationManagement.Model;
+using Task = System.Threading.Tasks.Task;
 
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Microsoft.EntityFrameworkCore;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.Extensions.Logging;
 
@@ -16,7 +17,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
     /// <summary>
     /// Stores master basis-of-estimate documents attached to breakdown structures. Every lookup
-    /// filters on BoeType.MasterBOE.
+    /// filters on ContentType.BOE.
     /// </summary>
     public class PBSBOERepository:BaseContextProvider,IPBSBOERepository
     {
@@ -36,7 +37,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Type = x.Type,
                 Size = x.Size
                 
-            }).FirstOrDefault(t => t.PBSDataId  == pbsId && t.Type == (int)BoeType.MasterBOE);
+            }).FirstOrDefault(t => t.PBSDataId  == pbsId && t.Type == (int)ContentType.BOE);
 
             if(content==null)
                 content =   await Context.PBSContentSet
@@ -48,7 +49,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     Type = x.Type,
                     Size = x.Size
 
-                }).FirstOrDefaultAsync(t => t.PBSDataId == pbsId && t.Type == (int)BoeType.MasterBOE);
+                }).FirstOrDefaultAsync(t => t.PBSDataId == pbsId && t.Type == (int)ContentType.BOE);
             if (content == null)
                 return null;
             return PBSBOE.Factory.CreateFrom(DataHelper.GetSnapshot(content));
@@ -62,7 +63,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Type = x.Type,
                 Size = x.Size
 
-            }).FirstOrDefault(t => t.Id == id && t.Type == (int)BoeType.MasterBOE);
+            }).FirstOrDefault(t => t.Id == id && t.Type == (int)ContentType.BOE);
 
             if (content == null)
                 content = await Context.PBSContentSet.Select(x => new PBSContentData()
@@ -72,7 +73,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     Type = x.Type,
                     Size = x.Size
 
-                }).FirstOrDefaultAsync(t => t.Id == id && t.Type == (int)BoeType.MasterBOE);
+                }).FirstOrDefaultAsync(t => t.Id == id && t.Type == (int)ContentType.BOE);
             if (content == null)
                 return null;
             return PBSBOE.Factory.CreateFrom(DataHelper.GetSnapshot(content));
@@ -123,7 +124,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     }
 
                 })
-                .Where(t => t.ProposalBreakdownStructureData.ProposalDataId == proposal && t.Type ==(int) BoeType.MasterBOE)
+                .Where(t => t.ProposalBreakdownStructureData.ProposalDataId == proposal && t.Type ==(int) ContentType.BOE)
                 .ToListAsync();
             return pbses.Select(t=>PBSBOE.Factory.CreateFrom(DataHelper.GetSnapshot(t)));
         }

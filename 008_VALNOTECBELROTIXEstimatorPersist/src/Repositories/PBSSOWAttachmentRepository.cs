@@ -4,6 +4,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
    using System.Collections.Generic;
    using System.Linq;
    using System.Threading.Tasks;
+   using Task = System.Threading.Tasks.Task;
    using Domain.ProposalManagement.Model;
    using Microsoft.EntityFrameworkCore;
    using DataModel;

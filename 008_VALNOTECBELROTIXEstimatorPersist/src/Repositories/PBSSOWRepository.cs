@@ -1,7 +1,9 @@
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using Microsoft.EntityFrameworkCore;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Microsoft.EntityFrameworkCore;
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
@@ -155,6 +156,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 		}
 
 		/// <summary>
+		/// Creates new models in the repository
+		/// </summary>
+		/// <param name="feeds">Instances to create in the repository</param>
+		public virtual void CreateBatch(IEnumerable<ProposalActivityFeed> feeds)
+		{
+			if (feeds == null)
+				throw new ArgumentNullException("feeds");
+
+			Context.ProposalActivitySet
+				.AddRange(feeds.Select(f => f.GetSnapshot().GetData()).ToList());
+		}
+
+		/// <summary>
 		/// Deletes a model from the repository.
 		/// </summary>
 		/// <param name="feeds">Instance to remove from the repository</param>
@@ -210,7 +224,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 												  select a);
 
 			var withProposalBreakdownStructuresFilter = (from a in proposalBreakdownStructureData
-			                                             select new ActivityFeedInfo(a.Id, ActivityType.ProposalBreakdownStructure)).AsEnumerable();
+			                                             select new ActivityFeedInfo(a.Id, ActivityType.PBS)).AsEnumerable();
 
 			// Tasks belong to a proposal only through their breakdown structure, so the breakdown
 			// structure is joined to filter by proposal id.
@@ -260,7 +274,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Where(a => proposalData.Keys.Any(id => id == a.ProposalId))
                 .ForEachAsync(async (a) =>
                 {
-                    var snapshot = await a.GetSnapshotAsync();
+                    var snapshot = await a.GetSnapshotAsync(null);
                     result.Add(new Tuple<ProposalActivityFeed, Proposal>(
                         ProposalActivityFeed.Factory.CreateFrom(snapshot),
                         proposalData[a.ProposalId]));
@@ -295,7 +309,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                                     where sources.Any(source => source == p.ProposalDataId)
                                     join a in Context.PBSActivitySet on p.Id equals a.PBSId
                                     join n in Context.NotificationSet on a.Id equals n.ActivityFeedId
-                                    where n.ActivityType == ActivityType.ProposalBreakdownStructure
+                                    where n.ActivityType == ActivityType.PBS
                                     select n);
 
 			Context.NotificationSet.RemoveRange(pbsNotifications);

@@ -4,6 +4,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
+    using Task = System.Threading.Tasks.Task;
     using Domain.Collaboration.Model;
     using Domain.ProposalManagement.Model;
     using Domain.UserManagement.Model;
@@ -377,7 +378,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 // Single throws when a node holds more than one activity feed.
                 var activity = item.Activities.Single();
 
-                yield return new ActivityFeedInfo(activity.Id, ActivityType.Comment);
+                yield return new ActivityFeedInfo(activity.Id, ActivityType.PBS);
 
                 foreach (var taskAcitivity in FindTaskActivityFeeds(item))
                 {
@@ -399,7 +400,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                          t => t.Id,
                          a => a.TaskId,
                          (t, a) => a)
-                     .Select(a => new ActivityFeedInfo(a.Id, ActivityType.TaskComment));
+                     .Select(a => new ActivityFeedInfo(a.Id, ActivityType.Task));
         }
 
         private void DeleteNotifications(IEnumerable<ProposalBreakdownStructureActivityFeed> feeds)
@@ -466,14 +467,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Where(p => ids.Any(id => id == p.PBS.Id))
                 .Join(Context.TaskActivitySet, t => t.Task.Id, a => a.TaskId, (p, a) => a)
                 .Join(Context.NotificationSet, a => a.Id, n => n.ActivityFeedId, (t, n) => n)
-                .Where(n => n.ActivityType == ActivityType.TaskComment);
+                .Where(n => n.ActivityType == ActivityType.Task);
 
             Context.NotificationSet.RemoveRange(commentACtivities);
 
             var eventAcivities = Context.PBSActivitySet
                 .Where(a => ids.Any(id => id == a.PBSId))
                 .Join(Context.NotificationSet, a => a.Id, n => n.ActivityFeedId, (t, n) => n)
-                .Where(n => n.ActivityType == ActivityType.Comment);
+                .Where(n => n.ActivityType == ActivityType.PBS);
 
             Context.NotificationSet.RemoveRange(eventAcivities);
         }

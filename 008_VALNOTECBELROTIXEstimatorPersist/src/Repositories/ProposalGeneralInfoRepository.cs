@@ -156,7 +156,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
 
                 return id.Value != (Context.ProposalGeneralInfoSet
-                .SingleOrDefault(f => f.ProposalDataId == proposal.Value)?.AccountingCalendarDataId ??  System.Guid.Empty);
+                .SingleOrDefault(f => f.ProposalDataId == proposal.Value)?.AccountingCalendarId ??  System.Guid.Empty);
 
             });
 

@@ -3,6 +3,7 @@ using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Microsoft.EntityFrameworkCore;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories

@@ -124,12 +124,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Select(bs => bs.ResourceFieldValueId)
                 .ToList();
 
-            List<Guid> travelAliasFieldResourceAltRateBandIds = (await Context.TravelAliasResourceFieldValueSet.AsNoTracking()
-                .Include(e => e.ResourceAlias)
+            List<Guid> travelAliasFieldResourceAltRateBandIds = (await Context.TravelResourceFieldInfoSet.AsNoTracking()
+                .Include(e => e.Travel)
                 .ThenInclude(e => e.ProposalBreakdownStructure)
                 .Select(bs => new
                 {
-                    bs.ResourceAliasId,
+                    ResourceAliasId = bs.TravelId,
                     bs.ResourceFieldValueId,
                 })
                 .ToArrayAsync())

@@ -50,7 +50,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // ExtendedFilter decides which saved alias rows count, given the candidates, the
             // pending values and sourceId.
             var storedAliasResourceValueIds = storedChanges
-                .Where(e => ExtendedFilter(e.ResourceAliasId, conflictedIds, localIds, sourceId))
+                .Where(e => ExtendedFilter(e.ResourceAliasId, e.ResourceFieldValueId, conflictedIds, localIds, sourceId))
                 .Distinct()
                 .Select(e => e.ResourceFieldValueId);
 

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
@@ -19,12 +20,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         public async Task<IEnumerable<EntityId>> GetUnusedRateBandIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
         {
-            Guid? pbs = (await Context.ProposalPropertiesSet.FirstOrDefaultAsync(p => p.ProposalDataId == proposal.Value)).ProposalBreakdownStructureId;
-            IEnumerable<Guid> resourceAliasIds = (await Context.ResourceAliasSet.Where(a => a.ProposalBreakdownStructureId == pbs).ToArrayAsync()).Select(a => a.ResourceTypeRateBandId.Value);
+            IEnumerable<Guid> resourceAliasIds = (await Context.ResourceAliasSet.Where(a => a.ProposalBreakdownStructure.ProposalDataId == proposal.Value && a.RateBandId != null).ToArrayAsync()).Select(a => a.RateBandId.Value);
             // Keeps only the conflicted ids that no alias in this breakdown structure references.
             // For example, with conflicted ids {A, B} and aliases pointing at {B, C}, only A is
             // returned. The whole table is loaded and then filtered in memory.
-            return (await Context.ResourceTypeRateBandSet.ToArrayAsync()).Where(r => this.ExtendedFilter(r.Id, r.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
+            return (await Context.RateBandSet.ToArrayAsync()).Where(r => this.ExtendedFilter(r.Id, r.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
         }
 
         /// <summary>
@@ -32,19 +32,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         public async Task<IEnumerable<EntityId>> GetUnusedResourceFieldValueIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
         {
-            Guid? pbs = (await Context.ProposalPropertiesSet.FirstOrDefaultAsync(p => p.ProposalDataId == proposal.Value)).ProposalBreakdownStructureId;
-            IEnumerable<Guid> resourceAliasIds = (await Context.ResourceAliasSet.Where(a => a.ProposalBreakdownStructureId == pbs).ToArrayAsync()).Select(a => a.ResourceFieldValuesId.Value);
-            return (await Context.ResourceFieldValuesSet.ToArrayAsync()).Where(f => this.ExtendedFilter(f.Id, f.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
+            IEnumerable<Guid> resourceAliasIds = (await Context.AliasResourceFieldInfoSet.Where(i => i.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == proposal.Value).ToArrayAsync()).Select(i => i.ResourceFieldValueId);
+            return (await Context.ResourceFieldValueSet.ToArrayAsync()).Where(f => this.ExtendedFilter(f.Id, f.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
         }
 
         /// <summary>
         /// Same rule, applied to accounting calendars. The aliases reference them through
-        /// WorkingHoursBandId.
+        /// AccountingCalendarId.
         /// </summary>
         public async Task<IEnumerable<EntityId>> GetUnusedAccountingCalendarIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
         {
-            Guid? pbs = (await Context.ProposalPropertiesSet.FirstOrDefaultAsync(p => p.ProposalDataId == proposal.Value)).ProposalBreakdownStructureId;
-            IEnumerable<Guid> resourceAliasIds = (await Context.ResourceAliasSet.Where(a => a.ProposalBreakdownStructureId == pbs).ToArrayAsync()).Select(a => a.WorkingHoursBandId.Value);
+            IEnumerable<Guid> resourceAliasIds = (await Context.ResourceAliasSet.Where(a => a.ProposalBreakdownStructure.ProposalDataId == proposal.Value && a.AccountingCalendarId != null).ToArrayAsync()).Select(a => a.AccountingCalendarId.Value);
             return (await Context.AccountingCalendarSet.ToArrayAsync()).Where(a => this.ExtendedFilter(a.Id, a.Id, conflictedIds, resourceAliasIds)).Select(a => new EntityId(a.Id));
         }
 

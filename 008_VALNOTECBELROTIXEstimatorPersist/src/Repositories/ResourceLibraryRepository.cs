@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
-using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModelMapping;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Microsoft.EntityFrameworkCore;
 

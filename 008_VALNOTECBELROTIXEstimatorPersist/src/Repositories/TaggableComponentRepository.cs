@@ -78,7 +78,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         public async Task<bool> HasTagsAsync(EntityId proposal)
         {
-            return await this.Context.TaskTaggableComponentSet.AnyAsync(t => t.Proposal.Id == proposal.Value);
+            return await this.Context.ProposalTaggableComponentSet.AnyAsync(p => p.SourceId == proposal.Value);
         }
 
         public async Task<ComponentStructure> GetProposalStructureAsync(EntityId source)
@@ -426,9 +426,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 throw new ArgumentNullException(nameof(component));
             }
 
-            // Cost components are stored with proposal components, so every branch that sorts by
-            // type treats Cost like Proposal.
-            if (component.Type == ComponentType.Proposal || component.Type == ComponentType.Cost)
+            // Template components are stored with proposal components, so every branch that sorts by
+            // type treats ProposalTemplate like Proposal.
+            if (component.Type == ComponentType.Proposal || component.Type == ComponentType.ProposalTemplate)
             {
                 this.Context.ProposalTaggableComponentSet.Add(DataHelper.GetProposalComponentData(component.GetSnapshot()));
             }
@@ -438,7 +438,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             else
             {
-                // Any type other than Proposal, Cost or PBS is stored as a task component.
+                // Any type other than Proposal, ProposalTemplate or PBS is stored as a task component.
                 this.Context.TaskTaggableComponentSet.Add(DataHelper.GetTaskComponentData(component.GetSnapshot()));
             }
         }
@@ -455,7 +455,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return;
             }
 
-            var proposalComponents = components.Where(c => c.Type == ComponentType.Proposal || c.Type == ComponentType.Cost).Select(c => DataHelper.GetProposalComponentData(c.GetSnapshot()));
+            var proposalComponents = components.Where(c => c.Type == ComponentType.Proposal || c.Type == ComponentType.ProposalTemplate).Select(c => DataHelper.GetProposalComponentData(c.GetSnapshot()));
 
             this.Context.ProposalTaggableComponentSet.AddRange(proposalComponents);
 
@@ -477,7 +477,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 throw new ArgumentNullException(nameof(component));
             }
 
-            if (component.Type == ComponentType.Proposal || component.Type == ComponentType.Cost)
+            if (component.Type == ComponentType.Proposal || component.Type == ComponentType.ProposalTemplate)
             {
                 this.UpdateProposalComponent(component);
             }
@@ -495,7 +495,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             // Only proposal-level components may be deleted; their PBS and task components are
             // removed with them.
-            if (proposalTaggableComponent.Type != ComponentType.Proposal && proposalTaggableComponent.Type != ComponentType.Cost)
+            if (proposalTaggableComponent.Type != ComponentType.Proposal && proposalTaggableComponent.Type != ComponentType.ProposalTemplate)
             {
                 throw new InvalidOperationException();
             }
@@ -710,7 +710,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             switch (type)
             {
                 case ComponentType.Proposal:
-                case ComponentType.Cost:
+                case ComponentType.ProposalTemplate:
                     var proposalDto = await this.Context.ProposalTaggableComponentSet
                         .Include(t => t.Proposal)
                         .Include(t => t.Tags)
@@ -780,7 +780,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             switch (type)
             {
                 case ComponentType.Proposal:
-                case ComponentType.Cost:
+                case ComponentType.ProposalTemplate:
                     var proposalDto = await this.Context.ProposalTaggableComponentSet
                         .Include(t => t.Proposal)
                         .Include(t => t.Tags)

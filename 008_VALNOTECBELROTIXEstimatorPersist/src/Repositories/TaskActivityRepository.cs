@@ -274,7 +274,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             var notifications = Context.NotificationSet
                 .Where(n => ids.Any(id => id == n.ActivityFeedId)
-                && n.ActivityType == Data.Collaboration.ActivityType.TaskActivity);
+                && n.ActivityType == Data.Collaboration.ActivityType.Task);
 
             Context.NotificationSet.RemoveRange(notifications);
         }

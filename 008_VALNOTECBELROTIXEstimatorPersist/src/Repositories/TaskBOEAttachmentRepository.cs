@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Microsoft.EntityFrameworkCore;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
@@ -60,7 +62,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .AsNoTracking()
                 .AnyAsync(ta =>
                     ta.TaskDataId == task &&
-                    ta.Type == (byte)TaskAttachmentType.Boe &&
+                    ta.Type == (byte)ContentType.BOE &&
                     ta.FileName == fileName);
 
             // A saved match is enough, so the change tracker is only scanned when the database has
@@ -79,7 +81,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // count as duplicates.
             return local.Any(e => e.State == EntityState.Added &&
                                   e.Entity.TaskDataId == task &&
-                                  e.Entity.Type == (byte)TaskAttachmentType.Boe &&
+                                  e.Entity.Type == (byte)ContentType.BOE &&
                                   e.Entity.FileName == fileName);
         }
 
@@ -134,7 +136,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     FileName = x.FileName,
                     Size = x.Size
                 })
-                .Where(boe => boe.TaskDataId == taskId && boe.Type == (byte)TaskAttachmentType.Boe)
+                .Where(boe => boe.TaskDataId == taskId && boe.Type == (byte)ContentType.BOE)
                 .Select(boe => TaskBOEAttachment.Factory.CreateFrom(boe.GetSnapshot())).ToListAsync();
         }
         
@@ -160,7 +162,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         }
                     }
                 })
-                .Where(boe => boe.TaskData.ProposalBreakdownStructure.ProposalDataId == proposal && boe.Type == (byte)TaskAttachmentType.Boe)
+                .Where(boe => boe.TaskData.ProposalBreakdownStructure.ProposalDataId == proposal && boe.Type == (byte)ContentType.BOE)
                 .Select(boe => TaskBOEAttachment.Factory.CreateFrom(boe.GetSnapshot())).ToListAsync();
         }
 

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using Microsoft.EntityFrameworkCore;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
@@ -57,10 +59,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             return await this.Context.TaskAttachmentContentSet
                 .AsNoTracking()
-                .AnyAsync(ta => ta.TaskDataId == task && ta.Type == (int)SOWAttachmentType.TaskSOWAttachment && ta.FileName == fileName)
+                .AnyAsync(ta => ta.TaskDataId == task && ta.Type == (int)ContentType.SOW && ta.FileName == fileName)
                 ||
                 this.Context.ChangeTracker.Entries<TaskAttachmentContentData>()
-                .Any(e => e.State == EntityState.Added &&  e.Entity.TaskDataId == task && e.Entity.Type == (int)SOWAttachmentType.TaskSOWAttachment && e.Entity.FileName == fileName);
+                .Any(e => e.State == EntityState.Added &&  e.Entity.TaskDataId == task && e.Entity.Type == (int)ContentType.SOW && e.Entity.FileName == fileName);
         }
 
         public async Task<TaskSOWAttachment> FindByAsync(Guid id)
@@ -116,7 +118,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                      },
                              
                  })
-                 .Where(sow => sow.TaskData.ProposalBreakdownStructure.ProposalDataId == proposal && sow.Type == (int)SOWAttachmentType.TaskSOWAttachment)
+                 .Where(sow => sow.TaskData.ProposalBreakdownStructure.ProposalDataId == proposal && sow.Type == (int)ContentType.SOW)
                  .Select(sow => TaskSOWAttachment.Factory.CreateFrom(sow.GetSnapshot()))
                  .ToListAsync();
         }
@@ -134,7 +136,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                      FileName = x.FileName,
                      Size = x.Size
                  })
-                 .Where(sow => sow.TaskDataId == taskId && sow.Type == (int)SOWAttachmentType.TaskSOWAttachment)
+                 .Where(sow => sow.TaskDataId == taskId && sow.Type == (int)ContentType.SOW)
                  .Select(sow => TaskSOWAttachment.Factory.CreateFrom(sow.GetSnapshot()))
                  .ToListAsync();
         }

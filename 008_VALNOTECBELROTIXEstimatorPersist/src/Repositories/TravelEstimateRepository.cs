@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
@@ -271,11 +272,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <returns>Indicates if some discrete curve exists</returns>
         public virtual async Task<bool> HasDiscrete(EntityId proposal)
         {
-            // Only estimates that have a curve and whose curve is discrete count here. Estimates
-            // without a curve are excluded explicitly.
+            // Only estimates that hold discrete (per period) values count here.
             return await this.Context.TravelEstimateSet
                 .AsNoTracking()
-                .AnyAsync(e => e.Task.ProposalBreakdownStructure.ProposalDataId == proposal.Value && e.CurveId != null && e.Curve.IsDiscrete); // async/await used to avoid earlier context disposal
+                .AnyAsync(e => e.Task.ProposalBreakdownStructure.ProposalDataId == proposal.Value && e.DiscreteValues.Any()); // async/await used to avoid earlier context disposal
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Include(e => e.Travel)
                     .ThenInclude(d => d.ProposalBreakdownStructure)
                 .Include(e => e.Curve)
-                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == proposal.Value && e.CurveId != null && e.Curve.IsDiscrete)
+                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == proposal.Value && e.DiscreteValues.Any())
                 .Distinct()
                 .ToListAsync();
 

@@ -197,5 +197,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 this.Context.TravelExpenseDefinitionSet.RemoveRange(expenseDictionary.Values);
             }
         }
+
+        /// <summary>
+        /// Throws when no stored row has this id, or when it belongs to another proposal.
+        /// </summary>
+        public virtual void Delete(TravelExpenseLibrary library)
+        {
+            if (library == null)
+            {
+                throw new ArgumentNullException(nameof(library));
+            }
+
+            var data = Context.TravelExpenseLibrarySet.Single(i => i.Id == library.Id.Value);
+            if (data.ProposalId != library.Proposal.Value)
+            {
+                throw new ArgumentException("Invalid argument", nameof(library.Proposal));
+            }
+
+            Context.TravelExpenseLibrarySet.Remove(data);
+        }
     }
 }

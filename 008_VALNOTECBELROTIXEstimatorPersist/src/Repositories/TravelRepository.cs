@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Microsoft.EntityFrameworkCore;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
@@ -77,22 +78,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Select(e => e.TravelId)
                 .ToListAsync();
 
-            // Expenses without a TravelId add nothing. Distinct removes a travel found both
-            // directly and through its expenses.
+            // Distinct removes a travel found both directly and through its expenses.
             return extendedIds
-                .Concat(expenseTravelIds.Where(t => t.HasValue).Select(t => t.Value))
+                .Concat(expenseTravelIds)
                 .Distinct()
                 .Select(t => new EntityId(t))
                 .ToList();
         }
 
         /// <summary>
-        /// Returns id unchanged when any tracked travel being added, modified or deleted uses the
-        /// given curve, otherwise null. Only the change tracker is read, never the database.
+        /// Returns id unchanged when any tracked travel estimate being added, modified or deleted
+        /// uses the given curve, otherwise null. Only the change tracker is read, never the database.
         /// </summary>
         public Task<EntityId?> TryExtendWithDifferentCurve(EntityId id, EntityId curve)
         {
-            var changedCurveIds = Context.ChangeTracker.Entries<TravelData>()
+            var changedCurveIds = Context.ChangeTracker.Entries<TravelEstimateData>()
                 .Where(e => (e.State == EntityState.Added || e.State == EntityState.Modified || e.State == EntityState.Deleted)
                     && e.Entity.CurveId != null)
                 .Select(e => e.Entity.CurveId.Value);

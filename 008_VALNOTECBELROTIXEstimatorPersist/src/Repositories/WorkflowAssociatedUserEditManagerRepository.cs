@@ -71,8 +71,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             var workflowLinkType = await GetWorkflowLinkType(proposalId);
 
-            // A proposal with no workflow row also reads as Undefined here and is rejected.
-            if (workflowLinkType == WorkflowLinkType.Undefined)
+            // A proposal with no workflow row also reads as Disabled here and is rejected.
+            if (workflowLinkType == WorkflowLinkType.Disabled)
             {
                 throw new InvalidOperationException();
             }
@@ -80,11 +80,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             List<AssociatedUserVerification> verifications = new List<AssociatedUserVerification>();
             // With step overrides, aliases and travels are not held by a single task; their
             // permission is derived from every task that holds one of their estimates.
-            if (workflowLinkType == WorkflowLinkType.StepOverride && type == WorkflowAggregateType.ResourceAlias)
+            if (workflowLinkType == WorkflowLinkType.Task && type == WorkflowAggregateType.Alias)
             {
                 verifications = await GetTaskAliasVerifications(aggregates, user);
             }
-            else if (workflowLinkType == WorkflowLinkType.StepOverride && type == WorkflowAggregateType.Travel)
+            else if (workflowLinkType == WorkflowLinkType.Task && type == WorkflowAggregateType.Trip)
             {
                 verifications = await GetTaskTravelsVerifications(aggregates, user);
             }
@@ -94,7 +94,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 // step decides the edit, then check that step's users.
                 var infos = await GetContainers(aggregates, type.Value, workflowLinkType);
 
-                if (workflowLinkType == WorkflowLinkType.OnPBS)
+                if (workflowLinkType == WorkflowLinkType.PBS)
                 {
                     verifications = await GetPBSVerifications(infos.ToList(), user);
                 }
@@ -148,21 +148,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             var workflow = await Context.WorkflowSet.FirstOrDefaultAsync(w => w.ProposalId == proposalId.Value);
             
-            if (workflow.LinkType == (int)WorkflowLinkType.Undefined)
+            if (workflow.LinkType == (int)WorkflowLinkType.Disabled)
             {
                 return false;
             }
 
             // Under step overrides only task-related types are checked; every type ordered before
             // Task in the enum is exempt. This relies on the enum's member order.
-            if (workflow.LinkType == (int)WorkflowLinkType.StepOverride && type < WorkflowAggregateType.Task)
+            if (workflow.LinkType == (int)WorkflowLinkType.Task && type < WorkflowAggregateType.Task)
             {
                 return false;
             }
 
             // Under step overrides, deferred post actions on tasks and their BOE/SOW items (the
             // enum range Task through TaskSOW) are exempt.
-            if (workflow.LinkType == (int)WorkflowLinkType.StepOverride
+            if (workflow.LinkType == (int)WorkflowLinkType.Task
             && type >= WorkflowAggregateType.Task && type <= WorkflowAggregateType.TaskSOW
             && action == EditAction.DeferredPostAction)
             {
@@ -171,15 +171,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             // Under step overrides, locks on a breakdown element are exempt, since permissions
             // hang on tasks there.
-            if (workflow.LinkType == (int)WorkflowLinkType.StepOverride
-            && type == WorkflowAggregateType.Lock && ((EntityLock)aggregate).Root.Type == LockAggregateType.ProposalBreakDownStructure)
+            if (workflow.LinkType == (int)WorkflowLinkType.Task
+            && type == WorkflowAggregateType.LockEntity && ((EntityLock)aggregate).Root.Type == LockAggregateType.PBS)
             {
                 return false;
             }
 
             // Under the breakdown-element link, elements that do not support estimates are exempt.
-            if(workflow.LinkType == (int)WorkflowLinkType.OnPBS 
-            && type == WorkflowAggregateType.ProposalBreakDownStructure && !((ProposalBreakdownStructure)aggregate).SupportsEstimates)
+            if(workflow.LinkType == (int)WorkflowLinkType.PBS 
+            && type == WorkflowAggregateType.PBS && !((ProposalBreakdownStructure)aggregate).SupportsEstimates)
             {
                 return false;
             } 
@@ -193,8 +193,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         private async Task<bool> UserIsAdmin(EntityId user, EntityId proposalId)
         {
-            var securityAdminRole = await this.Context.SecurityRoleSet.FirstOrDefaultAsync(s => s.User == user.Value && s.Permissions.Any(
-                p => p.Feature == FeatureId.WorkflowManager && p.PermissionSet == PermissionSet.Edit));
+            var securityAdminRole = await this.Context.SecurityRoleSet.FirstOrDefaultAsync(s => s.UserData.Any(u => u.Id == user.Value) && s.Permissions.Any(
+                p => p.Feature == FeatureId.WorkflowAdmin && p.PermissionSet == PermissionSet.Edit));
 
             if (securityAdminRole != null)
             {
@@ -207,7 +207,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (workflowAdmin != null)
             {
-                if (await this.Context.WorkflowSet.AnyAsync(w => w.ProposalId == proposalId.Value && w.AdminUsers.Any(a => a.WorkflowAdminId == workflowAdmin.WorkflowAdminId)))
+                if (await this.Context.WorkflowSet.AnyAsync(w => w.ProposalId == proposalId.Value && w.WorkflowAdmins.Any(a => a.UserId == workflowAdmin.UserId)))
                 {
                     return true;
                 }
@@ -224,7 +224,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         private async Task<EntityId> GetProposalId(AggregateRoot aggregate, WorkflowAggregateType type)
         {
             EntityId proposalId = null;
-            if (type == WorkflowAggregateType.ProposalBreakDownStructure)
+            if (type == WorkflowAggregateType.PBS)
             {
                 proposalId = ((ProposalBreakdownStructure)aggregate).Proposal;
             }
@@ -264,15 +264,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 proposalId = await GetProposalIdWithTaskId(((TaskSOWAttachment)aggregate).Task);
             }
-            else if (type == WorkflowAggregateType.ResourceAlias)
+            else if (type == WorkflowAggregateType.Alias)
             {
                 proposalId = ((ResourceAlias)aggregate).Proposal;
             }
-            else if (type == WorkflowAggregateType.Travel)
+            else if (type == WorkflowAggregateType.Trip)
             {
                 proposalId = ((Travel)aggregate).Proposal;
             }
-            else if (type == WorkflowAggregateType.ResourceEstimate)
+            else if (type == WorkflowAggregateType.Estimate)
             {
                 proposalId = await GetProposalIdWithPBSId(((ResourceEstimate)aggregate).ProposalBreakdownStructure);
             }
@@ -280,12 +280,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 proposalId = await GetProposalIdWithPBSId(((TravelEstimate)aggregate).ProposalBreakdownStructure);
             }
-            else if (type == WorkflowAggregateType.Lock)
+            else if (type == WorkflowAggregateType.LockEntity)
             {
                 var entityLock = (EntityLock)aggregate;
                 // Only locks rooted on a breakdown element or a task can be traced to a proposal;
                 // any other root throws.
-                if (entityLock.Root.Type == LockAggregateType.ProposalBreakDownStructure)
+                if (entityLock.Root.Type == LockAggregateType.PBS)
                 {
                     proposalId = await GetProposalIdWithPBSId(entityLock.Root.Source);
                 }
@@ -298,12 +298,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     throw new InvalidOperationException();
                 }
             }
-            else if (type == WorkflowAggregateType.WorkflowStep)
+            else if (type == WorkflowAggregateType.WorkflowStepOverride)
             {
                 var stepOverride = (WorkflowStepOverride)aggregate;
-                // A step override points at a breakdown element when its type is OnPBS, and at a
+                // A step override points at a breakdown element when its type is PBS, and at a
                 // task otherwise.
-                if (stepOverride.Type == WorkflowLinkType.OnPBS)
+                if (stepOverride.Type == WorkflowLinkType.PBS)
                 {
                     proposalId = await GetProposalIdWithPBSId(stepOverride.Source);
                 }
@@ -360,19 +360,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             var workflow = await this.Context.WorkflowSet.FirstOrDefaultAsync(w => w.ProposalId == proposalId.Value);
 
-            // A missing workflow maps to Undefined rather than throwing.
-            return (WorkflowLinkType)(workflow?.LinkType ?? (int)WorkflowLinkType.Undefined);
+            // A missing workflow maps to Disabled rather than throwing.
+            return (WorkflowLinkType)(workflow?.LinkType ?? (int)WorkflowLinkType.Disabled);
         }
 
         /// <summary>
         /// Maps each item to the id whose workflow assignment governs it: a breakdown element under
-        /// OnPBS, a task otherwise. Unsupported type and link combinations throw.
+        /// PBS, a task otherwise. Unsupported type and link combinations throw.
         /// </summary>
         private async Task<IEnumerable<AggregateInfo>> GetContainers(IEnumerable<AggregateRoot> aggregates, WorkflowAggregateType type, WorkflowLinkType workflowLinkType)
         {
-            if (workflowLinkType == WorkflowLinkType.OnPBS)
+            if (workflowLinkType == WorkflowLinkType.PBS)
             {
-                if (type == WorkflowAggregateType.ProposalBreakDownStructure)
+                if (type == WorkflowAggregateType.PBS)
                 {
                     return aggregates.Select(a => new AggregateInfo
                     {
@@ -422,7 +422,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 }
                 else if (type == WorkflowAggregateType.TaskBOE)
                 {
-                    // Task BOEs name only their task, so under OnPBS the task is loaded to reach
+                    // Task BOEs name only their task, so under PBS the task is loaded to reach
                     // its breakdown element. Keyed by item id; duplicate ids in the batch throw.
                     var taskBOEs = aggregates.Select(a => (TaskBOE)a).ToDictionary(a => a.Id);
                     var taskIds = taskBOEs.Values.Select(t => t.Task.Value).ToList();
@@ -501,7 +501,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = (EntityId)tasks[(Guid)taskSOWs[a.Id].Task].ProposalBreakdownStructureId,
                     });
                 }
-                else if (type == WorkflowAggregateType.ResourceAlias)
+                else if (type == WorkflowAggregateType.Alias)
                 {
                     return aggregates.Select(a => new AggregateInfo
                     {
@@ -509,7 +509,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = ((ResourceAlias)a).ProposalBreakdownStructure,
                     });
                 }
-                else if (type == WorkflowAggregateType.Travel)
+                else if (type == WorkflowAggregateType.Trip)
                 {
                     return aggregates.Select(a => new AggregateInfo
                     {
@@ -517,7 +517,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = ((Travel)a).ProposalBreakdownStructure,
                     });
                 }
-                else if (type == WorkflowAggregateType.ResourceEstimate)
+                else if (type == WorkflowAggregateType.Estimate)
                 {
                     return aggregates.Select(a => new AggregateInfo
                     {
@@ -533,12 +533,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = ((TravelEstimate)a).ProposalBreakdownStructure,
                     });
                 }
-                else if (type == WorkflowAggregateType.Lock)
+                else if (type == WorkflowAggregateType.LockEntity)
                 {
                     // The lock root type is read from the first lock only and applied to the whole
                     // batch.
                     var entityLock = (EntityLock)aggregates.First();
-                    if (entityLock.Root.Type == LockAggregateType.ProposalBreakDownStructure)
+                    if (entityLock.Root.Type == LockAggregateType.PBS)
                     {
                         return aggregates.Select(a => new AggregateInfo
                         {
@@ -568,12 +568,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         });
                     }
                 }
-                else if (type == WorkflowAggregateType.WorkflowStep)
+                else if (type == WorkflowAggregateType.WorkflowStepOverride)
                 {
-                    // Only the first override's type is checked; under OnPBS an override of type
-                    // StepOverride is refused.
+                    // Only the first override's type is checked; under PBS an override of type
+                    // Task is refused.
                     var stepType = ((WorkflowStepOverride) aggregates.First()).Type;
-                    if (stepType == WorkflowLinkType.StepOverride)
+                    if (stepType == WorkflowLinkType.Task)
                     {
                         throw new InvalidOperationException("Workflow type can't be different to Step Override type");
                     }
@@ -589,7 +589,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             else
             {
-                // Every link type other than OnPBS (StepOverride here) uses the task itself as the
+                // Every link type other than PBS (Task here) uses the task itself as the
                 // container.
                 if (type == WorkflowAggregateType.Task)
                 {
@@ -631,7 +631,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = ((TaskSOWAttachment)a).Task,
                     });
                 }
-                else if (type == WorkflowAggregateType.ResourceEstimate)
+                else if (type == WorkflowAggregateType.Estimate)
                 {
                     return aggregates.Select(a => new AggregateInfo
                     {
@@ -647,7 +647,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = ((TravelEstimate)a).Task,
                     });
                 }
-                else if (type == WorkflowAggregateType.Lock)
+                else if (type == WorkflowAggregateType.LockEntity)
                 {
                     return aggregates.Select(a => new AggregateInfo
                     {
@@ -655,13 +655,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         Container = ((EntityLock)a).Root.Source
                     });
                 }
-                else if (type == WorkflowAggregateType.WorkflowStep)
+                else if (type == WorkflowAggregateType.WorkflowStepOverride)
                 {
-                    // Under task linking an override of type OnPBS is refused; only the first item
+                    // Under task linking an override of type PBS is refused; only the first item
                     // is checked.
                     var stepType = ((WorkflowStepOverride) aggregates.First()).Type;
 
-                    if (stepType == WorkflowLinkType.OnPBS)
+                    if (stepType == WorkflowLinkType.PBS)
                     {
                         throw new InvalidOperationException("Workflow type can't be different to Step Override type");
                     }

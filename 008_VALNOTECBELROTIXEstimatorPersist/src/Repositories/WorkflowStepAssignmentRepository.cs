@@ -105,8 +105,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
 
             // Price booking schedule assignments and task assignments are kept in separate sets;
-            // any type other than PriceBookingSchedule is written to the task set.
-            if (stepAssignment.AssignmentType == WorkflowLinkType.PriceBookingSchedule)
+            // any type other than PBS is written to the task set.
+            if (stepAssignment.AssignmentType == WorkflowLinkType.PBS)
             {
                 // Add only marks the entity as Added; nothing is written until the context is
                 // saved, and until then lookups by source find it through the change tracker.
@@ -131,7 +131,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             // Update routes by type; each private helper re-checks the type and throws
             // InvalidOperationException on a mismatch.
-            if (stepAssignment.AssignmentType == WorkflowLinkType.PriceBookingSchedule)
+            if (stepAssignment.AssignmentType == WorkflowLinkType.PBS)
             {
                 UpdatePBSAssignment(stepAssignment);
             }
@@ -165,7 +165,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // The table is chosen from the first assignment only, so every assignment in the
             // collection is expected to share its type. Ids absent from the chosen table are
             // silently ignored, and any type other than the two handled deletes nothing.
-            if (assignments.First().AssignmentType == WorkflowLinkType.PriceBookingSchedule)
+            if (assignments.First().AssignmentType == WorkflowLinkType.PBS)
             {
                 // Rows are loaded before RemoveRange because EF needs tracked entities to mark
                 // them deleted; the removal takes effect only when the context is saved.
@@ -180,7 +180,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         }
 
         /// <summary>
-        /// Only called from Update for PriceBookingSchedule assignments; Single throws when no
+        /// Only called from Update for PBS assignments; Single throws when no
         /// stored or tracked row has the assignment id, so an update never inserts a missing row.
         /// </summary>
         private void UpdatePBSAssignment(WorkflowStepAssignment stepAssignment)
@@ -190,7 +190,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 throw new ArgumentNullException(nameof(stepAssignment));
             }
 
-            if (stepAssignment.AssignmentType != WorkflowLinkType.PriceBookingSchedule)
+            if (stepAssignment.AssignmentType != WorkflowLinkType.PBS)
             {
                 throw new InvalidOperationException();
             }
@@ -228,7 +228,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             WorkflowStepAssignmentSnapshot data = null;
             switch (type)
             {
-                case WorkflowLinkType.PriceBookingSchedule:
+                case WorkflowLinkType.PBS:
                     {
                         // FirstOrDefaultAsync returns an arbitrary match if several rows share the
                         // source id, so one assignment per source and type is assumed.
@@ -263,7 +263,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         }
                         break;
                     }
-                // Only PriceBookingSchedule and Task are supported; any other link type throws.
+                // Only PBS and Task are supported; any other link type throws.
                 default:
                     throw new InvalidOperationException();
             }
@@ -279,7 +279,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             switch (type)
             {
-                case WorkflowLinkType.PriceBookingSchedule:
+                case WorkflowLinkType.PBS:
                 {
                     var dataQuery = await this.Context.WorkflowStepPBSAssignmentSet.Where(t => ids.Contains(t.SourceId)).ToListAsync();                    
                     if (dataQuery.Count == 0)
@@ -322,7 +322,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             switch (type)
             {
-                case WorkflowLinkType.PriceBookingSchedule:
+                case WorkflowLinkType.PBS:
                 {
                     // Includes load the step and its workflow so the filter on the workflow's
                     // ProposalId can be translated; entries pending in the session are not

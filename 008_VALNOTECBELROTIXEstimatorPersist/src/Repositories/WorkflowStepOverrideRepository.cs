@@ -71,9 +71,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (stepOverride == null)
                 throw new ArgumentNullException("stepOverride");
 
-            // Any type other than PBSWorkflow is stored as a task override. Like the other writes
+            // Any type other than PBS is stored as a task override. Like the other writes
             // here, this only stages the change in the context, and the caller must save it.
-            if (stepOverride.Type == WorkflowLinkType.PBSWorkflow)
+            if (stepOverride.Type == WorkflowLinkType.PBS)
                 await Context.WorkflowStepPBSOverrideSet.AddAsync(stepOverride.GetSnapshot().GetPBSData());
             else
                 await Context.WorkflowStepTaskOverrideSet.AddAsync(stepOverride.GetSnapshot().GetTaskData());
@@ -84,9 +84,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (stepOverride == null)
                 throw new ArgumentNullException("stepOverride");
 
-            // Any type other than PBSWorkflow goes to the task path, which throws
-            // InvalidOperationException unless the type is TaskWorkflow.
-            if (stepOverride.Type == WorkflowLinkType.PBSWorkflow)
+            // Any type other than PBS goes to the task path, which throws
+            // InvalidOperationException unless the type is Task.
+            if (stepOverride.Type == WorkflowLinkType.PBS)
                 await this.UpdatePBSOverrideAsync(stepOverride);
             else
                 await this.UpdateTaskOverrideAsync(stepOverride);
@@ -97,7 +97,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (stepOverride == null)
                 throw new ArgumentNullException("stepOverride");
 
-            if (stepOverride.Type == WorkflowLinkType.PBSWorkflow)
+            if (stepOverride.Type == WorkflowLinkType.PBS)
             {
                 // SingleOrDefaultAsync gives null when the id is missing, and that null is then
                 // passed on to Remove.
@@ -131,7 +131,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // Ids with no matching row are skipped, and nothing is removed until the context is
             // saved.
             var ids = stepOverrides.Select(s => s.Id.Value).ToArray();
-            if (first.Type == WorkflowLinkType.PBSWorkflow)
+            if (first.Type == WorkflowLinkType.PBS)
             {
                 var pbsOverrides = await this.Context.WorkflowStepPBSOverrideSet.Where(a => ids.Contains(a.Id)).ToArrayAsync();
                 this.Context.WorkflowStepPBSOverrideSet.RemoveRange(pbsOverrides);
@@ -148,7 +148,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (stepOverride == null)
                 throw new ArgumentNullException("stepOverride");
 
-            if (stepOverride.Type != WorkflowLinkType.PBSWorkflow)
+            if (stepOverride.Type != WorkflowLinkType.PBS)
                 throw new InvalidOperationException();
 
             // SingleAsync throws when no override has this id, so updating an override that was
@@ -184,7 +184,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (stepOverride == null)
                 throw new ArgumentNullException("stepOverride");
 
-            if (stepOverride.Type != WorkflowLinkType.TaskWorkflow)
+            if (stepOverride.Type != WorkflowLinkType.Task)
                 throw new InvalidOperationException();
 
             var taskOverride = await this.Context.WorkflowStepTaskOverrideSet.SingleAsync(w => w.Id == stepOverride.Id.Value);
@@ -210,11 +210,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             WorkflowStepOverrideSnapshot snapshot = null;
 
-            // Only PBSWorkflow and TaskWorkflow are supported; any other type throws
+            // Only PBS and Task are supported; any other type throws
             // InvalidOperationException.
             switch (type)
             {
-                case WorkflowLinkType.PBSWorkflow:
+                case WorkflowLinkType.PBS:
                     // Associated users are loaded eagerly so the snapshot carries them. When
                     // several rows match the source and step, FirstOrDefault picks one of them and
                     // does not report a duplicate.
@@ -223,7 +223,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     if (pbsDto != null)
                         snapshot = pbsDto.GetSnapshot();
                     break;
-                case WorkflowLinkType.TaskWorkflow:
+                case WorkflowLinkType.Task:
                     var taskSnapshot = await this.Context.WorkflowStepTaskOverrideSet.Include(w => w.WorkflowTaskOverrideAssociatedUsers)
                         .FirstOrDefaultAsync(t => t.SourceId == source.Value && t.StepId == step.Value);
                     if (taskSnapshot != null)
@@ -242,7 +242,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             switch (type)
             {
-                case WorkflowLinkType.PBSWorkflow:
+                case WorkflowLinkType.PBS:
                     var pbs = await this.Context.WorkflowStepPBSOverrideSet
                         .Include(w => w.WorkflowPBSOverrideAssociatedUsers)
                         .Where(t => t.SourceId == source.Value)
@@ -262,7 +262,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     if (pbs != null)
                         snapshots = pbs.Select(pbsDto => pbsDto.GetSnapshot()).ToList();
                     break;
-                case WorkflowLinkType.TaskWorkflow:
+                case WorkflowLinkType.Task:
                     var task = await this.Context.WorkflowStepTaskOverrideSet
                         .Include(w => w.WorkflowTaskOverrideAssociatedUsers)
                         .Where(t => t.SourceId == source.Value)
@@ -293,7 +293,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             switch (type)
             {
-                case WorkflowLinkType.PBSWorkflow:
+                case WorkflowLinkType.PBS:
                     // Step and its Workflow are loaded so the filter can reach the proposal id
                     // through the step's workflow.
                     var pbs = await this.Context.WorkflowStepPBSOverrideSet
@@ -304,7 +304,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     if (pbs != null)
                         snapshots = pbs.Select(pbsDto => pbsDto.GetSnapshot()).ToList();
                     break;
-                case WorkflowLinkType.TaskWorkflow:
+                case WorkflowLinkType.Task:
                     var task = await this.Context.WorkflowStepTaskOverrideSet
                         .Include(w => w.WorkflowTaskOverrideAssociatedUsers)
                         .Include(w => w.Step).ThenInclude(s => s.Workflow)
@@ -328,7 +328,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             switch (type)
             {
-                case WorkflowLinkType.PBSWorkflow:
+                case WorkflowLinkType.PBS:
                     var pbs = await this.Context.WorkflowStepPBSOverrideSet
                         .Include(w => w.WorkflowPBSOverrideAssociatedUsers)
                         .Where(t => t.StepId == step.Value)
@@ -336,7 +336,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     if (pbs != null)
                         snapshots = pbs.Select(pbsDto => pbsDto.GetSnapshot()).ToList();
                     break;
-                case WorkflowLinkType.TaskWorkflow:
+                case WorkflowLinkType.Task:
                     var task = await this.Context.WorkflowStepTaskOverrideSet
                         .Include(w => w.WorkflowTaskOverrideAssociatedUsers)
                         .Where(t => t.StepId == step.Value)

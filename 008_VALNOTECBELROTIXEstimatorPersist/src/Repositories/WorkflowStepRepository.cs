@@ -8,8 +8,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
     using Domain.Workflow.Model;
     using Microsoft.EntityFrameworkCore;
     using SharedKernel.ValueObjects;
-    using Utils;
-    using ValueObjects;
 
     /// <summary>
     /// Turns stored rows into WorkflowStep domain objects through snapshots, and queues changes to

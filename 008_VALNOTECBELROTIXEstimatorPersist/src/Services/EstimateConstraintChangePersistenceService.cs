@@ -6,6 +6,7 @@ using VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Microsoft.EntityFrameworkCore;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 

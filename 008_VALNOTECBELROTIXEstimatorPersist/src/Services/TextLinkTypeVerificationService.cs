@@ -21,9 +21,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services
             // Content made of one space byte is treated as having no text.
             var empty = new byte[] { System.Convert.ToByte(' ') };
 
-            // Switching to Document checks the proposal's breakdown structure content; every other
+            // Switching to PBS checks the proposal's breakdown structure content; every other
             // link type checks task content.
-            if (newLinkType == TaskCustomFieldTextLink.Document)
+            if (newLinkType == TaskCustomFieldTextLink.PBS)
             {
                 // Rows count as existing text only with a non-null positive Size and content other
                 // than the single space.

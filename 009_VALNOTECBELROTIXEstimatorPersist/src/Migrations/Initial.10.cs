@@ -5,11 +5,9 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20190524210800_Initial")]
     public partial class Initial : Migration
     {
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private void UpEstimateValuesAndExpenses(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "ResourceEstimateDiscreteValue",
@@ -87,14 +85,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                         principalColumn: "Id",
                         onDelete: ReferentialAction.Restrict);
                 });
-        }
-
-        /// <summary>
-        /// Down is empty, so rolling back this migration leaves all three tables in place; they
-        /// would have to be dropped by hand.
-        /// </summary>
-        protected override void Down(MigrationBuilder migrationBuilder)
-        {
         }
     }
 }

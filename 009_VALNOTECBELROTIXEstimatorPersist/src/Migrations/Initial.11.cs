@@ -4,14 +4,12 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20190524210800_Initial")]
     public partial class Initial : Migration
     {
         /// <summary>
         /// Creates only the link table; the four referenced tables must already exist.
         /// </summary>
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private void UpTravelExpenseLocalResourceFieldInfo(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "TravelExpenseLocalResourceFieldInfo",

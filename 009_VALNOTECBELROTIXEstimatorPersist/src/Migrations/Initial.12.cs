@@ -6,7 +6,7 @@ using Microsoft.EntityFrameworkCore.Metadata;
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations {
     public partial class Initial : Migration {
 
-        protected override void Up(MigrationBuilder migrationBuilder) {
+        private void UpTravelExpenseResourceFieldInfo(MigrationBuilder migrationBuilder) {
 
             // add foreign keys
             migrationBuilder.CreateTable(

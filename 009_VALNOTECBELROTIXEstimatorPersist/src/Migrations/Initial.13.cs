@@ -4,7 +4,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
     public partial class Initial : Migration
     {
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private void UpDefaultTravelExpenseResourceFieldInfo(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "DefaultTravelExpenseResourceFieldInfo",

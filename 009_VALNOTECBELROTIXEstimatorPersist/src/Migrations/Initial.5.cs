@@ -3,8 +3,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20190524210800_Initial")]
     public partial class Initial : Migration
     {
         /// <summary>
@@ -12,7 +10,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
         /// DirectRateTable, RateBand and IndirectPool must already exist in the database, or the
         /// foreign keys fail.
         /// </summary>
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private void UpRateTableElements(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "TravelRateTableElement",

@@ -1,15 +1,12 @@
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Enums.Resource.Field;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20190524210800_Initial")]
     public partial class Initial : Migration
     {
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private void UpTaskFollowerAndDefaultResourceField(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "TaskFollower",

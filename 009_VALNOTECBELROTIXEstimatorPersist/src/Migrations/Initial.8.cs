@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20190524210800_Initial")]
     public partial class Initial : Migration
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
     public partial class Initial : Migration
     {
-        protected override void Up(MigrationBuilder migrationBuilder)
+        private void UpAliasFieldInfo(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.CreateTable(
                 name: "AliasLocalResourceFieldInfo",

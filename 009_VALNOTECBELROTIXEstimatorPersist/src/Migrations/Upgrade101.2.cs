@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Migrations;
 // ReSharper disable once CheckNamespace
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20190702234221_Upgrade101")]
     public partial class Upgrade101 : Migration
     {
         /// <summary>

@@ -7,5 +7,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
     [Migration("20191029185233_Upgrade103")]
     public partial class Upgrade103 : Migration
     {
+        /// <summary>
+        /// This version changed no table.
+        /// </summary>
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+        }
     }
 }

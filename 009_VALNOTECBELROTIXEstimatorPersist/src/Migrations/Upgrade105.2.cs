@@ -7,8 +7,6 @@ using VALNOTEC.BELROTIX.Estimator.Persistence.EF;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
 {
-    [DbContext(typeof(SqlServerDbContext))]
-    [Migration("20200506204900_Upgrade105")]
     public partial class Upgrade105 : Migration
     {
         protected override void Down(MigrationBuilder migrationBuilder)

@@ -9,8 +9,7 @@ using System.Threading.Tasks;
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
 {
     /// <summary>
-    /// Finds the resource alias locks whose alias belongs to a task under one of the given
-    /// breakdown items.
+    /// Finds the resource alias locks whose alias belongs to one of the given breakdown items.
     /// </summary>
     public sealed class ResourceAliasByPBSResolver : IRelatedAggregateResolver
     {
@@ -18,18 +17,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
         {
             // Raw ids let the Contains filter translate into an SQL IN list.
             var all = containers.Select(c => c.Value).ToArray();
-            // The projection goes through the alias and then its task, so the filter runs on the
-            // task's breakdown item id.
+            // The projection goes through the alias, so the filter runs on the alias's breakdown
+            // item id.
             var rawResult =
                 await context
                     .ResourceAliasLockSet
                     .Include(ral => ral.ResourceAliasData)
-                        .ThenInclude(r => r.TaskData)
                     .Select(ral  =>
                         new {
-                             ral.ResourceAliasData.TaskData.ProposalBreakdownStructureId
+                             ral.ResourceAliasData.ProposalBreakdownStructureId
                             ,ral.LockId
-                            ,ral.AggregateType
+                            ,AggregateType = LockAggregateType.Alias
                         })
                     .Where(c => all.Contains(c.ProposalBreakdownStructureId))
                     .Select(c => new { Root = c.ProposalBreakdownStructureId, Related = new KeyValuePair<EntityId, LockAggregateType>((EntityId)c.LockId, c.AggregateType) } )

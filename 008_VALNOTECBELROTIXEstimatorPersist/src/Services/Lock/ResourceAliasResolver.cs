@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
             var data = await Task.FromResult(context.ChangeTracker.Entries<ResourceEstimateData>()
                 .Where(a => a.State == EntityState.Added && filter.Contains(a.Entity.TaskId))
                 .Select(a => new RelatedAggregateEntry<Guid, KeyValuePair<EntityId, LockAggregateType>>(a.Entity.TaskId,
-                    new KeyValuePair<EntityId, LockAggregateType>((EntityId) a.Entity.ResourceAliasId, LockAggregateType.ResourceAliasData)))
+                    new KeyValuePair<EntityId, LockAggregateType>((EntityId) a.Entity.ResourceAliasId, LockAggregateType.Alias)))
                 .ToArray());
             var result = new RelatedAggregateCollection();
             foreach (var container in containers)

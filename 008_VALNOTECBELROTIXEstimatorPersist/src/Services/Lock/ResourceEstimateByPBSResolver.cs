@@ -24,12 +24,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
                 await context
                     .ResourceEstimateLockSet
                     .Include(rel => rel.ResourceEstimateData)
-                        .ThenInclude(r => r.TaskData)
+                        .ThenInclude(r => r.Task)
                     .Select(rel  =>
                         new {
-                             rel.ResourceEstimateData.TaskData.ProposalBreakdownStructureId
+                             rel.ResourceEstimateData.Task.ProposalBreakdownStructureId
                             ,rel.LockId
-                            ,rel.AggregateType
+                            ,AggregateType = LockAggregateType.ResourceEstimate
                         })
                     .Where(c => all.Contains(c.ProposalBreakdownStructureId))
                     .Select(c => new { Root = c.ProposalBreakdownStructureId, Related = new KeyValuePair<EntityId, LockAggregateType>((EntityId)c.LockId, c.AggregateType) } )

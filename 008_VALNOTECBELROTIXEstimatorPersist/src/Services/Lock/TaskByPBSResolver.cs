@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
                         new {
                              t.TaskData.ProposalBreakdownStructureId
                             ,t.LockId
-                            ,t.AggregateType
+                            ,AggregateType = LockAggregateType.Task
                         })
                     .Where(c => all.Contains(c.ProposalBreakdownStructureId))
                     .Select(c => new { Root = c.ProposalBreakdownStructureId, Related = new KeyValuePair<EntityId, LockAggregateType>((EntityId)c.LockId, c.AggregateType) } )

@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
             var data = await Task.FromResult(context.ChangeTracker.Entries<TravelEstimateData>()
                 .Where(r => r.State == EntityState.Added && filter.Contains(r.Entity.TaskId))
                 .Select(r => new RelatedAggregateEntry<Guid, KeyValuePair<EntityId, LockAggregateType>>(r.Entity.TaskId,
-                    new KeyValuePair<EntityId, LockAggregateType>((EntityId) r.Entity.Id, LockAggregateType.TravelEstimateData)))
+                    new KeyValuePair<EntityId, LockAggregateType>((EntityId) r.Entity.Id, LockAggregateType.TravelEstimate)))
                 .ToArray());
             var result = new RelatedAggregateCollection();
             foreach (var container in containers)

@@ -27,7 +27,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
                 context.ChangeTracker.Entries<TravelEstimateData>()
                     .Where(a => a.State == EntityState.Added && filter.Contains(a.Entity.TaskId))
                     .Select(a => new KeyValuePair<Guid, KeyValuePair<EntityId, LockAggregateType>>(a.Entity.TaskId,
-                        new KeyValuePair<EntityId, LockAggregateType>((EntityId)a.Entity.TravelId, LockAggregateType.Travel)))
+                        new KeyValuePair<EntityId, LockAggregateType>((EntityId)a.Entity.TravelId, LockAggregateType.Trip)))
                         .ToArray();
 
             // Containers are checked in the order given, and only the first with added travel
