@@ -16,6 +16,16 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
 
         public async Task<int> RemoveExpiredGrants()
         {
+            if (this.context.Database.IsMySql())
+            {
+                // The same rule on MariaDB, with the current UTC time passed as a parameter.
+                return await this.context.Database.ExecuteSqlRawAsync(
+                    "DELETE FROM `PersistedGrant` " +
+                    "WHERE DATE_ADD(CAST(REPLACE(LEFT(JSON_VALUE(Data, '$.CreationTime'), 19), 'T', ' ') AS DATETIME), " +
+                    "INTERVAL CAST(JSON_VALUE(Data, '$.Lifetime') AS SIGNED) SECOND) <= {0}",
+                    System.DateTime.UtcNow);
+            }
+
             var sqlStatement = new System.Text.StringBuilder();
             sqlStatement.Append("DELETE FROM [dbo].[PersistedGrant] ");
             sqlStatement.Append("WHERE [Key] IN ( ");

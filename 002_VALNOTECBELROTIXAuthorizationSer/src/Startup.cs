@@ -34,7 +34,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
             services.AddHttpContextAccessor();
             services.AddPersistence(Configuration);
 
-            services.AddIdentityServer(Configuration);
+            AuthorizationServer.Configuration.ConfigurationExtensions.AddIdentityServer(services, Configuration);
             services.ConfigureIIS();
             services.AddAccount();
             services.AddGrants();

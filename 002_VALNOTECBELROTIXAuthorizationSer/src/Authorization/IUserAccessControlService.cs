@@ -1,4 +1,3 @@
-using VALNOTEC.BELROTIX.Estimator.Domain.ValueObjects;
 using System;
 using System.Threading.Tasks;
 

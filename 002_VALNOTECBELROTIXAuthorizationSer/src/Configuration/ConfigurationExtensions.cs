@@ -11,7 +11,6 @@ using Microsoft.Extensions.Options;
 using System;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using UserManagementEF.EF;
 
 namespace VALNOTEC.BELROTIX.AuthorizationServer.Configuration
 {
@@ -173,7 +172,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Configuration
         {
             services.Configure<IISOptions>(iis =>
             {
-                iis.AuthenticationDisplayName = Account.Configuration.AccountOptions.WindowsAuthenticationSchemeName;
+                iis.AuthenticationDisplayName = Account.AccountOptions.WindowsAuthenticationSchemeName;
                 // IIS does not sign users in by itself; the Windows scheme is used only when asked
                 // for explicitly.
                 iis.AutomaticAuthentication = false;

@@ -131,7 +131,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Licensing
         {
             var repository = provider.GetService<ILicensingRepository>();
             var licensingProdouKey = ProPricerProductKey.Factory.Create(key);
-            var nextRegistration = ProPricerRegistration.ChangeProPricerKey(licensingProdouKey);
+            var nextRegistration = BelroTixRegistration.ChangeBelroTixKey(licensingProdouKey);
             var dto = new LicensingDTO();
 
             var registration = await repository.GetRegistrationAsync();

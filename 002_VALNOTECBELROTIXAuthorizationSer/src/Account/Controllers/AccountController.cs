@@ -315,7 +315,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Account.Controllers
 
                 ModelState.AddModelError("External", ex.Message);
 
-                var vm = await accountService.BuildLoginViewModelAsync(null);
+                var vm = await accountService.BuildLoginViewModelAsync((string)null);
 
                 return View(AccountStrings.LoginName, vm);
             }
