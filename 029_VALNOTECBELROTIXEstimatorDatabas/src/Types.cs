@@ -3,11 +3,12 @@ using System;
 namespace VALNOTEC.BELROTIX.Estimator.DatabaseSetup.Abstractions
 {
     /// <summary>
-    /// Only SQL Server is defined, which is also the CommandContext default.
+    /// SQL Server is also the CommandContext default.
     /// </summary>
     public enum DatabaseType
     {
         SqlServer,
+        MySql,
     }
     public enum VersionType
     {
