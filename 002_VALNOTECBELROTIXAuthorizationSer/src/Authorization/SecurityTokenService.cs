@@ -2,7 +2,6 @@ using System;
 using IdentityModel;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
-using VALNOTEC.BELROTIX.AuthorizationServer.Infrastructure.Extensions;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Encrypt;
 
 namespace VALNOTEC.BELROTIX.AuthorizationServer.Authorization
@@ -14,19 +13,28 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Authorization
     public class SecurityTokenService : ISecurityTokenCreationService, ISecurityTokenValidationService
     {
         private readonly IHttpContextAccessor contextAccessor;
+        private readonly ISessionService sessionService;
+        private readonly ITokenHandlerService tokenHandlerService;
+        private readonly IUserAccessControlService accessControl;
 
-        public SecurityTokenService(IHttpContextAccessor contextAccessor)
+        public SecurityTokenService(IHttpContextAccessor contextAccessor, ISessionService sessionService, ITokenHandlerService tokenHandlerService, IUserAccessControlService accessControl)
         {
             this.contextAccessor = contextAccessor;
+            this.sessionService = sessionService;
+            this.tokenHandlerService = tokenHandlerService;
+            this.accessControl = accessControl;
         }
 
         public string CreateToken()
         {
             var user = contextAccessor.HttpContext?.User;
+            var handler = tokenHandlerService.GetCurrentHanlder();
             var token = new SecurityToken
             {
-                UserId = user?.FindFirst(JwtClaimTypes.Subject)?.Value,
-                Session = user.GetSession(),
+                // A caller with a reference token rather than the sign-in cookie owns the token
+                // through its grant.
+                UserId = user?.FindFirst(JwtClaimTypes.Subject)?.Value ?? (handler == null ? null : accessControl.GetUserByHandler(handler).Result.ToString()),
+                Session = sessionService.GetCurrentSession().Result,
                 Resource = SecurityTokenConstants.AuthResource
             };
 

@@ -61,9 +61,9 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Authorization
             var count = await grantsService.GetGrantsCount();
             var expirationDate = this.GetExpirationDate(ppActivation, registration);
 
-            // Unlimited offline keys never expire by date; only the stored Expired flag stops
-            // them.
-            if (registration.Expired || (registration.KeyType != KeyType.UnLimitedOffline.GetName() && expirationDate <= DateTime.Now))
+            // Unlimited offline keys without an expiration date never expire by date; only the
+            // stored Expired flag stops them. (006 keys of type Full go by this name, dated or not.)
+            if (registration.Expired || ((registration.KeyType != KeyType.UnLimitedOffline.GetName() || expirationDate != DateTime.MinValue) && expirationDate <= DateTime.Now))
             {
                 // The flag is saved once so later checks fail on it without working out the date
                 // again.

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using VALNOTEC.BELROTIX.Estimator.Domain.Context;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Dispatcher;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 
@@ -29,18 +31,31 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Configuration
             // One dispatcher, with its context, per scope (one call or request).
             services.TryAddScoped<IDomainDispatcher, DomainDispatcher>();
 
-            foreach (var contract in types.Where(t => t.IsInterface && (GetName(t).EndsWith("Service") || GetName(t).EndsWith("Cache"))))
-            {
-                var implementation = FindImplementation(contract, classes);
-                if (implementation == null)
-                    continue;
+            var registrations = types
+                .Where(t => t.IsInterface && (GetName(t).EndsWith("Service") || GetName(t).EndsWith("Cache")))
+                .Select(contract => new KeyValuePair<Type, Type>(contract, FindImplementation(contract, classes)))
+                .Where(r => r.Value != null)
+                .ToList();
 
-                // Caches hold what one call has loaded; services keep no state of their own.
-                if (GetName(contract).EndsWith("Cache"))
-                    services.TryAddScoped(contract, implementation);
-                else
-                    services.TryAddTransient(contract, implementation);
+            // A class the container can't build (it takes a value only its caller has, such as a
+            // proposal's curve library) is left to its callers, and so is every class built on it.
+            var domainContracts = new HashSet<Type>(registrations.Select(r => r.Key));
+            while (registrations.RemoveAll(r => !CanBuild(r.Value, domainContracts, new HashSet<Type>(registrations.Select(x => x.Key)))) > 0)
+            {
             }
+
+            foreach (var registration in registrations)
+            {
+                // Caches hold what one call has loaded; services keep no state of their own.
+                if (GetName(registration.Key).EndsWith("Cache"))
+                    services.TryAddScoped(registration.Key, registration.Value);
+                else
+                    services.TryAddTransient(registration.Key, registration.Value);
+            }
+
+            // Deletes users on behalf of the user of the call.
+            services.TryAddTransient<IDeleteMultipleUserService>(p =>
+                new DeleteMultipleUserService(p, p.GetService<IDomainDispatcher>().Context.UserId));
 
             foreach (var handler in classes.Where(t => !t.IsGenericTypeDefinition))
             {
@@ -60,6 +75,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Configuration
         /// </summary>
         private static string GetName(Type type) =>
             type.Name.IndexOf('`') < 0 ? type.Name : type.Name.Substring(0, type.Name.IndexOf('`'));
+
+        /// <summary>
+        /// True when a constructor takes only what the container holds: the provider, services the
+        /// domain registers, and interfaces it leaves to the host (repositories and the like).
+        /// </summary>
+        private static bool CanBuild(Type implementation, HashSet<Type> domainContracts, HashSet<Type> registered) =>
+            implementation.GetConstructors().Any(c => c.GetParameters().All(p =>
+                p.ParameterType == typeof(IServiceProvider)
+                || registered.Contains(p.ParameterType)
+                || (p.ParameterType.IsInterface && !domainContracts.Contains(p.ParameterType))));
 
         private static Type FindImplementation(Type contract, Type[] classes)
         {

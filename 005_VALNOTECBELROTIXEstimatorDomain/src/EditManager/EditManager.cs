@@ -66,11 +66,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.EditManager
         }
 
         /// <summary>
-        /// Aggregates of a type this layer does not guard need no check.
+        /// An edit of no aggregates, or of a type this layer does not guard, needs no check.
         /// </summary>
         protected virtual Task<bool> CanSkipValidationAsync(AggregateRoot[] aggregates, EditAction action)
         {
-            return System.Threading.Tasks.Task.FromResult(!IsRegistered(typeof(TAggregate)));
+            return System.Threading.Tasks.Task.FromResult(aggregates.Length == 0 || !IsRegistered(typeof(TAggregate)));
         }
 
         protected virtual IEditStrategy GetEditStrategy(TAggregate[] aggregates, EditAction action)

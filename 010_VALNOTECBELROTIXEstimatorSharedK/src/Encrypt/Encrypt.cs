@@ -60,7 +60,7 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Encrypt
                                              CryptoStreamMode.Read))
                 {
                     plainTextBytes = new byte[cipherTextBytes.Length];
-                    decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                    decryptedByteCount = cryptoStream.ReadAtLeast(plainTextBytes, plainTextBytes.Length, false);
                     cryptoStream.Close();
                 }
                 memoryStream.Close();

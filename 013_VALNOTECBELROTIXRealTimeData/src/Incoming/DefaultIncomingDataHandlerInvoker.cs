@@ -94,8 +94,8 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
 
         private async Task<bool> Authorize(string token)
         {
-            var canPass = this.canAuthenticate;
-            if(canPass)
+            var canPass = !this.canAuthenticate;
+            if(!canPass)
             {
                 canPass = await this.tokenValidator.Validate(token);
             }

@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.WebSockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
+{
+    /// <summary>
+    /// The active sessions API and their live push on the /events socket.
+    /// </summary>
+    [Collection(AuthorizationServerCollection.Name)]
+    public class SessionsTests
+    {
+        private readonly AuthorizationServer server;
+
+        public SessionsTests(AuthorizationServer server) => this.server = server;
+
+        [Fact]
+        public async Task Active_sessions_are_listed_and_one_is_revoked()
+        {
+            using var client = server.CreateClient(await server.GetTokenAsync(server.Administrator));
+            var other = await server.GetTokenAsync(server.PlainUser);
+            var otherKey = ReferenceTokenHashGenerator.GetHashedKey(other);
+
+            var sessions = JArray.Parse(await client.GetStringAsync("/Sessions/GetActiveSessions"));
+            var listed = sessions.Single(s => (string)s["key"] == otherKey);
+            Assert.Equal(server.PlainUser.Email, (string)listed["userEmail"]);
+            Assert.Equal("EstimatorFLEX", (string)listed["clientName"]);
+
+            var revoked = JObject.Parse(await (await client.PostAsync("/Sessions/Revoke", AuthorizationServer.Json(new { ActiveSessions = new[] { otherKey } }))).Content.ReadAsStringAsync());
+            Assert.Equal(otherKey, (string)revoked["success"].Single());
+            Assert.DoesNotContain(JArray.Parse(await client.GetStringAsync("/Sessions/GetActiveSessions")), s => (string)s["key"] == otherKey);
+        }
+
+        [Fact]
+        public async Task A_subscription_with_the_sessions_page_token_receives_the_session_of_a_new_grant()
+        {
+            using var client = server.CreateClient(await server.GetTokenAsync(server.Administrator));
+            // The sessions page, here as the revoke answer for no session, carries the socket's token.
+            var page = WebUtility.HtmlDecode(await (await client.PostAsync("/Sessions/Revoke", AuthorizationServer.Json(new { ActiveSessions = new string[0] }))).Content.ReadAsStringAsync());
+            Assert.Contains("Sorry, you are unable to revoke your own access.", page);
+            var token = Regex.Match(page, "data-token=\"([^\"]+)\"").Groups[1].Value;
+
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri(server.Url.Replace("http:", "ws:") + "/events"), CancellationToken.None);
+            await SendAsync(socket, new { Handler = "Subscribe", Token = token, Payload = new { SourceName = "ActiveSessions" } });
+            var reply = await ReceiveAsync(socket);
+            Assert.True((bool)reply["success"], reply.ToString());
+
+            // A new grant of the plain user: its live token is revoked first, so the next one is stored anew.
+            await RevokeAsync(await server.GetTokenAsync(server.PlainUser));
+            await server.GetTokenAsync(server.PlainUser);
+
+            JObject pushed;
+            do pushed = await ReceiveAsync(socket); while ((string)pushed["action"] != "Add");
+            Assert.Equal("ActiveSessions", (string)pushed["source"]);
+            Assert.Equal(server.PlainUser.Email, (string)pushed["data"]["userEmail"]);
+        }
+
+        [Fact]
+        public async Task Without_required_authorization_a_subscription_needs_no_token()
+        {
+            var (host, url) = await server.StartAsync(new Dictionary<string, string>(server.Connection) { ["RealTimeData:RequireAuthorization"] = "false" });
+            using (host)
+            {
+                JObject reply;
+                using (var socket = new ClientWebSocket())
+                {
+                    await socket.ConnectAsync(new Uri(url.Replace("http:", "ws:") + "/events"), CancellationToken.None);
+                    await SendAsync(socket, new { Handler = "Subscribe", Payload = new { SourceName = "ActiveSessions" } });
+                    reply = await ReceiveAsync(socket);
+                    await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+                }
+                await host.StopAsync();
+                Assert.True((bool)reply["success"], reply.ToString());
+            }
+        }
+
+        private async Task RevokeAsync(string token)
+        {
+            using var client = server.CreateClient();
+            var response = await client.PostAsync("/connect/revocation", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["client_id"] = "estimatorflex",
+                ["client_secret"] = "estimatorflex-secret",
+                ["token"] = token
+            }));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        private static Task SendAsync(WebSocket socket, object message) =>
+            socket.SendAsync(Encoding.UTF8.GetBytes(JObject.FromObject(message).ToString()), WebSocketMessageType.Text, true, CancellationToken.None);
+
+        private static async Task<JObject> ReceiveAsync(WebSocket socket)
+        {
+            var buffer = new byte[65536];
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            var result = await socket.ReceiveAsync(buffer, timeout.Token);
+            return JObject.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count));
+        }
+    }
+}
