@@ -17,6 +17,7 @@ using VALNOTEC.BELROTIX.AuthorizationServer.Services;
 using VALNOTEC.BELROTIX.Estimator.Licensing.Core.Model;
 using VALNOTEC.BELROTIX.Estimator.Licensing.Core.Services;
 using VALNOTEC.BELROTIX.Estimator.Persistence.Configuration;
+using WindowsAuthentication;
 
 namespace VALNOTEC.BELROTIX.AuthorizationServer
 {
@@ -36,6 +37,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
 
             AuthorizationServer.Configuration.ConfigurationExtensions.AddIdentityServer(services, Configuration);
             services.ConfigureIIS();
+            // The "Windows" scheme that IIS gives the application (a stand-in outside IIS).
+            services.AddAuthentication().AddWindowsAuthentication(Account.AccountOptions.WindowsAuthenticationSchemeName, Account.AccountOptions.WindowsAuthenticationSchemeName);
             services.AddAccount();
             services.AddGrants();
             services.AddEvents();

@@ -59,6 +59,21 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
         }
 
         [Fact]
+        public async Task Windows_sign_in_without_a_windows_account_ends_at_the_unauthorized_page()
+        {
+            using var client = server.CreateClient();
+            var login = await client.GetStringAsync("/Account/Login");
+            Assert.Contains("/Account/ExternalLogin?provider=Windows", login);
+
+            var request = new HttpRequestMessage(HttpMethod.Get, "/Account/ExternalLogin?provider=Windows&returnUrl=%2F");
+            request.Headers.Accept.ParseAdd("text/html");
+            var response = await client.SendAsync(request);
+
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.Contains("You are not authorized to access the application.", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task Home_redirects_to_the_application_and_error_and_access_denied_pages_show()
         {
             using var client = server.CreateClient();
