@@ -23,6 +23,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
 
         public HttpClient Client { get; private set; }
 
+        /// <summary>The server's services (report models, data context creator, report data).</summary>
+        public IServiceProvider Services => host.Services;
+
         public async Task InitializeAsync()
         {
             host = Program.CreateHostBuilder(new string[0])

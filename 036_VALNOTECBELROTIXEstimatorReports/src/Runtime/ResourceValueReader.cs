@@ -26,17 +26,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
 		}
 
 		/// <summary>
-		/// A null resource reads as Empty. The resource name goes through the name formatter when
-		/// one is given (the ResourceDisplay macro). Local and external resource fields are found
-		/// by their binding's definition id; the "__Description" field reads the value's
-		/// description. A field name not known here reads as Undetermined so callers can try other
-		/// readers.
+		/// A null resource reads as Empty for the resource's own fields and as Undetermined for
+		/// any other, so the estimate readers after it still read theirs. The resource name goes
+		/// through the name formatter when one is given (the ResourceDisplay macro). Local and
+		/// external resource fields are found by their binding's definition id; the "__Description"
+		/// field reads the value's description. A field name not known here reads as Undetermined
+		/// so callers can try other readers.
 		/// </summary>
 		public DataValue ReadValue(DataField field, Resource source, IMacroProvider resourceNameFormatter = null)
 		{
 			if (source == null)
 			{
-				return DataValue.Empty;
+				return ReadValue(field, new Resource()).IsUndetermined() ? DataValue.Undetermined : DataValue.Empty;
 			}
 			switch (field.Name)
 			{
