@@ -40,9 +40,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Configuration
             // A class the container can't build (it takes a value only its caller has, such as a
             // proposal's curve library) is left to its callers, and so is every class built on it.
             var domainContracts = new HashSet<Type>(registrations.Select(r => r.Key));
-            while (registrations.RemoveAll(r => !CanBuild(r.Value, domainContracts, new HashSet<Type>(registrations.Select(x => x.Key)))) > 0)
+            int removed;
+            do
             {
+                var registered = new HashSet<Type>(registrations.Select(r => r.Key));
+                removed = registrations.RemoveAll(r => !CanBuild(r.Value, domainContracts, registered));
             }
+            while (removed > 0);
 
             foreach (var registration in registrations)
             {
