@@ -1,6 +1,5 @@
 using System;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.Core.Diagnostics;
 using VALNOTEC.ProPricer.Model.Core.Security;
 using VALNOTEC.ProPricer.Data.Core;
 

@@ -1,5 +1,4 @@
 using System;
-using VALNOTEC.Core.ComponentModel;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Data.Core;
 

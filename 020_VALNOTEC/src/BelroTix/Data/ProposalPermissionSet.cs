@@ -1,5 +1,4 @@
 using System;
-using VALNOTEC.Core.Diagnostics;
 using VALNOTEC.ProPricer.Model.Core.Security;
 
 namespace VALNOTEC.ProPricer.Data {

@@ -1,5 +1,4 @@
 using System;
-using VALNOTEC.ProPricer.DataModelSupport;
 using VALNOTEC.ProPricer.Model;
 
 namespace VALNOTEC.ProPricer.Data {

@@ -8,7 +8,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.BOBaseModel;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
@@ -237,7 +236,7 @@ namespace VALNOTEC.ProPricer.Model
             private static readonly HoursProperty sharedDescriptor = new HoursProperty(BaseId);
         }
 
-        private AccountingCalendarDataBuffer.HoursCollection hours;
+        private HoursCollection hours;
 
         private AccountingCalendar() { }
 

@@ -1,24 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using VALNOTEC.Core.Base.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.DTO.Attributes;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Replication;
 using VALNOTEC.ProPricer.Model.General;
 using Material = VALNOTEC.ProPricer.Model.General.Material;
-using VALNOTEC.ProPricer.Model.General.Uom;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using System.Windows.Forms;
-using VALNOTEC.ProPricer.Model.Calculation;
 using VALNOTEC.ProPricer.Data.Replication;
-using VALNOTEC.ProPricer.Model.Business;
-using VALNOTEC.ProPricer.Model.US.Business;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 
 namespace VALNOTEC.ProPricer.Model

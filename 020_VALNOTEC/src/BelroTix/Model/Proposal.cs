@@ -4,19 +4,14 @@ namespace VALNOTEC.ProPricer.Model
     using System.Collections.Generic;
     using System.Diagnostics;
 
-	using static Core.ValueFormatting;
 
-    using static VALNOTEC.Core.Extensions;
 
-    using Collections;
 
     using Core;
     using Core.DataBuffers;
     using Core.EditContexts;
     using Core.EntityModels;
-    using Core.Persistency.SqlPersistency;
     using Core.Managers;
-    using Core.SystemEvents;
 
     using Data;
     using Data.Core;

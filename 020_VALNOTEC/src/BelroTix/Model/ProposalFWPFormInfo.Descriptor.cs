@@ -1,5 +1,4 @@
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Model.BOPropertyDescriptors;
 using VALNOTEC.ProPricer.Model.General;
 using static VALNOTEC.ProPricer.Model.General.PropertyIds;
 

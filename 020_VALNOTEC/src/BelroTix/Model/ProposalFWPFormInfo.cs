@@ -6,7 +6,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.BMModels;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;

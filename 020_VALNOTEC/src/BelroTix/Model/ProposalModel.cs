@@ -8,7 +8,6 @@ using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
 using System.Linq;
 using System.Collections.Generic;
-using VALNOTEC.ProPricer.Model.ServiceFramework;
 
 namespace VALNOTEC.ProPricer.Model
 {

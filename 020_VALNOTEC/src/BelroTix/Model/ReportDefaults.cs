@@ -11,11 +11,9 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Core.BOPresenter;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.Core;
-using VALNOTEC.ProPricer.Serialization;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 #endregion

@@ -271,7 +271,7 @@ namespace VALNOTEC.ProPricer.Model {
 				return propertyId.IsAnyOf(global::VALNOTEC.ProPricer.Model.General.PropertyIds.TechnicalConsiderationsWeighting, global::VALNOTEC.ProPricer.Model.General.PropertyIds.ManagementCostConsiderationsWeighting);
 			}
 
-			internal override bool Validate(global::VALNOTEC.ProPricer.Model.General.BusinessObject component, ref global::VALNOTEC.ProPricer.Model.Core.BOValidationRuleError errorInfo) {
+			internal override bool Validate(global::VALNOTEC.ProPricer.Model.General.BusinessObject component, ref global::VALNOTEC.ProPricer.Model.General.BOValidationRuleError errorInfo) {
 				var data = ((RiskAssessments) component).DataBuffer;
 				// This is an exact comparison on doubles. For example, 0.5 + 0.5 passes and 0.3 +
 				// 0.7 passes, while 0.4 + 0.5 fails.

@@ -10,7 +10,6 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Data;
 	using VALNOTEC.ProPricer.Data.Core;
 	using VALNOTEC.ProPricer.Data.Core.DTO;
-	using VALNOTEC.ProPricer.Data.ORM;
 	using VALNOTEC.ProPricer.General;
 	using VALNOTEC.ProPricer.Model.Core;
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;

@@ -10,7 +10,6 @@ using System.ServiceModel;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.Core.IO;
-using VALNOTEC.Core.ServiceModel;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;

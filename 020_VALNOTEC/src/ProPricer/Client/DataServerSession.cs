@@ -640,7 +640,7 @@ namespace VALNOTEC.ProPricer.Client
         #endregion
         #region on Server Notification
 
-        Task IDataServerClient.ModificationsAvailable()
+        System.Threading.Tasks.Task IDataServerClient.ModificationsAvailable()
         {
             return this.dataManager.ModificationsAvailable();
         }
@@ -823,7 +823,7 @@ namespace VALNOTEC.ProPricer.Client
         /// Callback errors are swallowed so that one bad message cannot fault the duplex channel.
         /// The message is always disposed.
         /// </summary>
-        Task IDataServerClient.ReceiveChatMessage(Message source)
+        System.Threading.Tasks.Task IDataServerClient.ReceiveChatMessage(Message source)
         {
             try
             {
@@ -842,7 +842,7 @@ namespace VALNOTEC.ProPricer.Client
             return Task.CompletedTask;
         }
 
-        Task IDataServerClient.UpdateChatUserStatus(EntityId userId, ChatUserStatus status)
+        System.Threading.Tasks.Task IDataServerClient.UpdateChatUserStatus(EntityId userId, ChatUserStatus status)
         {
             try
             {

@@ -1,9 +1,9 @@
 using System;
-using DataModelSupport;
 using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Client.Model.Core.Features;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model;
+using static VALNOTEC.ProPricer.Data.DataModelSupport;
 
 namespace VALNOTEC.ProPricer.Data {
   /// <summary>

@@ -7,7 +7,6 @@ using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Rules;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
@@ -75,7 +74,7 @@ namespace VALNOTEC.ProPricer.Model
 		/// other element holding the same material fails the rule. Finding only this element, or
 		/// none, passes.
 		/// </summary>
-		internal override bool ValidateUniqueKeyRule(Rules.BOUniqueKeyRule sender, ref BOValidationRuleError errorInfo)
+		internal override bool ValidateUniqueKeyRule(General.Rules.BOUniqueKeyRule sender, ref BOValidationRuleError errorInfo)
 		{
 			EditManager.UpdateIndexes(parentCollection);
 

@@ -2,14 +2,11 @@ namespace VALNOTEC.ProPricer.Model
 {
 	#region Using Directives
 
-	using Core.BOModels;
 	using Core.DataBuffers;
 	using Core.EntityModels;
-	using Core.Integrations;
 	using VALNOTEC.ProPricer.Data;
 	using static VALNOTEC.ProPricer.Data.Core.DTO.AssetTableData;
 	using General;
-	using General.Collections;
     using Core;
     using VALNOTEC.ProPricer.Model.General.Rules;
 

@@ -4,14 +4,11 @@ namespace VALNOTEC.ProPricer.Model
 
 	using System;
 	using System.Diagnostics;
-	using Core.BOModels;
 	using Core.DataBuffers;
 	using Core.EntityModels;
-	using Core.Integrations;
 	using VALNOTEC.ProPricer.Data;
 	using static VALNOTEC.ProPricer.Data.Core.DTO.AssetTableData;
 	using General;
-	using General.Collections;
 	using General.Rules;
 	using VALNOTEC.ProPricer.Model.Core;
 

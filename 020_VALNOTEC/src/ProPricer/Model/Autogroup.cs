@@ -14,6 +14,7 @@ namespace VALNOTEC.ProPricer.Model
 	using Core.Security;
 	using General.Rules;
 	using Core;
+	using BMObject = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceGroupAssignmentDefinition<VALNOTEC.ProPricer.Model.Proposal, VALNOTEC.ProPricer.Model.AutogroupCollection, VALNOTEC.ProPricer.Model.Autogroup, VALNOTEC.ProPricer.Data.Core.DTO.AutogroupData, VALNOTEC.ProPricer.Model.Core.DataBuffers.AutogroupDataBuffer, VALNOTEC.ProPricer.Model.Core.EditContexts.ResourceGroupAssignmentDefinitionEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.AutogroupDataBuffer>, VALNOTEC.ProPricer.Model.AutogroupDerivativeResourceCollection, VALNOTEC.ProPricer.Model.AutogroupDerivativeResource>.BMObject;
 
 	/// <summary>
 	/// Automatic grouping rule for a proposal: the task selection, position and task type decide

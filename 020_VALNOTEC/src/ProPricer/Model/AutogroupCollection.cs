@@ -1,18 +1,13 @@
 using System;
-using VALNOTEC.Core.Toolkit.Validation;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.Catalog;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Security;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Properties;
-using VALNOTEC.ProPricer.Update.Categories;
-using VALNOTEC.Registration.Services.Licensing.Roles;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Model.Core;
 namespace VALNOTEC.ProPricer.Model
 {
-	using Core.Validations;
 	using Core.EntityModels;
 	using Core.DataBuffers;
 

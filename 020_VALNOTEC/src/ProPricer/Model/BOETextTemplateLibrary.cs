@@ -9,14 +9,11 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.General;
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
-    using VALNOTEC.ProPricer.Model.Core.ManagerServices;
     using VALNOTEC.ProPricer.Model.Core.Security;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.General.Rules;
     using VALNOTEC.ProPricer.Model.Operations;
     using VALNOTEC.ProPricer.Registration;
-    using VALNOTEC.ProPricer.Registration.Messaging;
-    using VALNOTEC.ProPricer.Registration.Messaging.Settings;
 
     /// <summary>
     /// Library collection of estimate text templates. Templates can only be created through the

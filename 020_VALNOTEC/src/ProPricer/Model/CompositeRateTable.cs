@@ -8,7 +8,6 @@ using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.LinkSources;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;

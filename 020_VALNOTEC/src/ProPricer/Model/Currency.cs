@@ -3,14 +3,11 @@ namespace VALNOTEC.ProPricer.Model
 	using System;
 	using VALNOTEC.ProPricer.Data;
 	using VALNOTEC.ProPricer.Data.Core.DTO;
-	using VALNOTEC.ProPricer.Execution;
 	using VALNOTEC.ProPricer.General;
 	using VALNOTEC.ProPricer.Model.Core;
-	using VALNOTEC.ProPricer.Model.Core.BillingModels;
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.Core.Managers;
-	using VALNOTEC.ProPricer.Model.Data.Converters;
 	using VALNOTEC.ProPricer.Model.General;
 	using VALNOTEC.ProPricer.Model.General.Rules;
 

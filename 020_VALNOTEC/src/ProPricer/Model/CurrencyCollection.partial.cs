@@ -1,14 +1,11 @@
 using System.Windows;
 using VALNOTEC.Core;
-using VALNOTEC.Controls;
 using VALNOTEC.ProPricer;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.DataProvider;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.ModelExtensions;
 
 // ReSharper disable CheckNamespace
 namespace VALNOTEC.ProPricer.Model

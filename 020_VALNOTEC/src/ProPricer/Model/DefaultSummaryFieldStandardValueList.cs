@@ -7,7 +7,6 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.Core.Managers;
 	using VALNOTEC.ProPricer.Model.General;
-	using VALNOTEC.ProPricer.Model.General.Core.Business.Interfaces;
 
 	//*****************************************************************************
 	//  Project      : ProPricer

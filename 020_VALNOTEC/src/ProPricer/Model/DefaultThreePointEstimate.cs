@@ -10,7 +10,6 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Resources;
 using VALNOTEC.ProPricer.Data.Core;
 
 namespace VALNOTEC.ProPricer.Model

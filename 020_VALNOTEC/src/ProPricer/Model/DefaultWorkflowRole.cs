@@ -10,13 +10,14 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Model.Core.Managers;
 	using VALNOTEC.ProPricer.Model.General;
 	using VALNOTEC.ProPricer.Model.General.Rules;
+	using VALNOTEC.ProPricer.Data.Core;
 
 	/// <summary>
 	/// A role in the default approval workflow for pricing proposals, with the actions it may take;
 	/// the admin role can be neither renamed, re-permissioned nor deleted.
 	/// </summary>
 	[BODescriptorType(typeof(Descriptor))]
-	[BOBaseModelType(typeof(List))]
+	[BOBaseModelType(typeof(BOBaseModel.List))]
 	[BMCollectionIsLockable(false)]
 	[BMDefaultDataFlags(CoreDataFlags.Master)]
 	public sealed class DefaultWorkflowRole : UniqueNamedEntity<ProposalDefaults, DefaultWorkflowRoleCollection, DefaultWorkflowRole, DefaultWorkflowRoleData, DefaultWorkflowRoleDataBuffer, BOEditContext<DefaultWorkflowRoleDataBuffer>>.BMObject, IStandardObject

@@ -1,5 +1,4 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.ServiceModel;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;

@@ -19,7 +19,7 @@ namespace VALNOTEC.ProPricer.Model
 	/// roles assigned to it.
 	/// </summary>
 	[BODescriptorType(typeof(Descriptor))]
-	[BOBaseModelType(typeof(List))]
+	[BOBaseModelType(typeof(BOBaseModel.List))]
 	[BMCollectionIsLockable(false)]
 	[BMDefaultDataFlags(CoreDataFlags.Master | CoreDataFlags.Detail1)]
 	public sealed class DefaultWorkflowStep : UniqueNamedEntity<ProposalDefaults, DefaultWorkflowStepCollection, DefaultWorkflowStep, DefaultWorkflowStepData, DefaultWorkflowStepDataBuffer, BOEditContext<DefaultWorkflowStepDataBuffer>>.BMObject, IStandardObject

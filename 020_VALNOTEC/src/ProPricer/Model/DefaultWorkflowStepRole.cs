@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.ComponentContexts;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;

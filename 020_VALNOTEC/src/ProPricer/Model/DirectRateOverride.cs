@@ -7,7 +7,6 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Data.Core.DTO;
 	using VALNOTEC.ProPricer.General;
 	using VALNOTEC.ProPricer.Model.Core;
-	using VALNOTEC.ProPricer.Model.Core.BaseModels;
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.General;

@@ -6,17 +6,13 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Old;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.Core.Logging;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.Core.Helpers;
 using VALNOTEC.ProPricer.Configuration;
 using VALNOTEC.ProPricer.Model.Handlers;
-using VALNOTEC.ProPricer.Model.Validation;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -7,30 +7,20 @@ namespace VALNOTEC.ProPricer.Model
     using System.Timers;
     using VALNOTEC.Core;
     using VALNOTEC.Core.Collections;
-    using VALNOTEC.Core.Data;
     using VALNOTEC.Core.IO;
-    using VALNOTEC.Core.Reflection;
-    using VALNOTEC.Core.ServiceModel;
     using VALNOTEC.ProPricer.Data;
     using VALNOTEC.ProPricer.Data.Core;
     using VALNOTEC.ProPricer.Data.Core.DTO;
-    using VALNOTEC.ProPricer.Data.Core.Methods;
-    using VALNOTEC.ProPricer.Data.Core.Security;
     using VALNOTEC.ProPricer.General;
     using VALNOTEC.ProPricer.Model.Core;
-    using VALNOTEC.ProPricer.Model.Core.Annotations;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
     using VALNOTEC.ProPricer.Model.Core.Managers;
-    using VALNOTEC.ProPricer.Model.Core.ManagerServices;
     using VALNOTEC.ProPricer.Model.Core.Security;
-    using VALNOTEC.ProPricer.Model.DataIO;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.General.Rules;
     using VALNOTEC.ProPricer.Model.Operations;
     using VALNOTEC.ProPricer.Registration;
-    using VALNOTEC.ProPricer.Registration.Messaging;
-    using VALNOTEC.ProPricer.Registration.Messaging.Settings;
 
     /// <summary>
     /// Collection of resource field definitions owned by a proposal. Every change is forwarded to

@@ -6,7 +6,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
-    using VALNOTEC.ProPricer.Model.Core.EntityModels.Abstract;
     using VALNOTEC.ProPricer.Model.Core.Managers;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.Operations;

@@ -5,7 +5,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Data.Core.DTO;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
-    using VALNOTEC.ProPricer.Model.Core.EntityModels.Abstract;
     using VALNOTEC.ProPricer.Model.Core.Managers;
 
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Access;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;

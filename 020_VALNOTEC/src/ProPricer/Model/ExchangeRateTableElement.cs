@@ -5,8 +5,6 @@ using System.Data;
 using System.Diagnostics;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Data;
-using VALNOTEC.Core.Runtime;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;

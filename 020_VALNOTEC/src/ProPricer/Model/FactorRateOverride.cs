@@ -19,7 +19,7 @@ namespace VALNOTEC.ProPricer.Model
     /// </summary>
     [BODescriptorType(typeof(Descriptor))]
     [BOBaseModelType(typeof(BOBaseModel.RateOverride))]
-    public sealed class FactorRateOverride : EntityModels.RateOverride<FactorRateOverrideCollection, FactorRateOverride, FactorRateOverrideData, FactorRateOverrideDataBuffer, BOEditContext<FactorRateOverrideDataBuffer>>.BMObject,
+    public sealed class FactorRateOverride : Core.EntityModels.RateOverride<FactorRateOverrideCollection, FactorRateOverride, FactorRateOverrideData, FactorRateOverrideDataBuffer, BOEditContext<FactorRateOverrideDataBuffer>>.BMObject,
         ICopyProcessor<FactorRateOverride, CopyOptions>,
         ICopyable<FactorRateOverride>,
         ILibraryReferenceContainer

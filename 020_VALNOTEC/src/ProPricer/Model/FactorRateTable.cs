@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Access;
-using VALNOTEC.ProPricer.Core.Services;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core;

@@ -11,7 +11,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.Core.Collections;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
     using VALNOTEC.ProPricer.Model.Core;
-    using VALNOTEC.ProPricer.General.Diagnostics;
 
 
     /// <summary>

@@ -10,10 +10,8 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Editing;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using ModelRegistration = VALNOTEC.ProPricer.Model.Registration;
 
 namespace VALNOTEC.ProPricer.Model
 {

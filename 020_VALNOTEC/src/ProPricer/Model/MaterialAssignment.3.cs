@@ -1,10 +1,7 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Data.Utilities;
-using VALNOTEC.ProPricer.Diagnostics;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Descriptors;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;

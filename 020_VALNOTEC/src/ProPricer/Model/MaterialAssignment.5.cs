@@ -7,13 +7,11 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.DataBuffers.Chain;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.ProPricer.Model.Replication;
-using VALNOTEC.ProPricer.Model.Units;
 
 namespace VALNOTEC.ProPricer.Model
 {

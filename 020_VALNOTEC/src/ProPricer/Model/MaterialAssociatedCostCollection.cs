@@ -11,7 +11,7 @@ using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using BMCollection = VALNOTEC.ProPricer.Model.Core.EntityModels.ChildEntity<VALNOTEC.ProPricer.Model.General.IMaterial, VALNOTEC.ProPricer.Model.MaterialAssociatedCostCollection, VALNOTEC.ProPricer.Model.MaterialAssociatedCost, VALNOTEC.ProPricer.Data.Core.DTO.MaterialData.AssociatedCost, VALNOTEC.ProPricer.Model.Core.DataBuffers.MaterialAssociatedCostDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.MaterialAssociatedCostDataBuffer>>.BMCollection;
-using Workspace = VALNOTEC.ProPricer.Model.General.Workspace;
+using Workspace = VALNOTEC.ProPricer.Model.Workspace;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -11,7 +11,7 @@ using TextUtils = VALNOTEC.Core.TextUtils;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Core.Managers;
-using Workspace = VALNOTEC.ProPricer.Model.General.Workspace;
+using Workspace = VALNOTEC.ProPricer.Model.Workspace;
 using EntityManager = VALNOTEC.ProPricer.Model.Core.Managers.MaterialManager;
 
 namespace VALNOTEC.ProPricer.Model

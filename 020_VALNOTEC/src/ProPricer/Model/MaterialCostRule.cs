@@ -1,17 +1,13 @@
 using System;
 using System.Windows;
 using VALNOTEC.Core;
-using VALNOTEC.Controls;
 using VALNOTEC.ProPricer;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.DataBuffers;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.DataProvider;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.ModelExtensions;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 
@@ -712,7 +708,7 @@ namespace VALNOTEC.ProPricer.Model
 			using (OpenAccessibleScope())
 			{
 				return 
-					NameType == MaterialCostRuleNameType.Autonumber ? (index + 1).ToString() :
+					NameType == MaterialCostRuleNameType.None ? (index + 1).ToString() :
 					dataBuffer.ActualName;
 			}
 		}

@@ -13,7 +13,6 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.ProPricer.Model.Core.LookupSearch;
 
 namespace VALNOTEC.ProPricer.Model
 {

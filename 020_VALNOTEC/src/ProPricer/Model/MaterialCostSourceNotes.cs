@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.Commands;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;

@@ -15,7 +15,7 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 
-using Workspace = VALNOTEC.ProPricer.Model.General.Workspace;
+using Workspace = VALNOTEC.ProPricer.Model.Workspace;
 
 namespace VALNOTEC.ProPricer.Model
 {

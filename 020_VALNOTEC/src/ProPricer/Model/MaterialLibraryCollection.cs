@@ -9,7 +9,7 @@ using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using Workspace = VALNOTEC.ProPricer.Model.General.Workspace;
+using Workspace = VALNOTEC.ProPricer.Model.Workspace;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Extensions;
 
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
@@ -13,7 +12,6 @@ using static VALNOTEC.ProPricer.Model.General.Selection;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Resources;
 using VALNOTEC.ProPricer.Client.Model.Core.Features;
 
 namespace VALNOTEC.ProPricer.Model

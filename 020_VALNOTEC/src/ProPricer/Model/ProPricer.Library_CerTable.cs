@@ -3,7 +3,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.Collections;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 

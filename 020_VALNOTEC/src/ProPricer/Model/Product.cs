@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;

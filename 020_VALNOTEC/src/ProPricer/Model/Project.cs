@@ -12,11 +12,12 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
+using ProjectDataFlags = VALNOTEC.ProPricer.Model.Project.DataFlags;
 
 namespace VALNOTEC.ProPricer.Model
 {
 	// ProjectCollection
-	public sealed class ProjectCollection : EntityModels.UniqueNamedEntity<Workspace, ProjectCollection, Project, ProjectData, ProjectDataBuffer, BOEditContext<ProjectDataBuffer>>.BMCollection
+	public sealed class ProjectCollection : Core.EntityModels.UniqueNamedEntity<Workspace, ProjectCollection, Project, ProjectData, ProjectDataBuffer, BOEditContext<ProjectDataBuffer>>.BMCollection
 	{
 		private ProjectCollection() { }
 	}
@@ -25,7 +26,7 @@ namespace VALNOTEC.ProPricer.Model
 	[BODescriptorType(typeof(Project.Descriptor))]
 	[BOBaseModelType(typeof(BOBaseModel.Table))]
 	[BMDefaultDataFlags(ProjectDataFlags.Master)]
-	public sealed class Project : EntityModels.UniqueNamedEntity<Workspace, ProjectCollection, Project, ProjectData, ProjectDataBuffer, BOEditContext<ProjectDataBuffer>>.BMObject, ITrackableComponent, IFolderItem, IComponentContext
+	public sealed class Project : Core.EntityModels.UniqueNamedEntity<Workspace, ProjectCollection, Project, ProjectData, ProjectDataBuffer, BOEditContext<ProjectDataBuffer>>.BMObject, ITrackableComponent, IFolderItem, IComponentContext
 	{
 		#region Rules
 		/// <summary>
@@ -316,6 +317,7 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		internal sealed class DataFlags : BusinessEntity.DataFlags
 		{
+			internal const CoreDataFlags Master1 = CoreDataFlags.Master1;
 			internal const CoreDataFlags Info = CoreDataFlags.Master1;
 			internal const CoreDataFlags All = Master | Master1;
 

@@ -13,7 +13,7 @@ using VALNOTEC.ProPricer.Model.General;
 namespace VALNOTEC.ProPricer.Model
 {
 	// ProjectCostElementCollection
-	public sealed class ProjectCostElementCollection : EntityModels.UniqueNamedEntity<Project, ProjectCostElementCollection, ProjectCostElement, ProjectCostElementData, ProjectCostElementDataBuffer, BOEditContext<ProjectCostElementDataBuffer>>.BMCollection
+	public sealed class ProjectCostElementCollection : Core.EntityModels.UniqueNamedEntity<Project, ProjectCostElementCollection, ProjectCostElement, ProjectCostElementData, ProjectCostElementDataBuffer, BOEditContext<ProjectCostElementDataBuffer>>.BMCollection
 	{
 		private ProjectCostElementCollection() { }
 

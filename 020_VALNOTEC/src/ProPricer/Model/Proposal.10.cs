@@ -11,34 +11,15 @@ namespace VALNOTEC.ProPricer.Model
 	using CoreDataFlags = VALNOTEC.ProPricer.Data.Core.CoreDataFlags;
 	using VALNOTEC.Core;
 	using VALNOTEC.Core.Collections;
-	using VALNOTEC.Core.Collections.Specialized;
-	using VALNOTEC.Core.ValidationRules;
-	using VALNOTEC.Core.ObjectTree;
 	using VALNOTEC.ProPricer;
-	using VALNOTEC.ProPricer.Interfaces;
-	using VALNOTEC.ProPricer.Interfaces.ExtRef;
-	using VALNOTEC.ProPricer.Framework;
-	using VALNOTEC.ProPricer.Framework.Model;
-	using VALNOTEC.ProPricer.Framework.Security;
-	using VALNOTEC.ProPricer.Framework.Client;
-	using VALNOTEC.ProPricer.Framework.Client.Managers;
-	using VALNOTEC.ProPricer.Framework.Repositories;
-	using VALNOTEC.ProPricer.Framework.Repositories.ServerDao;
 	using VALNOTEC.ProPricer.Model;
 	using VALNOTEC.ProPricer.Model.Core;
-	using VALNOTEC.ProPricer.Model.Core.BusinessObjects;
-	using VALNOTEC.ProPricer.Model.Core.Components;
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-	using VALNOTEC.ProPricer.Model.Core.DataBuffers.DataAccessCache;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.General;
 	using VALNOTEC.ProPricer.Model.Operations;
-	using VALNOTEC.ProPricer.Model.Report;
-	using VALNOTEC.ProPricer.Model.Report.Core;
-	using VALNOTEC.ProPricer.Utilities;
-	using VALNOTEC.ProPricer.Utilities.Attributes;
 
-	public sealed partial class Proposal : EntityModels.NamedEntity<Workspace, ProposalCollection, Proposal, ProposalData, ProposalDataBuffer, BOEditContext<ProposalDataBuffer>>.BMObject, IComponentContext, IFolderItem, IBusinessObject, ICoreEditableObject, ICoreObject, ICoreComponent, ITrackableComponent, ISecureComponent, IBOComponent, INameProvider, ITimescaleProvider, ITimescaledPeriodProvider, IPeriodProvider, ITimescaledConstrainingPeriodProvider, IConstrainingPeriodProvider, IAccountingHoursProvider, ICurrencyProvider, IFlexShiftTarget, IAccessTagTarget, IAccessTagNode
+	public sealed partial class Proposal : Core.EntityModels.NamedEntity<Workspace, ProposalCollection, Proposal, ProposalData, ProposalDataBuffer, BOEditContext<ProposalDataBuffer>>.BMObject, IComponentContext, IFolderItem, IBusinessObject, ICoreEditableObject, ICoreObject, ICoreComponent, ITrackableComponent, ISecureComponent, IBOComponent, INameProvider, ITimescaleProvider, ITimescaledPeriodProvider, IPeriodProvider, ITimescaledConstrainingPeriodProvider, IConstrainingPeriodProvider, IAccountingHoursProvider, ICurrencyProvider, IFlexShiftTarget, IAccessTagTarget, IAccessTagNode
 	{
 		
 							public abstract partial class Properties : BusinessObject.Properties

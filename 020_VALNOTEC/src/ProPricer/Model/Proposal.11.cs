@@ -13,7 +13,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Data.Core.DTO;
     using VALNOTEC.ProPricer.Model;
     using VALNOTEC.ProPricer.Model.Core;
-    using VALNOTEC.ProPricer.Model.Core.BOEvents;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.Operations;
 

@@ -5,10 +5,8 @@ using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Process;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.ProPricer.Model.Registration;
 using System;
 
 namespace VALNOTEC.ProPricer.Model

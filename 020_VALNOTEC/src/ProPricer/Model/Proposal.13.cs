@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Layout;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Handlers;
 using VALNOTEC.ProPricer.Registration;
-using VALNOTEC.Core.Data;
 using VALNOTEC.Core.Collections;
 
 

@@ -5,18 +5,13 @@ using System.Linq;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Model.Command;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.BOState;
-using VALNOTEC.ProPricer.Model.Core.ChangeRequests;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.ProPricer.Resources;
 using VALNOTEC.Core;
-using Elements = VALNOTEC.ProPricer.Model.General.BusinessObjectCollectionBase<VALNOTEC.ProPricer.Model.Operations.IElement>;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -1,7 +1,6 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Data.Contract;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
@@ -16,7 +15,7 @@ using DTO = VALNOTEC.ProPricer.Data.Core.DTO;
 namespace VALNOTEC.ProPricer.Model
 {
     public sealed partial class Proposal :
-        EntityModels.NamedEntity<Workspace, ProposalCollection, Proposal, DTO.ProposalData, DataBuffers.ProposalDataBuffer, BOEditContext<DataBuffers.ProposalDataBuffer>>.BMObject,
+        Core.EntityModels.NamedEntity<Workspace, ProposalCollection, Proposal, DTO.ProposalData, Core.DataBuffers.ProposalDataBuffer, BOEditContext<Core.DataBuffers.ProposalDataBuffer>>.BMObject,
         IFolderItem,
         IAccessTagTarget,
         Data.INameProvider, ITimescaleProvider, ITimescaledPeriodProvider, IPeriodProvider, ITimescaledConstrainingPeriodProvider, IConstrainingPeriodProvider, IAccountingHoursProvider,

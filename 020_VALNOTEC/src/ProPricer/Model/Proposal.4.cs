@@ -2,19 +2,13 @@ using System;
 using System.Linq;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Model.Common;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.ProPricer.Model.Registration;
 using DTO = VALNOTEC.ProPricer.Data.Core.DTO;
-using Error = VALNOTEC.ProPricer.Data.Core.Error;
 
 namespace VALNOTEC.ProPricer.Model
 {
-    using MemberInfo = Data.Core.MemberInfo;
-    using CrcMemberInfo = Data.Core.CrcMemberInfo;
-    using AccessTagMemberInfo = Data.Core.AccessTagMemberInfo;
     using AutoNumber = Core.DataBuffers.AutoNumber;
 
     public sealed partial class Proposal

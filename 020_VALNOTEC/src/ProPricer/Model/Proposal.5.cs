@@ -2,8 +2,6 @@ namespace VALNOTEC.ProPricer.Model
 {
 	using System;
 	using VALNOTEC.Core;
-	using VALNOTEC.Core.ServiceModel;
-	using VALNOTEC.Core.ServiceModel.Data;
 	using VALNOTEC.ProPricer;
 	using VALNOTEC.ProPricer.Configuration;
 	using VALNOTEC.ProPricer.Data;
@@ -11,10 +9,8 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.General;
-	using VALNOTEC.ProPricer.Model.General.Collections;
 	using VALNOTEC.ProPricer.Model.General.Rules;
 	using VALNOTEC.ProPricer.Model.Operations;
-	using g = VALNOTEC.ProPricer.Globals;
 	using P = VALNOTEC.ProPricer.Model.Proposal.Properties;
 
 	/// <summary>

@@ -1,16 +1,12 @@
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Logging.Persistence;
-using VALNOTEC.ProPricer.Model.Costing;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
 using System;
 using System.Linq;
-using SpecifiedEVMetricsType = VALNOTEC.ProPricer.Data.SpecifiedEVMetricsType;
 using Core = VALNOTEC.ProPricer.Model.Core;
 using DataBuffers = VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using EntityModels = VALNOTEC.ProPricer.Model.Core.EntityModels;
-using EntityIndexing = VALNOTEC.ProPricer.Model.Core.Pricing.EntityIndexing;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -4,8 +4,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-    using VALNOTEC.ProPricer.Resources;
-    using VALNOTEC.Runtime;
     using System;
     using System.Diagnostics;
 

@@ -13,9 +13,6 @@ using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using Section = VALNOTEC.ProPricer.Data.Section;
-using Reporting = VALNOTEC.ProPricer.Data.Reporting;
-using ComputationFrame = VALNOTEC.ProPricer.Model.Operations.ComputationFrame;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -8,7 +8,7 @@ namespace VALNOTEC.ProPricer.Model
     /// <summary>
     /// Notes with attachments for a proposal, stored under the proposal large-object category.
     /// </summary>
-    public sealed class ProposalNotes : EntityModels.NotesWithAttachments<Proposal, ProposalNotes>
+    public sealed class ProposalNotes : Core.EntityModels.NotesWithAttachments<Proposal, ProposalNotes>
     {
         internal ProposalNotes()
         {

@@ -1,19 +1,8 @@
-using VALNOTEC.ProPricer.Model.Core.BOCollections;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Client.Core.RPC;
 using System.ServiceModel;
-using VALNOTEC.ProPricer.Client.BatchServices;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Client.Core.ServiceModel.BPC;
 using VALNOTEC.ProPricer.Model.Operations;
-using RotoRepos = VALNOTEC.ProPricer.Model.Core.BOCollections.RotoRepository<
-        VALNOTEC.ProPricer.Model.Proposal,
-        VALNOTEC.ProPricer.Model.ProposalCollection,
-        VALNOTEC.ProPricer.Data.Core.DTO.LaborOverrideData,
-        VALNOTEC.ProPricer.Data.Core.DTO.ProposalLaborOverridesData,
-        VALNOTEC.ProPricer.Model.Core.DataBuffers.LaborOverrideDataBuffer,
-        VALNOTEC.ProPricer.Model.Core.DataBuffers.LaborOverrideDataBufferCollection, VALNOTEC.ProPricer.Model.LaborOverride, VALNOTEC.ProPricer.Model.LaborOverrideCollection>;
 
 
 namespace VALNOTEC.ProPricer.Model

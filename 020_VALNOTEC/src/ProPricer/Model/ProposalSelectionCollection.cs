@@ -1,4 +1,3 @@
-using VALNOTEC.Core.ServiceModel;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;

@@ -6,7 +6,6 @@ using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Resources;
 using System;
 using System.Collections.Generic;
 

@@ -1,10 +1,8 @@
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.CoreException;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using static VALNOTEC.ProPricer.Data.Core.ServerCommand;
-using VALNOTEC.ProPricer.Data.Core.ServerException;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;

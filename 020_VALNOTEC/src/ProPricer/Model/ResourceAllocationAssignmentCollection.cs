@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Extensions;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;

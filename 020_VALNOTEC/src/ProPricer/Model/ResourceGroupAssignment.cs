@@ -11,6 +11,7 @@ using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
+using BMObject = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceGroupAssignmentDefinition<VALNOTEC.ProPricer.Model.Task, VALNOTEC.ProPricer.Model.ResourceGroupAssignmentCollection, VALNOTEC.ProPricer.Model.ResourceGroupAssignment, VALNOTEC.ProPricer.Data.Core.DTO.ResourceGroupAssignmentData, VALNOTEC.ProPricer.Model.Core.DataBuffers.ResourceGroupAssignmentDataBuffer, VALNOTEC.ProPricer.Model.Core.EditContexts.ResourceGroupAssignmentDefinitionEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ResourceGroupAssignmentDataBuffer>, VALNOTEC.ProPricer.Model.ResourceGroupAssignmentDerivativeResourceCollection, VALNOTEC.ProPricer.Model.ResourceGroupAssignmentDerivativeResource>.BMObject;
 
 namespace VALNOTEC.ProPricer.Model
 {

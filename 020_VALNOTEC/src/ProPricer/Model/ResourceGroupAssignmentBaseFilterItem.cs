@@ -9,7 +9,6 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Replication;
-using VALNOTEC.ProPricer.Model.Replication.Rules;
 
 namespace VALNOTEC.ProPricer.Model
 {

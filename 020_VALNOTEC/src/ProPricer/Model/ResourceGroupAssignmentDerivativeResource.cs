@@ -10,17 +10,16 @@ using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.ProPricer.Model.Replication;
-using static VALNOTEC.ProPricer.Model.General.Rules.Library;
 
 namespace VALNOTEC.ProPricer.Model
 {
-	using BMObject = General.ResourceGroupAssignmentDerivativeResource;
-	using BMCollection = General.ResourceGroupAssignmentDerivativeResourceCollection;
+	using BMObject = VALNOTEC.ProPricer.Model.ResourceGroupAssignmentDerivativeResource;
+	using BMCollection = VALNOTEC.ProPricer.Model.ResourceGroupAssignmentDerivativeResourceCollection;
 	using BOSpreadEditContext = Core.EditContexts.BOSpreadEditContext<Core.DataBuffers.ResourceGroupAssignmentDataBuffer.DerivativeResource>;
 
 	[BODescriptorType(typeof(ResourceGroupAssignmentDerivativeResource.Descriptor))]
 	public sealed class ResourceGroupAssignmentDerivativeResource :
-		EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<
+		Core.EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<
 			ResourceGroupAssignment, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource,
 			DO.ResourceGroupAssignmentData.DerivativeResource, ResourceGroupAssignmentDataBuffer.DerivativeResource, BOSpreadEditContext>.BMObject,
 		ITaskInfoProvider, ISpreadContainer, IFlexShiftTarget, IFlexShiftTargetEx
@@ -124,7 +123,7 @@ namespace VALNOTEC.ProPricer.Model
 
 		#region BMObject.Descriptor
 
-		private sealed class Descriptor : EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<ResourceGroupAssignment, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource, DO.ResourceGroupAssignmentData.DerivativeResource, ResourceGroupAssignmentDataBuffer.DerivativeResource, BOSpreadEditContext>.BMObject.Descriptor
+		private sealed class Descriptor : Core.EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<ResourceGroupAssignment, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource, DO.ResourceGroupAssignmentData.DerivativeResource, ResourceGroupAssignmentDataBuffer.DerivativeResource, BOSpreadEditContext>.BMObject.Descriptor
 		{
 			public override IBOPropertyDescriptor GetPropertyDescriptor(BOPropertyId propertyId)
 			{

@@ -3,11 +3,10 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
-using static VALNOTEC.ProPricer.Model.General.Rules.Library;
 
 namespace VALNOTEC.ProPricer.Model
 {
-	using BMCollection = General.ResourceGroupAssignmentDerivativeResourceCollection;
+	using BMCollection = VALNOTEC.ProPricer.Model.ResourceGroupAssignmentDerivativeResourceCollection;
 	using BOSpreadEditContext = Core.EditContexts.BOSpreadEditContext<Core.DataBuffers.ResourceGroupAssignmentDataBuffer.DerivativeResource>;
 
 	/// <summary>
@@ -16,7 +15,7 @@ namespace VALNOTEC.ProPricer.Model
 	/// outside this class.
 	/// </summary>
 	public sealed class ResourceGroupAssignmentDerivativeResourceCollection :
-		EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<
+		Core.EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<
 			ResourceGroupAssignment, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource,
 			ResourceGroupAssignmentData.DerivativeResource, ResourceGroupAssignmentDataBuffer.DerivativeResource, BOSpreadEditContext>.BMCollection
 	{

@@ -10,8 +10,6 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
-using VALNOTEC.ProPricer.Model.Core.ComponentContexts;
-using VALNOTEC.ProPricer.Model.Core.LinkSources;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.Core;

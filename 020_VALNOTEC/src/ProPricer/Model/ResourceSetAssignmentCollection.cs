@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.Collections;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 using System;
@@ -9,7 +8,7 @@ using System.Collections.Generic;
 
 namespace VALNOTEC.ProPricer.Model
 {
-    public sealed class ResourceSetAssignmentCollection : EntityModels.BusinessEntity<Task, ResourceSetAssignmentCollection, ResourceSetAssignment,
+    public sealed class ResourceSetAssignmentCollection : Core.EntityModels.BusinessEntity<Task, ResourceSetAssignmentCollection, ResourceSetAssignment,
         ResourceSetAssignmentData, ResourceSetAssignmentDataBuffer, ResourceSetAssignmentEditContext>.BMCollection
     {
         /// <summary>

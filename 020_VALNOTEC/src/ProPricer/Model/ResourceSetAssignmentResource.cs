@@ -10,7 +10,7 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Replication;
-using ResourceSetAssignment = VALNOTEC.ProPricer.Model.General.ResourceSetAssignment;
+using ResourceSetAssignment = VALNOTEC.ProPricer.Model.ResourceSetAssignment;
 
 namespace VALNOTEC.ProPricer.Model
 {
@@ -403,7 +403,7 @@ namespace VALNOTEC.ProPricer.Model
 			}
 
 			[DebuggerHidden]
-			internal override Model.General.WorkSchedule GetWorkSchedule()
+			internal override VALNOTEC.ProPricer.Model.WorkSchedule GetWorkSchedule()
 			{
 				return Owner.dataBuffer.AssignmentInfo.WorkSchedule;
 			}

@@ -2,7 +2,6 @@ namespace VALNOTEC.ProPricer.Model
 {
     using VALNOTEC.ProPricer.Data.Core.DTO;
     using VALNOTEC.ProPricer.Model.Core;
-    using VALNOTEC.ProPricer.Model.Core.BOEntityModelExtensions;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
     using VALNOTEC.ProPricer.Model.General;

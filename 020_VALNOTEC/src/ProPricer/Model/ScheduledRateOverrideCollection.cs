@@ -8,20 +8,18 @@ using VALNOTEC.ProPricer.Model.General;
 using static VALNOTEC.ProPricer.Model.Core.Extensions;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.DataBuffering;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using static VALNOTEC.ProPricer.Model.General.Rules.Library;
 
 namespace VALNOTEC.ProPricer.Model
 {
-	using BMCollection = General.ScheduledRateOverrideCollection;
-	using BMObject = General.ScheduledRateOverride;
+	using BMCollection = VALNOTEC.ProPricer.Model.ScheduledRateOverrideCollection;
+	using BMObject = VALNOTEC.ProPricer.Model.ScheduledRateOverride;
 	using BOEditContext = BOEditContext<ScheduledRateOverrideDataBuffer>;
 
 	public sealed class ScheduledRateOverrideCollection :
-		EntityModels.RateOverride<ScheduledRateOverrideCollection, ScheduledRateOverride, ScheduledRateOverrideData, ScheduledRateOverrideDataBuffer, BOEditContext>.BMCollection,
+		Core.EntityModels.RateOverride<ScheduledRateOverrideCollection, ScheduledRateOverride, ScheduledRateOverrideData, ScheduledRateOverrideDataBuffer, BOEditContext>.BMCollection,
 		IMapper<ScheduledRateOverride, ScheduledRateTableElement>
 	{
 		#region Fields

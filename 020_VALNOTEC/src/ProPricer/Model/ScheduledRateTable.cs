@@ -12,14 +12,11 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
-    using VALNOTEC.ProPricer.Model.Core.ManagerServices;
     using VALNOTEC.ProPricer.Model.Core.Security;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.General.Rules;
     using VALNOTEC.ProPricer.Model.Operations;
     using VALNOTEC.ProPricer.Registration;
-    using VALNOTEC.ProPricer.Registration.Messaging;
-    using VALNOTEC.ProPricer.Registration.Messaging.Settings;
 
     public sealed class ScheduledRateTableElementCollection :
         UniqueNamedEntity<

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using VALNOTEC.ProPricer.Access;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core;

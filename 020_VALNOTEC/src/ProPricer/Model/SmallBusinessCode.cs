@@ -11,7 +11,6 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using VALNOTEC.ProPricer.Model.Core.LookupSearch;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -13,7 +13,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Data.Core.DTO;
     using VALNOTEC.Core;
     using VALNOTEC.Core.Collections;
-    using VALNOTEC.Core.ServiceModel;
     using VALNOTEC.ProPricer.Model;
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;

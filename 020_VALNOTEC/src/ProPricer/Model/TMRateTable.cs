@@ -11,7 +11,6 @@ using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
-using VALNOTEC.ProPricer.Model.Core.UnitConversion;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 

@@ -8,10 +8,7 @@ using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.ProPricer.Model.Core.UnitConversion;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Updaters;
-using VALNOTEC.ProPricer.Data.DataAccess;
 
 namespace VALNOTEC.ProPricer.Model
 {

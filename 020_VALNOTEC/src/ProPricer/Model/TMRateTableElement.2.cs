@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using VALNOTEC.ProPricer.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.Serialization;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core;
@@ -15,12 +13,15 @@ using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.ProPricer.Model.Pricing;
 using VALNOTEC.Core;
+using BaseDescriptor = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceRateTableElement<VALNOTEC.ProPricer.Model.TMRateTable, VALNOTEC.ProPricer.Model.TMRateTableElementCollection, VALNOTEC.ProPricer.Model.TMRateTableElement, VALNOTEC.ProPricer.Data.Core.DTO.TMRateTableElementData, VALNOTEC.ProPricer.Model.Core.DataBuffers.TMRateTableElementDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.TMRateTableElementDataBuffer>>.BMObject.Descriptor;
+using BaseRules = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceRateTableElement<VALNOTEC.ProPricer.Model.TMRateTable, VALNOTEC.ProPricer.Model.TMRateTableElementCollection, VALNOTEC.ProPricer.Model.TMRateTableElement, VALNOTEC.ProPricer.Data.Core.DTO.TMRateTableElementData, VALNOTEC.ProPricer.Model.Core.DataBuffers.TMRateTableElementDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.TMRateTableElementDataBuffer>>.BMObject.Rules;
+using BaseProperties = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceRateTableElement<VALNOTEC.ProPricer.Model.TMRateTable, VALNOTEC.ProPricer.Model.TMRateTableElementCollection, VALNOTEC.ProPricer.Model.TMRateTableElement, VALNOTEC.ProPricer.Data.Core.DTO.TMRateTableElementData, VALNOTEC.ProPricer.Model.Core.DataBuffers.TMRateTableElementDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.TMRateTableElementDataBuffer>>.BMObject.Properties;
 
 namespace VALNOTEC.ProPricer.Model
 {
     /// <threadsafety static="true" instance="false"/>
     [BODescriptorType(typeof(Descriptor))]
-    public sealed class TMRateTableElement : ResourceRateTableElement<TMRateTable, TMRateTableElementCollection, TMRateTableElement, TMRateTableElementData, TMRateTableElementDataBuffer, BOEditContext<TMRateTableElementDataBuffer>>.BMObject, ICoreDerivedResourceRateTableElement
+    public sealed partial class TMRateTableElement : ResourceRateTableElement<TMRateTable, TMRateTableElementCollection, TMRateTableElement, TMRateTableElementData, TMRateTableElementDataBuffer, BOEditContext<TMRateTableElementDataBuffer>>.BMObject, ICoreDerivedResourceRateTableElement
     {
         #region Construction
 

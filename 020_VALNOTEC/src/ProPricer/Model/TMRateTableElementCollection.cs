@@ -5,9 +5,7 @@ using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.UnitConversion;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.Model.Core.ListProcessing;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -6,7 +6,6 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using Assert = VALNOTEC.Core.Assert;
 
 namespace VALNOTEC.ProPricer.Model
 {

@@ -8,7 +8,6 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
-using Assert = VALNOTEC.Core.Assert;
 
 namespace VALNOTEC.ProPricer.Model
 {

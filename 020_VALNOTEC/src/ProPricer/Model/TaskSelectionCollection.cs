@@ -1,14 +1,10 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Core.BOPropertyIds;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.BOPropertyIdGenerators;
 using static VALNOTEC.ProPricer.Model.General.Selection;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Data;
-using VALNOTEC.Resources;
 using System;
 using System.Collections.Generic;
 using VALNOTEC.ProPricer.Model.Core;

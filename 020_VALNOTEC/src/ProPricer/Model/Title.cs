@@ -13,7 +13,6 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.Operations;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Updaters;
 using VALNOTEC.ProPricer.General;
 
 namespace VALNOTEC.ProPricer.Model

@@ -8,7 +8,6 @@ namespace VALNOTEC.ProPricer.Model
     using VALNOTEC.ProPricer.Data.Core;
     using VALNOTEC.ProPricer.Data.Core.DTO;
     using VALNOTEC.ProPricer.Model.Core;
-    using VALNOTEC.ProPricer.Model.Core.BusinessModel;
     using VALNOTEC.ProPricer.Model.Core.EntityModels;
     using VALNOTEC.ProPricer.Model.General;
     using VALNOTEC.ProPricer.Model.General.Rules;

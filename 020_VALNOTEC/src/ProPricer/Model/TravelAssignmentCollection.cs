@@ -6,7 +6,6 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.MutableCollections;
 using VALNOTEC.ProPricer.Model.General.Rules;
 
 namespace VALNOTEC.ProPricer.Model

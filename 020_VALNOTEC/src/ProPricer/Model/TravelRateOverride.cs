@@ -19,7 +19,7 @@ namespace VALNOTEC.ProPricer.Model
 {
 	[BODescriptorType(typeof(Descriptor))]
 	[BOBaseModelType(typeof(BOBaseModel.RateOverride))]
-	public sealed class TravelRateOverride : EntityModels.RateOverride<TravelRateOverrideCollection, TravelRateOverride, TravelRateOverrideData, TravelRateOverrideDataBuffer, BOEditContext<TravelRateOverrideDataBuffer>>.BMObject, ICopyProcessor<TravelRateOverride, CopyOptions>, ICopyable<TravelRateOverride>, ILibraryReferenceContainer
+	public sealed class TravelRateOverride : Core.EntityModels.RateOverride<TravelRateOverrideCollection, TravelRateOverride, TravelRateOverrideData, TravelRateOverrideDataBuffer, BOEditContext<TravelRateOverrideDataBuffer>>.BMObject, ICopyProcessor<TravelRateOverride, CopyOptions>, ICopyable<TravelRateOverride>, ILibraryReferenceContainer
 	{
 		internal sealed class DataFlags : BusinessEntity.DataFlags
 		{

@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Rates;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 
-using VALNOTEC.Core.ServiceModel;
 
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
@@ -15,7 +14,6 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.Core.Security;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Helpers;
 
 #endregion
 

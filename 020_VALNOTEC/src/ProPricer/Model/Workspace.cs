@@ -93,43 +93,43 @@ namespace VALNOTEC.ProPricer.Model
 		#region Public entity properties
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ProjectCollection Projects
+		public ProjectCollection Projects
 		{
 			get { return SubEntityManager.Project.ResolveCollection(this); }
 		}
 
 		public AppServices AppServices { get { return this.appServices; } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ArchiveJobLogCollection ArchiveJobLogs { get { return SubEntityManager.ArchiveJobLog.ResolveCollection(this); } }
-		public ML.CompanyInfo CompanyInfo { [DebuggerStepThrough]get { return SubEntityManager.CompanyInfo.ResolveItem(this); } }
+		public ArchiveJobLogCollection ArchiveJobLogs { get { return SubEntityManager.ArchiveJobLog.ResolveCollection(this); } }
+		public CompanyInfo CompanyInfo { [DebuggerStepThrough]get { return SubEntityManager.CompanyInfo.ResolveItem(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.DefaultLockedProposalPermissionInfo DefaultLockedProposalPermissionInfo { get { return SubEntityManager.DefaultLockedProposalPermissionInfo.ResolveItem(this); } }
+		public DefaultLockedProposalPermissionInfo DefaultLockedProposalPermissionInfo { get { return SubEntityManager.DefaultLockedProposalPermissionInfo.ResolveItem(this); } }
 		public ML.Chat Chat { get { return this.chat; } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ProposalDefaults ProposalDefaults { get { return SubEntityManager.ProposalDefaults.ResolveItem(this); } }
-		public ML.ChangeLog ChangeLog { get; }
+		public ProposalDefaults ProposalDefaults { get { return SubEntityManager.ProposalDefaults.ResolveItem(this); } }
+		public ChangeLog ChangeLog { get; }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ProposalSelectionCollection ProposalSelections { get { return SubEntityManager.ProposalSelection.ResolveCollection(this); } }
+		public ProposalSelectionCollection ProposalSelections { get { return SubEntityManager.ProposalSelection.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.AccessTagCollection AccessTags { [DebuggerStepThrough]get { return SubEntityManager.AccessTag.ResolveCollection(this); } }
+		public AccessTagCollection AccessTags { [DebuggerStepThrough]get { return SubEntityManager.AccessTag.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.RoleCollection Roles { [DebuggerStepThrough]get { return SubEntityManager.Role.ResolveCollection(this); } }
+		public RoleCollection Roles { [DebuggerStepThrough]get { return SubEntityManager.Role.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ReportDefaults ReportDefaults { get { return SubEntityManager.ReportDefaults.ResolveItem(this); } }
+		public ReportDefaults ReportDefaults { get { return SubEntityManager.ReportDefaults.ResolveItem(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ArchiveJobCollection ArchiveJobs { get { return SubEntityManager.ArchiveJob.ResolveCollection(this); } }
+		public ArchiveJobCollection ArchiveJobs { get { return SubEntityManager.ArchiveJob.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.UserCollection Users { [DebuggerStepThrough]get { return SubEntityManager.User.ResolveCollection(this); } }
+		public UserCollection Users { [DebuggerStepThrough]get { return SubEntityManager.User.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ReportCollection Reports { get { return SubEntityManager.Report.ResolveCollection(this); } }
+		public ReportCollection Reports { get { return SubEntityManager.Report.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ResourceSummaryDefinitionCollection ResourceSummaryDefinitions { get { return SubEntityManager.ResourceSummaryDefinition.ResolveCollection(this); } }
+		public ResourceSummaryDefinitionCollection ResourceSummaryDefinitions { get { return SubEntityManager.ResourceSummaryDefinition.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.ProposalCollection Proposals { get { return SubEntityManager.Proposal.ResolveCollection(this); } }
+		public ProposalCollection Proposals { get { return SubEntityManager.Proposal.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.MaterialCostRuleSetCollection MaterialCostRuleSets { get { return SubEntityManager.MaterialCostRuleSet.ResolveCollection(this); } }
+		public MaterialCostRuleSetCollection MaterialCostRuleSets { get { return SubEntityManager.MaterialCostRuleSet.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		public ML.CurrencyCollection Currencies { [DebuggerStepThrough]get { return SubEntityManager.Currency.ResolveCollection(this); } }
+		public CurrencyCollection Currencies { [DebuggerStepThrough]get { return SubEntityManager.Currency.ResolveCollection(this); } }
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
 		public SystemSettings SystemSettings { get { return SubEntityManager.SystemSettings.ResolveItem(this); } }
 
@@ -144,7 +144,7 @@ namespace VALNOTEC.ProPricer.Model
 			BeginInitialize();
 			this.dataManager = dataManager;
 			referenceManager = new Core.BOReferenceManager();
-			SecurityManager = new ML.SecurityManager(this);
+			SecurityManager = new Core.SecurityManager(this);
 			appServices = new AppServices(this);
 			ChangeLog = new ChangeLog(this);
 			SetStateFlags(ML.StateFlags.Persistent, true);
@@ -168,7 +168,7 @@ namespace VALNOTEC.ProPricer.Model
 
 			this.chat = new Chat(this);
 
-			this.globalLibrary = new ML.Library(this);
+			this.globalLibrary = new Library(this);
 		}
 
 		internal override void UnloadContent()

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Options;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
@@ -11,7 +10,6 @@ using System.ComponentModel;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Registration;
 using VALNOTEC.ProPricer.Model.Operations;
-using VALNOTEC.ProPricer.Data.Exceptions;
 using VALNOTEC.ProPricer.Model.Core.Security;
 
 namespace VALNOTEC.ProPricer.Model.Core

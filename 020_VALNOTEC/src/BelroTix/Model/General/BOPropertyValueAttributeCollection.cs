@@ -1,7 +1,6 @@
 using System;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Calculation;
 using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model.General

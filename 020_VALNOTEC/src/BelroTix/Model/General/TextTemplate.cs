@@ -79,7 +79,7 @@ namespace VALNOTEC.ProPricer.Model.General
             internal const CoreDataFlags Text = CoreDataFlags.Master1;
             internal const CoreDataFlags AccessTags = CoreDataFlags.AccessTags;
 
-            internal new const CoreDataFlags All = Master | AccessTags | Master1;
+            internal new const CoreDataFlags All = Master | AccessTags | Text;
 
             protected DataFlags()
             {

@@ -1,6 +1,4 @@
 using VALNOTEC.Core;
-using VALNOTEC.ProPricer.Model.Library.Core.Containers.ModelObjects;
-using VALNOTEC.ProPricer.PriceChannel;
 using System.Linq;
 
 namespace VALNOTEC.ProPricer.Data.Core

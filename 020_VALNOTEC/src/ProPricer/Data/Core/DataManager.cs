@@ -220,7 +220,7 @@ namespace VALNOTEC.ProPricer.Data.Core
         /// single fetch. Any server command executed in the meantime also cancels the pending
         /// fetch.
         /// </summary>
-        internal Task ModificationsAvailable()
+        internal System.Threading.Tasks.Task ModificationsAvailable()
         {
             CancellationTokenSource cts;
             lock (applyModificationsGate)

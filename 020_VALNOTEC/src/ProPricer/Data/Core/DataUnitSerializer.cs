@@ -2,7 +2,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 {
     using System;
     using VALNOTEC.Core.IO;
-    using VALNOTEC.Core.Serialization;
+    using VALNOTEC.Core.Collections;
     using System.IO;
 
     internal static class DataUnitSerializer
@@ -1242,6 +1242,16 @@ namespace VALNOTEC.ProPricer.Data.Core
 		public static void Read<T>(this DataUnitReader reader, out T? value) where T : struct, IDataUnit
 		{
 			reader.ReadUnit(out value);
+		}
+
+		public static void Write<T>(this DataUnitWriter writer, DequeBuffer<T> value) where T : IDataUnit
+		{
+			writer.Write(value, item => writer.WriteUnit(item));
+		}
+
+		public static void Read<T>(this DataUnitReader reader, out DequeBuffer<T> value) where T : IDataUnit
+		{
+			reader.Read(out value, (out T item) => reader.ReadUnit(out item));
 		}
 
 		public static void Write(this DataUnitWriter writer, LockType value)

@@ -1,7 +1,5 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.Entities;
 using VALNOTEC.Core.IO;
-using VALNOTEC.Core.ServiceModel;
 using VALNOTEC.ProPricer.General;
 using System;
 using System.Xml;

@@ -1,8 +1,6 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.Core.IO;
-using static VALNOTEC.Core.Linq;
-using VALNOTEC.ProPricer.Communications;
 using VALNOTEC.ProPricer.General;
 using System.Data;
 using System;

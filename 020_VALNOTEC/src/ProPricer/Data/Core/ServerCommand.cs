@@ -5,10 +5,8 @@ using System.Runtime.Serialization;
 using VALNOTEC.Core;
 using VALNOTEC.Core.IO;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Api.Commands;
 using VALNOTEC.ProPricer.Client;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Mapping;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.General;
 

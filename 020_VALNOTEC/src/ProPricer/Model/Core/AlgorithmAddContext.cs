@@ -1,4 +1,3 @@
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;

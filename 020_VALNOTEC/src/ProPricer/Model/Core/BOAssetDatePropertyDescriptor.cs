@@ -1,5 +1,3 @@
-using VALNOTEC.Core.Internal;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Data;
 

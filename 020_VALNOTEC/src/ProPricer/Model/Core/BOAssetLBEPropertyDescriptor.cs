@@ -1,7 +1,5 @@
 using System;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Internal;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.General;
 

@@ -1,5 +1,3 @@
-using VALNOTEC.Core.Internal;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Core {

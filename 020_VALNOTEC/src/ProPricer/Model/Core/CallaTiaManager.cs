@@ -5,13 +5,11 @@ using System.Linq;
 using System.Threading;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Controller;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Pricing;
-using Workspace;
 
 namespace VALNOTEC.ProPricer.Model.Core
 {

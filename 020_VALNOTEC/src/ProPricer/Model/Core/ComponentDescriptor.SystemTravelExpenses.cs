@@ -1,8 +1,6 @@
 using System;
 
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Data.BusinessLogic;
-using VALNOTEC.ProPricer.Data.Parsing;
 
 namespace VALNOTEC.ProPricer.Model.Core
 {

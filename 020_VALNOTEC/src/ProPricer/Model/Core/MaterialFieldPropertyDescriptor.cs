@@ -1,7 +1,4 @@
-using VALNOTEC.Core.Internal;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Core.DataProviders;
 
 namespace VALNOTEC.ProPricer.Model.Core {
     /// <summary>

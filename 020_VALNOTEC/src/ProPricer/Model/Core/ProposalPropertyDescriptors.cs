@@ -1,9 +1,7 @@
-using VALNOTEC.ProPricer.Business;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using VALNOTEC.ProPricer.View.Table;
 
 namespace VALNOTEC.ProPricer.Model.Core {
   #region BOProposalBurdenPoolPropertyDescriptor

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using VALNOTEC.Core.Internal;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Core {

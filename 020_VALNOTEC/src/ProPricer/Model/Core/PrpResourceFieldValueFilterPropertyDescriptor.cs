@@ -1,4 +1,3 @@
-using VALNOTEC.Core.Internal;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Core {

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Internal;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Core {

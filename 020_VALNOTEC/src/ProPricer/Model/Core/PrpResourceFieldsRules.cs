@@ -1,5 +1,4 @@
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Internal;
 using VALNOTEC.ProPricer.Model.General;
 using System.Diagnostics;
 

@@ -1,4 +1,3 @@
-using static global::VALNOTEC.Core.CoreAssertion;
 using static global::System.FormattableString;
 
 using global::VALNOTEC.ProPricer.Model.General;

@@ -1,6 +1,4 @@
 using System;
-using VALNOTEC.Core.Internal;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using System.Diagnostics;

@@ -4,12 +4,10 @@ using global::System.Collections.Generic;
 using global::System.Diagnostics;
 
 using global::VALNOTEC.Core.Collections;
-using global::VALNOTEC.Core.Extensions;
 
 using global::VALNOTEC.ProPricer.Data;
 using global::VALNOTEC.ProPricer.Model.General;
 
-using static global::VALNOTEC.Core.CoreAssertion;
 using static global::System.FormattableString;
 
 namespace VALNOTEC.ProPricer.Model.Core

@@ -5,8 +5,6 @@ using System.Linq;
 using VALNOTEC.Core.Collections;
 
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Data.BusinessLogic;
-using VALNOTEC.ProPricer.Data.Parsing;
 
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using static VALNOTEC.ProPricer.Model.General.Selection;

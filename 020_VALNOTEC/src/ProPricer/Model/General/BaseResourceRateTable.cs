@@ -4,7 +4,6 @@ namespace VALNOTEC.ProPricer.Model.General
     using VALNOTEC.ProPricer.General;
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-    using VALNOTEC.ProPricer.Model.Core.Metadata;
     using VALNOTEC.ProPricer.Model.General.Rules;
     using System.Linq;
     using System.Runtime.CompilerServices;

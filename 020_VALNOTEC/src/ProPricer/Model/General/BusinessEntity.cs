@@ -491,6 +491,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		{
 			internal const CoreDataFlags None = CoreDataFlags.None;
 			internal const CoreDataFlags Master = CoreDataFlags.Master; // default value for each entity
+			internal const CoreDataFlags Detail = CoreDataFlags.Detail;
 			internal const CoreDataFlags All = CoreDataFlags.Master;
 
 			/// <summary>
@@ -804,7 +805,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		public static explicit operator T(BOPropertyValue<T> value) => value.Value;
 		
 		public static implicit operator BOPropertyValue<T>(Null value) => Empty;
-		public static implicit operator BOPropertyValue<T>(Missing value) => Missing;
+		public static implicit operator BOPropertyValue<T>(VALNOTEC.Core.Missing value) => Missing;
 		public static implicit operator BOPropertyValue<T>(Any value) => Any;
 		public static implicit operator BOPropertyValue<T>(Optional<T> value) => BOPropertyValue.ToPropertyValue(value);
 		public static implicit operator BOPropertyValue<T>(FilterValue<T>? value) => BOPropertyValue.ToPropertyValue(value);

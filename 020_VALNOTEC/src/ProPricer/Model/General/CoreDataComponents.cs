@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.Metadata;
 using VALNOTEC.Core.Collections;
 
 

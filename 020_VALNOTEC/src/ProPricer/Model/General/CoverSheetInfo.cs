@@ -6,7 +6,6 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
-using VALNOTEC.ProPricer.Model.Core.Service;
 using VALNOTEC.ProPricer.Model.General.Rules;
 
 namespace VALNOTEC.ProPricer.Model.General

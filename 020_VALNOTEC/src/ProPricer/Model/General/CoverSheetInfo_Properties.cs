@@ -2,7 +2,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Service;
 using VALNOTEC.ProPricer.Model.General.Rules;
 
 namespace VALNOTEC.ProPricer.Model.General

@@ -3,7 +3,6 @@ namespace VALNOTEC.ProPricer.Model.General
     using VALNOTEC.Core.Collections;
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-    using VALNOTEC.ProPricer.Model.Core.Metadata;
     using VALNOTEC.ProPricer.Model.General.Rules;
     using System.Diagnostics;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using VALNOTEC.Core.Data;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.Core;

@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 
-using static VALNOTEC.ProPricer.Data.Core.CopyContext;
 namespace VALNOTEC.ProPricer.Model.General
 {
     /// <summary>

@@ -1,6 +1,6 @@
 namespace VALNOTEC.ProPricer.Model.General {
     /// <summary>Client-side representation of a server-side ICoreObject.</summary>
-    public interface ICoreObject : ICoreComponent, ITrackableComponent, ISecureComponent {
+    public interface ICoreObject : ICoreComponent, ITrackableComponent, ISecureComponent, IBOComponent {
         /// <summary>The collection that this display object is contained in, if any.</summary>
         CoreCollection ParentCollection { get; }
 

@@ -4,12 +4,9 @@ using System.Windows.Forms;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.Model.BusinessObject.Core;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using VALNOTEC.ProPricer.Model.Quotes;
-using VALNOTEC.ProPricer.Workspace.Core;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

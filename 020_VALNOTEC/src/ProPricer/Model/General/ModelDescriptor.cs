@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VALNOTEC.Core;
-using VALNOTEC.Core.Data;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core;

@@ -5,8 +5,6 @@ using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.ProPricer.Properties;
-using VALNOTEC.ProPricer.Model.General.Models;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

@@ -7,7 +7,6 @@ using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Globalization;
 using VALNOTEC.Core;
 
 namespace VALNOTEC.ProPricer.Model.General

@@ -10,27 +10,27 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-using Algorithm = VALNOTEC.ProPricer.Data.Algorithm;
-using AssociatedCost = VALNOTEC.ProPricer.Data.MaterialAssociatedCost;
-using CerTable = VALNOTEC.ProPricer.Data.CerTable;
+using Algorithm = VALNOTEC.ProPricer.Model.Algorithm;
+using AssociatedCost = VALNOTEC.ProPricer.Model.MaterialAssociatedCost;
+using CerTable = VALNOTEC.ProPricer.Model.CerTable;
 using EntityId = VALNOTEC.ProPricer.Data.EntityId;
-using ESRateTable = VALNOTEC.ProPricer.Data.EscalationRateTable;
-using Factor = VALNOTEC.ProPricer.Data.Factor;
-using Folder = VALNOTEC.ProPricer.Data.Folder;
+using ESRateTable = VALNOTEC.ProPricer.Model.EscalationRateTable;
+using Factor = VALNOTEC.ProPricer.Model.Factor;
+using Folder = VALNOTEC.ProPricer.Model.Folder;
 using FolderCategory = VALNOTEC.ProPricer.Data.FolderCategory;
-using Material = VALNOTEC.ProPricer.Data.Material;
-using MaterialLibrary = VALNOTEC.ProPricer.Data.MaterialLibrary;
-using Proposal = VALNOTEC.ProPricer.Data.Proposal;
+using Material = VALNOTEC.ProPricer.Model.General.Material;
+using MaterialLibrary = VALNOTEC.ProPricer.Model.MaterialLibrary;
+using Proposal = VALNOTEC.ProPricer.Model.Proposal;
 using ReportCategory = VALNOTEC.ProPricer.Data.SystemReportCategory;
-using ResourceClass = VALNOTEC.ProPricer.Data.ResourceClass;
-using ResourceSet = VALNOTEC.ProPricer.Data.ResourceSet;
+using ResourceClass = VALNOTEC.ProPricer.Model.ResourceClass;
+using ResourceSet = VALNOTEC.ProPricer.Model.ResourceSet;
 using SystemReport = VALNOTEC.ProPricer.Data.SystemReport;
 using SystemResourceSummary = VALNOTEC.ProPricer.Data.SystemResourceSummary;
-using TextTemplateLibrary = VALNOTEC.ProPricer.Data.TextTemplateLibrary;
-using Title = VALNOTEC.ProPricer.Data.Title;
-using TitleTable = VALNOTEC.ProPricer.Data.TitleTable;
-using Travel = VALNOTEC.ProPricer.Data.Travel;
-using TravelRateTable = VALNOTEC.ProPricer.Data.TravelRateTable;
+using TextTemplateLibrary = VALNOTEC.ProPricer.Model.Core.EntityModels.TextTemplateLibrary;
+using Title = VALNOTEC.ProPricer.Model.Title;
+using TitleTable = VALNOTEC.ProPricer.Model.TitleTable;
+using Travel = VALNOTEC.ProPricer.Model.Travel;
+using TravelRateTable = VALNOTEC.ProPricer.Model.TravelRateTable;
 
 #endregion
 

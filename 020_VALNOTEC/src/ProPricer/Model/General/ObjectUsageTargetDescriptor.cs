@@ -2,7 +2,6 @@ using System;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.General.Models;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

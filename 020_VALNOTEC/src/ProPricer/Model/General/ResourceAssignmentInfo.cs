@@ -6,8 +6,6 @@ using VALNOTEC.Registration;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using VALNOTEC.ProPricer.Model.Reporting;
-using VALNOTEC.ProPricer.Transactions;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

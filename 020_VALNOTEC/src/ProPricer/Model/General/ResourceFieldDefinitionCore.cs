@@ -7,8 +7,6 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Validation;
-using VALNOTEC.ProPricer.Validation;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

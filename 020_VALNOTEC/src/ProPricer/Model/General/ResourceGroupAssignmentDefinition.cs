@@ -9,8 +9,6 @@ using VALNOTEC.ProPricer.Data.Core;
 namespace VALNOTEC.ProPricer.Model.General
 {
     using Core;
-    using Collections;
-    using Tables;
     using Rules;
 
     public abstract class ResourceGroupAssignmentDefinition : BusinessEntity

@@ -93,7 +93,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 /// currency and an explicitly set equal currency collide. The instance is excluded
                 /// by reference, so only a second entry can trigger the error.
                 /// </summary>
-                internal override bool DefaultValidate(BusinessObject component, ref Core.BOValidationRuleError errorInfo)
+                internal override bool DefaultValidate(BusinessObject component, ref VALNOTEC.ProPricer.Model.General.BOValidationRuleError errorInfo)
                 {
                     var resourceDefinition = (IResourceGroupAssignmentDerivativeResourceDefinition)component;
                     var assignment = resourceDefinition.ParentCollection;
@@ -114,7 +114,7 @@ namespace VALNOTEC.ProPricer.Model.General
                  /// error shows on each field that may need changing. Rate band, calendar and
                  /// currency are added only when they count for this proposal and rate type.
                  /// </summary>
-                 internal override void SetErrorInfo(BusinessObject component, ref Core.BOValidationRuleError errorInfo, String errorMessage)
+                 internal override void SetErrorInfo(BusinessObject component, ref VALNOTEC.ProPricer.Model.General.BOValidationRuleError errorInfo, String errorMessage)
                 {
                     var derivativeResourceDefinition = (Core.ICoreResourceGroupAssignmentDerivativeResourceDefinition)component;
 

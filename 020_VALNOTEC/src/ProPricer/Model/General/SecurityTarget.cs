@@ -2,33 +2,14 @@ using VALNOTEC.ProPricer.Client.Model.Core.Features;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using static VALNOTEC.ProPricer.Data.DataModelSupport;
-using VALNOTEC.ProPricer.Data.Localization;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.General.Entities;
-using VALNOTEC.ProPricer.General.Serialization;
-using VALNOTEC.ProPricer.General.Tests;
-using VALNOTEC.ProPricer.General.Validation;
-using VALNOTEC.ProPricer.Model.Core.Materials;
-using VALNOTEC.ProPricer.Model.Core.Proposals;
 using VALNOTEC.ProPricer.Model.Core.Security;
-using VALNOTEC.ProPricer.Model.General.PreferencesMgmt;
-using VALNOTEC.ProPricer.Model.General.RateMgmt;
-using VALNOTEC.ProPricer.Model.General.RateMgmt.Rates;
-using VALNOTEC.ProPricer.Model.General.RateMgmt.Tables;
-using VALNOTEC.ProPricer.Model.General.SecurityMgmt;
-using VALNOTEC.ProPricer.Model.General.Workflow;
-using VALNOTEC.ProPricer.XmlSerialization;
 using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 using System.ComponentModel;
 
-using VALNOTEC.ProPricer.Security;
-using VALNOTEC.Core.Controls;
-using VALNOTEC.Core.Controls.Lists;
-using VALNOTEC.Core.Tests;
-using VALNOTEC.Core.Validation;
 
 namespace VALNOTEC.ProPricer.Model.General
 {
@@ -52,7 +33,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// company account
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.System, SecurityItemId.CompanyInformation, typeof(ProPricer.Model.Core.Security.CompanyInfo), PermissionSet.Component)]
+        [SecurityTargetInfo(SecurityCategory.System, SecurityItemId.CompanyInformation, typeof(VALNOTEC.ProPricer.Model.CompanyInfo), PermissionSet.Component)]
         [Feature(FeatureId.CompanyInformation)]
         CompanyInformation = 1,
 
@@ -204,7 +185,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// the current version of all algorithms
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentAlgorithm, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentAlgorithm, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.TableAlgorithms)]
         CurrentAlgorithm = 20,
 
@@ -246,7 +227,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// the current version of the direct rate table
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentDirectRateTable, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentDirectRateTable, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.TableDirectRates)]
         CurrentDirectRateTable = 26,
 
@@ -317,7 +298,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// the current version of the scheduled rate table
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentScheduledRateTable, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentScheduledRateTable, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.TableScheduledRates)]
         CurrentScheduledRateTable = 35,
 
@@ -354,7 +335,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// the current version of the factor rate table
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentFactorRateTable, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentFactorRateTable, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.TableCERFactors)]
         CurrentFactorRateTable = 40,
 
@@ -389,7 +370,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// the current version of the exchange rate table
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentExchangeRateTable, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentExchangeRateTable, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.TableExchangeRates)]
         CurrentExchangeRateTable = 45,
 
@@ -410,7 +391,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// the current version of the travel rate table
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentTravelRateTable, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.Rate, SecurityItemId.CurrentTravelRateTable, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.TableTravelRates)]
         CurrentTravelRateTable = 48,
 
@@ -518,7 +499,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// a material cost source of any kind
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.Material, SecurityItemId.MaterialCostSource, typeof(ProPricer.Model.Core.Materials.IMaterialCostSource), typeof(ProPricer.Model.Core.Materials.IMaterialCostSourceCollection<ProPricer.Model.Core.Materials.IMaterialCostSource>))]
+        [SecurityTargetInfo(SecurityCategory.Material, SecurityItemId.MaterialCostSource, typeof(ProPricer.Model.General.IMaterialCostSource), typeof(ProPricer.Model.General.IMaterialCostSourceCollection<ProPricer.Model.General.IMaterialCostSource>))]
         [Feature(FeatureId.MaterialCosts)]
         MaterialCostSource = 62,
 
@@ -839,14 +820,14 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// a proposal
         /// </summary>
-        [SecurityTargetInfo(SecurityTarget.Proposal, SecurityItemId.Proposal_PermissionInfo, PermissionSet.BaseComponent, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityTarget.Proposal, SecurityItemId.Proposal_PermissionInfo, PermissionSet.BaseComponent, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.PropertiesProposalRights)]
         Proposal_PermissionInfo = 103,
 
         /// <summary>
         /// a proposal
         /// </summary>
-        [SecurityTargetInfo(SecurityTarget.Proposal, SecurityItemId.Proposal_TaskPermissionInfo, PermissionSet.BaseComponent, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityTarget.Proposal, SecurityItemId.Proposal_TaskPermissionInfo, PermissionSet.BaseComponent, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.PropertiesTaskRights)]
         Proposal_TaskPermissionInfo = 104,
 
@@ -1387,28 +1368,28 @@ namespace VALNOTEC.ProPricer.Model.General
         /// <summary>
         /// archiving of proposals
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.ArchiveProposal, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.ArchiveProposal, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.ArchiveProposalData)]
         ArchiveProposal = 179,
 
         /// <summary>
         /// archiving of global data
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.ArchiveGlobal, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.ArchiveGlobal, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.ArchiveGlobalData)]
         ArchiveGlobal = 180,
 
         /// <summary>
         /// restoring of proposals
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.RestoreProposal, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.RestoreProposal, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.RestoreProposalData)]
         RestoreProposal = 181,
 
         /// <summary>
         /// restoring of global data
         /// </summary>
-        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.RestoreGlobal, PermissionSet.Access, LockedProposalRelevance = Security.LockedProposalRelevance.NotRelevant)]
+        [SecurityTargetInfo(SecurityCategory.ImportExport, SecurityItemId.RestoreGlobal, PermissionSet.Access, LockedProposalRelevance = Core.Security.LockedProposalRelevance.NotRelevant)]
         [Feature(FeatureId.RestoreGlobalData)]
         RestoreGlobal = 182,
 

@@ -737,7 +737,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 // expect.
                 switch (value.Value.Type)
                 {
-                    case CustomFieldValueType.Standard:
+                    case CustomFieldValueType.StandardValue:
                         return value.Value.StandardValue.Value;
                     case CustomFieldValueType.Text:
                         return value.Value.Text;
@@ -1708,7 +1708,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 
                 private sealed
-                class EqualComparator : Comparators.EqualComparator<string>
+                class EqualComparator : Selection.EqualComparator<string>
                 {
                     /// <summary>
                     /// Null and empty strings compare equal, and case is ignored.

@@ -1,7 +1,6 @@
 namespace VALNOTEC.ProPricer.Model.General
 {
     using VALNOTEC.ProPricer.Data.Core;
-    using VALNOTEC.ProPricer.Model.Core.Metadata;
 
     /// <summary>
     /// Typed base for rate definitions whose parent both is a business entity and holds standard
@@ -17,7 +16,7 @@ namespace VALNOTEC.ProPricer.Model.General
             this.PreInitialize();
         }
 
-        protected sealed override VALNOTEC.ProPricer.Model.Core.BusinessObject GetParent() => 
+        protected sealed override VALNOTEC.ProPricer.Model.General.BusinessObject GetParent() => 
             this.Parent;
 
         protected sealed override VALNOTEC.ProPricer.Model.General.IRateProvider GetProvider() => 

@@ -117,7 +117,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 /// The uniqueness check is re-evaluated only when Value changes; a Description edit
                 /// does not trigger it.
                 /// </summary>
-                protected override bool CoreIsDependentOf(VALNOTEC.ProPricer.Model.Core.BOPropertyId propertyId)
+                protected override bool CoreIsDependentOf(VALNOTEC.ProPricer.Model.General.BOPropertyId propertyId)
                 {
                     return propertyId.IsAnyOf(PropertyIds.Value);
                 }
@@ -126,7 +126,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 /// The error is attached to the Value property and records its current description
                 /// and value alongside the message.
                 /// </summary>
-                internal override void SetErrorInfo(BusinessObject component, ref VALNOTEC.ProPricer.Model.Core.BOValidationRuleError errorInfo, String errorMessage)
+                internal override void SetErrorInfo(BusinessObject component, ref VALNOTEC.ProPricer.Model.General.BOValidationRuleError errorInfo, String errorMessage)
                 {
                     SummaryFieldStandardValueCore.Properties.ValueProperty propertyDescriptor = SummaryFieldStandardValueCore.Properties.ValueProperty.GetDescriptor();
                     ISummaryFieldStandardValue header = (ISummaryFieldStandardValue)component;

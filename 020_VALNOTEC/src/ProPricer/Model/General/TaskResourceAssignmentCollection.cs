@@ -2,8 +2,6 @@ using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.Validation;
-using VALNOTEC.ProPricer.Validation;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

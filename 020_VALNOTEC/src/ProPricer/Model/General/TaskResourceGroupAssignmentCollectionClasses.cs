@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Core.Collections;
-using VALNOTEC.ProPricer.Model.Core.Rules;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Data;
 using System.Linq;

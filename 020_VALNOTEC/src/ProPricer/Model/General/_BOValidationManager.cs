@@ -5,7 +5,7 @@ using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Handlers;
-using Workspace;
+using SynchronizationScope = VALNOTEC.ProPricer.Model.Workspace.SynchronizationScope;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

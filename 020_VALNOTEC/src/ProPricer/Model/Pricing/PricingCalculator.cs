@@ -1,6 +1,5 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Text;
 using VALNOTEC.ProPricer.Model.Pricing.Core;
 using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using System;

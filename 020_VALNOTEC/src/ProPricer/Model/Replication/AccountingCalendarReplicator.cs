@@ -18,8 +18,8 @@ namespace VALNOTEC.ProPricer.Model.Replication
         /// resolves to the set's current default rather than null.
         /// </summary>
         protected override Func<AccountingCalendar, bool> GetFilter() { return Filters.AccountingCalendar; }
-        protected override VALNOTEC.ProPricer.Model.General.DuplicateOptionCallback<AccountingCalendar> GetDuplicateOptionCallback() { return DuplicateOptions.AccountingCalendar; }
-        protected override VALNOTEC.ProPricer.Model.General.NamePromptCallback<AccountingCalendar> GetNamePromptCallback() { return DuplicateOptions.AccountingCalendarNamePrompt; }
+        protected override VALNOTEC.ProPricer.Model.Replication.DuplicateOptionCallback<AccountingCalendar> GetDuplicateOptionCallback() { return DuplicateOptions.AccountingCalendar; }
+        protected override VALNOTEC.ProPricer.Model.Replication.NamePromptCallback<AccountingCalendar> GetNamePromptCallback() { return DuplicateOptions.AccountingCalendarNamePrompt; }
         protected override IBusinessObjectCollection<AccountingCalendar> GetCollection(Library parent) { return parent.AccountingCalendars; }
         protected override BOManager<AccountingCalendar> GetManager(LibraryEntityManager container) { return container.AccountingCalendar; }
         /// <summary>

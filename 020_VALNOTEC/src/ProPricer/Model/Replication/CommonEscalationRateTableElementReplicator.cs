@@ -1,5 +1,4 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Core.Shapes;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Replication

@@ -1,7 +1,5 @@
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Model.Core.General;
 using VALNOTEC.ProPricer.Model.Core.Managers;
-using VALNOTEC.ProPricer.Model.Core.Shapes;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Replication

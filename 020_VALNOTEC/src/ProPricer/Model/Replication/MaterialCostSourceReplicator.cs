@@ -1,4 +1,3 @@
-using VALNOTEC.Core.Extensions;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;

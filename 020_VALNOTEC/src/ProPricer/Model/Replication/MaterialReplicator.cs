@@ -1,6 +1,4 @@
 using System.Linq;
-using VALNOTEC.Core.Extensions;
-using VALNOTEC.Core.TreeModels;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;

@@ -4,7 +4,6 @@ using System.Linq;
 
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.ServiceModel;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;

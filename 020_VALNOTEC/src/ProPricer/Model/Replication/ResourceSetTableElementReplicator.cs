@@ -2,9 +2,7 @@ using System;
 using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Model.Core.General;
 using VALNOTEC.ProPricer.Model.Core.Managers;
-using VALNOTEC.ProPricer.Model.Core.Shapes;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Replication

@@ -5,7 +5,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Data.Replication;
-using VALNOTEC.ProPricer.Messages;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;

@@ -19,7 +19,7 @@ namespace VALNOTEC.ProPricer.ServiceModel.Security
 		const int keyLength = 20;
 		const int deriveIterations = 8192;
 
-		static string EncodePassword(string plainText, byte[] salt)
+		internal static string EncodePassword(string plainText, byte[] salt)
 		{
 			return Convert.ToBase64String
 			(
@@ -30,7 +30,7 @@ namespace VALNOTEC.ProPricer.ServiceModel.Security
 				)
 			);
 		}
-		static byte[] ExtractSalt(string base64SaltPlusPassword)
+		internal static byte[] ExtractSalt(string base64SaltPlusPassword)
 		{
 			byte[] salt = new byte[saltLength];
 			Buffer.BlockCopy(Convert.FromBase64String(base64SaltPlusPassword), 0, salt, 0, salt.Length);
@@ -40,7 +40,7 @@ namespace VALNOTEC.ProPricer.ServiceModel.Security
 		{
 			return Encoding.Unicode.GetBytes(password);
 		}
-		static byte[] GetSalt(RandomNumberGenerator rng)
+		internal static byte[] GetSalt(RandomNumberGenerator rng)
 		{
 			byte[] salt = new byte[saltLength];
 			rng.GetBytes(salt);
@@ -305,7 +305,7 @@ namespace VALNOTEC.ProPricer.ServiceModel.Security
 				{
 					byte[] serverChallenge = new byte[ServerChallengeLength];
 					byte[] passwordHash;
-					if (passwordType == PasswordType.Clear)
+					if (passwordType == PasswordType.PlainText)
 					{
 						byte[] salt = GetSalt(rng);
 						Buffer.BlockCopy(salt, 0, serverChallenge, 0, salt.Length);

@@ -11,7 +11,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
   /// <summary>
   /// Curves are stored as a CurveLibrary on Library.curves, and the base manager creates it lazily.
   /// </summary>
-  internal sealed class CurveManager: Curve.BMManager
+  internal sealed class CurveManager: NamedEntity<Library, CurveLibrary, Curve, CurveData, CurveDataBuffer, BOEditContext<CurveDataBuffer>>.BMManager
   {
     CurveManager()
     {

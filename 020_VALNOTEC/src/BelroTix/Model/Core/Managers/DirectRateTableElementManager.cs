@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
   /// and clears the field, so the next resolve rebuilds it.
   /// </summary>
   internal sealed class DirectRateTableElementManager:
-    DirectRateTableElement.BMManager
+    ResourceRateTableElement<DirectRateTable, DirectRateTableElementCollection, DirectRateTableElement, DirectRateTableElementData, DirectRateTableElementDataBuffer, BOEditContext<DirectRateTableElementDataBuffer>>.BMManager
   {
     private DirectRateTableElementManager()
     {

@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
   /// collection and clears the field, so the next resolve rebuilds it.
   /// </summary>
   internal sealed class ExchangeRateTableElementManager:
-    ExchangeRateTableElement.BMManager
+    BusinessEntity<ExchangeRateTable, ExchangeRateTableElementCollection, ExchangeRateTableElement, ExchangeRateTableElementData, ExchangeRateTableElementDataBuffer, BOEditContext<ExchangeRateTableElementDataBuffer>>.BMManager
   {
     private ExchangeRateTableElementManager()
     {

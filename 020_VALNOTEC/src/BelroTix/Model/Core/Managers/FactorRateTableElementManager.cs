@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
   /// and clears the field, so the next resolve rebuilds it.
   /// </summary>
   internal sealed class FactorRateTableElementManager:
-    FactorRateTableElement.BMManager
+    BusinessEntity<FactorRateTable, FactorRateTableElementCollection, FactorRateTableElement, FactorRateTableElementData, FactorRateTableElementDataBuffer, BOEditContext<FactorRateTableElementDataBuffer>>.BMManager
   {
     private FactorRateTableElementManager()
     {

@@ -7,7 +7,7 @@ using VALNOTEC.ProPricer.Model.General;
 using System;
 using System.Collections.Generic;
 using T = VALNOTEC.ProPricer.Data.Core.DTO.ProposalPermissionInfoData;
-using EM = VALNOTEC.ProPricer.Data.Core.IEntityModificationService<VALNOTEC.ProPricer.Model.Core.Managers.ProposalPermissionInfo, VALNOTEC.ProPricer.Data.Core.DTO.ProposalPermissionInfoData>;
+using EM = VALNOTEC.ProPricer.Data.Core.IEntityModificationService<VALNOTEC.ProPricer.Model.ProposalPermissionInfo, VALNOTEC.ProPricer.Data.Core.DTO.ProposalPermissionInfoData>;
 using S = VALNOTEC.ProPricer.Data.ProposalPermissionSet;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers

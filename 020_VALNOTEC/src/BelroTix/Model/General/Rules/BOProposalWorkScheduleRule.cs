@@ -1,5 +1,4 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Data.Exceptions;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Registration;

@@ -1,9 +1,8 @@
 using System;
 
-using VALNOTEC.Core.Data;
 using VALNOTEC.Core.IO;
 
-using ProposalTrackingStatus = VALNOTEC.ProPricer.Data.Core.DTO.TrackingStatus;
+using ProposalTrackingStatus = VALNOTEC.ProPricer.Data.TrackingStatus;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

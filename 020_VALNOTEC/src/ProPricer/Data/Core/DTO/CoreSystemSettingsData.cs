@@ -2,19 +2,9 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
-using VALNOTEC.Core.Attributes;
-using VALNOTEC.Core.CodeContracts;
-using VALNOTEC.Core.Emi;
-using VALNOTEC.Core.Environment;
-using VALNOTEC.Core.Localization;
-using VALNOTEC.LegacyServiceReference;
-using VALNOTEC.LegacyServices.Contracts;
-using VALNOTEC.ProPricer.Common.Data;
 using VALNOTEC.ProPricer.Configuration;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.Record;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.Localization;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

@@ -6,7 +6,6 @@ using VALNOTEC;
 using VALNOTEC.Core;
 using VALNOTEC.Core.IO;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.ServiceModel;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Registration;
 using VALNOTEC.ProPricer.Configuration;
@@ -122,8 +121,8 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 		
 		public NameType TaskIdType
 		{
-			get { return (NameType)XMLData.ReadByteValue(settings, "Proposal/TaskFields", "TaskIdType", (byte)NameType.Auto)!.Value; }
-			set { XMLData.WriteValue(settings, "Proposal/TaskFields", "TaskIdType", (byte)value, (byte)NameType.Auto); }
+			get { return (NameType)XMLData.ReadByteValue(settings, "Proposal/TaskFields", "TaskIdType", (byte)NameType.AutoNumber)!.Value; }
+			set { XMLData.WriteValue(settings, "Proposal/TaskFields", "TaskIdType", (byte)value, (byte)NameType.AutoNumber); }
 		}
 
 		internal SummaryFieldSortType TaskIdSortType
@@ -202,8 +201,8 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 		{
 			// The XML key is ConsolidationRuleId even though the property holds a name type; keep
 			// the key for compatibility with stored settings.
-			get { return (MaterialCostRuleNameType)XMLData.ReadByteValue(settings, "Materials", "ConsolidationRuleId", (byte)MaterialCostRuleNameType.MaterialNo)!.Value; }
-			set { XMLData.WriteValue(settings, "Materials", "ConsolidationRuleId", (byte)value, (byte)MaterialCostRuleNameType.MaterialNo); }
+			get { return (MaterialCostRuleNameType)XMLData.ReadByteValue(settings, "Materials", "ConsolidationRuleId", (byte)MaterialCostRuleNameType.None)!.Value; }
+			set { XMLData.WriteValue(settings, "Materials", "ConsolidationRuleId", (byte)value, (byte)MaterialCostRuleNameType.None); }
 		}
 
 		#endregion
@@ -211,8 +210,8 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 
 		internal FormulaDifferenceValidation FormulaDifferenceValidation
 		{
-			get { return (FormulaDifferenceValidation)XMLData.ReadByteValue(settings, "Formula", "FormulaDifferenceValidation", (byte)FormulaDifferenceValidation.Warning)!.Value; }
-			set { XMLData.WriteValue(settings, "Formula", "FormulaDifferenceValidation", (byte)value, (byte)FormulaDifferenceValidation.Warning); }
+			get { return (FormulaDifferenceValidation)XMLData.ReadByteValue(settings, "Formula", "FormulaDifferenceValidation", (byte)FormulaDifferenceValidation.Prompt)!.Value; }
+			set { XMLData.WriteValue(settings, "Formula", "FormulaDifferenceValidation", (byte)value, (byte)FormulaDifferenceValidation.Prompt); }
 		}
 
 		#endregion

@@ -1,7 +1,5 @@
 using System;
 using VALNOTEC.Core.IO;
-using VALNOTEC.Core.Serialization.DataObjects;
-using VALNOTEC.ProPricer.Calculation;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

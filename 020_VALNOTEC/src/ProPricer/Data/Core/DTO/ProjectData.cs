@@ -1,7 +1,6 @@
 using System;
 
 using VALNOTEC.Core.IO;
-using VALNOTEC.Data;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

@@ -1,6 +1,5 @@
 using System;
 
-using VALNOTEC.Core.Data;
 using VALNOTEC.Core.IO;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO

@@ -1,7 +1,6 @@
 using System;
 using VALNOTEC.Core;
 using VALNOTEC.Core.IO;
-using VALNOTEC.ProPricer.Data.Core.Data;
 using VALNOTEC.ProPricer.Model;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO {

@@ -1,5 +1,4 @@
 using VALNOTEC.Core.IO;
-using VALNOTEC.Core.Serialization.DataObjects;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

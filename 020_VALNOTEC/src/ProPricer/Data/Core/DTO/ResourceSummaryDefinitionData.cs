@@ -1,6 +1,5 @@
 using System;
 using VALNOTEC.Core.IO;
-using VALNOTEC.Core.Serialization.DataObjects;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

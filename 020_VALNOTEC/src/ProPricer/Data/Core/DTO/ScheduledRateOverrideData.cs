@@ -1,11 +1,10 @@
 using System;
 
-using VALNOTEC.Core.Data;
 using VALNOTEC.Core.IO;
 
 using VALNOTEC.ProPricer.Data.Core.DTO;
 
-using OverrideFlags = VALNOTEC.ProPricer.Data.Core.DTO.ScheduledRateOverrideFlags;
+using OverrideFlags = VALNOTEC.ProPricer.Data.ScheduledRateOverrideFlags;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

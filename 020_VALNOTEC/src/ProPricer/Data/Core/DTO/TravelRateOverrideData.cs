@@ -1,10 +1,9 @@
 using System;
 
-using VALNOTEC.Core.Data;
 using VALNOTEC.Core.IO;
 
-using DataFlags = VALNOTEC.Core.Data.CoreDataFlags;
-using OverrideFlags = VALNOTEC.ProPricer.Data.Core.DTO.TravelRateOverrideFlags;
+using DataFlags = VALNOTEC.ProPricer.Data.Core.CoreDataFlags;
+using OverrideFlags = VALNOTEC.ProPricer.Data.TravelRateOverrideFlags;
 
 namespace VALNOTEC.ProPricer.Data.Core.DTO
 {

@@ -8,7 +8,6 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
   using VALNOTEC.ProPricer.Data;
   using VALNOTEC.ProPricer.Data.Core;
   using VALNOTEC.ProPricer.Data.Core.DTO;
-  using VALNOTEC.ProPricer.Model.General.AttachmentFile;
   using VALNOTEC.ProPricer.Model.General.Rules;
   using VALNOTEC.Core.Collections;
 

@@ -8,7 +8,6 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
   using VALNOTEC.Core;
   using VALNOTEC.ProPricer.Model.General;
-  using VALNOTEC.ProPricer.Model.General.ContractCommission;
   using VALNOTEC.ProPricer.Data;
   using VALNOTEC.ProPricer.Data.Core;
   using VALNOTEC.ProPricer.Data.Core.DTO;

@@ -4,7 +4,6 @@ using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Configuration;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Model.Core.Contexts;
 using System;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers

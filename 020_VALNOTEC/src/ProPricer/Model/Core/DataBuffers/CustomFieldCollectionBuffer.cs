@@ -130,7 +130,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
                 foreach (var fieldData in source)
                 {
                     var valueType = fieldData.Data.Type;
-                    if (valueType != CustomFieldValueType.NoValue)
+                    if (valueType != CustomFieldValueType.Empty)
                     {
                         // Records of type NoValue are skipped here and cleared by the reset pass
                         // below.

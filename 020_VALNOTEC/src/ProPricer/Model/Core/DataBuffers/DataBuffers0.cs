@@ -1,11 +1,8 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Geometry;
-using VALNOTEC.ProPricer.Calculations.Models;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Data;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -13,8 +10,6 @@ using System.Diagnostics.CodeAnalysis;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.Security;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Management;
-using VALNOTEC.ProPricer.Model.Security;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 {

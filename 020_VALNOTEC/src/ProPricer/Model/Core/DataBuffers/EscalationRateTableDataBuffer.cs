@@ -1,5 +1,4 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Library.DataBuffers;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 {

@@ -1,6 +1,5 @@
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Library.DataBuffers;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 {

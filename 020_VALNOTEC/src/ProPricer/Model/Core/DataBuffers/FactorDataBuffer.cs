@@ -8,7 +8,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
     /// </summary>
     public sealed class FactorDataBuffer : BOStandardDataBuffer, IAccessTagTargetDataBuffer
     {
-        internal VALNOTEC.ProPricer.Data.AccessTagSet AccessTagSet;
+        internal VALNOTEC.ProPricer.Model.AccessTagSet AccessTagSet;
         /// <summary>
         /// Returned by ref so changes go straight to the buffer's field.
         /// </summary>

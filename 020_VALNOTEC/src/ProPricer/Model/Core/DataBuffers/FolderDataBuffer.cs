@@ -1,5 +1,4 @@
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Library.DataBuffers;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 {
@@ -11,9 +10,9 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
         /// <summary>
         /// Exposed by reference through the interface so callers can change the set in place.
         /// </summary>
-        internal VALNOTEC.ProPricer.Data.AccessTagSet AccessTagSet;
+        internal VALNOTEC.ProPricer.Model.AccessTagSet AccessTagSet;
         public Folder ParentFolder { get; set; }
-        ref VALNOTEC.ProPricer.Data.AccessTagSet IAccessTagTargetDataBuffer.AccessTagSet { get => ref AccessTagSet; }
+        ref VALNOTEC.ProPricer.Model.AccessTagSet IAccessTagTargetDataBuffer.AccessTagSet { get => ref AccessTagSet; }
         private FolderDataBuffer() { }
     }
 }

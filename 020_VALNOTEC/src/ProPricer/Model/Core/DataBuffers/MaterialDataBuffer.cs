@@ -7,7 +7,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 	/// Represents the data underlying an <see cref="Material" />
 	/// business object.
 	/// </summary>
-	public sealed class MaterialDataBuffer : BOStandardDataBuffer, Core.IAccessTagTargetDataBuffer
+	public sealed class MaterialDataBuffer : BOStandardDataBuffer, VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer
 	{
 		#region instance fields
 
@@ -61,7 +61,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		/// Returns the field by reference, so callers of the interface change this buffer's tag set
 		/// in place and not a copy.
 		/// </summary>
-		ref AccessTagSet Core.IAccessTagTargetDataBuffer.AccessTagSet
+		ref AccessTagSet VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer.AccessTagSet
 		{
 			get { return ref this.AccessTagSet; }
 		}

@@ -1,7 +1,6 @@
 using System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Model.Core.Contexts;
 using VALNOTEC.ProPricer.Registration;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers

@@ -11,7 +11,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 	/// </summary>
 	/// <threadsafety instance="false" />
 	public sealed class ProductDataBuffer : BOStandardDataBuffer, IFolderItemDataBuffer,
-		Core.IAccessTagTargetDataBuffer
+		VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer
 	{
 		#region instance fields
 
@@ -49,7 +49,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		/// <summary>
 		/// Returned by reference so the interface edits this buffer's own tag set.
 		/// </summary>
-		ref Core.AccessTagSet Core.IAccessTagTargetDataBuffer.AccessTagSet
+		ref AccessTagSet VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer.AccessTagSet
 		{
 			get { return ref this.AccessTagSet; }
 		}

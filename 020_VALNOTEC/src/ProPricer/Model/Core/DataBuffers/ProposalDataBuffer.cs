@@ -8,9 +8,7 @@ using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
-using VALNOTEC.ProPricer.Data.Core.Tables;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Core.Details;
 
 /// <summary>
 /// Working copy of one proposal's settings. It is filled from defaults or from a transfer record,

@@ -4,7 +4,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.Model.Exceptions;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers

@@ -10,7 +10,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 	/// business object.
 	/// </summary>
 	public sealed class ScheduledRateTableElementDataBuffer : BOStandardDataBuffer,
-		Core.IAccessTagTargetDataBuffer
+		VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer
 	{
 		#region instance fields
 
@@ -28,7 +28,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		/// <summary>
 		/// By-reference access so the interface changes this instance's tag set.
 		/// </summary>
-		ref AccessTagSet Core.IAccessTagTargetDataBuffer.AccessTagSet
+		ref AccessTagSet VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer.AccessTagSet
 		{
 			get { return ref this.AccessTagSet; }
 		}

@@ -1,7 +1,6 @@
 using System;
 using VALNOTEC.ProPricer.Configuration;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Core.Contexts;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Registration;
 

@@ -11,7 +11,7 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Replication;
-using ValueProvider = System.Func<VALNOTEC.ProPricer.Model.Core.SummaryFieldDefinition, VALNOTEC.ProPricer.Model.General.ISummaryFieldValue?>;
+using ValueProvider = System.Func<VALNOTEC.ProPricer.Model.SummaryFieldDefinition, VALNOTEC.ProPricer.Model.General.ISummaryFieldValue?>;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers;
 

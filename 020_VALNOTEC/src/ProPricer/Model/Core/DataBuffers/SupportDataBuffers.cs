@@ -139,7 +139,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers {
             var sep = abbreviated ? null : ", ";
 
             var result = new System.Text.StringBuilder(
-                SourceType == MaterialCostSourceType.Any ? abbreviatedAny : GetText(SourceType, abbreviated));
+                SourceType == MaterialCostSourceType.Undefined ? abbreviatedAny : GetText(SourceType, abbreviated));
 
             AppendText(result, sep, SourceStatus.IsAny ? abbreviatedAny : GetText(SourceStatus.Value, abbreviated));
             AppendText(result, sep, VendorStatus.IsAny ? abbreviatedAny : GetText(VendorStatus.Value, abbreviated));

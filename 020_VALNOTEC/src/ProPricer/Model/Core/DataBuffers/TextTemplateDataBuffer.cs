@@ -8,7 +8,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 	/// business object.
 	/// </summary>
 	/// <threadsafety instance="false" />
-	public sealed class TextTemplateDataBuffer : BOStandardDataBuffer, Core.IAccessTagTargetDataBuffer
+	public sealed class TextTemplateDataBuffer : BOStandardDataBuffer, VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer
 	{
 		#region instance fields
 
@@ -22,7 +22,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		/// <summary>
 		/// By-reference access so the interface changes this instance's tag set.
 		/// </summary>
-		ref AccessTagSet Core.IAccessTagTargetDataBuffer.AccessTagSet
+		ref AccessTagSet VALNOTEC.ProPricer.Model.Core.DataBuffers.IAccessTagTargetDataBuffer.AccessTagSet
 		{
 			get { return ref this.AccessTagSet; }
 		}

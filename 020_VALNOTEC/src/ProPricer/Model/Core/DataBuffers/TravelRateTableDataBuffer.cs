@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 using static VALNOTEC.ProPricer.Model.Library;
-using VALNOTEC.ProPricer.Model.Library.DataBuffers;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 {

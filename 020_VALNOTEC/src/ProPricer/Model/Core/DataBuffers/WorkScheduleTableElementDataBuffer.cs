@@ -2,7 +2,6 @@ using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Configuration;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.Model.Core.Contexts;
 
 namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 {

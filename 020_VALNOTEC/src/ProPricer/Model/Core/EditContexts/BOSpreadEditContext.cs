@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.General;
 
 namespace VALNOTEC.ProPricer.Model.Core.EditContexts
 {

@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.General;
 
 namespace VALNOTEC.ProPricer.Model.Core.EditContexts
 {

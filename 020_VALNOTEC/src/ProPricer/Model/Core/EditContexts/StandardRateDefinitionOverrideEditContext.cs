@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.General;
 
 namespace VALNOTEC.ProPricer.Model.Core.EditContexts
 {

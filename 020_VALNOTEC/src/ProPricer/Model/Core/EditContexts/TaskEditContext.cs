@@ -5,6 +5,7 @@ using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Operations;
+using VALNOTEC.ProPricer.General;
 
 namespace VALNOTEC.ProPricer.Model.Core.EditContexts
 {

@@ -5,13 +5,11 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 	using System.Linq;
 	using VALNOTEC.Core;
 	using VALNOTEC.Core.Collections;
-	using VALNOTEC.Core.Runtime;
 	using VALNOTEC.ProPricer.Configuration;
 	using VALNOTEC.ProPricer.Data;
 	using VALNOTEC.ProPricer.Data.Core;
 	using VALNOTEC.ProPricer.Model.General;
 	using VALNOTEC.ProPricer.Model.Replication;
-	using VALNOTEC.ProPricer.Model.Rbl;
 	using FLAGS = VALNOTEC.ProPricer.Data.Core.CoreDataFlags;
 
 	#region ResourceGroupAssignmentDefinition

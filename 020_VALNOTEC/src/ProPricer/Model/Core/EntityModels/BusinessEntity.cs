@@ -140,6 +140,18 @@ public abstract class BusinessEntity<TData> : VALNOTEC.ProPricer.Model.General.B
 		return result;
 	}
 
+	/// <summary>
+	/// Reads the access tags when the data carries them; the rest of the content is read by the
+	/// entity types.
+	/// </summary>
+	protected virtual void UpdateContent(TData source)
+	{
+		if (source.dataFlags[CoreDataFlags.AccessTags] && source is IAccessTagTargetData accessTagTargetData && DataBuffer is IAccessTagTargetDataBuffer accessTagTargetDataBuffer)
+		{
+			accessTagTargetDataBuffer.AccessTagSet = ParentWorkspace.GetAccessTagSet(accessTagTargetData.AccessTags);
+		}
+	}
+
 	protected virtual void PushContent(TData target)
 	{
 		if (target.dataFlags[CoreDataFlags.AccessTags] && target is IAccessTagTargetData accessTagTargetData && DataBuffer is IAccessTagTargetDataBuffer accessTagTargetDataBuffer)

@@ -3,8 +3,6 @@
 
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Protocol;
-using VALNOTEC.ProPricer.Business;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;

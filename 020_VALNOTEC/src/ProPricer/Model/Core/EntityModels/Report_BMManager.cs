@@ -2,16 +2,12 @@
 
 
 using VALNOTEC.Core;
-using VALNOTEC.Core.Protocol;
-using VALNOTEC.ProPricer.Business;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using OpCode = VALNOTEC.Core.Protocol.OpCode;
-using AppWorkspace = VALNOTEC.ProPricer.Business.Workspace;
 
 #endregion
 

@@ -3,7 +3,6 @@
 
 using System;
 using System.Linq;
-using VALNOTEC.CrossTab.Dynamic;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
@@ -14,7 +13,6 @@ using VALNOTEC.ProPricer.Model.General;
 using static VALNOTEC.ProPricer.Model.General.Report;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.Core.Collections;
-using OpCode = VALNOTEC.Core.Protocol.OpCode;
 
 #endregion
 
@@ -33,7 +31,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
       [BOBaseModelType(typeof(BOBaseModel.Table))]
       public abstract class BMObject :
          UniqueNamedEntity<
-            VALNOTEC.ProPricer.Business.Workspace, TCollection, TObject,
+            VALNOTEC.ProPricer.Model.Workspace, TCollection, TObject,
             VALNOTEC.ProPricer.Data.Core.DTO.ReportData,
             VALNOTEC.ProPricer.Model.Core.DataBuffers.ReportDataBuffer,
             BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.ReportDataBuffer>>.BMObject,

@@ -6,7 +6,6 @@ using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
-using VALNOTEC.ProPricer.Data.Serialization;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.General;

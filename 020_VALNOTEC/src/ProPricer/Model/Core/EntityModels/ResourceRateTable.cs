@@ -2,13 +2,11 @@ using System;
 using System.Diagnostics;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Diagnostics;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
-using VALNOTEC.ProPricer.Resources;
 
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {

@@ -6,17 +6,12 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
     using System.Diagnostics;
 
     using VALNOTEC.Core;
-    using VALNOTEC.Core.ComponentModel;
-    using VALNOTEC.Core.ServiceModel;
     using VALNOTEC.ProPricer.Data;
     using VALNOTEC.ProPricer.Data.Core;
     using VALNOTEC.ProPricer.Data.Core.DTO;
-    using VALNOTEC.ProPricer.Data.ServiceModel;
     using VALNOTEC.ProPricer.Model.Core;
     using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-    using VALNOTEC.ProPricer.Model.Core.EntityModels.Resource;
     using VALNOTEC.ProPricer.Model.General;
-    using VALNOTEC.ProPricer.Model.Persistence;
 
     /// <summary>
     /// Encapsulates a Resource and TimeTable row. This is a

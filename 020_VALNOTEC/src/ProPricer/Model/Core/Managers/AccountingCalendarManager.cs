@@ -1,10 +1,10 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the accounting calendars stored on the library.
 	/// </summary>
-	sealed class AccountingCalendarManager: AccountingCalendar.BMManager
+	sealed class AccountingCalendarManager: UniqueNamedEntity<Library, AccountingCalendarLibrary, AccountingCalendar, AccountingCalendarData, AccountingCalendarDataBuffer, BOEditContext<AccountingCalendarDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		AccountingCalendarManager() {}

@@ -4,6 +4,7 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -12,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the ad hoc layouts that belong to a single regular report.
 	/// </summary>
-	internal sealed class AdhocReportLayoutManager: AdhocReportLayout.BMManager
+	internal sealed class AdhocReportLayoutManager: UniqueNamedEntity<RegularReport, AdhocReportLayoutCollection, AdhocReportLayout, AdhocReportLayoutData, AdhocReportLayoutDataBuffer, BOEditContext<AdhocReportLayoutDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		AdhocReportLayoutManager() {}

@@ -1,11 +1,10 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Properties;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -14,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the band rate tables stored on the library and owns their element sub-manager.
 	/// </summary>
-	internal sealed class BandRateTableManager: BandRateTable.BMManager
+	internal sealed class BandRateTableManager: RateTable<Library, BandRateTableCollection, BandRateTable, BandRateTableData, BandRateTableDataBuffer, BOEditContext<BandRateTableDataBuffer>>.BMManager
 	{
 		#region Sub-Managers
 		BandRateTableElementManager elementManager;

@@ -1,12 +1,10 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Collections.Extensions;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Spreading;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {

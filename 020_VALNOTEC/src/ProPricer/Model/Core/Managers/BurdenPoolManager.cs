@@ -12,7 +12,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the burden pools, which the library holds in a BurdenPoolLibrary.
 	/// </summary>
-	sealed class BurdenPoolManager: BurdenPool.BMManager
+	sealed class BurdenPoolManager: VALNOTEC.ProPricer.Model.Core.EntityModels.UniqueNamedEntity<Library, BurdenPoolLibrary, BurdenPool, VALNOTEC.ProPricer.Data.Core.DTO.BurdenPoolData, VALNOTEC.ProPricer.Model.Core.DataBuffers.BurdenPoolDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.BurdenPoolDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		BurdenPoolManager() {}

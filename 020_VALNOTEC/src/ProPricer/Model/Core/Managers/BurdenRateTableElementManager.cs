@@ -1,10 +1,10 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the elements of a single burden rate table.
 	/// </summary>
-	internal sealed class BurdenRateTableElementManager: BurdenRateTableElement.BMManager
+	internal sealed class BurdenRateTableElementManager: BusinessEntity<BurdenRateTable, BurdenRateTableElementCollection, BurdenRateTableElement, BurdenRateTableElementData, BurdenRateTableElementDataBuffer, BOEditContext<BurdenRateTableElementDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		BurdenRateTableElementManager() {}

@@ -1,5 +1,4 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
@@ -13,7 +12,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the burden rate tables stored on the library and owns their element sub-manager.
 	/// </summary>
-	internal sealed class BurdenRateTableManager: BurdenRateTable.BMManager
+	internal sealed class BurdenRateTableManager: VALNOTEC.ProPricer.Model.Core.EntityModels.RateTable<Library, BurdenRateTableCollection, BurdenRateTable, VALNOTEC.ProPricer.Data.Core.DTO.BurdenRateTableData, VALNOTEC.ProPricer.Model.Core.DataBuffers.BurdenRateTableDataBuffer, VALNOTEC.ProPricer.Model.Core.BOEditContext<VALNOTEC.ProPricer.Model.Core.DataBuffers.BurdenRateTableDataBuffer>>.BMManager
 	{
 		#region Sub-Managers
 		BurdenRateTableElementManager elementManager;

@@ -5,6 +5,7 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -13,7 +14,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the elements of a single composite rate table.
 	/// </summary>
-	internal sealed class CompositeRateTableElementManager: CompositeRateTableElement.BMManager
+	internal sealed class CompositeRateTableElementManager: ResourceRateTableElement<CompositeRateTable, CompositeRateTableElementCollection, CompositeRateTableElement, CompositeRateTableElementData, CompositeRateTableElementDataBuffer, BOEditContext<CompositeRateTableElementDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		CompositeRateTableElementManager() {}

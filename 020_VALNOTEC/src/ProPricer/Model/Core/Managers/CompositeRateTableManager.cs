@@ -1,12 +1,10 @@
 using VALNOTEC.Core;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.FormulaTools.BurdenFormulaTool;
-using VALNOTEC.ProPricer.Model.Core.FormulaTools.RateTableFormulaTool;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -16,7 +14,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// Keeps the composite rate tables inside the resource rate table collection and owns their
 	/// element sub-manager.
 	/// </summary>
-	internal sealed class CompositeRateTableManager: CompositeRateTable.BMManager
+	internal sealed class CompositeRateTableManager: DerivedResourceRateTable<CompositeRateTableCollection, CompositeRateTable, CompositeRateTableData, CompositeRateTableDataBuffer, BOEditContext<CompositeRateTableDataBuffer>, CompositeRateTableElementCollection>.BMManager
 	{
 		#region Sub-Managers
 		CompositeRateTableElementManager elementManager;

@@ -4,7 +4,7 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Properties;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the default workflow roles stored on the proposal defaults.
 	/// </summary>
-	sealed class DefaultWorkflowRoleManager: DefaultWorkflowRole.BMManager
+	sealed class DefaultWorkflowRoleManager: UniqueNamedEntity<ProposalDefaults, DefaultWorkflowRoleCollection, DefaultWorkflowRole, DefaultWorkflowRoleData, DefaultWorkflowRoleDataBuffer, BOEditContext<DefaultWorkflowRoleDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		DefaultWorkflowRoleManager() {}

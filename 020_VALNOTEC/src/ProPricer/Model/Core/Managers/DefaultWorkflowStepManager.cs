@@ -8,7 +8,7 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
-using VALNOTEC.ProPricer.Model.Core.Properties;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// Keeps the default workflow steps; the records are sorted before loading so order-related
 	/// values come out the same each time.
 	/// </summary>
-	sealed class DefaultWorkflowStepManager: DefaultWorkflowStep.BMManager
+	sealed class DefaultWorkflowStepManager: UniqueNamedEntity<ProposalDefaults, DefaultWorkflowStepCollection, DefaultWorkflowStep, DefaultWorkflowStepData, DefaultWorkflowStepDataBuffer, BOEditContext<DefaultWorkflowStepDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		DefaultWorkflowStepManager() {}

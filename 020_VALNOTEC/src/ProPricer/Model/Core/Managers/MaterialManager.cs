@@ -5,16 +5,13 @@ using System.Diagnostics;
 using System.Linq;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Concurrency;
-using VALNOTEC.Core.ServiceModel;
-using VALNOTEC.ProPricer.Common;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.EditContexts;
-using VALNOTEC.ProPricer.Model.General.MappingServices;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EditContexts;
 
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
@@ -482,7 +479,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		}
 	}
 
-	internal sealed class AssemblyElementManager : AssemblyElement.BMManager
+	internal sealed class AssemblyElementManager : BusinessEntity<Assembly, AssemblyElementCollection, AssemblyElement, AssemblyElementData, AssemblyElementDataBuffer, BOEditContext<AssemblyElementDataBuffer>>.BMManager
 	{
 		AssemblyElementManager() {}
 
@@ -501,7 +498,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class QuoteManager : Quote.BMManager
+	internal sealed class QuoteManager : Core.EntityModels.MaterialCostSource<QuoteCollection, Quote>.BMManager
 	{
 		QuoteManager() {}
 
@@ -520,7 +517,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class PurchaseOrderManager : PurchaseOrder.BMManager
+	internal sealed class PurchaseOrderManager : Core.EntityModels.MaterialCostSource<PurchaseOrderCollection, PurchaseOrder>.BMManager
 	{
 		PurchaseOrderManager() {}
 
@@ -539,7 +536,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class OtherCostManager : OtherCost.BMManager
+	internal sealed class OtherCostManager : Core.EntityModels.MaterialCostSource<OtherCostCollection, OtherCost>.BMManager
 	{
 		OtherCostManager() { }
 
@@ -558,7 +555,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class MaterialCostSourceFieldDefinitionManager : MaterialCostSourceFieldDefinition.BMManager
+	internal sealed class MaterialCostSourceFieldDefinitionManager : Core.EntityModels.CustomFieldDefinition<MaterialCostSourceFieldDefinitionCollection, MaterialCostSourceFieldDefinition>.BMManager
 	{
 		MaterialCostSourceFieldStandardValueManager standardValueManager;
 
@@ -585,7 +582,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		}
 	}
 
-	internal sealed class MaterialCostSourceFieldStandardValueManager : MaterialCostSourceFieldStandardValue.BMManager
+	internal sealed class MaterialCostSourceFieldStandardValueManager : Core.EntityModels.CustomFieldStandardValue<MaterialCostSourceFieldDefinition, MaterialCostSourceFieldStandardValueList, MaterialCostSourceFieldStandardValue>.BMManager
 	{
 		MaterialCostSourceFieldStandardValueManager() {}
 
@@ -604,7 +601,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class MaterialFieldDefinitionManager : MaterialFieldDefinition.BMManager
+	internal sealed class MaterialFieldDefinitionManager : Core.EntityModels.CustomFieldDefinition<MaterialFieldDefinitionCollection, MaterialFieldDefinition>.BMManager
 	{
 		MaterialFieldStandardValueManager standardValueManager;
 
@@ -631,7 +628,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		}
 	}
 
-	internal sealed class MaterialFieldStandardValueManager : MaterialFieldStandardValue.BMManager
+	internal sealed class MaterialFieldStandardValueManager : Core.EntityModels.CustomFieldStandardValue<MaterialFieldDefinition, MaterialFieldStandardValueList, MaterialFieldStandardValue>.BMManager
 	{
 		MaterialFieldStandardValueManager() {}
 
@@ -650,7 +647,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class ProductManager : Product.BMManager
+	internal sealed class ProductManager : UniqueNamedEntity<Library, ProductCollection, Product, ProductData, ProductDataBuffer, ProductEditContext>.BMManager
 	{
 		LoadContext loadContext;
 
@@ -742,7 +739,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		}
 	}
 
-	internal sealed class ResourceAssignmentManager : ResourceAssignment.BMManager
+	internal sealed class ResourceAssignmentManager : VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceAssignment<Task, ResourceAssignmentCollection, ResourceAssignment, ResourceAssignmentData, ResourceAssignmentDataBuffer>.BMManager
 	{
 		ResourceAssignmentManager() {}
 
@@ -761,7 +758,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		#endregion
 	}
 
-	internal sealed class PrpResourceFieldDefinitionManager : PrpResourceFieldDefinition.BMManager
+	internal sealed class PrpResourceFieldDefinitionManager : ResourceFieldDefinition<Proposal, PrpResourceFieldDefinitionCollection, PrpResourceFieldDefinition>.BMManager
 	{
 		PrpResourceFieldStandardValueManager valueManager;
 
@@ -788,7 +785,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		}
 	}
 
-	internal sealed class PrpResourceFieldStandardValueManager : PrpResourceFieldStandardValue.BMManager
+	internal sealed class PrpResourceFieldStandardValueManager : ResourceFieldStandardValue<PrpResourceFieldDefinition, PrpResourceFieldStandardValueList, PrpResourceFieldStandardValue>.BMManager
 	{
 		PrpResourceFieldStandardValueManager() {}
 

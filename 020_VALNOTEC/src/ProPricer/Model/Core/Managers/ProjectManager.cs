@@ -1,21 +1,16 @@
 using System.Diagnostics ;
 
 using VALNOTEC.Core ;
-using VALNOTEC.MasterPlanner ;
-using VALNOTEC.Core.ModelInterface ;
-using VALNOTEC.Core.ServiceModel ;
 using VALNOTEC.ProPricer ;
 using VALNOTEC.ProPricer.Model ;
 using VALNOTEC.ProPricer.Model.Core ;
 using VALNOTEC.ProPricer.Model.Core.EntityModels ;
-using VALNOTEC.ProPricer.Model.Core.ModelInterface ;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers ;
 using VALNOTEC.ProPricer.Model.Core.EditContexts ;
 using VALNOTEC.ProPricer.Data ;
 using VALNOTEC.ProPricer.Data.Core ;
 using VALNOTEC.ProPricer.Data.Core.DTO ;
 using static VALNOTEC.ProPricer.Data.Core.ServerCommand ;
-using VALNOTEC.ProPricer.Client.ServerProxy;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {

@@ -3,14 +3,10 @@ using System.Collections.Generic ;
 using System.Data ;
 
 using VALNOTEC.Core ;
-using VALNOTEC.MasterPlanner ;
-using VALNOTEC.Core.ModelInterface ;
-using VALNOTEC.Core.ServiceModel ;
 using VALNOTEC.ProPricer ;
 using VALNOTEC.ProPricer.Model ;
 using VALNOTEC.ProPricer.Model.Core ;
 using VALNOTEC.ProPricer.Model.Core.EntityModels ;
-using VALNOTEC.ProPricer.Model.Core.ModelInterface ;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers ;
 using VALNOTEC.ProPricer.Model.Core.EditContexts ;
 using VALNOTEC.ProPricer.Data ;

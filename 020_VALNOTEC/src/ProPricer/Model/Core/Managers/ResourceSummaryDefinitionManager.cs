@@ -4,6 +4,7 @@ using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -12,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// <summary>
 	/// Keeps the resource summary definitions stored on a workspace.
 	/// </summary>
-	internal sealed class ResourceSummaryDefinitionManager: ResourceSummaryDefinition.BMManager
+	internal sealed class ResourceSummaryDefinitionManager: UniqueNamedEntity<Workspace, ResourceSummaryDefinitionCollection, ResourceSummaryDefinition, ResourceSummaryDefinitionData, ResourceSummaryDefinitionDataBuffer, BOEditContext<ResourceSummaryDefinitionDataBuffer>>.BMManager
 	{
 		#region Constructor(s)
 		ResourceSummaryDefinitionManager() {}

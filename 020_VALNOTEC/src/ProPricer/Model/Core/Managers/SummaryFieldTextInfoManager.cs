@@ -10,7 +10,6 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.General.Primitives;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EditContexts;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 
 namespace VALNOTEC.ProPricer.Model.Core.Managers
 {
@@ -22,7 +22,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 	/// Keeps each task's travel assignments and caches the proposal's travel settings, telling
 	/// every assignment when those settings or user-defined expense definitions change.
 	/// </summary>
-	sealed class TravelAssignmentManager: TravelAssignment.BMManager, IProposalChangeListener, ITravelExpenseDefinitionChangeListener
+	sealed class TravelAssignmentManager: UniqueNamedEntity<Task, TravelAssignmentCollection, TravelAssignment, TravelAssignmentData, TravelAssignmentDataBuffer, BOSpreadEditContext<TravelAssignmentDataBuffer>>.BMManager, IProposalChangeListener, ITravelExpenseDefinitionChangeListener
 	{
 		// Members
 		MapBuffer<TravelExpenseDefinition, TravelExpenseQtyFormula> userDefinedQtyFormulaInfo = new MapBuffer<TravelExpenseDefinition, TravelExpenseQtyFormula>(0);

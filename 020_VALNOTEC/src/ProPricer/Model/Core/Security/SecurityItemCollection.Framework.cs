@@ -186,12 +186,12 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 			private set;
 		}
 
-		protected override General.SecurityItemCollection GetContainer()
+		protected override VALNOTEC.ProPricer.Model.Core.Security.SecurityItemCollection GetContainer()
 		{
 			return Container;
 		}
 
-		protected override General.SecurityItemCollection GetChildren()
+		protected override VALNOTEC.ProPricer.Model.Core.Security.SecurityItemCollection GetChildren()
 		{
 			return Children;
 		}
@@ -396,12 +396,12 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 			private set;
 		}
 
-		protected override General.SecurityItemCollection GetContainer()
+		protected override VALNOTEC.ProPricer.Model.Core.Security.SecurityItemCollection GetContainer()
 		{
 			return Container;
 		}
 
-		protected override General.SecurityItemCollection GetChildren()
+		protected override VALNOTEC.ProPricer.Model.Core.Security.SecurityItemCollection GetChildren()
 		{
 			return Children;
 		}

@@ -1,12 +1,9 @@
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Metadata;
-using VALNOTEC.ProPricer.Model.Reports;
 using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model.General.Rules
 {
 	using VALNOTEC.ProPricer.General;
-	using VALNOTEC.Core.ObjectFramework;
 
 	/// <summary>
 	/// Provides a validation rule for checking if a Period is valid.

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using VALNOTEC.Core.Collections;
-using VALNOTEC.Core.Common;
-using VALNOTEC.Core.ObjectFramework;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Metadata;
 
 namespace VALNOTEC.ProPricer.Model.General.Rules
 {

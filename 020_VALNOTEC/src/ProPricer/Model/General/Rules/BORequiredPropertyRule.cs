@@ -1,10 +1,8 @@
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Metadata;
 
 namespace VALNOTEC.ProPricer.Model.General.Rules
 {
-	using VALNOTEC.Core.ObjectFramework;
 
 	/// <summary>
 	/// Provides a validation rule for tracking if a business object property value is required

@@ -1,11 +1,9 @@
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.Metadata;
 
 namespace VALNOTEC.ProPricer.Model.General.Rules
 {
-	using VALNOTEC.Core.ObjectFramework;
 	/// <summary>
 	/// Provides a validation rule for requiring two properties to be both valid or both undefined
 	/// </summary>

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.ProPricer.Model.Metadata;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.Core.Collections;
 
 namespace VALNOTEC.ProPricer.Model.General.Rules
 {
-	using VALNOTEC.Core.ObjectFramework;
 	public abstract class BOUniqueKeyRule : BOValidationRule
 	{
 		#region Constructors

@@ -2,7 +2,6 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Source
 {
     using VALNOTEC.Core;
     using VALNOTEC.Core.Collections;
-    using VALNOTEC.Core.ServiceModel;
     using VALNOTEC.ProPricer.Data;
     using static VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData;
     using VALNOTEC.ProPricer.General;

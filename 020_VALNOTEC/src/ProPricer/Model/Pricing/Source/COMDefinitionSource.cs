@@ -1,6 +1,5 @@
 namespace VALNOTEC.ProPricer.Model.Pricing.Source
 {
-    using VALNOTEC.Core.ServiceModel;
     using VALNOTEC.ProPricer.Data;
     using static VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData;
     using VALNOTEC.ProPricer.General;

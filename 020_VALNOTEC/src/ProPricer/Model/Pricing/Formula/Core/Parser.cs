@@ -1,8 +1,6 @@
 using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
-using VALNOTEC.ProPricer.Model.Terminology;
-using VALNOTEC.ProPricer.Resources;
 using System;
 using System.Text;
 

@@ -1,0 +1,84 @@
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model.General;
+
+namespace VALNOTEC.ProPricer.Model.Core
+{
+    /// <summary>
+    /// The loading and locking models an entity type can follow, chosen with BOBaseModelType.
+    /// The attributes of an entity type still override single settings of its model.
+    /// </summary>
+    internal static class BOBaseModel
+    {
+        /// <summary>
+        /// Whole collections, loaded when first used; collections and objects are locked on
+        /// their own.
+        /// </summary>
+        internal sealed class Default : ModelDescriptor
+        {
+            private Default()
+            {
+            }
+        }
+
+        /// <summary>
+        /// Tables and other large entities: the collection holds the master data of each item,
+        /// and an item is loaded on demand with its master data only; the details are loaded when
+        /// the item is opened.
+        /// </summary>
+        internal sealed class Table : ModelDescriptor
+        {
+            private Table()
+            {
+                collectionSupportsPartialContent = true;
+                objectSupportsPartialContent = true;
+                defaultDataFlags = CoreDataFlags.Master;
+            }
+        }
+
+        /// <summary>
+        /// Library entities: items are loaded on demand, each with all its data.
+        /// </summary>
+        internal sealed class Library : ModelDescriptor
+        {
+            private Library()
+            {
+                collectionSupportsPartialContent = true;
+            }
+        }
+
+        /// <summary>
+        /// Elements of a table: loaded and locked together with the table that holds them.
+        /// </summary>
+        internal sealed class Element : ModelDescriptor
+        {
+            private Element()
+            {
+                collectionIsLockable = false;
+                objectIsLockable = false;
+            }
+        }
+
+        /// <summary>
+        /// Small lists edited as a whole: the collection is locked, not its items.
+        /// </summary>
+        internal sealed class List : ModelDescriptor
+        {
+            private List()
+            {
+                objectIsLockable = false;
+            }
+        }
+
+        /// <summary>
+        /// Rate overrides of a proposal: loaded and locked with the proposal table they belong to.
+        /// </summary>
+        internal sealed class RateOverride : ModelDescriptor
+        {
+            private RateOverride()
+            {
+                collectionIsLockable = false;
+                objectIsLockable = false;
+            }
+        }
+    }
+}
