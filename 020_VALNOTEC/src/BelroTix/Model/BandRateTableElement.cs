@@ -29,7 +29,7 @@ namespace VALNOTEC.ProPricer.Model
 			BandRateTableElementData, BandRateTableElementDataBuffer, BOEditContext<BandRateTableElementDataBuffer>>.BMObject,
 		IStandardRateContainer,
 		ILibraryCurrencyChangeTarget,
-		ICopyProcessor<BandRateTableElement, CopyOptions>, ICopyable<BandRateTableElement>, IEffectiveDateProvider
+		ICopyProcessor<BandRateTableElement, CopyOptions>, ICopyable<BandRateTableElement>, IEffectiveDateProvider, ICurrencyProvider
 	{
 
 		#region Persistence Control Initialization

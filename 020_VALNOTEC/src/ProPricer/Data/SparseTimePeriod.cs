@@ -131,6 +131,17 @@ namespace VALNOTEC.ProPricer.Data
             }
 		}
 
+	    public IEnumerator<TimeFrame> GetEnumerator()
+	    {
+	        // Only the included periods are returned, in ascending order.
+	        for (int i = 0; i < ranges.Count; ++ i)
+	        {
+	            var r = ranges[i];
+	            for (int j = 0; j < r.Length; ++ j)
+	                yield return r.Start + j;
+	        }
+	    }
+
 	    IEnumerator IEnumerable.GetEnumerator()
 	    {
 	        return GetEnumerator();

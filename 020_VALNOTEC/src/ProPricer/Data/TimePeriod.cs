@@ -296,6 +296,11 @@ namespace VALNOTEC.ProPricer.Data
             return x.Shift(-y);
         }
 
+        public bool Equals(TimePeriod other)
+        {
+            return start.Equals(other.start) && end.Equals(other.end);
+        }
+
         public override bool Equals(object obj)
         {
             return obj is TimePeriod && Equals((TimePeriod)obj);

@@ -19,7 +19,7 @@ namespace VALNOTEC.ProPricer.Model
     [BODescriptorTypeAttribute(typeof(Descriptor))]
     public sealed class CompositeRateTableElement : ResourceRateTableElement<CompositeRateTable, CompositeRateTableElementCollection, CompositeRateTableElement,
         CompositeRateTableElementData, CompositeRateTableElementDataBuffer, BOEditContext<CompositeRateTableElementDataBuffer>>.BMObject,
-        IMultiBaseResourceRateTableElementAssociation, IDerivedResourceRateTableElement
+        IMultiBaseResourceRateTableElementAssociation, IDerivedResourceRateTableElement, ICoreDerivedResourceRateTableElement, ICopyProcessor<CompositeRateTableElement, CopyOptions>, IRateSource, ICoreBaseResourceRateTableElement
     {
         private BaseElementCollection baseElements;
 

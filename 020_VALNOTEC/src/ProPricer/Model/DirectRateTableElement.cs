@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Model
 {
 	[BODescriptorType(typeof(Descriptor)), BMDefaultDataFlags(DataFlags.All)]
 	public sealed class DirectRateTableElement : ResourceRateTableElement<DirectRateTable, DirectRateTableElementCollection, DirectRateTableElement, DirectRateTableElementData, DirectRateTableElementDataBuffer, BOEditContext<DirectRateTableElementDataBuffer>>.BMObject,
-		IStandardRateContainer, ILibraryCurrencyChangeTarget, ICopyable<DirectRateTableElement>
+		IStandardRateContainer, ILibraryCurrencyChangeTarget, ICopyable<DirectRateTableElement>, ICopyProcessor<DirectRateTableElement, CopyOptions>, ICoreBaseResourceRateTableElement
 	{
 		private RateDefinition rates;
 

@@ -10,7 +10,7 @@ using VALNOTEC.ProPricer.Model.General;
 namespace VALNOTEC.ProPricer.Model
 {
     [BODescriptorType(typeof(Descriptor))]
-    public sealed class ExchangeRateTable : RateTable<Library, ExchangeRateTableCollection, ExchangeRateTable, Data.Core.DTO.ExchangeRateTableData, Core.DataBuffers.ExchangeRateTableDataBuffer, BOEditContext<Core.DataBuffers.ExchangeRateTableDataBuffer>>.BMObject, ICurrentTable
+    public sealed class ExchangeRateTable : RateTable<Library, ExchangeRateTableCollection, ExchangeRateTable, Data.Core.DTO.ExchangeRateTableData, Core.DataBuffers.ExchangeRateTableDataBuffer, BOEditContext<Core.DataBuffers.ExchangeRateTableDataBuffer>>.BMObject, ICurrentTable, ICopyProcessor<ExchangeRateTable, Operations.ExchangeRateTableCopyOptions>, Data.ICoreEditableTimescaleProvider
     {
         internal ExchangeRateTableElementCollection elements;
 

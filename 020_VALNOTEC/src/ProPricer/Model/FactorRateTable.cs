@@ -113,7 +113,7 @@ namespace VALNOTEC.ProPricer.Model
     }
 
     /// <summary>Represents a factor rate table within a library.</summary>
-    public sealed class FactorRateTable : RateTable<Library, FactorRateTableCollection, FactorRateTable, Data.Core.DTO.FactorRateTableData, Core.DataBuffers.FactorRateTableDataBuffer, BOEditContext<Core.DataBuffers.FactorRateTableDataBuffer>>.BMObject, ICurrentTable
+    public sealed class FactorRateTable : RateTable<Library, FactorRateTableCollection, FactorRateTable, Data.Core.DTO.FactorRateTableData, Core.DataBuffers.FactorRateTableDataBuffer, BOEditContext<Core.DataBuffers.FactorRateTableDataBuffer>>.BMObject, ICurrentTable, ICopyProcessor<FactorRateTable, FactorRateTableCopyOptions>
     {
         #region Fields
         internal FactorRateTableElementCollection elements;

@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Model
     /// no items of its own and maps positions onto the product collection.
     /// </summary>
     public sealed class MaterialLibraryCollection
-        : BusinessObjectCollection, IBusinessObjectCollection<MaterialLibrary>
+        : BusinessObjectCollection, IBusinessObjectCollection<MaterialLibrary>, ICoreEnumerable<MaterialLibrary>
     {
         #region Construction/Dispoal
 

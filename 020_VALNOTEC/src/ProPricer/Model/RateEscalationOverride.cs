@@ -16,7 +16,7 @@ namespace VALNOTEC.ProPricer.Model
 	/// </summary>
 	[BODescriptorType(typeof(Descriptor))]
 	public sealed class RateEscalationOverride : ChildEntity<BusinessObject, RateEscalationOverrideCollection, RateEscalationOverride,
-		RateEscalationData, RateEscalationDataBuffer, BOEditContext<RateEscalationDataBuffer>>.BMObject, IRateEscalation
+		RateEscalationData, RateEscalationDataBuffer, BOEditContext<RateEscalationDataBuffer>>.BMObject, IRateEscalation, IRateEscalationCore
 	{
 		// reference constructor
 		RateEscalationOverride() { }

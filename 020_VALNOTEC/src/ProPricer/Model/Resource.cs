@@ -20,10 +20,10 @@ namespace VALNOTEC.ProPricer.Model
 	/// <seealso cref="Library.ResourceFieldDefinitions"/>
 	[BODescriptorType(typeof( Descriptor ))]
 	[BOBaseModelType(typeof( BOBaseModel.Library ))]
-	[BMCollectionSupportsPartialContent(partialContentSupport: false)]
+	[BMCollectionSupportsPartialContent(false)]
 	public sealed partial class Resource
 		: UniqueNamedEntity<Library, ResourceLibrary, Resource, ResourceData, ResourceDataBuffer, BOEditContext<ResourceDataBuffer>>.BMObject,
-			IBaseResource, ICopyProcessor<Resource, CopyOptions>, IAccessTagTarget
+			IBaseResource, ICopyProcessor<Resource, CopyOptions>, IAccessTagTarget, IResourceFieldDefaultValueProvider
 	{
 		#region Constructors
 

@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Model
 	/// <seealso cref="Library.ResourceClasses"/>
 	[BODescriptorType(typeof( Descriptor ))]
 	[BOBaseModelType(typeof( BOBaseModel.Library ))]
-	[BMCollectionSupportsPartialContent(partialContentSupport: false)]
+	[BMCollectionSupportsPartialContent(false)]
 	public sealed partial class ResourceClass
 		: UniqueNamedEntity<Library, ResourceClassLibrary, ResourceClass, ResourceClassData, ResourceClassDataBuffer, BOEditContext<ResourceClassDataBuffer>>.BMObject,
 			ICopyProcessor<ResourceClass, CopyOptions>, IStandardObject, IAccessTagTarget

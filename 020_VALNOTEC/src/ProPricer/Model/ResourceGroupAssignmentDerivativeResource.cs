@@ -22,7 +22,7 @@ namespace VALNOTEC.ProPricer.Model
 		Core.EntityModels.ResourceGroupAssignmentDerivativeResourceDefinition<
 			ResourceGroupAssignment, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource,
 			DO.ResourceGroupAssignmentData.DerivativeResource, ResourceGroupAssignmentDataBuffer.DerivativeResource, BOSpreadEditContext>.BMObject,
-		ITaskInfoProvider, ISpreadContainer, IFlexShiftTarget, IFlexShiftTargetEx
+		ITaskInfoProvider, ISpreadContainer, IFlexShiftTarget, IFlexShiftTargetEx, INameProvider
 	{
 		/// <summary>
 		/// Definition rules plus a period rule over the spread's start and end dates. Built once

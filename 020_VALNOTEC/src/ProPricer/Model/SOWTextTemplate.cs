@@ -29,7 +29,8 @@ namespace VALNOTEC.ProPricer.Model
     /// </summary>
     public sealed class SOWTextTemplate :
         TextTemplateLibrary<SOWTextTemplateLibrary, SOWTextTemplate>.BMObject,
-        ICopyable<SOWTextTemplate>
+        ICopyable<SOWTextTemplate>,
+        ICopyProcessor<SOWTextTemplate, CopyOptions>
     {
         private SOWTextTemplate()
         {

@@ -39,8 +39,9 @@ namespace VALNOTEC.ProPricer.Model
             ScheduledRateTable, ScheduledRateTableElementCollection, ScheduledRateTableElement,
             ScheduledRateTableElementData, ScheduledRateTableElementDataBuffer, BOEditContext<ScheduledRateTableElementDataBuffer>
         >.BMObject,
-        IStandardRateProvider,
+        IStandardRateContainer,
         ICopyable<ScheduledRateTableElement>,
+        ICopyProcessor<ScheduledRateTableElement, CopyOptions>,
         ILibraryCurrencyChangeTarget,
         IAccessTagTarget
     {

@@ -21,7 +21,7 @@ namespace VALNOTEC.ProPricer.Model
 {
     /// <threadsafety static="true" instance="false"/>
     [BODescriptorType(typeof(Descriptor))]
-    public sealed partial class TMRateTableElement : ResourceRateTableElement<TMRateTable, TMRateTableElementCollection, TMRateTableElement, TMRateTableElementData, TMRateTableElementDataBuffer, BOEditContext<TMRateTableElementDataBuffer>>.BMObject, ICoreDerivedResourceRateTableElement
+    public sealed partial class TMRateTableElement : ResourceRateTableElement<TMRateTable, TMRateTableElementCollection, TMRateTableElement, TMRateTableElementData, TMRateTableElementDataBuffer, BOEditContext<TMRateTableElementDataBuffer>>.BMObject, ICoreDerivedResourceRateTableElement, ICopyProcessor<TMRateTableElement, CopyOptions>, IRateSource
     {
         #region Construction
 

@@ -40,6 +40,8 @@ namespace VALNOTEC.ProPricer.Model
 
 		internal readonly TaskResourceAssignmentCollection resourceAssignments;
 		internal readonly TaskResourceGroupAssignmentCollection resourceGroupAssignments;
+		internal readonly TaskAutogroupAssignmentCollection autoGroupAssignments;
+		internal readonly TaskMaterialAssignmentCollection materialAssignments;
 
 		private PredecessorCollection predecessors;
 		private SuccessorCollection successors;
@@ -49,6 +51,8 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			resourceAssignments = new TaskResourceAssignmentCollection(this);
 			resourceGroupAssignments = new TaskResourceGroupAssignmentCollection(this);
+			autoGroupAssignments = new TaskAutogroupAssignmentCollection(this);
+			materialAssignments = new TaskMaterialAssignmentCollection(this);
 		}
 
 		internal TaskManager SubEntityManager
@@ -401,6 +405,14 @@ namespace VALNOTEC.ProPricer.Model
 		public TaskResourceGroupAssignmentCollection ResourceGroupAssignments
 		{
 			get { return resourceGroupAssignments; }
+		}
+
+		/// <summary>
+		/// The material assignments placed on the task.
+		/// </summary>
+		public TaskMaterialAssignmentCollection MaterialAssignments
+		{
+			get { return materialAssignments; }
 		}
 
 		public PredecessorCollection Predecessors

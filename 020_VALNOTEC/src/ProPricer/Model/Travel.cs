@@ -23,7 +23,7 @@ namespace VALNOTEC.ProPricer.Model
     [BMCollectionSupportsPartialContent(false)]
     public sealed class Travel : UniqueNamedEntity<Library, TravelLibrary, Travel,
         TravelData, TravelDataBuffer, BOEditContext<TravelDataBuffer>>.BMObject,
-        IStandardObject, ICopyable<Travel>, IAccessTagTarget
+        IStandardObject, ICopyable<Travel>, IAccessTagTarget, ICopyProcessor<Travel, CopyOptions>
     {
         #region DataFlags
 

@@ -24,7 +24,7 @@ namespace VALNOTEC.ProPricer.Model {
     [BOBaseModelType(typeof(BOBaseModel.Library))]
     [BMCollectionSupportsPartialContent(false)]
     public sealed class User : UniqueNamedEntity<Workspace, UserCollection, User, UserData, UserDataBuffer, BOEditContext<UserDataBuffer>>.BMObject,
-        IStandardObject,
+        IStandardObject, INameProvider,
         ICopyable<User>,
         ICopyProcessor<User, CopyOptions> {
         private int                                       logins;

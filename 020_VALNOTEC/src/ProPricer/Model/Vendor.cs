@@ -16,7 +16,7 @@ namespace VALNOTEC.ProPricer.Model
     [BOBaseModelType(typeof(BOBaseModel.Library))]
     public sealed class Vendor : UniqueNamedEntity<MaterialLibrary, VendorLibrary, Vendor,
         VendorData, VendorDataBuffer, BOEditContext<VendorDataBuffer>>.BMObject,
-        IMaterialLibraryComponent, ICustomFieldContainer, ICopyable<Vendor>, IAccessTagTarget
+        IMaterialLibraryComponent, ICustomFieldContainer, ICopyable<Vendor>, IAccessTagTarget, ICopyProcessor<Vendor, CopyOptions>
     {
         #region DataFlags
 

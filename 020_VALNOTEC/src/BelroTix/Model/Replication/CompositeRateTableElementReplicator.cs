@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Replication
@@ -87,7 +88,7 @@ namespace VALNOTEC.ProPricer.Model.Replication
             Services.PrepareDto(ref dto.Rates, sourceResourceId =>
             {
                 Resource sourceResource = Services.Resource.GetSource(sourceResourceId);
-                ResourceRateTableElement baseElement = source.Parent.BaseRateTable.Elements.Find(sourceResource).Value();
+                IResourceRateTableElement baseElement = source.Parent.BaseRateTable.Elements.Find(sourceResource).Value();
                 return Services.Resolve(baseElement).Resource.Id;
             });
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model.Replication

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 
@@ -11,7 +13,7 @@ namespace VALNOTEC.ProPricer.Data.Core
     /// a deque buffer, which the data unit reader fills and the writer sends as it is.
     /// </summary>
     [Serializable]
-    public struct DataContainer<T> : IEnumerable<T>, IEquatable<DataContainer<T>>
+    public struct DataContainer<T> : IEnumerable<T>, IEquatable<DataContainer<T>>, IDataUnit
     {
         public DequeBuffer<T> Items;
 
@@ -90,5 +92,29 @@ namespace VALNOTEC.ProPricer.Data.Core
         }
 
         public static implicit operator DataContainer<T>(Null value) { return default(DataContainer<T>); }
+
+        // A container sent as a server command result holds data units; each item is written as
+        // a unit, as DataUnitSerializer writes a list of units.
+        void IDataUnit.WriteContent(DataUnitWriter writer)
+        {
+            writer.Write(Items, item => writer.WriteUnit((IDataUnit)item));
+        }
+
+        void IDataUnit.ReadContent(DataUnitReader reader)
+        {
+            reader.Read(out Items, (out T item) => ItemReader.Read(reader, out item));
+        }
+
+        private static class ItemReader
+        {
+            internal delegate void Reader(DataUnitReader reader, out T item);
+
+            // DataUnitSerializer.Read<T>(reader, out T) for the item type.
+            internal static readonly Reader Read = (Reader)Delegate.CreateDelegate(typeof(Reader),
+                typeof(DataUnitSerializer).GetMethods(BindingFlags.Public | BindingFlags.Static)
+                    .Single(m => m.Name == "Read" && m.IsGenericMethodDefinition && m.GetParameters().Length == 2 &&
+                        m.GetParameters()[1].ParameterType.GetElementType().IsGenericParameter)
+                    .MakeGenericMethod(typeof(T)));
+        }
     }
 }

@@ -231,6 +231,12 @@ namespace VALNOTEC.ProPricer.Model.Core {
       #region GetBaseDescriptor
       public override BOPropertyDescriptor<TObject> GetBaseDescriptor() => baseDescriptor;
       #endregion
+      #region CoreGetValue
+      protected override BOPropertyValue<string> CoreGetValue(TObject component) {
+        var value = baseDescriptor.CoreGetValue(component);
+        return value.IsEmpty ? BOPropertyValue<string>.Empty : value.Value.Text;
+      }
+      #endregion
       #region CoreGetMaxLength
       /// <summary>
       /// An unindexed id falls back to a length of 255; otherwise the field definition's maximum
@@ -282,6 +288,12 @@ namespace VALNOTEC.ProPricer.Model.Core {
       #endregion
       #region GetBaseDescriptor
       public sealed override BOPropertyDescriptor<TObject> GetBaseDescriptor() => baseDescriptor;
+      #endregion
+      #region CoreGetValue
+      protected sealed override BOPropertyValue<double> CoreGetValue(TObject component) {
+        var value = baseDescriptor.CoreGetValue(component);
+        return value.IsEmpty || !value.Value.Number.HasValue ? BOPropertyValue<double>.Empty : value.Value.Number.Value;
+      }
       #endregion
       #region CoreGetPrecision
       protected sealed override int? CoreGetPrecision(IComponentContext context) =>

@@ -304,7 +304,7 @@ namespace VALNOTEC.ProPricer.Model.General
     /// Items are stored with all visible items first and all hidden items in the last hiddenCount
     /// slots. Each item's index always equals its slot.
     /// </summary>
-    public abstract class BusinessObjectCollection<TObject> : BusinessObjectCollection, IBusinessObjectCollection<TObject>
+    public abstract class BusinessObjectCollection<TObject> : BusinessObjectCollection, IBusinessObjectCollection<TObject>, ICoreEnumerable<TObject>
         where TObject : BusinessObject
     {
         internal DequeBuffer<TObject> items;

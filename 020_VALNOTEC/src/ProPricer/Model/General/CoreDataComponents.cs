@@ -280,6 +280,8 @@ namespace VALNOTEC.ProPricer.Model.General
 		{
 			get { return this; }
 		}
+
+		CoreObject IBOComponent.Component => this;
 		
 		public string ComponentDescription
 		{

@@ -16,4 +16,9 @@ namespace VALNOTEC.ProPricer.Model.General
         /// </summary>
         Optional<Currency> GetCurrency(IBOComponent component);
     }
+
+    public interface IBONumericPropertyDescriptor<TValue>: IBORangeBoundValueTypePropertyDescriptor<TValue>, IBONumericPropertyDescriptor
+        where TValue: struct, IComparable<TValue>
+    {
+    }
 }

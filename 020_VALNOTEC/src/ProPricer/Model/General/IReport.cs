@@ -4,7 +4,7 @@ namespace VALNOTEC.ProPricer.Model.General {
     /// <summary>
     /// A stored report that belongs to a category and is built from a particular kind of source.
     /// </summary>
-    public interface IReport : IBusinessObject, IStandardObject {
+    public interface IReport : IBusinessObject, IStandardObject, IIdProvider {
         /// <summary>Defines the category of this object.</summary>
         ReportCategory Category { get; }
 

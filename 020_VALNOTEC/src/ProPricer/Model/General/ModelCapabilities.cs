@@ -23,7 +23,7 @@ namespace VALNOTEC.ProPricer.Model.General
     {
     }
 
-    public interface ITable
+    public interface ITable : IBusinessObject
     {
     }
 
@@ -35,14 +35,12 @@ namespace VALNOTEC.ProPricer.Model.General
     {
     }
 
-    public interface IStandardRateContainer
+    public interface IStandardRateContainer : IStandardRateProvider, IRateProvider
     {
-        StandardRateDefinition StandardRates { get; }
     }
 
-    public interface IStandardRateOverrideContainer
+    public interface IStandardRateOverrideContainer : IStandardRateOverrideProvider, IRateProvider
     {
-        StandardRateOverrideDefinition StandardRates { get; }
     }
 
     public interface IDerivedResourceRateTableElement : IResourceRateTableElement

@@ -26,7 +26,6 @@ using ResourceClass = VALNOTEC.ProPricer.Model.ResourceClass;
 using ResourceSet = VALNOTEC.ProPricer.Model.ResourceSet;
 using SystemReport = VALNOTEC.ProPricer.Data.SystemReport;
 using SystemResourceSummary = VALNOTEC.ProPricer.Data.SystemResourceSummary;
-using TextTemplateLibrary = VALNOTEC.ProPricer.Model.Core.EntityModels.TextTemplateLibrary;
 using Title = VALNOTEC.ProPricer.Model.Title;
 using TitleTable = VALNOTEC.ProPricer.Model.TitleTable;
 using Travel = VALNOTEC.ProPricer.Model.Travel;

@@ -14,7 +14,7 @@ namespace VALNOTEC.ProPricer.Model.General
     /// Provides work assignments for derivative resources to attain the individual productivities or the combined productivity of a <see cref="ResourceGroup"/>.
     /// </summary>
     public sealed class ResourceGroupDerivativeResourceAssignment : CoreObject, IBOComponent,
-        IResourceAssignmentInfoContainer, IResourceSpreadContainer, ISpreadContainer, ITimescaledConstrainingPeriodProvider, ICoreResourceAssignment
+        IResourceAssignmentInfoContainer, IResourceSpreadContainer, ISpreadContainer, ITimescaledConstrainingPeriodProvider, ICoreResourceAssignment, IResourceAssignmentProvider
     {
         /// <summary>
         /// The assignment's own state lives in these fields. Outside code reads them through Info,

@@ -836,7 +836,10 @@ namespace VALNOTEC.ProPricer.Model.General
 			editContext.Buffer = Clone(GetBuffer());
 			editContext.Buffer.Precision = GetDefaultPrecision();
 			EditContext = editContext;
+			OnSpreadEnter();
 		}
+
+		protected virtual void OnSpreadEnter() { }
 
 		protected virtual void OnEditCommited() { }
 

@@ -64,6 +64,16 @@ namespace VALNOTEC.ProPricer.Model.General
             return this.Period.GetHashCode() ^ this.Position;
         }
 
+        public override bool Equals(object obj)
+        {
+            return obj is CostActualKey && this.Equals((CostActualKey)obj);
+        }
+
+        public bool Equals(CostActualKey other)
+        {
+            return this.Period == other.Period && this.Position == other.Position;
+        }
+
         public int CompareTo(CostActualKey other)
         {
             var result = this.Period.CompareTo(other.Period);

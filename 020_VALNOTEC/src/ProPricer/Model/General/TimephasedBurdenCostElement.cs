@@ -55,6 +55,11 @@ namespace VALNOTEC.ProPricer.Model.General
             return obj is TimephasedBurdenCostElement && Equals((TimephasedBurdenCostElement)obj);
         }
 
+        public Boolean Equals(TimephasedBurdenCostElement other)
+        {
+            return Period == other.Period && Position == other.Position;
+        }
+
         public override Int32 GetHashCode()
         {
             // Only the low 8 bits of Position are kept, so positions 256 apart in the same period

@@ -47,6 +47,11 @@ namespace VALNOTEC.ProPricer.Model.General
             return obj is TimephasedBurdenCostPosition && Equals((TimephasedBurdenCostPosition)obj);
         }
 
+        public Boolean Equals(TimephasedBurdenCostPosition other)
+        {
+            return Period == other.Period && Position == other.Position;
+        }
+
         public override Int32 GetHashCode()
         {
             // Only the low 8 bits of Position are kept, so positions 256 apart in the same period

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
@@ -14,6 +13,8 @@ using static VALNOTEC.ProPricer.Data.EntityId;
 
 namespace VALNOTEC.ProPricer.Model.Replication
 {
+	// Imported here, inside the namespace, so that Linq's ToArray is found before the one of VALNOTEC.Core.Collections.
+	using System.Linq;
 
 	internal sealed class ProposalLibraryReferenceResolver
 	{
@@ -180,12 +181,12 @@ namespace VALNOTEC.ProPricer.Model.Replication
 		/// </summary>
 		public void Resolve(CustomFieldCollection source)
 		{
-			var isOverridable = source.Parent.IsProposalSpecific();
+			var isOverridable = source.Parent is MaterialAssignment assignment && assignment.IsProposalSpecific();
 
 			foreach (var entry in source)
 			{
 				var value = entry.Value.GetValueOrDefault();
-				if (value.Type == CustomFieldType.None)
+				if (value.Type == CustomFieldValueType.Empty)
 					continue;
 
 				if (isOverridable || value.IsOverride)
@@ -246,7 +247,7 @@ namespace VALNOTEC.ProPricer.Model.Replication
 				// nothing.
 				if (value.Value != null)
 					Resolve(value.Value);
-				else if (value.Rule != ResourceFieldRuleType.Null)
+				else if (value.Rule != ResourceFieldRuleType.None)
 					Resolve(entry.Key);
 			}
 		}

@@ -1,6 +1,7 @@
 using System;
 using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
@@ -93,7 +94,7 @@ namespace VALNOTEC.ProPricer.Model.Replication
                 // Resource fields are passed by reference and adjusted in place before the detail
                 // is written back.
                 Services.PrepareResourceFieldsDto(ref detail.Resource.Fields.Data);
-                dto.Details[i] = detail;
+                dto.Details.Items[i] = detail;
             }
         }
     }

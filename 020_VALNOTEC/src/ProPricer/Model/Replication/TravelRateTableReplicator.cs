@@ -136,7 +136,7 @@ namespace VALNOTEC.ProPricer.Model.Replication
 			}
 
 			// work merge must be compliant with rate table options
-			if (target.Timescale != TravelRateTable.Timescales.Days)
+			if (target.Timescale != TimeUnit.Day)
 			{
 				TravelRateTable from;
 				TravelRateTable to;
@@ -279,7 +279,7 @@ namespace VALNOTEC.ProPricer.Model.Replication
 			// rate escalations
 			for (int escIndex = 0; escIndex < dto.Escalations.Count; escIndex++)
 			{
-				ref var esc = ref dto.Escalations[escIndex];
+				ref var esc = ref dto.Escalations.Items[escIndex];
 
 				// definition
 				esc.Key.ExpenseId = Services.TravelExpenseDefinition.ResolveId(esc.Key.ExpenseId);
@@ -288,7 +288,7 @@ namespace VALNOTEC.ProPricer.Model.Replication
 			// discrete rates
 			for (int discIndex = 0; discIndex < dto.DiscreteRates.Count; discIndex++)
 			{
-				ref var disc = ref dto.DiscreteRates[discIndex];
+				ref var disc = ref dto.DiscreteRates.Items[discIndex];
 
 				// definition
 				disc.Key.ExpenseId = Services.TravelExpenseDefinition.ResolveId(disc.Key.ExpenseId);

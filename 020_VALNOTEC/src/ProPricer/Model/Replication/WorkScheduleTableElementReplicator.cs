@@ -1,5 +1,6 @@
 using System;
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;

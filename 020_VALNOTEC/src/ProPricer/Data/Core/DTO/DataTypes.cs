@@ -458,6 +458,41 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 		public string? UserDescription;
 
 		public ChangeLogEntryFilterData() {}
+
+		#region DataUnit
+
+		/// <summary>
+		/// Field order here is the wire format and must match ReadContent one for one.
+		/// </summary>
+		public void WriteContent(DataUnitWriter writer)
+		{
+			writer.Write(StartTime);
+			writer.Write(EndTime);
+			writer.Write(Processes, item => DataUnitSerializer.Write(writer, item));
+			writer.Write(Targets, item => DataUnitSerializer.Write(writer, item));
+			writer.Write(Name);
+			writer.Write(Location);
+			writer.Write(NewName);
+			writer.Write(NewLocation);
+			writer.Write(UserName);
+			writer.Write(UserDescription);
+		}
+
+		public void ReadContent(DataUnitReader reader)
+		{
+			reader.Read(out StartTime);
+			reader.Read(out EndTime);
+			reader.Read(out Processes, (out ChangeLogProcess item) => DataUnitSerializer.Read(reader, out item));
+			reader.Read(out Targets, (out ChangeLogTarget item) => DataUnitSerializer.Read(reader, out item));
+			reader.Read(out Name);
+			reader.Read(out Location);
+			reader.Read(out NewName);
+			reader.Read(out NewLocation);
+			reader.Read(out UserName);
+			reader.Read(out UserDescription);
+		}
+
+		#endregion
 	}
 	#endregion
 	#region ProposalTextFieldDefinitionData

@@ -260,10 +260,10 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 		}
 
 		/// <remarks/>
-		[BODescriptorType(typeof(Descriptor))]
+		[BODescriptorType(typeof(CustomFieldStandardValue.Descriptor))]
 		[BOBaseModelType(typeof(BOBaseModel.Element))]
 		[BODescriptionId("CustomFieldStandardValue")]
-		public abstract class BMObject : BusinessEntity<TParent, TCollection, TObject, CustomFieldStandardValueData, CustomFieldStandardValueDataBuffer, BOEditContext<CustomFieldStandardValueDataBuffer>>.BMObject, ICoreCustomFieldStandardValue
+		public abstract class BMObject : BusinessEntity<TParent, TCollection, TObject, CustomFieldStandardValueData, CustomFieldStandardValueDataBuffer, BOEditContext<CustomFieldStandardValueDataBuffer>>.BMObject, ICoreCustomFieldStandardValue, INameProvider
 		{
 			#region Nested Classes
 

@@ -16,7 +16,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
   [BMRedirectParent]
   public abstract class PermissionInfo
     : BusinessEntity<PermissionInfoData>,
-      ICorePermissionInfo
+      ICorePermissionInfo, IParentContent
   {
     internal PermissionInfoDataBuffer dataBuffer = null!;
     internal BOEditContext<PermissionInfoDataBuffer> editContext = null!;

@@ -159,7 +159,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 
         public abstract class BMObject : BusinessEntity<TParent, TCollection, TObject, TData, TDataBuffer, BOSpreadEditContext<TDataBuffer>>.BMObject,
                                          IEditableResourceAssignment, IScheduledRateTarget, IResourceAssignmentInfoContainer, ICoreResourceAssignment,
-                                         IFlexShiftTarget, IProposalCurrencyChangeTarget, ILibraryReferenceContainer, IAlgorithmChangeHandler, ICoreScheduledRateTarget
+                                         IFlexShiftTarget, IProposalCurrencyChangeTarget, ILibraryReferenceContainer, IAlgorithmChangeHandler, ICoreScheduledRateTarget, IResourceAssignmentProvider, INameProvider
         {
             private protected SpreadBuffer calcSpreadBuffer;
             internal BOKeyIndex<ResourceAssignmentIdentityBuffer, TObject>.Handle identityIndexHandle;
@@ -627,7 +627,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             ResourceSpreadInfo IResourceSpreadContainer.Spread => this.Spread;
             ResourceSpreadInfo IResourceSpreadContainer.UnitsSpread => this.UnitsSpread;
             ResourceSpreadInfo IResourceSpreadContainer.EquivalentHeadsSpread => this.EquivalentHeadsSpread;
-            SpreadInfo ISpreadContainer.Spread => this.Spread;
+            General.SpreadInfo ISpreadContainer.Spread => this.Spread;
             ResourceAssignmentInfo IResourceAssignmentInfoContainer.ResourceAssignmentInfo => this.Info;
             ResourceAssignmentInfo IResourceAssignment.Info => this.Info;
             /// <summary>

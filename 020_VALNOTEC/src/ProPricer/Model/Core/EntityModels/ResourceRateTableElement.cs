@@ -193,7 +193,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
         /// </summary>
         /// <threadsafety static="true" instance="false"/>
         [BOBaseModelType(typeof(BOBaseModel.Element))]
-        public abstract class BMObject : BusinessEntity<TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>.BMObject, ICoreResourceRateTableElement, IResourceRateTableElement
+        public abstract class BMObject : BusinessEntity<TParent, TCollection, TObject, TData, TDataBuffer, TEditContext>.BMObject, ICoreResourceRateTableElement, IResourceRateTableElement, IResourceInfoValue
         {
             #region Fields
 

@@ -48,6 +48,8 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
         public abstract class BMObject : UniqueNamedEntity<TParent, TCollection, TObject, TData, TDataBuffer, SelectionEditContext<TDataBuffer>>.BMObject
             , ISelection
             , ICopyable<TObject>
+            , ISelectionFieldProvider
+            , ICopyProcessor<TObject, CopyOptions>
         {
             private SelectionCriteria criteria;
 

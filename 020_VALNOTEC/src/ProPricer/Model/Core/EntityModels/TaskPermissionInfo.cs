@@ -9,7 +9,7 @@ using VALNOTEC.ProPricer.Model.General;
 namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 {
     [BMRedirectParent]
-    public abstract partial class TaskPermissionInfo<TParent, TObject> : BusinessEntity<TaskPermissionInfoData, TaskPermissionInfoDataBuffer, BOEditContext<TaskPermissionInfoDataBuffer>>, ICoreTaskPermissionInfo
+    public abstract partial class TaskPermissionInfo<TParent, TObject> : BusinessEntity<TaskPermissionInfoData, TaskPermissionInfoDataBuffer, BOEditContext<TaskPermissionInfoDataBuffer>>, ICoreTaskPermissionInfo, IParentContent
         where TParent : BusinessEntity
         where TObject : TaskPermissionInfo<TParent, TObject>
     {

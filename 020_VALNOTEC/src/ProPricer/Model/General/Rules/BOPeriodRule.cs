@@ -29,6 +29,25 @@ namespace VALNOTEC.ProPricer.Model.General.Rules
 			return propertyId.IsAnyOf(periodStart.Id, periodEnd.Id);
 		}
 
+		/// <summary>
+		/// A period with a missing start or end is not checked. Otherwise the end may not come
+		/// before the start, and the end is marked invalid.
+		/// </summary>
+		internal override bool Validate(BusinessObject component, ref BOValidationRuleError errorInfo)
+		{
+			if (periodStart.IsUndefined(component) || periodEnd.IsUndefined(component))
+				return true;
+
+			var start = periodStart.GetValue(component);
+			var end = periodEnd.GetValue(component);
+			if (start.CompareTo(end) <= 0)
+				return true;
+
+			errorInfo.InvalidProperties.Add(periodEnd.Id, periodEnd.GetDescription(component), end);
+			errorInfo.Message = GetErrorMessage(component, periodStart, periodEnd);
+			return false;
+		}
+
 		internal static string GetErrorMessage(BusinessObject component,
 			IBODatePropertyDescriptor periodStart, IBODatePropertyDescriptor periodEnd)
 		{
