@@ -66,23 +66,27 @@ BEGIN
         CALL CopyCollect('ProposalNotes', 'ProposalId');
         CALL CopyCollect('ProposalText', 'ProposalId');
         CALL CopyCollect('ProposalTravelInfo', 'ProposalId');
-        CALL CopyCollect('AccountingCalendarLibrary', 'ProposalId');
-        CALL CopyCollect('AccountingCalendar', 'AccountingCalendarLibraryId');
-        CALL CopyCollect('CurveLibrary', 'ProposalId');
-        CALL CopyCollect('Curve', 'CurveLibraryId');
-        CALL CopyCollect('DestinationLibrary', 'ProposalId');
-        CALL CopyCollect('Destination', 'DestinationLibraryId');
-        CALL CopyCollect('IndirectPoolLibrary', 'ProposalId');
-        CALL CopyCollect('IndirectPool', 'IndirectPoolLibraryId');
-        CALL CopyCollect('RateBandLibrary', 'ProposalId');
-        CALL CopyCollect('RateBand', 'RateBandLibraryId');
-        CALL CopyCollect('ResourceFieldLibrary', 'ProposalId');
-        CALL CopyCollect('ResourceField', 'ResourceFieldLibraryId');
-        CALL CopyCollect('ResourceFieldValue', 'ResourceFieldId');
-        CALL CopyCollect('ResourceLibrary', 'ProposalId');
-        CALL CopyCollect('Resource', 'ResourceLibraryId');
-        CALL CopyCollect('TravelExpenseDefinitionLibrary', 'ProposalId');
-        CALL CopyCollect('TravelExpenseDefinition', 'TravelExpenseDefinitionLibraryId');
+        -- A proposal made from a template gets new libraries of its own (the domain creates
+        -- them when the proposal is created), so @SkipLibraries leaves the template's out.
+        IF NOT IFNULL(@SkipLibraries, FALSE) THEN
+            CALL CopyCollect('AccountingCalendarLibrary', 'ProposalId');
+            CALL CopyCollect('AccountingCalendar', 'AccountingCalendarLibraryId');
+            CALL CopyCollect('CurveLibrary', 'ProposalId');
+            CALL CopyCollect('Curve', 'CurveLibraryId');
+            CALL CopyCollect('DestinationLibrary', 'ProposalId');
+            CALL CopyCollect('Destination', 'DestinationLibraryId');
+            CALL CopyCollect('IndirectPoolLibrary', 'ProposalId');
+            CALL CopyCollect('IndirectPool', 'IndirectPoolLibraryId');
+            CALL CopyCollect('RateBandLibrary', 'ProposalId');
+            CALL CopyCollect('RateBand', 'RateBandLibraryId');
+            CALL CopyCollect('ResourceFieldLibrary', 'ProposalId');
+            CALL CopyCollect('ResourceField', 'ResourceFieldLibraryId');
+            CALL CopyCollect('ResourceFieldValue', 'ResourceFieldId');
+            CALL CopyCollect('ResourceLibrary', 'ProposalId');
+            CALL CopyCollect('Resource', 'ResourceLibraryId');
+            CALL CopyCollect('TravelExpenseDefinitionLibrary', 'ProposalId');
+            CALL CopyCollect('TravelExpenseDefinition', 'TravelExpenseDefinitionLibraryId');
+        END IF;
         CALL CopyCollect('LocalResourceCustomField', 'ProposalId');
         CALL CopyCollect('LocalResourceCustomFieldValue', 'LocalResourceCustomFieldId');
         CALL CopyCollect('TaskCustomFieldDefinition', 'ProposalId');
@@ -296,7 +300,9 @@ BEGIN
     DECLARE vDateType TINYINT UNSIGNED DEFAULT DateType;
     DECLARE vDuration INT DEFAULT Duration;
 
+    SET @SkipLibraries = TRUE;
     CALL CopyProposalRow(vSource, vTarget, vName, vVersion, vDescription, FALSE);
+    SET @SkipLibraries = NULL;
 
     UPDATE Proposal p
        SET p.DueDate = vDueDate, p.Timescale = vTimescale, p.FiscalStartMonth = vFiscalStartMonth,

@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal.Sync;
+using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.Configuration;
+using VALNOTEC.BELROTIX.Estimator.Domain.Context;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Persistence.Configuration;
+using VALNOTEC.BELROTIX.Estimator.Persistence.EF.MySql;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Dispatcher;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using VALNOTEC.ProPricer.Data;
+using Xunit;
+using ProposalTask = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.Task;
+using Task = System.Threading.Tasks.Task;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
+{
+    [CollectionDefinition(Name)]
+    public sealed class EstimatorDatabase : ICollectionFixture<DomainHost>
+    {
+        public const string Name = "Estimator database";
+    }
+
+    /// <summary>
+    /// Persistence on MariaDB (a fresh database estimator_jobs, or ESTIMATOR_JOBS_CONNECTION) and the
+    /// domain, registered as a host registers them; each call runs in its own scope as one user:
+    /// services, then dispatch of what they recorded, then save.
+    /// </summary>
+    public sealed class DomainHost : IDisposable
+    {
+        public const string DefaultConnection = "Server=127.0.0.1;Port=3306;Database=estimator_jobs;User=estimator;Password=estimator";
+
+        private readonly ServiceProvider provider;
+
+        public DomainHost()
+        {
+            var configuration = new ConfigurationBuilder()
+                .AddInMemoryCollection(new Dictionary<string, string>
+                {
+                    ["Data:DefaultConnection:DatabaseType"] = "MySql",
+                    ["Data:DefaultConnection:ConnectionString"] = Environment.GetEnvironmentVariable("ESTIMATOR_JOBS_CONNECTION") ?? DefaultConnection
+                })
+                .Build();
+
+            var services = new ServiceCollection();
+            services.AddPersistence(configuration);
+            services.AddDomain();
+            this.provider = services.BuildServiceProvider();
+
+            using (var scope = this.provider.CreateScope())
+                scope.ServiceProvider.GetRequiredService<MySqlDbContext>().Database.EnsureDeleted();
+            this.provider.EnsureMySqlDatabaseCreated();
+        }
+
+        public IServiceProvider Provider => this.provider;
+
+        public EntityId Session { get; } = EntityId.NextId();
+
+        public ZoneInfo Zone { get; } = new ZoneInfo("UTC");
+
+        public static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        public async Task<T> RunAsync<T>(EntityId user, Func<IServiceProvider, List<IDomainEventRecorder>, Task<T>> call)
+        {
+            using (var scope = this.provider.CreateScope())
+            {
+                var services = scope.ServiceProvider;
+                var dispatcher = services.GetRequiredService<IDomainDispatcher>();
+                var repositoryContext = services.GetRequiredService<IRepositoryContext>();
+
+                if (user != null)
+                    await dispatcher.UseDomainContextAsync(services, Session, user, Zone);
+
+                var recorders = new List<IDomainEventRecorder>();
+                try
+                {
+                    var result = await call(services, recorders);
+
+                    await dispatcher.DispatchEventRecordersAsync(services, recorders.ToArray());
+
+                    // What the services and handlers recorded on the context, handlers adding to it
+                    // as they run.
+                    for (var done = 0; dispatcher.Context != null && dispatcher.Context.GetEvents().Count() > done;)
+                    {
+                        var pending = dispatcher.Context.GetEvents().Skip(done).ToArray();
+                        done += pending.Length;
+                        foreach (var @event in pending)
+                            await dispatcher.DispatchAsync(@event, services);
+                    }
+                    await repositoryContext.SaveAllChangesAsync();
+
+                    return result;
+                }
+                catch
+                {
+                    repositoryContext.DiscardAllChanges();
+                    throw;
+                }
+            }
+        }
+
+        public Task RunAsync(EntityId user, Func<IServiceProvider, List<IDomainEventRecorder>, Task> call) =>
+            RunAsync<bool>(user, async (services, recorders) => { await call(services, recorders); return true; });
+
+        public Task<T> ReadAsync<T>(EntityId user, Func<IServiceProvider, Task<T>> read) =>
+            RunAsync(user, (services, recorders) => read(services));
+
+        /// <summary>
+        /// A security role and a user in it (no context: as the first user is set up), then the
+        /// given access tags on the user.
+        /// </summary>
+        public async Task<EntityId> CreateUserAsync(params EntityId[] tags)
+        {
+            var userId = await RunAsync(null, async (services, recorders) =>
+            {
+                var role = await services.GetRequiredService<ICreateSecurityRoleService>().CreateAsync(new StandardName(Unique("Role")), new StandardText("Role"));
+                services.GetRequiredService<ISecurityRoleRepository>().Create(role);
+                var name = Unique("User");
+                var user = await services.GetRequiredService<ICreateBELROTIXUserService>()
+                    .CreateAsync(new EmailAddress(name.Replace(" ", ".") + "@example.com"), new StandardName(name), Password.Create("Secret#2026"), role.Id, false);
+                services.GetRequiredService<IUserRepository>().Create(user);
+
+                recorders.Add(role);
+                recorders.Add(user);
+                return user.Id;
+            });
+
+            if (tags.Length > 0)
+                await AssignTagsAsync(userId, userId, tags);
+
+            return userId;
+        }
+
+        public Task<EntityId> CreateTagAsync(EntityId user) =>
+            RunAsync(user, async (services, recorders) =>
+            {
+                var tag = await services.GetRequiredService<ICreateAccessTagService>().CreateAsync(new StandardName(Unique("Tag")), new StandardText("Tag"));
+                services.GetRequiredService<IAccessTagRepository>().Create(tag);
+
+                recorders.Add(tag);
+                return tag.Id;
+            });
+
+        public Task AssignTagsAsync(EntityId actingUser, EntityId user, params EntityId[] tags) =>
+            RunAsync(actingUser, async (services, recorders) =>
+            {
+                var target = await services.GetRequiredService<IUserRepository>().FindByIdAsync(user);
+                recorders.Add(await services.GetRequiredService<IUpdateUserTagsService>().UpdateAsync(target, tags));
+            });
+
+        /// <summary>
+        /// A proposal over 2027 in months.
+        /// </summary>
+        public Task<EntityId> CreateProposalAsync(EntityId user, string name = null) =>
+            RunAsync(user, async (services, recorders) =>
+            {
+                var proposal = await services.GetRequiredService<ICreateProposalWithPeriodService>()
+                    .CreateAsync(new ProposalName(name ?? Unique("Proposal"), "1"), new StandardText("Proposal"),
+                        new Period(new DateTime(2027, 1, 1), new DateTime(2027, 12, 31), TimeUnit.Month), new DateTime(2027, 12, 31),
+                        Timescale.Month, FiscalStartMonth.JanThruDec, FiscalYearDefinition.FirstMonth, TimeUnit.Month);
+                services.GetRequiredService<IProposalRepository>().Create(proposal);
+
+                recorders.Add(proposal);
+                return proposal.Id;
+            });
+
+        public Task<EntityId> CreatePBSAsync(EntityId user, EntityId proposal, string name = null) =>
+            RunAsync(user, async (services, recorders) =>
+            {
+                var pbs = await services.GetRequiredService<ICreateProposalBreakdownStructureService>()
+                    .CreateAsync(Guid.NewGuid(), proposal.Value, new ElementName(name ?? Unique("PBS")), true);
+                await services.GetRequiredService<IProposalBreakdownStructureRepository>().CreateAsync(pbs);
+
+                recorders.Add(pbs);
+                return pbs.Id;
+            });
+
+        /// <summary>
+        /// A task from February to July 2027.
+        /// </summary>
+        public Task<EntityId> CreateTaskAsync(EntityId user, EntityId proposal, EntityId pbs, string name = null) =>
+            RunAsync(user, async (services, recorders) =>
+            {
+                var task = await services.GetRequiredService<ICreateTaskService>().CreateAsync(EntityId.NextId(),
+                    new TaskAggregateInfo(await FindProposalAsync(services, proposal), await services.GetRequiredService<IProposalBreakdownStructureRepository>().FindByAsync(pbs)),
+                    new CreateTaskInfo(new StandardName(name ?? Unique("Task")), new Period(new DateTime(2027, 2, 1), new DateTime(2027, 7, 31), TimeUnit.Month)));
+                await services.GetRequiredService<ITaskRepository>().CreateAsync(task);
+
+                recorders.Add(task);
+                return task.Id;
+            });
+
+        /// <summary>
+        /// The resource ENG and the system EVEN curve, brought into the proposal's libraries as a
+        /// library sync brings them.
+        /// </summary>
+        public Task SyncLibrariesAsync(EntityId user, EntityId proposal) =>
+            RunAsync(user, async (services, recorders) =>
+            {
+                var libraries = services.GetRequiredService<IResourceLibraryRepository>();
+                var library = await libraries.FindByProposalAsync(proposal);
+                library.Sync(new[]
+                {
+                    new DirectRateElementSyncDTO
+                    {
+                        Resource = new StandardName("ENG"), Description = new StandardText("Engineer"),
+                        ResourceType = new StandardName("Labor"), RateType = new StandardName("Hours")
+                    }
+                });
+                libraries.Update(library);
+
+                var curveLibraries = services.GetRequiredService<ICurveLibraryRepository>();
+                var curves = services.GetRequiredService<ISyncCurveService>().Sync(await curveLibraries.FindByProposalAsync(proposal), new[]
+                {
+                    new CurveSyncDTO { Name = new StandardName("EVEN"), Description = new StandardText("Even"), Type = CurveType.System, Weights = Enumerable.Repeat(1d, 12).ToArray() }
+                });
+                curveLibraries.Update(curves);
+
+                recorders.Add(library);
+                recorders.Add(curves);
+            });
+
+        public async Task<ResourceAlias> CreateAliasAsync(IServiceProvider services, EntityId proposal, EntityId pbs, string name)
+        {
+            var library = await services.GetRequiredService<IResourceLibraryRepository>().FindByProposalAsync(proposal);
+            var identity = ResourceIdentity.Factory.Create(library.GetResourceInfo(new StandardName("ENG")), IndirectPoolInfo.Empty, RateBandInfo.Empty,
+                null, null, AccountingCalendarInfo.Empty);
+
+            return await services.GetRequiredService<ICreateResourceAliasService>().CreateAsync(EntityId.NextId(),
+                new ResourceAliasAggregateInfo(await FindProposalAsync(services, proposal), await services.GetRequiredService<IProposalBreakdownStructureRepository>().FindByAsync(pbs)),
+                new StandardName(name), identity, ResourceAliasType.Direct);
+        }
+
+        public static Task<Proposal> FindProposalAsync(IServiceProvider services, EntityId proposal) =>
+            services.GetRequiredService<IProposalRepository>().FindByAsync(proposal);
+
+        public static Task<ProposalTask> FindTaskAsync(IServiceProvider services, EntityId task) =>
+            services.GetRequiredService<ITaskRepository>().FindByAsync(task);
+
+        public void Dispose() => this.provider.Dispose();
+    }
+}

@@ -1,0 +1,126 @@
+using System;
+using System.Linq;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
+using Xunit;
+using Task = System.Threading.Tasks.Task;
+
+namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
+{
+    [Collection(EstimatorDatabase.Name)]
+    public class ProposalStructureTests
+    {
+        private readonly DomainHost host;
+
+        public ProposalStructureTests(DomainHost host) => this.host = host;
+
+        [Fact]
+        public async Task A_proposal_is_created_with_its_libraries_and_renamed()
+        {
+            var user = await host.CreateUserAsync();
+            var proposal = await host.CreateProposalAsync(user);
+            var name = new ProposalName(DomainHost.Unique("Renamed"), "2");
+
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var found = await DomainHost.FindProposalAsync(services, proposal);
+                await services.GetService<IRenameProposalService>().RenameAsync(found, name);
+                services.GetService<IProposalRepository>().Update(found);
+                recorders.Add(found);
+            });
+
+            var read = await host.ReadAsync(user, services => DomainHost.FindProposalAsync(services, proposal));
+            Assert.Equal(name, read.Name);
+            Assert.Equal(new DateTime(2027, 1, 1), read.Period.StartDate);
+            Assert.NotNull(await host.ReadAsync(user, services => services.GetService<ICurveLibraryRepository>().FindByProposalAsync(proposal)));
+            var other = await host.CreateProposalAsync(user);
+            await Assert.ThrowsAsync<DuplicatedProposalException>(() => host.RunAsync(user, async (services, recorders) =>
+                await services.GetService<IRenameProposalService>().RenameAsync(await DomainHost.FindProposalAsync(services, other), name)));
+        }
+
+        [Fact]
+        public async Task Breakdown_elements_are_created_in_a_batch_moved_renamed_and_given_tasks()
+        {
+            var user = await host.CreateUserAsync();
+            var proposal = await host.CreateProposalAsync(user);
+            Guid root = Guid.NewGuid(), sub = Guid.NewGuid(), other = Guid.NewGuid();
+
+            var created = await host.RunAsync(user, async (services, recorders) =>
+            {
+                var result = await services.GetService<ICreateBatchProposalBreakdownStructuresService>().CreateBatchAsync(new[]
+                {
+                    new CreateInnerBatchPBSElementData { Id = root, Name = "1 Engineering" },
+                    new CreateInnerBatchPBSElementData { Id = sub, Name = "1.1 Design", Parent = root.ToString() },
+                    new CreateInnerBatchPBSElementData { Id = other, Name = "2 Test" },
+                    new CreateInnerBatchPBSElementData { Id = Guid.NewGuid(), Name = "2 Test" }
+                }, await DomainHost.FindProposalAsync(services, proposal));
+                recorders.AddRange(result.Success.Select(s => s.Aggregate));
+                return result;
+            });
+            Assert.Equal(3, created.Success.Count());
+            Assert.Single(created.Failed);
+
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var repository = services.GetService<IProposalBreakdownStructureRepository>();
+                var element = await repository.FindByAsync(new EntityId(sub));
+                var target = await repository.FindByAsync(new EntityId(other));
+                await services.GetService<IMoveProposalBreakdownStructureService>().MoveAsync(element, target);
+                await services.GetService<IUpdateProposalBreakdownStructureService>().RenameAsync(element, new ElementName("2.1 Design"));
+                await repository.UpdateAsync(element);
+                recorders.Add(element);
+            });
+            var task = await host.CreateTaskAsync(user, proposal, new EntityId(sub), "2.1.1 Drawings");
+
+            var moved = await host.ReadAsync(user, services => services.GetService<IProposalBreakdownStructureRepository>().FindByAsync(new EntityId(sub)));
+            Assert.Equal(new EntityId(other), moved.Parent);
+            Assert.Equal("2.1 Design", moved.Name.Value);
+            Assert.Equal(new EntityId(sub), (await host.ReadAsync(user, services => DomainHost.FindTaskAsync(services, task))).ProposalBreakdownStructure);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => host.RunAsync(user, async (services, recorders) =>
+            {
+                var repository = services.GetService<IProposalBreakdownStructureRepository>();
+                await services.GetService<IMoveProposalBreakdownStructureService>().MoveAsync(
+                    await repository.FindByAsync(new EntityId(other)), await repository.FindByAsync(new EntityId(sub)));
+            }));
+        }
+
+        [Fact]
+        public async Task An_alias_takes_an_estimate_spread_over_its_task_and_a_second_alias_of_that_name_is_refused()
+        {
+            var user = await host.CreateUserAsync();
+            var proposal = await host.CreateProposalAsync(user);
+            var pbs = await host.CreatePBSAsync(user, proposal);
+            var task = await host.CreateTaskAsync(user, proposal, pbs);
+            await host.SyncLibrariesAsync(user, proposal);
+
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var alias = await host.CreateAliasAsync(services, proposal, pbs, "Engineer");
+                await services.GetService<IResourceAliasRepository>().CreateAsync(alias);
+                recorders.Add(alias);
+            });
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var alias = await services.GetService<IResourceAliasRepository>().FindByNameAsync(pbs, new StandardName("Engineer"));
+                var estimate = await services.GetService<ICreateResourceEstimateService>().CreateAsync(new ResourceEstimateAggregateInfo(
+                    await services.GetService<IProposalBreakdownStructureRepository>().FindByAsync(pbs), await DomainHost.FindTaskAsync(services, task), alias, false), 600d);
+                await services.GetService<IResourceEstimateRepository>().CreateAsync(estimate);
+                recorders.Add(estimate);
+            });
+
+            var spread = await host.ReadAsync(user, async services =>
+            {
+                var estimate = (await services.GetService<IResourceEstimateRepository>().FindByTaskAsync(task)).Single();
+                var curves = await services.GetService<ICurveLibraryRepository>().FindByProposalAsync(proposal);
+                var info = await services.GetService<ISpreadCalculationInfoService>().GetSpreadCalculationInfo(estimate);
+                return new SpreadResourceService(new DefaultCurveWeightService(curves.GetSnapshot())).GetSpreadDistribution(info);
+            });
+            Assert.Equal(6, spread.Count);
+            Assert.All(spread, v => Assert.Equal(100d, v.Value));
+            await Assert.ThrowsAsync<ResourceAliasDuplicatedException>(() => host.RunAsync(user, (services, recorders) =>
+                host.CreateAliasAsync(services, proposal, pbs, "Engineer")));
+        }
+    }
+}
