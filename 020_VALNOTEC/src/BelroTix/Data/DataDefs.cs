@@ -22,6 +22,8 @@ namespace VALNOTEC.ProPricer.Data {
 	public enum PermissionInfoType: Int32 {
 		Role           = 0,
 		LockedProposal = 1,
+		/// <summary>The role permissions, as the security items name them.</summary>
+		Standard       = Role,
 	}
 
 	[Serializable]
@@ -441,6 +443,7 @@ namespace VALNOTEC.ProPricer.Data {
 	[EnumTextProvider(typeof(DataEnumDisplay))]
 	public enum TimeUnit: Byte {
 		Undefined = 0,
+		None      = Undefined,
 		Year      = 1,
 		Quarter   = 2,
 		Month     = 3,

@@ -1,5 +1,6 @@
 using System;
 using VALNOTEC.ProPricer.Model;
+using static VALNOTEC.ProPricer.Data.DataModelSupport;
 
 namespace VALNOTEC.ProPricer.Data {
 	/// <summary>Defines the internal process in which a proposal table is used.</summary>

@@ -38,7 +38,7 @@ namespace VALNOTEC.ProPricer.Model
         /// <inheritdoc />
         protected override PermissionSet GetPermissionsCore()
         {
-            return Security.SecurityDescriptor.DerivePermissions(
+            return Core.Security.SecurityDescriptor.DerivePermissions(
                 base.GetPermissionsCore(),
                 ComponentContext.GetPermissions(SecurityTarget.Proposal_ProductInfo)
             );
@@ -248,7 +248,7 @@ namespace VALNOTEC.ProPricer.Model
         /// <inheritdoc />
         protected override PermissionSet GetPermissionsCore()
         {
-            return Security.SecurityDescriptor.DerivePermissions(
+            return Core.Security.SecurityDescriptor.DerivePermissions(
                 base.GetPermissionsCore(),
                 ComponentContext.GetPermissions(SecurityTarget.Proposal_ProductInfo)
             );

@@ -29,7 +29,7 @@ namespace VALNOTEC.ProPricer.Model
 			BandRateTableElementData, BandRateTableElementDataBuffer, BOEditContext<BandRateTableElementDataBuffer>>.BMObject,
 		IStandardRateContainer,
 		ILibraryCurrencyChangeTarget,
-		ICopyProcessor<BandRateTableElement, CopyOptions>, ICopyable<BandRateTableElement>, IEffectiveDateProvider, ICurrencyProvider
+		ICopyProcessor<BandRateTableElement, CopyOptions>, ICopyable<BandRateTableElement>, IEffectiveDateProvider, ICurrencyProvider, IRateInfoProvider
 	{
 
 		#region Persistence Control Initialization
@@ -237,6 +237,11 @@ namespace VALNOTEC.ProPricer.Model
 			}
 			directRates.PushContent(ref target.DirectRates, target.DataFlags);
 			compositeRates.PushContent(target);
+		}
+
+		static bool CommonMasterDataEquals(BandRateTableElementDataBuffer x, BandRateTableElementDataBuffer y)
+		{
+			return x.Type == y.Type && x.RateBand == y.RateBand && x.RateType == y.RateType && x.Currency == y.Currency && x.EffectiveDate == y.EffectiveDate;
 		}
 
 		protected override void UpdateModificationFlags()

@@ -153,6 +153,10 @@ namespace VALNOTEC.ProPricer.Model
 			}
 		}
 
+		static bool MasterDataEquals(BurdenRateTableElementDataBuffer x, BurdenRateTableElementDataBuffer y)
+		{
+			return x.BurdenPool == y.BurdenPool && x.EffectiveDate == y.EffectiveDate;
+		}
 		static bool RateDataEquals(BurdenRateTableElementDataBuffer x, BurdenRateTableElementDataBuffer y)
 		{
 			// Two buffers are equal only if both have or both lack rate data. Their contents are
@@ -698,7 +702,7 @@ namespace VALNOTEC.ProPricer.Model
 			protected override ValueRange<double> CoreGetRange(IComponentContext context)
 			{
 				// Caps may be zero or any positive amount, with no upper bound.
-				return new ValueRange<double>(0, null, RangeBounds.StartInclusive);
+				return new ValueRange<double>(0, null, RangeBounds.IncludeMin);
 			}
 			protected sealed override bool CoreSupportsValue()
 			{

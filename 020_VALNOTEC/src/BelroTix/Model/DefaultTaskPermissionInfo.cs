@@ -33,7 +33,7 @@ namespace VALNOTEC.ProPricer.Model {
 			parent.SubEntityManager.RegisterChangeListener(this);
 		}
 
-		protected override global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData PullContent(DataFlags flags) {
+		protected override global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData PullContent(global::VALNOTEC.ProPricer.Data.Core.CoreDataFlags flags) {
 			return DataManager.GetEntityData<DefaultTaskPermissionInfo, global::VALNOTEC.ProPricer.Data.Core.DTO.TaskPermissionInfoData>(id, flags);
 		}
 

@@ -286,6 +286,23 @@ namespace VALNOTEC.ProPricer.Model
             get { return Parent.DataBuffer.ExchangeRateTable.InternalTimescale; }
         }
 
+        /// <summary>
+        /// The period's own rate comes first, then the default rate; without either the table
+        /// element's rate applies.
+        /// </summary>
+        internal Double GetActualRateInternal(TimeFrame? period)
+        {
+            EnsureDataIsAvailable(CoreDataFlags.Detail);
+            TimeFrame index;
+            Double value;
+            if (period.HasValue && period.Value.TryConvertTo(InternalTimescale, out index) && dataBuffer.Rates.TryGetValue(index, out value))
+            {
+                return value;
+            }
+
+            return dataBuffer.DefaultRate ?? Source.GetRateInternal(period);
+        }
+
         void OnRatesDataChanged()
         {
             if (rates != null)
@@ -446,7 +463,7 @@ namespace VALNOTEC.ProPricer.Model
                     TimeUnit periodTimeUnit = component.InternalTimescale;
                     // With no internal timescale, or a period that cannot be converted to it, the
                     // rate is undefined.
-                    if (periodTimeUnit == TimeUnit.Unknown)
+                    if (periodTimeUnit == TimeUnit.Undefined)
                     {
                         return true;
                     }
@@ -470,7 +487,7 @@ namespace VALNOTEC.ProPricer.Model
                 protected override ValueRange<Double> CoreGetRange(IComponentContext context)
                 {
                     // Rates must be strictly positive; zero is rejected as well as negatives.
-                    return Range(minimum: 0, exclusivity: RangeBounds.Exclusive);
+                    return Range(0, null, RangeBounds.Exclusive);
                 }
 
                 protected override Int32? CoreGetPrecision(IComponentContext context)

@@ -130,6 +130,11 @@ namespace VALNOTEC.ProPricer.Model
 			editContext.SetModificationFlags(CoreDataFlags.Detail, DetailDataEquals(dataBuffer, editContext.OriginalDataBuffer) == false);
 		}
 
+		static bool MasterDataEquals(FactorRateTableElementDataBuffer x, FactorRateTableElementDataBuffer y)
+		{
+			return x.Factor == y.Factor && x.Timescale == y.Timescale && x.EffectiveDate == y.EffectiveDate;
+		}
+
 		static bool DetailDataEquals(FactorRateTableElementDataBuffer x, FactorRateTableElementDataBuffer y)
 		{
 			// Buffers that both lack detail data count as equal without comparing rates; if only
@@ -392,7 +397,7 @@ namespace VALNOTEC.ProPricer.Model
 				{
 					// An element not yet saved may always change its timescale. A saved one asks
 					// the server whether anything uses it.
-					return target.IsPersistent() == false || GetCanSetTimescaleInfo(target).AnyUsage() == false;
+					return target.IsPersistent() == false || ObjectUsageInfo.AnyUsage(GetCanSetTimescaleInfo(target)) == false;
 				}
 
 				internal static void EnsureCanSetTimescale(FactorRateTableElement target)
@@ -400,7 +405,7 @@ namespace VALNOTEC.ProPricer.Model
 					// For a saved element, the change is refused when the server reports any
 					// usage.
 					if (target.IsPersistent())
-						GetCanSetTimescaleInfo(target).EnsureNoUsage();
+						ObjectUsageInfo.EnsureNoUsage(GetCanSetTimescaleInfo(target));
 				}
 			}
 

@@ -163,7 +163,7 @@ namespace VALNOTEC.ProPricer.Model
 						throw new BOException(component, BOPropertyExceptionMessage.Material_RateCurrencyNotValidForProposal);
 				}
 
-				component.SetMaterialInfo(material);
+				component.SetMaterialInfo(material, null);
 			}
 
 			private static readonly MaterialProperty sharedDescriptor = new MaterialProperty();
@@ -524,6 +524,26 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		private sealed class UniqueNameRule : BOUniqueKeyRule
 		{
+			/// <summary>
+			/// Looks the name up among all material assignments of the proposal and fails on one
+			/// with the same task.
+			/// </summary>
+			internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+			{
+				MaterialAssignment materialAssignment = (MaterialAssignment)component;
+				var manager = materialAssignment.parentCollection.Manager;
+				manager.UpdateIndexes();
+				foreach (MaterialAssignment item in manager.FindAll(materialAssignment.dataBuffer.Name))
+				{
+					if (!ReferenceEquals(item, materialAssignment) && ReferenceEquals(item.dataBuffer.Task, materialAssignment.dataBuffer.Task))
+					{
+						SetErrorInfo(component, ref errorInfo);
+						return false;
+					}
+				}
+				return true;
+			}
+
 			internal override void SetErrorInfo(BusinessObject component, ref BOValidationRuleError errorInfo, string errorMessage)
 			{
 				errorInfo.Message = errorMessage;
@@ -544,6 +564,29 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		private sealed class UniqueMaterialRule : BOUniqueKeyRule
 		{
+			/// <summary>
+			/// Looks the material up among the sibling assignments. An assignment entered by name
+			/// only has no material to repeat.
+			/// </summary>
+			internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+			{
+				MaterialAssignment materialAssignment = (MaterialAssignment)component;
+				IMaterial material = materialAssignment.dataBuffer.Material;
+				if (material == null)
+					return true;
+				MaterialAssignmentCollection collection = materialAssignment.parentCollection;
+				materialAssignment.EditManager.UpdateIndexes(collection);
+				foreach (MaterialAssignment item in collection.materialIndex.FindAll(material))
+				{
+					if (!ReferenceEquals(item, materialAssignment))
+					{
+						SetErrorInfo(component, ref errorInfo);
+						return false;
+					}
+				}
+				return true;
+			}
+
 			internal override void SetErrorInfo(BusinessObject component, ref BOValidationRuleError errorInfo, string errorMessage)
 			{
 				errorInfo.Message = errorMessage;

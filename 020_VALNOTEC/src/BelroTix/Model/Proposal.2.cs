@@ -6,6 +6,7 @@ using VALNOTEC.Core;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
+using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
@@ -638,6 +639,18 @@ namespace VALNOTEC.ProPricer.Model
       }
     }
 
+    /// <summary>
+    /// An exchange rate override wins over the exchange rate table; a pair without a rate cannot
+    /// be converted.
+    /// </summary>
+    private double GetExchangeRateCore(Currency from, Currency to, TimeFrame? period)
+    {
+      double? rate = ExchangeRateOverrides.GetActualRateInternal(from, to, period);
+      if (rate == null)
+        throw new ProPricerException(BOExceptionMessage.CurrencyExchangeRateNotValid);
+      return rate.Value;
+    }
+
     internal RateType GetRateType(IBaseResource baseResource, RateBand rateBand = null)
     {
       if (PriceManager != null)
@@ -800,6 +813,17 @@ namespace VALNOTEC.ProPricer.Model
 
     #endregion
 
+    /// <summary>
+    /// An end that falls before the start is moved to the start, so a large shrink leaves a
+    /// single-unit period.
+    /// </summary>
+    private static TimePeriod AdjustEnd(TimePeriod period)
+    {
+      if (period.HasStart && period.HasEnd && period.End.Value.Offset < period.Start.Value.Offset)
+        return period.WithEnd(period.Start);
+      return period;
+    }
+
     internal void CombinePeriod(TimePeriod childPeriod)
     {
       SetPeriod(dataBuffer.Period.Combine(childPeriod));
@@ -856,9 +880,23 @@ namespace VALNOTEC.ProPricer.Model
         transaction.Push(scheduledRateOverrideWasChanged, false);
     }
 
+    /// <summary>
+    /// Pairs every task and activity resource that has a scheduled rate with the element of the
+    /// same name in the new table; the element is null without a new table or such an element.
+    /// </summary>
     private IEnumerable<(ICoreScheduledRateTarget, ScheduledRateTableElement)> GetNewScheduledRateElementAssignments(ScheduledRateElementsChangeCache cache)
     {
-      yield return (ResourceAllocations, cache.GenericElement);
+      foreach (Task task in Tasks.items)
+      {
+        foreach (ICoreScheduledRateTarget target in task.Resources.items)
+          if (target.ScheduledRate != null)
+            yield return (target, cache?.GetNewElement(target.ScheduledRate));
+
+        foreach (Activity activity in task.Activities.items)
+          foreach (ICoreScheduledRateTarget target in activity.Resources.items)
+            if (target.ScheduledRate != null)
+              yield return (target, cache?.GetNewElement(target.ScheduledRate));
+      }
     }
 
     public double? GetBurdenRate(BurdenPool burdenPool, BurdenCostElement costElement, TimeFrame period)

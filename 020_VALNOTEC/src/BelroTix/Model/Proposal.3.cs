@@ -118,7 +118,7 @@ namespace VALNOTEC.ProPricer.Model
 						if (newRate.BaseCurrency != oldRate.BaseCurrency)
 							RemoveOverridesHelper.RemoveExchangeRateOverrides(component, newRate, true, false);
 						else
-						if (newRate.Timescale != oldRate.Timescale && oldRate.Timescale != Timescale.NotSet)
+						if (newRate.Timescale != oldRate.Timescale && oldRate.Timescale != TimeUnit.None)
 							RemoveOverridesHelper.RemoveExchangeRateOverrides(component, newRate, false, true);
 						else
 							RemoveOverridesHelper.RemoveExchangeRateOverrides(component, newRate, false, false);
@@ -182,7 +182,7 @@ namespace VALNOTEC.ProPricer.Model
 					// Travel expense currencies are checked only when the travel rate table has a
 					// timescale set. The travel set ensures each Travel is looked up once, even if
 					// several tasks use it.
-					if (travelRateTable != null && travelRateTable.InternalTimescale != Timescale.NotSet)
+					if (travelRateTable != null && travelRateTable.InternalTimescale != TimeUnit.None)
 					{
 						// A capacity of 0 still grows through Put, which returns true only the
 						// first time an item is added.
@@ -217,7 +217,7 @@ namespace VALNOTEC.ProPricer.Model
 					// Every currency in use is checked. A rate band's currency is checked once per
 					// band, and a direct resource rate's currency once per resource. Entries from
 					// non-Resource IBaseResource values only have their own currency checked.
-					foreach (CurrencyInfo info in GetUsedCurrencies(component))
+					foreach (CurrencyInfo info in EnumerateBufferedRateTables(component))
 					{
 						CheckCurrency(info.Currency);
 
@@ -299,144 +299,6 @@ namespace VALNOTEC.ProPricer.Model
 				}
 
 				/// <summary>
-				/// This is lazy. It yields the currency of every container and of each item within
-				/// it, across autogroups, jobsites, tasks and their nested assignments. The same
-				/// currency may be yielded many times, and null currencies are passed through for
-				/// CheckCurrency to skip.
-				/// </summary>
-				private static IEnumerable<CurrencyInfo> GetUsedCurrencies(Proposal target)
-				{
-					foreach (Autogroup autogroup in target.Autogroups.items)
-					{
-						yield return new CurrencyInfo
-						(
-							autogroup.DataBuffer.Currency
-						);
-
-						foreach (AutogroupDerivativeResource item in autogroup.DerivativeResources.items)
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Currency,
-								item.DataBuffer.Resource,
-								item.DataBuffer.RateBand
-							);
-					}
-
-					foreach (ResourceAllocation allocation in target.Jobsites.items)
-					{
-						yield return new CurrencyInfo
-						(
-							allocation.DataBuffer.Currency
-						);
-
-						foreach (ResourceAllocationItem item in allocation.Items.items)
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Currency,
-								item.DataBuffer.Resource,
-								item.DataBuffer.RateBand
-							);
-					}
-
-					foreach (Task task in target.Tasks.items)
-					{
-						yield return new CurrencyInfo
-						(
-							task.DataBuffer.Currency
-						);
-
-						foreach (ResourceAssignment item in task.Resources.items)
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Info
-							);
-
-						foreach (Activity item in task.Activities.items)
-						foreach (ActivityResource subitem in item.Resources.items)
-							yield return new CurrencyInfo
-							(
-								subitem.DataBuffer.Info
-							);
-
-						foreach (TravelAssignment item in task.Travels.items)
-						{
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Currency
-							);
-
-							foreach (TravelAssignmentDataBuffer.ExpenseBuffer subitem in item.DataBuffer.Expenses)
-								yield return new CurrencyInfo
-								(
-									subitem.Currency
-								);
-						}
-
-						foreach (FormulaAssignment item in task.Formulas.items)
-						foreach (FormulaAssignmentResource subitem in item.Resources.items)
-							yield return new CurrencyInfo
-							(
-								subitem.DataBuffer.ResourceAssignmentInfo
-							);
-
-						// Resource sets are enumerated twice: first for each set's own currency,
-						// then for the currencies of their member resources.
-						foreach (ResourceSetAssignment item in task.ResourceSets.items.GetAll())
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Currency
-							);
-
-						foreach (ResourceSetAssignment item in task.ResourceSets.items.GetAll())
-						foreach (ResourceSetAssignmentResource subitem in item.Resources.items)
-							yield return new CurrencyInfo
-							(
-								subitem.DataBuffer.AssignmentInfo
-							);
-
-						foreach (ResourceGroupAssignment item in task.ResourceGroups.items)
-						{
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Currency
-							);
-
-							foreach (ResourceGroupAssignmentDerivativeResource subitem in item.DerivativeResources.items)
-								yield return new CurrencyInfo
-								(
-									subitem.DataBuffer.Currency,
-									subitem.DataBuffer.Resource,
-									subitem.DataBuffer.RateBand
-								);
-						}
-
-						foreach (RawMaterialAssignment item in task.RawMaterials.items)
-						{
-							for (var enumerator = item.Cost.Materials.GetEnumerator(); enumerator.MoveNext();)
-							{
-								MaterialAssignment material = enumerator.Current;
-
-								yield return new CurrencyInfo
-								(
-									material.DataBuffer.Currency
-								);
-
-								foreach (MaterialAssignmentAssociatedCost item2 in material.DataBuffer.AssociatedCosts)
-									yield return new CurrencyInfo(item2.Currency);
-							}
-						}
-
-						foreach (MiscellaneousAssignment item in task.MiscellaneousCosts.items)
-						{
-							yield return new CurrencyInfo
-							(
-								item.DataBuffer.Currency
-							);
-						}
-					}
-				}
-
-				/// <summary>
 				/// Provides access to customization of the <see cref="BOPropertyDescriptorBase{TComponent,TValue}.GetSecurityTarget()" /> method used for dynamic determination of the security target associated with this property.
 				/// </summary>
 				protected override SecurityTarget GetSecurityTarget()
@@ -495,7 +357,7 @@ namespace VALNOTEC.ProPricer.Model
 							rateBandSet = new SetBuffer<RateBand>(costBands);
 						}
 
-						resourceSet = new SetBuffer<Resource>(rateTable.ElementCount);
+						resourceSet = new SetBuffer<Resource>(rateTable.Elements.Count);
 
 						foreach (IResourceRateTableElement rate in rateTable.Elements.ItemsCore())
 						{

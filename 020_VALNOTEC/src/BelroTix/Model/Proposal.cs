@@ -474,7 +474,7 @@ namespace VALNOTEC.ProPricer.Model
             {
                 this.dataBuffer.Creator = source.CreatorId.HasValue ? this.Parent.Users.Resolve(source.CreatorId.Value) : null;
                 this.dataBuffer.CreationDate = source.CreationDate.ToLocalTime();
-                this.modificationDate = VALNOTEC.Core.Extensions.ToLocalTime(source.ModificationDate);
+                this.modificationDate = source.ModificationDate?.ToLocalTime();
             }
 
             if (source.dataFlags[CoreDataFlags.Master2])

@@ -156,7 +156,7 @@ namespace VALNOTEC.ProPricer.Model
 
 			// The default line item field may belong to a different library than this form's, so
 			// it has to be matched by name before use.
-			var defaultSettings = GetWorkspace(this).ReportDefaults.FWPFormInfo;
+			var defaultSettings = this.GetWorkspace().ReportDefaults.FWPFormInfo;
 
 			void ProcessLineItemInfo()
 			{
@@ -165,7 +165,7 @@ namespace VALNOTEC.ProPricer.Model
 					return;
 
 				var matchingField = lineItemField;
-				var currentLibrary = GetLibrary(this);
+				var currentLibrary = this.GetLibrary();
 
 				// A field from another library is replaced by the one with the same name here; if
 				// none exists or its data type differs, the line item defaults are skipped

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.General;
@@ -91,7 +92,7 @@ namespace VALNOTEC.ProPricer.Model
                                     // Currency checks apply only when the new table's internal
                                     // timescale is not daily; a daily table skips both the
                                     // single-currency and the per-expense checks.
-                                    var checkCurrency = (newValue.InternalTimescale != Timescale.Daily);
+                                    var checkCurrency = (newValue.InternalTimescale != TimeUnit.None);
 
                                     SetBuffer<Currency> supportedCurrencies = new SetBuffer<Currency>(0);
                                     if (checkCurrency)

@@ -728,7 +728,7 @@ namespace VALNOTEC.ProPricer.Model
       /// no effect on them. The prefix and separator are deliberately absent: they are not sheet
       /// names.
       /// </summary>
-      public static readonly WorksheetProperty[] Properties = new WorksheetProperty[]
+      public static readonly WorksheetProperty[] Properties = Algorithms.ToArray(new WorksheetProperty[]
       {
           WorksheetNames.RateBandProperty.GetDescriptor(),
           WorksheetNames.DirectRateProperty.GetDescriptor(),
@@ -758,7 +758,7 @@ namespace VALNOTEC.ProPricer.Model
           WorksheetNames.PricingSheetWorstCaseProperty.GetDescriptor(),
           WorksheetNames.PricingSheetExpectedProperty.GetDescriptor(),
           WorksheetNames.FormulaSplitProperty.GetDescriptor()
-			}.Where(e => e.IsSupported).ToArray();
+			}.Where(e => e.IsSupported));
 
       /// <summary>
       /// Shared base for every part of an exported worksheet name: the comparison prefix, its
@@ -912,7 +912,7 @@ namespace VALNOTEC.ProPricer.Model
 					{
 						char invalidChar = invalidChars[i];
 
-						if (value.Contains(invalidChar))
+						if (Algorithms.Contains(value, invalidChar))
 							throw BOPropertyExceptions.InvalidValue(component, this, value, String.Format(BOPropertyExceptionMessage.InvalidStringEntry, invalidChars));
 					}
 
@@ -1770,7 +1770,7 @@ namespace VALNOTEC.ProPricer.Model
 			/// Besides the platform's invalid path characters, wildcards are rejected in the
 			/// directory part.
 			/// </summary>
-			private readonly static Char[] InvalidPathChars = new[] { '*', '?' }.Combine(Path.GetInvalidPathChars());
+			private readonly static Char[] InvalidPathChars = ArrayHelper.Combine(new[] { '*', '?' }, Path.GetInvalidPathChars());
 		}
 
 		/// <summary>

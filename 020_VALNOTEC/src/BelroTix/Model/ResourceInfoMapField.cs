@@ -160,14 +160,14 @@ namespace VALNOTEC.ProPricer.Model
             {
                 if (sourceValue is Resource)
                 {
-                    value = Parent.RateTableElements?.Find((Resource)sourceValue);
+                    value = Parent.RateTableElements?.Find((Resource)sourceValue) as IResourceInfoValue;
                     return value != null;
                 }
             }
             else if (sourceValue is ResourceFieldValueRule)
             {
                 ResourceFieldValueRule container = (ResourceFieldValueRule)sourceValue;
-                if (container.Rule == ResourceFieldValueRuleType.DesiredValue)
+                if (container.Rule == ResourceFieldRuleType.None)
                 {
                     value = container.Value;
                     return true;

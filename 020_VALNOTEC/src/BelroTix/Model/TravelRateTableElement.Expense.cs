@@ -83,7 +83,7 @@ namespace VALNOTEC.ProPricer.Model
                     }
                     protected sealed override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context)
                     {
-                        return BOPropertyAttribute.Create(BOPropertyDescription.GetEntry(Type.GetName()).Value, GetDefinition(context, ExpenseIndex)?.SupportsRate(Type) != true);
+                        return BOPropertyAttribute.Create(BOPropertyDescription.GetEntry(EnumDescriptor.GetName(Type)).Value, GetDefinition(context, ExpenseIndex)?.SupportsRate(Type) != true);
                     }
                     protected sealed override string CoreGetDescription(TravelRateTableElement component)
                     {

@@ -139,7 +139,7 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			// A change to the child collection marks the rate-modifier data as modified, which
 			// UpdateModificationFlags does not compare.
-			editContext.SetModificationFlags(CoreDataFlags.Detail, handled: true);
+			editContext.SetModificationFlags(CoreDataFlags.Detail, true);
 			base.OnChildCollectionEdited(sender, e);
 		}
 
@@ -465,6 +465,28 @@ namespace VALNOTEC.ProPricer.Model
 				return 0;
 
 			return value.NonProductiveHours;
+		}
+
+		/// <summary>
+		/// Sums holiday, PTO, other and total hours over every year the period touches, each year
+		/// taken only for its part inside the period. The period must have a start and an end.
+		/// </summary>
+		internal (double, double, double, double) GetHoursInfo(Proposal proposal, TimePeriod period)
+		{
+			var monthDefaultValue = GetDefaultMonthHours(proposal);
+			var years = period.ConvertTo(TimeUnit.Year);
+			double holidayHours = 0, ptoHours = 0, otherHours = 0, totalHours = 0;
+
+			for (var year = years.Start.Value; year.Offset <= years.End.Value.Offset; year++)
+			{
+				var info = GetHoursInfo(year, period, monthDefaultValue);
+				holidayHours += info.Item1;
+				ptoHours += info.Item2;
+				otherHours += info.Item3;
+				totalHours += info.Item4;
+			}
+
+			return (holidayHours, ptoHours, otherHours, totalHours);
 		}
 
 		/// <summary>
@@ -952,6 +974,10 @@ namespace VALNOTEC.ProPricer.Model
 
 				public abstract class HoursProperty: BODecimalPropertyDescriptor<WorkScheduleTableElement>
 				{
+					protected HoursProperty(BOCorePropertyId baseId, TimeFrame? period)
+					: base(period.HasValue ? baseId.Indexed(period.Value) : (BOPropertyId)baseId)
+					{ }
+
 					public TimeFrame? Period => Id.HasIndex ? Id.GetIndexOfType<TimeFrame>() : null;
 					protected sealed override bool CoreSupportsValue() => Id.HasIndex;
 					protected sealed override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context) => BOPropertyAttribute.Dynamic(false);
@@ -1022,7 +1048,7 @@ namespace VALNOTEC.ProPricer.Model
 					: base(BaseId, period)
 					{ }
 
-					protected override ValueRange<double> CoreGetRange(IComponentContext context) => new(minimum: 0);
+					protected override ValueRange<double> CoreGetRange(IComponentContext context) => new(0, null);
 					protected override ref double? GetField(ref HoursBuffer info) => ref info.HolidayHours;
 				}
 
@@ -1038,7 +1064,7 @@ namespace VALNOTEC.ProPricer.Model
 					: base(BaseId, period)
 					{ }
 
-					protected override ValueRange<double> CoreGetRange(IComponentContext context) => new(minimum: 0);
+					protected override ValueRange<double> CoreGetRange(IComponentContext context) => new(0, null);
 					protected override ref double? GetField(ref HoursBuffer info) => ref info.PtoHours;
 				}
 
@@ -1069,7 +1095,7 @@ namespace VALNOTEC.ProPricer.Model
 					: base(BaseId, period)
 					{ }
 
-					protected override ValueRange<double> CoreGetRange(IComponentContext context) => new(minimum: 0);
+					protected override ValueRange<double> CoreGetRange(IComponentContext context) => new(0, null);
 					protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context) => false;
 					protected override BOPropertyAttribute<bool> CoreIsCalculable(IComponentContext context) => BOPropertyAttribute.Dynamic(false);
 					/// <summary>

@@ -53,7 +53,7 @@ namespace VALNOTEC.Core.Collections
 
         public bool TryGetValue(TKey key, out TValue value) => buffer.TryGetValue(key, out value);
 
-        public TValue Find(TKey key) => buffer.Find(key);
+        public Optional<TValue> Find(TKey key) => buffer.Find(key);
 
         public void Add(TKey key, TValue value) => buffer.Add(key, value);
 
@@ -66,6 +66,11 @@ namespace VALNOTEC.Core.Collections
         public void Clear() => buffer.Clear();
 
         public void TrimToZero() => buffer.TrimToZero();
+
+        /// <summary>
+        /// A map with its own copy of the entries.
+        /// </summary>
+        public Map<TKey, TValue> Clone() => new Map<TKey, TValue> { buffer = buffer.Clone() };
 
         public MapBuffer<TKey, TValue>.Enumerator GetEnumerator() => buffer.GetEnumerator();
 

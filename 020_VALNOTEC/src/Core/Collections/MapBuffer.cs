@@ -52,7 +52,14 @@ namespace VALNOTEC.Core.Collections
 
         public int Count => table == null ? 0 : table.Keys.Count;
 
-        public int Capacity => table == null ? 0 : table.Keys.Capacity;
+        /// <summary>
+        /// Setting the capacity only ever grows the storage.
+        /// </summary>
+        public int Capacity
+        {
+            get { return table == null ? 0 : table.Keys.Capacity; }
+            set { EnsureCapacity(value); }
+        }
 
         public IEqualityComparer<TKey> KeyComparer => table == null ? EqualityComparer<TKey>.Default : table.Comparer;
 
@@ -114,13 +121,12 @@ namespace VALNOTEC.Core.Collections
         }
 
         /// <summary>
-        /// Returns the value stored for the key, or the default value when there is none.
+        /// Returns the value stored for the key, or no value when there is none.
         /// </summary>
-        public TValue Find(TKey key)
+        public Optional<TValue> Find(TKey key)
         {
             TValue value;
-            TryGetValue(key, out value);
-            return value;
+            return TryGetValue(key, out value) ? new Optional<TValue>(value) : new Optional<TValue>();
         }
 
         public IEnumerable<KeyValuePair<TKey, TValue>> FindAll(Func<KeyValuePair<TKey, TValue>, bool> match)
@@ -133,12 +139,19 @@ namespace VALNOTEC.Core.Collections
         }
 
         /// <summary>
-        /// A key already in the map throws ArgumentException.
+        /// A key already in the map throws ArgumentException. Entries keep the order they were
+        /// added in, so the new entry's index is the last one, which is returned.
         /// </summary>
-        public void Add(TKey key, TValue value)
+        public int Add(TKey key, TValue value)
         {
             if (IndexOfKey(key) >= 0) { throw new ArgumentException(null, nameof(key)); }
             Items.Add(key, value);
+            return Count - 1;
+        }
+
+        public int Add(KeyValuePair<TKey, TValue> item)
+        {
+            return Add(item.Key, item.Value);
         }
 
         public bool Remove(TKey key)
@@ -149,9 +162,25 @@ namespace VALNOTEC.Core.Collections
             return true;
         }
 
-        public void RemoveAt(int index)
+        /// <summary>
+        /// Removes the key and gives back the value it had.
+        /// </summary>
+        public bool Remove(TKey key, out TValue value)
         {
+            int index = IndexOfKey(key);
+            if (index < 0) { value = default(TValue); return false; }
+            value = RemoveAt(index).Value;
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the entry at the index and returns it.
+        /// </summary>
+        public KeyValuePair<TKey, TValue> RemoveAt(int index)
+        {
+            var item = GetAt(index);
             table.RemoveAt(index);
+            return item;
         }
 
         public KeyValuePair<TKey, TValue> RemoveFromBack()

@@ -409,7 +409,7 @@ namespace VALNOTEC.ProPricer.Data
 
 		public static bool IsStepChanging(this WorkflowAction action)
 		{
-			return action == WorkflowAction.None
+			return action == WorkflowAction.Advance
 				|| action == WorkflowAction.Reject
 				|| action == WorkflowAction.Override;
 		}

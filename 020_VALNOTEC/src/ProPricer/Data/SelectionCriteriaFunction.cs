@@ -30,9 +30,9 @@ namespace VALNOTEC.ProPricer.Data
 
 			// Differences are measured from the current clock time to the value, so the result
 			// changes from one evaluation to the next. Zero decimals marks them as whole numbers.
-			Add(SelectionCriteriaFunctionType.YearDifference, (DateTime x) => PPDate.DiffYears(DateTime.Now, x), (Optional<int?>) 0);
-			Add(SelectionCriteriaFunctionType.MonthDifference, (DateTime x) => PPDate.DiffMonths(DateTime.Now, x), (Optional<int?>) 0);
-			Add(SelectionCriteriaFunctionType.DayDifference, (DateTime x) => PPDate.DiffDays(DateTime.Now, x), (Optional<int?>) 0);
+			Add(SelectionCriteriaFunctionType.YearsSince, (DateTime x) => PPDate.DiffYears(DateTime.Now, x), (Optional<int?>) 0);
+			Add(SelectionCriteriaFunctionType.MonthsSince, (DateTime x) => PPDate.DiffMonths(DateTime.Now, x), (Optional<int?>) 0);
+			Add(SelectionCriteriaFunctionType.DaysSince, (DateTime x) => PPDate.DiffDays(DateTime.Now, x), (Optional<int?>) 0);
 		}
 
 		private static FunctionInfo Add<TInput, TOutput>(SelectionCriteriaFunctionType type, Func<TInput, TOutput> func

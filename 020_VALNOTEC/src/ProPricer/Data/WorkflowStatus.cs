@@ -34,7 +34,7 @@ namespace VALNOTEC.ProPricer.Data
 				return action == WorkflowAction.ActionDone;
 
 			if (Step.Type.IsOpen())
-				return ((action == WorkflowAction.None) || (action == WorkflowAction.Override));
+				return ((action == WorkflowAction.Advance) || (action == WorkflowAction.Override));
 			if (Step.Type.IsComplete())
 				return ((action == WorkflowAction.Reject) || (action == WorkflowAction.Override) || (action == WorkflowAction.Lock));
 

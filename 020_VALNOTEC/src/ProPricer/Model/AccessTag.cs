@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Model
 		Core.EntityModels.UniqueNamedEntity<Workspace, AccessTagCollection, AccessTag, DTO.AccessTagData, AccessTagDataBuffer, BOEditContext<AccessTagDataBuffer>>.BMObject,
 		ICopyProcessor<AccessTag, CopyOptions>,
 		ICopyable<AccessTag>,
-		IAccessTag
+		IAccessTag, INameProvider
 	{
 		#region Construction
 

@@ -23,7 +23,7 @@ namespace VALNOTEC.ProPricer.Model
 	[BODescriptorType(typeof(Descriptor))]
 	[BOBaseModelType(typeof(BOBaseModel.List))]
 	public sealed class Currency : UniqueNamedEntity<Workspace, CurrencyCollection, Currency, CurrencyData, CurrencyDataBuffer, BOEditContext<CurrencyDataBuffer>>.BMObject,
-		IStandardObject
+		IStandardObject, VALNOTEC.ProPricer.Data.INameProvider
 	{
 		/// <summary>
 		/// The validation rules are shared by every Currency and are returned as-is by

@@ -291,6 +291,21 @@ namespace VALNOTEC.ProPricer.Model
 				rates.OnChanged();
 		}
 
+		/// <summary>
+		/// The rate entered for the period, in the table's timescale, or else the default rate.
+		/// Without a period, or in a table without timescale, the default rate applies.
+		/// </summary>
+		internal double GetRateInternal(TimeFrame? period)
+		{
+			if (period.HasValue && InternalTimescale != TimeUnit.Undefined)
+			{
+				Optional<double> rate = dataBuffer.Rates.Find(period.Value.ConvertTo(InternalTimescale));
+				if (rate.HasValue)
+					return rate.Value;
+			}
+			return dataBuffer.DefaultRate;
+		}
+
 		#endregion Internal Methods
 
 		//#################################################################################################

@@ -63,7 +63,7 @@ namespace VALNOTEC.ProPricer.Model
                         // The edit lock is dependent on the transaction, so it is released if the
                         // transaction rolls back.
                         if (editLock != null)
-                            transaction.Push(editLock, dependant: true);
+                            transaction.Push(editLock, takeOwnership: true);
                     }
 
                     // Store the undo command for updating the current factor rate table field.

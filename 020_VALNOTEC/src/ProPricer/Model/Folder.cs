@@ -213,6 +213,26 @@ namespace VALNOTEC.ProPricer.Model
       };
       private sealed class UniqueNameRule : BOUniqueKeyRule
       {
+        /// <summary>
+        /// A folder name must differ, ignoring case, from the folders of the same category under the
+        /// same parent folder.
+        /// </summary>
+        internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+        {
+          var folder = (Folder)component;
+          foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+          {
+            if (!ReferenceEquals(other, component) && ((Folder)other).Category == folder.Category
+                && ReferenceEquals(((Folder)other).dataBuffer.ParentFolder, folder.dataBuffer.ParentFolder)
+                && string.Equals(((Folder)other).dataBuffer.Name, folder.dataBuffer.Name, StringComparison.OrdinalIgnoreCase))
+            {
+              SetErrorInfo(component, ref errorInfo);
+              return false;
+            }
+          }
+          return true;
+        }
+
         internal override void SetErrorInfo(BusinessObject component, ref BOValidationRuleError errorInfo, string errorMessage)
         {
           errorInfo.Message = errorMessage;

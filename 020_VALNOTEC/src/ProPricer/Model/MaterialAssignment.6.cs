@@ -1,5 +1,8 @@
+using System;
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Model.Core;
+using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model
@@ -10,6 +13,26 @@ namespace VALNOTEC.ProPricer.Model
 	/// </summary>
 	public sealed partial class MaterialAssignment
 	{
+		/// <summary>Elements of an assembly; null until the sub-collection is first resolved.</summary>
+		internal MaterialAssignmentCollection children;
+		internal MaterialAssignmentAssociatedCostCollection associatedCosts;
+		/// <summary>The product assignment this material belongs to, if it is a product material.</summary>
+		internal ProductAssignment parentProduct;
+		internal DataState dataState;
+		internal BOKeyIndex<string, MaterialAssignment>.Handle nameIndexHandle;
+		internal BOKeyIndex<IMaterial, MaterialAssignment>.Handle materialIndexHandle;
+		/// <summary>Spread computed in the other input mode; dropped whenever the data changes.</summary>
+		internal SpreadBuffer calcSpreadBuffer;
+		internal SpreadBuffer unitSpreadBuffer;
+		internal SpreadBuffer headSpreadBuffer;
+
+		public MaterialAssignmentAssociatedCostCollection AssociatedCosts => this.parentCollection.Manager.AssociatedCostAssignment.ResolveCollection(this);
+
+		/// <summary>
+		/// The data as last saved: the original buffer while editing, otherwise the current one.
+		/// </summary>
+		internal MaterialAssignmentDataBuffer PersistentDataBuffer => IsEditing() && editContext != null ? editContext.OriginalDataBuffer : dataBuffer;
+
 		public Task Task
 		{
 			get => TaskProperty.GetDescriptor().GetValue(this);
@@ -107,7 +130,7 @@ namespace VALNOTEC.ProPricer.Model
 			}
 		}
 
-		public TimeUnit Timescale => ParentProposal.Timescale;
+		TimeUnit ITimescaleProvider.Timescale => ParentProposal.Timescale;
 
 		/// <summary>
 		/// The spread is bounded by the task; an assignment without a task by the proposal.
@@ -119,5 +142,64 @@ namespace VALNOTEC.ProPricer.Model
 		public TimePeriod TimescaledConstrainingPeriod => dataBuffer.Task != null ? dataBuffer.Task.TimescaledPeriod : ParentProposal.TimescaledPeriod;
 
 		protected override BOValidationRule[] GetValidationRules() => rules;
+
+		/// <summary>
+		/// The resource is required only for an active cost provider with a task, which the task,
+		/// the material and the override flag decide.
+		/// </summary>
+		private static Func<BOPropertyId, bool> ResourceDependency
+		{
+			get { return propertyId => propertyId.IsAnyOf(PropertyIds.Task, PropertyIds.Material, PropertyIds.Override); }
+		}
+
+		internal bool IsTaskResourceAssignment => StateIs(StateFlags.TaskResourceAssignment);
+
+		internal override void OnAttached()
+		{
+			UpdateDataState();
+			base.OnAttached();
+		}
+
+		internal override void OnDetached()
+		{
+			DetachFromTask(dataState.Task);
+			base.OnDetached();
+		}
+
+		/// <summary>
+		/// Brings the cached task and cost-provider state in step with the data and moves the
+		/// assignment between the task's lists: its material assignments hold it while it is the
+		/// task root, its resource assignments while it is an active cost provider.
+		/// </summary>
+		private void UpdateDataState()
+		{
+			Task task = dataBuffer.Task;
+			if (!ReferenceEquals(dataState.Task, task))
+			{
+				DetachFromTask(dataState.Task);
+				dataState.Task = task;
+			}
+			dataState.IsCostProvider = dataBuffer.IsCostProvider();
+			if (task == null)
+				return;
+
+			if (IsTaskRootCore())
+				task.materialAssignments.Attach(this);
+			else
+				task.materialAssignments.Detach(this);
+
+			if (dataState.IsPriceProvider)
+				task.resourceAssignments.Attach(this);
+			else
+				task.resourceAssignments.Detach(this);
+		}
+
+		private void DetachFromTask(Task task)
+		{
+			if (task == null)
+				return;
+			task.materialAssignments.Detach(this);
+			task.resourceAssignments.Detach(this);
+		}
 	}
 }

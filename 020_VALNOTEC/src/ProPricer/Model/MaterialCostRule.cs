@@ -75,7 +75,7 @@ namespace VALNOTEC.ProPricer.Model
 			dataBuffer.SourceType = source.SourceType;
 			dataBuffer.SourcePriority = source.SourcePriority;
 			dataBuffer.SourceStatus = source.SourceStatus.ToFilterValue(MaterialCostSourceStatus.Undefined).Value;
-			dataBuffer.VendorStatus = source.VendorStatus.ToFilterValue(VALNOTEC.ProPricer.Data.VendorStatus.Undefined).Value;
+			dataBuffer.VendorStatus = source.VendorStatus.ToFilterValue(VALNOTEC.ProPricer.Data.VendorStatus.Unknown).Value;
 			dataBuffer.VendorLocation = source.VendorLocation.ToFilterValue(LocationType.Undefined).Value;
 			dataBuffer.QuantityMatch = source.QuantityMatch;
 			dataBuffer.QuantityRangeFactor = source.QuantityRangeFactor;
@@ -92,7 +92,7 @@ namespace VALNOTEC.ProPricer.Model
 			target.SourceType = dataBuffer.SourceType;
 			target.SourcePriority = dataBuffer.SourcePriority;
 			target.SourceStatus = dataBuffer.SourceStatus.ToValue(MaterialCostSourceStatus.Undefined);
-			target.VendorStatus = dataBuffer.VendorStatus.ToValue(VALNOTEC.ProPricer.Data.VendorStatus.Undefined);
+			target.VendorStatus = dataBuffer.VendorStatus.ToValue(VALNOTEC.ProPricer.Data.VendorStatus.Unknown);
 			target.VendorLocation = dataBuffer.VendorLocation.ToValue(LocationType.Undefined);
 			target.QuantityMatch = dataBuffer.QuantityMatch;
 			target.QuantityRangeFactor = dataBuffer.QuantityRangeFactor;

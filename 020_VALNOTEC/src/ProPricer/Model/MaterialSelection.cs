@@ -1,3 +1,4 @@
+using VALNOTEC.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -39,7 +39,7 @@ namespace VALNOTEC.ProPricer.Model {
     [BMCollectionSupportsPartialContent(false)]
     public sealed class Factor : UniqueNamedEntity<Library, FactorLibrary, Factor, FactorData, FactorDataBuffer
         , BOEditContext<FactorDataBuffer>>.BMObject, IStandardObject
-        , ICopyProcessor, ICopyable<Factor>, IAccessTagTarget {
+        , ICopyProcessor, ICopyable<Factor>, IAccessTagTarget, VALNOTEC.ProPricer.Data.INameProvider, VALNOTEC.ProPricer.Data.IDescriptionProvider {
         private Factor() {
         }
 

@@ -56,6 +56,14 @@ namespace VALNOTEC.ProPricer.Model
             target.StartDate = StartDateCore.Value;
         }
 
+        /// <summary>
+        /// Compares name and start date, the fields copied in and out above.
+        /// </summary>
+        protected override bool DataEquals(PhaseDataBuffer x, PhaseDataBuffer y)
+        {
+            return x.Name == y.Name && x.StartDate == y.StartDate;
+        }
+
         protected override void OnDelete(IUndoContext undoContext)
         {
             // The next phase takes over the deleted phase's start date so no gap opens in the
@@ -221,6 +229,94 @@ namespace VALNOTEC.ProPricer.Model
         private void SetEndDate(TimeFrame value)
         {
             editContext.EndDate = value;
+        }
+
+        /// <summary>
+        /// The position of this phase in its collection; the phases are kept in start date order.
+        /// </summary>
+        private int index { get { return parentCollection.items.IndexOf(this); } }
+
+        /// <summary>
+        /// The start date as stored; a new phase may have none yet.
+        /// </summary>
+        private TimeFrame? GetStartDate()
+        {
+            return dataBuffer.StartDate;
+        }
+
+        private void SetStartDate(TimeFrame value)
+        {
+            dataBuffer.StartDate = value;
+        }
+
+        /// <summary>
+        /// An end date set during an edit holds until the edit ends; otherwise the end follows
+        /// from the start of the next phase.
+        /// </summary>
+        private TimeFrame? GetEndDate()
+        {
+            if (IsEditing() && editContext.EndDate.HasValue)
+                return editContext.EndDate;
+            return GetEndDateCore();
+        }
+
+        /// <summary>
+        /// The end date moves the start of the next phase, so only a phase followed by another
+        /// one has an editable end.
+        /// </summary>
+        private bool IsEndDateEditable()
+        {
+            return GetNext() != null;
+        }
+
+        /// <summary>
+        /// The end may run from this phase's start up to the frame before the next phase's end, so
+        /// that the next phase keeps at least one frame.
+        /// </summary>
+        private TimePeriod GetEndDateRange()
+        {
+            var result = BasePeriod;
+            result.Start = GetStartDate();
+            var next = GetNext();
+            if (next != null)
+                result.End = next.GetEndDateCore() - 1;
+            return result;
+        }
+
+        /// <summary>
+        /// The phase after this one, passing over the phase to ignore.
+        /// </summary>
+        private Phase GetNext(Phase ignore = null)
+        {
+            var items = parentCollection.items;
+            for (int i = index + 1; i < items.Count; i++)
+            {
+                if (!ReferenceEquals(items[i], ignore))
+                    return items[i];
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Moves the start date as a follow-on of another phase's change; the undo context
+        /// restores the former start.
+        /// </summary>
+        internal void UpdateStartDate(TimeFrame value, IUndoContext undoContext)
+        {
+            undoContext.Push(new UndoStartDateCommand(this));
+            dataBuffer.StartDate = value;
+        }
+
+        /// <summary>
+        /// An end date set during the edit moves the next phase to start on the following frame.
+        /// </summary>
+        protected override void OnEditCommiting()
+        {
+            var endDate = editContext.EndDate;
+            var next = GetNext();
+            if (endDate.HasValue && next != null && next.StartDateCore != endDate.Value + 1)
+                next.UpdateStartDate(endDate.Value + 1, ChildUndoContext);
+            base.OnEditCommiting();
         }
 
         #endregion

@@ -17,7 +17,7 @@ namespace VALNOTEC.ProPricer.Model
     /// <summary>
     /// Represents a collection of proposal phases
     /// </summary>
-    public sealed class PhaseCollection : ChildEntity<Proposal, PhaseCollection, Phase, PhaseData, PhaseDataBuffer, PhaseEditContext>.BMCollection
+    public sealed partial class PhaseCollection : ChildEntity<Proposal, PhaseCollection, Phase, PhaseData, PhaseDataBuffer, PhaseEditContext>.BMCollection
     {
         #region Constructors
 

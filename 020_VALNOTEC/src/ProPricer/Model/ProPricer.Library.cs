@@ -525,7 +525,7 @@ namespace VALNOTEC.ProPricer.Model
                     StateFlags parentFlags = flags &
                         (StateFlags.New | StateFlags.Persistent | StateFlags.Deleted);
 
-                    if (parentFlags != StateFlags.None)
+                    if (parentFlags != StateFlags.Uninitialized)
                     {
                         result |= parentProposal.GetStateFlags(parentFlags);
                     }

@@ -26,7 +26,7 @@ namespace VALNOTEC.ProPricer.Model
     [BOBaseModelType(typeof(BOBaseModel.List))]
     [BODescriptorType(typeof(Product.Descriptor))]
     public sealed class Product : UniqueNamedEntity<Library, ProductCollection, Product, ProductData, ProductDataBuffer, ProductEditContext>.BMObject,
-        IFolderItem, ICopyProcessor<Product, ProductCopyOptions>, ICopyable<Product>, IAccessTagTarget
+        IFolderItem, ICopyProcessor<Product, ProductCopyOptions>, ICopyable<Product>, IAccessTagTarget, VALNOTEC.ProPricer.Data.INameProvider
     {
 		#region DataFlags
 
@@ -127,7 +127,7 @@ namespace VALNOTEC.ProPricer.Model
         {
             base.OnInitializeNew();
 
-            dataBuffer.InitializeNew();
+            BOStandardDataBuffer.InitializeNew(dataBuffer);
 
             this.materialLibrary = new MaterialLibrary(this);
         }
@@ -150,7 +150,7 @@ namespace VALNOTEC.ProPricer.Model
 
         protected override void UpdateContent(ProductData source)
         {
-            dataBuffer.UpdateContent(source);
+            BOStandardDataBuffer.UpdateContent(dataBuffer, source);
 
             base.UpdateContent(source);
 
@@ -173,7 +173,7 @@ namespace VALNOTEC.ProPricer.Model
         
         protected override void PushContent(ProductData target)
         {
-            dataBuffer.PushContent(target);
+            BOStandardDataBuffer.PushContent(dataBuffer, target);
 
             base.PushContent(target);
 

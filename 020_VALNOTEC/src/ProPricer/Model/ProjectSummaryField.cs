@@ -374,7 +374,7 @@ namespace VALNOTEC.ProPricer.Model
 			/// </summary>
 			protected override SummaryFieldSortType? CoreGetEmptySubstitute()
 			{
-				return SummaryFieldSortType.NumberDescending;
+				return SummaryFieldSortType.Numeric;
 			}
 
 			protected override BOPropertyValue<SummaryFieldSortType> CoreGetValue(ProjectSummaryField component)

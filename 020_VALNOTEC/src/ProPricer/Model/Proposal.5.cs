@@ -504,6 +504,24 @@ namespace VALNOTEC.ProPricer.Model
 				private IBOTextPropertyDescriptor nameProperty = P.NameProperty.GetDescriptor();
 				private IBOTextPropertyDescriptor versionProperty = P.VersionProperty.GetDescriptor();
 
+				/// <summary>
+				/// Name and version together are compared with the other proposals, ignoring case.
+				/// </summary>
+				internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+				{
+					foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+					{
+						if (!ReferenceEquals(other, component) && string.Equals(nameProperty.GetValue(other), nameProperty.GetValue(component), StringComparison.OrdinalIgnoreCase)
+						&& string.Equals(versionProperty.GetValue(other), versionProperty.GetValue(component), StringComparison.OrdinalIgnoreCase))
+						{
+							SetErrorInfo(component, ref errorInfo);
+							return false;
+						}
+					}
+					return true;
+				}
+
+
 				#endregion
 
 				#region internal

@@ -89,8 +89,8 @@ namespace VALNOTEC.ProPricer.Model
                 /// hours, the hours in the longest month.
                 /// </summary>
                 protected override ValueRange<double> CoreGetRange(IComponentContext context) => Range(
-                    min: 1d
-                    , max: 744d
+                    1d
+                    , 744d
                     );
 
                 protected override BOPropertyValue<double> CoreGetValue(Proposal component) { return component.dataBuffer.AccountingHoursPerMonth; }

@@ -56,10 +56,10 @@ namespace VALNOTEC.ProPricer.Model
                     // by the proposal exchange rate table; either failure rejects the value before
                     // it is stored.
                     if (value.Value == component.dataBuffer.Currency)
-                        throw BOPropertyExceptions.InvalidValue(component, this, value.Value, BOExceptionMessage.Proposal_BidCurrencyEqualsCurrency, isNotDefined: false);
+                        throw BOPropertyExceptions.InvalidValue(component, this, value.Value, BOExceptionMessage.Proposal_BidCurrencyEqualsCurrency, false);
 
                     if (!component.dataBuffer.ExchangeRateTable.Supports(value.Value))
-                        throw BOPropertyExceptions.InvalidValue(component, this, value.Value, BOPropertyExceptionMessage.Currency_NotInProposalExchangeRateTable, isNotDefined: false);
+                        throw BOPropertyExceptions.InvalidValue(component, this, value.Value, BOPropertyExceptionMessage.Currency_NotInProposalExchangeRateTable, false);
                 }
 
                 protected override SecurityTarget GetSecurityTarget()
@@ -118,7 +118,7 @@ namespace VALNOTEC.ProPricer.Model
                 /// </summary>
                 protected override ValueRange<double> CoreGetRange(IComponentContext context)
                 {
-                    return Range(minimum: 0d, maximum: 1d, bounds: RangeBounds.Inclusive);
+                    return Range(0d, 1d, RangeBounds.Inclusive);
                 }
 
                 protected override BOPropertyValue<double> CoreGetValue(Proposal component)
@@ -342,7 +342,7 @@ namespace VALNOTEC.ProPricer.Model
 
                 protected override ValueRange<byte> CoreGetRange(IComponentContext context)
                 {
-                    return Range(minimum: 1, maximum: 255);
+                    return Range(1, 255);
                 }
 
                 /// <summary>
@@ -351,7 +351,7 @@ namespace VALNOTEC.ProPricer.Model
                 /// </summary>
                 protected override ValueRange<byte> CoreGetRange(Proposal component)
                 {
-                    return Range(minimum: GetMinLength(component), maximum: 255);
+                    return Range(GetMinLength(component), 255);
                 }
 
                 /// <summary>

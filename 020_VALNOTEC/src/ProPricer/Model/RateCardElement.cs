@@ -192,7 +192,7 @@ namespace VALNOTEC.ProPricer.Model
                 static readonly WorkScheduleProperty sharedDescriptor = new WorkScheduleProperty();
                 public static WorkScheduleProperty GetDescriptor() { return sharedDescriptor; }
                 private WorkScheduleProperty() : base(PropertyIds.WorkSchedule) { }
-                protected override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context) { return BOPropertyAttribute.Dynamic(forSelf: true); }
+                protected override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context) { return BOPropertyAttribute.Dynamic(true); }
                 /// <summary>
                 /// Undefined for labor category lines, since those have no Resource. The actual
                 /// value of a resource line falls back to the resource's work schedule.
@@ -225,7 +225,7 @@ namespace VALNOTEC.ProPricer.Model
                 static readonly DescriptionProperty sharedDescriptor = new DescriptionProperty();
                 public static DescriptionProperty GetDescriptor() { return sharedDescriptor; }
                 private DescriptionProperty() { }
-                protected override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context) { return BOPropertyAttribute.Dynamic(forSelf: true); }
+                protected override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context) { return BOPropertyAttribute.Dynamic(true); }
                 protected override bool CoreIsUndefined(RateCardElement component) { return component.dataBuffer.Resource == null; }
                 protected override BOPropertyValue<string> CoreGetValue(RateCardElement component) { return component.dataBuffer.Description; }
                 protected override void CoreSetValue(RateCardElement component, BOPropertyValue<string> value) { component.dataBuffer.Description = value.Value; }

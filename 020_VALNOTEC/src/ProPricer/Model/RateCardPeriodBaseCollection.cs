@@ -69,7 +69,7 @@ namespace VALNOTEC.ProPricer.Model
 
         public RateCardPeriodBase Find(Resource resource)
 		{
-			using (VALNOTEC.ProPricer.Model.Core.Workspace.SynchronizationScope scope = this.OpenAccessibleScope())
+			using (VALNOTEC.ProPricer.Model.Workspace.SynchronizationScope scope = this.OpenAccessibleScope())
 			{
 				if (IsEditing())
 				{

@@ -86,6 +86,7 @@ namespace VALNOTEC.ProPricer.Model
             /// period is in the index.
             /// </summary>
             public int GetHashCode(TimeFrame key) { return key.GetHashCode(); }
+            public bool Equals(TimeFrame x, TimeFrame y) { return x == y; }
         }
 
         #endregion

@@ -198,11 +198,11 @@ namespace VALNOTEC.ProPricer.Model
 					switch (dataBuffer.Type) {
 						case ResourceType.Labor:
 							return RateType.Hours;
-						case ResourceType.Expense:
-						case ResourceType.Summary:
+						case ResourceType.Other:
+						case ResourceType.Travel:
 						case ResourceType.Material:
-						case ResourceType.Subcontract:
-						case ResourceType.Unit:
+						case ResourceType.Subcontractor:
+						case ResourceType.Interdivisional:
 							return RateType.Cost;
 						default:
 							return RateType.Undefined;

@@ -21,7 +21,7 @@ namespace VALNOTEC.ProPricer.Model
 	[BMCollectionSupportsPartialContent(false)]
 	public sealed partial class ResourceClass
 		: UniqueNamedEntity<Library, ResourceClassLibrary, ResourceClass, ResourceClassData, ResourceClassDataBuffer, BOEditContext<ResourceClassDataBuffer>>.BMObject,
-			ICopyProcessor<ResourceClass, CopyOptions>, IStandardObject, IAccessTagTarget
+			ICopyProcessor<ResourceClass, CopyOptions>, IStandardObject, IAccessTagTarget, VALNOTEC.ProPricer.Data.INameProvider
 	{
 		#region Constructors
 

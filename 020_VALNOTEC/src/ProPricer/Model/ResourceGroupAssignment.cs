@@ -384,7 +384,7 @@ namespace VALNOTEC.ProPricer.Model
 
             // Normal tasks constrain spreads to their own period; other task types use the whole
             // proposal period.
-            TimePeriod hostProposalPeriod = target.Parent.Type == TaskType.Normal ? target.Parent.Period : target.ParentProposal.Period;
+            TimePeriod hostProposalPeriod = target.Parent.Type == TaskType.Regular ? target.Parent.Period : target.ParentProposal.Period;
 
             if (sameContext)
             {

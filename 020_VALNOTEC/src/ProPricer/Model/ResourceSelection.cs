@@ -210,7 +210,7 @@ namespace VALNOTEC.ProPricer.Model {
 
 			#region calendar
 			public sealed class CalendarField: TextPropertyField<AccountingCalendar> {
-				internal CalendarField(): base(Model.AccountingCalendar.NameProperty.GetDescriptor()) {}
+				internal CalendarField(): base(VALNOTEC.ProPricer.Model.AccountingCalendar.NameProperty.GetDescriptor()) {}
 
 				internal override string Name => PropertyIds.Calendar.Name;
 
@@ -252,7 +252,7 @@ namespace VALNOTEC.ProPricer.Model {
 			#region rate band
 			[Feature(FeatureId.TableRateBands)]
 			public sealed class RateBandField: TextPropertyField<RateBand> {
-				internal RateBandField(): base(Model.RateBand.NameProperty.GetDescriptor()) {}
+				internal RateBandField(): base(VALNOTEC.ProPricer.Model.RateBand.NameProperty.GetDescriptor()) {}
 
 				/// <summary>
 				/// The field is hidden when the data model does not support rate bands.
@@ -271,7 +271,7 @@ namespace VALNOTEC.ProPricer.Model {
 
 			#region currency
 			public sealed class CurrencyField: TextPropertyField<Currency> {
-				internal CurrencyField(): base(Model.Currency.Properties.NameProperty.GetDescriptor()) {}
+				internal CurrencyField(): base(VALNOTEC.ProPricer.Model.Currency.Properties.NameProperty.GetDescriptor()) {}
 
 				internal override string Name => PropertyIds.Currency.Name;
 
@@ -327,7 +327,7 @@ namespace VALNOTEC.ProPricer.Model {
 			#region activity
 			[Feature(FeatureId.ProposalActivitiesInput)]
 			public sealed class ActivityField: TextPropertyField<Activity> {
-				internal ActivityField(): base(Model.Activity.Properties.NameProperty.GetDescriptor()) => itemSelector = AssignmentSourceSelector<Activity>.Instance;
+				internal ActivityField(): base(VALNOTEC.ProPricer.Model.Activity.Properties.NameProperty.GetDescriptor()) => itemSelector = AssignmentSourceSelector<Activity>.Instance;
 
 				internal override string Name => PropertyIds.Activity.Name;
 

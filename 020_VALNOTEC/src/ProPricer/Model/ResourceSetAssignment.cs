@@ -849,6 +849,26 @@ namespace VALNOTEC.ProPricer.Model
                 private Properties.NameProperty nameProperty = Properties.NameProperty.GetDescriptor();
                 private Properties.ResourceSetProperty resourceSetProperty = Properties.ResourceSetProperty.GetDescriptor();
 
+                /// <summary>
+                /// Top-level sets differ by name, ignoring case; nested sets by resource set.
+                /// </summary>
+                internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var target = (ResourceSetAssignment)component;
+                    foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+                    {
+                        if (!ReferenceEquals(other, component) && (target.IsRoot
+                        ? string.Equals(nameProperty.GetValue(other), nameProperty.GetValue(target), StringComparison.OrdinalIgnoreCase)
+                        : ReferenceEquals(resourceSetProperty.GetValue(other), resourceSetProperty.GetValue(target))))
+                        {
+                            SetErrorInfo(component, ref errorInfo);
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+
+
                 internal UniqueKeyRule() { }
 
                 protected override Boolean CoreIsDependentOf(BOPropertyId propertyId)

@@ -36,7 +36,7 @@ namespace VALNOTEC.ProPricer.Model
 
 		protected override string GetComponentTitle()
 		{
-			return Element.GetNameOrDefault();
+			return (Element as INameProvider).GetNameOrDefault();
 		}
 
 		protected override void OnInitializeNew()

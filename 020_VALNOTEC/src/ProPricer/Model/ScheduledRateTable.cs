@@ -43,7 +43,7 @@ namespace VALNOTEC.ProPricer.Model
         ICopyable<ScheduledRateTableElement>,
         ICopyProcessor<ScheduledRateTableElement, CopyOptions>,
         ILibraryCurrencyChangeTarget,
-        IAccessTagTarget
+        IAccessTagTarget, VALNOTEC.ProPricer.Data.INameProvider, VALNOTEC.ProPricer.Data.IDescriptionProvider
     {
         /// <summary>
         /// Name is required and unique. The standard rate definition rules are appended to these
@@ -78,7 +78,7 @@ namespace VALNOTEC.ProPricer.Model
         {
             base.OnInitializeNew();
 
-            dataBuffer.InitializeNew();
+            BOStandardDataBuffer.InitializeNew(dataBuffer);
 
             this.rates.InitializeNew();
         }
@@ -91,12 +91,12 @@ namespace VALNOTEC.ProPricer.Model
         {
             base.UpdateContent(source);
 
-            dataBuffer.UpdateContent(source);
+            BOStandardDataBuffer.UpdateContent(dataBuffer, source);
 
             if (source.dataFlags[CoreDataFlags.Master])
             {
                 this.dataBuffer.Discount = source.Discount;
-                this.dataBuffer.EffectiveDate = source.EffectiveDate.ToTimeFrame();
+                this.dataBuffer.EffectiveDate = source.EffectiveDate.ToTimeFrame(TimeUnit.Day);
             }
 
             this.rates.UpdateContent(source.Rates, source.DataFlags);
@@ -109,7 +109,7 @@ namespace VALNOTEC.ProPricer.Model
         {
             base.PushContent(target);
 
-            dataBuffer.PushContent(target);
+            BOStandardDataBuffer.PushContent(dataBuffer, target);
 
             if (target.dataFlags[CoreDataFlags.Master])
             {
@@ -124,6 +124,14 @@ namespace VALNOTEC.ProPricer.Model
         /// The master flag is set when the discount, effective date or other master fields differ
         /// from the original buffer.
         /// </summary>
+        /// <summary>
+        /// Name and description, discount and effective date make up the master data.
+        /// </summary>
+        private static bool MasterDataEquals(ScheduledRateTableElementDataBuffer x, ScheduledRateTableElementDataBuffer y)
+        {
+            return BOStandardDataBuffer.Equals(x, y) && x.Discount == y.Discount && x.EffectiveDate == y.EffectiveDate;
+        }
+
         protected override void UpdateModificationFlags()
         {
             base.UpdateModificationFlags();

@@ -57,7 +57,7 @@ namespace VALNOTEC.ProPricer.Model
                         // Protect the global library.
                         var editLock = this.PutEditLock();
                         if (editLock != null)
-                            transaction.Push(editLock, dependant: true);
+                            transaction.Push(editLock, takeOwnership: true);
                     }
 
                     // Store the undo command for updating the current schedule table field.

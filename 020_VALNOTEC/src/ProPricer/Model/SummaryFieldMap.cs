@@ -226,6 +226,15 @@ namespace VALNOTEC.ProPricer.Model
             public DequeBuffer<(SummaryFieldDefinition field, SummaryFieldDefinition baseField)> BaseFieldInfo;
 
             public UndoBaseFieldsCommand(SummaryFieldMap target) : base(target) { }
+
+            /// <summary>
+            /// Puts back on each field the base field it had before the save.
+            /// </summary>
+            public override void Execute()
+            {
+                foreach (var (field, baseField) in this.BaseFieldInfo)
+                    field.BaseFieldInternal = baseField;
+            }
         }
 
         #endregion

@@ -117,19 +117,6 @@ namespace VALNOTEC.ProPricer.Model
 
 		#region State Flags
 
-		/// <summary>
-		/// New elements are never reported as Commenced, whatever the base class says.
-		/// </summary>
-		internal override StateFlags GetStateFlags(StateFlags flags)
-		{
-			var result = base.GetStateFlags(flags);
-			if ((flags & StateFlags.New) != 0)
-			{
-				result &= ~StateFlags.Commenced;
-			}
-			return result;
-		}
-
 		internal bool IsNew()
 		{
 			return (state & StateFlags.New) != 0;
@@ -891,6 +878,16 @@ namespace VALNOTEC.ProPricer.Model
 					Parent.ContentChanged();
 				}
 				return true;
+			}
+
+			/// <summary>
+			/// Widens the cached period to cover the task's period; a cached period without limits
+			/// means no task has given one yet, so the task's period is taken as it is.
+			/// </summary>
+			private void AddItemPeriod(Task item)
+			{
+				var itemPeriod = item.PeriodInternal;
+				period = period.HasLimits ? period.Combine(itemPeriod) : itemPeriod;
 			}
 		}
 

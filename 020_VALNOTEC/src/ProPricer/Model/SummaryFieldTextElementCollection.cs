@@ -382,14 +382,14 @@ namespace VALNOTEC.ProPricer.Model
                 }
 
                 // Add missing items
-                CoreEnsureMinItemStorageCapacity(newValues.CoreCount);
+                CoreEnsureMinItemStorageCapacity(((ICoreEnumerable<ISummaryFieldValue>)newValues).CoreCount);
 
                 // When preserving, values that already have an element are skipped. This leaves
                 // exactly one element per value: for example, a table of 5 titles with 3 surviving
                 // elements gains 2 new ones.
-                for (int index = 0; index < newValues.CoreCount; index++)
+                for (int index = 0; index < ((ICoreEnumerable<ISummaryFieldValue>)newValues).CoreCount; index++)
                 {
-                    var value = newValues.CoreGetAt(index);
+                    var value = ((ICoreEnumerable<ISummaryFieldValue>)newValues).CoreGetAt(index);
 
                     if (preserve)
                     {

@@ -10,6 +10,7 @@ using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.Model.Core.Managers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
+using VALNOTEC.ProPricer.Model.Operations;
 using _BO = VALNOTEC.ProPricer.Model.Task;
 using _SE = VALNOTEC.ProPricer.Data.Core.DTO.TaskData;
 
@@ -22,7 +23,8 @@ namespace VALNOTEC.ProPricer.Model
 	/// </summary>
 	[BODescriptorType(typeof(_BO.Descriptor))]
 	public sealed partial class Task : UniqueNamedEntity<Proposal, TaskCollection, Task, TaskData, TaskDataBuffer, TaskEditContext>.BMObject,
-		INameProvider, IDescriptionProvider, ITimescaledPeriodProvider, IPeriodProvider, ITimescaledConstrainingPeriodProvider, IConstrainingPeriodProvider, ITaskInfoProvider
+		INameProvider, IDescriptionProvider, ITimescaledPeriodProvider, IPeriodProvider, ITimescaledConstrainingPeriodProvider, IConstrainingPeriodProvider, ITaskInfoProvider,
+		IFlexShiftTarget, ISummaryFieldValue
 	{
 		internal ResourceAssignmentCollection resources;
 		internal TravelAssignmentCollection travels;
@@ -45,6 +47,13 @@ namespace VALNOTEC.ProPricer.Model
 
 		private PredecessorCollection predecessors;
 		private SuccessorCollection successors;
+
+		/// <summary>
+		/// The SOW and BOE text elements the task is linked to; the text element collections keep
+		/// these slots current.
+		/// </summary>
+		private SummaryFieldTextElement sowTextElement;
+		private SummaryFieldTextElement boeTextElement;
 
 		#region GENERAL
 		private Task()
@@ -234,8 +243,8 @@ namespace VALNOTEC.ProPricer.Model
 
 		public double? Fee
 		{
-			get { return FeeProperty.GetDescriptor().GetValue(this); }
-			set { FeeProperty.GetDescriptor().SetValue(this, value); }
+			get { return FeeProperty.GetDescriptor().GetValueOrDefault(this); }
+			set { FeeProperty.GetDescriptor().SetPropertyValue(this, value.ToPropertyValue()); }
 		}
 
 		/// <summary>
@@ -243,7 +252,7 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		internal static double? GetActualFee(Task task)
 		{
-			return task.dataBuffer.Fee ?? task.ParentProposal.Fee;
+			return task.dataBuffer.Fee ?? task.ParentProposal.GlobalProfitFactor;
 		}
 
 		public WorkflowStatus WorkflowStatus
@@ -268,6 +277,152 @@ namespace VALNOTEC.ProPricer.Model
 		public SummaryFieldValue? GetSummaryFieldValue(SummaryFieldDefinition definition)
 		{
 			return SummaryFieldProperty.GetDescriptor(definition.Position).GetValue(this);
+		}
+
+		/// <summary>
+		/// The summary field values of the task, one for each summary field definition of the
+		/// proposal.
+		/// </summary>
+		public SummaryFieldCollection SummaryFields
+		{
+			get { return new SummaryFieldCollection(this); }
+		}
+
+		/// <summary>
+		/// Without a summary field, a task is itself the value a SOW or BOE text is written for;
+		/// its value text is its name.
+		/// </summary>
+		string VALNOTEC.Core.IValueProvider<string>.Value => Name;
+
+		ISummaryFieldValueList<ISummaryFieldValue> ISummaryFieldValue.ParentCollection => parentCollection;
+
+		internal ref SummaryFieldTextElement GetAssociatedTextElementRef(TaskTextCategory category)
+		{
+			if (category == TaskTextCategory.SOW)
+				return ref sowTextElement;
+			if (category == TaskTextCategory.BOE)
+				return ref boeTextElement;
+			throw new ArgumentOutOfRangeException(nameof(category));
+		}
+
+		public SummaryFieldTextElement GetAssociatedTextElement(TaskTextCategory category)
+		{
+			using (OpenAccessibleScope())
+			{
+				return GetAssociatedTextElementRef(category);
+			}
+		}
+
+		/// <summary>The statement-of-work text element of the task; null when it has none.</summary>
+		public SummaryFieldTextElement SOW => GetAssociatedTextElement(TaskTextCategory.SOW);
+
+		/// <summary>The basis-of-estimate text element of the task; null when it has none.</summary>
+		public SummaryFieldTextElement BOE => GetAssociatedTextElement(TaskTextCategory.BOE);
+
+		public bool HasName()
+		{
+			return !string.IsNullOrEmpty(dataBuffer.Name);
+		}
+
+		/// <summary>
+		/// Changed task permissions change whether the task is visible.
+		/// </summary>
+		internal void OnPermissionInfoChanged()
+		{
+			parentCollection.OnPermissionInfoChanged(this);
+		}
+
+		/// <summary>
+		/// A task moves its own period by the operation's offsets (a summary task keeps the period
+		/// of the tasks it sums, which are shifted before it) and then has its assignments shifted
+		/// against the period recorded before the move.
+		/// </summary>
+		void IFlexShiftTarget.FlexShift(FlexShiftOperation operation)
+		{
+			operation.AddOriginalPeriod(this, PeriodInternal);
+			if (dataBuffer.Type != TaskType.Summary)
+			{
+				var period = operation.ApplyTo(dataBuffer.Period);
+				// An end before the start is moved to the start, leaving a one-unit period.
+				if (period.HasStart && period.HasEnd && period.End.Value.Offset < period.Start.Value.Offset)
+					period = new TimePeriod(period.Unit, period.Start, period.Start);
+				dataBuffer.Period = period;
+			}
+
+			if (resources != null)
+				foreach (var item in resources.items)
+					operation.Process(item);
+			if (travels != null)
+				foreach (var item in travels.items)
+					operation.Process(item);
+			if (resourceSets != null)
+				foreach (var item in resourceSets.items)
+					operation.Process(item);
+			if (formulas != null)
+				foreach (var item in formulas.items)
+					operation.Process(item);
+			if (activities != null)
+				foreach (var item in activities.items)
+					operation.Process(item);
+			if (resourceGroups != null)
+				foreach (var item in resourceGroups.items)
+					operation.Process(item);
+			foreach (var item in materialAssignments.items)
+				operation.Process(item);
+		}
+
+		/// <summary>
+		/// The task's summary field values by definition; a value is read and written through the
+		/// summary field property of its definition's position, and a definition is named without
+		/// regard to case.
+		/// </summary>
+		public sealed class SummaryFieldCollection : System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<SummaryFieldDefinition, SummaryFieldValue?>>
+		{
+			internal SummaryFieldCollection(Task parent)
+			{
+				Parent = parent;
+			}
+
+			public Task Parent { get; }
+
+			public int Count
+			{
+				get { return Parent.ParentProposal.SummaryFieldDefinitions.Count; }
+			}
+
+			public SummaryFieldValue? this[string definitionName]
+			{
+				get { return Parent.GetSummaryFieldValue(Find(definitionName)); }
+				set
+				{
+					var descriptor = SummaryFieldProperty.GetDescriptor(Find(definitionName).Position);
+					if (value.HasValue)
+						descriptor.SetValue(Parent, value.Value);
+					else
+						descriptor.ClearValue(Parent);
+				}
+			}
+
+			private SummaryFieldDefinition Find(string definitionName)
+			{
+				foreach (var definition in Parent.ParentProposal.SummaryFieldDefinitions.Items())
+				{
+					if (string.Equals(definition.Name, definitionName, StringComparison.OrdinalIgnoreCase))
+						return definition;
+				}
+				throw new System.Collections.Generic.KeyNotFoundException(definitionName);
+			}
+
+			public System.Collections.Generic.IEnumerator<System.Collections.Generic.KeyValuePair<SummaryFieldDefinition, SummaryFieldValue?>> GetEnumerator()
+			{
+				foreach (var definition in Parent.ParentProposal.SummaryFieldDefinitions.Items())
+					yield return new System.Collections.Generic.KeyValuePair<SummaryFieldDefinition, SummaryFieldValue?>(definition, Parent.GetSummaryFieldValue(definition));
+			}
+
+			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+			{
+				return GetEnumerator();
+			}
 		}
 		#endregion
 
@@ -686,7 +841,7 @@ namespace VALNOTEC.ProPricer.Model
 
 			protected override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context)
 			{
-				return context.Proposal == null || context.Proposal.SummaryFieldDefinitions.FindByPosition(Position) == null;
+				return context.Proposal == null || !System.Linq.Enumerable.Any(context.Proposal.SummaryFieldDefinitions.Items(true), item => item.Position == Position);
 			}
 
 			protected override BOPropertyValue<SummaryFieldValue> CoreGetValue(_BO component)

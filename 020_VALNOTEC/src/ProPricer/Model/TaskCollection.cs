@@ -100,7 +100,7 @@ namespace VALNOTEC.ProPricer.Model
     [CORE.BODescriptorType(typeof(VALNOTEC.ProPricer.Model.ResourceGroup.Descriptor))]
     [CORE.BOBaseModelType(typeof(CORE.BOBaseModel.Library))]
     [CORE.BMCollectionSupportsPartialContent(false)]
-    public sealed class ResourceGroup : CORE.EntityModels.UniqueNamedEntity<VALNOTEC.ProPricer.Model.Library, VALNOTEC.ProPricer.Model.ResourceGroupLibrary, VALNOTEC.ProPricer.Model.ResourceGroup, DTO.ResourceGroupData, CORE.DataBuffers.ResourceGroupDataBuffer, CORE.BOEditContext<CORE.DataBuffers.ResourceGroupDataBuffer>>.BMObject, GEN.IStandardObject, CORE.ICopyProcessor<VALNOTEC.ProPricer.Model.ResourceGroup, Operations.CopyOptions>, Operations.ICopyable<VALNOTEC.ProPricer.Model.ResourceGroup>
+    public sealed class ResourceGroup : CORE.EntityModels.UniqueNamedEntity<VALNOTEC.ProPricer.Model.Library, VALNOTEC.ProPricer.Model.ResourceGroupLibrary, VALNOTEC.ProPricer.Model.ResourceGroup, DTO.ResourceGroupData, CORE.DataBuffers.ResourceGroupDataBuffer, CORE.BOEditContext<CORE.DataBuffers.ResourceGroupDataBuffer>>.BMObject, GEN.IStandardObject, CORE.ICopyProcessor<VALNOTEC.ProPricer.Model.ResourceGroup, Operations.CopyOptions>, Operations.ICopyable<VALNOTEC.ProPricer.Model.ResourceGroup>, VALNOTEC.ProPricer.Data.INameProvider
     {
         /// <summary>
         /// Shared by all instances: a name is required and must be unique in the library.

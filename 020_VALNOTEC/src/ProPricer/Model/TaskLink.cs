@@ -221,6 +221,23 @@ namespace VALNOTEC.ProPricer.Model
 
             internal sealed class UniqueKeyRule : BOUniqueKeyRule
             {
+                /// <summary>
+                /// At most one link may join the same predecessor to the same successor.
+                /// </summary>
+                internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var link = (TaskLink)component;
+                    foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+                    {
+                        if (!ReferenceEquals(other, component) && ((TaskLink)other).Predecessor == link.Predecessor && ((TaskLink)other).Successor == link.Successor)
+                        {
+                            SetErrorInfo(component, ref errorInfo);
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+
                 protected override bool CoreIsDependentOf(BOPropertyId propertyId)
                 {
                     return false;

@@ -589,7 +589,7 @@ namespace VALNOTEC.ProPricer.Model
                     // agree with DefinitionValueType, for example a Date value as TimeFrame.
                     switch (summary.Value.Type)
                     {
-                        case SummaryFieldValueType.TitleReference:
+                        case SummaryFieldValueType.Title:
                             return summary.Value.Title.Name;
                         case SummaryFieldValueType.StandardValue:
                             return summary.Value.StandardValue.Value;

@@ -30,7 +30,7 @@ namespace VALNOTEC.ProPricer.Model
             /// </summary>
             protected override SummaryFieldSortType? CoreGetEmptySubstitute()
             {
-                return SummaryFieldSortType.Unspecified;
+                return SummaryFieldSortType.None;
             }
 
             /// <summary>

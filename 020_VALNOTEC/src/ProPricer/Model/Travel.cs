@@ -23,7 +23,7 @@ namespace VALNOTEC.ProPricer.Model
     [BMCollectionSupportsPartialContent(false)]
     public sealed class Travel : UniqueNamedEntity<Library, TravelLibrary, Travel,
         TravelData, TravelDataBuffer, BOEditContext<TravelDataBuffer>>.BMObject,
-        IStandardObject, ICopyable<Travel>, IAccessTagTarget, ICopyProcessor<Travel, CopyOptions>
+        IStandardObject, ICopyable<Travel>, IAccessTagTarget, ICopyProcessor<Travel, CopyOptions>, VALNOTEC.ProPricer.Data.INameProvider, VALNOTEC.ProPricer.Data.IDescriptionProvider
     {
         #region DataFlags
 

@@ -729,7 +729,7 @@ namespace VALNOTEC.ProPricer.Model
 
                 // Table rate currencies only need checking when the target prices rates per
                 // period.
-                adjustRates = adjustRates && copyOperation.TargetProposal.TravelRateTimescale != ProposalTravelRateTimescale.PerProposal;
+                adjustRates = adjustRates && copyOperation.TargetProposal.TravelRateTimescale != TimeUnit.Undefined;
 
                 copyOperation.TrySetInfoProperties(ResourceAssignmentInfo, target.ResourceAssignmentInfo, false);
                 copyOperation.EnsureValidTargetCurrency(target, this.Currency);
@@ -879,7 +879,7 @@ namespace VALNOTEC.ProPricer.Model
         /// Timephased rates need a destination, so a task-specific destination always uses the
         /// stored rates.
         /// </summary>
-        internal bool UseTimephasedRates => HasSource && ParentProposal.TravelRateTimescale != ProposalTravelRateTimescale.PerProposal;
+        internal bool UseTimephasedRates => HasSource && ParentProposal.TravelRateTimescale != TimeUnit.Undefined;
 
         #endregion
 
@@ -2732,7 +2732,7 @@ namespace VALNOTEC.ProPricer.Model
                     var proposalCurrency = proposal.Currency;
                     var rateTableElement = proposal.TravelRateTable?.Elements.Find(assignment.Source);
                     var rateOverrideExpense = proposal.TravelRateOverrides?.FindInternal(assignment.Source)?.Expenses[source.definition.index];
-                    bool timephased = proposal.TravelRateTimescale != ProposalTravelRateTimescale.PerProposal;
+                    bool timephased = proposal.TravelRateTimescale != TimeUnit.Undefined;
                     var rateElementExpense = rateTableElement?.Expenses[source.definition.index];
                     var dataBuffer = source.DataBuffer;
                     rateProviders = null;
@@ -3493,14 +3493,13 @@ namespace VALNOTEC.ProPricer.Model
 
             /// <summary>
             /// Disposed, Attached, New, Persistent and Editing are read from the parent assignment.
-            /// A requested Destroyed flag is removed and always reads as unset.
             /// </summary>
             internal override StateFlags GetStateFlags(StateFlags flags)
             {
                 var indirect = flags & (StateFlags.Disposed | StateFlags.Attached | StateFlags.New |
                     StateFlags.Persistent | StateFlags.Editing);
 
-                var direct = flags & ~(StateFlags.Destroyed | indirect);
+                var direct = flags & ~indirect;
                 if (direct != 0)
                     direct = base.GetStateFlags(direct);
 

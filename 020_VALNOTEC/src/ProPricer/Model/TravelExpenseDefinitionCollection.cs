@@ -35,7 +35,7 @@ namespace VALNOTEC.ProPricer.Model {
 		/// Starts with zero capacity since listeners are expected to register only during model
 		/// initialization.
 		/// </summary>
-		internal SetBuffer<ITravelExpenseDefinitionChangeListener> changeListeners = new SetBuffer<ITravelExpenseDefinitionChangeListener> (initialCapacity: 0/* We don't expect a notable change pas model initialization */);
+		internal SetBuffer<ITravelExpenseDefinitionChangeListener> changeListeners = new SetBuffer<ITravelExpenseDefinitionChangeListener> (capacity: 0/* We don't expect a notable change pas model initialization */);
 
 
 		#endregion

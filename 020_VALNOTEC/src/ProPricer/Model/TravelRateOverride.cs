@@ -527,7 +527,7 @@ namespace VALNOTEC.ProPricer.Model
 					/// </summary>
 					protected sealed override BOPropertyAttribute<bool> CoreIsUndefined(IComponentContext context)
 					{
-						if (Type == TravelRateType.Default)
+						if (Type == TravelRateType.Rate)
 							return false;
 
 						var definition = GetDefinition(context, ExpenseIndex);
@@ -1033,7 +1033,7 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		private void RemoveRentalCarRates<T>(ref DequeBuffer<T> dataSet, Func<T, CoreTravelRateData.RateKey> keySelector, bool weekly, bool monthly)
 		{
-			var expenseId = SystemTravelExpenses.Item(TravelExpenseType.CarRental).Id;
+			var expenseId = SystemTravelExpenses.Item(TravelExpenseType.RentalCar).Id;
 
 			int newCount = 0;
 			for (int i = 0; i < dataSet.Count; i++)

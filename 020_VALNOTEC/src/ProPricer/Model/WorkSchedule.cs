@@ -21,7 +21,7 @@ namespace VALNOTEC.ProPricer.Model
 	[BMCollectionSupportsPartialContent(false)]
 	public sealed class WorkSchedule : UniqueNamedEntity<Library, WorkScheduleLibrary, WorkSchedule,
 		WorkScheduleData, WorkScheduleDataBuffer, BOEditContext<WorkScheduleDataBuffer>>.BMObject, IStandardObject,
-		ICopyProcessor<WorkSchedule, CopyOptions>
+		ICopyProcessor<WorkSchedule, CopyOptions>, VALNOTEC.ProPricer.Data.INameProvider
 	{
 		#region Constructors
 

@@ -260,7 +260,7 @@ namespace VALNOTEC.ProPricer.Model
 				var value = property.GetPropertyValue(component);
 				// Undefined counts as missing, which the base required rule would not catch for an
 				// enum.
-				return value.HasValue && value.Value != RateModifierAction.Undefined;
+				return value.HasValue && value.Value != default(RateModifierAction);
 			}
 		}
 
@@ -454,6 +454,23 @@ namespace VALNOTEC.ProPricer.Model
 
 		public sealed class UniqueKeyRule : BOUniqueKeyRule
 		{
+			/// <summary>
+			/// Two modifiers of the element may not target the same burden cost element.
+			/// </summary>
+			internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+			{
+				var property = RateModifierProperty.GetDescriptor();
+				foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+				{
+					if (!ReferenceEquals(other, component) && Equals(property.GetGenericValue((WorkScheduleRateModifier)other), property.GetGenericValue((WorkScheduleRateModifier)component)))
+					{
+						SetErrorInfo(component, ref errorInfo);
+						return false;
+					}
+				}
+				return true;
+			}
+
 			protected override bool CoreIsDependentOf(BOPropertyId propertyId)
 			{
 				// Uniqueness is re-evaluated only when the chosen element changes; Action, Value

@@ -67,8 +67,8 @@ namespace VALNOTEC.ProPricer.Model
 			ChangeLogEntryFilterData data = new ChangeLogEntryFilterData();
 			// StartTime and EndTime stay null when unset; only present values are converted to
 			// universal time.
-			data.StartTime = StartTime.ToUniversalTime();
-			data.EndTime = EndTime.ToUniversalTime();
+			data.StartTime = StartTime?.ToUniversalTime();
+			data.EndTime = EndTime?.ToUniversalTime();
 			data.UserName = UserName;
 			data.UserDescription = UserDescription;
 			data.Processes = new DequeBuffer<ChangeLogProcess>(Processes);

@@ -600,7 +600,7 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		private static bool Descend(ref AccessTagSet tagSet, int toPosition)
 		{
-			while (!tagSet.IsEmpty() && toPosition < tagSet.Tag.Position)
+			while (!tagSet.IsEmpty() && toPosition < GetPosition(tagSet.Tag))
 				tagSet = tagSet.Parent;
 
 			return !tagSet.IsEmpty();
@@ -632,7 +632,7 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			// Sorted by Position because the base manager builds the set chain in that order,
 			// which the descent in HasCommonTagWith depends on.
-			foreach (var tag in accessTags.OrderBy(x => x.Position))
+			foreach (var tag in accessTags.OrderBy(x => ((IAccessTag)x).Position))
 			{
 				tag.EnsureIsAccessible(); // shouldn't throw
 				yield return tag;

@@ -89,11 +89,26 @@ namespace VALNOTEC.ProPricer.ServiceModel
 	{
 		public DataServerFault(Exception error)
 		{
-			Error = error;
+			// The error travels as BinaryFormatter bytes, so any serializable exception type
+			// reaches the client, which the data contract serializer would refuse.
+			using (var stream = new System.IO.MemoryStream())
+			{
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, error);
+				ErrorData = stream.ToArray();
+			}
 		}
 
 		[DataMember]
-		public Exception Error { get; private set; }
+		private byte[] ErrorData { get; set; }
+
+		public Exception Error
+		{
+			get
+			{
+				using (var stream = new System.IO.MemoryStream(ErrorData))
+					return (Exception)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+			}
+		}
 	}
 
 	/// <summary>

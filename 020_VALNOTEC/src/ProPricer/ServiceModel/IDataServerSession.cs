@@ -16,12 +16,14 @@ namespace VALNOTEC.ProPricer.ServiceModel
 	public interface IDataServerSession
 	{
 		[OperationContract(IsInitiating = true)]
+		[FaultContract(typeof(DataServerFault))]
 		void Open(string dataServerName, VALNOTEC.ProPricer.Data.DataModelType dataModelType);
 
 		[OperationContract(IsTerminating = true)]
 		void Close();
 
 		[OperationContract]
+		[FaultContract(typeof(DataServerFault))]
 		LoginOptions GetLogonOptions();
 
 		/// <summary>
@@ -29,12 +31,14 @@ namespace VALNOTEC.ProPricer.ServiceModel
 		/// through IDataServerClient.LogonStep. Null when the credentials are rejected.
 		/// </summary>
 		[OperationContract]
+		[FaultContract(typeof(DataServerFault))]
 		SessionLogonInfo Logon(Stream token);
 
 		/// <summary>
 		/// Windows logon on a secure channel; the caller is the channel's Windows identity.
 		/// </summary>
 		[OperationContract]
+		[FaultContract(typeof(DataServerFault))]
 		SessionLogonInfo WinLogon(ClientRegistrationInfo clientInfo);
 
 		[OperationContract(Action = MessageHelper.SendCommandAction, ReplyAction = "*")]
@@ -45,9 +49,11 @@ namespace VALNOTEC.ProPricer.ServiceModel
 		void PostCommand(Message request);
 
 		[OperationContract(ReplyAction = "*")]
+		[FaultContract(typeof(DataServerFault))]
 		Message GetLob(GetServerLobArgs args);
 
 		[OperationContract(ReplyAction = "*")]
+		[FaultContract(typeof(DataServerFault))]
 		Message OpenChatSession();
 
 		[OperationContract(Action = MessageHelper.SendChatMessageAction, IsOneWay = true)]

@@ -10,6 +10,16 @@ namespace VALNOTEC.ProPricer.Model.General
     [DebuggerDisplay("Property: {Id} Value: {Value}")]
     public struct BOInvalidProperty
     {
+        internal BOInvalidProperty(BOPropertyId id, string description, object value, ICoreObject source, string errorMessage)
+        {
+            // Without a source object the Source stays empty.
+            Id = id;
+            Description = description;
+            Value = value;
+            Source = source == null ? default(BOComponentInfo) : new BOComponentInfo(source);
+            ErrorMessage = errorMessage;
+        }
+
         /// <summary>
         /// Gets the id of the property.
         /// </summary>

@@ -231,7 +231,7 @@ namespace VALNOTEC.ProPricer.Model.General
         /// </summary>
         public static IEnumerable<IResourceFieldDefinition> ResourceFields(this Proposal source)
         {
-            return source.Library.ResourceFieldDefinitions.Items().Concat(source.ResourceFieldDefinitions.Items());
+            return source.Library.ResourceFieldDefinitions.Items().Concat<IResourceFieldDefinition>(source.ResourceFieldDefinitions.Items());
         }
 
         public static int ResourceFieldCount(this Proposal source)
@@ -944,7 +944,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
         public static T AddNew<T>(this BusinessObjectCollection<T> target) where T : BusinessObject
         {
-            return target.AddNew((IClient)null);
+            return target.AddNew((IEditClient)null);
         }
 
         #endregion BusinessObject
@@ -1167,6 +1167,22 @@ namespace VALNOTEC.ProPricer.Model.General
                     filter = tableSelector(target).MatchRef();
                 return filter(table);
             };
+        }
+
+        /// <summary>
+        /// Matches the same instance only, so a null table matches null.
+        /// </summary>
+        private static Func<T, bool> MatchRef<T>(this T value) where T : class
+        {
+            return item => ReferenceEquals(item, value);
+        }
+
+        /// <summary>
+        /// Matches any instance of the array.
+        /// </summary>
+        private static Func<T, bool> MatchRef<T>(this T[] values) where T : class
+        {
+            return item => Array.IndexOf(values, item) >= 0;
         }
 
         #endregion Table

@@ -127,7 +127,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
         public static void DemandAccessPermission(this ISecureComponent target)
         {
-            target.DemandPermissions(PermissionSet.ViewObject);
+            target.DemandPermissions(PermissionSet.Access);
         }
 
         /// <summary>

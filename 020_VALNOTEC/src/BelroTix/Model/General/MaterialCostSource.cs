@@ -619,6 +619,23 @@ namespace VALNOTEC.ProPricer.Model.General
 				private IBOTextPropertyDescriptor nameProperty = Properties.NameProperty.GetDescriptor();
 				private IBOTextPropertyDescriptor revisionProperty = Properties.RevisionProperty.GetDescriptor();
 
+				/// <summary>
+				/// Name and revision are compared with every other cost source of the material, ignoring case.
+				/// </summary>
+				internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+				{
+					foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+					{
+						if (!ReferenceEquals(other, component) && string.Equals(nameProperty.GetValue(other), nameProperty.GetValue(component), StringComparison.OrdinalIgnoreCase)
+						&& string.Equals(revisionProperty.GetValue(other), revisionProperty.GetValue(component), StringComparison.OrdinalIgnoreCase))
+						{
+							SetErrorInfo(component, ref errorInfo);
+							return false;
+						}
+					}
+					return true;
+				}
+
 				internal UniqueKeyRule()
 				{
 				}

@@ -161,7 +161,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 {
                     // Text and numeric values share one Value slot in the data buffer; only the
                     // descriptor chosen from the parent's data type decides how it is read.
-                    return BOPropertyValue.ToPropertyValue(
+                    return BOPropertyValue.ToPropertyValue<string>(
                         ResourceFieldStandardValueCore.GetDataBuffer(component).Value);
                 }
 
@@ -208,7 +208,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
                 protected override BOPropertyValue<double> CoreGetValue(IResourceFieldStandardValue component)
                 {
-                    return BOPropertyValue.ToPropertyValue(
+                    return BOPropertyValue.ToPropertyValue<double>(
                         ResourceFieldStandardValueCore.GetDataBuffer(component).Value);
                 }
 
@@ -282,6 +282,30 @@ namespace VALNOTEC.ProPricer.Model.General
             /// </summary>
             public sealed class UniqueValueRule : BOUniqueKeyRule
             {
+                /// <summary>
+                /// Text values are compared ignoring case, numbers exactly.
+                /// </summary>
+                internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var descriptor = ResourceFieldStandardValueCore.Properties.ValueProperty.GetDescriptor();
+                    var value = descriptor.GetGenericValue((IResourceFieldStandardValue)component);
+                    foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+                    {
+                        if (!ReferenceEquals(other, component) && ValueEquals(descriptor.GetGenericValue((IResourceFieldStandardValue)other), value))
+                        {
+                            SetErrorInfo(component, ref errorInfo);
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+
+
+                private static bool ValueEquals(object x, object y)
+                {
+                    return x is string text ? string.Equals(text, y as string, StringComparison.OrdinalIgnoreCase) : Equals(x, y);
+                }
+
                 internal UniqueValueRule()
                 {
                 }

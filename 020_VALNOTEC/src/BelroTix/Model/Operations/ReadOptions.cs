@@ -214,7 +214,7 @@ namespace VALNOTEC.ProPricer.Model.Operations
             }
             // Returns the position in the lowest-numbered filled slot, or -1 when the target has
             // no elements.
-            return Algorithms.Find(positions, item => item != empty) ?? empty;
+            return Algorithms.Find(positions, item => item != empty).GetValueOrDefault(empty);
         }
 
         private static bool IsRegular(BurdenCostElement element) { return element.Type == BurdenCostElementType.Regular; }

@@ -647,14 +647,14 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
     {
         foreach (var d in summaryFieldDefinitionMap)
         {
-            SetSummaryFieldValue(target, d.Source, d.Target, source.SummaryFields[d.Source]);
+            SetSummaryFieldValue(target, d.Source, d.Target, source.SummaryFields[d.Source.Name]);
         }
     }
 
     internal virtual void SetSummaryFieldValue(Task target, SummaryFieldDefinition sourceDefinition,
         SummaryFieldDefinition targetDefinition, SummaryFieldValue? value)
     {
-        target.SummaryFields[targetDefinition] = value.HasValue
+        target.SummaryFields[targetDefinition.Name] = value.HasValue
             ? Convert(value.Value, target, targetDefinition)
             : (SummaryFieldValue?)null;
     }
@@ -689,7 +689,7 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
     {
         // A non-discrete spread is negated through its total amount. A discrete spread is negated
         // period by period.
-        if (!IsDiscrete(target.Method))
+        if (!target.Method.IsDiscrete())
         {
             target.Amount = -target.Amount;
             return;
@@ -739,7 +739,7 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
         var resolved = spreadPeriod.Intersect(constrainingPeriod);
         // For a discrete spread, an open start or end stays open after clipping. Periods outside
         // the constraint are then removed.
-        if (IsDiscrete(target.Method))
+        if (target.Method.IsDiscrete())
         {
             if (!spreadPeriod.HasStart)
                 resolved.Start = null;

@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using VALNOTEC.ProPricer.General;
 
-namespace VALNOTEC.ProPricer.Client.Resources
+namespace VALNOTEC.ProPricer.Model
 {
 	[SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Skeleton")]
 	[SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Uninitialized", Justification = "Unimportant error message.")]

@@ -134,7 +134,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 			XMLUtils.WriteAttribute(offerorData, OfferorName, XNames.Name);
 			// Location and contact child elements are named by the caller, letting offeror and CAO
 			// share the same layouts under different parents.
-			OfferorLocation.SaveContent(offerorData, LocationInfoData.XNames.Location);
+			OfferorLocation.SaveContent(offerorData, LocationInfoData.XNames.Element);
 			OfferorPOC.SaveContent(offerorData, XNames.PointOfContactInfo);
 
 			// Appended last and only if non-empty, after all attributes and child elements have
@@ -147,7 +147,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 			var offerorData = XMLUtils.FindElement(data, XNames.OfferorInfo);
 
 			XMLUtils.ReadAttribute(offerorData, out OfferorName, XNames.Name);
-			OfferorLocation.LoadContent(offerorData, LocationInfoData.XNames.Location);
+			OfferorLocation.LoadContent(offerorData, LocationInfoData.XNames.Element);
 			OfferorPOC.LoadContent(offerorData, XNames.PointOfContactInfo);
 		}
 
@@ -156,7 +156,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 			var caoData = XMLUtils.CreateElement(data, XNames.ContractAdministrationOfficeInfo);
 
 			XMLUtils.WriteAttribute(caoData, CAOName, XNames.Name);
-			CAOLocation.SaveContent(caoData, LocationInfoData.XNames.Location);
+			CAOLocation.SaveContent(caoData, LocationInfoData.XNames.Element);
 			// The CAO phone reuses the contact Phone attribute name, so its XML matches the
 			// contact element's form.
 			XMLUtils.WriteAttribute(caoData, CAOPhone, ContactInfoData.XNames.Phone);
@@ -169,7 +169,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 			var caoData = XMLUtils.FindElement(data, XNames.ContractAdministrationOfficeInfo);
 
 			XMLUtils.ReadAttribute(caoData, out CAOName, XNames.Name);
-			CAOLocation.LoadContent(caoData, LocationInfoData.XNames.Location);
+			CAOLocation.LoadContent(caoData, LocationInfoData.XNames.Element);
 			XMLUtils.ReadAttribute(caoData, out CAOPhone, ContactInfoData.XNames.Phone);
 		}
 

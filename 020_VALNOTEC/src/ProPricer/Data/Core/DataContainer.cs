@@ -34,7 +34,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 
         public int Count => Items.Count;
 
-        public T this[int index] => Items[index];
+        public T this[int index] { get => Items[index]; set => Items[index] = value; }
 
         public T GetAt(int index)
         {

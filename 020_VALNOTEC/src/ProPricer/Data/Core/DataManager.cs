@@ -14,6 +14,7 @@ using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
 using static VALNOTEC.Core.Collections.Algorithms;
 using VALNOTEC.ProPricer.Model;
+using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.ProPricer.Data.Core
 {

@@ -21,6 +21,19 @@ namespace VALNOTEC.ProPricer.Data.Core
         DequeBuffer<string>   stringTable = new DequeBuffer<string>(0);
         DequeBuffer<Type>     typeTable = new DequeBuffer<Type>(0);
 
+        // Token types of the data unit stream: the value tokens of the base encoder, a data unit
+        // (KnownType), and an entity id set written once and later referenced by index (it is
+        // written in full as a list, KnownTypeList).
+        private const TokenInfo NullToken = TokenInfo.Null;
+        private const TokenInfo DoubleToken = TokenInfo.Double;
+        private const TokenInfo DecimalToken = TokenInfo.Decimal;
+        private const TokenInfo DateTimeToken = TokenInfo.DateTime;
+        private const TokenInfo GuidToken = TokenInfo.Guid;
+        private const TokenInfo StringToken = TokenInfo.String;
+        private const TokenInfo TypeToken = TokenInfo.Type;
+        private const TokenInfo DataUnitToken = TokenInfo.KnownType;
+        private const TokenInfo EntityIdCombinationToken = TokenInfo.KnownTypeList;
+
         internal DataUnitReader(Stream stream) : base(stream)
         { }
         internal DataUnitReader(SerializationInfo info, string name) : base(new MemoryStream((byte[])info.GetValue(name, typeof(byte[]))))
@@ -142,8 +155,8 @@ namespace VALNOTEC.ProPricer.Data.Core
         //#####################################################################
         void Read<T>(TokenInfo tokenInfo, out DequeBuffer<T> value, OutAction<T> itemReader)
         {
-            // Lists read back are read-only.
-            value = new DequeBuffer<T>(ReadArray(tokenInfo, itemReader), isReadOnly: true);
+            // The array read back is handed over to the list.
+            value = new DequeBuffer<T>(ReadArray(tokenInfo, itemReader), takeOwnership: true);
         }
 
         internal void Read<T>(out DequeBuffer<T> value, OutAction<T> itemReader)
@@ -153,7 +166,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 
         internal void Read<T>(out DataContainer<T> value) where T : IDataUnit
         {
-            Read(ReadTokenInfo(), out value);
+            DataUnitSerializer.Read(this, out value.Items);
         }
 
         internal void Read(out EntityId value)

@@ -23,9 +23,22 @@ namespace VALNOTEC.ProPricer.Data.Core
         SetBuffer<String>   stringTable     = new SetBuffer<String>(0);
         SetBuffer<Type>     typeTable       = new SetBuffer<Type>(0);
 
+        // Token types of the data unit stream: the value tokens of the base encoder, a data unit
+        // (KnownType), and an entity id set written once and later referenced by index (it is
+        // written in full as a list, KnownTypeList).
+        private const TokenInfo NullToken = TokenInfo.Null;
+        private const TokenInfo DoubleToken = TokenInfo.Double;
+        private const TokenInfo DecimalToken = TokenInfo.Decimal;
+        private const TokenInfo DateTimeToken = TokenInfo.DateTime;
+        private const TokenInfo GuidToken = TokenInfo.Guid;
+        private const TokenInfo StringToken = TokenInfo.String;
+        private const TokenInfo TypeToken = TokenInfo.Type;
+        private const TokenInfo DataUnitToken = TokenInfo.KnownType;
+        private const TokenInfo EntityIdCombinationToken = TokenInfo.KnownTypeList;
+
         internal DataUnitWriter() : base(new MemoryStream())
         { }
-        internal DataUnitWriter(Stream stream) : base(stream, leaveOpen: false)
+        internal DataUnitWriter(Stream stream) : base(stream, takeOwnership: true)
         { }
 
         //#####################################################################

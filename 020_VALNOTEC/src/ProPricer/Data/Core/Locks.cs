@@ -26,7 +26,7 @@ namespace VALNOTEC.ProPricer.Data.Core
     /// </summary>
     [Serializable]
     [DebuggerDisplay("{Type} {Id} {SubId}")]
-    public struct LockKey : IEquatable<LockKey>, IDataUnit
+    public struct LockKey : IEquatable<LockKey>, IEquatable<ClientLockEntry>, IDataUnit
     {
         private string type;
         private Guid id;
@@ -49,6 +49,14 @@ namespace VALNOTEC.ProPricer.Data.Core
             return new LockKey(typeof(T).Name, id, subId);
         }
 
+        /// <summary>
+        /// A key for something that is not an entity type of its own, named by its component type.
+        /// </summary>
+        public static LockKey Create(VALNOTEC.ProPricer.Model.General.CoreComponentType type, Guid id)
+        {
+            return new LockKey(type.ToString(), id, null);
+        }
+
         public string Type => type;
 
         public Guid Id => id;
@@ -58,6 +66,14 @@ namespace VALNOTEC.ProPricer.Data.Core
         public bool Equals(LockKey other)
         {
             return type == other.type && id == other.id && subId == other.subId;
+        }
+
+        /// <summary>
+        /// A key finds the client lock entry held for it.
+        /// </summary>
+        bool IEquatable<ClientLockEntry>.Equals(ClientLockEntry other)
+        {
+            return other != null && Equals(other.Key);
         }
 
         public override bool Equals(object obj)

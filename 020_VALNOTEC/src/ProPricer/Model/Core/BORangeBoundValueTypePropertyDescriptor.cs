@@ -145,7 +145,7 @@ namespace VALNOTEC.ProPricer.Model.Core {
 				if (range.MinValue.HasValue && !range.MaxValue.HasValue) {
 					// An inclusive minimum means the value had to be greater than or equal to it.
 					// Otherwise it had to be strictly greater.
-					if (0 != (range.Bounds & RangeBounds.Min)) {
+					if (0 != (range.Bounds & RangeBounds.IncludeMin)) {
 						throw BOPropertyExceptions.ValueGreaterThanOrEqual(component, this, value, range.MinValue.Value);
 					}
 					else {
@@ -153,7 +153,7 @@ namespace VALNOTEC.ProPricer.Model.Core {
 					}
 				}
 				else if (range.MaxValue.HasValue && !range.MinValue.HasValue) {
-					if (0 != (range.Bounds & RangeBounds.Max)) {
+					if (0 != (range.Bounds & RangeBounds.IncludeMax)) {
 						throw BOPropertyExceptions.ValueLessThanOrEqual(component, this, value, range.MaxValue.Value);
 					}
 					else {

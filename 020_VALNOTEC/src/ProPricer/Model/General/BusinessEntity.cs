@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Reflection;
 
 using VALNOTEC.Core;
+using Missing = VALNOTEC.Core.Missing;
 
 using VALNOTEC.ProPricer.Configuration;
 using VALNOTEC.ProPricer.Data;
@@ -26,7 +27,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		IIdProvider,
 		IIdProvider<EntityId>
 	{
-		protected EntityId id = null;
+		protected EntityId id;
 
 		internal BusinessEntity() { }
 
@@ -667,7 +668,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		public BOPropertyValueType Type => type;
 
-		public bool IsEmpty => type == BOPropertyValueType.Null || type == BOPropertyValueType.Empty || type == BOPropertyValueType.Missing;
+		public bool IsEmpty => type == BOPropertyValueType.Empty || type == BOPropertyValueType.Missing;
 
 		public bool IsMissing => type == BOPropertyValueType.Missing;
 		public bool IsAny => type == BOPropertyValueType.Any;

@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Model.General
 	{
 		// Fields
 		//=================================================
-		protected StateFlags			state			= StateFlags.None;
+		protected StateFlags			state			= StateFlags.Uninitialized;
 
 		private uint					pinCount		= 0;
 		private uint					openCount		= 0;
@@ -348,7 +348,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		public StateFlags ComponentState
 		{
-			get { return GetStateFlags( StateFlags.All ); }
+			get { return GetStateFlags( (StateFlags)~0 ); }
 		}
 
 		internal bool StateIs( StateFlags flags )
@@ -360,7 +360,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		internal bool StateIsAnyOf( StateFlags flags )
 		{
-			return GetStateFlags( flags ) != StateFlags.None;
+			return GetStateFlags( flags ) != StateFlags.Uninitialized;
 		}
 
 		internal virtual StateFlags GetStateFlags( StateFlags flags )
@@ -368,9 +368,9 @@ namespace VALNOTEC.ProPricer.Model.General
 			return state & flags;
 		}
 
-		internal void SetStateFlags( StateFlags flags, bool value )
+		internal void SetStateFlags( StateFlags flags, bool newFlagValue = true )
 		{
-			StateHelper.SetStateFlags( ref state, flags, value );
+			StateHelper.SetStateFlags( ref state, flags, newFlagValue );
 		}
 
 		internal void EnsureStateCondition( bool condition )

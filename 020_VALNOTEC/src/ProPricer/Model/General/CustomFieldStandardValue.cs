@@ -192,6 +192,24 @@ namespace VALNOTEC.ProPricer.Model.General
             public sealed class UniqueValueRule :
                 BOUniqueKeyRule
             {
+                /// <summary>
+                /// Values are compared with the other standard values of the field, ignoring case.
+                /// </summary>
+                internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var descriptor = CustomFieldStandardValue.Properties.ValueProperty.GetDescriptor();
+                    var value = descriptor.GetGenericValue((ICustomFieldStandardValue)component) as string;
+                    foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+                    {
+                        if (!ReferenceEquals(other, component) && string.Equals(descriptor.GetGenericValue((ICustomFieldStandardValue)other) as string, value, System.StringComparison.OrdinalIgnoreCase))
+                        {
+                            SetErrorInfo(component, ref errorInfo);
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+
                 internal UniqueValueRule()
                 {
                 }

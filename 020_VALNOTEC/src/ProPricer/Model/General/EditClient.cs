@@ -6,7 +6,7 @@ namespace VALNOTEC.ProPricer.Model.General
 	/// <summary>
 	/// Edit client that is its own Client and serves any service interface it implements.
 	/// </summary>
-	public class EditClient : IEditClient
+	public class EditClient : IEditClient, IClient
 	{
 		#region Constructors
 

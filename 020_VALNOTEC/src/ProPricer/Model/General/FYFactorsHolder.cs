@@ -109,7 +109,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		{
 			return new FYFactorsHolder { fyFactors = fyFactors.Clone(), startYear = startYear };
 		}
-		internal IEnumerable<(short year, double factor)> GetFactors()
+		internal IEnumerable<(short Year, double Factor)> GetFactors()
 		{
 			// The short counter and cast assume the range and years fit in a short.
 			for(short i = 0; i < fyFactors.Count; i++)
@@ -138,7 +138,7 @@ namespace VALNOTEC.ProPricer.Model.General
 			{
 				double factor;
 				if((factor = fyFactors[i]) != 0)
-					yield return Core.KeyValuePair.Create(startYear + i, factor);
+					yield return VALNOTEC.Core.KeyValuePair.Create(startYear + i, factor);
 			}
 		}
 		IEnumerator IEnumerable.GetEnumerator()

@@ -6,7 +6,7 @@ namespace VALNOTEC.ProPricer.Model.General {
     /// <seealso cref="IMaterialCollection{TObject}"/>
     /// <seealso cref="Material"/>
     /// <seealso cref="MaterialCollection"/>
-    public interface IMaterial : IMaterialLibraryComponent, IBaseMaterial, IBusinessObject, ICurrencyProvider, ICustomFieldContainer, IStandardObject, IEditableDescriptionProvider, IIdProvider {
+    public interface IMaterial : IMaterialLibraryComponent, IBaseMaterial, IBusinessObject, ICurrencyProvider, ICustomFieldContainer, IStandardObject, IEditableNameProvider, IEditableDescriptionProvider, IIdProvider {
         /// <summary>Defines the parent material library that contains this material.</summary>
         /// <remarks>This property must be the parent material library that contains this component.</remarks>
         new MaterialLibrary Parent { get; }

@@ -4,7 +4,7 @@ using VALNOTEC.ProPricer.Data;
 namespace VALNOTEC.ProPricer.Model.General {
     /// <summary>Represents a rate table optimized to hold monetary values and allows group elements (alternatively known as resources).</summary>
     /// <seealso cref="ResourceRateTable"/>
-    public interface IResourceRateTable : IRateTable, ICurrencyProvider {
+    public interface IResourceRateTable : IRateTable, ICurrencyProvider, INameProvider, IDescriptionProvider {
         /// <summary>Defines the sub-type of this object instance.</summary>
         DirectRateTableType Type { get; }
 

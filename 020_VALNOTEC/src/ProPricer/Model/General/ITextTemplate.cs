@@ -5,7 +5,7 @@ namespace VALNOTEC.ProPricer.Model.General
     /// <summary>
     /// Provides text-template behavior.
     /// </summary>
-    public interface ITextTemplate : IBusinessObject, IStandardObject
+    public interface ITextTemplate : IBusinessObject, IStandardObject, IIdProvider
     {
         /// <summary>
         /// Gets template type.

@@ -358,7 +358,7 @@ namespace VALNOTEC.ProPricer.Model.General
             protected override ValueRange<double> CoreGetRange(LearningCurveDefinition component)
             {
                 return new ValueRange<double>(50d, 
-                                              100d, RangeBounds.ExcludeMax);
+                                              100d, RangeBounds.IncludeMin);
             }
 
             protected override int? CoreGetPrecision(IComponentContext context)

@@ -279,7 +279,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		public RateBand ActualRateBand
 		{
 			// Stored band first, then the band from the direct rate table element.
-			get { return !DataModel.SupportsRateBand ? null : OpenAccessibleScope().Use(() => GetRateBand() ?? GetDerivedRateBand()); }
+			get { if (!DataModel.SupportsRateBand) return null; using (OpenAccessibleScope()) return GetRateBand() ?? GetDerivedRateBand(); }
 		}
 
 		public Currency Currency
@@ -617,6 +617,16 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		public sealed class UniqueKeyRule : BOUniqueKeyRule
 		{
+			/// <summary>
+			/// The assignment that holds the info compares its identity (resource, fields, burden
+			/// pool, band, currency, schedule, modifier and calendar) with the other assignments of
+			/// its collection through its own identity index; every holder of this rule does so.
+			/// </summary>
+			internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+			{
+				return component.ValidateUniqueKeyRule(this, ref errorInfo);
+			}
+
 			internal UniqueKeyRule()
 			{
 			}

@@ -1,4 +1,5 @@
 using System;
+using VALNOTEC.ProPricer.Model.Core;
 
 namespace VALNOTEC.ProPricer.Model.General
 {

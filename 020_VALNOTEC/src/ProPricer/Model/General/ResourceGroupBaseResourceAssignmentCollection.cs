@@ -92,7 +92,7 @@ namespace VALNOTEC.ProPricer.Model.General
 			// Standard tasks and autogroups draw only on their own task's assignments; other tasks
 			// gather assignments from the proposal's regular tasks, optionally narrowed by the
 			// task selection.
-			if (this.ParentTask.Type == TaskType.Standard || source is Autogroup)
+			if (this.ParentTask.Type == TaskType.Regular || source is Autogroup)
 				items = this.ParentTask.ResourceAssignments.items;
 			else
 			{

@@ -1872,7 +1872,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 // When the function fixes the precision, that precision is used. When the function
                 // changes the type, no precision is given; otherwise the field's own precision
                 // applies.
-                if (Function != SelectionCriteriaFunctionType.Undefined)
+                if (Function != SelectionCriteriaFunctionType.Value)
                 {
                     var info = SelectionCriteriaFunction.GetInfo(Function, Field.ValueType);
 
@@ -1891,7 +1891,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 if (!IsDefined(context))
                     return TimeUnit.Undefined;
 
-                if (Function != SelectionCriteriaFunctionType.Undefined)
+                if (Function != SelectionCriteriaFunctionType.Value)
                 {
                     var info = SelectionCriteriaFunction.GetInfo(Function, Field.ValueType);
 
@@ -1915,7 +1915,7 @@ namespace VALNOTEC.ProPricer.Model.General
             {
                 if (Field == null)
                     return false;
-                else if (Function != SelectionCriteriaFunctionType.Undefined)
+                else if (Function != SelectionCriteriaFunctionType.Value)
                     return true;
                 return Field.ValueRequired() || Field.ValueType.IsEnum || Field.ValueType == typeof(bool);
             }

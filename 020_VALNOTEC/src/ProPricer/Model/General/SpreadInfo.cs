@@ -968,7 +968,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		}
 
 		internal virtual void InitializeNew() {
-			InitializeNew(SpreadMethod.Average, Curves.System.CurveEven);
+			InitializeNew(SpreadMethod.WeightedAvg, Curves.System.CurveEven);
 		}
 
 		public bool IsUndefined() {

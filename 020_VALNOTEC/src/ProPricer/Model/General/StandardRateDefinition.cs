@@ -705,6 +705,42 @@ namespace VALNOTEC.ProPricer.Model.General
                 {
                     return propertyId.IsAnyOf((BOPropertyId)PropertyIds.EscalationSets, (BOPropertyId)PropertyIds.DiscreteRates);
                 }
+
+                /// <summary>
+                /// Every discrete rate, and every rate the escalations give over the periods they
+                /// cover, must lie in the rate range of the definition. The first rate outside it
+                /// is reported against its period.
+                /// </summary>
+                internal override bool Validate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var definition = ((IStandardRateContainer)component).StandardRates;
+                    var range = definition.GetRateRange();
+                    foreach (var item in definition.dataBuffer.DiscreteRates)
+                    {
+                        if (item.Value.HasValue && !range.Contains(item.Value.Value))
+                            return SetErrorInfo(definition, item.Key, item.Value.Value, ref errorInfo);
+                    }
+                    foreach (var escalation in definition.escalations.items)
+                    {
+                        var period = escalation.Period;
+                        for (var i = 0; i < period.Duration; i++)
+                        {
+                            var frame = period.Start.Value + i;
+                            var rate = definition.escalations.GetRate(frame);
+                            if (rate.IsDefined && !range.Contains(rate.Value))
+                                return SetErrorInfo(definition, frame, rate.Value, ref errorInfo);
+                        }
+                    }
+                    return true;
+                }
+
+                private static bool SetErrorInfo(StandardRateDefinition definition, TimeFrame period, double rate, ref BOValidationRuleError errorInfo)
+                {
+                    var property = Properties.DiscreteRateProperty.GetDescriptor(period);
+                    errorInfo.InvalidProperties.Add(property.Id, property.GetDescription(definition), rate);
+                    errorInfo.Message = ExceptionMessage.Format(BOExceptionMessage.RateOutOfRange);
+                    return false;
+                }
             }
 
             internal static BOValidationRule[] GetRules() => rules;

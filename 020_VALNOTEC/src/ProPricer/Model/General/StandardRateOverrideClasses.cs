@@ -711,17 +711,52 @@ namespace VALNOTEC.ProPricer.Model.General
                 }
 
                 /// <summary>
+                /// Every discrete rate, and every rate the escalations give over the runs of
+                /// periods they cover, must lie in the rate range of the definition. The first
+                /// rate outside it is reported against its period.
+                /// </summary>
+                internal override bool Validate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var definition = ((IStandardRateOverrideContainer)component).StandardRates;
+                    var range = definition.GetRateRange();
+                    foreach (var item in definition.dataBuffer.DiscreteRates)
+                    {
+                        if (item.Value.HasValue && !range.Contains(item.Value.Value))
+                            return SetErrorInfo(definition, item.Key, item.Value.Value, ref errorInfo);
+                    }
+                    foreach (var period in GetPeriodRanges(definition))
+                    {
+                        for (var i = 0; i < period.Duration; i++)
+                        {
+                            var frame = period.Start.Value + i;
+                            var rate = definition.escalations.GetRate(frame);
+                            if (rate.IsDefined && !range.Contains(rate.Value))
+                                return SetErrorInfo(definition, frame, rate.Value, ref errorInfo);
+                        }
+                    }
+                    return true;
+                }
+
+                private static bool SetErrorInfo(StandardRateOverrideDefinition definition, TimeFrame period, double rate, ref BOValidationRuleError errorInfo)
+                {
+                    var property = Properties.DiscreteRateProperty.GetDescriptor(period);
+                    errorInfo.InvalidProperties.Add(property.Id, property.GetDescription(definition), rate);
+                    errorInfo.Message = VALNOTEC.ProPricer.General.ExceptionMessage.Format(BOExceptionMessage.RateOutOfRange);
+                    return false;
+                }
+
+                /// <summary>
                 /// Merges escalation periods, sorted by start, into maximal runs of adjacent
                 /// periods. For example, Jan–Mar plus Apr–Jun plus Sep–Dec gives Jan–Jun and
                 /// Sep–Dec. An empty set yields nothing.
                 /// </summary>
                 private static IEnumerable<TimePeriod> GetPeriodRanges(StandardRateOverrideDefinition target)
                 {
-                    var ranges = target.escalations
+                    var ranges = target.escalations.items
                         .Select(x => x.Period)
                         .OrderBy(x => x.Start.Value);
 
-                    TimePeriod currentRange = null;
+                    TimePeriod? currentRange = null;
                     foreach (var range in ranges)
                     {
                         if (currentRange == null)
@@ -730,13 +765,13 @@ namespace VALNOTEC.ProPricer.Model.General
                         }
                         else
                         {
-                            if (currentRange.IsAdjacentTo(range))
+                            if (currentRange.Value.IsAdjacentTo(range))
                             {
-                                currentRange += range;
+                                currentRange = currentRange.Value.Combine(range);
                             }
                             else
                             {
-                                yield return currentRange;
+                                yield return currentRange.Value;
                                 currentRange = range;
                             }
                         }
@@ -745,7 +780,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
                     if (currentRange != null)
                     {
-                        yield return currentRange;
+                        yield return currentRange.Value;
                     }
                 }
             }

@@ -108,6 +108,24 @@ namespace VALNOTEC.ProPricer.Model.General
             /// </summary>
             public sealed class UniqueValueRule : Model.General.Rules.BOUniqueKeyRule
             {
+                /// <summary>
+                /// Values are compared with the other standard values of the field, ignoring case.
+                /// </summary>
+                internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
+                {
+                    var descriptor = SummaryFieldStandardValueCore.Properties.ValueProperty.GetDescriptor();
+                    var value = descriptor.GetGenericValue((ISummaryFieldStandardValue)component) as string;
+                    foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+                    {
+                        if (!ReferenceEquals(other, component) && string.Equals(descriptor.GetGenericValue((ISummaryFieldStandardValue)other) as string, value, StringComparison.OrdinalIgnoreCase))
+                        {
+                            SetErrorInfo(component, ref errorInfo);
+                            return false;
+                        }
+                    }
+                    return true;
+                }
+
                 internal UniqueValueRule()
                 {
                     // Prevents default constructor.

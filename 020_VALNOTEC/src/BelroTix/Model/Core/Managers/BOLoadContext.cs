@@ -15,7 +15,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 
     public BOLoadContext()
     {
-      loaderQueue = new DequeBuffer<BOLoader>(maxStaticCount: 16);
+      loaderQueue = new DequeBuffer<BOLoader>(16);
       openScope = default;
     }
 

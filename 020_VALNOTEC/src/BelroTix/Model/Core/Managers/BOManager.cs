@@ -94,7 +94,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
     /// Sub-managers in registration order. Setup and delete run forward, while unload, dispose and
     /// refresh run in reverse, so later registrations are torn down first.
     /// </summary>
-    DequeBuffer<IBOSubItemManager<TObject>> subItemManagers = new DequeBuffer<IBOSubItemManager<TObject>>(maxStaticCount: 0);
+    DequeBuffer<IBOSubItemManager<TObject>> subItemManagers = new DequeBuffer<IBOSubItemManager<TObject>>(0);
 
     public TObject Resolve(EntityId id)
     {

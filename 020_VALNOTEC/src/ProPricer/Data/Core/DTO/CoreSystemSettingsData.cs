@@ -79,6 +79,11 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
             public static readonly string PP8CompanyNameVariable;
             public static readonly string PP8ReportNameVariable;
 
+            /// <summary>
+            /// The number of header lines, the length of both default arrays.
+            /// </summary>
+            public const int Length = 4;
+
             private static readonly string[] defaults;
             private static readonly string[] comparisonDefaults;
 

@@ -59,8 +59,8 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 
 		internal ProfitType FeeBase
 		{
-			get { return (ProfitType)XMLData.ReadByteValue(settings, "Proposal/General", "FeeBase", (byte)ProfitType.Burden)!.Value; }
-			set { XMLData.WriteValue(settings, "Proposal/General", "FeeBase", (byte)value, (byte)ProfitType.Burden); }
+			get { return (ProfitType)XMLData.ReadByteValue(settings, "Proposal/General", "FeeBase", (byte)ProfitType.Cost)!.Value; }
+			set { XMLData.WriteValue(settings, "Proposal/General", "FeeBase", (byte)value, (byte)ProfitType.Cost); }
 		}
 
 		internal bool EnableActivities

@@ -21,17 +21,17 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 		{
 			HasText = other.HasText;
 
-			if (other.DataFlags[CoreDataFlags.Master1])
+			if (other.dataFlags[CoreDataFlags.Master1])
 			{
 				dataFlags[CoreDataFlags.Master1] = true;
 				Text = other.Text;
 			}
 
-			if (other.DataFlags[CoreDataFlags.Master2])
+			if (other.dataFlags[CoreDataFlags.Master2])
 			{
 				// When both records hold attachments they are merged so the stored LobHandles and
 				// delete sets survive; otherwise the other's collection is taken whole.
-				if (DataFlags[CoreDataFlags.Master2])
+				if (dataFlags[CoreDataFlags.Master2])
 				{
 					Attachments.Merge(other.Attachments);
 				}
@@ -55,12 +55,12 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 
 			writer.Write(HasText);
 
-			if (DataFlags[CoreDataFlags.Master1])
+			if (dataFlags[CoreDataFlags.Master1])
 			{
 				writer.Write((string)Text);
 			}
 
-			if (DataFlags[CoreDataFlags.Master2])
+			if (dataFlags[CoreDataFlags.Master2])
 			{
 				DataUnitSerializer.Write(writer, Attachments);
 			}
@@ -72,12 +72,12 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 
 			reader.Read(out HasText);
 
-			if (DataFlags[CoreDataFlags.Master1])
+			if (dataFlags[CoreDataFlags.Master1])
 			{
 				DataUnitSerializer.Read(reader, out Text);
 			}
 
-			if (DataFlags[CoreDataFlags.Master2])
+			if (dataFlags[CoreDataFlags.Master2])
 			{
 				DataUnitSerializer.Read(reader, out Attachments);
 			}

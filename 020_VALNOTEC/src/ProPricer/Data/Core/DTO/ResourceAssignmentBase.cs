@@ -70,7 +70,7 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 
 			Info.WriteContent(writer, DataFlags);
 
-			if (DataFlags[CoreDataFlags.Master])
+			if (dataFlags[CoreDataFlags.Master])
 			{
 				writer.Write(ScheduledRateId);
 				writer.Write(Discount);
@@ -86,7 +86,7 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 
 			Info.ReadContent(reader, DataFlags);
 
-			if (DataFlags[CoreDataFlags.Master])
+			if (dataFlags[CoreDataFlags.Master])
 			{
 				reader.Read(out ScheduledRateId);
 				reader.Read(out Discount);
@@ -244,17 +244,17 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 		{
 			base.WriteContent(writer);
 
-			if (DataFlags[CoreDataFlags.Master])
+			if (dataFlags[CoreDataFlags.Master])
 			{
 				WriteMasterContent(writer);
 			}
 
-			if (DataFlags[CoreDataFlags.Detail2])
+			if (dataFlags[CoreDataFlags.Detail2])
 			{
 				writer.Write(BaseFilterItems);
 			}
 
-			if (DataFlags[CoreDataFlags.Detail1])
+			if (dataFlags[CoreDataFlags.Detail1])
 			{
 				WriteDerivativeResourceContent(writer);
 			}
@@ -264,17 +264,17 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 		{
 			base.ReadContent(reader);
 
-			if (DataFlags[CoreDataFlags.Master])
+			if (dataFlags[CoreDataFlags.Master])
 			{
 				ReadMasterContent(reader);
 			}
 
-			if (DataFlags[CoreDataFlags.Detail2])
+			if (dataFlags[CoreDataFlags.Detail2])
 			{
 				reader.Read(out BaseFilterItems);
 			}
 
-			if (DataFlags[CoreDataFlags.Detail1])
+			if (dataFlags[CoreDataFlags.Detail1])
 			{
 				ReadDerivativeResourceContent(reader);
 			}

@@ -264,6 +264,15 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
             return EscalationFactor ?? 1;
         }
 
+        /// <summary>
+        /// A cost source with an escalation rate escalates every period on its own, so the
+        /// assignment has no single escalation factor.
+        /// </summary>
+        internal bool PerPeriodEscalationFactors()
+        {
+            return MatCostSource != null && ((IMaterialCostSourceClass)MatCostSource).DataBuffer.EscalationRate != null;
+        }
+
         internal double GetTargetFactor()
         {
             return TargetFactor ?? 1;

@@ -363,7 +363,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
                     var entities = target.EntityInfo.GetCollection(Owner.ComponentContext);
                     entities.Open();
                     try {
-                        foreach (var item in target.EntityInfo.GetCollection(Owner.ComponentContext).GetInternalIterator()) {
+                        foreach (BusinessEntity item in target.EntityInfo.GetCollection(Owner.ComponentContext).GetInternalIterator()) {
                             if (entitySet == null || !entitySet.ContainsKey(item.Id)) {
                                 if (entitySet == null)
                                     this.EntitySet.Add(target.Id, entitySet = new EntitySet());

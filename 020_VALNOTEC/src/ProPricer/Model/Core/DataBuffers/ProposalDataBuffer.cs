@@ -14,7 +14,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 /// Working copy of one proposal's settings. It is filled from defaults or from a transfer record,
 /// written back with PushContent, and the base class clones it.
 /// </summary>
-public sealed class ProposalDataBuffer : BOStandardDataBuffer, IFolderItemDataBuffer, IAccessTagTargetDataBuffer
+public sealed partial class ProposalDataBuffer : BOStandardDataBuffer, IFolderItemDataBuffer, IAccessTagTargetDataBuffer
 {
 //- Fields -------------------------------------------------------------------
 

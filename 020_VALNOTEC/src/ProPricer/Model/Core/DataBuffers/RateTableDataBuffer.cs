@@ -56,6 +56,15 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			target.BaseDate = (DateTime)BaseDate.Value;
 			target.Extend = Extend;
 		}
+
+		/// <summary>
+		/// The rate holds from the base date through Extend further periods; without a base date
+		/// it holds for every period. The period must be in the timescale of the base date.
+		/// </summary>
+		internal bool Defines(TimeFrame period)
+		{
+			return !BaseDate.HasValue || (period.CompareTo(BaseDate.Value) >= 0 && period.CompareTo(BaseDate.Value + Extend) <= 0);
+		}
 	}
 
 	/// <summary>

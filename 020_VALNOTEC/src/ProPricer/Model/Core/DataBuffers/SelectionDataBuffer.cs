@@ -202,7 +202,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 				return null;
 			}
 
-			if( Function != Data.SelectionCriteriaFunctionType.None )
+			if( Function != Data.SelectionCriteriaFunctionType.Value )
 			{
 				if( value is TimeFrame )
 				{

@@ -465,9 +465,35 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			AddToMasterPeriod(period.End.Value, constrainingPeriod);
 		}
 
+		/// <summary>
+		/// Widens the master period to cover one period of the timescale: the timescaled frame is
+		/// turned back into the period unit (undoing the fiscal offset) and bounded by the
+		/// constraining period. A master period without bounds takes the frame's period.
+		/// </summary>
+		internal void AddToMasterPeriod(Data.TimeFrame timescaledPeriod, Data.TimePeriod constrainingPeriod)
+		{
+			Data.TimePeriod period = new Data.TimePeriod(timescaledPeriod, 1).ConvertTo(Data.TimeUnit.Month).ShiftMonths(-this.FiscalOffset).ConvertTo(this.PeriodUnit);
+			if (constrainingPeriod.IsDefined)
+				period = period.Intersect(constrainingPeriod.ConvertTo(this.PeriodUnit));
+			if (!period.IsDefined)
+				return;
+			this.Period = this.Period.HasStart && this.Period.HasEnd ? this.Period.Combine(period) : period;
+		}
+
 		#endregion
 
 		#region instance methods (internal)
+
+		/// <summary>
+		/// Drops method, curve and amount; the period, timescale and fiscal offset stay. The
+		/// caller releases the curve reference first.
+		/// </summary>
+		internal void ClearMasterInfo()
+		{
+			this.master.Method = default(Data.SpreadMethod);
+			this.master.Curve = null;
+			this.master.Amount = 0;
+		}
 
 		internal bool MasterDataEquals(SpreadBuffer other)
 		{

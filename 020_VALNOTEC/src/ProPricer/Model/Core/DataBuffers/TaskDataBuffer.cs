@@ -341,7 +341,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 						SummaryFieldValueType type = dataRecord.Data.Type;
 						// Records typed None are skipped, so their definition ends up cleared by
 						// the sweep below.
-						bool flag2 = type != SummaryFieldValueType.None;
+						bool flag2 = type != SummaryFieldValueType.Empty;
 						if (flag2)
 						{
 							SummaryFieldDefinition summaryFieldDefinition = definitions.Resolve(dataRecord.Id);

@@ -75,7 +75,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EditContexts
 
       return name.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)
         ? name
-        : Combine(name, suffix, target.InternalGetMaxLength(null));
+        : Combine(name, suffix, target.InternalGetMaxLength((IComponentContext)null));
     }
 
     private static String Combine(String name, String suffix, Int32 maxLength)

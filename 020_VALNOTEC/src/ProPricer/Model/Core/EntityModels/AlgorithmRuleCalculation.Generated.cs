@@ -712,7 +712,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 
 					if (this.editContext.ProcessElements)
 					{
-						using (var scope = Model.General.EditClient.DefaultScope.Open(this.EditContext.EditClient))
+						using (var scope = VALNOTEC.ProPricer.Model.General.EditClient.DefaultScope.Open(this.EditContext.EditClient))
 						{
 							// Details are rebuilt from the new table element only when
 							// ProcessElements is on. Old details are cleared first, so nothing

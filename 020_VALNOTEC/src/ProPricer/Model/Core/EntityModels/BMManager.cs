@@ -274,7 +274,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 			}
 
 			protected Managers.BOLoader PrepareLoader<TDataRecord>(Managers.IBOLoadTarget<TObject, TDataRecord> target,
-					ref DataContainer<TDataRecord> dataSet) where TDataRecord : struct, IDataRecord<TData> {
+					ref DataContainer<TDataRecord> dataSet) where TDataRecord : struct, IDataRecord<TData>, IIdProvider, IDataUnit {
 				// Returns null when nothing needs loading, so callers must check before Execute.
 				if (dataSet.Count == 0)
 					return null;
@@ -299,7 +299,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 				return new Managers.BOLoader<TObject, TDataRecord>(this, target, dataSet);
 			}
 
-			protected virtual void PrepareLoaderDataSet<TDataRecord>(ref DataContainer<TDataRecord> dataSet) where TDataRecord : struct, IDataRecord<TData> { }
+			protected virtual void PrepareLoaderDataSet<TDataRecord>(ref DataContainer<TDataRecord> dataSet) where TDataRecord : struct, IDataRecord<TData>, IIdProvider, IDataUnit { }
 
 			#region IBOLoadManager Members
 

@@ -115,8 +115,8 @@ public abstract class BusinessEntity<TData> : VALNOTEC.ProPricer.Model.General.B
 	internal void LoadContent(TData content)
 	{
 		UpdateContent(content);
-		// force marks exactly the flags just loaded as present in the buffer.
-		DataBuffer.SetDataFlags(content.DataFlags & SupportedDataFlags, force: true);
+		// The flags just loaded are marked as present in the buffer.
+		DataBuffer.SetDataFlags(content.DataFlags & SupportedDataFlags, true);
 		UpdateIndexes();
 	}
 

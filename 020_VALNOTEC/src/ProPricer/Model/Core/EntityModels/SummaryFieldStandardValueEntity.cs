@@ -119,7 +119,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 				// with an existing "KG".
 				if (this.parentCollection.FindCore (value: dataBuffer.Value, exclude: (TObject)this) != null)
 				{
-					sender.SetErrorInfo (owner: this, errorInfo: ref errorInfo);
+					sender.SetErrorInfo (component: this, errorInfo: ref errorInfo);
 					return false;
 				}
 				

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using VALNOTEC.Core.Collections;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
@@ -154,6 +155,29 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 				return OtherCost.LoadItem(content);
 			default:
 				throw new ArgumentOutOfRangeException(nameof(content));
+			}
+		}
+
+		/// <summary>
+		/// Brings into memory every cost source in idSet that is not loaded yet and opens each one
+		/// in the context. On return idSet holds only the ids fetched from the server.
+		/// </summary>
+		internal void EnsureLoaded(BOLoadContext context,ref SetBuffer<EntityId> idSet)
+		{
+			for(int i = idSet.Count - 1; i >= 0; i--)
+			{
+				if(FindCore(idSet.GetAt(i)) != null)
+					idSet.RemoveAt(i);
+			}
+
+			if(idSet.Count == 0)
+				return;
+			// dataSet[i] belongs to idSet.GetAt(i).
+			DataRecord2<MaterialCostSourceData>[] dataSet = DataManager.GetEntityMultiDataSet<MaterialCostSource,MaterialCostSourceData>(idSet,DefaultDataFlags);
+			for(int i = 0;i < dataSet.Length;i++)
+			{
+				IMaterialCostSource costSource = LoadItem(dataSet[i].ToDataRecord3(idSet.GetAt(i)));
+				context.Open(costSource);
 			}
 		}
 

@@ -53,7 +53,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 			}
 
 			// Checking whether Workspace.Projects are loaded
-			target.Parent.Projects.EnsureStateIsAnyOf(Model.General.StateFlags.Loaded | Model.General.StateFlags.Loading);
+			target.Parent.Projects.EnsureStateIsAnyOf(VALNOTEC.ProPricer.Model.General.StateFlags.Loaded | VALNOTEC.ProPricer.Model.General.StateFlags.Loading);
 		}
 
 

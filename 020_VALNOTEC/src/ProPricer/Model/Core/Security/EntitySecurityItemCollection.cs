@@ -360,7 +360,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
         {
             return Info.IsDefinedFor(target) 
                 // CAUTION: Utilises short-circuiting.
-                && (target == PermissionInfoType.Class || Info.LockedProposalRelevance == LockedProposalRelevance.Relevant);
+                && (target == PermissionInfoType.Role || Info.LockedProposalRelevance == LockedProposalRelevance.Relevant);
         }
 
         protected override CompositePermissionSet GetPermissionsCore(PermissionInfo source)

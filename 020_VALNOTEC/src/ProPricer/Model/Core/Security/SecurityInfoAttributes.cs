@@ -59,7 +59,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 		/// Item and container types with no explicit sets receive the default component and
 		/// container rights.
 		/// </summary>
-		public SecurityTargetInfoAttribute(SecurityCategory category, SecurityItemId id, Type itemType, Type containerType) : this(category, id, itemType, containerType, PermissionSet.DefaultComponentAll, PermissionSet.DefaultContainer)
+		public SecurityTargetInfoAttribute(SecurityCategory category, SecurityItemId id, Type itemType, Type containerType) : this(category, id, itemType, containerType, PermissionSet.Component, PermissionSet.Collection)
 		{
 		}
 

@@ -176,7 +176,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 				var attribute = EnumDescriptor.GetAttribute<SecurityTargetInfoAttribute>(info.Key);
 				info.Id = attribute.Id;
 
-				if (attribute.Parent != SecurityTarget.None)
+				if (attribute.Parent != SecurityTarget.Undefined)
 				{
 					SecurityTargetInfo parent;
 
@@ -299,7 +299,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 				{
 					return (new PermissionProvider((source, component) =>
 					{
-						return DerivePermissions(PermissionSet.DefaultCollection, ((CoreComponent)component).Parent);
+						return DerivePermissions(PermissionSet.Collection, ((CoreComponent)component).Parent);
 					}));
 				}
 			}
@@ -312,7 +312,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 				{
 					return (new PermissionProvider((source, component) =>
 					{
-						return DerivePermissions(PermissionSet.DefaultObject, ((CoreComponent)component).Parent);
+						return DerivePermissions(PermissionSet.Entity, ((CoreComponent)component).Parent);
 					}));
 				}
 			}
@@ -323,13 +323,13 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 
 				return (new PermissionProvider((source, component) =>
 				{
-					return DerivePermissions(PermissionSet.DefaultComponent, ((IBOComponent)component).Component);
+					return DerivePermissions(PermissionSet.BaseComponent, ((IBOComponent)component).Component);
 				}));
 			}
 
 			return (new PermissionProvider((source, component) =>
 			{
-				return DerivePermissions(PermissionSet.DefaultData, ((CoreComponent)component).Parent);
+				return DerivePermissions(PermissionSet.Default, ((CoreComponent)component).Parent);
 			}));
 		}
 

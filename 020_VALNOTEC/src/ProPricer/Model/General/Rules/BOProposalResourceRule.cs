@@ -187,7 +187,7 @@ namespace VALNOTEC.ProPricer.Model.General.Rules
 				var field = entry.Item1;
 				// Each invalid value is reported under the property id derived from its field. The
 				// source argument is passed along so the error can name an external object.
-				errorInfo.InvalidProperties.Add(GetPropertyId(field), field.Name, external: source);
+				errorInfo.InvalidProperties.Add(GetPropertyId(field), field.Name, entry.Item2, source);
 			}
 
 			errorInfo.Type = target.GetBrokenRuleType();

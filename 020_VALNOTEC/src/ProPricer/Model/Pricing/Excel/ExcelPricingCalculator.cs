@@ -16,12 +16,12 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Excel
 		/// Indexed by enum value minus one, so the table must keep the enum order with NA excluded;
 		/// a value added to ResourceType shifts later entries.
 		/// </summary>
-		private static readonly ExcelIntegerExpression[] ResourceTypeTable = Algorithms.ToArray(EnumDescriptor.GetValues<ResourceType>().Where(item => item != ResourceType.NA).Select(item => (ExcelIntegerExpression)(byte)item));
+		private static readonly ExcelIntegerExpression[] ResourceTypeTable = Algorithms.ToArray(EnumDescriptor.GetValues<ResourceType>().Where(item => item != ResourceType.Undefined).Select(item => (ExcelIntegerExpression)(byte)item));
 		/// <summary>
 		/// Indexed by fee base value minus one, so this relies on NA being the lowest ProfitType
 		/// and the remaining values being consecutive.
 		/// </summary>
-		private static readonly ExcelIntegerExpression[] FeeBaseTable = Algorithms.ToArray(EnumDescriptor.GetValues<ProfitType>().Where(item => item != ProfitType.NA).Select(item => (ExcelIntegerExpression)(byte)item));
+		private static readonly ExcelIntegerExpression[] FeeBaseTable = Algorithms.ToArray(EnumDescriptor.GetValues<ProfitType>().Where(item => item != ProfitType.Undefined).Select(item => (ExcelIntegerExpression)(byte)item));
 		/// <summary>
 		/// Indexed directly by the contract type byte, so ContractType values must run from zero
 		/// without gaps.

@@ -269,8 +269,8 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Formula
             {
                 case ParameterType.ContractType: return EnumDescriptor.GetValues<ContractType>().Select(item => new ParameterValueInfo(item)).ToList();
                 // The None member is left out of the offered values.
-                case ParameterType.FeeBase: return EnumDescriptor.GetValues<ProfitType>().Where(item => item != ProfitType.None).Select(item => new ParameterValueInfo(item)).ToList();
-                case ParameterType.ResourceType: return EnumDescriptor.GetValues<ResourceType>().Where(item => item != ResourceType.None).Select(item => new ParameterValueInfo(item)).ToList();
+                case ParameterType.FeeBase: return EnumDescriptor.GetValues<ProfitType>().Where(item => item != ProfitType.Undefined).Select(item => new ParameterValueInfo(item)).ToList();
+                case ParameterType.ResourceType: return EnumDescriptor.GetValues<ResourceType>().Where(item => item != ResourceType.Undefined).Select(item => new ParameterValueInfo(item)).ToList();
             }
             return null;
         }
