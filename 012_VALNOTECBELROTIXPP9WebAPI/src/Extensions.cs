@@ -3,9 +3,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI
     using System;
     using System.IO;
     using DTOs;
-    using BelroTix.Data;
-    using BelroTix.Model;
-    using BelroTix.Model.Pricing.Source;
+    using ProPricer.Data;
+    using ProPricer.Model;
+    using ProPricer.Model.Pricing.Source;
 
     public static class Extensions
     {
@@ -45,8 +45,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI
         /// <param name="dataType">Type of the data.</param>
         public static bool IsNumber(this ResourceFieldDataType dataType)
         {
-            // Only Decimal counts as a number. Any other data type returns false.
-            return dataType == ResourceFieldDataType.Decimal;
+            // Only Number counts as a number. Any other data type returns false.
+            return dataType == ResourceFieldDataType.Number;
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI
         public static bool HasDiscreteDistribution(this SpreadDTO spread)
         {
             // A null or empty Method throws ArgumentNullException rather than returning false.
-            return spread.Method.ToEnumValue<SpreadMethod>() == SpreadMethod.DistributionHistogram;
+            return spread.Method.ToEnumValue<SpreadMethod>().IsDiscrete();
         }
 
         /// <summary>

@@ -94,11 +94,11 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI
             {
                 throw;
             }
-            catch (BelroTix.Model.General.BOPropertyException propertyException)
+            catch (ProPricer.Model.General.BOPropertyException propertyException)
             {
                 HandlePropertyException(propertyException);
             }
-            catch (BelroTix.Model.General.BOBrokenRulesException brokenRulesException)
+            catch (ProPricer.Model.General.BOBrokenRulesException brokenRulesException)
             {
                 HandleBrokenRulesException(brokenRulesException);
             }
@@ -115,13 +115,13 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI
             return $"{SafeArea.ToStringSafe()} ({propertyName} property)";
         }
 
-        private void HandlePropertyException(BelroTix.Model.General.BOPropertyException e)
+        private void HandlePropertyException(ProPricer.Model.General.BOPropertyException e)
         {
             var propertyName = e.Property.Id.Name;
             Add(GetPropertyArea(propertyName), e.Message);
         }
 
-        private void HandleBrokenRulesException(BelroTix.Model.General.BOBrokenRulesException e)
+        private void HandleBrokenRulesException(ProPricer.Model.General.BOBrokenRulesException e)
         {
             // Each broken rule becomes a separate entry under the current area.
             foreach (var rule in e.BrokenRules)

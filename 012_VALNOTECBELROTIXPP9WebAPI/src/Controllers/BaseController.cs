@@ -1,4 +1,4 @@
-using VALNOTEC.BelroTix.Model;
+using VALNOTEC.ProPricer.Model;
 using VALNOTEC.BELROTIX.PP9WebAPI.Contracts;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using VALNOTEC.BELROTIX.PP9WebAPI.Services;

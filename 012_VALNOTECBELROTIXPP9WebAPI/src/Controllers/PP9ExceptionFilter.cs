@@ -2,10 +2,10 @@ using VALNOTEC.BELROTIX.PP9WebAPI.Contract.Errors;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using VALNOTEC.BELROTIX.PP9WebAPI.PP9Services.Exceptions;
 using VALNOTEC.BELROTIX.PP9WebAPI.Services;
-using VALNOTEC.BelroTix.Client;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.General;
-using VALNOTEC.BelroTix.Registration;
+using VALNOTEC.ProPricer.Client;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.General;
+using VALNOTEC.ProPricer.Registration;
 using System;
 using System.Linq;
 using System.Net;
@@ -44,7 +44,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Controllers
         // single-error collection.
         context.Response = await CreatePP9WebApiExceptionContainerHttpResponseAsync(context.Exception as PP9ErrorsContainerException);
       }
-      else if (context.Exception is BelroTixException)
+      else if (context.Exception is ProPricerException)
       {
         context.Response = await CreatePP9WebApiExceptionHttpResponseAsync("BELROTIX 9", context.Exception);
       }
@@ -67,7 +67,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Controllers
           || exception is RegistrationException
           || exception is InvalidLoginException
           || exception is PasswordExpiredException
-          || exception is BelroTixActivationException;
+          || exception is ProPricerActivationException;
     }
 
     private async Task<HttpResponseMessage> CreatePP9WebApiExceptionContainerHttpResponseAsync(PP9ErrorsContainerException exception)
@@ -113,7 +113,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Controllers
       {
         errorMessage.Append("Contact your system administrator to locate a connection on the server.");
       }
-      else if (error is RegistrationException || error is BelroTixActivationException)
+      else if (error is RegistrationException || error is ProPricerActivationException)
       {
         errorMessage.Append(error.Message).AppendCallSupport();
       }

@@ -1,7 +1,7 @@
 using VALNOTEC.BELROTIX.PP9WebAPI.Contracts;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using VALNOTEC.BELROTIX.PP9WebAPI.Services;
-using VALNOTEC.BelroTix.Model;
+using VALNOTEC.ProPricer.Model;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

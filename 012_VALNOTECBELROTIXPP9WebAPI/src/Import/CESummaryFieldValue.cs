@@ -1,7 +1,7 @@
 using System;
 using System.Web;
-using VALNOTEC.BelroTix.Model;
-using VALNOTEC.BelroTix.Data;
+using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Data;
 
 namespace VALNOTEC.BELROTIX.PP9WebAPI.Import
 {

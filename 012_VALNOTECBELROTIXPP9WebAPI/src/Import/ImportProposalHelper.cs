@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model.Core.EntityModels;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.BELROTIX.PP9WebAPI.Import;
 using VALNOTEC.BELROTIX.PP9WebAPI.Services;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.BELROTIX.PP9WebAPI.Import.Model.ImportFullProposal;
 using VALNOTEC.BELROTIX.PP9WebAPI.Import.DTOs;
 
@@ -65,11 +65,11 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import
         /// Maps a model field value onto the matching CESummaryFieldValue; Number and Date read
         /// .Value and throw if the model holds null there.
         /// </summary>
-        public static CESummaryFieldValue CreateCESummaryFieldValueFrom(VALNOTEC.BelroTix.Model.General.SummaryFieldValue fieldValue)
+        public static CESummaryFieldValue CreateCESummaryFieldValueFrom(VALNOTEC.ProPricer.Model.General.SummaryFieldValue fieldValue)
         {
             switch (fieldValue.Type)
             {
-                case SummaryFieldValueType.BlankValue:
+                case SummaryFieldValueType.Empty:
                     return CESummaryFieldValue.Empty;
                 case SummaryFieldValueType.Title:
                     return new CESummaryFieldValue(new CETitle(fieldValue.Title));

@@ -3,7 +3,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
     using System;
     using System.Collections.Generic;
     using DTOs;
-    using BelroTix.Model;
+    using ProPricer.Model;
 
     /// <seealso cref="VALNOTEC.BELROTIX.PP9WebAPI.Services.WorkspaceBaseService" />
     public class AccountingCalendarService : WorkspaceBaseService

@@ -2,8 +2,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 {
     using System.Collections.Generic;
     using DTOs;
-    using BelroTix.Data;
-    using BelroTix.Model;
+    using ProPricer.Data;
+    using ProPricer.Model;
 
     /// <seealso cref="VALNOTEC.BELROTIX.PP9WebAPI.Services.WorkspaceBaseService" />
     public partial class BurdenRateTableElementService : WorkspaceBaseService

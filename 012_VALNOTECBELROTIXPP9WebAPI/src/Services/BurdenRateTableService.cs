@@ -2,8 +2,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 {
     using System.Collections.Generic;
     using DTOs;
-    using BelroTix.General;
-    using BelroTix.Model;
+    using ProPricer.General;
+    using ProPricer.Model;
 
     /// <summary>
     /// Burden Rate Table service
@@ -34,7 +34,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
         /// Gets the burden rate table.
         /// </summary>
         /// <param name="tableName">Name of the table.</param>
-        /// <exception cref="BelroTixException"></exception>
+        /// <exception cref="ProPricerException"></exception>
         public BurdenRateTableDTO GetBurdenRateTable(string tableName)
         {
             var burdenRateTable = Workspace.GlobalLibrary.BurdenRateTables.Find(tableName);
@@ -43,7 +43,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             {
                 // A missing table raises an error, whereas the element services return an empty
                 // list instead.
-                throw new BelroTixException($"Burden Rate Table '{tableName}' not found.");
+                throw new ProPricerException($"Burden Rate Table '{tableName}' not found.");
             }
 
             return CreateBurdenRateTableData(burdenRateTable);

@@ -1,7 +1,6 @@
-using VALNOTEC.BelroTix.Model;
-using VALNOTEC.BelroTix.Model.General;
+using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
-using VALNOTEC.BELROTIX.PP9WebAPI.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,17 +1,9 @@
 using VALNOTEC.ProPricer.Client;
-using VALNOTEC.ProPricer.Client.PP9Adapters;
-using VALNOTEC.ProPricer.Client.Tasks;
-using VALNOTEC.ProPricer.Data.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Data;
-using VALNOTEC.ProPricer.Model.PP9;
-using VALNOTEC.ProPricer.PP9;
-using VALNOTEC.ProPricer.Protocol.PP9.Messages;
 using VALNOTEC.ProPricer.Registration;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
-using VALNOTEC.BELROTIX.PP9WebAPI.Mappings;
 using VALNOTEC.BELROTIX.PP9WebAPI.PP9Services.Exceptions;
-using VALNOTEC.BELROTIX.PP9WebAPI.PP9Services.Import;
 using System;
 using System.Collections.Generic;
 
@@ -71,7 +63,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
                     
                     info.UserName = username;
                     info.Password = password;
-                    info.Type = LogonType.User;
+                    info.Type = LogonType.Regular;
 
                     return true;
                 }),

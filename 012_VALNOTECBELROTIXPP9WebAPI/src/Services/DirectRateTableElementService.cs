@@ -1,8 +1,6 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Model;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.DataAnnotations;
-using VALNOTEC.BelroTix.Model.WorksheetContainer;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using System;
 using System.Collections.Generic;

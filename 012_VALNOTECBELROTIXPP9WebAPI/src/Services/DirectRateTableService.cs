@@ -6,7 +6,6 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.General;
-using VALNOTEC.ProPricer.Model.Management;
 
 namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 {

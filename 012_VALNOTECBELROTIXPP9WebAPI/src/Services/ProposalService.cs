@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VALNOTEC.ProPricer.Core;
-using VALNOTEC.BELROTIX.PP9WebAPI.Contract.DTOs;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using DTOResourceAssignment = VALNOTEC.BELROTIX.PP9WebAPI.DTOs.ResourceAssignmentDTO;
-using PBS = VALNOTEC.ProPricer.Model.Core.PBS;
 using VALNOTEC.ProPricer.General;
-using VALNOTEC.BELROTIX.PP9WebAPI.DTOs.Import;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 {
@@ -71,7 +69,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             {
                 dto.SortType = field.SortType.ToString();
             }
-            if (field.DataType == ProPricer.Data.SummaryFieldDataType.Title && field.TitleTable != null)
+            if (field.DataType == ProPricer.Data.SummaryFieldDataType.Text && field.TitleTable != null)
             {
                 dto.TitleTable = field.TitleTable.Name;
                 dto.Validate = field.Validate;
@@ -189,7 +187,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 
         private static Dictionary<DateTime, double> CreateDistributionDTO(ProPricer.Model.ResourceAssignment.SpreadInfo spread)
         {
-            if (spread.Method != ProPricer.Data.SpreadMethod.Discrete)
+            if (!spread.Method.IsDiscrete())
             {
                 return null;
             }
@@ -233,7 +231,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             SummaryFieldValueDTO dto = new SummaryFieldValueDTO();
             if (value.Type == ProPricer.Data.SummaryFieldValueType.Date && value.Date != null)
             { dto.DateValue = value.Date.Value; }
-            else if (value.Type == ProPricer.Data.SummaryFieldValueType.List)
+            else if (value.Type == ProPricer.Data.SummaryFieldValueType.StandardValue)
             { dto.ListValue = value.StandardValue.Value; }
             else if (value.Type == ProPricer.Data.SummaryFieldValueType.Number && value.Number != null)
             { dto.NumberValue = value.Number.Value; }
@@ -367,7 +365,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             });
             // Resource ids are always made unique on proposals built through this service,
             // whatever the request says.
-            this.ErrorsManager.SafeAction(() => target.ResourceIdType = ProPricer.Data.NameType.Unique);
+            this.ErrorsManager.SafeAction(() => target.ResourceIdType = ProPricer.Data.NameType.AutoNumber);
         }
 
         /// <summary>
@@ -884,7 +882,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 
                 // Only hourly resources get an accounting calendar; for other rate types the
                 // request's calendar name is ignored.
-                if (rateType == ProPricer.Data.RateType.Hourly)
+                if (rateType == ProPricer.Data.RateType.Hours)
                 {
                     target.Info.Calendar = this.FindAccountingCalendar(source.AccountingCalendarName);
                 }
@@ -1290,7 +1288,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 
         private void AddProposalIndirectRateOverride(ProPricer.Model.Proposal proposal, IndirectElementOverrideDTO[] rateOverrides, ProPricer.Model.BurdenRateTableElement burdenPool)
         {
-            var burdenOverride = proposal.BurdenRateOverrides.AddNew(burdenPool);
+            var burdenOverride = proposal.BurdenRateOverrides.AddNew(burdenPool, null);
             try
             {
                 foreach (IndirectElementOverrideDTO indirectElementOverride in rateOverrides)

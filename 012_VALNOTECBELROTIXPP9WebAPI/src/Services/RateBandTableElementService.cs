@@ -3,8 +3,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
     using System;
     using System.Collections.Generic;
     using DTOs;
-    using BelroTix.Data;
-    using BelroTix.Model;
+    using ProPricer.Data;
+    using ProPricer.Model;
 
     /// <seealso cref="VALNOTEC.BELROTIX.PP9WebAPI.Services.WorkspaceBaseService" />
     public partial class RateBandTableElementService : WorkspaceBaseService

@@ -2,8 +2,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 {
     using System.Collections.Generic;
     using DTOs;
-    using BelroTix.General;
-    using BelroTix.Model;
+    using ProPricer.General;
+    using ProPricer.Model;
 
     /// <summary>
     /// Rate Band Table service
@@ -32,7 +32,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
         /// Gets the rate band table.
         /// </summary>
         /// <param name="tableName">Name of the table.</param>
-        /// <exception cref="BelroTixException"></exception>
+        /// <exception cref="ProPricerException"></exception>
         public RateBandTableDTO GetRateBandTable(string tableName)
         {
             var rateBandTable = Workspace.GlobalLibrary.BandRateTables.Find(tableName);
@@ -41,7 +41,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             {
                 // A missing table raises an error, whereas the element service returns an empty
                 // list instead.
-                throw new BelroTixException($"Rate Band Table '{tableName}' not found.");
+                throw new ProPricerException($"Rate Band Table '{tableName}' not found.");
             }
 
             return CreateRateBandTableData(rateBandTable);

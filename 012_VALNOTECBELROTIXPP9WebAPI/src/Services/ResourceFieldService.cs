@@ -1,7 +1,6 @@
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core.EntityModels;
 using VALNOTEC.ProPricer.ServiceModel;
-using VALNOTEC.ProPricer.ServiceModel.Tasks;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using System;
 using System.Collections.Generic;
@@ -59,7 +58,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
                 Name = resourceField.Name,
                 Position = resourceField.Position,
                 DataType = resourceField.DataType.ToString(),
-                Decimals = resourceField.DataType.IsNumber() ? resourceField.Decimals : 0,
+                Decimals = resourceField.DataType.IsNumber() ? resourceField.Decimals : (byte)0,
                 AddToList = resourceField.AddToList,
                 PromptToAdd = resourceField.AddToList ? resourceField.PromptToAdd : false
             };

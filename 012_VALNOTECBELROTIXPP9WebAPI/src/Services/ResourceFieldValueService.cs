@@ -1,6 +1,5 @@
-using VALNOTEC.BelroTix.Model;
+using VALNOTEC.ProPricer.Model;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
-using VALNOTEC.BELROTIX.PP9WebAPI.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,13 +1,11 @@
-using VALNOTEC.BelroTix.Data;
-using VALNOTEC.BelroTix.Data.Core;
-using VALNOTEC.BelroTix.Model;
-using VALNOTEC.BelroTix.Model.General;
-using VALNOTEC.BelroTix.Model.General.DataAnnotations;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.BELROTIX.PP9WebAPI.DTOs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VALNOTEC.BelroTix.Model.WorksheetContainer;
 
 namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 {

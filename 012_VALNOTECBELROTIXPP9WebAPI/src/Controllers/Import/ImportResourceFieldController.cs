@@ -47,7 +47,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Controllers.Import
     {
       using (var ws = OpenWorkspace(connInfo))
       {
-        var service = new ResourceFieldService(ws);
+        var service = new PP9WebAPI.Import.Services.ResourceFieldService(ws);
         return new ResourceFieldResponse()
         {
           ResourceFields = service.GetResourceFields(proposalId).ToArray()

@@ -6,7 +6,6 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
     using System.Linq;
     using Contract = VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts;
     using DTO = VALNOTEC.BELROTIX.PP9WebAPI.Import.DTOs;
-    using VALNOTEC.BELROTIX.PP9WebAPI.Import.Importer;
     using VALNOTEC.BELROTIX.PP9WebAPI.Import.Model;
     using VALNOTEC.BELROTIX.PP9WebAPI.Services;
     using VALNOTEC.ProPricer.Data;
@@ -94,7 +93,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                 ImportDataStorage storage = context.Storage;
                 foreach (Title title in FLEXPBSField.TitleTable.Elements.Items(false, false))
                 {
-                    ImportPBSHelper.AddPBS(new CESummaryFieldValue(new CETitle(title)), storage, false, (int)DataType.Text, true, "", "", null, null);
+                    ImportPBSHelper.AddPBS(new CESummaryFieldValue(new CETitle(title)), storage, false, (int)SummaryFieldDataType.Text, true, "", "", null, null);
                 }
             }
         }
@@ -129,8 +128,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             // The task offset counts units from the proposal start to the task start.
             int taskOffset = this.CalculateOffset(task.Period, proposal.Period);
             TaskCustomFieldResults result = this.ProcessTaskCustomFields(context, task, proposal.SummaryFieldDefinitions);
-            SummaryFieldTextElement FLEXTaskInternalDoc = task.GetAssociatedTextElement(TaskTextCategory.Internal);
-            SummaryFieldTextElement FLEXTaskCostManagerDoc = task.GetAssociatedTextElement(TaskTextCategory.Email);
+            SummaryFieldTextElement FLEXTaskInternalDoc = task.GetAssociatedTextElement(TaskTextCategory.BOE);
+            SummaryFieldTextElement FLEXTaskCostManagerDoc = task.GetAssociatedTextElement(TaskTextCategory.SOW);
             AttachmentCollection attachment = this.ResolveTaskAttachments(FLEXTaskInternalDoc, context.Mappings.TextLinkType);
             AttachmentCollection attachment2 = this.ResolveTaskAttachments(FLEXTaskCostManagerDoc, context.Mappings.TextLinkType);
 
@@ -195,8 +194,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                 return null;
             }
 
-            SummaryFieldTextElement FLEXTaskInternalDoc = task.GetAssociatedTextElement(TaskTextCategory.Internal);
-            SummaryFieldTextElement FLEXTaskCostManagerDoc = task.GetAssociatedTextElement(TaskTextCategory.Email);
+            SummaryFieldTextElement FLEXTaskInternalDoc = task.GetAssociatedTextElement(TaskTextCategory.BOE);
+            SummaryFieldTextElement FLEXTaskCostManagerDoc = task.GetAssociatedTextElement(TaskTextCategory.SOW);
             AttachmentCollection attachment = this.ResolvePBSAttachments(FLEXTaskInternalDoc, pbs);
             AttachmentCollection attachment2 = this.ResolvePBSAttachments(FLEXTaskCostManagerDoc, pbs);
             string costManagerAttachment = this.ResolvePBSText(FLEXTaskCostManagerDoc, pbs);
@@ -206,7 +205,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
 
             // The first flag is true only for type 1 fields that have a title table. The second
             // flag is true when the type is not 3 and the sort type is 2.
-            return ImportPBSHelper.AddPBS(ImportPBSHelper.CreateCESummaryFieldValueFrom(value), context.Storage, pbs.DataType == (ProPricer.Data.SummaryFieldDataType)1 && pbs.TitleTable != null, (int)DataType.Text, pbs.DataType != (ProPricer.Data.SummaryFieldDataType)3 && pbs.SortType == (ProPricer.Data.SummaryFieldSortType)2, costManagerAttachment, internalAttachment, CESummaryFieldValueAttachments, Docs);
+            return ImportPBSHelper.AddPBS(ImportPBSHelper.CreateCESummaryFieldValueFrom(value), context.Storage, pbs.DataType == (ProPricer.Data.SummaryFieldDataType)1 && pbs.TitleTable != null, (int)SummaryFieldDataType.Text, pbs.DataType != (ProPricer.Data.SummaryFieldDataType)3 && pbs.SortType == (ProPricer.Data.SummaryFieldSortType)2, costManagerAttachment, internalAttachment, CESummaryFieldValueAttachments, Docs);
         }
 
         private IEnumerable<DTO.PBSAttachmentDTO> ProcessPBSAttachments(AttachmentCollection attachments)
@@ -245,7 +244,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
         private SummaryFieldValue GetSummaryFieldValue(Task task, SummaryFieldDefinition definition)
         {
             // A task with no value for this field gets SummaryFieldValue.Empty instead of null.
-            SummaryFieldValue? value = task.SummaryFields[definition];
+            SummaryFieldValue? value = task.SummaryFields[definition.Name];
             return value ?? SummaryFieldValue.Empty;
         }
 
@@ -313,7 +312,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             NameType resourceIdType = resource.GetProposal().ResourceIdType;
             // With General ids, the alias takes the resource's own name instead of the assignment
             // name.
-            bool isRestricted = resourceIdType == NameType.General;
+            bool isRestricted = resourceIdType == NameType.Text;
             // A calendar is added only when the resource has one, with its hours copied as
             // key-value pairs.
             DTO.AccountingCalendarDTO accountingCalenderDTO = resource.Info.Calendar == null ? null : context.Storage.AddAccountingCalendar(resource.Info.Calendar.Name, resource.Info.Calendar.Description, resource.Info.Calendar.Hours.Select(x => Tuple.Create(x.Key.Value, x.Value)).ToList());
@@ -359,7 +358,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             DTO.TravelDTO travelDTO = context.Storage.AddTravel(cachePBSId, travel.Name, destinationDTO.Id, resourceDTO.Id, travel.Comments, travel.People, travel.Days, expenses, travel.ResourceAssignmentInfo.Fee, burdenPoolDTO == null ? (Guid?)null : burdenPoolDTO.Id, rateBandDTO == null ? (Guid?)null : rateBandDTO.Id, resourceFields.GetExternalCustomFieldValues(), resourceFields.GetCustomFieldValues());
             // Travel estimates always use the Time amount type, so their hours flag is always
             // false.
-            this.ProcessEstimates(context, task, travel.Spread, cachePBSId, cacheTaskId, travelDTO.Id, EstimateType.Travel, ResourceAmountType.Time, travel.ResourceAssignmentInfo.Fee);
+            this.ProcessEstimates(context, task, travel.Spread, cachePBSId, cacheTaskId, travelDTO.Id, EstimateType.Travel, ResourceAmountType.Units, travel.ResourceAssignmentInfo.Fee);
         }
 
         private DTO.TravelExpenseDTO[] ProcessTravelExpenses(ImportProposalContext context, TravelAssignment.ExpenseCollection expenses, bool weeklyDataEnabled, bool monthlyDataEnabled, bool hasBandRateTable)
@@ -489,7 +488,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             // A discrete spread stores only its distribution and returns here, so it never records
             // a curve, amount or period. An empty or missing distribution produces no estimate at
             // all.
-            if (spreadInfo.Method == SpreadMethod.Discrete)
+            if (spreadInfo.Method.IsDiscrete())
             {
                 IAmountCollection distribution = spreadInfo?.Distribution;
                 if (distribution != null && distribution.Count() > 0)
@@ -499,16 +498,16 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                     // start year, plus 1 when the fiscal start month comes before the task start
                     // month. For example, years one apart with fiscal start month 3 and task start
                     // month 5 give 1 + 1 = 2.
-                    int fiscalYearOffset = task.Parent.FiscalYearDefinition != FiscalYearDefinition.ByEndMonth ? 0 : (task.Period.Start.Value.Year - task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
+                    int fiscalYearOffset = task.Parent.FiscalYearDefinition != FiscalYearDefinition.LastMonth ? 0 : (task.Period.Start.Value.Year - task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
                     // Discrete amounts are measured from this frame. A yearly timescale uses the
                     // fiscal year start moved by the fiscal year offset. Other timescales use the
                     // task start, and a week-based task period is first converted to days so its
                     // start is a day frame.
-                    var containerTimeFrame = task.Parent.Timescale != TimeUnit.Year ? (task.Period.Unit != TimeUnit.Week ? task.Period.Start.Value : task.Period.ConvertTo(TimeUnit.Day).Start.Value) : task.Parent.FiscalYearPeriod.Start.Value + fiscalYearOffset;
+                    var containerTimeFrame = task.Parent.Timescale != TimeUnit.Year ? (task.Period.Unit != TimeUnit.Day ? task.Period.Start.Value : task.Period.ConvertTo(TimeUnit.Day).Start.Value) : task.Parent.FiscalYearPeriod.Start.Value + fiscalYearOffset;
                     // Each distribution entry keeps its amount, but its time frame is replaced by
                     // its unit offset from the container frame.
                     KeyValuePair<int, double>[] amounts = distribution.Select<KeyValuePair<TimeFrame, double>, KeyValuePair<int, double>>((KeyValuePair<TimeFrame, double> e) => new KeyValuePair<int, double>(this.CalculateOffset(e.Key, containerTimeFrame), e.Value)).ToArray<KeyValuePair<int, double>>();
-                    context.Storage.AddDiscreteEstimate(pbsId, taskId, ownerId, estimateType.ToString(), amounts, amountType == ResourceAmountType.Hours, fee);
+                    context.Storage.AddDiscreteEstimate(pbsId, taskId, ownerId, estimateType.ToString(), amounts, amountType == ResourceAmountType.EquivalentHeads, fee);
                 }
                 return;
             }
@@ -520,7 +519,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             }
             // A missing spread amount is stored as 0. The offset counts from the task start, not
             // the proposal start, and the duration is the spread's own period length.
-            context.Storage.AddEstimate(pbsId, taskId, ownerId, estimateType.ToString(), ((curve != null) ? new Guid?(curve.Id) : null), spreadInfo.Method.ToString(), spreadInfo.Amount.GetValueOrDefault(), CalculateOffset(spreadInfo.Period, task.Period), spreadInfo.Period.Duration, amountType == ResourceAmountType.Hours, fee);
+            context.Storage.AddEstimate(pbsId, taskId, ownerId, estimateType.ToString(), ((curve != null) ? new Guid?(curve.Id) : null), spreadInfo.Method.ToString(), spreadInfo.Amount.GetValueOrDefault(), CalculateOffset(spreadInfo.Period, task.Period), spreadInfo.Period.Duration, amountType == ResourceAmountType.EquivalentHeads, fee);
         }
 
         private int CalculateOffset(TimePeriod period, TimePeriod container)

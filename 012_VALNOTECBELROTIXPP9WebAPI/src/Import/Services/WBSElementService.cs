@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                         task.Open();
                         try
                         {
-                            var value = task.SummaryFields[WbsField];
+                            var value = task.SummaryFields[WbsField.Name];
 
                             // Tasks with no entry or an empty value for this field are skipped and
                             // appear in no element's TaskIds.
@@ -89,8 +89,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
 
         private void GetUnusedWBSElements(SummaryFieldDefinition definition)
         {
-            // Only a WBS catalog field with a title table has unused titles to add.
-            if(definition.DataType != SummaryFieldDataType.WBSCatalog || (definition.DataType == SummaryFieldDataType.WBSCatalog && definition.TitleTable == null))
+            // Only a text field with a title table (the WBS catalog) has unused titles to add.
+            if(definition.DataType != SummaryFieldDataType.Text || (definition.DataType == SummaryFieldDataType.Text && definition.TitleTable == null))
             {
                 return;
             }

@@ -404,6 +404,7 @@ namespace VALNOTEC.ProPricer.Data {
 	public enum TaskType: Byte {
 		Regular = 0,
 		Summary = 1,
+		Unbillable = 2,
 	}
 
 	[Serializable]

@@ -286,7 +286,7 @@ namespace VALNOTEC.ProPricer.Client
                         {
                             // A non-activated license that reports an error is fatal. Prompting is
                             // only done when there is no prior error.
-                            if (activation.LastErrorCode != ActivateLicenseErrorCode.LCA_NO_ERROR)
+                            if (activation.LastErrorCode != ActivateLicenseErrorCode.Success)
                             {
                                 throw new RegistrationException(string.Format(MiscTexts.ActivationErrorMsg, activation.LastErrorDescription));
                             }

@@ -510,8 +510,8 @@ namespace VALNOTEC.ProPricer.Data
 
 		public static bool IsValid(this ResourceAssignmentSourceType target)
 		{
-			// Only Circular is invalid. Every other source type passes GetValid.
-			return target != ResourceAssignmentSourceType.Circular;
+			// Only Undefined is invalid. Every other source type passes GetValid.
+			return target != ResourceAssignmentSourceType.Undefined;
 		}
 
 		public static IEnumerable<ResourceAssignmentSourceType> GetValid(this IEnumerable<ResourceAssignmentSourceType> source)

@@ -2,6 +2,7 @@ using System;
 
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core;

@@ -1,4 +1,5 @@
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.General;
 using VALNOTEC.ProPricer.Model.Core;

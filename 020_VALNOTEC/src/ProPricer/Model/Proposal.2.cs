@@ -355,7 +355,7 @@ namespace VALNOTEC.ProPricer.Model
             // Throws when Lock is requested but the buffer lacks it: the XOR with dataNeeded keeps
             // only needed flags that differ, so a Lock that is needed and absent stays set. Lock
             // data is never fetched on demand here.
-            if (((DataBuffer.DataFlags ^ dataNeeded) & dataNeeded & CoreDataFlags.Lock) != 0)
+            if (((DataBuffer.DataFlags ^ dataNeeded) & dataNeeded & CoreDataFlags.Master1) != 0)
                 throw new InvalidOperationException();
 
             base.EnsureDataIsAvailable(dataNeeded);

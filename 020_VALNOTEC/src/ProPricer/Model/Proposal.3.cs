@@ -200,7 +200,7 @@ namespace VALNOTEC.ProPricer.Model
         /// </summary>
         public Rate GetTravelRate(Travel travel, TravelExpenseDefinition expense, TravelRateType type, TimeFrame period)
         {
-            if (travel == null || expense == null || period.Unit == TimeUnit.Unknown)
+            if (travel == null || expense == null || period.Unit == TimeUnit.Undefined)
                 throw new InvalidOperationException();
 
             using (var s = OpenAccessibleScope()) {

@@ -617,12 +617,11 @@ namespace VALNOTEC.ProPricer.Model
                 }
 
                 /// <summary>
-                /// Only Hour up to Week in the standard data model, and Hour up to Day otherwise;
-                /// values outside that range are never offered.
+                /// Only Year up to Month; values outside that range are never offered.
                 /// </summary>
                 protected override bool CoreSupports(PeriodUnit value)
                 {
-                    return value >= PeriodUnit.Hour && value <= (DataModel.Type == DataModelType.Standard ? PeriodUnit.Week : PeriodUnit.Day);
+                    return value >= VALNOTEC.ProPricer.Data.PeriodUnit.Year && value <= VALNOTEC.ProPricer.Data.PeriodUnit.Month;
                 }
 
                 /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using VALNOTEC.ProPricer.Model.Core;
 
 using CORE = VALNOTEC.ProPricer.Model.Core;
 using DATA = VALNOTEC.ProPricer.Data;

@@ -136,49 +136,49 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                 startDate: (DateTime)proposal.StartDate,
                 endDate: (DateTime)proposal.EndDate,
                 dueDate: (DateTime)proposal.DueDate,
-                locked: proposal.Locked);
+                isLocked: proposal.Locked);
 
             context.Storage.AddProposalGeneral(
                 id: Guid.NewGuid(),
                 manager: proposal.Manager,
                 number: proposal.Number,
-                rfq: proposal.RFQ,
+                customerRFQ: proposal.RFQ,
                 businessUnit: proposal.BusinessUnit,
-                calendar: proposal.Calendar?.Name,
+                accountingCalendar: proposal.Calendar?.Name,
                 contractType: proposal.ContractType.ToString(),
-                profitFactor: proposal.GlobalProfitFactor,
-                price: proposal.TargetPrice,
-                timescaledPeriodUnit: (byte)proposal.TimescaledPeriodUnit,
+                profitFee: proposal.GlobalProfitFactor,
+                targetPrice: proposal.TargetPrice,
+                timescale: (byte)proposal.TimescaledPeriodUnit,
                 fiscalStartMonth: proposal.FiscalStartMonth,
                 fiscalYearDefinition: (byte)proposal.FiscalYearDefinition,
-                periodUnit: (byte)proposal.PeriodUnit);
+                dateType: (byte)proposal.PeriodUnit);
 
             context.Storage.AddProposalReportSettings(proposal.RptFooter, proposal.RptHeadLines);
 
             // Number and Date fields force a matching sort type, whatever sort type is stored on
             // the definition. This rule is repeated in ProcessPBS and must stay in line with it.
-            var sortType = pbsDef.DataType == SummaryFieldDataType.Number ? SummaryFieldSortType.Number :
-                           pbsDef.DataType == SummaryFieldDataType.Date ? SummaryFieldSortType.Date : pbsDef.SortType;
+            var sortType = pbsDef.DataType == SummaryFieldDataType.Number ? SummaryFieldSortType.Numeric :
+                           pbsDef.DataType == SummaryFieldDataType.Date ? SummaryFieldSortType.Numeric : pbsDef.SortType;
             context.Storage.AddProposalDefaults(
                 id: Guid.NewGuid(),
-                taskCustomFieldTextLink: proposal.TaskIdLabel,
-                sortBy: proposal.TaskIdSortType.ToString(),
-                taskCustomFieldTextLinkLabel: GetTaskCustomFieldTextLink(proposal, pbsDef.Name),
-                taskCustomFieldSortType: sortType.ToString(),
-                pbsCustomFieldSortType: pbsDef.Name,
+                taskIdName: proposal.TaskIdLabel,
+                taskSortOrder: proposal.TaskIdSortType.ToString(),
+                taskCustomFieldTextLink: GetTaskCustomFieldTextLink(proposal, pbsDef.Name),
+                pbsSortOrder: sortType.ToString(),
+                pbsName: pbsDef.Name,
                 profitType: proposal.ProfitType.ToString(),
-                accountingHoursPerMonth: (short)(proposal.AccountingHoursPerMonth ?? proposal.Parent.SystemSettings.AccountingHoursPerMonth),
-                taskCustomFieldMaxLength: proposal.TaskIdMaxLength,
-                resourceDecimals: proposal.ResourceDecimals,
-                resourceEquivalentHeadsDecimal: proposal.EquivalentHeadsDecimals);
+                defaultAccountHours: (short)(proposal.AccountingHoursPerMonth ?? proposal.Parent.SystemSettings.AccountingHoursPerMonth),
+                taskIdLength: proposal.TaskIdMaxLength,
+                proposalResourceDecimalPrecision: proposal.ResourceDecimals,
+                equivalentHeadDecimalPrecision: proposal.EquivalentHeadsDecimals);
 
             context.Storage.AddProposalTravelInfo(
                 id: Guid.NewGuid(),
                 peoplePerCar: proposal.PeoplePerCar,
-                expenseFormula: proposal.MiscQtyFormula.ToString(),
-                perDiemSingle: proposal.PerDiemSingleDay,
-                perDiemFirst: proposal.PerDiemFirstDay,
-                perDiemLast: proposal.PerDiemLastDay);
+                miscQtyFormula: proposal.MiscQtyFormula.ToString(),
+                perDiemSingleDayPercent: proposal.PerDiemSingleDay,
+                perDiemFirstDayPercent: proposal.PerDiemFirstDay,
+                perDiemLastDayPercent: proposal.PerDiemLastDay);
 
             ProcessTaskCustomFields(context, proposal);
             ProcessProposalResourceFields(context, proposal);
@@ -213,7 +213,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                     context.Storage.AddCustomTaskFieldDefinition(
                         name: definition.Name,
                         dataType: dataType,
-                        sortType: sortType,
+                        sortOrder: sortType,
                         required: definition.Required);
 
                 // proposal values
@@ -235,15 +235,15 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             SummaryFieldDefinition definition,
             CustomTaskFieldDefinitionDTO dto)
         {
-            if (definition.DataType != SummaryFieldDataType.StandardValueList)
+            if (definition.DataType != SummaryFieldDataType.List)
             {
                 return;
             }
 
-            foreach (var value in definition.ValueList.Items(includeInvisibles: false, includeDeletedItems: false))
+            foreach (var value in definition.ValueList.Items(false, false))
             {
                 context.Storage.AddCustomTaskFieldValue(
-                    customTaskFieldDefinitionId: dto.Id,
+                    definition: dto.Id,
                     value: value.Value,
                     description: value.Description);
             }
@@ -256,7 +256,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
         {
             // Only title-tree fields that actually have a title table contribute element names as
             // values.
-            if (definition.DataType != SummaryFieldDataType.TitleTree || definition.TitleTable == null)
+            if (definition.DataType != SummaryFieldDataType.Text || definition.TitleTable == null)
             {
                 return;
             }
@@ -264,7 +264,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             foreach (var value in definition.TitleTable.Elements.Items(false, false))
             {
                 context.Storage.AddCustomTaskFieldValue(
-                    customTaskFieldDefinitionId: dto.Id,
+                    definition: dto.Id,
                     value: value.Name,
                     description: value.Description);
             }
@@ -287,7 +287,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                 // Number fields always sort numerically. Date fields get an empty sort type, and
                 // other types keep their stored sort type.
                 case SummaryFieldDataType.Number:
-                    return SummaryFieldSortType.Number.ToString();
+                    return SummaryFieldSortType.Numeric.ToString();
                 case SummaryFieldDataType.Date:
                     return string.Empty;
             }
@@ -330,7 +330,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
             // Top-level title elements are added as PBS entries up front, even those with no task.
             // This uses no PBS text and no attachments.
-            var allowProcessTitleTableElements = pbsDef.DataType == SummaryFieldDataType.TitleTree &&
+            var allowProcessTitleTableElements = pbsDef.DataType == SummaryFieldDataType.Text &&
                                                  pbsDef.TitleTable != null;
 
             if (!allowProcessTitleTableElements)
@@ -355,7 +355,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                     continue;
                 }
 
-                var dataType = definition.DataType == ResourceFieldDataType.Alphabetic ? "Alphabetic" : "Numeric";
+                var dataType = definition.DataType == ResourceFieldDataType.Text ? "Alphabetic" : "Numeric";
                 var dto = context.Storage.AddCustomResourceFieldDefinition(definition.Name, dataType);
 
                 ProcessProposalResourceFieldValues(context, definition, dto);
@@ -372,7 +372,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             foreach (var value in definition.ValueList.Items(false, false))
             {
                 context.Storage.AddCustomResourceFieldValue(
-                    fieldDefinitionId: dto.Id,
+                    definition: dto.Id,
                     value: value.Value.ToString(),
                     description: value.Description);
             }
@@ -415,27 +415,27 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             // measured from the task start.
             var offset = CalculateOffset(task.Period, proposal.Period);
             var taskCustomFields = ProcessTaskCustomFields(context, task, taskFieldMaps);
-            var travelTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.Travel);
-            var pbsTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.PBS);
+            var travelTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.BOE);
+            var pbsTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.SOW);
             // Travel text and attachments go to the task, and PBS text goes to scope text. When
             // the text link equals the PBS field name, ResolveTask* return empty text and no
             // attachments, because ProcessPBS has already attached them to the PBS entry.
             var taskAttachments = ResolveTaskAttachments(context.Storage.GetProposalDefaults().TaskCustomFieldTextLink, pbsField, travelTextElement);
             var pbsAttachments = ResolveTaskAttachments(context.Storage.GetProposalDefaults().TaskCustomFieldTextLink, pbsField, pbsTextElement);
             var taskDTO = context.Storage.AddTask(
-                pbsId: pbsId,
+                pbs: pbsId,
                 name: task.Name,
                 description: task.Description,
                 offset: offset,
                 duration: duration,
                 quantity: task.Quantity, 
-                pbsText: ResolveTaskText(context.Storage.GetProposalDefaults().TaskCustomFieldTextLink, pbsField, travelTextElement), 
-                scopeText: ResolveTaskText(context.Storage.GetProposalDefaults().TaskCustomFieldTextLink, pbsField, pbsTextElement),
+                boe: ResolveTaskText(context.Storage.GetProposalDefaults().TaskCustomFieldTextLink, pbsField, travelTextElement), 
+                sow: ResolveTaskText(context.Storage.GetProposalDefaults().TaskCustomFieldTextLink, pbsField, pbsTextElement),
                 fee: task.Fee,
-                customTaskFields: taskCustomFields.GetValues(),
-                customTaskDateFields: taskCustomFields.GetDates(),
-                taskAttachments: ProcessTaskAttachments(taskAttachments),
-                pbsAttachments: ProcessTaskAttachments(pbsAttachments));
+                customTextFields: taskCustomFields.GetValues(),
+                customDateFields: taskCustomFields.GetDates(),
+                boeAttachments: ProcessTaskAttachments(taskAttachments),
+                sowAttachments: ProcessTaskAttachments(pbsAttachments));
             ProcessTaskResources(context, task, taskDTO.Id, pbsId, resourceFieldMaps);
             ProcessTaskTravels(context, task, taskDTO.Id, pbsId, resourceFieldMaps);
         }
@@ -479,7 +479,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             var summaryFieldValue = GetSummaryFieldValue(task, pbs);
             // A task whose PBS value is missing or of unknown type yields null, and ProcessTasks
             // then skips the whole task together with its resources and travels.
-            if (summaryFieldValue.Type == ProPricer.Data.SummaryFieldValueType.Unknown)
+            if (summaryFieldValue.Type == ProPricer.Data.SummaryFieldValueType.Empty)
             {
                 return null;
             }
@@ -487,8 +487,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             // This reads proposal defaults from storage, so ProcessProposalInfo must have run
             // first. ProcessProposal keeps that order.
             var textLink = context.Storage.GetProposalDefaults().TaskCustomFieldTextLink;
-            var travelTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.Travel);
-            var pbsTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.PBS);
+            var travelTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.BOE);
+            var pbsTextElement = task.GetAssociatedTextElement(ProPricer.Data.TaskTextCategory.SOW);
             // These attachment and text pairs are crossed on purpose relative to their variable
             // names. The PBS side takes travel attachments and PBS text, the task side takes PBS
             // attachments and travel text, and AddPBS receives them in that order.
@@ -500,14 +500,14 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             var tempPBSAttachmentCollection = ProcessPBSAttachments(pbsAttachments);
             var ceobj = ImportPBSHelper.CreateCESummaryFieldValueFrom(summaryFieldValue);
 
-            var sortType = pbs.DataType == SummaryFieldDataType.Number ? SummaryFieldSortType.Number :
-                pbs.DataType == SummaryFieldDataType.Date ? SummaryFieldSortType.Date : pbs.SortType;
+            var sortType = pbs.DataType == SummaryFieldDataType.Number ? SummaryFieldSortType.Numeric :
+                pbs.DataType == SummaryFieldDataType.Date ? SummaryFieldSortType.Numeric : pbs.SortType;
             var result = ImportProposalHelper.AddPBS(
                 ceobj, 
                 context.Storage,
-                pbs.DataType == SummaryFieldDataType.TitleTree && pbs.TitleTable != null,
+                pbs.DataType == SummaryFieldDataType.Text && pbs.TitleTable != null,
                 1,
-                sortType == SummaryFieldSortType.Number,
+                sortType == SummaryFieldSortType.Numeric,
                 pbsText,
                 taskText,
                 tempTaskAttachmentCollection,
@@ -550,7 +550,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
         private SummaryFieldValue GetSummaryFieldValue(Task task, SummaryFieldDefinition definition)
         {
-            var summaryFieldValue = task.SummaryFields[definition];
+            var summaryFieldValue = task.SummaryFields[definition.Name];
             if (!summaryFieldValue.HasValue)
             {
                 return SummaryFieldValue.Empty;
@@ -596,7 +596,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                     var dto = context.Storage.AddCustomTaskFieldDefinition(
                     name: definition.Name,
                     dataType: null,
-                    sortType: null,
+                    sortOrder: null,
                     required: false);
 
                     var tempMap = new TaskCustomFieldMap(definition.Id.Value, dto.Id);
@@ -650,17 +650,17 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
         private bool CanProcessSummaryFieldDefinition(SummaryFieldDefinition definition)
         {
-            return definition.DataType != SummaryFieldDataType.Unknown;
+            return definition.DataType != SummaryFieldDataType.Undefined;
         }
 
         private bool CanProcessResourceFieldDefinition(IResourceFieldDefinition definition)
         {
-            return definition.DataType != ResourceFieldDataType.Unknown;
+            return definition.DataType != ResourceFieldDataType.Undefined;
         }
 
         private bool CanProcessTaskSummaryFieldValue(SummaryFieldValue summaryFieldValue)
         {
-            return summaryFieldValue.Type != SummaryFieldValueType.Unknown;
+            return summaryFieldValue.Type != SummaryFieldValueType.Empty;
         }
 
         private void ProcessTaskResources(ImportFullProposalContext context, Task task, Guid cacheTaskId, Guid cachePBSId, IList<CustomResourceFieldMap> resourceFieldMaps)
@@ -673,15 +673,15 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
         private void ProcessTaskResource(ImportFullProposalContext context, Task task, ResourceAssignment resource, Guid cacheTaskId, Guid cachePBSId, IList<CustomResourceFieldMap> resourceFieldMaps)
         {
-            // With the ResourceId id type the alias is keyed by the resource's own name; otherwise
+            // With the AutoNumber id type the alias is keyed by the resource's own name; otherwise
             // it uses the assignment name. The id type value is stored as a byte.
             var resourceIdType = task.GetProposal().ResourceIdType;
-            var cached = resourceIdType == ProPricer.Data.ResourceIdType.ResourceId;
+            var cached = resourceIdType == ProPricer.Data.NameType.AutoNumber;
 
             var calendar = resource.Info.Calendar != null ? context.Storage.AddAccountingCalendar(
                                                                 name: resource.Info.Calendar.Name,
                                                                 description: resource.Info.Calendar.Description,
-                                                                calendarHours: resource.Info.Calendar.Hours.Select(x => Tuple.Create(x.Key.Value, x.Value)).ToList()) : null;
+                                                                hours: resource.Info.Calendar.Hours.Select(x => Tuple.Create(x.Key.Value, x.Value)).ToList()) : null;
 
             var burdenPool = resource.Info.BurdenPool != null ? 
                 context.Storage.AddBurdenPool(resource.Info.BurdenPool.Name, resource.Info.BurdenPool.Description) : null;
@@ -695,8 +695,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             var dto = context.Storage.AddResource(
                 name: resource.Info.Resource.Name, 
                 description: resource.Info.Resource.Description,
-                resourceType: resource.Info.Resource.Type.ToString(),
-                resourceClass: resource.Info.ResourceClass.GetNameOrDefault(), 
+                type: resource.Info.Resource.Type.ToString(),
+                @class: resource.Info.ResourceClass.GetNameOrDefault(), 
                 rateType: resource.RateType.ToString());
             var resourceFields = ProcessResourceFields(context, resource.Info, resourceFieldMaps);
             var alias = context.Storage.AddAlias(
@@ -758,19 +758,19 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
             var expenses = ProcessTravelExpenses(context, travel.Expenses, hasWeeklyFlags, hasMonthlyFlags, hasBandRateTable, resourceFieldMaps);
             var travelDTO = context.Storage.AddTravel(
-            taskId: cacheTaskId,
-            pbsId: cachePBSId,
+            task: cacheTaskId,
+            pbs: cachePBSId,
             name: travel.Name,
-            destinationId: destination.Id,
-            resourceId: resource.Id,
-            comments: travel.Comments,
+            destination: destination.Id,
+            resource: resource.Id,
+            comment: travel.Comments,
             people: travel.People,
             days: travel.Days,
             expenses: expenses,
             fee: travel.ResourceAssignmentInfo.Fee,
             burdenPool: burdenPool?.Id,
             rateBand: rateBand?.Id,
-            customExternalFields: resourceFields.GetExternalCustomFieldValues(),
+            externalCustomFields: resourceFields.GetExternalCustomFieldValues(),
             customFields: resourceFields.GetCustomFieldValues());
             if (context.ImportInfo.IncludeEstimates)
             {
@@ -832,9 +832,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             // when it is overridden; a null tells the consumer to use the table rate. Other
             // timescales always export the rate.
             var allowRateOverridesImport =
-                expense.Parent.ParentProposal.TravelRateTimescale == TimeUnit.Monthly
-                || expense.Parent.ParentProposal.TravelRateTimescale == TimeUnit.Yearly
-                || expense.Parent.ParentProposal.TravelRateTimescale == TimeUnit.Quarterly;
+                expense.Parent.ParentProposal.TravelRateTimescale == TimeUnit.Month
+                || expense.Parent.ParentProposal.TravelRateTimescale == TimeUnit.Year
+                || expense.Parent.ParentProposal.TravelRateTimescale == TimeUnit.Quarter;
             // Monthly rental takes precedence over weekly and also carries the third quantity and
             // rate. Weekly fields are added only when the weekly flags are also on.
             if (expense.Definition.Type == TravelExpenseType.RentalCar && monthlyDataEnabled)
@@ -983,7 +983,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
             // A distribution spread with entries is written as a discrete estimate and returns. An
             // empty or missing distribution writes nothing at all, because the curve branch below
             // runs only for non-distribution methods.
-            if (spreadInfo.Method == SpreadMethod.Distribution)
+            if (spreadInfo.Method.IsDiscrete())
             {
                 var distribution = spreadInfo?.Distribution;
                 if (distribution != null && distribution.Count() > 0)
@@ -992,15 +992,15 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                     // and fiscal-year start, plus one when the task starts after the fiscal start
                     // month. Example: task starting in year Y+2 in month 9, fiscal year period
                     // starting in year Y, fiscal start month 7 gives 2 + 1 = 3.
-                    var fiscalYearOffset = task.Parent.FiscalYearDefinition != FiscalYearDefinition.Fiscal ? 
+                    var fiscalYearOffset = task.Parent.FiscalYearDefinition != FiscalYearDefinition.LastMonth ? 
                         0 : ((int)task.Period.Start.Value.Year - (int)task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
 
                     // Distribution keys are measured from this origin. Non-yearly timescales use
                     // the task start, with weekly periods first converted to monthly so keys and
                     // origin share a unit. Yearly timescales use the fiscal-year start moved by
                     // the offset above.
-                    var containerTimeFrame = task.Parent.Timescale != TimeUnit.Yearly ? 
-                        task.Period.Unit != TimeUnit.Weekly ? task.Period.Start.Value : task.Period.ConvertTo(TimeUnit.Monthly).Start.Value : 
+                    var containerTimeFrame = task.Parent.Timescale != TimeUnit.Year ? 
+                        task.Period.Unit != TimeUnit.Day ? task.Period.Start.Value : task.Period.ConvertTo(TimeUnit.Month).Start.Value : 
                             task.Parent.FiscalYearPeriod.Start.Value + fiscalYearOffset;
 
                     // Each distribution key becomes an integer offset from the origin, keeping its
@@ -1012,12 +1012,12 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                                 CalculateOffset(period: e.Key, container: containerTimeFrame),
                                 value: e.Value)).ToArray();
                     context.Storage.AddDiscreteEstimate(
-                        pbsId: pbsId,
-                        taskId: taskId,
-                        ownerId: ownerId,
-                        estimateType: estimateType.ToString(),
-                        estimateValue: mappedDistribution,
-                        discrete: amountType == ResourceAmountType.Discrete,
+                        pbs: pbsId,
+                        task: taskId,
+                        owner: ownerId,
+                        ownerType: estimateType.ToString(),
+                        values: mappedDistribution,
+                        isEquivalentHeads: amountType == ResourceAmountType.EquivalentHeads,
                         fee: fee);
 
                     return;
@@ -1035,16 +1035,16 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                 // period. A missing amount is written as 0.0, and a spread without a curve is
                 // still written with a null curve id.
                 context.Storage.AddEstimate(
-                   pbsId: pbsId,
-                   taskId: taskId,
-                   ownerId: ownerId,
+                   pbs: pbsId,
+                   task: taskId,
+                   owner: ownerId,
                    estimateType: estimateType.ToString(),
-                   curveId: curveId?.Id,
-                   curveMethod: spreadInfo.Method.ToString(),
-                   curveAmount: spreadInfo.Amount ?? 0.0,
+                   curve: curveId?.Id,
+                   method: spreadInfo.Method.ToString(),
+                   amount: spreadInfo.Amount ?? 0.0,
                    offset: CalculateOffset(spreadInfo.Period, task.Period),
                    duration: spreadInfo.Period.Duration,
-                   discrete: amountType == ResourceAmountType.Discrete,
+                   isEquivalentHeads: amountType == ResourceAmountType.EquivalentHeads,
                    fee: fee);
             }
         }

@@ -649,10 +649,10 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
                     public const bool EnableProcessLog = false;
                     public const bool EnableProcessLogCopy = false;
                     /// <summary>
-                    /// Depends on the data model type when first accessed: a Legacy model defaults
+                    /// Depends on the data model type when first accessed: a Contractor model defaults
                     /// to Hours, and any other model to EquivHeads.
                     /// </summary>
-                    public static readonly LaborResDisplay LaborResDisplay = (DataModel.Type == DataModelType.Legacy) ? LaborResDisplay.Hours : LaborResDisplay.EquivHeads;
+                    public static readonly LaborResDisplay LaborResDisplay = (DataModel.Type == DataModelType.Contractor) ? LaborResDisplay.Hours : LaborResDisplay.EquivHeads;
                     public const NameType ResourceIdType = NameType.None;
                 }
 

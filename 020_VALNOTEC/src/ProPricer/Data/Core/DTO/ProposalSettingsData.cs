@@ -484,7 +484,7 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO {
                 /// Computed once per process from the data model, so it cannot be const like the
                 /// other defaults.
                 /// </summary>
-                public static readonly LaborResDisplay LaborResDisplay = DataModel.Type == DataModelType.Hour ? VALNOTEC.ProPricer.Data.LaborResDisplay.Hours : VALNOTEC.ProPricer.Data.LaborResDisplay.EquivHeads;
+                public static readonly LaborResDisplay LaborResDisplay = DataModel.Type == DataModelType.Contractor ? VALNOTEC.ProPricer.Data.LaborResDisplay.Hours : VALNOTEC.ProPricer.Data.LaborResDisplay.EquivHeads;
                 public static readonly bool IgnoreDefaultCurve = !DataModel.HasDefaultSpreadCurve;
                 public const TimeUnit PeriodUnit = TimeUnit.Month;
                 public const NameType TaskIdType = NameType.Text;

@@ -143,7 +143,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
                         else if (valueType == CustomFieldValueType.Number)
                             value = (double)fieldData.Data.Value;
                         else if (valueType == CustomFieldValueType.Date)
-                            value = ((DateTime)fieldData.Data.Value).ToTimeFrame(TimeUnit.Date);
+                            value = ((DateTime)fieldData.Data.Value).ToTimeFrame(TimeUnit.Day);
                         else throw new InvalidCastException();
                         definition.SetValue(owner, value);
                         readValueIdList.Add(definition);

@@ -344,11 +344,11 @@ internal void InitializeDefaults()
 	// A new proposal starts with a one-month period. Start and end are both the creation date.
 	Period = new TimePeriod(PeriodUnit, start: now, end: now);
 	DueDate = now.ToTimeFrame(TimeUnit.Day);
-	// Fiscal-year data models get a yearly timescale; every other model is monthly.
+	// The contractor data model gets a yearly timescale; every other model is monthly.
 	TimescaledPeriodUnit = DataModel.Type switch
 	{
-		DataModelType.FiscalYear   => PeriodUnit.Year,
-		_                          => PeriodUnit.Month
+		DataModelType.Contractor   => VALNOTEC.ProPricer.Data.PeriodUnit.Year,
+		_                          => VALNOTEC.ProPricer.Data.PeriodUnit.Month
 	};
 	FiscalYearStart = ss.FiscalStartMonth;
 	FiscalYearDefinition = ss.FiscalYearDefinition;

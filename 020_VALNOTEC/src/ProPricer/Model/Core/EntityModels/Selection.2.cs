@@ -114,7 +114,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             /// </summary>
             protected override void OnChildCollectionEdited(BusinessObjectCollection sender, BOCollectionEditEventArgs e)
             {
-                editContext.SetModificationFlags(CoreDataFlags.Master1);
+                editContext.SetModificationFlags(CoreDataFlags.Master1, true);
                 ValidationManager.Invalidate(PropertyIds.Criteria);
             }
 

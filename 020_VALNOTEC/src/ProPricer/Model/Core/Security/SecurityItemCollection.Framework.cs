@@ -363,7 +363,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
 			}
 			else if (info.EntityInfo != null && info.IsDefinedFor(Type))
 			{
-				if (Type == PermissionInfoType.Standard || info.LockedProposalRelevance == LockedProposalRelevance.PopupWarning)
+				if (Type == PermissionInfoType.Standard || info.LockedProposalRelevance == LockedProposalRelevance.Relevant)
 				{
 					Children = new EntitySecurityItemCollection(this);
 				}

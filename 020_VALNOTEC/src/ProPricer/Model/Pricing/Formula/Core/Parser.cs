@@ -568,7 +568,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Formula.Core
         private bool ValidateContext(FunctionNode item, FunctionInfo info)
         {
             // Only base-field functions depend on context; every other function is valid anywhere.
-            if (info.Type != FunctionType.BaseField)
+            if (info.Type != FunctionType.Base)
                 return true;
 
             if (!allowBaseExpression)

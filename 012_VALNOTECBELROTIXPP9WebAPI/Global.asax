@@ -1,0 +1,1 @@
+<%@ Application Inherits="VALNOTEC.BELROTIX.PP9WebAPI.WebApiApplication" Language="C#" %>
