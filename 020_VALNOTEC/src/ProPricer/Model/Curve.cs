@@ -37,6 +37,32 @@ namespace VALNOTEC.ProPricer.Model
 		}
 
 		/// <summary>
+		/// The library's system curves.
+		/// </summary>
+		public SystemCurves System
+		{
+			get { return new SystemCurves(this); }
+		}
+
+		/// <summary>
+		/// The system curves of a library, one property per system curve the model names.
+		/// </summary>
+		public struct SystemCurves
+		{
+			private readonly CurveLibrary library;
+
+			internal SystemCurves(CurveLibrary library)
+			{
+				this.library = library;
+			}
+
+			public Curve CurveEven
+			{
+				get { return library.Find(SystemCurveDefinition.CurveEven.Id); }
+			}
+		}
+
+		/// <summary>
 		/// The curve of the given type with this name, or null.
 		/// </summary>
 		public Curve Find(string name, CurveType type)

@@ -77,10 +77,10 @@ namespace VALNOTEC.ProPricer.Model
 			{
 				if (!append)
 				{
-					foreach (var item in target.MaterialAssignments.ToArray<MaterialAssignment>())
+					foreach (var item in target.MaterialAssignments.ItemsToCopy().ToArray())
 						item.ParentCollection.Delete(x => x == item);
 				}
-				foreach (var item in MaterialAssignments.ToArray<MaterialAssignment>())
+				foreach (var item in MaterialAssignments.ItemsToCopy())
 					item.CopyToCore(target.MaterialAssignments.AddNew(null));
 			}
 
