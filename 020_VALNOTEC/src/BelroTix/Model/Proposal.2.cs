@@ -817,7 +817,7 @@ namespace VALNOTEC.ProPricer.Model
     /// An end that falls before the start is moved to the start, so a large shrink leaves a
     /// single-unit period.
     /// </summary>
-    private static TimePeriod AdjustEnd(TimePeriod period)
+    internal static TimePeriod AdjustEnd(TimePeriod period)
     {
       if (period.HasStart && period.HasEnd && period.End.Value.Offset < period.Start.Value.Offset)
         return period.WithEnd(period.Start);

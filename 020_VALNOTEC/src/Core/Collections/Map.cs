@@ -59,6 +59,8 @@ namespace VALNOTEC.Core.Collections
 
         public bool Remove(TKey key) => buffer.Remove(key);
 
+        public bool Remove(TKey key, out TValue value) => buffer.Remove(key, out value);
+
         public void RemoveAt(int index) => buffer.RemoveAt(index);
 
         public void RemoveRangeFromBack(int count) => buffer.RemoveRangeFromBack(count);

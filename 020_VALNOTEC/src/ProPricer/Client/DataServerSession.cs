@@ -839,7 +839,7 @@ namespace VALNOTEC.ProPricer.Client
             {                
             }
 
-            return Task.CompletedTask;
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         System.Threading.Tasks.Task IDataServerClient.UpdateChatUserStatus(EntityId userId, ChatUserStatus status)
@@ -852,7 +852,7 @@ namespace VALNOTEC.ProPricer.Client
             {
             }
 
-            return Task.CompletedTask;
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         #endregion

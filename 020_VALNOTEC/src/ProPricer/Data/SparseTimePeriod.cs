@@ -207,6 +207,28 @@ namespace VALNOTEC.ProPricer.Data
             return modCount == 0 ? this : new SparseTimePeriod { unit = unit, ranges = ranges };
         }
 
+        /// <summary>
+        /// Returns the index of the range that holds <paramref name="value"/>, or -1 when it falls
+        /// in a gap or outside the period. The ranges are in ascending order, so they are searched
+        /// by halves.
+        /// </summary>
+        private int FindRange(TimeFrame value)
+        {
+            int low = 0, high = ranges.Count - 1;
+            while (low <= high)
+            {
+                int middle = (low + high) / 2;
+                var r = ranges[middle];
+                if (value < r.Start)
+                    high = middle - 1;
+                else if (value > r.End)
+                    low = middle + 1;
+                else
+                    return middle;
+            }
+            return -1;
+        }
+
         private int GetItemCount()
         {
             int result = 0;

@@ -11,7 +11,7 @@ namespace VALNOTEC.ProPricer.Data {
   /// through attributes on its Keys member. Name and description are read from report resources
   /// when the report is built.
   /// </summary>
-  public sealed class SystemReport : IKeyProvider<SystemReport.Keys> {
+  public sealed class SystemReport : IKeyProvider<SystemReport.Keys>, IIdProvider<EntityId> {
     // ReSharper disable InconsistentNaming
     public enum Keys {
       [Id("1df889f7-0f08-498a-a9d2-d1769e24e311")]

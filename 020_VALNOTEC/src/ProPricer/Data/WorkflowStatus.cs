@@ -46,7 +46,7 @@ namespace VALNOTEC.ProPricer.Data
 			// On a complete step the roles come from the previous step, because that step's roles
 			// may reject or override from here.
 			WorkflowStepRoleCollection role_values = ((Step).Type.IsComplete() ? Step.ParentCollection[Step.Position - 1] : Step).Roles;
-			var roles = Step.Parent.WorkflowRoles.Where(x => {
+			var roles = Step.Parent.WorkflowRoles.Items().Where(x => {
 				// Administrators bypass the action and step-role checks. Only membership counts
 				// for them.
 				if (x.IsAdministrator)

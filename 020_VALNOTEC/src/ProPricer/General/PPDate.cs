@@ -171,7 +171,7 @@ namespace VALNOTEC.ProPricer.General
             // with "/", "-", space and comma.
             var separators = PPDate.DefaultSeparators.Union(new[] { formatInfo.DateSeparator });
 
-            var words = new DequeBuffer<string>(text.Split(separators.ToArray(), StringSplitOptions.RemoveEmptyEntries), true);
+            var words = new DequeBuffer<string>(text.Split(System.Linq.Enumerable.ToArray(separators), StringSplitOptions.RemoveEmptyEntries), true);
 
             int year = 0, month = 0, day = 0;
             var date = default(DateTime);

@@ -375,7 +375,7 @@ namespace VALNOTEC.ProPricer.Model
 		void IFlexShiftTarget.FlexShift(FlexShiftOperation operation)
 		{
 			Func<IResourceAssignment, bool> resourceFilter = operation.Parameters.ResourceFilter;
-			// The period before the shift is recorded first, because GetNewPeriod and the
+			// The period before the shift is recorded first, because the new period and the
 			// per-assignment processing both work from the original dates.
 			operation.AddOriginalPeriod(this, dataBuffer.Period);
 
@@ -384,7 +384,7 @@ namespace VALNOTEC.ProPricer.Model
 			// are processed.
 			if (resourceFilter == null)
 			{
-				dataBuffer.Period = GetNewPeriod(operation);
+				dataBuffer.Period = Proposal.AdjustEnd(operation.ApplyTo(dataBuffer.Period));
 
 				foreach (ActivityResource item in Resources.items)
 				{
@@ -804,7 +804,7 @@ namespace VALNOTEC.ProPricer.Model
 				// The source spread added is the one matching the target's amount type, units or
 				// equivalent heads.
 				spread.Add(
-					spread.AmountType == BOSpreadAmountType.Units ? UnitsSpread : EquivalentHeadsSpread,
+					spread.AmountType == ResourceAmountType.Units ? UnitsSpread : EquivalentHeadsSpread,
 					operation.SpreadFactor);
 			}
 			else

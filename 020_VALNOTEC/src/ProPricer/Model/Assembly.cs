@@ -329,7 +329,7 @@ namespace VALNOTEC.ProPricer.Model
         /// </summary>
         public static Func<Assembly, IEnumerable<Assembly>> Dependency()
         {
-            return item => item.Elements.Items.Where(
+            return item => item.Elements.Items().Where(
                 e => e.Material.Type == Data.MaterialType.Assembly &&
                      e.Material.ParentMaterialLibrary == e.ParentMaterialLibrary)
                     .Select(e => (Assembly)e.Material);
@@ -345,13 +345,9 @@ namespace VALNOTEC.ProPricer.Model
         {
             public override IBOPropertyDescriptor GetPropertyDescriptor(BOPropertyId propertyId)
             {
-                switch ((PropertyIds)propertyId)
-                {
-                    case PropertyIds.Override:
-                        return Properties.OverrideProperty.GetDescriptor();
-                    default:
-                        return base.GetPropertyDescriptor(propertyId);
-                }
+                if (propertyId == PropertyIds.Override)
+                    return Properties.OverrideProperty.GetDescriptor();
+                return base.GetPropertyDescriptor(propertyId);
             }
         }
 

@@ -36,7 +36,7 @@ namespace VALNOTEC.ProPricer.Model
 		private static readonly BOValidationRule[] rules =
 		{
 			new BORequiredPropertyRule(MaterialProperty.GetDescriptor()),
-			new Rules.BOUniqueKeyRule<IMaterial>(MaterialProperty.GetDescriptor())
+			new General.Rules.BOUniqueKeyRule<IMaterial>(MaterialProperty.GetDescriptor())
 		};
 
 		internal BOKeyIndex<IMaterial, AssemblyElement>.Handle materialIndexHandle;

@@ -68,7 +68,7 @@ namespace VALNOTEC.ProPricer.Model
         /// </summary>
         public AssemblyElement Find(IMaterial material)
         {
-            using (Workspace.OpenAccessibleScope())
+            using (this.OpenAccessibleScope())
             {
                 if (material != null && material.ParentLibrary == this.ParentLibrary)
                 {

@@ -121,7 +121,7 @@ namespace VALNOTEC.ProPricer.Model
       {
          target.DeleteAll();
 
-         foreach (var item in ItemsToCopy())
+         foreach (var item in this.ItemsToCopy())
          {
             var rateBand = item.RateBand;
             // Across libraries the band is matched by name in the target library; Optional.Value

@@ -53,7 +53,7 @@ namespace VALNOTEC.ProPricer.Model
 			// elements are left as they are.
 			if (source.GetDataFlags(DataFlags.Detail))
 			{
-				ReportData.BatchReportElement[] elements = source.BatchReportElements;
+				var elements = source.BatchReportElements;
 
 				BatchReportElementCollection.InitializeOrUpdate(ref this.elements, this, elements);
 			}

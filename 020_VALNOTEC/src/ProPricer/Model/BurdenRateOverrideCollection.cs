@@ -103,7 +103,7 @@ namespace VALNOTEC.ProPricer.Model
          target.DeleteAll();
 
          // copy the source items with the same key or new key
-         foreach (var item in ItemsToCopy())
+         foreach (var item in this.ItemsToCopy())
          {
             var data = item.ExportContent();
             var burdenPool = item.BurdenPool;

@@ -86,7 +86,7 @@ namespace VALNOTEC.ProPricer.Model
 			{
 				// The scope and the accessibility check guard the raw buffer read that the
 				// descriptor path would otherwise perform.
-				using (var scope = Extensions.OpenSynchronizationScope(this))
+				using (var scope = Core.Extensions.OpenSynchronizationScope(this))
 				{
 					EnsureIsAccessible();
 					return dataBuffer.Decimals;

@@ -426,8 +426,8 @@ namespace VALNOTEC.ProPricer.Model
                                     Currency bandRateTableCurrency = bandRateTableElement.RateCurrency;
                                     if (bandRateTableCurrency != e.RateCurrency)
                                     {
-                                        if (bandRateTableCurrency != null && (!component.dataBuffer.MultiCurrency || !DirectRateTableElement.CanSwitchToCurrency(e, bandRateTableCurrency)) ||
-                                            bandRateTableCurrency == null && !DirectRateTableElement.CanSwitchToRateTypeCost(e))
+                                        if (bandRateTableCurrency != null && (!component.dataBuffer.MultiCurrency || !General.ResourceRateTableElement.CanSwitchToCurrency(e, bandRateTableCurrency)) ||
+                                            bandRateTableCurrency == null && !General.ResourceRateTableElement.CanSwitchToRateTypeCost(e))
                                         {
                                             throw new BOPropertyException(component, this, BOPropertyExceptionMessage.BandRateTableNotEquivalent); ;
                                         }

@@ -141,7 +141,7 @@ namespace VALNOTEC.ProPricer.Model {
 					// DivRem leaves the remainder in offset, so the step check below only sees the
 					// part of the current year.
 					var units = Math.DivRem(offset, subUnitCount, out offset);
-					result *= (1.0 + factor).Pow(units);
+					result *= Math.Pow(1.0 + factor, units);
 				}
 
 				if(offset >= step) {

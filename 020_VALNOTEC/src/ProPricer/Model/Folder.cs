@@ -628,13 +628,13 @@ namespace VALNOTEC.ProPricer.Model
         var repository = this.GetItemRepositoryCore();
         // When the item repository is null, the set stays null as well. Every later use of it is
         // guarded by a repository null check.
-        var componentsWithAccessChange = repository != null ? new SetBuffer<Folder>(MSize.Minimal) : null;
+        var componentsWithAccessChange = repository != null ? new SetBuffer<Folder>(0) : null;
         if (repository != null && (difference & PermissionSet.Access) != 0)
           componentsWithAccessChange.Add(this);
 
         // Each descendant's old permissions are captured before its cache is cleared. After this
         // folder's change is raised, they are compared with freshly computed values.
-        var connectedComponents = new DequeBuffer<(Folder folder, PermissionSet permissions)>(MSize.Minimal);
+        var connectedComponents = new DequeBuffer<(Folder folder, PermissionSet permissions)>(0);
 
         // Update permissions on all inherited folders:
         foreach (var connectedComponent in this.parentCollection.items)

@@ -299,12 +299,15 @@ namespace VALNOTEC.ProPricer.Model
 
         /// <summary>
         /// Moves the start date as a follow-on of another phase's change; the undo context
-        /// restores the former start.
+        /// restores the former start. Returns whether the start date changed.
         /// </summary>
-        internal void UpdateStartDate(TimeFrame value, IUndoContext undoContext)
+        internal bool UpdateStartDate(TimeFrame value, IUndoContext undoContext)
         {
+            if (dataBuffer.StartDate == value)
+                return false;
             undoContext.Push(new UndoStartDateCommand(this));
             dataBuffer.StartDate = value;
+            return true;
         }
 
         /// <summary>

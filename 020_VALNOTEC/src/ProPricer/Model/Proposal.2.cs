@@ -72,6 +72,7 @@ namespace VALNOTEC.ProPricer.Model
                     return RateCardPeriodInternal;
             }
         }
+        internal TimePeriod RateCardPeriodInternal { get { return TimescaledPeriodInternal; } }
 
         public bool BurdenCapPerHead
         {
@@ -689,7 +690,7 @@ namespace VALNOTEC.ProPricer.Model
             // while continuous spreads and task periods use the raw period.
             var timescaledNewPeriod = ToTimescaledPeriodInternal(newPeriod);
 
-            foreach (var allocationItem in ResourceAllocations.items.SelectMany(ra => ra.items))
+            foreach (var allocationItem in ResourceAllocations.items.SelectMany(ra => ra.items.items))
             {
                 var spread = allocationItem.DataBuffer.Spread;
                 var period = spread.Period;

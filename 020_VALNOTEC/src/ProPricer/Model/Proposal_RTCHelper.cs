@@ -62,7 +62,7 @@ namespace VALNOTEC.ProPricer.Model {
                             // `&&` binds tighter than `||`. A binding with a rate band blocks
                             // removal even when it is inactive, while a resource or burden pool
                             // blocks it only when active.
-                            if (GetPotentialRateTableBindings(target).Any(item => item.IsActive && (item.Resource != null || item.BurdenPool != null) || item.RateBand != null)) {
+                            if (GetBindings(target).Any(item => item.IsActive && (item.Resource != null || item.BurdenPool != null) || item.RateBand != null)) {
                                 throw new BOPropertyException(target, propDesc, BOPropertyExceptionMessage.DirectRateTableUsedInProposal);
                             }
                             if (target.IsProjectItem && ContainsResourceOrCostElementMappings(target.ParentProjectItem)) {
@@ -130,7 +130,7 @@ namespace VALNOTEC.ProPricer.Model {
                         // burden table changes. Overrides on pools still present in the new burden
                         // table then block an unsafe switch at the same timescale. Any allocation
                         // item with a level set blocks it at any timescale.
-                        sameAlgorithm = directBurdenRateTableOld.Algorithm.CanSafeSwitchTo(directBurdenRateTable.Algorithm, true, allowDifferentCalendars: true);
+                        sameAlgorithm = directBurdenRateTableOld.Algorithm.CanSafeSwitchTo(directBurdenRateTable.Algorithm, true);
                         if (!sameAlgorithm) {
                             if (!directRateTable.Type.IsFullyBurdened() && directBurdenRateTable.Timescale == directBurdenRateTableOld.Timescale) {
                                 for (Int32 i = 0; i < target.BurdenRateOverrides.Count; i++) {
@@ -198,7 +198,7 @@ namespace VALNOTEC.ProPricer.Model {
                         bool hadBands = directBandRateTableNew != null && areBandsDifferent;
                         bool hadRateBands = directBandRateTableOld != null && areBandsDifferent;
 
-                        foreach (RateTableBindingInfo bindingInfo in GetPotentialRateTableBindings(target)) {
+                        foreach (RateTableBindingInfo bindingInfo in GetBindings(target)) {
                             if ((directRateTable != oldDirectRateTable || newBandRateTable != oldBandRateTable2) && bindingInfo.IsActive && bindingInfo.Resource != null) {
                                 bool putRes = resourcesSeen.Put(bindingInfo.Resource);
                                 // Thanks to `&&`, a resource goes into notRateBandResources only
@@ -478,62 +478,6 @@ namespace VALNOTEC.ProPricer.Model {
                                     }
                                 }
                             }
-                        }
-                    }
-                }
-            }
-            /// <summary>
-            /// This yields one binding per dependency: the resource or cost element itself, then
-            /// its rate band, calendar, rate card or work schedule when set. It also yields burden
-            /// pools and rate bands from allocation items. Bindings are produced lazily and are
-            /// enumerated again on each call.
-            /// </summary>
-            static IEnumerable<RateTableBindingInfo> GetPotentialRateTableBindings(Proposal target) {
-                foreach (TaskLabor taskLabor in target.TaskLabor.items) {
-                    yield return new RateTableBindingInfo(taskLabor.GetResource(), taskLabor.IsActive);
-                    ResourceUnitFlags flags = taskLabor.DataBuffer.Flags;
-                    if (flags.RateBandType != RateBandType.Default) {
-                        yield return new RateTableBindingInfo(taskLabor.GetResource(), taskLabor.IsActive, taskLabor.RateBand);
-                    }
-                    if ((flags & (ResourceUnitFlags.CalendarType | ResourceUnitFlags.CalendarOverride)) != 0) {
-                        yield return new RateTableBindingInfo(taskLabor.GetResource(), taskLabor.IsActive, taskLabor.Calendar);
-                    }
-                    if ((flags & ResourceUnitFlags.RateCardType) != 0) {
-                        yield return new RateTableBindingInfo(taskLabor.GetResource(), taskLabor.IsActive, null, null, taskLabor.RateCardPeriodBase);
-                    }
-                    if ((flags & (ResourceUnitFlags.WorkScheduleType | ResourceUnitFlags.WorkScheduleOverride)) != 0) {
-                        yield return new RateTableBindingInfo(taskLabor.GetResource(), taskLabor.IsActive, null, taskLabor.WorkSchedule);
-                    }
-                }
-                foreach (CostElementAllocation taskDirect in target.CostElementAllocations.items) {
-                    yield return new RateTableBindingInfo(taskDirect.GetCostElement(), taskDirect.IsActive);
-                    if (taskDirect.RateBandType != RateBandType.Default) {
-                        yield return new RateTableBindingInfo(taskDirect.GetCostElement(), taskDirect.IsActive, taskDirect.RateBand);
-                    }
-                    if ((taskDirect.DataBuffer.Flags & (CETaskFlags.CalendarType | CETaskFlags.CalendarOverride)) != 0) {
-                        yield return new RateTableBindingInfo(taskDirect.GetCostElement(), taskDirect.IsActive, taskDirect.Calendar);
-                    }
-                    if ((taskDirect.DataBuffer.Flags & (CETaskFlags.WorkScheduleType | CETaskFlags.WorkScheduleOverride)) != 0) {
-                        yield return new RateTableBindingInfo(taskDirect.GetCostElement(), taskDirect.IsActive, null, taskDirect.WorkSchedule);
-                    }
-                }
-
-                foreach (ResourceAllocation alloc in target.ResourceAllocations.items) {
-                    RateBandType resRBT = alloc.GetResource().RateBandType;
-
-                    foreach (ResourceAllocationItem allocItem in alloc.Items.items) {
-                        IBurdenCostElementGroup burdenCostElementGroup = allocItem.DataBuffer.Info.BurdenCostElementGroup as IBurdenCostElementGroup;
-                        if (burdenCostElementGroup != null) {
-                            // An allocation item counts as active if either it or its allocation
-                            // is. It has burden actuals when its allocation or base level is 0 or
-                            // more.
-                            yield return new RateTableBindingInfo(null, alloc.IsActive || allocItem.IsActive, allocItem.GetBurdenPool(), burdenCostElementGroup.GetBurdenPool(), hasBurdenActuals: allocItem.DataBuffer.AllocationLevel >= 0 || allocItem.DataBuffer.BaseLevel >= 0);
-                        }
-
-                        if ((allocItem.DataBuffer.Flags & ResourceAllocationItemFlags.RateBandType) != 0) {
-                            // A rate band is bound only when the allocated resource's rate band
-                            // type is not Default; otherwise the binding carries no band.
-                            yield return new RateTableBindingInfo(alloc.IsActive || allocItem.IsActive, resRBT != RateBandType.Default ? allocItem.GetRateBand() : null);
                         }
                     }
                 }

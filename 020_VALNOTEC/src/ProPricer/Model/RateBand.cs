@@ -157,12 +157,12 @@ namespace VALNOTEC.ProPricer.Model
 
         public void CopyTo(RateBand target)
         {
-            Extensions.DoCopyTo(this, target, CopyOptions.Default);
+            Core.Extensions.DoCopyTo(this, target, CopyOptions.Default);
         }
 
         public void CopyTo(RateBand target, CopyOptions options)
         {
-            Extensions.DoCopyTo(this, target, options);
+            Core.Extensions.DoCopyTo(this, target, options);
         }
 
         /// <summary>

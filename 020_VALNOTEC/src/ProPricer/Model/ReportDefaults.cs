@@ -32,11 +32,11 @@ namespace VALNOTEC.ProPricer.Model
             // Each proposal field pairs the stored value with the workspace proposal defaults and
             // the default field it draws from. The field mapping here must match the one in
             // ApplyDefaults, or a reset would point a field at a different source than a reload.
-            dataBuffer.WorkProposalNumber = Data.FWPFormProposalField.Create(source.WorkProposalNumber, proposalDefaults, ProposalDefaultsField.BePriceProposalId);
-            dataBuffer.RevisionNumber = Data.FWPFormProposalField.Create(source.RevisionNumber, proposalDefaults, ProposalDefaultsField.CostGroupRevision);
-            dataBuffer.WorkProposalTitle = Data.FWPFormProposalField.Create(source.WorkProposalTitle, proposalDefaults, ProposalDefaultsField.ExemptIdentifier);
-            dataBuffer.STARSAccountingFlexField = Data.FWPFormProposalField.Create(source.STARSAccountingFlexField, proposalDefaults, ProposalDefaultsField.ChargeNumber);
-            dataBuffer.HeadquartersOrganization = Data.FWPFormProposalField.Create(source.HeadquartersOrganization, proposalDefaults, ProposalDefaultsField.OrganizationChartId);
+            dataBuffer.WorkProposalNumber = Data.FWPFormProposalField.Create(source.WorkProposalNumber, proposalDefaults, (int)FWPFormProposalFieldType.Number);
+            dataBuffer.RevisionNumber = Data.FWPFormProposalField.Create(source.RevisionNumber, proposalDefaults, (int)FWPFormProposalFieldType.Version);
+            dataBuffer.WorkProposalTitle = Data.FWPFormProposalField.Create(source.WorkProposalTitle, proposalDefaults, (int)FWPFormProposalFieldType.Description);
+            dataBuffer.STARSAccountingFlexField = Data.FWPFormProposalField.Create(source.STARSAccountingFlexField, proposalDefaults, (int)FWPFormProposalFieldType.CustomerRFQ);
+            dataBuffer.HeadquartersOrganization = Data.FWPFormProposalField.Create(source.HeadquartersOrganization, proposalDefaults, (int)FWPFormProposalFieldType.BusinessUnit);
             dataBuffer.DOEFieldOrganizationWorkProposalReviewerName = source.DOEFieldOrganizationWorkProposalReviewerName;
             dataBuffer.DOEFieldOrganizationWorkProposalReviewerPhoneNumber = source.DOEFieldOrganizationWorkProposalReviewerPhoneNumber;
             dataBuffer.DOEFieldOrganization = source.DOEFieldOrganization;
@@ -106,11 +106,11 @@ namespace VALNOTEC.ProPricer.Model
             {
                 // Reset fields are built from the default field alone, with no stored value. The
                 // field mapping here matches the one in UpdateContent.
-                dataBuffer.WorkProposalNumber = Data.FWPFormProposalField.Create(ProposalDefaultsField.BePriceProposalId);
-                dataBuffer.RevisionNumber = Data.FWPFormProposalField.Create(ProposalDefaultsField.CostGroupRevision);
-                dataBuffer.WorkProposalTitle = Data.FWPFormProposalField.Create(ProposalDefaultsField.ExemptIdentifier);
-                dataBuffer.STARSAccountingFlexField = Data.FWPFormProposalField.Create(ProposalDefaultsField.ChargeNumber);
-                dataBuffer.HeadquartersOrganization = Data.FWPFormProposalField.Create(ProposalDefaultsField.OrganizationChartId);
+                dataBuffer.WorkProposalNumber = Data.FWPFormProposalField.Create((int)FWPFormProposalFieldType.Number);
+                dataBuffer.RevisionNumber = Data.FWPFormProposalField.Create((int)FWPFormProposalFieldType.Version);
+                dataBuffer.WorkProposalTitle = Data.FWPFormProposalField.Create((int)FWPFormProposalFieldType.Description);
+                dataBuffer.STARSAccountingFlexField = Data.FWPFormProposalField.Create((int)FWPFormProposalFieldType.CustomerRFQ);
+                dataBuffer.HeadquartersOrganization = Data.FWPFormProposalField.Create((int)FWPFormProposalFieldType.BusinessUnit);
                 // The reviewer and organization text fields have no proposal source, so a reset
                 // clears them to null.
                 dataBuffer.DOEFieldOrganizationWorkProposalReviewerName = null;

@@ -16,7 +16,7 @@ using BMObject = VALNOTEC.ProPricer.Model.Core.EntityModels.ResourceGroupAssignm
 namespace VALNOTEC.ProPricer.Model
 {
     [BODescriptorType(typeof(Descriptor))]
-    public sealed class ResourceGroupAssignment : Core.EntityModels.ResourceGroupAssignmentDefinition<Task, ResourceGroupAssignmentCollection, ResourceGroupAssignment, ResourceGroupAssignmentData, ResourceGroupAssignmentDataBuffer, ResourceGroupAssignmentDefinitionEditContext<ResourceGroupAssignmentDataBuffer>, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource>.BMObject, IResourceGroupAssignment, ITaskInfoProvider, IResourceAssignmentSource, IFlexShiftTarget, ICopyable<ResourceGroupAssignment>, ICopyProcessor<ResourceGroupAssignment, CopyOptions>
+    public sealed partial class ResourceGroupAssignment : Core.EntityModels.ResourceGroupAssignmentDefinition<Task, ResourceGroupAssignmentCollection, ResourceGroupAssignment, ResourceGroupAssignmentData, ResourceGroupAssignmentDataBuffer, ResourceGroupAssignmentDefinitionEditContext<ResourceGroupAssignmentDataBuffer>, ResourceGroupAssignmentDerivativeResourceCollection, ResourceGroupAssignmentDerivativeResource>.BMObject, IResourceGroupAssignment, ITaskInfoProvider, IResourceAssignmentSource, IFlexShiftTarget, ICopyable<ResourceGroupAssignment>, ICopyProcessor<ResourceGroupAssignment, CopyOptions>
     {
         internal ResourceGroupBaseResourceAssignmentCollection baseResourceAssignments;
         internal ResourceGroupDerivativeResourceAssignmentCollection derivativeResourceAssignments;

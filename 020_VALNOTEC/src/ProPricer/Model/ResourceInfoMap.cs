@@ -128,7 +128,7 @@ namespace VALNOTEC.ProPricer.Model
             var currentFields = fields;
             var fieldInfo = new Map<ResourceInfoMapField, (Data.EntityId Id, ResourceInfoMapField BaseField)>(currentFields.Count);
             foreach (var field in currentFields.items)
-                fieldInfo.Add(field, (field.id, field.BaseField));
+                fieldInfo.Add(field, (field.Id, field.BaseField));
 
             editContext.FieldInfo = fieldInfo;
         }
@@ -259,7 +259,7 @@ namespace VALNOTEC.ProPricer.Model
                     // Field ids and base links are compared against the snapshot taken when the
                     // edit began.
                     var (id, baseField) = fieldInfo[field];
-                    if (field.id != id || field.BaseField != baseField)
+                    if (field.Id != id || field.BaseField != baseField)
                         return true;
                 }
 
@@ -698,14 +698,14 @@ namespace VALNOTEC.ProPricer.Model
                 // Only the first record of this modification is read and merged; earlier updates
                 // of the same map are folded into it so the list keeps a single pending update per
                 // map.
-                ref var lastRecord = ref dataSet[0];
+                ref var lastRecord = ref dataSet.Items[0];
                 // Walks backwards so the most recent earlier update is found first; the scan stops
                 // at the first earlier update or at a delete of a referenced type.
                 for (var i = target.items.Count - 1; i >= 0; i--)
                 {
                     if (target.items[i] is UpdateModification existingModification)
                     {
-                        ref var existingRecord = ref existingModification.dataSet[0];
+                        ref var existingRecord = ref existingModification.dataSet.Items[0];
                         // A section the new record does not carry is taken from the earlier
                         // update, so removing that update loses no field or value data that had
                         // not been sent yet.

@@ -266,12 +266,12 @@ namespace VALNOTEC.ProPricer.Model
 
         public void CopyTo(ResourceSet target)
         {
-            Extensions.DoCopyTo(this, target, CopyOptions.Default);
+            Core.Extensions.DoCopyTo(this, target, CopyOptions.Default);
         }
 
         public void CopyTo(ResourceSet target, CopyOptions options)
         {
-            Extensions.DoCopyTo(this, target, options);
+            Core.Extensions.DoCopyTo(this, target, options);
         }
 
         /// <summary>

@@ -278,9 +278,9 @@ namespace VALNOTEC.ProPricer.Model
                 if(rateCurrency != target.RateCurrency)
                 {
                     if(rateCurrency != null)
-                        target.EnsureCanSwitchToCurrency(rateCurrency);
+                        General.ResourceRateTableElement.EnsureCanSwitchToCurrency(target, rateCurrency);
                     else
-                        target.EnsureCanSwitchToRateTypeCost();
+                        General.ResourceRateTableElement.EnsureCanSwitchToRateTypeCost(target);
                 }
             }
         }
@@ -321,9 +321,9 @@ namespace VALNOTEC.ProPricer.Model
                     if(newElementRateCurrency != rateCurrency)
                     {
                         if(newElementRateCurrency != null)
-                            return this.CanSwitchToCurrency(newElementRateCurrency);
+                            return General.ResourceRateTableElement.CanSwitchToCurrency(this, newElementRateCurrency);
 
-                        return this.CanSwitchToRateTypeCost();
+                        return General.ResourceRateTableElement.CanSwitchToRateTypeCost(this);
                     }
                 }
             }

@@ -541,7 +541,7 @@ namespace VALNOTEC.ProPricer.Model
 					{
 						var definition = GetDefinition(context, ExpenseIndex);
 						return definition?.GetRateDescription(Type, context.Proposal) 
-							?? BOPropertyDescription.GetEntry(Type.GetName()).Value;
+							?? BOPropertyDescription.GetEntry(EnumDescriptor.GetName(Type)).Value;
 					}
 
 					protected sealed override string CoreGetDescription(TravelRateOverride component)

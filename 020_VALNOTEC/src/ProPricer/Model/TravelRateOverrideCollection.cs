@@ -148,7 +148,7 @@ namespace VALNOTEC.ProPricer.Model
             // The copy replaces the target's contents instead of merging with them.
             target.DeleteAll();
 
-            foreach (TravelRateOverride overrideItem in ItemsToCopy())
+            foreach (TravelRateOverride overrideItem in this.ItemsToCopy())
             {
                 Travel travel = overrideItem.Travel;
 

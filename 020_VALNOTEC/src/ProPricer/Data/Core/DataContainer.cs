@@ -56,6 +56,17 @@ namespace VALNOTEC.ProPricer.Data.Core
             return Items.Contains(item);
         }
 
+        // A container of records is also searched by record id.
+        public bool Contains(EntityId id)
+        {
+            foreach (T item in Items)
+            {
+                if (((IIdProvider<EntityId>)item).Id == id)
+                    return true;
+            }
+            return false;
+        }
+
         public T[] ToArray()
         {
             return Items.ToArray();

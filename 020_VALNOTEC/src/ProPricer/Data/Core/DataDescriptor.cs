@@ -75,14 +75,14 @@ namespace VALNOTEC.ProPricer.Data.Core
 
             string autoName = GetAutoColumnName(member);
             // When no short name is listed, the automatic name is used as is.
-            return DefaultDataColumnNameMap.Find(autoName).GetValueOrDefault(autoName);
+            return DefaultDataColumnNameMap.TryGetValue(autoName, out string shortName) ? shortName : autoName;
         }
 
         protected virtual CoreDataFlags? GetDataFlagsCore(MemberInfo member)
         {
             // Falls back to the flags of the member's type when the member itself has no
             // attribute.
-            return GetDefinedDataFlags(member) ?? GetDataFlags(member.MemberType());
+            return GetDefinedDataFlags(member) ?? GetDataFlags(member.GetMemberType());
         }
 
         protected virtual CoreDataFlags? GetDataFlagsCore(Type type)
@@ -138,7 +138,7 @@ namespace VALNOTEC.ProPricer.Data.Core
         private static DataScope GetDefaultDataScope(MemberInfo member)
         {
             // A string OriginalName can only be created and read by default, never updated.
-            if (member.Name == "OriginalName" && member.MemberType() == typeof(string))
+            if (member.Name == "OriginalName" && member.GetMemberType() == typeof(string))
                 return DataScope.Create | DataScope.Read;
 
             return DataScope.All;

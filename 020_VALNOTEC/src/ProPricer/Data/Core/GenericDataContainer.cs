@@ -25,7 +25,14 @@ namespace VALNOTEC.ProPricer.Data.Core
 
         public int ColumnCount => columns == null ? 0 : columns.Length;
 
-        public int ItemCount => data.Count;
+        /// <summary>
+        /// Setting a smaller count drops the rows past it.
+        /// </summary>
+        public int ItemCount
+        {
+            get => data.Count;
+            set => data.RemoveRangeFromBack(data.Count - value);
+        }
 
         public object this[int itemIndex, int columnIndex] => data[itemIndex][columnIndex];
 

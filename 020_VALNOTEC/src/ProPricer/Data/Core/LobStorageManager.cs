@@ -50,7 +50,7 @@ namespace VALNOTEC.ProPricer.Data.Core
             var file = File.Open(item.FilePath, FileMode.CreateNew, FileAccess.Write, FileShare.None);
             // On a failed copy the partial file is closed and deleted before rethrowing, so
             // nothing is registered and no file is left behind.
-            try { StreamHelper.WriteTo(source, file); }
+            try { source.CopyTo(file); }
             catch { file.Close(); TryDelete(item.FilePath); throw; }
             file.Close();
 

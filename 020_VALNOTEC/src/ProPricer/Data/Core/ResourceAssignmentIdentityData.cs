@@ -99,8 +99,8 @@ namespace VALNOTEC.ProPricer.Data.Core
       }
       #endregion
       #region Constants
-      private static readonly MemberInfo workScheduleIdMember = Member((ResourceAssignmentIdentityData data) => data.WorkScheduleId);
-      private static readonly MemberInfo rateModifierMember = Member((ResourceAssignmentIdentityData data) => data.RateModifier);
+      private static readonly MemberInfo workScheduleIdMember = Linq.Member((ResourceAssignmentIdentityData data) => data.WorkScheduleId);
+      private static readonly MemberInfo rateModifierMember = Linq.Member((ResourceAssignmentIdentityData data) => data.RateModifier);
       #endregion
     }
     #endregion
@@ -117,7 +117,7 @@ namespace VALNOTEC.ProPricer.Data.Core
       }
       #endregion
       #region Constants
-      private static readonly MemberInfo laborCategoryIdMember = Member((ResourceAssignmentIdentityData data) => data.LaborCategoryId);
+      private static readonly MemberInfo laborCategoryIdMember = Linq.Member((ResourceAssignmentIdentityData data) => data.LaborCategoryId);
       #endregion
     }
     #endregion

@@ -2815,6 +2815,47 @@ namespace VALNOTEC.ProPricer.Data.Core
 		}
 
 		/// <summary>
+		/// Serializes this command's response into the specified data unit writer: the error the
+		/// command raised, if any, the modifications reported with it, and then the result, which
+		/// only a command that ran without error has.
+		/// </summary>
+		internal void WriteResponse(DataUnitWriter writer)
+		{
+			writer.Write(Response.Exception != null);
+			if( Response.Exception != null )
+			{
+				writer.Write(Response.Exception);
+			}
+			writer.Write(new DequeBuffer<ModificationList>(Response.Modifications ?? new ModificationList[0]), item => writer.WriteBaseUnit(item));
+			if( Response.Exception == null )
+			{
+				WriteResult(writer);
+			}
+		}
+
+		/// <summary>
+		/// De-serializes this command's response from the specified data unit reader.
+		/// </summary>
+		internal void ReadResponse(DataUnitReader reader)
+		{
+			bool hasException;
+			DequeBuffer<ModificationList> modifications;
+
+			reader.Read(out hasException);
+			Response.Exception = null;
+			if( hasException )
+			{
+				reader.Read(out Response.Exception);
+			}
+			reader.Read(out modifications, reader.ReadBaseUnit);
+			Response.Modifications = modifications.ToArray();
+			if( Response.Exception == null )
+			{
+				ReadResult(reader);
+			}
+		}
+
+		/// <summary>
 		/// Serializes the specified command.
 		/// </summary>
 		/// <param name="writer">Backend IO device.</param>

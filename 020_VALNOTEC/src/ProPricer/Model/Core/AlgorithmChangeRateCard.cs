@@ -24,7 +24,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 
             // Sorting by position first keeps the compacted entries in ascending order of their
             // old positions.
-            data.Items.SortByKey(Select.Apply<BurdenValueData, int>(item => item.Position));
+            data.Items.SortByKey(VALNOTEC.Core.Mappers.Select<BurdenValueData, int>(item => item.Position));
 
             var unique = new SetBuffer<int>();
             bool includesChanges = false;

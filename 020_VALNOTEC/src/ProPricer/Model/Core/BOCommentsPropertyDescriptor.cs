@@ -14,7 +14,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 		internal BOCommentsPropertyDescriptor(BOPropertyId id)
 			: base(id) { }
 
-		protected override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context) => BOPropertyDescription.Comments;
+		protected override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context) => BOPropertyDescription.Comments.Value;
 		protected override int                         CoreGetMaxLength  (IComponentContext context) => 4000;
 	}
 }

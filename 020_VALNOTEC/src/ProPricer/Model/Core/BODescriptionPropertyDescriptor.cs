@@ -14,7 +14,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 		internal BODescriptionPropertyDescriptor(BOPropertyId id)
 			: base(id) { }
 
-		protected override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context) => BOPropertyDescription.Description;
+		protected override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context) => BOPropertyDescription.Description.Value;
 		protected override int                         CoreGetMaxLength  (IComponentContext context) => 255;
 	}
 }

@@ -16,7 +16,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 		internal BONamePropertyDescriptor(BOPropertyId id)
 			: base(id) { }
 
-		protected override BOPropertyAttribute<string> CoreGetDescription     (IComponentContext context) => BOPropertyDescription.Id;
+		protected override BOPropertyAttribute<string> CoreGetDescription     (IComponentContext context) => BOPropertyDescription.Id.Value;
 		protected override BOPropertyAttribute<bool  > CoreIsRequired         (IComponentContext context) => true;
 		protected override int                         CoreGetMaxLength       (IComponentContext context) => 255;
 		protected override TextCase   CoreGetCasing          (IComponentContext context) => TextCase.None;

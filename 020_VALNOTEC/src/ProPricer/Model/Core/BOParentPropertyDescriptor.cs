@@ -12,7 +12,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 
 		protected override BOPropertyAttribute<string> CoreGetDescription(IComponentContext context)
 		{
-			return BOPropertyDescription.Parent;
+			return BOPropertyDescription.Parent.Value;
 		}
 	}
 }

@@ -145,7 +145,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                 (resourceRateManager.Update() ? CostChangeInfo.ResourceRates | CostChangeInfo.Calendar : 0) |
                 (scheduledRateManager.Update() ? CostChangeInfo.ScheduledRates : 0) |
                 (calendarManager.Update() ? CostChangeInfo.Calendar : 0) |
-                ((cardRateManager != null && cardRateManager.Update()) ? CostChangeInfo.RateCard : 0) |
+                ((cardRateManager != null && cardRateManager.Update()) ? CostChangeInfo.CardRates : 0) |
                 ((rateModifierManager != null && rateModifierManager.Update()) ? CostChangeInfo.RateModifiers : 0) |
                 ((travelRateManager.Update()) ? CostChangeInfo.TravelRates : 0);
         }
@@ -807,7 +807,7 @@ namespace VALNOTEC.ProPricer.Model.Core
         {
             using(var scope = Proposal.OpenSynchronizationScope())
             {
-                return costInfoManager.GetCost(source, period, currency, burdenBaseInfo,
+                return costInfoManager.GetCost(source, period.Includes, currency, burdenBaseInfo,
                 ensureValid ? CapFactorExtractMethod.EnsureValid : CapFactorExtractMethod.AsIs, type);
             }
         }
@@ -1969,10 +1969,10 @@ namespace VALNOTEC.ProPricer.Model.Core
 
                 DequeBuffer<ICoreResourceAssignment>[] tasksBaseAssignments = null;
                 AmountBuffer[] taskAllocationAmountInfo = null;
-                // The Hours base level measures base amounts at the direct-cost level but counts
+                // The Hours base level measures base amounts at the hours-units level but counts
                 // only assignments with hourly rates.
-                bool hours = item.DataBuffer.BaseLevel == (int) BaseOption.Hours;
-                int baseLevel = hours ? (int) BaseOption.DirectCost : item.DataBuffer.BaseLevel;
+                bool hours = item.DataBuffer.BaseLevel == ResourceAllocationBaseLevel.Hours;
+                int baseLevel = hours ? ResourceAllocationBaseLevel.HoursUnitsCost : item.DataBuffer.BaseLevel;
 
                 double totalAmount = 0;
                 double[] totalMonthlyAmounts = allocationMethod == ResourceAllocationMethod.MonthToMonth ? new double[duration] : null;
@@ -2186,7 +2186,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                 // At cost levels, the base is read from the computed cost. Otherwise the raw
                 // spread amount is used, converted to the cost currency when the proposal is
                 // multi-currency.
-                if(level >= (int) BaseOption.TotalCost)
+                if(level >= ResourceAllocationBaseLevel.DirectCost)
                 {
                     var info = owner.costInfoManager.GetCost(source, period.Key, null, BurdenBaseInfo.None,
                         cfeMethod, EstimateType.MostLikely);
@@ -4112,7 +4112,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                     int amountLevel = buffer.AmountLevel;
                     // At or below the direct cost level, the amount is hours. At higher levels it
                     // is already a cost, and the hours are zero.
-                    if(amountLevel <= (int) BaseOption.DirectCost)
+                    if(amountLevel <= ResourceAllocationBaseLevel.HoursUnitsCost)
                     {
                         buffer.Hours = amount;
                         buffer.HoursIsActual = info.Spread.IsActualInternal(period);
@@ -4154,14 +4154,14 @@ namespace VALNOTEC.ProPricer.Model.Core
                         buffer.HoursIsActual = true;
                     }
 
-                    if(amountLevel > (int) BaseOption.DirectCost)
+                    if(amountLevel > ResourceAllocationBaseLevel.HoursUnitsCost)
                     {
                         buffer.DirectCostIsActual = true;
 
                         // At the total cost level, the amount is the direct cost. At a burden
                         // level, it is that element's cost, and actual-capable elements below it
                         // are set to zero actuals.
-                        if(amountLevel == (int) BaseOption.TotalCost)
+                        if(amountLevel == ResourceAllocationBaseLevel.DirectCost)
                             buffer.DirectCost = amount * factor;
                         else
                         {
@@ -4427,7 +4427,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                     if(owner.algorithmManager.Algorithm == null)
                         return;
 
-                    cappedElements = GetCappedElements().ToArray();
+                    cappedElements = System.Linq.Enumerable.ToArray(GetCappedElements());
 
                     // Without capped elements, periodIndexes stays empty and every assignment gets
                     // neutral factors.

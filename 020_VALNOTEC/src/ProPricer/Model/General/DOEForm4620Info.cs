@@ -69,7 +69,7 @@ namespace VALNOTEC.ProPricer.Model.General {
 				/// One descriptor per form line item, built once; ids carry the item's Index, so
 				/// descriptors are shared by all instances.
 				/// </summary>
-				private static readonly LineItemValueProperty[] sharedDescriptors = DOEForm4620LineItem.Items.Select(item => new LineItemValueProperty(item)).ToArray();
+				private static readonly LineItemValueProperty[] sharedDescriptors = System.Linq.Enumerable.ToArray(DOEForm4620LineItem.Items.Select(item => new LineItemValueProperty(item)));
 
 				/// <summary>
 				/// The array is filled in the order of DOEForm4620LineItem.Items, so this lookup

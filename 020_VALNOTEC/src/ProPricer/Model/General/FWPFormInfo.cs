@@ -70,7 +70,7 @@ namespace VALNOTEC.ProPricer.Model.General {
 			/// </summary>
 			public sealed class LineItemValueProperty : BOReferencePropertyDescriptor<FWPFormInfo, ResourceFieldStandardValue> {
 				public static readonly BOCorePropertyId BaseId = PropertyIds.LineItemValue;
-				private static readonly LineItemValueProperty[] sharedDescriptors = FWPFormLineItem.Items.Select(item => new LineItemValueProperty(item)).ToArray();
+				private static readonly LineItemValueProperty[] sharedDescriptors = System.Linq.Enumerable.ToArray(FWPFormLineItem.Items.Select(item => new LineItemValueProperty(item)));
 
 				/// <summary>
 				/// Lookup by item.Index relies on Items listing each item at the position equal to

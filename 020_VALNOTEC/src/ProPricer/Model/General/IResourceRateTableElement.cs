@@ -3,7 +3,7 @@ using VALNOTEC.ProPricer.Data;
 namespace VALNOTEC.ProPricer.Model.General {
     /// <summary>Represents an element of a rate table that allows group information.</summary>
     /// <seealso cref="ResourceRateTableElement"/>
-    public interface IResourceRateTableElement : IIdProvider, IRateContainer, IBusinessObject, IRateTypeProvider, IRateCurrencyProvider, IRateInfoProvider, IRateProvider, IBTLPositionProvider, IEditableBurdenPoolProvider, IEffectiveDateProvider, IResourceClassProvider, IResourceFieldDefaultValueProvider {
+    public interface IResourceRateTableElement : IIdProvider, IRateContainer, IBusinessObject, IRateTypeProvider, IRateCurrencyProvider, IRateInfoProvider, IRateProvider, IBTLPositionProvider, IEditableBurdenPoolProvider, IEffectiveDateProvider, IResourceClassProvider, IResourceFieldDefaultValueProvider, IResourceInfoValue {
         /// <summary>Defines the parent rate table of this object instance.</summary>
         new IResourceRateTable Parent { get; }
         

@@ -85,7 +85,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 			// The local collections are unsaved or only partly loaded here, so the server is asked
 			// by Id for the full answer.
-			return target.Component.DataManager.ExecuteServerCommand(new ServerCommand.HasCostSources(target.Id));
+			return target.Component.DataManager.ExecuteServerCommand(new ServerCommand.HasCostSources(target.Id)).Value;
 		}
 
 		#endregion

@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model.General
     /// <summary>
     /// Provides work assignments for derivative resources to attain the individual productivities or the combined productivity of a <see cref="ResourceGroup"/>.
     /// </summary>
-    public sealed class ResourceGroupDerivativeResourceAssignment : CoreObject, IBOComponent,
+    public sealed partial class ResourceGroupDerivativeResourceAssignment : CoreObject, IBOComponent,
         IResourceAssignmentInfoContainer, IResourceSpreadContainer, ISpreadContainer, ITimescaledConstrainingPeriodProvider, ICoreResourceAssignment, IResourceAssignmentProvider
     {
         /// <summary>
@@ -53,7 +53,7 @@ namespace VALNOTEC.ProPricer.Model.General
             this.ParentCollection = parentCollection;
             this.Source = source;
 
-            ResourceLibrary library = source.GetLibrary();
+            Library library = source.GetLibrary();
             resourceFieldManager = library.ResourceFieldDefinitions;
             fieldManager = source.GetProposal().ResourceFieldDefinitions;
 
@@ -188,7 +188,7 @@ namespace VALNOTEC.ProPricer.Model.General
         private IResourceFieldStandardValue GetFieldValue(IResourceFieldValueManager manager, int fieldIndex)
         {
             // When this instance has no entry in the buffer, GetValueOrDefault yields null.
-            return manager.ValueBuffer(fieldIndex).Find<object, IResourceFieldStandardValue>(this).GetValueOrDefault();
+            return manager.ValueBuffer(fieldIndex).Find(this).GetValueOrDefault();
         }
 
         private void SetFieldValue(IResourceFieldValueManager manager, int fieldIndex, IResourceFieldStandardValue value)
@@ -474,7 +474,7 @@ namespace VALNOTEC.ProPricer.Model.General
             }
         }
 
-        internal sealed class SpreadInfo : ResourceSpreadInfo
+        internal sealed partial class SpreadInfo : ResourceSpreadInfo
         {
             internal SpreadInfo(ResourceGroupDerivativeResourceAssignment owner, ResourceAmountType amountType)
                 : base(owner, amountType)

@@ -98,7 +98,7 @@ namespace VALNOTEC.ProPricer.Model.General
 			var basePeriod = this.Parent.GetBasePeriod();
 			if (!basePeriod.IsDefined)
 				return this.ClearItems();
-			var baseAmountExtractor = BaseAmountExtractor.Create(this.ParentProposal, this.Parent.Source.ToCore().GetBaseAmountLevel(), updateMode == DerivativeUpdateMode.FirstPass ? CallaTiaManager.CapFactorExtractMethod.ApplicationBasePeriod : CallaTiaManager.CapFactorExtractMethod.MaxValue);
+			var baseAmountExtractor = BaseAmountExtractor.Create(this.ParentProposal, this.Parent.Source.ToCore().GetBaseAmountLevel(), updateMode == DerivativeUpdateMode.FirstPass ? CallaTiaManager.CapFactorExtractMethod.AsIs : CallaTiaManager.CapFactorExtractMethod.Ignore);
 			if (!baseAmountExtractor.IsDefined)
 				return this.ClearItems();
 			var counter = 0;
@@ -273,7 +273,7 @@ namespace VALNOTEC.ProPricer.Model.General
 					{
 						var item = this.items[i] = source.GetValue(i);
 						var rule = item.Rule;
-						if (rule != ResourceFieldValueRule.Type.None)
+						if (rule != ResourceFieldRuleType.None)
 						{
 							this.nextRule[i] = this.firstRule;
 							this.firstRule = i;
@@ -299,7 +299,7 @@ namespace VALNOTEC.ProPricer.Model.General
 					for (var i = 0; i < this.items.Length; i++)
 					{
 						var item = this.items[i];
-						var value = item.Rule != ResourceFieldValueRule.Type.None ? item.Apply(this.GetValue(source, i)) : item.Value;
+						var value = item.Rule != ResourceFieldRuleType.None ? item.Apply(this.GetValue(source, i)) : item.Value;
 						this.SetValue(target, i, value);
 					}
 				}

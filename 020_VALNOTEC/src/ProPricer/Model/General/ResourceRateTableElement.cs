@@ -37,7 +37,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		internal static void EnsureCanSwitchToCurrency(IResourceRateTableElement component, Currency/*?*/ value)
 		{
 			if (component.IsPersistent())
-				ObjectUsageInfo.EnsureNoUsage(new CurrencyUsageInfo(component, value));
+				ObjectUsageInfo.EnsureNoUsage(new CurrencyUsageInfo((BusinessEntity)component, value));
 		}
 
 		/// <summary>
@@ -46,7 +46,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		/// </summary>
 		internal static bool CanSwitchToCurrency(IResourceRateTableElement component, Currency/*?*/ value)
 		{
-			return !component.IsPersistent() || !ObjectUsageInfo.AnyUsage(new CurrencyUsageInfo(component, value));
+			return !component.IsPersistent() || !ObjectUsageInfo.AnyUsage(new CurrencyUsageInfo((BusinessEntity)component, value));
 		}
 
 		/// <summary>
@@ -92,7 +92,7 @@ namespace VALNOTEC.ProPricer.Model.General
 			// its rate currency differs from the library currency; a new row or one already in
 			// library currency passes without a round trip.
 			if (component.IsPersistent() && component.RateCurrency != component.GetLibrary().Currency)
-				ObjectUsageInfo.EnsureNoUsage(new CanSetCostTypeUsageInfo(component));
+				ObjectUsageInfo.EnsureNoUsage(new CanSetCostTypeUsageInfo((BusinessEntity)component));
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		/// </summary>
 		internal static bool CanSwitchToRateTypeCost(IResourceRateTableElement component)
 		{
-			return !component.IsPersistent() || !ObjectUsageInfo.AnyUsage(new CanSetCostTypeUsageInfo(component));
+			return !component.IsPersistent() || !ObjectUsageInfo.AnyUsage(new CanSetCostTypeUsageInfo((BusinessEntity)component));
 		}
 
 		private sealed class CanSetCostTypeUsageInfo : ServerObjectUsageInfo
@@ -125,7 +125,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		internal static void EnsureCanSwitchFromHours(IResourceRateTableElement component)
 		{
 			if (component.IsPersistent())
-				ObjectUsageInfo.EnsureNoUsage(new CanSwitchFromHoursUsageInfo(component));
+				ObjectUsageInfo.EnsureNoUsage(new CanSwitchFromHoursUsageInfo((BusinessEntity)component));
 		}
 
 		private sealed class CanSwitchFromHoursUsageInfo : ServerObjectUsageInfo
@@ -148,7 +148,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		internal static void EnsureCanSwitchRateBand(IResourceRateTableElement component, RateBand/*?*/ newValue)
 		{
 			if (component.IsPersistent())
-				ObjectUsageInfo.EnsureNoUsage(new CanSwitchRateBandUsageInfo(component, newValue));
+				ObjectUsageInfo.EnsureNoUsage(new CanSwitchRateBandUsageInfo((BusinessEntity)component, newValue));
 		}
 
 		private sealed class CanSwitchRateBandUsageInfo : ServerObjectUsageInfo

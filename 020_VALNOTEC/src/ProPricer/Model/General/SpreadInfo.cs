@@ -2461,6 +2461,10 @@ namespace VALNOTEC.ProPricer.Model.General
 			public double SingleFactor {
 				get { return startFactor; }
 			}
+
+			public double GetFactor(TimeFrame period) {
+				return isSingleFactor ? startFactor : factorProvider(period);
+			}
 		}
 	}
 }

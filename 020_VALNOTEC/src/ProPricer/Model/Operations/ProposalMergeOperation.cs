@@ -291,7 +291,7 @@ namespace VALNOTEC.ProPricer.Model.Operations
 						if (existing == null)
 							existing = CreateTitle(titleTable, text, value.Value.Description);
 
-						target.SummaryFields[targetDefinition] = existing;
+						target.SummaryFields[targetDefinition.Name] = existing;
 						return;
 					}
 				}
@@ -647,7 +647,7 @@ namespace VALNOTEC.ProPricer.Model.Operations
 			{
 				// An auto-numbered target gets its new number when the task is added, so no name
 				// is chosen here.
-				if (target.NameType.IsAutoNumber())
+				if (targetProposal.Tasks.NameType.IsAutoNumber())
 				{
 					targetName = null;
 					target = null;

@@ -1,5 +1,6 @@
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Pricing.Core;
 using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using System;

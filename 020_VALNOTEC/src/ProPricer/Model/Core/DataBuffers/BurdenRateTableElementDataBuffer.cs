@@ -74,7 +74,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 		public IEnumerable<KeyValuePair<TimephasedBurdenCostPosition, double>> FindAll(TimeFrame period)
 		{
-			return rates.FindAll(period.GetHashCode());
+			return rates.FindAll(item => item.Key.Period == period);
 		}
 
 		public bool Equals(BurdenRateBuffer other)
@@ -232,7 +232,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 		public IEnumerable<KeyValuePair<TimephasedBurdenCostPosition, double>> FindAll(TimeFrame period)
 		{
-			return caps.FindAll(period.GetHashCode());
+			return caps.FindAll(item => item.Key.Period == period);
 		}
 
 		public bool Equals(BurdenCapBuffer other)

@@ -97,7 +97,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		/// </summary>
 		public Optional<double> Find(TimeFrame period)
 		{
-			return Map.Find(this.rates, period);
+			return this.rates.Find(period);
 		}
 
 		#endregion

@@ -159,7 +159,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 					if(titleNode == null)
 					{
 						titleNode = titles.OwnerDocument.CreateElement(Names.Reports.Titles.TitleElementName);
-						titleNode.SetAttribute(Names.Reports.Titles.Line, ((int?)(index + 1)).Format());
+						titleNode.SetAttribute(Names.Reports.Titles.Line, ((int?)(index + 1)).ToString());
 						titles.AppendChild(titleNode);
 					}
 
@@ -169,7 +169,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 			private static string RptHeaderCriteria(int index)
 			{
-				return "[@Line = '" + (((int?)(index + 1)).Format()) + "']";
+				return "[@Line = '" + (((int?)(index + 1)).ToString()) + "']";
 			}
 
 			private static string ParseHeadLine(string value)

@@ -487,7 +487,7 @@ internal void UpdateContent(ProposalData source)
 			: this.Workspace.Users.Resolve((EntityId) source.OwnerId!);
 		// Dates are held in local time in the buffer. PushContent converts CreationDate back to
 		// UTC for the record.
-		LockDate = source.LockDate.ToLocalTime();
+		LockDate = source.LockDate?.ToLocalTime();
 		this.Currency = this.Workspace.Currencies.Resolve(source.CurrencyId);
 		TrackingStatus = source.TrackingStatus;
 		Number = source.Number;

@@ -44,7 +44,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		{
 			base.InitializeClone();
 
-			Milestones = Milestones.CloneArray();
+			Milestones = CloneHelper.CloneArray(Milestones);
 		}
 
 		#endregion

@@ -185,10 +185,10 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
             {
                 if(this.Resource != null)
                 {
-                    // A Registration.Resource is written to ResourceId and anything else to
+                    // A Model.Resource is written to ResourceId and anything else to
                     // LaborCategoryId. The other id field is not touched, so any prior value in
                     // target remains.
-                    if(this.Resource is Registration.Resource)                 
+                    if(this.Resource is Model.Resource)                 
                         target.ResourceId = this.Resource.Id;                                         
                     else
                         target.LaborCategoryId = this.Resource.Id;                                        

@@ -1170,7 +1170,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 					}
 					yield break;
 				}
-				if(valueObject is ResourceFieldValueRule rule && rule.Rule == ResourceFieldValueRuleKind.MeetExactlyValue)
+				if(valueObject is ResourceFieldValueRule rule && rule.Rule == ResourceFieldRuleType.None)
 					yield return rule.Value;
 			}
 		}

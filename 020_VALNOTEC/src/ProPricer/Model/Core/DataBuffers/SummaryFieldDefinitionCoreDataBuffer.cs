@@ -265,7 +265,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			// held.
 			if (target.GetDataFlags(CoreDataFlags.Master1) && DefaultValue != null)
 			{
-				target.DefaultValueId = DefaultValue.SafeGetId();
+				target.DefaultValueId = DefaultValue.Id;
 			}
 		}
 	}

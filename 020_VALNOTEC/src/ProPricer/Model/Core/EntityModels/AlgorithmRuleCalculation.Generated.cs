@@ -836,10 +836,10 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 			{
 				resolver.Resolve(this.dataBuffer.ResourceGroup);
 				resolver.Resolve(this.dataBuffer.Factor);
-				resolver.Resolve(this.baseFilterItems);
+				foreach (var item in this.baseFilterItems.items.AsType<ILibraryReferenceContainer>()) item.ResolveReferences(resolver);
 				// Derivative resources are resolved through their library-reference interface,
 				// alongside the group, the factor and the base filter items.
-				resolver.Resolve(this.derivativeResources.items.AsType<ILibraryReferenceContainer>());
+				foreach (var item in this.derivativeResources.items.AsType<ILibraryReferenceContainer>()) item.ResolveReferences(resolver);
 			}
 
 			#endregion

@@ -45,7 +45,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 			private void InitializeCore(CoreObject parent, BMManager manager) {
 				this.parent = parent;
 				this.manager = manager;
-				CoreInitializeItemStorage();
+				CoreInitializeItemStorage(0);
 				OnPreInitialize();
 				BeginInitialize();
 				try {
@@ -262,7 +262,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels {
 				SetStateFlags(StateFlags.Loaded, false);
 				if (unloadSucceded) {
 					InvalidateEnumerators();
-					ContentChanged(new CoreCollectionChangedEventArgs(CoreCollectionChangeReason.Reset));
+					ContentChanged(new CoreCollectionChangedEventArgs(CoreCollectionChangeReason.Reset, null));
 				}
 			}
 

@@ -933,7 +933,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
                         // it is dropped before the switch.
                         this.ClearEditContext();
                     }
-                    this.Recalc();
+                    this.Recalc(false);
                     var calc = owner.calcSpreadBuffer;
                     owner.calcSpreadBuffer = null;
                     owner.dataBuffer.AmountType = this.amountType;

@@ -435,7 +435,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             {
                 get
                 {
-                    using (Extensions.OpenSynchronizationScope(this))
+                    using (Core.Extensions.OpenSynchronizationScope(this))
                     {
                         // A cost rate exposes its currency as the rate currency; any other rate
                         // type exposes it as the default currency instead. Exactly one of
@@ -450,7 +450,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             {
                 get
                 {
-                    using (Extensions.OpenSynchronizationScope(this))
+                    using (Core.Extensions.OpenSynchronizationScope(this))
                     {
                         return ActualRateType.IsCostRate() ? null : this.Currency;
                     }
@@ -563,7 +563,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             {
                 get 
                 {
-                    using (Extensions.OpenSynchronizationScope(this))
+                    using (Core.Extensions.OpenSynchronizationScope(this))
                     {
                         // The interface reports the actual effective date and rate type through
                         // the virtual getters, so derived types can override them; the public

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using VALNOTEC.Core.Collections;
+using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using VALNOTEC.ProPricer.Model.Pricing.Formula.Core;
 
@@ -130,7 +131,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 
                         if (baseSource == null)
                         {
-                            DecimalOperator.BinaryOperator binaryOperation = source as DecimalOperator.BinaryOperator;
+                            DecimalOperator.Binary binaryOperation = source as DecimalOperator.Binary;
 
                             if (binaryOperation != null)
                             {

@@ -132,17 +132,17 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
         /// </summary>
         public DecimalExpression PowerOperator(DecimalExpression exponent)
         {
-            return new DecimalOperator.Power(this, exponent);
+            return new DecimalOperator.Exponentiation(this, exponent);
         }
 
         public DecimalExpression Power(DecimalExpression exponent)
         {
-            return new DecimalFunction.Power(this, exponent);
+            return new DecimalFunction.PowFunction(this, exponent);
         }
 
         public DecimalExpression Round(IntegerExpression precision)
         {
-            return new DecimalFunction.Round(this, precision);
+            return new DecimalFunction.RoundFunction(this, precision);
         }
 
         #endregion Extended

@@ -196,12 +196,12 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 
 		Statement BuildStatement(StringSection formula)
 		{
-			StringSection[] lines = ParseLines(formula).ToArray();
+			StringSection[] lines = Algorithms.ToArray(ParseLines(formula));
 			StringSection[][] tokens = new StringSection[lines.Length][];
 
 			for (int i = 0; i < lines.Length; i++)
 			{
-				tokens[i] = ParseTokens(lines[i]).ToArray();
+				tokens[i] = Algorithms.ToArray(ParseTokens(lines[i]));
 			}
 
 			return ParseStatement(tokens);
@@ -979,7 +979,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 			// product that already reads any base is left as written.
 			if (type.SupportsBase())
 			{
-				DecimalOperator.Multiply product = source as DecimalOperator.Multiply;
+				DecimalOperator.Multiplication product = source as DecimalOperator.Multiplication;
 
 				if (product != null && !(product.FirstOperand is BurdenBaseAccessor) && !(product.SecondOperand is BurdenBaseAccessor))
 				{
@@ -1022,7 +1022,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 
 						if (baseAssignment != null)
 						{
-							source = new DecimalOperator.Multiply(new BurdenBaseAccessor(index), rate);
+							source = new DecimalOperator.Multiplication(new BurdenBaseAccessor(index), rate);
 						}
 					}
 				}

@@ -210,7 +210,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Excel
 				return this;
 
 			if (IsValue && precision.IsValue)
-				return (ExcelDecimalExpression) General.PPMath.Round(Value, precision.Value);
+				return (ExcelDecimalExpression) ProPricer.General.PPMath.Round(Value, precision.Value);
 
 			return new RoundOperator(this, precision);
 		}

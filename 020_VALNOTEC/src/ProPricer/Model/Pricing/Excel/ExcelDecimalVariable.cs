@@ -163,7 +163,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Excel
 						return value;
 				}
 
-				return this.target.cell;
+				return this.target;
 			}
 			//--------------------------------------------------------------------------------------------------
 			ExcelDecimalVariable target;

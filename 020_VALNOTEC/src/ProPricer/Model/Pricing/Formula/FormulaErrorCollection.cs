@@ -185,7 +185,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Formula
         {
             // Lines are compared by Index, because a reparse creates new FormulaLine objects.
             return x.Line.Index == y.Line.Index &&
-                x.Range == y.Range &&
+                x.Range.Equals(y.Range) &&
                 x.Offset == y.Offset &&
                 x.Description == y.Description;
         }

@@ -29,7 +29,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Source
         }
 
 
-        internal COMDefinitionSource Add(COMDefinition source)
+        internal COMDefinitionSource Add(VALNOTEC.ProPricer.Data.Core.DTO.AlgorithmData.COMDefinition source)
         {
             var item = new COMDefinitionSource();
             item.Initialize(source);
