@@ -43,7 +43,7 @@ namespace VALNOTEC.ProPricer.Model
 
         public GEN.CoreEnumerator<KeyValuePair<GEN.ICustomFieldDefinition, GEN.CustomFieldValue?>> GetEnumerator()
         {
-            return ((GEN.ICoreEnumerable<KeyValuePair<GEN.ICustomFieldDefinition, GEN.CustomFieldValue?>>)this).GetSafeEnumerator(0);
+            return GEN.CoreEnumerable.GetSafeEnumerator((GEN.ICoreEnumerable<KeyValuePair<GEN.ICustomFieldDefinition, GEN.CustomFieldValue?>>)this, 0);
         }
 
         public GEN.CustomFieldValue? this[int fieldIndex]
@@ -189,7 +189,7 @@ namespace VALNOTEC.ProPricer.Model
 
         Workspace.SynchronizationScope GEN.ICoreEnumerable.OpenSynchronizationScope()
         {
-            return parent.OpenSynchronizationScope();
+            return CORE.Extensions.OpenSynchronizationScope(parent);
         }
 
         void GEN.ICoreEnumerable.EnsureIsAccessible()

@@ -130,9 +130,9 @@ namespace VALNOTEC.ProPricer.Model
 
         #region Rule Implementation
 
-        private static readonly BOValidationRule[] rules = Rules.GetRules().Combine
+        private static readonly BOValidationRule[] rules = VALNOTEC.Core.ArrayHelper.Combine
         (
-            new Rules.BORequiredPropertyRule(Properties.BaseCurrencyProperty.GetDescriptor())
+            Rules.GetRules(), new BOValidationRule[] { new General.Rules.BORequiredPropertyRule(Properties.BaseCurrencyProperty.GetDescriptor()) }
         );
 
         protected override BOValidationRule[] GetValidationRules() { return rules; }

@@ -479,7 +479,7 @@ namespace VALNOTEC.ProPricer.Model
 
                 // A table with the default timescale has one rate for all periods, so it is read
                 // once and stored as a constant.
-                if(table.Timescale==Timescale.Default)
+                if(table.Timescale==TimeUnit.Undefined)
                     return new ProposalExchangeRateProvider(proposal.GetExchangeRate(sourceCurrency, refCurrency, null));
 
                 return new ProposalExchangeRateProvider(proposal, sourceCurrency);

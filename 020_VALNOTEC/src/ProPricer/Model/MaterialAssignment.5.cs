@@ -287,7 +287,7 @@ namespace VALNOTEC.ProPricer.Model
 				context.Proposal.Algorithm?.TotalPriceElement == null;
 
 			/// <inheritdoc />
-			protected override BOPropertyValue<double> CoreGetValue(MaterialAssignment component) => component.GetTotalPrice();
+			protected override BOPropertyValue<double> CoreGetValue(MaterialAssignment component) => component.GetTotalPrice().ToPropertyValue();
 
 			private static readonly TotalPriceProperty sharedDescriptor = new TotalPriceProperty();
 

@@ -105,7 +105,7 @@ namespace VALNOTEC.ProPricer.Model
             bool includeHidden = false)
         {
             using (CoreEnumerator<MaterialLibrary> e =
-                this.GetSafeEnumerator(includeHidden ? 0 : HiddenCount))
+                this.GetSafeEnumerator<MaterialLibrary>(includeHidden ? 0 : HiddenCount))
             {
                 while (e.MoveNext())
                 {

@@ -1,6 +1,7 @@
 using System;
 using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Model.Core.Managers;
+using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 
 namespace VALNOTEC.ProPricer.Model

@@ -419,7 +419,7 @@ namespace VALNOTEC.ProPricer.Model
         {
             using (EditClient.CurrentScope.Open(client))
             using (var s = OpenAccessibleScope()) {
-                ParentCollection.EnsureCanAdd();
+                ParentCollection.EnsureCanAdd(null);
                 if (ParentProject != null)
                     ParentProject.DemandModifyPermission(PermissionSet.Edit);
                 EnsureValidName(name);

@@ -123,7 +123,7 @@ namespace VALNOTEC.ProPricer.Model
             using (var scope = this.OpenSynchronizationScope())
             {
                 EnsureIsEditing();
-                this.DemandPermissions(SecurityTarget.Proposal_TravelInfo);
+                SecurityManager.DemandPermissions(SecurityTarget.Proposal_TravelInfo, PermissionSet.Edit, this);
                 dataBuffer.ResetTravelSettings();
                 this.InvalidateRules();
                 ContentChanged();

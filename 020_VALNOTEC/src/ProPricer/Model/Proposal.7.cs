@@ -93,7 +93,7 @@ namespace VALNOTEC.ProPricer.Model
                     , 744d
                     );
 
-                protected override BOPropertyValue<double> CoreGetValue(Proposal component) { return component.dataBuffer.AccountingHoursPerMonth; }
+                protected override BOPropertyValue<double> CoreGetValue(Proposal component) { return component.dataBuffer.AccountingHoursPerMonth.ToPropertyValue(); }
 
                 /// <summary>
                 /// An unset value is stored as null rather than zero.
@@ -149,7 +149,7 @@ namespace VALNOTEC.ProPricer.Model
 
                 private GlobalProfitFactorProperty() : base(PropertyIds.GlobalProfitFactor) { }
 
-                protected override BOPropertyValue<double> CoreGetValue(Proposal component) { return component.dataBuffer.GlobalProfitFactor; }
+                protected override BOPropertyValue<double> CoreGetValue(Proposal component) { return component.dataBuffer.GlobalProfitFactor.ToPropertyValue(); }
 
                 /// <summary>
                 /// An unset profit factor is stored as null.
@@ -179,7 +179,7 @@ namespace VALNOTEC.ProPricer.Model
                 /// </summary>
                 protected override TimeUnit CoreGetUnit(Proposal component)=> TimeUnit.Month;
 
-                protected override BOPropertyValue<TimeFrame> CoreGetValue(Proposal component) => GetRef(component);
+                protected override BOPropertyValue<TimeFrame> CoreGetValue(Proposal component) => GetRef(component).ToPropertyValue();
 
                 /// <summary>
                 /// The value is written through the ref that the subclass returns, so each subclass
@@ -375,7 +375,7 @@ namespace VALNOTEC.ProPricer.Model
                     // Timescaled travel rates are refused as soon as any task has a travel
                     // assignment that points to a travel item. The first such assignment found is
                     // named in the error.
-                    if (travelRateTable is not null && travelRateTable.InternalTimescale != TimescaleModel.None)
+                    if (travelRateTable is not null && travelRateTable.InternalTimescale != TimeUnit.Undefined)
                     {
                         // Travel items are looked for across every task, not only in the
                         // proposal's own collections.

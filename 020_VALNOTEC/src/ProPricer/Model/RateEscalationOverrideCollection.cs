@@ -13,7 +13,7 @@ namespace VALNOTEC.ProPricer.Model
 {
 	#region RateEscalationOverrideCollection
 
-	public sealed class RateEscalationOverrideCollection : ChildEntity<BusinessObject, RateEscalationOverrideCollection, RateEscalationOverride, RateEscalationData, RateEscalationDataBuffer, BOEditContext<RateEscalationDataBuffer>>.BMCollection, ITimescaleProvider
+	public sealed partial class RateEscalationOverrideCollection : ChildEntity<BusinessObject, RateEscalationOverrideCollection, RateEscalationOverride, RateEscalationData, RateEscalationDataBuffer, BOEditContext<RateEscalationDataBuffer>>.BMCollection, ITimescaleProvider
 	{
 		internal RateEscalationOverrideCollection(StandardRateOverrideDefinition definition)
 			: base(definition.Parent)

@@ -645,8 +645,8 @@ namespace VALNOTEC.ProPricer.Model
         public sealed class Rules : BMObject.Rules
         {
             static readonly BOValidationRule[] rules = ArrayHelper.Combine(ResourceGroupAssignmentDefinition.Rules.GetRules(),
-                new BOPeriodRule(Properties.BaseFilterStartDateProperty.GetDescriptor(), Properties.BaseFilterEndDateProperty.GetDescriptor()),
-                new BOUniqueNameRule(Properties.NameProperty.GetDescriptor())
+                new BOValidationRule[] { new BOPeriodRule(Properties.BaseFilterStartDateProperty.GetDescriptor(), Properties.BaseFilterEndDateProperty.GetDescriptor()),
+                new BOUniqueNameRule(Properties.NameProperty.GetDescriptor()) }
                 );
 
             private Rules() { }

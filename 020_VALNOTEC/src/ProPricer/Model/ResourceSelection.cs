@@ -434,7 +434,7 @@ namespace VALNOTEC.ProPricer.Model {
 
 				protected override BOPropertyValue<string> GetValueCore(IResourceAssignment item) {
 					ResourceSpreadInfo spreadInfo = item.Spread;
-					SpreadCurve curve = spreadInfo.Curve;
+					Curve curve = spreadInfo.Curve;
 
 					// A curve name takes precedence. Without a curve, a discrete method shows the
 					// "none" display text, and any other method shows its enum name.

@@ -948,17 +948,17 @@ namespace VALNOTEC.ProPricer.Model
             {
                 get
                 {
-                    using (field.OpenAccessibleScope())
+                    using (this.field.OpenAccessibleScope())
                     {
                         // Fields that don't support relations report no related fields at all.
-                        if (!field.dataBuffer.SupportsRelations())
+                        if (!this.field.dataBuffer.SupportsRelations())
                             return 0;
 
                         int count = 0;
 
-                        foreach (SummaryFieldDefinition item in field.parentCollection.items)
+                        foreach (SummaryFieldDefinition item in this.field.parentCollection.items)
                         {
-                            if (item.dataBuffer.BaseField == field)
+                            if (item.dataBuffer.BaseField == this.field)
                                 count++;
                         }
                         return count;

@@ -205,9 +205,9 @@ namespace VALNOTEC.ProPricer.Model
 
         public bool SupportsTimescaledRate(TravelRateType type, TravelRateTable context)
         {
-            // A rate is timescaled only when the table has a timescale other than None and the
+            // A rate is timescaled only when the table has a timescale (not Undefined) and the
             // rate type itself is supported.
-            return context.Timescale != RateTableTimescale.None && SupportsRate(type, context);
+            return context.Timescale != TimeUnit.Undefined && SupportsRate(type, context);
         }
 
         public bool SupportsRate(TravelRateType type, TravelRateTable context)
@@ -284,8 +284,8 @@ namespace VALNOTEC.ProPricer.Model
 
         public bool SupportsTimescaledRate(TravelRateType type, Proposal context)
         {
-            // A proposal with TravelRateTimescale None never has timescaled travel rates.
-            return context.TravelRateTimescale != RateTableTimescale.None && SupportsRate(type, context);
+            // A proposal with TravelRateTimescale Undefined never has timescaled travel rates.
+            return context.TravelRateTimescale != TimeUnit.Undefined && SupportsRate(type, context);
         }
 
         public bool SupportsRate(TravelRateType type, Proposal context)

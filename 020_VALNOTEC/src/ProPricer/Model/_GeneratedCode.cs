@@ -632,7 +632,7 @@ namespace VALNOTEC.ProPricer.Model
         /// also reports the algorithm as required.
         /// </summary>
         private static readonly General.BOValidationRule[] rules = VALNOTEC.Core.ArrayHelper.Combine(General.RateTable.Rules.GetRules(),
-            new General.Rules.BORequiredPropertyRule(Properties.AlgorithmProperty.GetDescriptor()));
+            new General.BOValidationRule[] { new General.Rules.BORequiredPropertyRule(Properties.AlgorithmProperty.GetDescriptor()) });
 
         #endregion
     }

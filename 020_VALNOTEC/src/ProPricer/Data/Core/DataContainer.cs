@@ -56,12 +56,13 @@ namespace VALNOTEC.ProPricer.Data.Core
             return Items.Contains(item);
         }
 
-        // A container of records is also searched by record id.
+        // A container of records is also searched by record id; a container of ids by the id.
         public bool Contains(EntityId id)
         {
             foreach (T item in Items)
             {
-                if (((IIdProvider<EntityId>)item).Id == id)
+                var record = item as IIdProvider<EntityId>;
+                if (record != null ? record.Id == id : item.Equals(id))
                     return true;
             }
             return false;

@@ -124,7 +124,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 
     protected virtual ResourceFieldPropertyDescriptorBase<TObject> CoreToIndexed(int index)
     {
-      return this.ToIndexed<int>(index);
+      return (ResourceFieldPropertyDescriptorBase<TObject>)this.ToIndexed<int>(index);
     }
 
     #endregion

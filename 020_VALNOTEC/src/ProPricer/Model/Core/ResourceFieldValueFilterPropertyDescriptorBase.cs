@@ -124,7 +124,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 
     protected virtual ResourceFieldValueFilterPropertyDescriptorBase<TObject> CoreToIndexed(int index)
     {
-      return this.ToIndexed<int>(index);
+      return (ResourceFieldValueFilterPropertyDescriptorBase<TObject>)this.ToIndexed<int>(index);
     }
 
     #endregion

@@ -335,7 +335,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		/// </summary>
 		public IEnumerable<TObject> Items(bool unrestricted = false, bool includeHidden = false)
 		{
-			using (var enumerator = CoreEnumerable.GetSafeEnumerator(this, includeHidden ? 0 : this.hiddenCount))
+			using (var enumerator = CoreEnumerable.GetSafeEnumerator<TObject>(this, includeHidden ? 0 : this.hiddenCount))
 				while (enumerator.MoveNext())
 				{
 					if (unrestricted || enumerator.Current.IsUserAccessible())
@@ -344,7 +344,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		}
 
 		internal new Iterator<CoreEnumerator<TObject>, TObject> GetInternalIterator()
-            => CoreEnumerable.GetUnsafeIterator(this);
+            => CoreEnumerable.GetUnsafeIterator<TObject>(this);
         #endregion
 
         #region ICoreEnumerable<TObject> implementation

@@ -15,7 +15,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		/// </summary>
 		/// <param name="target">Enumerated collection.</param>
 		/// <param name="hiddenCount">Number of hidden elements.</param>
-		public static CoreEnumerator<T> GetSafeEnumerator<T>(ICoreEnumerable<T> target, int hiddenCount = 0)
+		public static CoreEnumerator<T> GetSafeEnumerator<T>(this ICoreEnumerable<T> target, int hiddenCount = 0)
 		{
 			// Hidden elements are dropped from the end: the enumerator stops at CoreCount minus
 			// hiddenCount.
@@ -27,7 +27,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		/// </summary>
 		/// <param name="target">Enumerated collection.</param>
 		/// <param name="hiddenCount">Number of hidden elements.</param>
-		public static Iterator<CoreEnumerator<T>, T> GetSafeIterator<T>(ICoreEnumerable<T> target, int hiddenCount = 0)
+		public static Iterator<CoreEnumerator<T>, T> GetSafeIterator<T>(this ICoreEnumerable<T> target, int hiddenCount = 0)
 		{
 			return new Iterator<CoreEnumerator<T>, T>(GetSafeEnumerator(target, hiddenCount));
 		}

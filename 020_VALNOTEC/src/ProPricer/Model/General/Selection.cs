@@ -1011,7 +1011,7 @@ namespace VALNOTEC.ProPricer.Model.General
             public sealed
             override bool Matches(BOPropertyValue<TValue> value, IEnumerable<BOPropertyValue<TValue>> matchList) =>
 
-                matchList.Count() != 1 ? throw new ArgumentOutOfRangeException() :
+                System.Linq.Enumerable.Count(matchList) != 1 ? throw new ArgumentOutOfRangeException() :
                 Matches(value, matchList.First());
 
             public
@@ -1279,7 +1279,7 @@ namespace VALNOTEC.ProPricer.Model.General
             /// character passes through unescaped.
             /// </summary>
             private static bool IsRegExReservedChar(char ch) =>
-                new[] { '.', '^', '$', '\\', '+', '|', '[', ']', '{', '}', '(', ')' }.Contains(ch);
+                System.Linq.Enumerable.Contains(new[] { '.', '^', '$', '\\', '+', '|', '[', ']', '{', '}', '(', ')' }, ch);
         }
 
         public static

@@ -189,7 +189,7 @@ namespace VALNOTEC.ProPricer.Model.General
         // All assignments share one context, and a single commit after the loop publishes one cost
         // change for the whole set rather than one per assignment.
         CostInfoChangeContext costInfoChangeContext = new CostInfoChangeContext(CostChangeInfo.Costs);
-        using (SetBuffer<ICoreResourceAssignment>.SetBufferEnumerator enumerator = this.items.GetEnumerator())
+        using (var enumerator = this.items.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
@@ -269,7 +269,7 @@ namespace VALNOTEC.ProPricer.Model.General
         // Only these kinds of change alter how cost is spread over time, so only they invalidate
         // the spreads; other kinds are just passed on to each assignment.
         bool flag = (changeContext.Info & (CostChangeInfo.Calendar | CostChangeInfo.ExchangeRates | CostChangeInfo.ResourceDecimals | CostChangeInfo.RateModifiers | CostChangeInfo.EscalationRateBaseDate | CostChangeInfo.TravelRates)) != 0;
-        using (SetBuffer<ICoreResourceAssignment>.SetBufferEnumerator enumerator = this.items.GetEnumerator())
+        using (var enumerator = this.items.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {

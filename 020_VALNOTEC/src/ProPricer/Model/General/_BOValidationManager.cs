@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using VALNOTEC.Core;
 using VALNOTEC.Core.Collections;
+using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.General.Rules;
 using VALNOTEC.ProPricer.Model.Handlers;

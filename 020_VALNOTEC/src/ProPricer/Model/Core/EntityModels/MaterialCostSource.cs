@@ -524,7 +524,7 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             {
                 // Only sources without their own currency follow the library currency, and only
                 // when at least one cost detail still needs converting.
-                return dataBuffer.Currency == null && this.CostDetails.items.Any(detail => detail.NeedsChange());
+                return dataBuffer.Currency == null && this.CostDetails.items.Any(detail => ((ILibraryCurrencyChangeTarget)detail).NeedsChange());
             }
 
             void ILibraryCurrencyChangeTarget.Change(LibraryCurrencyChangeOperation operation)

@@ -76,7 +76,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 		internal LibraryData GetLibraryData(EntityId id)
 		{
 			// Returns null when called outside a proposal load or when the id is not in the cache.
-			return libraryDataSet != null ? libraryDataSet.Find(id).GetValueOrDefault() : null;
+			return libraryDataSet != null && libraryDataSet.TryGetValue(id, out LibraryData data) ? data : null;
 		}
 	}
 }

@@ -79,7 +79,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 				// have no entry in the system report list, in which case the record is dropped.
 				if (item.Data.ReportType == ReportType.Batch)
 					this.BatchReport.LoadItem(target.BatchReports, item);
-				else if (item.Data.SourceType != ReportSourceType.System || SystemReport.Items.Find(item.Id) != null)
+				else if (item.Data.SourceType != SourceType.System || SystemReport.Items.Find(item.Id) != null)
 					this.RegularReport.LoadItem(target.RegularReports, item);
 			}
 		}

@@ -3,6 +3,7 @@ using System.Collections.Generic ;
 using System.Data ;
 
 using VALNOTEC.Core ;
+using VALNOTEC.Core.Collections ;
 using VALNOTEC.ProPricer ;
 using VALNOTEC.ProPricer.Model ;
 using VALNOTEC.ProPricer.Model.Core ;

@@ -95,7 +95,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
         {
             items.Add(new EntitySecurityItem(this, null));
 
-            foreach (var entity in Source.GetInternalIterator())
+            foreach (BusinessEntity entity in Source.GetInternalIterator())
             {
                 if (!entity.IsNew())
                 {

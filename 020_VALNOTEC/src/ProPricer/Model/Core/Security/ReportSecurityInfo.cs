@@ -60,7 +60,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
             var rpt = (RegularReport)target;
             // System-sourced reports never get the base defaults; they are limited to access-only
             // permissions, while every other source type falls through to the base rules.
-            if (rpt.SourceType == RegularReportSourceTypeEnum.System)
+            if (rpt.SourceType == SourceType.System)
             {
                 return PermissionSet.Access;
             }

@@ -47,7 +47,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
             // Built-in system definitions are limited to access-only permissions; every other type
             // takes the base defaults. The direct cast above throws for anything other than a
             // ResourceSummaryDefinition.
-            if (rst.Type == ResourceSummaryDefinitionTypeEnum.System)
+            if (rst.Type == SourceType.System)
             {
                 return PermissionSet.Access;
             }

@@ -249,7 +249,7 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
         {
             // Handlers are called through SafeInvoke, and only when at least one is attached.
             if (Changed != null)
-                Extensions.SafeInvoke(Changed, this, new CoreCollectionChangedEventArgs(reason, item));
+                Model.General.Extensions.SafeInvoke(Changed, this, new CoreCollectionChangedEventArgs(reason, item));
         }
 
         /// <summary>

@@ -11,5 +11,13 @@ namespace VALNOTEC.ProPricer.Model.General
         {
             return CoreComponent.SafeGetId(component);
         }
+
+        /// <summary>
+        /// The material as the business object it is.
+        /// </summary>
+        internal static IBusinessObject AsBusinessObject(this IMaterial material)
+        {
+            return material;
+        }
     }
 }
