@@ -45,7 +45,7 @@ namespace VALNOTEC.ProPricer.Model
         internal IEnumerable<WorkflowRoleUser> CoreUsers
         {
             // Iterates through GetSafeIterator instead of the live collection.
-            get { return this.Users.GetSafeIterator(); }
+            get { return this.Users.GetSafeIterator<WorkflowRoleUser>(); }
         }
         #endregion
 

@@ -8,6 +8,7 @@ namespace VALNOTEC.ProPricer.Model
 	using VALNOTEC.ProPricer.Data.Core.DTO;
 	using static VALNOTEC.ProPricer.Data.Core.Modification;
 	using VALNOTEC.ProPricer.Model.Core;
+	using VALNOTEC.ProPricer.Model.General;
 	using VALNOTEC.ProPricer.Model.Core.EntityModels;
 	using VALNOTEC.ProPricer.Model.Operations;
 
