@@ -210,6 +210,10 @@ namespace VALNOTEC.ProPricer.Model {
             rates.PushContent(ref target.Rates, target.DataFlags);
         }
 
+        private static bool MasterDataEquals(EscalationRateTableElementDataBuffer x, EscalationRateTableElementDataBuffer y) {
+            return BOStandardDataBuffer.Equals(x, y) && x.EffectiveDate == y.EffectiveDate;
+        }
+
         protected override void UpdateModificationFlags() {
             base.UpdateModificationFlags();
             // Master is flagged as modified only when the standard fields differ from the buffer

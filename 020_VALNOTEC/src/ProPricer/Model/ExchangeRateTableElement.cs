@@ -73,7 +73,7 @@ namespace VALNOTEC.ProPricer.Model
 			// Indexes are refreshed first because an edit may have changed a currency since the
 			// last refresh, so a lookup without it could miss a duplicate or report one that is
 			// stale.
-			editContext.BusinessObject.EditManager.UpdateIndexes(ParentCollection);
+			editContext.Owner.EditManager.UpdateIndexes(ParentCollection);
 
 			// The element is always in its own collection's index, so one match is itself; a
 			// second element with the same currency breaks the unique key.
@@ -673,7 +673,7 @@ namespace VALNOTEC.ProPricer.Model
 				{
 					// Rates must be strictly greater than zero, so 0 is rejected while 0.000001 is
 					// allowed at the six-digit precision.
-					return Range(0.0, bounds: RangeBounds.Exclusive);
+					return Range(0.0, null, RangeBounds.Exclusive);
 				}
 
 				protected override int? CoreGetPrecision(IComponentContext context)

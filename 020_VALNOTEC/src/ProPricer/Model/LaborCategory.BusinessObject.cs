@@ -58,6 +58,10 @@ namespace VALNOTEC.ProPricer.Model {
 			target.EffectiveDate = (DateTime?)dataBuffer.EffectiveDate;
 		}
 
+		private static bool DataEquals(LaborCategoryDataBuffer x, LaborCategoryDataBuffer y) {
+			return BOStandardDataBuffer.Equals(x, y) && x.Comments == y.Comments && x.WorkSchedule == y.WorkSchedule && x.ResourceClass == y.ResourceClass && x.EffectiveDate == y.EffectiveDate;
+		}
+
 		/// <summary>
 		/// Only the master flag is tracked; it is set whenever the buffer differs from the original
 		/// taken at the start of the edit.

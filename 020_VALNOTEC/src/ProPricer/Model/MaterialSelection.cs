@@ -457,7 +457,7 @@ namespace VALNOTEC.ProPricer.Model
 					// Every item that is not a material is treated as a material assignment, and
 					// the cast throws for any other type. This path relies on IsDefined having
 					// confirmed that the cost source and its vendor are present.
-					return ((MaterialAssignment) item).MaterialCostSource.Vendor.Name.ToPropertyValue().Single();
+					return Iterators.Single(((MaterialAssignment) item).MaterialCostSource.Vendor.Name.ToPropertyValue());
 				}
 
 				/// <summary>
@@ -692,7 +692,7 @@ namespace VALNOTEC.ProPricer.Model
 					// cast throws for other types. The assignment's cost source is passed to the
 					// base lookup, which IsDefined has required to be non-null.
 					var assignment = (MaterialAssignment) item;
-					return base.GetValueCore(assignment.MaterialCostSource).Single();
+					return Iterators.Single(base.GetValueCore(assignment.MaterialCostSource));
 				}
 
 				/// <summary>
@@ -825,7 +825,7 @@ namespace VALNOTEC.ProPricer.Model
 					// for other types. The value is read from the vendor of the assignment's cost
 					// source.
 					var assignment = (MaterialAssignment) item;
-					return base.GetValueCore(assignment.MaterialCostSource.Vendor).Single();
+					return Iterators.Single(base.GetValueCore(assignment.MaterialCostSource.Vendor));
 				}
 
 				/// <summary>

@@ -556,7 +556,7 @@ namespace VALNOTEC.ProPricer.Model
                 // With no tasks the map is not searched.
                 if (this.Parent.Parent.Tasks.CoreCount != 0)
                 {
-                    KeyValuePair<TaskDataBuffer, WorkflowRoleUser>? pair = this.Parent.RoleUserBuffer.Find(item => item.Value == this);
+                    var pair = this.Parent.RoleUserBuffer.Find(item => item.Value == this);
 
                     if (pair.HasValue)
                     {

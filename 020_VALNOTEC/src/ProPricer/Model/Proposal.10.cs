@@ -609,7 +609,7 @@ namespace VALNOTEC.ProPricer.Model
 						if (target.dataBuffer.ApplyAutogroups)
 							groups = target.Autogroups.items.Concat(groups);
 
-						return groups.SelectMany(g => KeyValuePair.Create(g, g.Factor).Single()
+						return groups.SelectMany(g => VALNOTEC.Core.Collections.Iterators.Single(KeyValuePair.Create(g, g.Factor))
 														.Concat(g.DerivativeResources.ItemsCore().Select(d => KeyValuePair.Create(d.Parent, d.Factor))))
 														.Where(info => info.Value != null);
 					}

@@ -294,7 +294,7 @@ namespace VALNOTEC.ProPricer.Model
             {
                 // Across contexts the resource group must appear in the target's assignment table,
                 // otherwise the copy cannot proceed.
-                AssignmentTableElement targetAssignmentTable = target.dataBuffer.GetTableElement(this.ResourceGroup);
+                CerTableElement targetAssignmentTable = target.dataBuffer.GetTableElement(this.ResourceGroup);
                 if (targetAssignmentTable == null)
                 {
                     throw new BOPropertyException(target, Properties.ResourceGroupProperty.GetDescriptor(), BOPropertyExceptionMessage.ResGroup_NotInProposalCerTable);        

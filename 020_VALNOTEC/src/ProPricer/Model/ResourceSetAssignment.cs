@@ -44,7 +44,7 @@ namespace VALNOTEC.ProPricer.Model
         /// </summary>
         internal override Boolean ValidateUniqueKeyRule(BOUniqueKeyRule sender, ref BOValidationRuleError errorInfo)
         {
-            parentCollection.UpdateIndexes();
+            EditManager.UpdateIndexes(parentCollection);
 
             if (IsRoot)
             {
@@ -855,7 +855,7 @@ namespace VALNOTEC.ProPricer.Model
                 internal override bool DefaultValidate(BusinessObject component, ref BOValidationRuleError errorInfo)
                 {
                     var target = (ResourceSetAssignment)component;
-                    foreach (BusinessObject other in component.ParentCollection.GetInternalIterator())
+                    foreach (ResourceSetAssignment other in component.ParentCollection.GetInternalIterator())
                     {
                         if (!ReferenceEquals(other, component) && (target.IsRoot
                         ? string.Equals(nameProperty.GetValue(other), nameProperty.GetValue(target), StringComparison.OrdinalIgnoreCase)

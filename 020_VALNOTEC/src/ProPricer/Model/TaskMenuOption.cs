@@ -3,6 +3,7 @@ using DATA = VALNOTEC.ProPricer.Data;
 using DATACORE = VALNOTEC.ProPricer.Data.Core;
 using DTO = VALNOTEC.ProPricer.Data.Core.DTO;
 using GEN = VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.Core.Collections;
 
 namespace VALNOTEC.ProPricer.Model
 {

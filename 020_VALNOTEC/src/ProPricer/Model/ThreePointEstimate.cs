@@ -1126,7 +1126,7 @@ namespace VALNOTEC.ProPricer.Model
 		/// </summary>
 		void ILibraryReferenceContainer.ResolveReferences(ProposalLibraryReferenceResolver resolver)
 		{
-			resolver.Resolve(dataBuffer.Resource.GetValueOrDefault().ToValue());
+			resolver.Resolve(dataBuffer.Resource.GetValueOrDefault().ToValue(null));
 			resolver.Resolve(dataBuffer.ResourceClass);
 			resolver.Resolve(ResourceFields);
 		}

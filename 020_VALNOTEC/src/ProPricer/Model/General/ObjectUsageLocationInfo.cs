@@ -21,7 +21,7 @@ using FolderCategory = VALNOTEC.ProPricer.Data.FolderCategory;
 using Material = VALNOTEC.ProPricer.Model.General.Material;
 using MaterialLibrary = VALNOTEC.ProPricer.Model.MaterialLibrary;
 using Proposal = VALNOTEC.ProPricer.Model.Proposal;
-using ReportCategory = VALNOTEC.ProPricer.Data.SystemReportCategory;
+using SystemReportCategory = VALNOTEC.ProPricer.Data.SystemReportCategory;
 using ResourceClass = VALNOTEC.ProPricer.Model.ResourceClass;
 using ResourceSet = VALNOTEC.ProPricer.Model.ResourceSet;
 using SystemReport = VALNOTEC.ProPricer.Data.SystemReport;
@@ -342,9 +342,9 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		private static readonly ObjectUsageLocationPropertySet ResourceRateTableElementProperties;
 
-        private static string GetReportCategoryProperty(ObjectUsageArea.LocationInfo source, object value, Func<ReportCategory, string> systemItemPropertySelector)
+        private static string GetReportCategoryProperty(ObjectUsageArea.LocationInfo source, object value, Func<SystemReportCategory, string> systemItemPropertySelector)
 		{
-			return GetItemProperty(source, value, id => ReportCategory.Items.Find(id), systemItemPropertySelector);
+			return GetItemProperty(source, value, id => SystemReportCategory.Items.Find(id), systemItemPropertySelector);
 		}
 
         private static string GetRegularReportProperty(ObjectUsageArea.LocationInfo source, object value, Func<SystemReport, string> systemItemPropertySelector)

@@ -964,7 +964,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		public sealed class ResourceFieldProperty : ResourceFieldPropertyDescriptor<ResourceAssignmentInfo>
 		{
-			public static new readonly BOCorePropertyId BaseId = ResourceFieldPropertyDescriptorBase<ResourceAssignmentInfo>.DefaultBaseId;
+			public static new readonly BOCorePropertyId BaseId = ResourceFieldPropertyDescriptor<ResourceAssignmentInfo>.DefaultBaseId;
 
 			public static ResourceFieldProperty GetDescriptor()
 			{
@@ -1034,7 +1034,7 @@ namespace VALNOTEC.ProPricer.Model.General
 
 		public sealed class PrpResourceFieldProperty : PrpResourceFieldPropertyDescriptor<ResourceAssignmentInfo>
 		{
-			public static new readonly BOCorePropertyId BaseId = PrpResourceFieldPropertyDescriptorBase<ResourceAssignmentInfo>.DefaultBaseId;
+			public static new readonly BOCorePropertyId BaseId = PrpResourceFieldPropertyDescriptor<ResourceAssignmentInfo>.DefaultBaseId;
 
 			public static new PrpResourceFieldProperty GetDescriptor()
 			{

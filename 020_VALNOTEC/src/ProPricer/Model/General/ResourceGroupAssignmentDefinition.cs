@@ -56,7 +56,7 @@ namespace VALNOTEC.ProPricer.Model.General
             /// One shared rule set for all definitions. GetRules returns this array itself, not a
             /// copy.
             /// </summary>
-            static readonly BOValidationRule[] rules = new[]
+            static readonly BOValidationRule[] rules = new BOValidationRule[]
                 {
                     new BORequiredPropertyRule(Properties.ResourceGroupProperty.GetDescriptor()),
                     new BORequiredPropertyRule(Properties.BaseLevelProperty.GetDescriptor()),
@@ -790,7 +790,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 // The ordering guards are added when the parent is not a ResourceGroupAssignment
                 // or its template is a Job template. They stop an assignment from using its own
                 // output or the output of groups calculated after it as its base.
-                if (assignment == null || assignment.Parent.Type == CostingTemplateType.Job)
+                if (assignment == null || assignment.Parent.Type == TaskType.Regular)
                 {
                     filter = Filter.And(Filter.CalculationOrder(source.Parent), filter);
                     // The allocation guard is added last, so it is the outermost AND and is

@@ -1980,7 +1980,7 @@ namespace VALNOTEC.ProPricer.Model.General
             /// <summary>
             /// A list that holds only nulls counts as empty, so ValueType then reports null.
             /// </summary>
-            public bool IsEmpty => items.Count == 0 || items.Find(item => item != null) == null;
+            public bool IsEmpty => items.Count == 0 || !items.Find(item => item != null).HasValue;
 
             public bool IsSingle => items.Count == 1;
 
