@@ -8,6 +8,9 @@ missing=()
 command -v mariadbd >/dev/null || missing+=(mariadb-server)
 command -v mono >/dev/null || missing+=(mono-complete)
 ldconfig -p | grep -q libgdiplus || missing+=(libgdiplus)
+command -v nginx >/dev/null || missing+=(nginx-light)
+command -v fastcgi-mono-server4 >/dev/null || missing+=(mono-fastcgi-server4)
+command -v curl >/dev/null || missing+=(curl)
 if [ ${#missing[@]} -gt 0 ]; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null

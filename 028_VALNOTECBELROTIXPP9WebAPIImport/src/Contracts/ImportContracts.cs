@@ -3,6 +3,17 @@ using System;
 using System.Runtime.Serialization;
 namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
 {
+    /// <summary>
+    /// Base of the import requests: they are data contracts, whose serializers read only data members, so the
+    /// connection info they inherit from the plain ConnectionInfoRequest is declared again as one.
+    /// </summary>
+    [DataContract]
+    public abstract class ImportRequest : ConnectionInfoRequest
+    {
+        [DataMember]
+        public new byte[] ConnectionInfo { get { return base.ConnectionInfo; } set { base.ConnectionInfo = value; } }
+    }
+
     #region ImportProposal
     /// <summary>
     /// Base for mapping entries; Source is the field id on the sending side, and a derived map
@@ -68,7 +79,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
     /// decodes it itself.
     /// </summary>
     [DataContract]
-    public class ProposalRequest : ConnectionInfoRequest
+    public class ProposalRequest : ImportRequest
     {
         [DataMember(IsRequired = true)]
         public byte[] Mappings { get; set; }
@@ -102,7 +113,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
         public bool IncludeEstimates { get; set; }
     }
     [DataContract]
-    public class ImportFullProposalRequest : ConnectionInfoRequest
+    public class ImportFullProposalRequest : ImportRequest
     {
         /// <summary>
         /// ImportInfo is a byte array, not a typed ImportFullProposalInfo; decoding it is left to
@@ -121,7 +132,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
 
     #region ProposalInfo
     [DataContract]
-    public class ProposalInfoRequest : ConnectionInfoRequest
+    public class ProposalInfoRequest : ImportRequest
     {
         /// <summary>
         /// ProposalId is a byte array here and is optional, so it may be null; it is not a Guid on
@@ -142,7 +153,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
 
     #region ResourceFields
     [DataContract]
-    public class ResourceFieldRequest:ConnectionInfoRequest
+    public class ResourceFieldRequest:ImportRequest
     {
         /// <summary>
         /// Same byte-array, optional ProposalId shape as ProposalInfoRequest.
@@ -161,7 +172,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
 
     #region SummaryFields
     [DataContract]
-    public class SummaryFieldRequest:ConnectionInfoRequest
+    public class SummaryFieldRequest:ImportRequest
     {
         /// <summary>
         /// Same byte-array, optional ProposalId shape as ProposalInfoRequest.
@@ -180,7 +191,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Contracts
 
     #region WBSElement
     [DataContract]
-    public class WBSElementRequest : ConnectionInfoRequest
+    public class WBSElementRequest : ImportRequest
     {
         /// <summary>
         /// Both ids are byte arrays; WBSId carries no IsRequired and so is optional as well.
