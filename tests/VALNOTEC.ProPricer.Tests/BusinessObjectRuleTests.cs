@@ -1,0 +1,22 @@
+using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Model.General;
+using Xunit;
+
+namespace VALNOTEC.ProPricer.Tests
+{
+    public class BusinessObjectRuleTests
+    {
+        [Fact]
+        public void AutoShutdownTimeoutBelowItsRangeIsRefused()
+        {
+            // A user's auto shutdown timeout must lie between 15 and 7200 minutes.
+            var property = User.AutoShutdownTimeoutProperty.GetDescriptor();
+            var range = property.InternalGetRange((IComponentContext)null);
+
+            var error = Assert.Throws<BOPropertyValueException>(() => property.EnsureInRange(null, 10, range));
+
+            Assert.Equal(10, error.Value);
+            property.EnsureInRange(null, 15, range);
+        }
+    }
+}
