@@ -12,17 +12,24 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
         private partial class RateInfo
         {
             /// <summary>
-            /// The expense's three default rates and its three rates by period start: the discrete rates, and
-            /// the periods their escalations cover, as the expense rates them.
+            /// The expense's default rates and its rates by period start: the discrete rates, and the periods their
+            /// escalations cover, as the expense rates them. The weekly and monthly rates only where the expense and
+            /// the table have them.
             /// </summary>
             public void Load(Workspace workspace, TravelRateTableElement element, TravelRateTableElement.Expense expense)
             {
                 this.defaultRate = expense.Rate;
-                this.defaultRate2 = expense.Rate2;
-                this.defaultRate3 = expense.Rate3;
                 AddRates(this.rates, expense.Rates.DiscreteRates, expense.Rates.Provider, false);
-                AddRates(this.rates2, expense.Rates2.DiscreteRates, expense.Rates2.Provider, false);
-                AddRates(this.rates3, expense.Rates3.DiscreteRates, expense.Rates3.Provider, false);
+                if (expense.Definition.SupportsRate(TravelRateType.Rate2, element.Parent))
+                {
+                    this.defaultRate2 = expense.Rate2;
+                    AddRates(this.rates2, expense.Rates2.DiscreteRates, expense.Rates2.Provider, false);
+                }
+                if (expense.Definition.SupportsRate(TravelRateType.Rate3, element.Parent))
+                {
+                    this.defaultRate3 = expense.Rate3;
+                    AddRates(this.rates3, expense.Rates3.DiscreteRates, expense.Rates3.Provider, false);
+                }
             }
 
             /// <summary>
@@ -47,19 +54,25 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
                     this.defaultRate = expenseOverride.Rate.Value;
                     this.isDefaultRateOverride = true;
                 }
-                if (expenseOverride.Rate2.HasValue)
-                {
-                    this.defaultRate2 = expenseOverride.Rate2;
-                    this.isDefaultRate2Override = true;
-                }
-                if (expenseOverride.Rate3.HasValue)
-                {
-                    this.defaultRate3 = expenseOverride.Rate3;
-                    this.isDefaultRate3Override = true;
-                }
                 AddRates(this.rates, expenseOverride.Rates.DiscreteRates, expenseOverride.Rates.Provider, true);
-                AddRates(this.rates2, expenseOverride.Rates2.DiscreteRates, expenseOverride.Rates2.Provider, true);
-                AddRates(this.rates3, expenseOverride.Rates3.DiscreteRates, expenseOverride.Rates3.Provider, true);
+                if (expense.Definition.SupportsRate(TravelRateType.Rate2, proposal))
+                {
+                    if (expenseOverride.Rate2.HasValue)
+                    {
+                        this.defaultRate2 = expenseOverride.Rate2;
+                        this.isDefaultRate2Override = true;
+                    }
+                    AddRates(this.rates2, expenseOverride.Rates2.DiscreteRates, expenseOverride.Rates2.Provider, true);
+                }
+                if (expense.Definition.SupportsRate(TravelRateType.Rate3, proposal))
+                {
+                    if (expenseOverride.Rate3.HasValue)
+                    {
+                        this.defaultRate3 = expenseOverride.Rate3;
+                        this.isDefaultRate3Override = true;
+                    }
+                    AddRates(this.rates3, expenseOverride.Rates3.DiscreteRates, expenseOverride.Rates3.Provider, true);
+                }
             }
 
             /// <summary>

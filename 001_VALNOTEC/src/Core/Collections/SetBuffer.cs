@@ -17,6 +17,8 @@ namespace VALNOTEC.Core.Collections {
 		private HashListBuffer<T, T> buffer;
 
 
+		public SetBuffer(): this(0, null) { }
+		//
 		public SetBuffer(IEqualityComparer<T> comparer): this(0, comparer) { }
 		//
 		public SetBuffer(int capacity): this(capacity, null) { }

@@ -21,15 +21,13 @@ namespace VALNOTEC.ProPricer.Model.Core
         }
 
         /// <summary>
-        /// Tables and other large entities: the collection holds the master data of each item,
-        /// and an item is loaded on demand with its master data only; the details are loaded when
-        /// the item is opened.
+        /// Tables and other large entities: the collection loads the master data of every item;
+        /// the details of an item are loaded when the item is opened.
         /// </summary>
         internal sealed class Table : ModelDescriptor
         {
             private Table()
             {
-                collectionSupportsPartialContent = true;
                 objectSupportsPartialContent = true;
                 defaultDataFlags = CoreDataFlags.Master;
             }

@@ -18,6 +18,8 @@ namespace VALNOTEC.ProPricer.Model.Core
         private int count;
         private TObject[] buckets;
 
+        public BOPrimaryKeyIndex() : this(0) { }
+
         public BOPrimaryKeyIndex(int capacity)
         {
             // Zero capacity shares the empty array; Extend grows it on first Add.
