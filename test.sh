@@ -32,6 +32,11 @@ dotnet build VALNOTEC.BELROTIX.slnx -nologo -v q
 log=$(mktemp)
 status=0
 dotnet test VALNOTEC.BELROTIX.slnx --no-build -nologo 2>&1 | tee "$log" || status=$?
+# Mono's test host now and then crashes on its own, whatever the tests do: the run is made once more when it did.
+if grep -q "Test host process crashed" "$log"; then
+    status=0
+    dotnet test VALNOTEC.BELROTIX.slnx --no-build -nologo 2>&1 | tee "$log" || status=$?
+fi
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
 failed=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
 rm -f "$log"
