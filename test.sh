@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 missing=()
 command -v mariadbd >/dev/null || missing+=(mariadb-server)
 command -v mono >/dev/null || missing+=(mono-complete)
-ldconfig -p | grep -q libgdiplus || missing+=(libgdiplus)
+ldconfig -p | grep libgdiplus >/dev/null || missing+=(libgdiplus)
 command -v nginx >/dev/null || missing+=(nginx-light)
 command -v fastcgi-mono-server4 >/dev/null || missing+=(mono-fastcgi-server4)
 command -v curl >/dev/null || missing+=(curl)
