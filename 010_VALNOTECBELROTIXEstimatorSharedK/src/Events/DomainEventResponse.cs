@@ -22,6 +22,8 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Events
                     events.Add(evt);
         }
 
+        public DomainEventResponse(params IDomainEventRecorder[] recorders) : this((IEnumerable<IDomainEventRecorder>)recorders) { }
+
         private DomainEventResponse()
         {
             events = new List<DomainEvent>();

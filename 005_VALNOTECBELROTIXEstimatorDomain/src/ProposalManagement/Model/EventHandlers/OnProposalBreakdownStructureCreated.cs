@@ -53,7 +53,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             await pbsSowRepository.CreateAsync(pbsSow);
 
             // Both new records go back in the response in the same order they were created.
-            return new DomainEventResponse(new IDomainEventRecorder[] { pbsBoe, pbsSow });
+            return new DomainEventResponse(pbsBoe, pbsSow);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             // A template made from a proposal gets no records here and returns an empty response;
             // only a template made from scratch gets settings, notes and text.
             if(@event.FromProposal)
-               return await Task.FromResult(DomainEventResponse.Empty);
+               return await Task.FromResult(new DomainEventResponse());
 
             var reportDefaultsSettingRepository = provider.GetService<IReportDefaultsRepository>();
 
@@ -88,7 +88,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             proTextRepository.Create(proText);
 
             // The response lists the five records in the same order they were created.
-            return await Task.FromResult(new DomainEventResponse(new IDomainEventRecorder[] { proposalGeneralInfo, propIntInfo, triInfo, proNot, proText }));
+            return await Task.FromResult(new DomainEventResponse(proposalGeneralInfo, propIntInfo, triInfo, proNot, proText));
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             await taskSowRepository.CreateAsync(taskSow);
 
             // Both new records go back in the response in the same order they were created.
-            return new DomainEventResponse(new IDomainEventRecorder[] { taskBoe, taskSow });
+            return new DomainEventResponse(taskBoe, taskSow);
         }
     }
 }
