@@ -100,7 +100,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// starting in November 2020 and an estimate starting in February 2021 give 3 when monthly,
         /// and 1 otherwise.
         /// </summary>
-        private int GetOffset(Duration duration, Period taskPeriod, Timescale timescale)
+        internal int GetOffset(Duration duration, Period taskPeriod, Timescale timescale)
         {
             if (taskPeriod == null || taskPeriod.DateType == TimeUnit.Month)
             {

@@ -68,33 +68,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
             List<SpreadValue> distribution = spreadService.GetSpreadDistribution(info);
 
-            estimate.AssignNoneMethod(distribution, this.GetOffset(estimate.Duration, taskPeriod, proposal.Timescale));
-        }
-
-        /// <summary>
-        /// Returns the estimate's start as a count of timescale units from the task's start:
-        /// months when monthly, whole years otherwise.
-        /// </summary>
-        private int GetOffset(Duration duration, Period taskPeriod, Timescale timescale)
-        {
-            if (taskPeriod == null || taskPeriod.DateType == TimeUnit.Month)
-            {
-                return (int)duration.Offset;
-            }
-
-            var converterService = new DurationConverterService();
-
-            var estimatePeriod = converterService.ConvertFrom(duration, taskPeriod);
-
-            if (timescale != Timescale.Monthly)
-            {
-                return estimatePeriod.StartDate.Year - taskPeriod.StartDate.Year;
-            }
-            else
-            {
-                return ((estimatePeriod.StartDate.Year - taskPeriod.StartDate.Year) * 12) +
-                    (estimatePeriod.StartDate.Month - taskPeriod.StartDate.Month);
-            }
+            estimate.AssignNoneMethod(distribution, new UpdateTravelEstimateDiscreteValueService(this.provider).GetOffset(estimate.Duration, taskPeriod, proposal.Timescale));
         }
     }
 }
