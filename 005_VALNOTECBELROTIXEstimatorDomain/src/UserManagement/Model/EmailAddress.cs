@@ -10,7 +10,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model
     /// </summary>
     public sealed class EmailAddress : ValueObject<EmailAddress>
     {
-        private const byte MAX_LENGTH_255 = 255;
+        private static readonly byte MAX_LENGTH_255 = StandardMaxLength.MaxValue;
 
         public EmailAddress(string value)
         {

@@ -8,7 +8,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
     /// Value object for an id from an external login; equality uses the text only.
     /// </summary>
     public sealed class UserExternalId : ValueObject<UserExternalId> {
-        private const byte MAX_LENGTH_255 = 255;
+        private static readonly byte MAX_LENGTH_255 = StandardMaxLength.MaxValue;
 
         public UserExternalId(string value) {
             this.Validate(value);
