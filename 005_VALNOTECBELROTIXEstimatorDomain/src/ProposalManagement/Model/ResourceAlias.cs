@@ -75,21 +75,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             return identity.Equals(other.identity);
         }
 
-        /// <summary>
-        /// Returns null when the identity has no value for this local field definition.
-        /// </summary>
-        public LocalResourceCustomFieldValue Resolve(LocalResourceCustomField definition)
-        {
-            if (definition is null) throw new ArgumentNullException(nameof(definition));
-
-            var field = identity.GetLocalField(definition.Id);
-
-            if (field != null)
-                return definition.GetValueBy(field.Value);
-
-            return null;
-        }
-
         #region Identity assignments
 
         /// <summary>
