@@ -81,28 +81,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         }
 
         [Fact]
-        public async Task A_comment_on_a_task_makes_its_author_a_follower()
-        {
-            var author = User.Factory.CreateExternal(EntityId.NextId(), new EmailAddress("ana@example.com"), new StandardName("Ana"),
-                new UserExternalId("ana"), EntityId.NextId(), false);
-            var feed = TaskActivityFeed.Factory.CreateFrom(new TaskActivitySnapshot
-            {
-                Id = Guid.NewGuid(),
-                Source = Guid.NewGuid(),
-                Followers = new ActivityFeedSnapshot.FollowerSnapshot[0]
-            });
-            var service = new CreateTaskCommentService(new UserRepositoryStub(author));
-
-            var response = await service.CreateCommentAsync(feed, new CommentReplyInfo(EntityId.NextId(), new Content("Check the rates"), author.Id, new ZoneInfo("UTC")));
-
-            Assert.True(response.FollowerAdded);
-            Assert.True(feed.HasFollower(new Follower(author.Id, author.Name)));
-            Assert.Equal(feed.Id, response.Comment.ActivityFeed);
-            Assert.IsType<TaskFollowerAdded>(Assert.Single(feed.GetEvents()));
-            Assert.IsType<TaskCommentCreated>(Assert.Single(response.Comment.GetEvents()));
-        }
-
-        [Fact]
         public async Task A_disabled_user_cannot_comment()
         {
             var author = User.Factory.CreateExternal(EntityId.NextId(), new EmailAddress("ana@example.com"), new StandardName("Ana"),

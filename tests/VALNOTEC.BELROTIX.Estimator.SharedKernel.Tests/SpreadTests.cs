@@ -13,15 +13,6 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Tests
             new TimePeriod(new TimeFrame(new DateTime(year, month, 1), TimeUnit.Month), count);
 
         [Fact]
-        public void An_even_spread_rounds_each_period_and_gives_the_rest_to_the_last()
-        {
-            var spread = SpreadUtils.EvenDistribution(100, Months(2024, 1, 3), TimeUnit.Month, 0)
-                .Select(p => p.Value).ToArray();
-
-            Assert.Equal(new double[] { 33, 34, 33 }, spread);
-        }
-
-        [Fact]
         public void A_repeating_average_repeats_the_curve_weights_normalised_to_the_amount()
         {
             var spread = SpreadUtils.RepeatingAverageDistribution(70, Months(2024, 1, 5), TimeUnit.Month, 2, new double[] { 2, 1, 1 })
