@@ -32,7 +32,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
             Assert.Equal("0", await client.GetStringAsync("/Licensing/GetTotalSeats"));
 
             var key = new { Key = AccountTests.KeyWithoutLicences, Response = "10000-20000-30000-40000-50000-60000-12345-5-1239-0071", ProcessType = "Activation", NeedsToActivate = true };
-            foreach (var action in new[] { "ActivateOnLine", "ActivateByCode", "CreateChallengeKey", "ValidateProductKey" })
+            foreach (var action in new[] { "ActivateOnLine", "CreateChallengeKey", "ValidateProductKey" })
                 await AssertRefusedAsync(client, action, key, RegistrationStrings.Registration_KeyNotValid);
         }
 

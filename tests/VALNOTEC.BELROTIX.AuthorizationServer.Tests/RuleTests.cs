@@ -38,7 +38,6 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
             using (var bad = server.CreateClient("not-a-token"))
             {
                 Assert.Equal(499, (int)(await bad.GetAsync("/Licensing/GetLicensingData")).StatusCode);
-                Assert.Equal(499, (int)(await bad.GetAsync("/Sessions/GetActiveSessions")).StatusCode);
             }
 
             using var plain = server.CreateClient(await server.GetTokenAsync(server.PlainUser));

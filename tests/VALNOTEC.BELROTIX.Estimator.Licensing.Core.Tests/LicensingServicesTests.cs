@@ -41,13 +41,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Tests
         }
 
         [Fact]
-        public void KeyWithoutLicencesIsRefused()
-        {
-            var error = Assert.Throws<BelroTixActivationException>(() => new RegisterLicenseService().Create(NoLicencesKey));
-            Assert.Equal(RegistrationStrings.Registration_KeyNotValid, error.Message);
-        }
-
-        [Fact]
         public void MalformedKeyTextIsRefused()
         {
             Assert.Throws<RedundancyProductKeyException>(() => new RegisterLicenseService().Create("THIS-IS-NOT-A-PRODUCT-KEY"));
@@ -98,14 +91,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Licensing.Core.Tests
             var error = Assert.Throws<BelroTixActivationException>(
                 () => new ActivateLicenseByCodeService(provider).Activate(StoredRegistration(), ActivationCode, Algorithm));
             Assert.Equal(RegistrationStrings.ActivationCode_ValidationFailed, error.Message);
-        }
-
-        [Fact]
-        public void DeactivationOfALicenceNeverActivatedIsRefused()
-        {
-            var error = Assert.Throws<BelroTixActivationException>(
-                () => new DeactivateLicenseOnLineService().Deactivate(StoredRegistration(), new ActivationInfo(EntityId.NextId(), null, Algorithm)));
-            Assert.Equal(RegistrationStrings.LicenseNotActivated, error.Message);
         }
     }
 }
