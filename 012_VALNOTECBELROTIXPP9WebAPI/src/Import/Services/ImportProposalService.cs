@@ -244,7 +244,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
         private SummaryFieldValue GetSummaryFieldValue(Task task, SummaryFieldDefinition definition)
         {
             // A task with no value for this field gets SummaryFieldValue.Empty instead of null.
-            SummaryFieldValue? value = task.SummaryFields[definition.Name];
+            SummaryFieldValue? value = task.SummaryFields[definition];
             return value ?? SummaryFieldValue.Empty;
         }
 

@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                         task.Open();
                         try
                         {
-                            var value = task.SummaryFields[WbsField.Name];
+                            var value = task.SummaryFields[WbsField];
 
                             // Tasks with no entry or an empty value for this field are skipped and
                             // appear in no element's TaskIds.

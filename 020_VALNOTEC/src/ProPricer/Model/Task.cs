@@ -390,17 +390,23 @@ namespace VALNOTEC.ProPricer.Model
 				get { return Parent.ParentProposal.SummaryFieldDefinitions.Count; }
 			}
 
-			public SummaryFieldValue? this[string definitionName]
+			public SummaryFieldValue? this[SummaryFieldDefinition definition]
 			{
-				get { return Parent.GetSummaryFieldValue(Find(definitionName)); }
+				get { return Parent.GetSummaryFieldValue(definition); }
 				set
 				{
-					var descriptor = SummaryFieldProperty.GetDescriptor(Find(definitionName).Position);
+					var descriptor = SummaryFieldProperty.GetDescriptor(definition.Position);
 					if (value.HasValue)
 						descriptor.SetValue(Parent, value.Value);
 					else
 						descriptor.ClearValue(Parent);
 				}
+			}
+
+			public SummaryFieldValue? this[string definitionName]
+			{
+				get { return this[Find(definitionName)]; }
+				set { this[Find(definitionName)] = value; }
 			}
 
 			private SummaryFieldDefinition Find(string definitionName)

@@ -550,7 +550,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
         private SummaryFieldValue GetSummaryFieldValue(Task task, SummaryFieldDefinition definition)
         {
-            var summaryFieldValue = task.SummaryFields[definition.Name];
+            var summaryFieldValue = task.SummaryFields[definition];
             if (!summaryFieldValue.HasValue)
             {
                 return SummaryFieldValue.Empty;

@@ -647,14 +647,14 @@ class TaskCopyOperation : EditClient, ISuppressPropertySecurity
     {
         foreach (var d in summaryFieldDefinitionMap)
         {
-            SetSummaryFieldValue(target, d.Source, d.Target, source.SummaryFields[d.Source.Name]);
+            SetSummaryFieldValue(target, d.Source, d.Target, source.SummaryFields[d.Source]);
         }
     }
 
     internal virtual void SetSummaryFieldValue(Task target, SummaryFieldDefinition sourceDefinition,
         SummaryFieldDefinition targetDefinition, SummaryFieldValue? value)
     {
-        target.SummaryFields[targetDefinition.Name] = value.HasValue
+        target.SummaryFields[targetDefinition] = value.HasValue
             ? Convert(value.Value, target, targetDefinition)
             : (SummaryFieldValue?)null;
     }

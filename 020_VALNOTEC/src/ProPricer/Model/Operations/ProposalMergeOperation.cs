@@ -291,7 +291,7 @@ namespace VALNOTEC.ProPricer.Model.Operations
 						if (existing == null)
 							existing = CreateTitle(titleTable, text, value.Value.Description);
 
-						target.SummaryFields[targetDefinition.Name] = existing;
+						target.SummaryFields[targetDefinition] = existing;
 						return;
 					}
 				}
