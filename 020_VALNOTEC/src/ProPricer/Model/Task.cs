@@ -341,13 +341,7 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			operation.AddOriginalPeriod(this, PeriodInternal);
 			if (dataBuffer.Type != TaskType.Summary)
-			{
-				var period = operation.ApplyTo(dataBuffer.Period);
-				// An end before the start is moved to the start, leaving a one-unit period.
-				if (period.HasStart && period.HasEnd && period.End.Value.Offset < period.Start.Value.Offset)
-					period = new TimePeriod(period.Unit, period.Start, period.Start);
-				dataBuffer.Period = period;
-			}
+				dataBuffer.Period = Proposal.AdjustEnd(operation.ApplyTo(dataBuffer.Period));
 
 			if (resources != null)
 				foreach (var item in resources.items)
