@@ -305,7 +305,7 @@ namespace VALNOTEC.ProPricer.Model
                     var newSpread = targetSpread.Buffer;
 
                     foreach (var item in oldActuals)
-                        newSpread.periods.SetAmount(item.Key, item.Value);
+                        newSpread.periods[item.Key] = item.Value;
 
                     // Put returns true only for periods that are new to the target; only those
                     // take the source value scaled by SpreadFactor.
