@@ -92,7 +92,7 @@ namespace VALNOTEC.ProPricer.Model
                                     // Currency checks apply only when the new table's internal
                                     // timescale is not daily; a daily table skips both the
                                     // single-currency and the per-expense checks.
-                                    var checkCurrency = (newValue.InternalTimescale != TimeUnit.None);
+                                    var checkCurrency = (newValue.InternalTimescale != TimeUnit.Day);
 
                                     SetBuffer<Currency> supportedCurrencies = new SetBuffer<Currency>(0);
                                     if (checkCurrency)
