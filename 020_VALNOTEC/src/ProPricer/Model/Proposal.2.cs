@@ -349,15 +349,9 @@ namespace VALNOTEC.ProPricer.Model
 
         internal override void EnsureDataIsAvailable(CoreDataFlags dataNeeded)
         {
-            // Flags this entity does not support are dropped first, so they can neither trigger
-            // the Lock check nor reach the base loader.
+            // Flags this entity does not support are dropped first, so they cannot reach the base
+            // loader; a proposal has no lock data flag, so lock data is never asked for here.
             dataNeeded &= SupportedDataFlags;
-
-            // Throws when Lock is requested but the buffer lacks it: the XOR with dataNeeded keeps
-            // only needed flags that differ, so a Lock that is needed and absent stays set. Lock
-            // data is never fetched on demand here.
-            if (((DataBuffer.DataFlags ^ dataNeeded) & dataNeeded & CoreDataFlags.Master1) != 0)
-                throw new InvalidOperationException();
 
             base.EnsureDataIsAvailable(dataNeeded);
         }
