@@ -79,7 +79,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			bool flag2 = target.GetDataFlags(CoreDataFlags.Master1) && this.DefaultValue != null;
 			if (flag2)
 			{
-				target.DefaultValueId = this.DefaultValue.Id;
+				target.DefaultValueId = this.DefaultValue.SafeGetId();
 			}
 		}
 

@@ -67,7 +67,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			// When there is no default value, DefaultValueId is left as it is on the target rather
 			// than cleared.
 			if ( target.GetDataFlags( CoreDataFlags.Master1 ) && DefaultValue != null )
-				target.DefaultValueId = DefaultValue.Id;
+				target.DefaultValueId = DefaultValue.SafeGetId();
 		}
 
 		internal bool MasterDataEquals( ResourceFieldDefinitionDataBuffer other ) =>

@@ -265,7 +265,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			// held.
 			if (target.GetDataFlags(CoreDataFlags.Master1) && DefaultValue != null)
 			{
-				target.DefaultValueId = DefaultValue.Id;
+				target.DefaultValueId = DefaultValue.SafeGetId();
 			}
 		}
 	}
