@@ -17,8 +17,6 @@ namespace VALNOTEC.Core.ServiceModel.Channels
             this.inner = inner;
         }
 
-        protected Stream InnerStream => inner;
-
         public override bool CanRead => inner.CanRead;
 
         public override bool CanSeek => inner.CanSeek;
