@@ -310,9 +310,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
         private void ProcessTaskResource(ImportProposalContext context, Task task, ResourceAssignment resource, Guid cacheTaskId, Guid cachePBSId)
         {
             NameType resourceIdType = resource.GetProposal().ResourceIdType;
-            // With General ids, the alias takes the resource's own name instead of the assignment
-            // name.
-            bool isRestricted = resourceIdType == NameType.Text;
+            // With no resource ids (None), the alias takes the resource's own name instead of the
+            // assignment name, which is then undefined.
+            bool isRestricted = resourceIdType == NameType.None;
             // A calendar is added only when the resource has one, with its hours copied as
             // key-value pairs.
             DTO.AccountingCalendarDTO accountingCalenderDTO = resource.Info.Calendar == null ? null : context.Storage.AddAccountingCalendar(resource.Info.Calendar.Name, resource.Info.Calendar.Description, resource.Info.Calendar.Hours.Select(x => Tuple.Create(x.Key.Value, x.Value)).ToList());

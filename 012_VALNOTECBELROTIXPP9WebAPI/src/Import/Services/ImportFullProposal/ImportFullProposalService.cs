@@ -673,10 +673,10 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
         private void ProcessTaskResource(ImportFullProposalContext context, Task task, ResourceAssignment resource, Guid cacheTaskId, Guid cachePBSId, IList<CustomResourceFieldMap> resourceFieldMaps)
         {
-            // With the AutoNumber id type the alias is keyed by the resource's own name; otherwise
+            // With the None id type the alias is keyed by the resource's own name; otherwise
             // it uses the assignment name. The id type value is stored as a byte.
             var resourceIdType = task.GetProposal().ResourceIdType;
-            var cached = resourceIdType == ProPricer.Data.NameType.AutoNumber;
+            var cached = resourceIdType == ProPricer.Data.NameType.None;
 
             var calendar = resource.Info.Calendar != null ? context.Storage.AddAccountingCalendar(
                                                                 name: resource.Info.Calendar.Name,
