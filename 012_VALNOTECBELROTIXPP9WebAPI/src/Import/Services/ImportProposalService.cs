@@ -501,9 +501,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                     int fiscalYearOffset = task.Parent.FiscalYearDefinition != FiscalYearDefinition.LastMonth ? 0 : (task.Period.Start.Value.Year - task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
                     // Discrete amounts are measured from this frame. A yearly timescale uses the
                     // fiscal year start moved by the fiscal year offset. Other timescales use the
-                    // task start, and a week-based task period is first converted to days so its
-                    // start is a day frame.
-                    var containerTimeFrame = task.Parent.Timescale != TimeUnit.Year ? (task.Period.Unit != TimeUnit.Day ? task.Period.Start.Value : task.Period.ConvertTo(TimeUnit.Day).Start.Value) : task.Parent.FiscalYearPeriod.Start.Value + fiscalYearOffset;
+                    // task start, and a day-based task period is first converted to months so its
+                    // start is a month frame.
+                    var containerTimeFrame = task.Parent.Timescale != TimeUnit.Year ? (task.Period.Unit != TimeUnit.Day ? task.Period.Start.Value : task.Period.ConvertTo(TimeUnit.Month).Start.Value) : task.Parent.FiscalYearPeriod.Start.Value + fiscalYearOffset;
                     // Each distribution entry keeps its amount, but its time frame is replaced by
                     // its unit offset from the container frame.
                     KeyValuePair<int, double>[] amounts = distribution.Select<KeyValuePair<TimeFrame, double>, KeyValuePair<int, double>>((KeyValuePair<TimeFrame, double> e) => new KeyValuePair<int, double>(this.CalculateOffset(e.Key, containerTimeFrame), e.Value)).ToArray<KeyValuePair<int, double>>();

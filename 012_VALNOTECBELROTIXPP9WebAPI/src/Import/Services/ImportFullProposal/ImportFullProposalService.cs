@@ -996,7 +996,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                         0 : ((int)task.Period.Start.Value.Year - (int)task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
 
                     // Distribution keys are measured from this origin. Non-yearly timescales use
-                    // the task start, with weekly periods first converted to monthly so keys and
+                    // the task start, with day periods first converted to months so keys and
                     // origin share a unit. Yearly timescales use the fiscal-year start moved by
                     // the offset above.
                     var containerTimeFrame = task.Parent.Timescale != TimeUnit.Year ? 
