@@ -1,6 +1,4 @@
 using System.Web.Http;
-using System.Web.Http.Controllers;
-using System.Web.Http.Dispatcher;
 
 namespace VALNOTEC.BELROTIX.PP9WebAPI
 {
@@ -12,10 +10,6 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI
     {
         public static void Register(HttpConfiguration config)
         {
-            // The controllers are all in this assembly; looking no further keeps Mono from loading the WPF types
-            // that fields of VALNOTEC.Core's models have.
-            config.Services.Replace(typeof(IHttpControllerTypeResolver), new DefaultHttpControllerTypeResolver(
-                t => t.Assembly == typeof(WebApiConfig).Assembly && t.IsClass && !t.IsAbstract && typeof(IHttpController).IsAssignableFrom(t)));
             config.MapHttpAttributeRoutes();
 
             config.Routes.MapHttpRoute(

@@ -1,9 +1,0 @@
-namespace VALNOTEC.Core.Models.Dto
-{
-    /// <summary>
-    /// A file resource of an asset library directory.
-    /// </summary>
-    public class AssetFileInfo
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace VALNOTEC.Core.Models
-{
-    /// <summary>
-    /// 马赛克点位
-    /// </summary>
-    public class InkPoint
-    {
-    }
-}
