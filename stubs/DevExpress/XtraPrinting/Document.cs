@@ -15,10 +15,7 @@ namespace DevExpress.XtraPrinting
         None,
         Number,
         NumberOfTotal,
-        RomLowNumber,
-        RomHiNumber,
         DateTime,
-        UserName,
         Total
     }
 
@@ -26,16 +23,11 @@ namespace DevExpress.XtraPrinting
     public enum BorderSide
     {
         None = 0,
-        Left = 1,
-        Top = 2,
-        Right = 4,
-        Bottom = 8,
-        All = 15
+        Top = 2
     }
 
     public class ExportOptions
     {
-        public string PdfTitle { get; set; }
     }
 
     /// <summary>Text printed at a position of a page, in hundredths of an inch from the page's top left corner.</summary>

@@ -25,7 +25,6 @@ namespace com.softwarekey.Client.Licensing
             this.authorKey = key;
             this.verifySignature = verifySignature;
             this.ThisProductID = thisProductID;
-            this.ThisProductVersion = thisProductVersion;
             this.identifierAlgorithms = new List<SystemIdentifierAlgorithm>(identifierAlgorithms ?? new List<SystemIdentifierAlgorithm>());
             this.CurrentIdentifiers = new List<SystemIdentifier>();
             this.AuthorizedIdentifiers = new List<SystemIdentifier>();
@@ -35,8 +34,6 @@ namespace com.softwarekey.Client.Licensing
         public string EncryptionKeyID { get; set; }
 
         public int ThisProductID { get; set; }
-
-        public string ThisProductVersion { get; set; }
 
         public List<SystemIdentifier> CurrentIdentifiers { get; private set; }
 

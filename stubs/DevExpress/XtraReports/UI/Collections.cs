@@ -67,8 +67,6 @@ namespace DevExpress.XtraReports.UI
         public BandCollection(XRControl owner) : base(owner)
         {
         }
-
-        public Band GetBandByType(Type bandType) => this.FirstOrDefault(b => bandType.IsInstanceOfType(b));
     }
 
     public class SubBandCollection : XRControlCollectionBase<SubBand>

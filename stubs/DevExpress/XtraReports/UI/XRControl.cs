@@ -41,12 +41,6 @@ namespace DevExpress.XtraReports.UI
             set => SizeF = new SizeF(SizeF.Width, value);
         }
 
-        public float WidthF
-        {
-            get => SizeF.Width;
-            set => SizeF = new SizeF(value, SizeF.Height);
-        }
-
         public XRControl Parent { get; internal set; }
 
         /// <summary>The nearest report (or detail report) that holds this control.</summary>
@@ -295,14 +289,6 @@ namespace DevExpress.XtraReports.UI
     }
 
     public class PageFooterBand : Band
-    {
-    }
-
-    public class TopMarginBand : Band
-    {
-    }
-
-    public class BottomMarginBand : Band
     {
     }
 

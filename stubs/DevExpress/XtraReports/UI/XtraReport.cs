@@ -33,8 +33,6 @@ namespace DevExpress.XtraReports.UI
 
         protected internal override IEnumerable<XRControl> GetChildren() => Bands.Cast<XRControl>().Concat(base.GetChildren());
 
-        public object GetCurrentRow() => CurrentRow;
-
         public object GetCurrentColumnValue(string columnName)
         {
             var descriptor = CurrentRowProperties?.Find(columnName, true);

@@ -83,16 +83,10 @@ namespace DevExpress.XtraReports.Web.WebDocumentViewer
 
     public interface IWebDocumentViewerAuthorizationService
     {
-        bool CanReadReport(string reportId);
-
-        bool CanReadDocument(string documentId);
     }
 
     public class WebDocumentViewerAuthorizationService : IWebDocumentViewerAuthorizationService
     {
-        public bool CanReadReport(string reportId) => true;
-
-        public bool CanReadDocument(string documentId) => true;
     }
 
     public interface IWebDocumentViewerDrillThroughProcessor

@@ -26,11 +26,6 @@ namespace DevExpress.Data.Filtering.Helpers
             return criteria?.Evaluate(CreateContext(new EvaluatorRows(new[] { row }, properties), row));
         }
 
-        public bool Fit(object row)
-        {
-            return criteria == null || EvaluatorContext.ToBoolean(Evaluate(row));
-        }
-
         /// <summary>Returns the rows of the list that fit the criteria, in list order.</summary>
         public ICollection Filter(IEnumerable list)
         {
