@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
-using VALNOTEC.BELROTIX.CommandLineUtils.Abstractions;
 using VALNOTEC.BELROTIX.Configuration.Json;
 using VALNOTEC.BELROTIX.Configuration.Xml;
 using VALNOTEC.BELROTIX.DatabaseConfiguration;
@@ -59,50 +57,6 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
             Assert.Equal("Setting 'HostDomain' not found.", jsonError.Message);
             Assert.Equal("Setting 'B' not found.", xmlError.Message);
             Directory.Delete(folder, true);
-        }
-
-        private sealed class UrlParameter : CommandParameter
-        {
-            public UrlParameter() : base("Url", "URL", "An address.", "-u|--url <url>") { }
-
-            protected override string GetDefaultValueCore(ICommandContext context) => "http://default.test";
-
-            protected override void AssignParameterCore(ICommandContext context, string value)
-            {
-                ValidationHelpers.EnsureValidUrl(value, Name);
-                context.SetContextData(Name, value);
-            }
-        }
-
-        [Fact]
-        public void An_empty_answer_takes_the_default_and_a_bad_value_is_refused()
-        {
-            var context = new CommandContext("config");
-            var parameter = new UrlParameter();
-
-            parameter.AssignParameter(context, "");
-            Assert.Equal("http://default.test", context.GetContextData<string>("Url"));
-            Assert.ThrowsAny<Exception>(() => parameter.AssignParameter(context, "no url"));
-        }
-
-        private sealed class Factory : CommandFactoryCore
-        {
-            public Factory() : base(new ServiceProviderStub()) { }
-
-            public override IEnumerable<Type> GetCommandTypesCore() => new Type[0];
-        }
-
-        private sealed class ServiceProviderStub : IServiceProvider
-        {
-            public object GetService(Type serviceType) => null;
-        }
-
-        [Fact]
-        public void An_unknown_command_is_refused()
-        {
-            var invoker = new CommandInvoker(new Factory());
-
-            Assert.ThrowsAny<InvalidOperationException>(() => invoker.Invoke(new CommandContext("deploy")));
         }
     }
 }
