@@ -40,6 +40,7 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
         public void Config_prompts_for_a_missing_value_and_keeps_current_values_on_empty_answers()
         {
             using var run = new ConsoleRun(SettingsFile);
+            File.WriteAllText(run.FilePath, File.ReadAllText(run.FilePath).Replace("\"FilePath\": \"\"", "\"FilePath\": \"signing.pfx\""));
 
             var code = run.Run(Start, "promptdb\n\n\n\n",
                 "config", "-au", "http://127.0.0.1:5000", "-a", "http://127.0.0.1:4200", "-t", "MySql",
@@ -49,7 +50,7 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
             var settings = JObject.Parse(File.ReadAllText(run.FilePath));
             Assert.Equal("server=127.0.0.1;database=promptdb;uid=estimator;pwd=estimator",
                 (string)settings.SelectToken("Data.DefaultConnection.ConnectionString"));
-            Assert.Equal("", (string)settings.SelectToken("Certificate.FilePath"));
+            Assert.Equal("signing.pfx", (string)settings.SelectToken("Certificate.FilePath"));
         }
 
         [Theory]
