@@ -1,3 +1,4 @@
+using System;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -55,7 +56,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
         [Fact]
         public async Task RefusesTheReportDataToARequestWithoutToken()
         {
-            var proposal = (await server.Database.CreateProposalAsync("Sonar refit", "<p>Refit the sonar</p>", "T200", "Hull survey", "Dock visit", ("Diver", 10))).ToString();
+            var proposal = Guid.NewGuid().ToString();
             var client = server.CreateClient(null);
 
             var opened = await ReportsServerWithWebApi.Viewer(client, "openReport", "Bid Cost Worksheet?ProposalSelection=" + proposal);
