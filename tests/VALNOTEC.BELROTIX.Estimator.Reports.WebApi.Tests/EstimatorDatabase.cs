@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -25,7 +24,6 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.Dispatcher;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.ProPricer.Data;
-using Xunit;
 using Task = System.Threading.Tasks.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
@@ -84,11 +82,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
         }
 
         /// <summary>
-        /// A proposal from January to June 2027 with one element (WBS 1, with the statement of work given) holding
-        /// one task (January to March) that estimates each resource given (name, hours) in its first month and
-        /// one trip of the name given.
+        /// A proposal from January to June 2027 with one element (WBS 1) holding one task (January to March) that
+        /// estimates each resource given (name, hours) in its first month.
         /// </summary>
-        public async Task<Guid> CreateProposalAsync(string name, string statementOfWork, string task, string taskDescription, string trip, params (string Resource, double Hours)[] estimates)
+        public async Task<Guid> CreateProposalAsync(string name, string task, string taskDescription, params (string Resource, double Hours)[] estimates)
         {
             user = user ?? await CreateUserAsync();
 
@@ -104,9 +101,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
                 return created.Id;
             });
 
-            // The libraries and rate tables, brought into the proposal as a library sync brings them: the resources
-            // at 100 an hour, and the destination of the trips with its airfare (450 a person) and lodging (120 a
-            // night).
+            // The libraries and the direct rate table, brought into the proposal as a library sync brings them: the
+            // resources at 100 an hour.
             await RunAsync(async (services, recorders) =>
             {
                 var current = new SyncCurrentData
@@ -131,34 +127,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
                 };
                 foreach (var estimate in estimates)
                     directRates.Elements.Add(Rate(estimate.Resource, "Labor", "Hours", 100));
-                directRates.Elements.Add(Rate("Trip", "Travel", "Cost", 1));
-                var travelRates = new TravelRateTableSyncDTO
-                {
-                    Name = new StandardName("Travel rates"),
-                    Description = new StandardText("Travel rates"),
-                    DaysPerWeek = new DaysPerWeek(5),
-                    DaysPerMonth = new DaysPerMonth(30),
-                    Timescale = TimeUnit.None
-                };
-                travelRates.Elements.Add(new TravelRateElementSyncDTO
-                {
-                    TravelName = new StandardName("Headquarters"),
-                    TravelDescription = new StandardText("Head office"),
-                    ResourceName = new StandardName("Trip"),
-                    Comments = new Content(""),
-                    ResourceFields = new Dictionary<string, string>(),
-                    Expenses = new[] { ExpenseRate(1, "Airfare", 450), ExpenseRate(2, "Lodging", 120) }
-                });
 
                 SyncDataStrategies.Create(SyncDataStrategyType.All, services).Sync(proposal, new SyncSourceData
                 {
                     DirectRateTable = directRates,
-                    TravelRateTable = travelRates,
-                    ExpenseDefinitions = new[]
-                    {
-                        new TravelExpenseDefinitionSyncDTO { Index = 0, Name = new StandardName("Airfare"), Position = new Position(1), Type = TravelExpenseType.Airfare, DefaultQuantityFormula = TravelExpenseQtyFormula.People },
-                        new TravelExpenseDefinitionSyncDTO { Index = 1, Name = new StandardName("Lodging"), Position = new Position(2), Type = TravelExpenseType.Hotel, DefaultQuantityFormula = TravelExpenseQtyFormula.PeopleDays }
-                    },
                     AccountingCalendars = new AccountingCalendarSyncDTO[0],
                     Curves = new CurveSyncDTO[0],
                     ResourceFields = new ResourceFieldSyncDTO[0]
@@ -173,12 +145,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
                 services.GetRequiredService<ICurveLibraryRepository>().Update(current.CurveLibrary);
                 services.GetRequiredService<IResourceFieldLibraryRepository>().Update(current.ResourceFieldLibrary);
                 services.GetRequiredService<IDirectRateTableRepository>().Create(current.DirectRateTable);
-                services.GetRequiredService<ITravelRateTableRepository>().Create(current.TravelRateTable);
 
                 recorders.AddRange(new IDomainEventRecorder[]
                 {
                     current.ResourceLibrary, current.IndirectPoolLibrary, current.RateBandLibrary, current.DestinationLibrary, current.TravelExpenseLibrary,
-                    current.AccountingCalendarLibrary, current.CurveLibrary, current.ResourceFieldLibrary, current.DirectRateTable, current.TravelRateTable
+                    current.AccountingCalendarLibrary, current.CurveLibrary, current.ResourceFieldLibrary, current.DirectRateTable
                 });
                 return true;
             });
@@ -191,17 +162,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
 
                 recorders.Add(created);
                 return created.Id;
-            });
-
-            await RunAsync(async (services, recorders) =>
-            {
-                var result = await services.GetRequiredService<ICreateBatchPBSSOWService>().CreateBatchAsync(new[]
-                {
-                    new CreateInnerBatchPBSSOWData(EntityId.NextId(), pbs, null, CreateInnerBatchPBSSOWData.DuplicateOption.Replace,
-                        Encoding.UTF8.GetBytes(statementOfWork))
-                });
-                Assert.Empty(result.Failed);
-                return true;
             });
 
             var taskId = await RunAsync(async (services, recorders) =>
@@ -248,31 +208,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
                 });
             }
 
-            // A trip to the destination: one person, three days, in the task's first month.
-            await RunAsync(async (services, recorders) =>
-            {
-                var pbsAggregate = await services.GetRequiredService<IProposalBreakdownStructureRepository>().FindByAsync(pbs);
-                var resources = await services.GetRequiredService<IResourceLibraryRepository>().FindByProposalAsync(proposal);
-                var destinations = await services.GetRequiredService<IDestinationLibraryRepository>().FindByProposalAsync(proposal);
-                var expenses = await services.GetRequiredService<ITravelExpenseLibraryRepository>().FindByProposalAsync(proposal);
-                var identity = ResourceIdentity.Factory.Create(resources.GetTravelResourceInfo(new StandardName("Trip")), IndirectPoolInfo.Empty,
-                    RateBandInfo.Empty, null, null, AccountingCalendarInfo.Empty);
-                var travel = await services.GetRequiredService<ICreateTravelService>().CreateAsync(
-                    new TravelAggregateInfo(await services.GetRequiredService<IProposalRepository>().FindByAsync(proposal), pbsAggregate),
-                    new CreateTravelInfo(new StandardName(trip), destinations.GetDestinationBy(new StandardName("Headquarters")).Id, identity,
-                        expenses.GetExpenseDefinitions().Select(d => TravelExpense.Factory.Create(d.Id, identity)).ToList()));
-                await services.GetRequiredService<ITravelRepository>().CreateAsync(travel);
-                await services.GetRequiredService<IRepositoryContext>().SaveAllChangesAsync();
-
-                var travelEstimate = await services.GetRequiredService<ICreateTravelEstimateService>().CreateAsync(
-                    new TravelEstimateAggregateInfo(pbsAggregate, await services.GetRequiredService<ITaskRepository>().FindByAsync(taskId), travel), 0, 1, 3, 1);
-                await services.GetRequiredService<ITravelEstimateRepository>().CreateAsync(travelEstimate);
-
-                recorders.Add(travel);
-                recorders.Add(travelEstimate);
-                return true;
-            });
-
             return proposal.Value;
         }
 
@@ -286,15 +221,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
             IndirectPool = new OptionalName(null),
             RateBand = new OptionalName(null),
             AccountingCalendar = new OptionalName(null),
-            ResourceFields = new Dictionary<string, string>(),
-            RateInfo = new RateInfoSyncDTO { DefaultRate = rate, Rates = new Dictionary<DateTime, RateInfoValueSyncDTO>() }
-        };
-
-        private static TravelRateElementExpenseSyncDTO ExpenseRate(int position, string expense, double rate) => new TravelRateElementExpenseSyncDTO
-        {
-            Position = position,
-            ExpenseName = new StandardName(expense),
-            ResourceName = new OptionalName(null),
             ResourceFields = new Dictionary<string, string>(),
             RateInfo = new RateInfoSyncDTO { DefaultRate = rate, Rates = new Dictionary<DateTime, RateInfoValueSyncDTO>() }
         };

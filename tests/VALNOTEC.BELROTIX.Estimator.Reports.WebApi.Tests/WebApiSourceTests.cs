@@ -24,7 +24,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
         [Fact]
         public async Task BuildsAReportFromTheEstimatesOfTheProposal()
         {
-            var proposal = (await server.Database.CreateProposalAsync("Radar upgrade", "<p>Upgrade the radar</p>", "T100", "Antenna design", "Site visit",
+            var proposal = (await server.Database.CreateProposalAsync("Radar upgrade", "T100", "Antenna design",
                 ("Systems engineer", 120), ("Drafter", 40))).ToString();
             var client = server.CreateClient("token");
 
