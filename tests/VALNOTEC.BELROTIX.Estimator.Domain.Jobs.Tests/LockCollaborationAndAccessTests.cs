@@ -83,6 +83,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             Assert.Equal("Starts in February.", Assert.Single(comments).Content);
             Assert.Contains(events, e => e.Data.Type == EventType.TaskCreated);
             Assert.Contains(events, e => e.Data.Type == EventType.TaskCommentCreated);
+            Assert.Single(await host.ReadAsync(user, async services =>
+                await services.GetService<ITaskActivityRepository>().FindByTasksAsync(new[] { await DomainHost.FindTaskAsync(services, task) })));
         }
 
         [Fact]

@@ -168,7 +168,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 Id = dto.Id,
                 Source = dto.Source,
-                Followers = await GetSystemActivityFollowers(dto, resolveUser)
+                Followers = await ResolveFollowers(dto, resolveUser)
             };
         }
 
@@ -221,7 +221,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 Id = dto.Id,
                 Source = dto.ProposalId,
-                Followers = await GetProposalActivityFollowers(dto, resolveUser)
+                Followers = await ResolveFollowers(dto, resolveUser)
             };
         }
 
@@ -266,7 +266,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 Id = dto.Id,
                 Source = dto.PBSId,
-                Followers = await GetPBSActivityFollowers(dto, resolveUser)
+                Followers = await ResolveFollowers(dto, resolveUser)
             };
         }
 
@@ -339,7 +339,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 Id = dto.Id,
                 Source = dto.TaskId,
-                Followers = await GetTaskActivityFollowersAsync(dto, resolveUser)
+                Followers = await ResolveFollowers(dto, resolveUser)
             };
         }
 
