@@ -61,12 +61,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             var proposal = await host.CreateProposalAsync(user);
             var pbs = await host.CreatePBSAsync(user, proposal);
             var task = await host.CreateTaskAsync(user, proposal, pbs);
+            var commenter = await host.CreateUserAsync();
 
-            await host.RunAsync(user, async (services, recorders) =>
+            await host.RunAsync(commenter, async (services, recorders) =>
             {
                 var feed = await services.GetService<ITaskActivityRepository>().FindBySourceAsync(task);
                 var response = await services.GetService<ICreateTaskCommentService>()
-                    .CreateCommentAsync(feed, new CommentReplyInfo(EntityId.NextId(), new Content("Starts in February."), user, host.Zone));
+                    .CreateCommentAsync(feed, new CommentReplyInfo(EntityId.NextId(), new Content("Starts in February."), commenter, host.Zone));
                 services.GetService<ITaskCommentRepository>().Create(response.Comment);
                 if (response.FollowerAdded)
                     services.GetService<ITaskActivityRepository>().Update(feed);
@@ -74,12 +75,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                 recorders.Add(feed);
             });
 
-            var (comments, events) = await host.ReadAsync(user, async services =>
+            var (comments, events, followers) = await host.ReadAsync(user, async services =>
             {
                 var feed = await services.GetService<ITaskActivityRepository>().FindBySourceAsync(task);
                 return (await services.GetService<ITaskCommentRepository>().FindByActivityAsync(feed.Id),
-                    await services.GetService<ITaskEventInfoRepository>().FindByActivityAsync(feed.Id));
+                    await services.GetService<ITaskEventInfoRepository>().FindByActivityAsync(feed.Id), feed.GetFollowers());
             });
+            Assert.Contains(followers, f => f.User == commenter);
             Assert.Equal("Starts in February.", Assert.Single(comments).Content);
             Assert.Contains(events, e => e.Data.Type == EventType.TaskCreated);
             Assert.Contains(events, e => e.Data.Type == EventType.TaskCommentCreated);
