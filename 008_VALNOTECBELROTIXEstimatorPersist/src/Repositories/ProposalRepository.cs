@@ -112,7 +112,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 		}
 
 		/// <summary>
-		/// False when a task of the proposal would end beyond the new duration.
+		/// False when a task of the proposal, moved by minus the delta as tasks are, would start
+		/// before the start or end beyond the new duration.
 		/// </summary>
 		public virtual async Task<bool> CanChangeDurationAsync(Proposal proposal, DurationAdjustment adjustment)
 		{
@@ -122,11 +123,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 			if (adjustment == null)
 				throw new ArgumentNullException("adjustment");
 
+			int delta = adjustment.Delta.Value;
 			int duration = adjustment.Value.Value;
 
 			return !await Context.TaskSet
 				.AnyAsync(t => t.ProposalBreakdownStructure.ProposalDataId == proposal.Id.Value
-					&& t.DurationOffset + t.DurationLength > duration);
+					&& (t.DurationOffset - delta < 0 || t.DurationOffset - delta + t.DurationLength > duration));
 		}
 
 		/// <summary>
