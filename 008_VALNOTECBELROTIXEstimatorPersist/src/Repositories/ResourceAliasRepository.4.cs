@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // changes. They must be gathered before the database read because they are passed into
             // the alias filter below.
             List<Guid> localIds = Context.ChangeTracker.Entries<ResourceAliasData>().Where(e => e.State == Microsoft.EntityFrameworkCore.EntityState.Deleted && e.Entity.ProposalBreakdownStructure.ProposalDataId == proposal.Value
-                     && ExtendedFilter(e.Entity.Id, e.Entity.RateBandId, conflictedIds, null, sourceId))
+                     && ExtendedFilter(e.Entity.Id, e.Entity.IndirectPoolId, conflictedIds, null, sourceId))
                 .Select(e => e.Entity.IndirectPoolId.Value).Distinct().ToList();
 
             var staffs = await Context.ResourceAliasSet.AsNoTracking().Include(e => e.ProposalBreakdownStructure).Where(e => e.ProposalBreakdownStructure.ProposalDataId == proposal.Value).Select(e => new { e.Id, e.IndirectPoolId }).ToArrayAsync();

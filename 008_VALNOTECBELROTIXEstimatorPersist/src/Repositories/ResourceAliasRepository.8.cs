@@ -124,32 +124,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 && a.ResourceFields.Any(f => ids.Contains(f.ResourceFieldValueId)), null);
         }
 
-        /// <summary>
-        /// The conflicted resources that no alias of the proposal other than sourceId uses.
-        /// </summary>
-        public async Task<IEnumerable<EntityId>> GetUnusedResourceIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
-        {
-            var aliases = await Context.ResourceAliasSet.AsNoTracking()
-                .Where(a => a.ProposalBreakdownStructure.ProposalDataId == proposal.Value)
-                .Select(a => new { a.Id, a.ResourceId })
-                .ToArrayAsync();
+        public Task<IEnumerable<EntityId>> GetUnusedResourceIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
+            => GetConflictsAliases(proposal, conflictedIds, sourceId);
 
-            var used = aliases.Where(a => sourceId == null || a.Id != sourceId.Value).Select(a => a.ResourceId).ToList();
-
-            return conflictedIds.Where(c => !used.Contains(c.Value)).ToList();
-        }
-
-        public async Task<IEnumerable<EntityId>> GetUnusedIndirectPoolIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
-        {
-            var aliases = await Context.ResourceAliasSet.AsNoTracking()
-                .Where(a => a.ProposalBreakdownStructure.ProposalDataId == proposal.Value && a.IndirectPoolId != null)
-                .Select(a => new { a.Id, a.IndirectPoolId })
-                .ToArrayAsync();
-
-            var used = aliases.Where(a => sourceId == null || a.Id != sourceId.Value).Select(a => a.IndirectPoolId.Value).ToList();
-
-            return conflictedIds.Where(c => !used.Contains(c.Value)).ToList();
-        }
+        public Task<IEnumerable<EntityId>> GetUnusedIndirectPoolIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
+            => CheckConflictedAssigneeAsync(proposal, conflictedIds, sourceId);
 
         private ResourceAlias Convert(ResourceAliasData data, IResourceAliasCache cache)
         {
