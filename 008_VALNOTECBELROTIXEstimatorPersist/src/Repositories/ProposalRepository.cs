@@ -11,6 +11,7 @@ using VALNOTEC.BELROTIX.Estimator.SharedKernel.Create;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Microsoft.EntityFrameworkCore;
 using Task = System.Threading.Tasks.Task;
+using static VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories.ProposalTemplateRepository;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
@@ -228,26 +229,35 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
 				Context.Database.OpenConnection();
 
-				var resultData = new List<CopyResult>();
-				using (var reader = await cmd.ExecuteReaderAsync())
-				{
-					while (await reader.ReadAsync())
-					{
-						resultData.Add(new CopyResult
-						{
-							OldId = reader.GetGuid(0),
-							OldName = !reader.IsDBNull(1) ? reader.GetString(1) : null,
-							OldParentId = !reader.IsDBNull(2) ? reader.GetGuid(2) : (Guid?)null,
-							NewId = reader.GetGuid(3),
-							NewName = !reader.IsDBNull(4) ? reader.GetString(4) : null,
-							NewParentId = !reader.IsDBNull(5) ? reader.GetGuid(5) : (Guid?)null,
-							ResultType = (CopyResultType)reader.GetInt32(6)
-						});
-					}
-				}
-
-				return resultData;
+				return await ReadCopyResultsAsync(cmd);
 			}
+		}
+
+		/// <summary>
+		/// Runs a copy procedure and reads its rows: old id, name and parent, new id, name and
+		/// parent, and the result type.
+		/// </summary>
+		internal static async Task<IEnumerable<CopyResult>> ReadCopyResultsAsync(DbCommand cmd)
+		{
+			var resultData = new List<CopyResult>();
+			using (var reader = await cmd.ExecuteReaderAsync())
+			{
+				while (await reader.ReadAsync())
+				{
+					resultData.Add(new CopyResult
+					{
+						OldId = reader.GetGuid(0),
+						OldName = !reader.IsDBNull(1) ? reader.GetString(1) : null,
+						OldParentId = !reader.IsDBNull(2) ? reader.GetGuid(2) : (Guid?)null,
+						NewId = reader.GetGuid(3),
+						NewName = !reader.IsDBNull(4) ? reader.GetString(4) : null,
+						NewParentId = !reader.IsDBNull(5) ? reader.GetGuid(5) : (Guid?)null,
+						ResultType = (CopyResultType)reader.GetInt32(6)
+					});
+				}
+			}
+
+			return resultData;
 		}
 
 		/// <summary>
@@ -303,16 +313,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
 				return resultData;
 			}
-		}
-
-		private DbParameter CreateDbParameter(DbCommand cmd, string name, object value, bool isNullable = false)
-		{
-			var parameter = cmd.CreateParameter();
-			parameter.ParameterName = name;
-			parameter.IsNullable = isNullable;
-			parameter.Value = value ?? DBNull.Value;
-
-			return parameter;
 		}
 	}
 }

@@ -234,7 +234,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 			}
 		}
 
-        private DbParameter CreateDbParameter(DbCommand cmd, string name, object value, bool isNullable = false)
+        internal static DbParameter CreateDbParameter(DbCommand cmd, string name, object value, bool isNullable = false)
         {
             var default_parameter = cmd.CreateParameter();
             default_parameter.ParameterName = name;
