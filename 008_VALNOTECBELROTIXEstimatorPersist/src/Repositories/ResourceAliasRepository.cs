@@ -24,7 +24,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // Keeps only the conflicted ids that no alias in this breakdown structure references.
             // For example, with conflicted ids {A, B} and aliases pointing at {B, C}, only A is
             // returned. The whole table is loaded and then filtered in memory.
-            return (await Context.RateBandSet.ToArrayAsync()).Where(r => this.ExtendedFilter(r.Id, r.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
+            return (await Context.RateBandSet.ToArrayAsync()).Where(r => ExtendedFilter(r.Id, r.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         public async Task<IEnumerable<EntityId>> GetUnusedResourceFieldValueIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
         {
             IEnumerable<Guid> resourceAliasIds = (await Context.AliasResourceFieldInfoSet.Where(i => i.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == proposal.Value).ToArrayAsync()).Select(i => i.ResourceFieldValueId);
-            return (await Context.ResourceFieldValueSet.ToArrayAsync()).Where(f => this.ExtendedFilter(f.Id, f.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
+            return (await Context.ResourceFieldValueSet.ToArrayAsync()).Where(f => ExtendedFilter(f.Id, f.Id, conflictedIds, resourceAliasIds)).Select(r => new EntityId(r.Id));
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         public async Task<IEnumerable<EntityId>> GetUnusedAccountingCalendarIdsAsync(EntityId proposal, IEnumerable<EntityId> conflictedIds, EntityId sourceId = null)
         {
             IEnumerable<Guid> resourceAliasIds = (await Context.ResourceAliasSet.Where(a => a.ProposalBreakdownStructure.ProposalDataId == proposal.Value && a.AccountingCalendarId != null).ToArrayAsync()).Select(a => a.AccountingCalendarId.Value);
-            return (await Context.AccountingCalendarSet.ToArrayAsync()).Where(a => this.ExtendedFilter(a.Id, a.Id, conflictedIds, resourceAliasIds)).Select(a => new EntityId(a.Id));
+            return (await Context.AccountingCalendarSet.ToArrayAsync()).Where(a => ExtendedFilter(a.Id, a.Id, conflictedIds, resourceAliasIds)).Select(a => new EntityId(a.Id));
         }
 
         public virtual async Task<bool> CanRenameAsync(ResourceAlias alias, StandardName name)
@@ -212,7 +212,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Returns true only for a property id that is in conflictedIds and, when given, absent
         /// from localIds and not tied to sourceId.
         /// </summary>
-        private bool ExtendedFilter(Guid aliasId, Guid? propertyId, IEnumerable<EntityId> conflictedIds, IEnumerable<Guid> localIds = null, EntityId sourceId = null)
+        internal static bool ExtendedFilter(Guid aliasId, Guid? propertyId, IEnumerable<EntityId> conflictedIds, IEnumerable<Guid> localIds = null, EntityId sourceId = null)
         {
             // An unset property never counts as conflicted.
             if (propertyId.HasValue == false)

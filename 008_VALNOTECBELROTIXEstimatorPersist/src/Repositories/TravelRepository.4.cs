@@ -207,27 +207,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Same rule as the resource alias store: a property id counts when it is conflicted, not
         /// among the local ids, and the row is not the source.
         /// </summary>
-        private bool ExtendedFilter(Guid id, Guid? propertyId, IEnumerable<EntityId> conflictedIds, IEnumerable<Guid> localIds = null, EntityId sourceId = null)
-        {
-            if (propertyId.HasValue == false)
-            {
-                return false;
-            }
-
-            bool result = conflictedIds.Any(c => c.Value == propertyId.Value);
-
-            if (localIds != null)
-            {
-                result = result && !localIds.Any(l => l == propertyId.Value);
-            }
-
-            if (sourceId != null)
-            {
-                result = result && id != sourceId.Value;
-            }
-
-            return result;
-        }
+        private static bool ExtendedFilter(Guid id, Guid? propertyId, IEnumerable<EntityId> conflictedIds, IEnumerable<Guid> localIds = null, EntityId sourceId = null)
+            => ResourceAliasRepository.ExtendedFilter(id, propertyId, conflictedIds, localIds, sourceId);
 
         private static IEnumerable<EntityId> GetUnused(IEnumerable<EntityId> conflictedIds, IEnumerable<Guid?> used)
         {
