@@ -111,6 +111,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF
             // settings, access tags, locks and workflow, so moving this call changes which
             // registrations exist when it runs.
             this.AddRepositoryContext(services);
+            services.AddTransient<SharedKernel.IRepositoryContext>(s => s.GetRequiredService<EstimatorDatabaseContext>());
             this.AddSystemSettingsRepositories(services);
             this.AddAccessTagRepositories(services);
             this.AddLockRepositories(services);
