@@ -6,8 +6,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.MySql
 {
 	public sealed class MySqlDbContext : EstimatorDatabaseContext
 	{
-		public MySqlDbContext() : base() { }
-
 		public MySqlDbContext(DbContextOptions<MySqlDbContext> options) : base(options) { }
 
 

@@ -35,16 +35,5 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.MySql
 			// Runs after AddDbContext so the base-context mapping can resolve MySqlDbContext.
 			MySqlConfiguration.Factory.Create().Configure(services, connection);
 		}
-		/// <summary>
-		/// Builds a context without the container and without retry on failure.
-		/// </summary>
-		public static MySqlDbContext CreateMySqlDbContext(this string connection)
-		{
-			var optionsBuilder =
-				new DbContextOptionsBuilder<MySqlDbContext>();
-				optionsBuilder
-						.UseMySql(connection, ServerVersion);
-			return new MySqlDbContext( optionsBuilder.Options);
-		}
 	}
 }
