@@ -55,8 +55,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Mapping.MySql
 		}
 
 		/// <summary>
-		/// Names longer than the limit keep their start and end with a hash of the full name, so the
-		/// same model always gives the same names.
+		/// Names longer than the limit keep their first 55 characters, then "_" and 8 hex digits of a
+		/// hash of the full name, so the same model always gives the same names.
 		/// </summary>
 		private static void ShortenNames(ModelBuilder modelBuilder)
 		{
