@@ -4,8 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using VALNOTEC.BELROTIX.Estimator.DatabaseSetup.Abstractions;
 using VALNOTEC.BELROTIX.Estimator.Domain.Configuration;
 using VALNOTEC.BELROTIX.Estimator.Domain.Context;
+using VALNOTEC.BELROTIX.Estimator.Persistence;
 using VALNOTEC.BELROTIX.Estimator.Persistence.Configuration;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.MySql;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
@@ -32,7 +34,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Example
             services.AddDomain();
             this.provider = services.BuildServiceProvider();
 
-            this.provider.EnsureMySqlDatabaseCreated();
+            if (this.provider.GetRequiredService<DatabaseOptions>().DatabaseType == DatabaseType.MySql)
+                this.provider.EnsureMySqlDatabaseCreated();
         }
 
         public EntityId Session { get; } = EntityId.NextId();
