@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
@@ -11,16 +10,13 @@ using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Services;
-using VALNOTEC.BELROTIX.Estimator.Domain.Configuration;
-using VALNOTEC.BELROTIX.Estimator.Domain.Context;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Example;
 using VALNOTEC.BELROTIX.Estimator.Persistence.Configuration;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.MySql;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel;
-using VALNOTEC.BELROTIX.Estimator.SharedKernel.Dispatcher;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using VALNOTEC.ProPricer.Data;
@@ -38,14 +34,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
 
     /// <summary>
     /// Persistence on MariaDB (a fresh database estimator_jobs, or ESTIMATOR_JOBS_CONNECTION) and the
-    /// domain, registered as a host registers them; each call runs in its own scope as one user:
+    /// domain, run by the example's EstimatorHost; each call runs in its own scope as one user:
     /// services, then dispatch of what they recorded, then save.
     /// </summary>
     public sealed class DomainHost : IDisposable
     {
         public const string DefaultConnection = "Server=127.0.0.1;Port=3306;Database=estimator_jobs;User=estimator;Password=estimator";
 
-        private readonly ServiceProvider provider;
+        private readonly EstimatorHost host;
 
         public DomainHost()
         {
@@ -59,66 +55,26 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
 
             var services = new ServiceCollection();
             services.AddPersistence(configuration);
-            services.AddDomain();
-            this.provider = services.BuildServiceProvider();
-
-            using (var scope = this.provider.CreateScope())
+            using (var provider = services.BuildServiceProvider())
+            using (var scope = provider.CreateScope())
                 scope.ServiceProvider.GetRequiredService<MySqlDbContext>().Database.EnsureDeleted();
-            this.provider.EnsureMySqlDatabaseCreated();
+            this.host = new EstimatorHost(configuration);
         }
 
-        public IServiceProvider Provider => this.provider;
+        public EntityId Session => this.host.Session;
 
-        public EntityId Session { get; } = EntityId.NextId();
-
-        public ZoneInfo Zone { get; } = new ZoneInfo("UTC");
+        public ZoneInfo Zone => this.host.Zone;
 
         public static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        public async Task<T> RunAsync<T>(EntityId user, Func<IServiceProvider, List<IDomainEventRecorder>, Task<T>> call)
-        {
-            using (var scope = this.provider.CreateScope())
-            {
-                var services = scope.ServiceProvider;
-                var dispatcher = services.GetRequiredService<IDomainDispatcher>();
-                var repositoryContext = services.GetRequiredService<IRepositoryContext>();
-
-                if (user != null)
-                    await dispatcher.UseDomainContextAsync(services, Session, user, Zone);
-
-                var recorders = new List<IDomainEventRecorder>();
-                try
-                {
-                    var result = await call(services, recorders);
-
-                    await dispatcher.DispatchEventRecordersAsync(services, recorders.ToArray());
-
-                    // What the services and handlers recorded on the context, handlers adding to it
-                    // as they run.
-                    for (var done = 0; dispatcher.Context != null && dispatcher.Context.GetEvents().Count() > done;)
-                    {
-                        var pending = dispatcher.Context.GetEvents().Skip(done).ToArray();
-                        done += pending.Length;
-                        foreach (var @event in pending)
-                            await dispatcher.DispatchAsync(@event, services);
-                    }
-                    await repositoryContext.SaveAllChangesAsync();
-
-                    return result;
-                }
-                catch
-                {
-                    repositoryContext.DiscardAllChanges();
-                    throw;
-                }
-            }
-        }
+        public Task<T> RunAsync<T>(EntityId user, Func<IServiceProvider, List<IDomainEventRecorder>, Task<T>> call) =>
+            this.host.RunAsync(user, call);
 
         public Task RunAsync(EntityId user, Func<IServiceProvider, List<IDomainEventRecorder>, Task> call) =>
             RunAsync<bool>(user, async (services, recorders) => { await call(services, recorders); return true; });
 
         public Task<T> ReadAsync<T>(EntityId user, Func<IServiceProvider, Task<T>> read) =>
-            RunAsync(user, (services, recorders) => read(services));
+            this.host.ReadAsync(user, read);
 
         /// <summary>
         /// A security role and a user in it (no context: as the first user is set up), then the
@@ -252,6 +208,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         public static Task<ProposalTask> FindTaskAsync(IServiceProvider services, EntityId task) =>
             services.GetRequiredService<ITaskRepository>().FindByAsync(task);
 
-        public void Dispose() => this.provider.Dispose();
+        public void Dispose() => this.host.Dispose();
     }
 }
