@@ -96,7 +96,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Copies the three rate and quantity pairs and the fee field by field, with no
         /// calculation. Any totals are computed elsewhere from these raw values.
         /// </summary>
-        public static TravelEstimateExpenseSnapshot GetSnapshot(this TravelEstimateExpenseData source)
+        public static TravelEstimateExpenseSnapshot GetSnapshot(TravelEstimateExpenseData source)
         {
             return
                 new TravelEstimateExpenseSnapshot
@@ -427,7 +427,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static IEventData DeserializeEventData(this SystemEventInfoData dto)
+        public static IEventData DeserializeEventData(SystemEventInfoData dto)
         {
             // The stored payload is upgraded using its stored DataType before the switch reads it,
             // so each case below receives JSON already in the shape its target type expects, even
@@ -467,7 +467,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Reads a proposal-level stored event. The upgrade step runs first, for the same reason as
         /// in the system-level overload.
         /// </summary>
-        public static IEventData DeserializeEventData(this ProposalEventInfoData dto)
+        public static IEventData DeserializeEventData(ProposalEventInfoData dto)
         {
             // The upgrade is keyed on the stored DataType and runs before deserialization, so
             // older payloads reach the typed deserializer in their current shape.

@@ -12,7 +12,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
     public static partial class DataHelper
     {
-        public static IEventData DeserializeEventData(this ProposalBreakdownStructureEventInfoData dto)
+        public static IEventData DeserializeEventData(ProposalBreakdownStructureEventInfoData dto)
         {
             // Stored payloads may have been written in an older shape, so the raw JSON always goes
             // through the upgrade step for its event type before it is read; deserializing
@@ -104,7 +104,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Task counterpart of the breakdown overload. It has its own set of event types, and a
         /// breakdown-only type such as a rename of a breakdown is rejected here.
         /// </summary>
-        public static IEventData DeserializeEventData(this TaskEventInfoData dto)
+        public static IEventData DeserializeEventData(TaskEventInfoData dto)
         {
             // Upgraded with the same helper and for the same reason as breakdown events: older
             // payloads are brought to the current shape before binding.
@@ -235,7 +235,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static CurveLibraryData GetData(this Estimator.Data.Proposal.CurveLibrarySnapshot snapshot)
+        public static CurveLibraryData GetData(Estimator.Data.Proposal.CurveLibrarySnapshot snapshot)
         {
             var data = new CurveLibraryData();
 
@@ -280,7 +280,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelExpenseDefinitionLibraryData GetData(this Estimator.Data.Proposal.TravelExpenseLibrarySnapshot snapshot)
+        public static TravelExpenseDefinitionLibraryData GetData(Estimator.Data.Proposal.TravelExpenseLibrarySnapshot snapshot)
         {
             var data = new TravelExpenseDefinitionLibraryData();
 
@@ -289,7 +289,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DestinationLibraryData GetData(this Estimator.Data.Proposal.DestinationLibrarySnapshot snapshot)
+        public static DestinationLibraryData GetData(Estimator.Data.Proposal.DestinationLibrarySnapshot snapshot)
         {
             var data = new DestinationLibraryData();
 
@@ -307,7 +307,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static CurveData GetData(this Estimator.Data.Proposal.CurveSnapshot snapshot)
+        public static CurveData GetData(Estimator.Data.Proposal.CurveSnapshot snapshot)
         {
             var data = new CurveData();
 
@@ -361,7 +361,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelExpenseDefinitionData GetData(this Estimator.Data.Proposal.TravelExpenseDefinitionSnapshot snapshot)
+        public static TravelExpenseDefinitionData GetData(Estimator.Data.Proposal.TravelExpenseDefinitionSnapshot snapshot)
         {
             var data = new TravelExpenseDefinitionData();
 
@@ -370,7 +370,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DestinationData GetData(this Estimator.Data.Proposal.DestinationSnapshot snapshot)
+        public static DestinationData GetData(Estimator.Data.Proposal.DestinationSnapshot snapshot)
         {
             var data = new DestinationData();
 
@@ -379,7 +379,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DirectRateTableData GetData(this Estimator.Data.Proposal.DirectRateTableSnapshot snapshot)
+        public static DirectRateTableData GetData(Estimator.Data.Proposal.DirectRateTableSnapshot snapshot)
         {
             var data = new DirectRateTableData();
 
@@ -392,7 +392,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The parent table ID is passed in and not read from the element snapshot, so the caller
         /// decides which rate table the element row belongs to.
         /// </summary>
-        public static DirectRateTableElementData GetData(this Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid directRateTableId)
+        public static DirectRateTableElementData GetData(Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid directRateTableId)
         {
             var data = new DirectRateTableElementData();
 
@@ -406,7 +406,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// row carries both the resource and the table ID so it can be keyed to that pair. An empty
         /// field list gives an empty array.
         /// </summary>
-        public static DefaultResourceFieldInfoData[] GetData(this Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid resourceId, Guid directRateTableId)
+        public static DefaultResourceFieldInfoData[] GetData(Estimator.Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid resourceId, Guid directRateTableId)
         {
             var length = snapshot.ResourceFields.Count;
             var data = new DefaultResourceFieldInfoData[length];
@@ -421,7 +421,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static DefaultResourceFieldInfoData GetData(this Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid resourceId, Guid directRateTableId)
+        public static DefaultResourceFieldInfoData GetData(Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid resourceId, Guid directRateTableId)
         {
             var data = new DefaultResourceFieldInfoData();
 
@@ -430,7 +430,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static IndirectRateTableData GetData(this Estimator.Data.Proposal.IndirectRateTableSnapshot snapshot)
+        public static IndirectRateTableData GetData(Estimator.Data.Proposal.IndirectRateTableSnapshot snapshot)
         {
             var data = new IndirectRateTableData();
 
@@ -439,7 +439,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static IndirectRateTableElementData GetData(this Estimator.Data.Proposal.IndirectRateTableSnapshot.IndirectRateTableElementSnapshot snapshot, Guid directRateTableId)
+        public static IndirectRateTableElementData GetData(Estimator.Data.Proposal.IndirectRateTableSnapshot.IndirectRateTableElementSnapshot snapshot, Guid directRateTableId)
         {
             var data = new IndirectRateTableElementData();
 
@@ -453,7 +453,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// the input. For example, three snapshots where one has no rates give two records. Indexes
         /// in the result therefore do not line up with indexes in the input.
         /// </summary>
-        public static IndirectRateInfoData[] GetData(this IList<Estimator.Data.Proposal.IndirectRateInfoSnapshot> snapshots, Guid indirectPoolId, Guid indirectRateTableId)
+        public static IndirectRateInfoData[] GetData(IList<Estimator.Data.Proposal.IndirectRateInfoSnapshot> snapshots, Guid indirectPoolId, Guid indirectRateTableId)
         {
             var rates = new List<IndirectRateInfoData>();
 
@@ -476,7 +476,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Unlike the list overload, this one does not check Rates and always returns a record,
         /// even when Rates is null or empty. What happens then depends on Map.
         /// </summary>
-        public static IndirectRateInfoData GetData(this Estimator.Data.Proposal.IndirectRateInfoSnapshot snapshot, Guid indirectPoolId, Guid indirectRateTableId)
+        public static IndirectRateInfoData GetData(Estimator.Data.Proposal.IndirectRateInfoSnapshot snapshot, Guid indirectPoolId, Guid indirectRateTableId)
         {
             var data = new IndirectRateInfoData();
 
@@ -485,7 +485,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static RateBandTableData GetData(this Estimator.Data.Proposal.RateBandTableSnapshot snapshot)
+        public static RateBandTableData GetData(Estimator.Data.Proposal.RateBandTableSnapshot snapshot)
         {
             var data = new RateBandTableData();
 
@@ -494,7 +494,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static RateBandTableElementData GetData(this Estimator.Data.Proposal.RateBandTableSnapshot.RateBandTableElementSnapshot snapshot, Guid rateBandTableId)
+        public static RateBandTableElementData GetData(Estimator.Data.Proposal.RateBandTableSnapshot.RateBandTableElementSnapshot snapshot, Guid rateBandTableId)
         {
             var data = new RateBandTableElementData();
 
@@ -503,7 +503,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelRateTableData GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot snapshot)
+        public static TravelRateTableData GetData(Estimator.Data.Proposal.TravelRateTableSnapshot snapshot)
         {
             var data = new TravelRateTableData();
 
@@ -512,7 +512,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelRateTableElementData GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid travelRateTableId)
+        public static TravelRateTableElementData GetData(Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid travelRateTableId)
         {
             var data = new TravelRateTableElementData();
 
@@ -526,7 +526,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// destination element, keyed by destination and travel rate table. Empty input gives an
         /// empty array.
         /// </summary>
-        public static DefaultTravelResourceFieldInfoData[] GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static DefaultTravelResourceFieldInfoData[] GetData(Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var length = snapshot.ResourceFields.Count;
             var data = new DefaultTravelResourceFieldInfoData[length];
@@ -545,7 +545,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Has its own name rather than being another GetData overload, because its parameter list
         /// matches GetData(ResourceFieldSnapshot, Guid, Guid) and returns a different record type.
         /// </summary>
-        public static DefaultTravelResourceFieldInfoData GetTravelDefaultResourceFieldData(this Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static DefaultTravelResourceFieldInfoData GetTravelDefaultResourceFieldData(Estimator.Data.Proposal.ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var data = new DefaultTravelResourceFieldInfoData();
 
@@ -557,7 +557,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Builds one expense row per element expense, in snapshot order, each with its default
         /// resource fields attached.
         /// </summary>
-        public static TravelRateTableElementExpenseData[] GetElementExpensesData(this Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static TravelRateTableElementExpenseData[] GetElementExpensesData(Estimator.Data.Proposal.TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var length = snapshot.ElementExpenses.Count;
             var data = new TravelRateTableElementExpenseData[length];
@@ -575,7 +575,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         }
 
-        public static TravelRateTableElementExpenseData GetData(this Estimator.Data.Proposal.TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static TravelRateTableElementExpenseData GetData(Estimator.Data.Proposal.TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             var data = new TravelRateTableElementExpenseData();
 

@@ -12,7 +12,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
     public static partial class DataHelper
     {
         // Default Travel Expense Resource Field Info -------------
-        public static DefaultTravelExpenseResourceFieldInfoData[] GetData(this TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot,
+        public static DefaultTravelExpenseResourceFieldInfoData[] GetData(TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot,
             Guid destinationId, Guid travelRateTableId, Guid expenseDefinitionId)
         {
             // The output array has exactly one record per resource field, in the same order. If
@@ -39,7 +39,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// This is the single-field version of the batch overload above. Use it when one field is
         /// added under an existing expense, so its keys match the records the batch call produced.
         /// </summary>
-        public static DefaultTravelExpenseResourceFieldInfoData GetData(this ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot,
+        public static DefaultTravelExpenseResourceFieldInfoData GetData(ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot,
             Guid destinationId, Guid travelRateTableId, Guid expenseDefinitionId)
         {
             var data = new DefaultTravelExpenseResourceFieldInfoData();
@@ -48,7 +48,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetData
 
         // Proposal Info Repository --------------------
-        public static ProposalData GetData(this ProposalSnapshot snapshot)
+        public static ProposalData GetData(ProposalSnapshot snapshot)
         {
             // Every GetData here follows the same pattern: it creates a new record and fills it
             // with the Map overload for that snapshot type. Because the record is always new, no
@@ -59,7 +59,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         } // GetData
 
-        public static ProposalGeneralInfoData GetData(this ProposalGeneralInfoSnapshot snapshot)
+        public static ProposalGeneralInfoData GetData(ProposalGeneralInfoSnapshot snapshot)
         {
             var data = new ProposalGeneralInfoData();
             Map(data, snapshot);
@@ -73,14 +73,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         } // GetData
 
-        public static ProposalIntegrationInfoData GetData(this ProposalIntegrationInfoSnapshot snapshot)
+        public static ProposalIntegrationInfoData GetData(ProposalIntegrationInfoSnapshot snapshot)
         {
             var data = new ProposalIntegrationInfoData();
             Map(data, snapshot);
             return data;
         } // GetData
 
-        public static ProposalNotesData GetData(this ProposalNotesSnapshot snapshot)
+        public static ProposalNotesData GetData(ProposalNotesSnapshot snapshot)
         {
             var data = new ProposalNotesData();
             Map(data, snapshot);
@@ -95,7 +95,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetData
 
         // Proposal Template Repository -------------
-        public static ProposalData GetData(this ProposalTemplateSnapshot snapshot)
+        public static ProposalData GetData(ProposalTemplateSnapshot snapshot)
         {
             // A template is stored in the same ProposalData shape as a live proposal. Only the Map
             // overload chosen by the snapshot type differs.
@@ -104,14 +104,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return data;
         } // GetData
 
-        public static LocalResourceCustomFieldData GetData(this LocalResourceCustomFieldSnapshot snapshot)
+        public static LocalResourceCustomFieldData GetData(LocalResourceCustomFieldSnapshot snapshot)
         {
             var data = new LocalResourceCustomFieldData();
             Map(data, snapshot);
             return data;
         } // GetData
 
-        public static TaskCustomFieldDefinitionData GetData(this TaskCustomFieldDefinitionSnapshot snapshot)
+        public static TaskCustomFieldDefinitionData GetData(TaskCustomFieldDefinitionSnapshot snapshot)
         {
             var data = new TaskCustomFieldDefinitionData();
             Map(data, snapshot);
@@ -119,7 +119,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetData
 
         // PBS Repositories -------------------
-        public static ProposalBreakdownStructureData GetData(this ProposalBreakdownStructureSnapshot snapshot)
+        public static ProposalBreakdownStructureData GetData(ProposalBreakdownStructureSnapshot snapshot)
         {
             var data = new ProposalBreakdownStructureData();
             Map(data, snapshot);
@@ -133,7 +133,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetData
 
-        public static PBSAttachmentContentData GetData(this PBSAttachmentContentSnapshot snapshot)
+        public static PBSAttachmentContentData GetData(PBSAttachmentContentSnapshot snapshot)
         {
             var data = new PBSAttachmentContentData();
             Map(data, snapshot);
@@ -141,35 +141,35 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetData
 
         // Task Repositories ------------------
-        public static TaskData GetData(this TaskSnapshot snapshot)
+        public static TaskData GetData(TaskSnapshot snapshot)
         {
             var data = new TaskData();
             Map(data, snapshot);
             return data;
         } // GetData
 
-        public static TaskCustomFieldDefinitionListValueData GetData(this TaskCustomFieldDefinitionListValueSnapshot source)
+        public static TaskCustomFieldDefinitionListValueData GetData(TaskCustomFieldDefinitionListValueSnapshot source)
         {
             var destination = new TaskCustomFieldDefinitionListValueData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static LocalResourceCustomFieldValueData GetData(this LocalResourceCustomFieldValueSnapshot source)
+        public static LocalResourceCustomFieldValueData GetData(LocalResourceCustomFieldValueSnapshot source)
         {
             var destination = new LocalResourceCustomFieldValueData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static ResourceAliasData GetData(this ResourceAliasSnapshot snapshot)
+        public static ResourceAliasData GetData(ResourceAliasSnapshot snapshot)
         {
             var data = new ResourceAliasData();
             Map(data, snapshot);
             return data;
         } // GetData
 
-        public static ResourceEstimateData GetData(this ResourceEstimateSnapshot snapshot)
+        public static ResourceEstimateData GetData(ResourceEstimateSnapshot snapshot)
         {
             var data = new ResourceEstimateData();
             Map(data, snapshot);
@@ -183,28 +183,28 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetData
 
-        public static TaskAttachmentContentData GetData(this TaskAttachmentContentSnapshot source)
+        public static TaskAttachmentContentData GetData(TaskAttachmentContentSnapshot source)
         {
             var destination = new TaskAttachmentContentData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static AliasResourceFieldInfoData GetData(this ResourceIdentitySnapshot.ResourceFieldSnapshot source)
+        public static AliasResourceFieldInfoData GetData(ResourceIdentitySnapshot.ResourceFieldSnapshot source)
         {
             var destination = new AliasResourceFieldInfoData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static AliasLocalResourceCustomFieldInfoData GetData(this ResourceIdentitySnapshot.LocalResourceFieldSnapshot source)
+        public static AliasLocalResourceCustomFieldInfoData GetData(ResourceIdentitySnapshot.LocalResourceFieldSnapshot source)
         {
             var destination = new AliasLocalResourceCustomFieldInfoData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static DiscreteValueData GetData(this System.Collections.Generic.KeyValuePair<int, double> source)
+        public static DiscreteValueData GetData(System.Collections.Generic.KeyValuePair<int, double> source)
         {
             var destination = new DiscreteValueData();
             // Each dictionary entry becomes one row: the int key and the double value are mapped
@@ -215,14 +215,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetData
 
         // Travel Repository ---------------------
-        public static TravelData GetData(this TravelSnapshot source)
+        public static TravelData GetData(TravelSnapshot source)
         {
             var destination = new TravelData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static TravelResourceFieldInfoData GetTravelResourceFieldData(this ResourceIdentitySnapshot.ResourceFieldSnapshot source)
+        public static TravelResourceFieldInfoData GetTravelResourceFieldData(ResourceIdentitySnapshot.ResourceFieldSnapshot source)
         {
             // This has a distinct name because the same ResourceFieldSnapshot type already has a
             // GetData overload returning AliasResourceFieldInfoData. C# cannot overload on return
@@ -232,7 +232,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetTravelResourceFieldData
 
-        public static TravelLocalResourceCustomFieldInfoData GetTravelLocalResourceFieldData(this ResourceIdentitySnapshot.LocalResourceFieldSnapshot source)
+        public static TravelLocalResourceCustomFieldInfoData GetTravelLocalResourceFieldData(ResourceIdentitySnapshot.LocalResourceFieldSnapshot source)
         {
             // This is named separately for the same reason: GetData(LocalResourceFieldSnapshot)
             // already returns the alias record type.
@@ -241,7 +241,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetTravelLocalResourceFieldData
 
-        public static TravelExpenseData GetData(this TravelExpenseSnapshot source, System.Guid travelId)
+        public static TravelExpenseData GetData(TravelExpenseSnapshot source, System.Guid travelId)
         {
             // TravelId is set in the initializer because the expense snapshot does not carry its
             // parent travel id. The caller must pass the id of the travel record that owns this
@@ -251,14 +251,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetData
 
-        public static TravelEstimateData GetData(this TravelEstimateSnapshot source)
+        public static TravelEstimateData GetData(TravelEstimateSnapshot source)
         {
             var destination = new TravelEstimateData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static TravelDiscreteValueData GetTravelDiscreteData(this System.Collections.Generic.KeyValuePair<int, double> source)
+        public static TravelDiscreteValueData GetTravelDiscreteData(System.Collections.Generic.KeyValuePair<int, double> source)
         {
             var destination = new TravelDiscreteValueData();
             // This is the same pair-to-row mapping as DiscreteValueData, but it goes to the travel
@@ -268,7 +268,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetTravelDiscreteData
 
-        public static TravelEstimateExpenseData GetData(this TravelEstimateExpenseSnapshot source)
+        public static TravelEstimateExpenseData GetData(TravelEstimateExpenseSnapshot source)
         {
             var destination = new TravelEstimateExpenseData();
             Map(destination, source);
@@ -293,7 +293,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetTravelExpenseLocalResourceFieldData
 
         // Access Tag Repository -------------
-        public static AccessTagData GetData(this AccessTagSnapshot source)
+        public static AccessTagData GetData(AccessTagSnapshot source)
         {
             var destination = new AccessTagData();
             Map(destination, source);
@@ -301,14 +301,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetData
 
         // Proposal Tag Repository -------------
-        public static ProposalTaggableComponentData GetProposalComponentData(this TaggableComponentSnapshot source)
+        public static ProposalTaggableComponentData GetProposalComponentData(TaggableComponentSnapshot source)
         {
             var destination = new ProposalTaggableComponentData();
             Map(destination, source);
             return destination;
         } //GetProposalComponentData
 
-        public static PBSTaggableComponentData GetPBSComponentData(this TaggableComponentSnapshot source)
+        public static PBSTaggableComponentData GetPBSComponentData(TaggableComponentSnapshot source)
         {
             // One TaggableComponentSnapshot can be stored as a proposal, PBS or task component.
             // The method name picks the target table, so callers must choose the one matching the
@@ -318,14 +318,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } //GetPBSComponentData
 
-        public static TaskTaggableComponentData GetTaskComponentData(this TaggableComponentSnapshot source)
+        public static TaskTaggableComponentData GetTaskComponentData(TaggableComponentSnapshot source)
         {
             var destination = new TaskTaggableComponentData();
             Map(destination, source);
             return destination;
         } //GetTaskComponentData
 
-        public static UserTaggableData GetData(this TaggableUserSnapshot source)
+        public static UserTaggableData GetData(TaggableUserSnapshot source)
         {
             var destination = new UserTaggableData();
             Map(destination, source);
@@ -363,7 +363,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         }//GetUserTagData
 
         // Workflow Repository ---------------------
-        public static WorkflowData GetData(this WorkflowSnapshot source)
+        public static WorkflowData GetData(WorkflowSnapshot source)
         {
             var destination = new WorkflowData();
             Map(destination, source);
@@ -384,7 +384,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetData
 
-        public static WorkflowStepPBSAssignmentData GetPBSData(this WorkflowStepAssignmentSnapshot source)
+        public static WorkflowStepPBSAssignmentData GetPBSData(WorkflowStepAssignmentSnapshot source)
         {
             // Assignment and override snapshots are shared by PBS and task steps. The
             // Get...PBSData and Get...TaskData names decide which table the row goes to.
@@ -400,7 +400,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         }// GetPBSData
 
-        public static WorkflowStepTaskAssignmentData GetTaskData(this WorkflowStepAssignmentSnapshot source)
+        public static WorkflowStepTaskAssignmentData GetTaskData(WorkflowStepAssignmentSnapshot source)
         {
             var destination = new WorkflowStepTaskAssignmentData();
             Map(destination, source);
@@ -439,7 +439,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         } // GetTaskOverrideData
 
         // Entity Lock Repository ------------------
-        public static EntityLockData GetEntityLockData(this EntityLockSnapshot source)
+        public static EntityLockData GetEntityLockData(EntityLockSnapshot source)
         {
             var destination = new EntityLockData();
             Map(destination, source);
@@ -459,7 +459,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         #endregion
 
         // User Repository ------------------
-        public static UserData GetData(this UserSnapshot source)
+        public static UserData GetData(UserSnapshot source)
         {
             var destination = new UserData();
             Map(destination, source);
@@ -467,14 +467,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         }
 
         // System Activity Repository ---------------
-        public static SystemActivityFeedData GetData(this SystemActivitySnapshot source)
+        public static SystemActivityFeedData GetData(SystemActivitySnapshot source)
         {
             var destination = new SystemActivityFeedData();
             Map(destination, source);
             return destination;
         } // GetData
 
-        public static SystemFollowerData GetData(this SystemActivitySnapshot activity, ActivityFeedSnapshot.FollowerSnapshot source)
+        public static SystemFollowerData GetData(SystemActivitySnapshot activity, ActivityFeedSnapshot.FollowerSnapshot source)
         {
             var destination = new SystemFollowerData();
             // A follower record is built from both the activity and the follower. The follower
@@ -483,14 +483,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetData
 
-        public static SystemCommentData GetSystemCommentData(this CommentSnapshot source)
+        public static SystemCommentData GetSystemCommentData(CommentSnapshot source)
         {
             var destination = new SystemCommentData();
             Map(destination, source);
             return destination;
         }//GetSystemCommentData
 
-        public static SystemReplyData GetSystemReplyData(this CommentSnapshot comment, ReplySnapshot source)
+        public static SystemReplyData GetSystemReplyData(CommentSnapshot comment, ReplySnapshot source)
         {
             var destination = new SystemReplyData();
             // A reply needs its parent comment passed in so the record can be linked to that
@@ -499,7 +499,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         }//GetSystemReplyData
 
-        public static SystemEventInfoData GetSystemEventInfoData(this EventInfoSnapshot source)
+        public static SystemEventInfoData GetSystemEventInfoData(EventInfoSnapshot source)
         {
             var destination = new SystemEventInfoData();
             Map(destination, source);
@@ -514,7 +514,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         } // GetData
 
-        public static ProposalFollowerData GetData(this ProposalActivitySnapshot activity, ActivityFeedSnapshot.FollowerSnapshot source)
+        public static ProposalFollowerData GetData(ProposalActivitySnapshot activity, ActivityFeedSnapshot.FollowerSnapshot source)
         {
             var destination = new ProposalFollowerData();
             // This works like the system follower overload, but the activity comes from a proposal
@@ -530,7 +530,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return destination;
         }//GetProposalCommentData
 
-        public static ProposalReplyData GetProposalReplyData(this CommentSnapshot comment, ReplySnapshot source)
+        public static ProposalReplyData GetProposalReplyData(CommentSnapshot comment, ReplySnapshot source)
         {
             var destination = new ProposalReplyData();
             // This is the proposal-feed counterpart of the system reply mapping, and it needs the

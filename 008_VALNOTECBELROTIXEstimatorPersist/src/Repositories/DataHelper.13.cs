@@ -22,7 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Each GetData overload builds a fresh data record and fills it through the matching Map
         /// overload, so a snapshot is never written into an existing record.
         /// </summary>
-        public static ProposalBreakdownStructureActivityFeedData GetData(this ProposalBreakdownStructureActivitySnapshot source)
+        public static ProposalBreakdownStructureActivityFeedData GetData(ProposalBreakdownStructureActivitySnapshot source)
         {
             var target = new ProposalBreakdownStructureActivityFeedData();
 
@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// A follower record needs its parent activity as well as the follower snapshot, because
         /// Map takes both to fill the record.
         /// </summary>
-        public static ProposalBreakdownStructureFollowerData GetData(this 
+        public static ProposalBreakdownStructureFollowerData GetData(
             ProposalBreakdownStructureActivitySnapshot activity,
             ActivityFeedSnapshot.FollowerSnapshot source)
         {
@@ -59,7 +59,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// A reply is mapped together with its parent comment, which Map receives alongside the
         /// reply snapshot.
         /// </summary>
-        public static ProposalBreakdownStructureReplyData GetPBSReplyData(this CommentSnapshot comment, ReplySnapshot source)
+        public static ProposalBreakdownStructureReplyData GetPBSReplyData(CommentSnapshot comment, ReplySnapshot source)
         {
             var target = new ProposalBreakdownStructureReplyData();
 
@@ -77,7 +77,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static CompanyData GetData(this CompanyDataSnapshot source)
+        public static CompanyData GetData(CompanyDataSnapshot source)
         {
             var target = new CompanyData();
 
@@ -86,7 +86,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static ReportDefaultsData GetData(this ReportDefaultsSnapshot source)
+        public static ReportDefaultsData GetData(ReportDefaultsSnapshot source)
         {
             var target = new ReportDefaultsData();
 
@@ -95,7 +95,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static TaskActivityFeedData GetData(this TaskActivitySnapshot source)
+        public static TaskActivityFeedData GetData(TaskActivitySnapshot source)
         {
             var target = new TaskActivityFeedData();
 
@@ -104,7 +104,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static TaskFollowerData GetData(this 
+        public static TaskFollowerData GetData(
             TaskActivitySnapshot activity,
             ActivityFeedSnapshot.FollowerSnapshot source)
         {
@@ -115,7 +115,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static TaskCommentData GetTaskCommentData(this CommentSnapshot source)
+        public static TaskCommentData GetTaskCommentData(CommentSnapshot source)
         {
             var target = new TaskCommentData();
 
@@ -124,7 +124,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static TaskReplyData GetTaskReplyData(this CommentSnapshot comment, ReplySnapshot source)
+        public static TaskReplyData GetTaskReplyData(CommentSnapshot comment, ReplySnapshot source)
         {
             var target = new TaskReplyData();
 
@@ -133,7 +133,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static TaskEventInfoData GetTaskEventInfoData(this EventInfoSnapshot source)
+        public static TaskEventInfoData GetTaskEventInfoData(EventInfoSnapshot source)
         {
             var target = new TaskEventInfoData();
 
@@ -142,7 +142,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static NotificationData GetNotificationData(this NotificationSnapshot source)
+        public static NotificationData GetNotificationData(NotificationSnapshot source)
         {
             var target = new NotificationData();
 
@@ -151,7 +151,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static ImportReportData GetData(this ImportReportSnapshot source)
+        public static ImportReportData GetData(ImportReportSnapshot source)
         {
             var target = new ImportReportData();
 
@@ -160,7 +160,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static WhatIfReportData GetData(this WhatIfReportSnapshot source)
+        public static WhatIfReportData GetData(WhatIfReportSnapshot source)
         {
             var target = new WhatIfReportData();
 
@@ -169,7 +169,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return target;
         }
 
-        public static SecurityRoleData GetData(this SecurityRoleSnapshot source)
+        public static SecurityRoleData GetData(SecurityRoleSnapshot source)
         {
             var target = new SecurityRoleData();
 
@@ -182,7 +182,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// A permission record is built from its owning role plus the permission snapshot; Map
         /// receives both.
         /// </summary>
-        public static SecurityRolePermissionData GetData(this 
+        public static SecurityRolePermissionData GetData(
             SecurityRoleSnapshot role,
             SecurityRoleSnapshot.PermissionInfoSnapshot source)
         {

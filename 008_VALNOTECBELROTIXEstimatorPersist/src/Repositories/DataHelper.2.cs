@@ -8,7 +8,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 {
     public static partial class DataHelper
     {
-        public static void Map(this Estimator.Persistence.EF.DataModel.ProposalBreakdownStructureData dto, Data.Proposal.ProposalBreakdownStructureSnapshot snapshot)
+        public static void Map(Estimator.Persistence.EF.DataModel.ProposalBreakdownStructureData dto, Data.Proposal.ProposalBreakdownStructureSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ParentId = snapshot.Parent;
@@ -18,7 +18,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             dto.SupportEstimates = snapshot.SupportsEstimates;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.PBSContentData target, Data.Proposal.PBSContentSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.PBSContentData target, Data.Proposal.PBSContentSnapshot source)
         {
             target.Id = source.Id;
             target.PBSDataId = source.PBS;
@@ -29,7 +29,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Size = source.Size;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.PBSAttachmentContentData target, Data.Proposal.PBSAttachmentContentSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.PBSAttachmentContentData target, Data.Proposal.PBSAttachmentContentSnapshot source)
         {
             target.Id = source.Id;
             target.PBSDataId = source.PBS;
@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Size = source.Size;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.TaskData dto, Data.Proposal.TaskSnapshot snapshot)
+        public static void Map(Estimator.Persistence.EF.DataModel.TaskData dto, Data.Proposal.TaskSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalBreakdownStructureId = snapshot.ProposalBreakdownStructure;
@@ -56,7 +56,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeTaskCustomFieldValuesData(dto, snapshot);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.LocalResourceCustomFieldValueData target, Data.Proposal.LocalResourceCustomFieldValueSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.LocalResourceCustomFieldValueData target, Data.Proposal.LocalResourceCustomFieldValueSnapshot source)
         {
             // The Id, Name and Description are each written only when they differ from the current
             // value. An equal value never reaches the entity's setter, so mapping an unchanged
@@ -75,7 +75,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.ResourceAliasData dto, Data.Proposal.ResourceAliasSnapshot snapshot)
+        public static void Map(Estimator.Persistence.EF.DataModel.ResourceAliasData dto, Data.Proposal.ResourceAliasSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalBreakdownStructureId = snapshot.ProposalBreakdownStructure;
@@ -119,7 +119,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Value = source.Value;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.ResourceEstimateData dto, Data.Proposal.ResourceEstimateSnapshot snapshot)
+        public static void Map(Estimator.Persistence.EF.DataModel.ResourceEstimateData dto, Data.Proposal.ResourceEstimateSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ResourceAliasId = snapshot.Alias;
@@ -139,7 +139,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeDiscreteValues(dto, snapshot.DiscreteValues, snapshot.Id);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.TravelData dto, Data.Proposal.TravelSnapshot snapshot)
+        public static void Map(Estimator.Persistence.EF.DataModel.TravelData dto, Data.Proposal.TravelSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalBreakdownStructureId = snapshot.ProposalBreakdownStructure;
@@ -156,7 +156,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeExpenses(dto, snapshot);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.TravelEstimateData dto, Data.Proposal.TravelEstimateSnapshot snapshot)
+        public static void Map(Estimator.Persistence.EF.DataModel.TravelEstimateData dto, Data.Proposal.TravelEstimateSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.TravelId = snapshot.Travel;
@@ -282,7 +282,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.UserData target, Data.UserManagement.UserSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.UserData target, Data.UserManagement.UserSnapshot source)
         {
             target.Id = source.Id;
             target.Email = source.Email;
@@ -299,14 +299,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.SecurityRoleId = source.SecurityRoleId;
         }
 
-        public static void Map(this SystemActivityFeedData target, Data.Collaboration.SystemActivitySnapshot source)
+        public static void Map(SystemActivityFeedData target, Data.Collaboration.SystemActivitySnapshot source)
         {
             target.Id = source.Id;
             target.Source = source.Source;
             MergeSystemFollowers(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.SystemFollowerData target,
             Estimator.Data.Collaboration.SystemActivitySnapshot activity,
             Estimator.Data.Collaboration.ActivityFeedSnapshot.FollowerSnapshot source
@@ -319,7 +319,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.FollowerId = source.Id;
         }
 
-        public static void Map(this SystemCommentData target, Data.Collaboration.CommentSnapshot source)
+        public static void Map(SystemCommentData target, Data.Collaboration.CommentSnapshot source)
         {
             target.Id = source.Id;
             target.SystemActivityId = source.ActivityFeed;
@@ -332,7 +332,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeSystemReplies(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.SystemReplyData target,
             Estimator.Data.Collaboration.CommentSnapshot comment,
             Estimator.Data.Collaboration.ReplySnapshot source
@@ -349,7 +349,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this SystemEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
+        public static void Map(SystemEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
         {
             target.Id = source.Id;
             target.SystemActivityId = source.ActivityFeed;
@@ -371,7 +371,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeProposalFollowers(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.ProposalFollowerData target,
             Estimator.Data.Collaboration.ProposalActivitySnapshot activity,
             Estimator.Data.Collaboration.ActivityFeedSnapshot.FollowerSnapshot source
@@ -392,7 +392,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeProposalReplies(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.ProposalReplyData target,
             Estimator.Data.Collaboration.CommentSnapshot comment,
             Estimator.Data.Collaboration.ReplySnapshot source
@@ -406,7 +406,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this ProposalEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
+        public static void Map(ProposalEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
         {
             target.Id = source.Id;
             target.ProposalActivityId = source.ActivityFeed;
@@ -418,14 +418,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.ProposalBreakdownStructureActivityFeedData target, Data.Collaboration.ProposalBreakdownStructureActivitySnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.ProposalBreakdownStructureActivityFeedData target, Data.Collaboration.ProposalBreakdownStructureActivitySnapshot source)
         {
             target.Id = source.Id;
             target.PBSId = source.Source;
             MergePBSFollowers(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.ProposalBreakdownStructureFollowerData target,
             Estimator.Data.Collaboration.ProposalBreakdownStructureActivitySnapshot activity,
             Estimator.Data.Collaboration.ActivityFeedSnapshot.FollowerSnapshot source
@@ -446,7 +446,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergePBSReplies(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.ProposalBreakdownStructureReplyData target,
             Estimator.Data.Collaboration.CommentSnapshot comment,
             Estimator.Data.Collaboration.ReplySnapshot source
@@ -460,7 +460,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this ProposalBreakdownStructureEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
+        public static void Map(ProposalBreakdownStructureEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
         {
             target.Id = source.Id;
             target.PBSActivityId = source.ActivityFeed;
@@ -472,7 +472,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this 
+        public static void Map(
          CompanyData target,
          Estimator.Data.SystemSettings.CompanyDataSnapshot source
      )
@@ -481,7 +481,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.CompanyName = source.Name;
         }
 
-        public static void Map(this 
+        public static void Map(
          ReportDefaultsData target,
          Estimator.Data.SystemSettings.ReportDefaultsSnapshot source
      )
@@ -492,14 +492,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Settings = DataHelper.SerializeDataToJSON(source.Settings);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.TaskActivityFeedData target, Data.Collaboration.TaskActivitySnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.TaskActivityFeedData target, Data.Collaboration.TaskActivitySnapshot source)
         {
             target.Id = source.Id;
             target.TaskId = source.Source;
             MergeTaskFollowers(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.TaskFollowerData target,
             Estimator.Data.Collaboration.TaskActivitySnapshot activity,
             Estimator.Data.Collaboration.ActivityFeedSnapshot.FollowerSnapshot source
@@ -509,7 +509,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.FollowerId = source.Id;
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.TaskReplyData target,
             Estimator.Data.Collaboration.CommentSnapshot comment,
             Estimator.Data.Collaboration.ReplySnapshot source
@@ -523,7 +523,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this TaskCommentData target, Data.Collaboration.CommentSnapshot source)
+        public static void Map(TaskCommentData target, Data.Collaboration.CommentSnapshot source)
         {
             target.Id = source.Id;
             target.TaskActivityId = source.ActivityFeed;
@@ -534,7 +534,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeTaskReplies(target, source);
         }
 
-        public static void Map(this TaskEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
+        public static void Map(TaskEventInfoData target, Data.Collaboration.EventInfoSnapshot source)
         {
             target.Id = source.Id;
             target.TaskActivityId = source.ActivityFeed;
@@ -546,7 +546,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Timestamp = DataHelper.SerializeZoneTimestampToJSON(source.Timestamp);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.NotificationData target, Estimator.Data.Collaboration.NotificationSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.NotificationData target, Estimator.Data.Collaboration.NotificationSnapshot source)
         {
             target.Id = source.Id;
             target.FollowerId = source.Follower;
@@ -558,7 +558,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.IsRead = source.IsRead;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.SecurityRoleData target, Estimator.Domain.Authorization.Model.SecurityRoleSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.SecurityRoleData target, Estimator.Domain.Authorization.Model.SecurityRoleSnapshot source)
         {
             target.Id = source.Id;
             target.Name = source.Name;
@@ -566,7 +566,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeSecurityPermissionsData(target, source);
         }
 
-        public static void Map(this 
+        public static void Map(
             Estimator.Persistence.EF.DataModel.SecurityRolePermissionData target,
             Estimator.Domain.Authorization.Model.SecurityRoleSnapshot role,
             Estimator.Domain.Authorization.Model.SecurityRoleSnapshot.PermissionInfoSnapshot source
@@ -579,21 +579,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.PermissionSet = source.PermissionSet;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.AccessTagData target, Estimator.Data.AccessTags.AccessTagSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.AccessTagData target, Estimator.Data.AccessTags.AccessTagSnapshot source)
         {
             target.Id = source.Id;
             target.Name = source.Name;
             target.Description = source.Description;
         }
 
-        public static void Map(this ProposalTaggableComponentData target, Estimator.Data.AccessTags.TaggableComponentSnapshot source)
+        public static void Map(ProposalTaggableComponentData target, Estimator.Data.AccessTags.TaggableComponentSnapshot source)
         {
             target.Id = source.Id;
             target.SourceId = source.Source;
             MergeTagInfos(target, source);
         }
 
-        public static void Map(this PBSTaggableComponentData target, Estimator.Data.AccessTags.TaggableComponentSnapshot source)
+        public static void Map(PBSTaggableComponentData target, Estimator.Data.AccessTags.TaggableComponentSnapshot source)
         {
             target.Id = source.Id;
             target.SourceId = source.Source;
@@ -607,7 +607,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeTagInfos(target, source);
         }
 
-        public static void Map(this TaskTaggableComponentData target, Estimator.Data.AccessTags.TaggableComponentSnapshot source)
+        public static void Map(TaskTaggableComponentData target, Estimator.Data.AccessTags.TaggableComponentSnapshot source)
         {
             target.Id = source.Id;
             target.SourceId = source.Source;
@@ -619,14 +619,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeTagInfos(target, source);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.UserTaggableData target, Estimator.Data.AccessTags.TaggableUserSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.UserTaggableData target, Estimator.Data.AccessTags.TaggableUserSnapshot source)
         {
             target.Id = source.Id;
             target.SourceId = source.Source;
             MergeTagInfos(target, source);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowData target, Estimator.Data.Workflow.WorkflowSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowData target, Estimator.Data.Workflow.WorkflowSnapshot source)
         {
             target.Id = source.Id;
             target.LinkType = (byte)source.LinkType;
@@ -651,7 +651,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeAssociatedUsers(target, source);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowAdminData target, Estimator.Data.Workflow.WorkflowAdminSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowAdminData target, Estimator.Data.Workflow.WorkflowAdminSnapshot source)
         {
             // The user id is written only on a change. The other associated-user overloads below
             // follow the same rule for workflow steps, PBS overrides and task overrides.
@@ -661,7 +661,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowStepAssociatedUserData target, Estimator.Data.Workflow.AssociatedUserSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowStepAssociatedUserData target, Estimator.Data.Workflow.AssociatedUserSnapshot source)
         {
             if (target.UserId != source.User)
             {
@@ -669,7 +669,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowPBSAssociatedUserOverrideData target, Estimator.Data.Workflow.AssociatedUserSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowPBSAssociatedUserOverrideData target, Estimator.Data.Workflow.AssociatedUserSnapshot source)
         {
             if (target.UserId != source.User)
             {
@@ -677,14 +677,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowStepPBSAssignmentData target, Estimator.Data.Workflow.WorkflowStepAssignmentSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowStepPBSAssignmentData target, Estimator.Data.Workflow.WorkflowStepAssignmentSnapshot source)
         {
             target.Id = source.Id;
             target.CurrentStepId = source.CurrentStep;
             target.SourceId = source.Source;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowStepPBSOverrideData target, Estimator.Data.Workflow.WorkflowStepOverrideSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowStepPBSOverrideData target, Estimator.Data.Workflow.WorkflowStepOverrideSnapshot source)
         {
             target.Id = source.Id;
             target.DueDate = source.DueDate;
@@ -695,7 +695,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeOverrideAssociatedUsers(target, source);
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowTaskAssociatedUserOverrideData target, Estimator.Data.Workflow.AssociatedUserSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowTaskAssociatedUserOverrideData target, Estimator.Data.Workflow.AssociatedUserSnapshot source)
         {
             if (target.UserId != source.User)
             {
@@ -703,14 +703,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowStepTaskAssignmentData target, Estimator.Data.Workflow.WorkflowStepAssignmentSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowStepTaskAssignmentData target, Estimator.Data.Workflow.WorkflowStepAssignmentSnapshot source)
         {
             target.Id = source.Id;
             target.CurrentStepId = source.CurrentStep;
             target.SourceId = source.Source;
         }
 
-        public static void Map(this Estimator.Persistence.EF.DataModel.WorkflowStepTaskOverrideData target, Estimator.Data.Workflow.WorkflowStepOverrideSnapshot source)
+        public static void Map(Estimator.Persistence.EF.DataModel.WorkflowStepTaskOverrideData target, Estimator.Data.Workflow.WorkflowStepOverrideSnapshot source)
         {
             target.Id = source.Id;
             target.DueDate = source.DueDate;

@@ -13,7 +13,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Map the specified <see cref="EntityLockSnapshot"/> object to a <see cref="EntityLockData"/> object.
         /// </summary>
-        public static void Map(this EntityLockData target, EntityLockSnapshot source)
+        public static void Map(EntityLockData target, EntityLockSnapshot source)
         {
             // Scalar fields are copied before the child collections are merged.
             target.Id = source.Id;

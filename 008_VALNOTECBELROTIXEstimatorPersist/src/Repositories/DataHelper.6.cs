@@ -189,7 +189,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="target">The data transfer object.</param>
     /// <param name="source">The snapshot.</param>
-    public static void Map(this ImportReportData target, Domain.Import.Model.ImportReportSnapshot source)
+    public static void Map(ImportReportData target, Domain.Import.Model.ImportReportSnapshot source)
     {
         target.Id = source.Id;
         target.ProposalDataId = source.Proposal;
@@ -201,7 +201,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="target">The data transfer object.</param>
     /// <param name="source">The snapshot.</param>
-    public static void Map(this WhatIfReportData target, Domain.WhatIfs.Model.WhatIfReportSnapshot source)
+    public static void Map(WhatIfReportData target, Domain.WhatIfs.Model.WhatIfReportSnapshot source)
     {
         target.Id = source.Id;
         target.ProposalDataId = source.Proposal;
@@ -325,7 +325,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.CurveLibrarySnapshot GetSnapshot(this CurveLibraryData dto)
+    public static Data.Proposal.CurveLibrarySnapshot GetSnapshot(CurveLibraryData dto)
     {
         return new Data.Proposal.CurveLibrarySnapshot
         {
@@ -355,7 +355,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.RateBandLibrarySnapshot GetSnapshot(this RateBandLibraryData dto)
+    public static Data.Proposal.RateBandLibrarySnapshot GetSnapshot(RateBandLibraryData dto)
     {
         return new Data.Proposal.RateBandLibrarySnapshot
         {
@@ -400,7 +400,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.TravelExpenseLibrarySnapshot GetSnapshot(this TravelExpenseDefinitionLibraryData dto)
+    public static Data.Proposal.TravelExpenseLibrarySnapshot GetSnapshot(TravelExpenseDefinitionLibraryData dto)
     {
         return new Data.Proposal.TravelExpenseLibrarySnapshot
         {
@@ -415,7 +415,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.DestinationLibrarySnapshot GetSnapshot(this DestinationLibraryData dto)
+    public static Data.Proposal.DestinationLibrarySnapshot GetSnapshot(DestinationLibraryData dto)
     {
         return new Data.Proposal.DestinationLibrarySnapshot
         {
@@ -446,7 +446,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.CurveSnapshot GetSnapshot(this CurveData dto)
+    public static Data.Proposal.CurveSnapshot GetSnapshot(CurveData dto)
     {
         return new Data.Proposal.CurveSnapshot
         {
@@ -478,7 +478,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.RateBandSnapshot GetSnapshot(this RateBandData dto)
+    public static Data.Proposal.RateBandSnapshot GetSnapshot(RateBandData dto)
     {
         return new Data.Proposal.RateBandSnapshot
         {
@@ -543,7 +543,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.TravelExpenseDefinitionSnapshot GetSnapshot(this TravelExpenseDefinitionData dto)
+    public static Data.Proposal.TravelExpenseDefinitionSnapshot GetSnapshot(TravelExpenseDefinitionData dto)
     {
         return new Data.Proposal.TravelExpenseDefinitionSnapshot
         {
@@ -560,7 +560,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.DestinationSnapshot GetSnapshot(this DestinationData dto)
+    public static Data.Proposal.DestinationSnapshot GetSnapshot(DestinationData dto)
     {
         return new Data.Proposal.DestinationSnapshot
         {
@@ -575,7 +575,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static Data.Proposal.DirectRateTableSnapshot GetSnapshot(this DirectRateTableData dto)
+    public static Data.Proposal.DirectRateTableSnapshot GetSnapshot(DirectRateTableData dto)
     {
         return new Data.Proposal.DirectRateTableSnapshot
         {
@@ -594,7 +594,7 @@ public static partial class DataHelper
     /// </summary>
     /// <param name="dto">The data.</param>
     /// <returns>The snapshot.</returns>
-    public static IList<Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot> GetSnapshots(this DirectRateTableData dto)
+    public static IList<Data.Proposal.DirectRateTableSnapshot.DirectRateElementSnapshot> GetSnapshots(DirectRateTableData dto)
     {
         // A null or empty element collection yields a new empty list, never null, so callers can
         // enumerate Elements without a check.

@@ -60,7 +60,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static IndirectRateTableSnapshot GetSnapshot(this IndirectRateTableData dto)
+        public static IndirectRateTableSnapshot GetSnapshot(IndirectRateTableData dto)
         {
             var result = new IndirectRateTableSnapshot
             {
@@ -83,7 +83,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Null Elements returns an empty list. Each element dereferences IndirectPool, so the pool
         /// navigation must be loaded along with the elements.
         /// </summary>
-        public static IList<IndirectRateTableSnapshot.IndirectRateTableElementSnapshot> GetSnapshots(this IndirectRateTableData dto)
+        public static IList<IndirectRateTableSnapshot.IndirectRateTableElementSnapshot> GetSnapshots(IndirectRateTableData dto)
         {
             var result = new List<IndirectRateTableSnapshot.IndirectRateTableElementSnapshot>();
 
@@ -150,7 +150,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // What comes back for a null or empty Rates string depends on DeserializeCustomData.
             return DeserializeCustomData<RateSnapshot>(dto.Rates);
         }
-        public static RateBandTableSnapshot GetSnapshot(this RateBandTableData dto)
+        public static RateBandTableSnapshot GetSnapshot(RateBandTableData dto)
         {
             var result = new RateBandTableSnapshot
             {
@@ -168,7 +168,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Null or empty Elements returns a fresh empty list, never null.
         /// </summary>
-        public static IList<RateBandTableSnapshot.RateBandTableElementSnapshot> GetSnapshots(this RateBandTableData dto)
+        public static IList<RateBandTableSnapshot.RateBandTableElementSnapshot> GetSnapshots(RateBandTableData dto)
         {
             if (dto.Elements == null || dto.Elements.Count == 0)
             {
@@ -207,7 +207,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Rates = dto.Rates != null ? DeserializeCustomData<RateSnapshot>(dto.Rates) : Array.Empty<RateSnapshot>()
             };
         }
-        public static TravelRateTableSnapshot GetSnapshot(this TravelRateTableData dto)
+        public static TravelRateTableSnapshot GetSnapshot(TravelRateTableData dto)
         {
             TravelRateTableSnapshot result = new TravelRateTableSnapshot
             {
@@ -232,7 +232,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Null or empty Elements returns a fresh empty list, never null.
         /// </summary>
-        public static IList<TravelRateTableSnapshot.DestinationElementSnapshot> GetSnapshots(this TravelRateTableData dto)
+        public static IList<TravelRateTableSnapshot.DestinationElementSnapshot> GetSnapshots(TravelRateTableData dto)
         {
             if (dto.Elements == null || dto.Elements.Count == 0)
             {
@@ -381,7 +381,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The numeric columns are cast straight to their enums, so out-of-range stored numbers
         /// pass through as undefined enum values.
         /// </summary>
-        public static ProposalSnapshot GetSnapshot(this ProposalData dto)
+        public static ProposalSnapshot GetSnapshot(ProposalData dto)
         {
             return new ProposalSnapshot()
             {
@@ -401,7 +401,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalIntegrationInfoSnapshot GetSnapshot(this ProposalIntegrationInfoData dto)
+        public static ProposalIntegrationInfoSnapshot GetSnapshot(ProposalIntegrationInfoData dto)
         {
             return new ProposalIntegrationInfoSnapshot()
             {
@@ -411,7 +411,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalGeneralInfoSnapshot GetSnapshot(this ProposalGeneralInfoData dto)
+        public static ProposalGeneralInfoSnapshot GetSnapshot(ProposalGeneralInfoData dto)
         {
             return new ProposalGeneralInfoSnapshot()
             {
@@ -453,7 +453,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static ProposalNotesSnapshot GetSnapshot(this ProposalNotesData dto)
+        public static ProposalNotesSnapshot GetSnapshot(ProposalNotesData dto)
         {
             return new ProposalNotesSnapshot()
             {
@@ -477,7 +477,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Only the identity and text fields are copied; the template carries no dates, timescale
         /// or lock state.
         /// </summary>
-        public static ProposalTemplateSnapshot GetProposalTemplateSnapshot(this ProposalData dto)
+        public static ProposalTemplateSnapshot GetProposalTemplateSnapshot(ProposalData dto)
         {
             return new ProposalTemplateSnapshot()
             {
@@ -487,7 +487,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static LocalResourceCustomFieldSnapshot GetSnapshot(this LocalResourceCustomFieldData dto)
+        public static LocalResourceCustomFieldSnapshot GetSnapshot(LocalResourceCustomFieldData dto)
         {
             return new LocalResourceCustomFieldSnapshot()
             {
@@ -500,7 +500,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static TaskCustomFieldDefinitionSnapshot GetSnapshot(this TaskCustomFieldDefinitionData dto)
+        public static TaskCustomFieldDefinitionSnapshot GetSnapshot(TaskCustomFieldDefinitionData dto)
         {
             var result = new TaskCustomFieldDefinitionSnapshot()
             {
@@ -517,7 +517,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return result;
         }
 
-        public static ProposalBreakdownStructureSnapshot GetSnapshot(this ProposalBreakdownStructureData dto)
+        public static ProposalBreakdownStructureSnapshot GetSnapshot(ProposalBreakdownStructureData dto)
         {
             return new ProposalBreakdownStructureSnapshot()
             {

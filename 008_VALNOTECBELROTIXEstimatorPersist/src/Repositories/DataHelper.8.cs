@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Proposal is read through the ProposalBreakdownStructure navigation, so that relation
         /// must be loaded with the task or the mapping fails on a null reference.
         /// </summary>
-        public static TaskSnapshot GetSnapshot(this TaskData dto)
+        public static TaskSnapshot GetSnapshot(TaskData dto)
         {
             return new TaskSnapshot
             {
@@ -139,7 +139,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The breakdown-structure id is taken from the related Task, so the Task navigation must
         /// be loaded; the estimate has no direct link of its own.
         /// </summary>
-        public static ResourceEstimateSnapshot GetSnapshot(this ResourceEstimateData dto)
+        public static ResourceEstimateSnapshot GetSnapshot(ResourceEstimateData dto)
         {
             return new ResourceEstimateSnapshot
             {
@@ -162,7 +162,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Followers are resolved through the supplied resolveUser callback, which is awaited, so
         /// this overload is asynchronous while the plain record mappings are not.
         /// </summary>
-        public static async Task<SystemActivitySnapshot> GetSnapshotAsync(this SystemActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<SystemActivitySnapshot> GetSnapshotAsync(SystemActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new SystemActivitySnapshot
             {
@@ -176,7 +176,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Comments from every feed kind map to one CommentSnapshot; ActivityType records which
         /// kind of feed the comment came from, since ActivityFeed alone is only an id.
         /// </summary>
-        public static CommentSnapshot GetSnapshot(this SystemCommentData dto)
+        public static CommentSnapshot GetSnapshot(SystemCommentData dto)
         {
             return new CommentSnapshot
             {
@@ -198,7 +198,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Event records from every feed kind share EventInfoSnapshot; ActivityType is fixed per
         /// overload to mark the feed kind.
         /// </summary>
-        public static EventInfoSnapshot GetSnapshot(this SystemEventInfoData dto)
+        public static EventInfoSnapshot GetSnapshot(SystemEventInfoData dto)
         {
             return new EventInfoSnapshot
             {
@@ -260,7 +260,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Source is the breakdown-structure id of the feed.
         /// </summary>
-        public static async Task<ProposalBreakdownStructureActivitySnapshot> GetSnapshotAsync(this ProposalBreakdownStructureActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<ProposalBreakdownStructureActivitySnapshot> GetSnapshotAsync(ProposalBreakdownStructureActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new ProposalBreakdownStructureActivitySnapshot
             {
@@ -306,7 +306,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         #region System Settings
 
-        public static CompanyDataSnapshot GetSnapshot(this CompanyData dto)
+        public static CompanyDataSnapshot GetSnapshot(CompanyData dto)
         {
             return new CompanyDataSnapshot
             {
@@ -319,7 +319,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Report settings are stored as a JSON string and parsed into ReportOptionsSnapshot on
         /// every read.
         /// </summary>
-        public static ReportDefaultsSnapshot GetSnapshot(this ReportDefaultsData dto)
+        public static ReportDefaultsSnapshot GetSnapshot(ReportDefaultsData dto)
         {
             return new ReportDefaultsSnapshot
             {
@@ -333,7 +333,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// <summary>
         /// Source is the task id of the feed.
         /// </summary>
-        public static async Task<TaskActivitySnapshot> GetSnapshotAsync(this TaskActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
+        public static async Task<TaskActivitySnapshot> GetSnapshotAsync(TaskActivityFeedData dto, Func<EntityId, Task<StandardName>> resolveUser)
         {
             return new TaskActivitySnapshot
             {
@@ -379,7 +379,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Unlike comments and events, the activity type is stored on the notification record and
         /// copied rather than fixed per overload.
         /// </summary>
-        public static NotificationSnapshot GetSnapshot(this NotificationData dto)
+        public static NotificationSnapshot GetSnapshot(NotificationData dto)
         {
             return new NotificationSnapshot
             {
@@ -396,7 +396,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Permissions are built by a separate helper from the role record; the role's own fields
         /// are copied directly.
         /// </summary>
-        public static SecurityRoleSnapshot GetSnapshot(this SecurityRoleData dto)
+        public static SecurityRoleSnapshot GetSnapshot(SecurityRoleData dto)
         {
             return new SecurityRoleSnapshot
             {
@@ -442,7 +442,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Needs both the ProposalBreakdownStructure and Destination navigations loaded: the
         /// proposal id and the destination's Conflicted flag are read through them.
         /// </summary>
-        public static TravelSnapshot GetSnapshot(this TravelData dto)
+        public static TravelSnapshot GetSnapshot(TravelData dto)
         {
             return new TravelSnapshot
             {
@@ -465,7 +465,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// The breakdown-structure id comes from the related Task, which must be loaded with the
         /// estimate.
         /// </summary>
-        public static TravelEstimateSnapshot GetSnapshot(this TravelEstimateData dto)
+        public static TravelEstimateSnapshot GetSnapshot(TravelEstimateData dto)
         {
             return new TravelEstimateSnapshot
             {
@@ -505,7 +505,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// share this record type and are told apart only by IsTemplate, so the Proposal navigation
         /// must be loaded.
         /// </summary>
-        public static TaggableComponentSnapshot GetSnapshot(this ProposalTaggableComponentData dto)
+        public static TaggableComponentSnapshot GetSnapshot(ProposalTaggableComponentData dto)
         {
             return new TaggableComponentSnapshot()
             {
@@ -521,7 +521,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// component stands in as the container, so Container is filled whenever
         /// ProposalComponentId is.
         /// </summary>
-        public static TaggableComponentSnapshot GetSnapshot(this PBSTaggableComponentData dto)
+        public static TaggableComponentSnapshot GetSnapshot(PBSTaggableComponentData dto)
         {
             return new TaggableComponentSnapshot()
             {
@@ -538,7 +538,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// Unlike the breakdown-structure overload, ContainerId is copied as is here, so Container
         /// may stay null for a task.
         /// </summary>
-        public static TaggableComponentSnapshot GetSnapshot(this TaskTaggableComponentData dto)
+        public static TaggableComponentSnapshot GetSnapshot(TaskTaggableComponentData dto)
         {
             return new TaggableComponentSnapshot()
             {
@@ -551,7 +551,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             };
         }
 
-        public static TaggableUserSnapshot GetSnapshot(this UserTaggableData dto)
+        public static TaggableUserSnapshot GetSnapshot(UserTaggableData dto)
         {
             return new TaggableUserSnapshot()
             {
@@ -565,7 +565,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// A null or empty tag collection yields a new empty list rather than null, so callers can
         /// enumerate the result without a check. The same rule holds for the three overloads below.
         /// </summary>
-        public static IList<TagInfoSnapshot> GetSnapshots(this ProposalTaggableComponentData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(ProposalTaggableComponentData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {
@@ -575,7 +575,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return dto.Tags.Select(t => GetSnapshot(t)).ToList();
         }
 
-        public static IList<TagInfoSnapshot> GetSnapshots(this PBSTaggableComponentData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(PBSTaggableComponentData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {
@@ -585,7 +585,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return dto.Tags.Select(t => GetSnapshot(t)).ToList();
         }
 
-        public static IList<TagInfoSnapshot> GetSnapshots(this TaskTaggableComponentData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(TaskTaggableComponentData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {
@@ -595,7 +595,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return dto.Tags.Select(t => GetSnapshot(t)).ToList();
         }
 
-        public static IList<TagInfoSnapshot> GetSnapshots(this UserTaggableData dto)
+        public static IList<TagInfoSnapshot> GetSnapshots(UserTaggableData dto)
         {
             if(dto.Tags == null || dto.Tags.Count() == 0)
             {

@@ -122,7 +122,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow.</param>
         /// <returns>The snapshot.</returns>
-        public static WorkflowSnapshot GetSnapshot(this WorkflowData dto)
+        public static WorkflowSnapshot GetSnapshot(WorkflowData dto)
         {
             return new WorkflowSnapshot
             {
@@ -162,7 +162,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step assignment.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepAssignmentSnapshot GetSnapshot(this WorkflowStepPBSAssignmentData dto)
+        public static WorkflowStepAssignmentSnapshot GetSnapshot(WorkflowStepPBSAssignmentData dto)
         {
             // The assignment type is fixed by the record kind, not read from storage. This is the
             // PBS case.
@@ -199,7 +199,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The workflow step assignment.</param>
         /// <returns>The snapshot</returns>
-        public static WorkflowStepAssignmentSnapshot GetSnapshot(this WorkflowStepTaskAssignmentData dto)
+        public static WorkflowStepAssignmentSnapshot GetSnapshot(WorkflowStepTaskAssignmentData dto)
         {
             // The assignment type comes from the record kind: task.
             return new WorkflowStepAssignmentSnapshot
@@ -541,7 +541,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The resource estimate data.</param>
         /// <returns>The snapshot.</returns>
-        public static SpreadSnapshot GetSpreadSnapshot(this ResourceEstimateData dto)
+        public static SpreadSnapshot GetSpreadSnapshot(ResourceEstimateData dto)
         {
             // A missing curve navigation reports as not conflicted, while its id is still copied.
             // The spread method is an unchecked cast from the stored integer.
@@ -563,7 +563,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         /// </summary>
         /// <param name="dto">The travel estimate data.</param>
         /// <returns>The snapshot.</returns>
-        public static SpreadSnapshot GetSpreadSnapshot(this TravelEstimateData dto)
+        public static SpreadSnapshot GetSpreadSnapshot(TravelEstimateData dto)
         {
             // Same mapping as for resource estimates: a null curve reads as not conflicted, and
             // the method is cast unchecked.

@@ -17,7 +17,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         #region Get JSON Data
 
-        public static Proposal GetProposal(this ProposalData dto)
+        public static Proposal GetProposal(ProposalData dto)
         {
             var snapshot = GetSnapshot(dto);
 
@@ -52,7 +52,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return deserialized;
         }
 
-        public static T DeserializeJSONToData<T>(this byte[] storedData)
+        public static T DeserializeJSONToData<T>(byte[] storedData)
         {
             if (storedData == null)
             {
@@ -100,7 +100,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         #region Mapping Methods
 
-        public static bool Map(this AccountingCalendarLibraryData dto, AccountingCalendarLibrarySnapshot snapshot)
+        public static bool Map(AccountingCalendarLibraryData dto, AccountingCalendarLibrarySnapshot snapshot)
         {
             if (object.Equals(dto, snapshot))
                 return false;
@@ -112,7 +112,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this CurveLibraryData dto, CurveLibrarySnapshot snapshot)
+        public static bool Map(CurveLibraryData dto, CurveLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -124,7 +124,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this IndirectPoolLibraryData dto, IndirectPoolLibrarySnapshot snapshot)
+        public static bool Map(IndirectPoolLibraryData dto, IndirectPoolLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -136,7 +136,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this RateBandLibraryData dto, RateBandLibrarySnapshot snapshot)
+        public static bool Map(RateBandLibraryData dto, RateBandLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -148,7 +148,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this ResourceFieldLibraryData dto, ResourceFieldLibrarySnapshot snapshot)
+        public static bool Map(ResourceFieldLibraryData dto, ResourceFieldLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -160,7 +160,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this ResourceLibraryData dto, ResourceLibrarySnapshot snapshot)
+        public static bool Map(ResourceLibraryData dto, ResourceLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -172,7 +172,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this TravelExpenseDefinitionLibraryData dto, TravelExpenseLibrarySnapshot snapshot)
+        public static bool Map(TravelExpenseDefinitionLibraryData dto, TravelExpenseLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -184,7 +184,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this DestinationLibraryData dto, DestinationLibrarySnapshot snapshot)
+        public static bool Map(DestinationLibraryData dto, DestinationLibrarySnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -211,7 +211,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this CurveData dto, CurveSnapshot snapshot)
+        public static bool Map(CurveData dto, CurveSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -241,7 +241,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
         
-        public static bool Map(this RateBandData dto, RateBandSnapshot snapshot)
+        public static bool Map(RateBandData dto, RateBandSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -300,7 +300,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this TravelExpenseDefinitionData dto, TravelExpenseDefinitionSnapshot snapshot)
+        public static bool Map(TravelExpenseDefinitionData dto, TravelExpenseDefinitionSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -314,7 +314,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this DestinationData dto, DestinationSnapshot snapshot)
+        public static bool Map(DestinationData dto, DestinationSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -327,7 +327,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
         
-        public static bool Map(this DirectRateTableData dto,DirectRateTableSnapshot snapshot)
+        public static bool Map(DirectRateTableData dto,DirectRateTableSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -344,7 +344,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this DirectRateTableElementData dto, DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid directRateTableId)
+        public static bool Map(DirectRateTableElementData dto, DirectRateTableSnapshot.DirectRateElementSnapshot snapshot, Guid directRateTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -361,7 +361,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this DefaultResourceFieldInfoData dto, ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid resourceId, Guid directRateTableId)
+        public static bool Map(DefaultResourceFieldInfoData dto, ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid resourceId, Guid directRateTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -374,7 +374,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
         
-        public static bool Map(this IndirectRateTableData dto,IndirectRateTableSnapshot snapshot)
+        public static bool Map(IndirectRateTableData dto,IndirectRateTableSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -394,7 +394,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this IndirectRateTableElementData dto, IndirectRateTableSnapshot.IndirectRateTableElementSnapshot snapshot, Guid indirectRateTableId)
+        public static bool Map(IndirectRateTableElementData dto, IndirectRateTableSnapshot.IndirectRateTableElementSnapshot snapshot, Guid indirectRateTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -405,7 +405,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this IndirectRateInfoData dto,IList<RateSnapshot> snapshots, Guid indirectPoolId, Guid indirectRateTableId, string indirectElement)
+        public static bool Map(IndirectRateInfoData dto,IList<RateSnapshot> snapshots, Guid indirectPoolId, Guid indirectRateTableId, string indirectElement)
         {
             if (dto == null)
                 return false;
@@ -418,7 +418,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this RateBandTableData dto, RateBandTableSnapshot snapshot)
+        public static bool Map(RateBandTableData dto, RateBandTableSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -433,7 +433,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this RateBandTableElementData dto, RateBandTableSnapshot.RateBandTableElementSnapshot snapshot, Guid rateBandTableId)
+        public static bool Map(RateBandTableElementData dto, RateBandTableSnapshot.RateBandTableElementSnapshot snapshot, Guid rateBandTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -447,7 +447,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this TravelRateTableData dto, TravelRateTableSnapshot snapshot)
+        public static bool Map(TravelRateTableData dto, TravelRateTableSnapshot snapshot)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -470,7 +470,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this TravelRateTableElementData dto, TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid travelRateTableId)
+        public static bool Map(TravelRateTableElementData dto, TravelRateTableSnapshot.DestinationElementSnapshot snapshot, Guid travelRateTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -483,7 +483,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this DefaultTravelResourceFieldInfoData dto, ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static bool Map(DefaultTravelResourceFieldInfoData dto, ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -496,7 +496,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this TravelRateTableElementExpenseData dto, TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
+        public static bool Map(TravelRateTableElementExpenseData dto, TravelRateTableSnapshot.TravelElementExpenseSnapshot snapshot, Guid destinationId, Guid travelRateTableId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -518,7 +518,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static bool Map(this DefaultTravelExpenseResourceFieldInfoData dto, ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId, Guid travelExpenseDefinitionId)
+        public static bool Map(DefaultTravelExpenseResourceFieldInfoData dto, ResourceIdentitySnapshot.ResourceFieldSnapshot snapshot, Guid destinationId, Guid travelRateTableId, Guid travelExpenseDefinitionId)
         {
             if (Equals(dto, snapshot))
                 return false;
@@ -532,7 +532,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             return true;
         }
 
-        public static void Map(this ProposalData dto, ProposalSnapshot snapshot)
+        public static void Map(ProposalData dto, ProposalSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.Name = snapshot.Name;
@@ -553,7 +553,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             dto.DateType = (byte)snapshot.DateType;
         }
         
-        public static void Map(this ProposalGeneralInfoData dto, ProposalGeneralInfoSnapshot snapshot)
+        public static void Map(ProposalGeneralInfoData dto, ProposalGeneralInfoSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalDataId = snapshot.Proposal;
@@ -590,7 +590,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             dto.PerDiemLastDayPercent = snapshot.PerDiemLastDayPercent;
         }
 
-        public static void Map(this ProposalNotesData dto, ProposalNotesSnapshot snapshot)
+        public static void Map(ProposalNotesData dto, ProposalNotesSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalDataId = snapshot.Proposal;
@@ -604,7 +604,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             dto.Content = snapshot.Content;
         }
 
-        public static void Map(this ProposalData dto, ProposalTemplateSnapshot snapshot)
+        public static void Map(ProposalData dto, ProposalTemplateSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.Name = snapshot.Name;
@@ -612,14 +612,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             dto.IsTemplate = true;
         }
         
-        public static void Map(this ProposalIntegrationInfoData dto, ProposalIntegrationInfoSnapshot snapshot)
+        public static void Map(ProposalIntegrationInfoData dto, ProposalIntegrationInfoSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalDataId = snapshot.Proposal;
             dto.DataServer = snapshot.DataServer;
         }
 
-        public static void Map(this LocalResourceCustomFieldData dto, LocalResourceCustomFieldSnapshot snapshot)
+        public static void Map(LocalResourceCustomFieldData dto, LocalResourceCustomFieldSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalDataId = snapshot.Proposal;
@@ -631,7 +631,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeValues(dto, snapshot);
         }
 
-        public static void Map(this TaskCustomFieldDefinitionData dto, TaskCustomFieldDefinitionSnapshot snapshot)
+        public static void Map(TaskCustomFieldDefinitionData dto, TaskCustomFieldDefinitionSnapshot snapshot)
         {
             dto.Id = snapshot.Id;
             dto.ProposalDataId = snapshot.Proposal;
@@ -644,14 +644,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             MergeListValues(dto, snapshot);
         }
 
-        public static void Map(this TaskCustomFieldDefinitionListValueData target, TaskCustomFieldDefinitionListValueSnapshot source)
+        public static void Map(TaskCustomFieldDefinitionListValueData target, TaskCustomFieldDefinitionListValueSnapshot source)
         {
             target.Id = source.Id;
             target.Name = source.Name;
             target.Description = source.Description;
         }
 
-        public static void Map(this TaskContentData target, TaskContentSnapshot source)
+        public static void Map(TaskContentData target, TaskContentSnapshot source)
         {
             target.Id = source.Id;
             target.TaskDataId = source.Task;
@@ -659,7 +659,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             target.Size = source.Size;
         }
 
-        public static void Map(this TaskAttachmentContentData target, TaskAttachmentContentSnapshot source)
+        public static void Map(TaskAttachmentContentData target, TaskAttachmentContentSnapshot source)
         {
             target.Id = source.Id;
             target.TaskDataId = source.Task;
