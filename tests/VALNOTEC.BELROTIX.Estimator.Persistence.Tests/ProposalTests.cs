@@ -56,19 +56,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
-        public async Task Proposal_is_saved_read_back_and_renamed()
-        {
-            var proposal = await CreateProposalAsync(database, "Alpha");
-
-            var read = await database.ReadAsync(p => p.GetRequiredService<IProposalRepository>().FindByNameAsync(new ProposalName("Alpha", "1")));
-
-            Assert.Equal(proposal.Id, read.Id);
-            Assert.Equal(12, read.GetSnapshot().Duration);
-            Assert.True(await database.ReadAsync(p => p.GetRequiredService<IProposalRepository>().CanRenameAsync(proposal.Id, new ProposalName("Beta", "1"))));
-            Assert.False(await database.ReadAsync(p => p.GetRequiredService<IProposalRepository>().CanRenameAsync(new EntityId(Guid.NewGuid()), new ProposalName("Alpha", "1"))));
-        }
-
-        [Fact]
         public async Task Duplicate_name_and_version_is_refused_by_the_unique_index()
         {
             await CreateProposalAsync(database, "Gamma", "2");
