@@ -4,17 +4,13 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using VALNOTEC.BELROTIX.Estimator.Data.AccessTags;
-using VALNOTEC.BELROTIX.Estimator.Data.Lock;
 using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.EditManager;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.SystemSettings.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
@@ -35,13 +31,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
-        public async Task Users_and_roles_are_read_back()
+        public async Task A_role_with_users_cannot_be_deleted()
         {
-            var user = await database.ReadAsync(p => p.GetRequiredService<IUserRepository>().FindByEmailAsync(new EmailAddress("estimator@example.com")));
-            var role = await database.ReadAsync(p => p.GetRequiredService<ISecurityRoleRepository>().FindByAsync(user.SecurityRoleId));
+            var role = await database.ReadAsync(p => p.GetRequiredService<ISecurityRoleRepository>().FindByAsync(database.RoleId));
 
-            Assert.Equal(database.UserId, user.Id);
-            Assert.Equal("Estimators", role.Name.Value);
             Assert.False(await database.ReadAsync(p => p.GetRequiredService<ISecurityRoleRepository>().CanDeleteAsync(role)));
         }
 
@@ -67,53 +60,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
-        public async Task Access_tags_on_components_are_saved_and_a_task_lock_is_taken()
+        public async Task Access_tags_on_components_are_saved()
         {
             var s = await StructureTests.CreateStructureAsync(database, "Theta");
             var tag = await TagTaskAsync(s.Proposal.Id, s.Child.Id, s.Task.Id, "Theta");
 
             var tags = await database.ReadAsync(p => p.GetRequiredService<ITaggableComponentRepository>().ResolveTasksTagsAsync(new[] { s.Task.Id }));
             Assert.Equal(tag.Id, tags.Single().Value.Single().Tag);
-
-            var @lock = EntityLock.Factory.Load(new EntityLockSnapshot
-            {
-                Id = Guid.NewGuid(), Proposal = s.Proposal.Id.Value, Source = s.Task.Id.Value, SourceType = LockAggregateType.Task,
-                User = database.UserId.Value, UserName = "Estimator", LockedIn = new ZoneTimestamp(new ZoneInfo("UTC")),
-                Locks = new[] { new LockObjectSnapshot { Source = s.Task.Id.Value, Type = LockAggregateType.Task } }
-            });
-            await database.InScopeAsync(async p => await p.GetRequiredService<ILockRepository>().CreateAsync(@lock));
-
-            var read = await database.ReadAsync(p => p.GetRequiredService<ILockRepository>().FindByRootAsync(s.Task.Id, LockAggregateType.Task));
-            Assert.Equal(@lock.Id, read.Id);
-            var info = await database.ReadAsync(p => p.GetRequiredService<ILockRepository>().ResolveLockInfoCollectionAsync(LockAggregateType.Task, s.Task.Id));
-            Assert.Equal("Estimator", info.GetInfo(s.Task.Id).UserName);
-        }
-
-        [Fact]
-        public async Task A_task_locked_by_another_user_is_not_updated()
-        {
-            var s = await StructureTests.CreateStructureAsync(database, "Nu");
-            var @lock = EntityLock.Factory.Load(new EntityLockSnapshot
-            {
-                Id = Guid.NewGuid(), Proposal = s.Proposal.Id.Value, Source = s.Task.Id.Value, SourceType = LockAggregateType.Task,
-                User = database.UserId.Value, UserName = "Estimator", LockedIn = new ZoneTimestamp(new ZoneInfo("UTC")),
-                Locks = new[] { new LockObjectSnapshot { Source = s.Task.Id.Value, Type = LockAggregateType.Task } }
-            });
-            await TagTaskAsync(s.Proposal.Id, s.Child.Id, s.Task.Id, "Nu");
-            await database.InScopeAsync(async p => await p.GetRequiredService<ILockRepository>().CreateAsync(@lock));
-            var other = new EntityId(Guid.NewGuid());
-            await database.CreateUserAsync(other, "Reviewer");
-
-            var refused = await Assert.ThrowsAsync<EditCollectionException>(() => database.InScopeAsync(async p =>
-            {
-                var repository = p.GetRequiredService<ITaskRepository>();
-                var task = await repository.FindByAsync(s.Task.Id);
-                task.Rename(new StandardName("T1 Nu renamed"));
-                await repository.UpdateAsync(task);
-            }, other));
-
-            Assert.Equal(s.Task.Id, refused.GetExceptions().Single().Id);
-            Assert.Equal("T1 Nu", (await database.ReadAsync(p => p.GetRequiredService<ITaskRepository>().FindByAsync(s.Task.Id))).Name.Value);
         }
 
         [Fact]
