@@ -22,7 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         public TemplateTests(DomainHost host) => this.host = host;
 
         [Fact]
-        public async Task A_template_made_from_a_proposal_gives_a_new_proposal_with_its_structure()
+        public async Task A_template_made_from_a_proposal_and_copied_gives_a_new_proposal_with_its_structure()
         {
             var user = await host.CreateUserAsync();
             var source = await host.CreateProposalAsync(user);
@@ -37,11 +37,20 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                 recorders.Add(Recorder(services.GetService<ICreateTemplateFromProposalService>().GenerateCreationDomainEvents(created, results)));
             });
 
+            var copy = EntityId.NextId();
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var repository = services.GetService<IProposalTemplateRepository>();
+                var results = await repository.Copy(user, template, copy, new TemplateName(DomainHost.Unique("Copy")), new StandardText("Copy"));
+                recorders.Add(Recorder(services.GetService<ICopyProposalTemplateService>().GenerateCopyDomainEvents(null,
+                    await repository.FindByAsync(template), await repository.FindByAsync(copy), results)));
+            });
+
             var proposal = EntityId.NextId();
             await host.RunAsync(user, async (services, recorders) =>
             {
                 var period = new Period(new DateTime(2028, 1, 1), new DateTime(2028, 12, 31), TimeUnit.Month);
-                var results = await services.GetService<IProposalRepository>().CreateFromTemplate(template, proposal,
+                var results = await services.GetService<IProposalRepository>().CreateFromTemplate(copy, proposal,
                     new ProposalName(DomainHost.Unique("From template"), "1"), new StandardText("From template"), new DateTime(2028, 12, 31),
                     Timescale.Month, FiscalStartMonth.JanThruDec, FiscalYearDefinition.FirstMonth, period, 12, user);
                 var created = await DomainHost.FindProposalAsync(services, proposal);

@@ -4,10 +4,8 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.Template.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.Copy;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
-using VALNOTEC.ProPricer.Data;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
 using ModelTask = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.Task;
@@ -91,41 +89,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
             Assert.Equal(new byte[] { 4, 5 }, boeContent.Content);
         }
 
-        [Fact]
-        public async Task Template_procedures_copy_a_proposal_into_a_template_and_back()
-        {
-            var s = await CreateStructureAsync(database, "Epsilon");
-            var templateId = new EntityId(Guid.NewGuid());
-            var copyId = new EntityId(Guid.NewGuid());
-            var proposalId = new EntityId(Guid.NewGuid());
-
-            var created = await database.ReadAsync(p => p.GetRequiredService<IProposalTemplateRepository>()
-                .CreateFromProposal(s.Proposal.Id, templateId, new TemplateName("Epsilon template")));
-            var copied = await database.ReadAsync(p => p.GetRequiredService<IProposalTemplateRepository>()
-                .Copy(database.UserId, templateId, copyId, new TemplateName("Epsilon template copy"), new StandardText("Copy")));
-            var back = await database.ReadAsync(p => p.GetRequiredService<IProposalRepository>()
-                .CreateFromTemplate(copyId, proposalId, new ProposalName("Epsilon again", "1"), null, new DateTime(2028, 1, 31),
-                    Timescale.Year, FiscalStartMonth.JanThruDec, FiscalYearDefinition.FirstMonth, null, 24, database.UserId));
-
-            Assert.Equal((s.Proposal.Id.Value, templateId.Value, "Epsilon template"), (created.Single().TemplateId, created.Single().NewId, created.Single().NewName));
-            Assert.Equal((templateId.Value, copyId.Value), (copied.Single().SourceTemplateId, copied.Single().NewTemplateId));
-            Assert.Equal(proposalId.Value, back.Single().NewId);
-
-            var template = await database.ReadAsync(p => p.GetRequiredService<IProposalTemplateRepository>().FindByAsync(copyId));
-            Assert.NotNull(template);
-
-            var proposal = await database.ReadAsync(p => p.GetRequiredService<IProposalRepository>().FindByAsync(proposalId));
-            Assert.Equal(24, proposal.GetSnapshot().Duration);
-            Assert.Equal(Timescale.Year, proposal.GetSnapshot().Timescale);
-
-            // The structure came along each time, with new ids and its own parent links.
-            var elements = await database.ReadAsync(p => p.GetRequiredService<IProposalBreakdownStructureRepository>().FindAllAsync(proposalId));
-            var child = elements.Single(e => e.Name.Value == s.Child.Name.Value);
-            Assert.Equal(elements.Single(e => e.Name.Value == s.Root.Name.Value).Id, child.Parent);
-            Assert.DoesNotContain(elements, e => e.Id == s.Root.Id || e.Id == s.Child.Id);
-            var tasks = await database.ReadAsync(p => p.GetRequiredService<ITaskRepository>().FindAllAsync(proposalId));
-            Assert.Equal(child.Id, tasks.Single().ProposalBreakdownStructure);
-        }
         [Fact]
         public async Task Proposal_and_breakdown_structure_copies_take_their_elements_and_tasks()
         {
