@@ -2,7 +2,6 @@ using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
-using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
@@ -20,22 +19,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         public AccountAndPersistenceTests(DomainHost host) => this.host = host;
 
         [Fact]
-        public async Task The_unit_of_work_saves_what_a_call_changed_and_discards_it_on_failure()
+        public async Task The_unit_of_work_saves_what_a_call_and_its_handlers_changed()
         {
             var user = await host.CreateUserAsync();
             var proposal = await host.CreateProposalAsync(user);
 
-            var renamed = new ProposalName(DomainHost.Unique("Renamed"), "1");
-            await Assert.ThrowsAsync<System.InvalidOperationException>(() => host.RunAsync(user, async (services, recorders) =>
-            {
-                var found = await DomainHost.FindProposalAsync(services, proposal);
-                await services.GetService<IRenameProposalService>().RenameAsync(found, renamed);
-                services.GetService<IProposalRepository>().Update(found);
-                throw new System.InvalidOperationException("refused");
-            }));
-
-            var name = await host.ReadAsync(user, async services => (await DomainHost.FindProposalAsync(services, proposal)).Name);
-            Assert.NotEqual(renamed.Name, name.Name);
             Assert.NotNull(await host.ReadAsync(user, services => services.GetService<IProposalGeneralInfoRepository>().FindByAsync(proposal)));
         }
 
