@@ -6,7 +6,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Configuration
 {
     public class WebConfigManager
     {
-        private static readonly String XPathBase = "/configuration/applicationSettings/VALNOTEC.PROPRICER.PP9WebAPI.Properties.Settings";
+        private static readonly String XPathBase = "/configuration/applicationSettings/VALNOTEC.BELROTIX.PP9WebAPI.Properties.Settings";
         private static readonly String ConfigFilename = "Web.config";
 
         private XmlConfigManager ConfigFile { get; set; }

@@ -18,7 +18,7 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
             var document = new XmlDocument();
             document.Load(path);
             return document.SelectSingleNode(
-                "/configuration/applicationSettings/VALNOTEC.PROPRICER.PP9WebAPI.Properties.Settings/setting[@name='" + name + "']/value").InnerText;
+                "/configuration/applicationSettings/VALNOTEC.BELROTIX.PP9WebAPI.Properties.Settings/setting[@name='" + name + "']/value").InnerText;
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml;
 using Newtonsoft.Json;
 using VALNOTEC.BELROTIX.PP9WebAPI.Contract.Errors;
 using VALNOTEC.BELROTIX.PP9WebAPI.Services;
@@ -21,6 +22,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
     {
         private const string Port = "18090";
         private const string FastCgiPort = "19090";
+        private const string DataServerPort = "18092";
 
         private readonly string root;
         private readonly string runFolder;
@@ -31,7 +33,22 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
             root = FindRepositoryRoot();
             runFolder = Path.Combine(Path.GetTempPath(), "pp9webapi-tests-" + Guid.NewGuid().ToString("N"));
 
-            var dataServerExe = Path.Combine(root, "stubs", "PP9DataServer", "bin", "PP9DataServer.exe");
+            // Copies of the stand-in and the site, with the data server's port moved off its default (8092) in both.
+            var dataServerExe = Path.Combine(runFolder, "PP9DataServer", "PP9DataServer.exe");
+            CopyFolder(Path.Combine(root, "stubs", "PP9DataServer", "bin"), Path.GetDirectoryName(dataServerExe));
+            var dataServerConfig = ConfigurationManager.OpenExeConfiguration(dataServerExe);
+            dataServerConfig.AppSettings.Settings["ServerPort"].Value = DataServerPort;
+            dataServerConfig.Save();
+            var shippedSite = Path.Combine(root, "012_VALNOTECBELROTIXPP9WebAPI");
+            var site = Path.Combine(runFolder, "site");
+            CopyFolder(Path.Combine(shippedSite, "bin"), Path.Combine(site, "bin"));
+            File.Copy(Path.Combine(shippedSite, "Global.asax"), Path.Combine(site, "Global.asax"));
+            // The port set in Web.config as the PP9 Web API manager (027) writes it.
+            var webConfig = new XmlDocument();
+            webConfig.Load(Path.Combine(shippedSite, "Web.config"));
+            webConfig.SelectSingleNode("/configuration/applicationSettings/VALNOTEC.BELROTIX.PP9WebAPI.Properties.Settings/setting[@name='ServerPort']/value").InnerText = DataServerPort;
+            webConfig.Save(Path.Combine(site, "Web.config"));
+
             DataServerNames = ReadDataServerNames(dataServerExe);
             dataServer = Process.Start(new ProcessStartInfo("mono", "\"" + dataServerExe + "\"")
             {
@@ -42,7 +59,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
             // The first line tells that the server listens.
             dataServer.StandardOutput.ReadLine();
 
-            var start = RunStartScript(Path.Combine(root, "012_VALNOTECBELROTIXPP9WebAPI"));
+            var start = RunStartScript(site);
             Assert.True(start.Item1 == 0, start.Item2);
 
             Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + Port + "/"), Timeout = TimeSpan.FromMinutes(5) };
@@ -126,6 +143,16 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
             const string prefix = "DataServer:";
             var settings = ConfigurationManager.OpenExeConfiguration(dataServerExe).AppSettings.Settings;
             return settings.AllKeys.Where(key => key.StartsWith(prefix, StringComparison.Ordinal)).Select(key => key.Substring(prefix.Length)).ToArray();
+        }
+
+        private static void CopyFolder(string from, string to)
+        {
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                var target = to + file.Substring(from.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
         }
 
         private static string FindRepositoryRoot()
