@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal.Sync;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
@@ -36,6 +37,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                     ResourceName = new StandardName("TRV"), Expenses = new TravelRateElementExpenseSyncDTO[0],
                     ResourceFields = new Dictionary<string, string>(), Comments = new Content("")
                 };
+                var expenses = services.GetService<ITravelExpenseLibraryRepository>();
+                var expenseLibrary = services.GetService<ISyncTravelExpenseDefinitionService>().Sync(await expenses.FindByProposalAsync(proposal), new[]
+                {
+                    new TravelExpenseDefinitionSyncDTO { Name = new StandardName("Hotel"), Position = new Position(0), Type = TravelExpenseType.Hotel, DefaultQuantityFormula = TravelExpenseQtyFormula.PeopleDaysExceptLast }
+                });
+                expenses.Update(expenseLibrary);
+
                 var destinations = services.GetService<IDestinationLibraryRepository>();
                 var destinationLibrary = await destinations.FindByProposalAsync(proposal);
                 destinationLibrary.Sync(new[] { element });
@@ -51,11 +59,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                         Elements = new List<TravelRateElementSyncDTO> { element }
                     },
                     destinationLibrary, resourceLibrary,
-                    await services.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal),
-                    await services.GetService<ITravelExpenseLibraryRepository>().FindByProposalAsync(proposal));
+                    await services.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal), expenseLibrary);
                 services.GetService<ITravelRateTableRepository>().Create(table);
                 resources.Update(resourceLibrary);
 
+                recorders.Add(expenseLibrary);
                 recorders.Add(destinationLibrary);
                 recorders.Add(table);
             });
@@ -85,7 +93,25 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             var read = Assert.Single(await host.ReadAsync(user, services => services.GetService<ITravelEstimateRepository>().FindByTaskAsync(task)));
             Assert.Equal(2, (short)read.People);
             Assert.Equal(3d, (double)read.Days);
+            Assert.Equal(4d, Assert.Single(read.Expenses).Quantity);
             Assert.Equal("Site visit", (await host.ReadAsync(user, services => services.GetService<ITravelRepository>().FindByAsync(read.Travel))).Name.Value);
+
+            // Days, people and amount change in one call; the hotel nights follow days and people.
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var estimate = await services.GetService<ITravelEstimateRepository>().FindByAsync(read.Id);
+                await services.GetService<IUpdateTravelEstimateDaysService>().UpdateDaysAsync(estimate, 4.567, proposal);
+                await services.GetService<IUpdateTravelEstimatePeopleService>().UpdatePeopleAsync(estimate, 3, proposal);
+                await services.GetService<IUpdateTravelEstimateAmountService>().UpdateAmountAsync(estimate, 1500.4, proposal);
+                await services.GetService<ITravelEstimateRepository>().UpdateAsync(estimate);
+                recorders.Add(estimate);
+            });
+
+            var updated = await host.ReadAsync(user, services => services.GetService<ITravelEstimateRepository>().FindByAsync(read.Id));
+            Assert.Equal(4.57, (double)updated.Days);
+            Assert.Equal(3, (short)updated.People);
+            Assert.Equal(1500d, updated.Amount);
+            Assert.Equal(10.71, Assert.Single(updated.Expenses).Quantity, 6);
         }
     }
 }

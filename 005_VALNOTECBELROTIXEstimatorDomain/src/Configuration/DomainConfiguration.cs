@@ -70,6 +70,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Configuration
             // Classes the services resolve by their own type; the relocator maps the ids of one copy.
             services.TryAddScoped<ProposalRelocator>();
             services.TryAddTransient<UpdateTravelEstimateExpenses>();
+            services.TryAddTransient<TravelEstimateCalculationService>();
             services.TryAddTransient<TravelExpenseMonthlyValuesValidator>();
             services.TryAddTransient<TravelExpenseWeeklyValuesValidator>();
         }
