@@ -55,6 +55,25 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         }
 
         [Fact]
+        public async Task A_user_without_tags_locks_and_unlocks_a_task_of_their_proposal()
+        {
+            var user = await host.CreateUserAsync();
+            var proposal = await host.CreateProposalAsync(user);
+            var pbs = await host.CreatePBSAsync(user, proposal);
+            var task = await host.CreateTaskAsync(user, proposal, pbs);
+
+            await host.RunAsync(user, async (services, recorders) =>
+                recorders.Add(await services.GetService<ILockTaskService>().LockAsync(await DomainHost.FindTaskAsync(services, task))));
+            Assert.True((await host.ReadAsync(user, async services =>
+                await services.GetService<ILockRepository>().ResolveLockInfoCollectionAsync(await DomainHost.FindTaskAsync(services, task)))).IsRoot(task));
+
+            await host.RunAsync(user, async (services, recorders) =>
+                recorders.Add(await services.GetService<IUnlockTaskService>().UnlockAsync(await DomainHost.FindTaskAsync(services, task))));
+            Assert.False((await host.ReadAsync(user, async services =>
+                await services.GetService<ILockRepository>().ResolveLockInfoCollectionAsync(await DomainHost.FindTaskAsync(services, task)))).Any());
+        }
+
+        [Fact]
         public async Task A_comment_joins_the_activity_feed_the_handlers_write_for_a_task()
         {
             var user = await host.CreateUserAsync();

@@ -1,4 +1,5 @@
 using VALNOTEC.BELROTIX.Estimator.Data.Lock;
+using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.EditManager;
 using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
@@ -29,6 +30,23 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.EditManager
         /// Access is judged on the item each lock roots, not on the lock itself.
         /// </summary>
         protected override IEditStrategy GetEditStrategy(EditAction action) => new EntityLockAccessTagEditStrategy(provider);
+
+        /// <summary>
+        /// Validation is skipped when the base class allows it, or when no proposal of the locked
+        /// items has access tags: their items then have no taggable component to judge.
+        /// </summary>
+        protected override async Task<bool> CanSkipValidationAsync(AggregateRoot[] aggregates, EditAction action)
+        {
+            if (await base.CanSkipValidationAsync(aggregates, action)) { return true; }
+
+            var components = provider.GetService<ITaggableComponentRepository>();
+            foreach (var proposal in aggregates.Cast<EntityLock>().Select(l => l.Proposal).Distinct())
+            {
+                if (await components.HasTagsAsync(proposal)) { return false; }
+            }
+
+            return true;
+        }
 
         public async Task CreateAsync(EntityLock @lock)
         {
