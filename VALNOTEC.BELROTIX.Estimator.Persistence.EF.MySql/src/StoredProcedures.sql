@@ -4,8 +4,10 @@
 -- Copies of a proposal or template, or of part of a breakdown structure, run in the database:
 -- every copied row gets a new id, and every id column of the copies that names a copied row is
 -- pointed at that row's copy. CopyIdMap holds the old and new ids of one copy per connection.
--- Access tags, workflow, locks and activity feeds are not copied: the domain adds them for the
--- new items.
+-- A copied proposal or template takes its workflow along (steps, admins, step users, and the
+-- step assignments and overrides of its elements and tasks); a copied proposal also gets new
+-- activity feeds, which the domain records the copy in. Access tags and locks are not copied:
+-- the domain adds them for the new items.
 
 CREATE TABLE IF NOT EXISTS CopyIdMap (
     CopyId BIGINT UNSIGNED NOT NULL,
@@ -55,8 +57,8 @@ BEGIN
 END //
 
 -- Maps what a copy takes along: the mapped proposal's own data (pProposal: infos, libraries,
--- rate tables, custom fields, breakdown structure), then under the mapped elements their tasks,
--- resource aliases and trips, and under the mapped tasks their estimates, each when asked.
+-- rate tables, custom fields, breakdown structure, workflow), then under the mapped elements their
+-- tasks, resource aliases and trips, and under the mapped tasks their estimates, each when asked.
 CREATE OR REPLACE PROCEDURE CopyCollectContent(IN pProposal BOOLEAN, IN pTasks BOOLEAN, IN pResources BOOLEAN,
     IN pTrips BOOLEAN, IN pEstimates BOOLEAN)
 BEGIN
@@ -96,6 +98,12 @@ BEGIN
         CALL CopyCollect('DirectRateTable', 'ProposalId');
         CALL CopyCollect('TravelRateTable', 'ProposalId');
         CALL CopyCollect('ProposalBreakdownStructure', 'ProposalId');
+        CALL CopyCollect('Workflow', 'ProposalId');
+        CALL CopyCollect('WorkflowStep', 'WorkflowId');
+        CALL CopyCollect('WorkflowStepPBSAssignment', 'CurrentStepId');
+        CALL CopyCollect('WorkflowStepTaskAssignment', 'CurrentStepId');
+        CALL CopyCollect('WorkflowStepPBSOverride', 'StepId');
+        CALL CopyCollect('WorkflowStepTaskOverride', 'StepId');
     END IF;
 
     CALL CopyCollect('PBSContent', 'PBSId');
@@ -187,6 +195,16 @@ BEGIN
     CALL CopyRows('TravelEstimate', NULL);
     CALL CopyRows('TravelEstimateDiscreteValue', 'TravelEstimateId');
     CALL CopyRows('TravelEstimateExpense', 'TravelEstimateId');
+    CALL CopyRows('Workflow', NULL);
+    CALL CopyRows('WorkflowAdmin', 'WorkflowId');
+    CALL CopyRows('WorkflowStep', NULL);
+    CALL CopyRows('WorkflowStepAssociatedUser', 'StepId');
+    CALL CopyRows('WorkflowStepPBSAssignment', NULL);
+    CALL CopyRows('WorkflowStepTaskAssignment', NULL);
+    CALL CopyRows('WorkflowStepPBSOverride', NULL);
+    CALL CopyRows('WorkflowPBSAssociatedUserOverride', 'StepOverrideId');
+    CALL CopyRows('WorkflowStepTaskOverride', NULL);
+    CALL CopyRows('WorkflowTaskAssociatedUserOverride', 'StepOverrideId');
 
     SET FOREIGN_KEY_CHECKS = 1;
 END //
@@ -246,7 +264,8 @@ BEGIN
 END //
 
 -- The copied items of a copy, one row each: old id, name and parent, new id, name and parent, kind
--- (1 proposal, 3 breakdown structure element, 5 task).
+-- (1 proposal, 3 breakdown structure element, 5 task; 2, 4 and 6 their activity feeds, with the
+-- item as parent).
 CREATE OR REPLACE PROCEDURE CopyResults(IN pProposal BOOLEAN)
 BEGIN
     SELECT p.Id AS OldId, p.Name AS OldName, NULL AS OldParentId, n.Id AS NewId, n.Name AS NewName,
@@ -260,20 +279,48 @@ BEGIN
     UNION ALL
     SELECT p.Id, p.Name, p.ProposalBreakdownStructureId, n.Id, n.Name, n.ProposalBreakdownStructureId, 5
       FROM CopyIdMap m JOIN Task p ON p.Id = m.OldId JOIN Task n ON n.Id = m.NewId
+     WHERE m.CopyId = CONNECTION_ID()
+    UNION ALL
+    SELECT p.Id, NULL, p.ProposalId, n.Id, NULL, n.ProposalId, 2
+      FROM CopyIdMap m JOIN ProposalActivity p ON p.Id = m.OldId JOIN ProposalActivity n ON n.Id = m.NewId
+     WHERE m.CopyId = CONNECTION_ID()
+    UNION ALL
+    SELECT p.Id, NULL, p.PBSId, n.Id, NULL, n.PBSId, 4
+      FROM CopyIdMap m JOIN PBSActivity p ON p.Id = m.OldId JOIN PBSActivity n ON n.Id = m.NewId
+     WHERE m.CopyId = CONNECTION_ID()
+    UNION ALL
+    SELECT p.Id, NULL, p.TaskId, n.Id, NULL, n.TaskId, 6
+      FROM CopyIdMap m JOIN TaskActivity p ON p.Id = m.OldId JOIN TaskActivity n ON n.Id = m.NewId
      WHERE m.CopyId = CONNECTION_ID();
 END //
 
--- Copies a proposal into a new proposal.
+-- Copies a proposal into a new proposal, with new activity feeds for the copied proposal,
+-- elements and tasks, each followed by the copying user only.
 CREATE OR REPLACE PROCEDURE CopyProposal(IN SourceId CHAR(36), IN ProposalId CHAR(36), IN Name VARCHAR(255),
-    IN Version VARCHAR(255), IN Description VARCHAR(255))
+    IN Version VARCHAR(255), IN Description VARCHAR(255), IN UserId CHAR(36))
 BEGIN
     DECLARE vSource CHAR(36) DEFAULT SourceId;
     DECLARE vTarget CHAR(36) DEFAULT ProposalId;
     DECLARE vName VARCHAR(255) DEFAULT Name;
     DECLARE vVersion VARCHAR(255) DEFAULT Version;
     DECLARE vDescription VARCHAR(255) DEFAULT Description;
+    DECLARE vUser CHAR(36) DEFAULT UserId;
 
     CALL CopyProposalRow(vSource, vTarget, vName, vVersion, vDescription, FALSE);
+
+    CALL CopyCollect('ProposalActivity', 'ProposalId');
+    CALL CopyCollect('PBSActivity', 'PBSId');
+    CALL CopyCollect('TaskActivity', 'TaskId');
+    CALL CopyRows('ProposalActivity', NULL);
+    CALL CopyRows('PBSActivity', NULL);
+    CALL CopyRows('TaskActivity', NULL);
+    INSERT INTO ProposalFollower (ProposalActivityId, FollowerId)
+    SELECT m.NewId, vUser FROM CopyIdMap m JOIN ProposalActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+    INSERT INTO PBSFollower (PBSActivityId, FollowerId)
+    SELECT m.NewId, vUser FROM CopyIdMap m JOIN PBSActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+    INSERT INTO TaskFollower (TaskActivityId, FollowerId)
+    SELECT m.NewId, vUser FROM CopyIdMap m JOIN TaskActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+
     CALL CopyResults(TRUE);
 
     DELETE FROM CopyIdMap WHERE CopyId = CONNECTION_ID();

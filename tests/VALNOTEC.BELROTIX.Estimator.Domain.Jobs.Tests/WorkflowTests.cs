@@ -1,8 +1,12 @@
 using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Events;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
@@ -17,7 +21,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         public WorkflowTests(DomainHost host) => this.host = host;
 
         [Fact]
-        public async Task A_task_workflow_step_is_advanced_then_rejected()
+        public async Task A_task_workflow_step_is_advanced_then_rejected_and_the_proposal_copied_with_it()
         {
             var user = await host.CreateUserAsync();
             var proposal = await host.CreateProposalAsync(user);
@@ -57,6 +61,23 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                     await services.GetService<IWorkflowRepository>().FindByProposalAsync(proposal)));
             Assert.Single(rejected.Success);
             Assert.Equal(steps[0], await CurrentStepAsync(user, task));
+
+            var copy = EntityId.NextId();
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var results = await services.GetService<IProposalRepository>().Copy(user, proposal, copy, new ProposalName(DomainHost.Unique("Copy"), "1"), null);
+                var recorder = new EventRecorder();
+                recorder.RecordRange(services.GetService<ICopyProposalService>().GenerateCopyDomainEvents(await services.GetService<IUserRepository>().FindByIdAsync(user),
+                    await DomainHost.FindProposalAsync(services, proposal), await DomainHost.FindProposalAsync(services, copy), results));
+                recorders.Add(recorder);
+            });
+            var (copiedWorkflow, copiedSteps, copiedTask) = await host.ReadAsync(user, async services =>
+                (await services.GetService<IWorkflowRepository>().FindByProposalAsync(copy), await services.GetService<IWorkflowStepRepository>().FindAllByProposalAsync(copy),
+                    Assert.Single(await services.GetService<ITaskRepository>().FindAllAsync(copy))));
+            Assert.Equal(WorkflowLinkType.Task, copiedWorkflow.LinkType);
+            var draft = copiedSteps.Single(s => s.Name.Value == "Draft");
+            Assert.DoesNotContain(draft.Id, steps);
+            Assert.Equal(draft.Id, await CurrentStepAsync(user, copiedTask.Id));
         }
 
         private System.Threading.Tasks.Task<EntityId> CurrentStepAsync(EntityId user, EntityId task) => host.ReadAsync(user, async services =>

@@ -199,7 +199,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
 		/// <summary>
 		/// Copies the proposal with its content in the database (stored procedure CopyProposal);
-		/// one row per copied proposal, breakdown structure element and task.
+		/// one row per copied proposal, breakdown structure element and task, and per new activity
+		/// feed of these, which the user follows.
 		/// </summary>
 		public async Task<IEnumerable<CopyResult>> Copy(EntityId userId, EntityId sourceId, EntityId newId, ProposalName newProposalName, StandardText newDescription)
 		{
@@ -226,6 +227,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@Name", newProposalName.Name));
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@Version", newProposalName.Version, true));
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@Description", newDescription?.Value, true));
+				cmd.Parameters.Add(CreateDbParameter(cmd, "@UserId", userId.Value));
 
 				Context.Database.OpenConnection();
 
