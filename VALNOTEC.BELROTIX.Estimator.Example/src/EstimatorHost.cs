@@ -21,7 +21,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Example
     /// The domain as a host runs it: persistence and domain registered on one container, and each
     /// call in its own scope with the caller's context on the dispatcher: run the services,
     /// dispatch what the aggregates (and the context) recorded, then save; nothing is saved when
-    /// the call fails.
+    /// the call fails, but the rows of a copy, which its stored procedure writes when it runs.
     /// </summary>
     public sealed class EstimatorHost : IDisposable
     {
