@@ -135,11 +135,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                 return proposal.Id;
             });
 
-        public Task<EntityId> CreatePBSAsync(EntityId user, EntityId proposal, string name = null) =>
+        public Task<EntityId> CreatePBSAsync(EntityId user, EntityId proposal, string name = null, EntityId parent = null) =>
             RunAsync(user, async (services, recorders) =>
             {
-                var pbs = await services.GetRequiredService<ICreateProposalBreakdownStructureService>()
-                    .CreateAsync(Guid.NewGuid(), proposal.Value, new ElementName(name ?? Unique("PBS")), true);
+                var create = services.GetRequiredService<ICreateProposalBreakdownStructureService>();
+                var pbs = parent == null ? await create.CreateAsync(Guid.NewGuid(), proposal.Value, new ElementName(name ?? Unique("PBS")), true)
+                    : await create.CreateSubAsync(Guid.NewGuid(), parent.Value, proposal.Value, new ElementName(name ?? Unique("PBS")), true);
                 await services.GetRequiredService<IProposalBreakdownStructureRepository>().CreateAsync(pbs);
 
                 recorders.Add(pbs);

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.Template.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Template.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
@@ -87,12 +89,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         }
 
         [Fact]
-        public async Task An_alias_takes_an_estimate_spread_over_its_task_and_a_second_alias_of_that_name_is_refused()
+        public async Task An_alias_takes_an_estimate_spread_over_its_task_a_second_alias_of_that_name_is_refused_and_the_proposal_and_its_template_are_deleted()
         {
             var user = await host.CreateUserAsync();
+            await host.AssignTagsAsync(user, user, await host.CreateTagAsync(user));
             var proposal = await host.CreateProposalAsync(user);
             var pbs = await host.CreatePBSAsync(user, proposal);
             var task = await host.CreateTaskAsync(user, proposal, pbs);
+            await host.CreateTaskAsync(user, proposal, await host.CreatePBSAsync(user, proposal, parent: pbs));
             await host.SyncLibrariesAsync(user, proposal);
 
             await host.RunAsync(user, async (services, recorders) =>
@@ -121,6 +125,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             Assert.All(spread, v => Assert.Equal(100d, v.Value));
             await Assert.ThrowsAsync<ResourceAliasDuplicatedException>(() => host.RunAsync(user, (services, recorders) =>
                 host.CreateAliasAsync(services, proposal, pbs, "Engineer")));
+
+            var template = EntityId.NextId();
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var results = await services.GetService<IProposalTemplateRepository>().CreateFromProposal(proposal, template, new TemplateName(DomainHost.Unique("Template")));
+                var created = await services.GetService<IProposalTemplateRepository>().FindByAsync(template);
+                recorders.Add(TemplateTests.Recorder(services.GetService<ICreateTemplateFromProposalService>().GenerateCreationDomainEvents(created, results)));
+            });
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                Assert.Single((await services.GetService<IDeleteMultipleProposalService>().DeleteAsync(new[] { proposal })).Success);
+                Assert.Single((await services.GetService<IDeleteMultipleProposalTemplateService>().DeleteAsync(new[] { template })).Success);
+            });
+            Assert.False(await host.ReadAsync(user, async services => await services.GetService<IProposalRepository>().ExistsAsync(proposal)
+                || await services.GetService<IProposalTemplateRepository>().ExistsAsync(template)));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             Assert.Equal("1.1 Design", Assert.Single(tasks).Name.Value);
         }
 
-        private static IDomainEventRecorder Recorder(DomainEvent[] events)
+        internal static IDomainEventRecorder Recorder(DomainEvent[] events)
         {
             var recorder = new EventRecorder();
             recorder.RecordRange(events);

@@ -1,16 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Mapping.MySql
 {
 	/// <summary>
-	/// The default mapping with the spots MariaDB/MySQL handle otherwise: no filtered indexes, and
-	/// identifiers of at most 64 characters.
+	/// The default mapping with the spots MariaDB/MySQL handle otherwise: no filtered indexes,
+	/// identifiers of at most 64 characters, and the keys within a proposal's cascade.
 	/// </summary>
 	public sealed class MySqlMappingStrategy : DefaultMappingStrategy, IMappingStrategy
 	{
@@ -28,7 +30,35 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Mapping.MySql
 		{
 			Configure(modelBuilder);
 
+			CascadeWithinProposal(modelBuilder);
 			ShortenNames(modelBuilder);
+		}
+
+		/// <summary>
+		/// The default mapping declares Restrict on the keys between two tables that deleting a
+		/// proposal already cascades to (an estimate's curve, an alias's resource, the taggable
+		/// containers, an element's parent), as SQL Server forbids a second cascade path. MariaDB/MySQL
+		/// allow it and check a Restrict key row by row while the cascade runs, so these keys cascade
+		/// here and deleting a proposal or template removes all it holds.
+		/// </summary>
+		private static void CascadeWithinProposal(ModelBuilder modelBuilder)
+		{
+			var keys = modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetDeclaredForeignKeys()).ToList();
+			var owned = new HashSet<IMutableEntityType> { modelBuilder.Model.FindEntityType(typeof(ProposalData)) };
+
+			int count;
+			do
+			{
+				count = owned.Count;
+				owned.UnionWith(keys.Where(k => k.DeleteBehavior == DeleteBehavior.Cascade && owned.Contains(k.PrincipalEntityType))
+					.Select(k => k.DeclaringEntityType).ToList());
+			}
+			while (owned.Count > count);
+
+			foreach (var key in keys.Where(k => owned.Contains(k.DeclaringEntityType) && owned.Contains(k.PrincipalEntityType)))
+			{
+				key.DeleteBehavior = DeleteBehavior.Cascade;
+			}
 		}
 
 		/// <summary>
