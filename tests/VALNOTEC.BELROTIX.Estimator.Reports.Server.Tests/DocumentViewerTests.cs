@@ -87,12 +87,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         [Fact]
         public async Task BuildsTheTravelOfTheProposal()
         {
-            var document = await Build("Travel Detail", new JObject { ["TaskGrouping"] = -1 });
+            var document = await Build("Travel Detail", new JObject { ["TaskGrouping"] = -1, ["PageNumbering"] = 2 });
 
             var page = await Page(document, 0);
             Assert.Contains("Trip 1 - Headquarters", page);
             Assert.Contains("Lodging", page);
             Assert.Contains("120.00", page);
+            Assert.Contains(">1 / 1<", page);
         }
 
         private async Task<string> Build(string report, JObject parameters)

@@ -393,7 +393,6 @@ namespace DevExpress.XtraReports.Native
 
         private void FinishPage()
         {
-            pages.Add(page);
             foreach (var band in report.Bands.OfType<PageFooterBand>())
             {
                 var saved = y;
@@ -401,6 +400,7 @@ namespace DevExpress.XtraReports.Native
                 PrintBand(band, null, null);
                 y = saved;
             }
+            pages.Add(page);
         }
     }
 }
