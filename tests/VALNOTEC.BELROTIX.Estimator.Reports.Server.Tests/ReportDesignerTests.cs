@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.Web.Extensions;
@@ -33,6 +34,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             var summaries = text["fields"].Single(f => (string)f["name"] == "SummaryText");
             Assert.Contains("SummarySOW", summaries["fields"].Select(f => (string)f["name"]));
             Assert.Equal(new[] { "Bid Cost Worksheet", "Estimate Text", "Travel Detail" }, ((JObject)model["reportUrls"]).Properties().Select(p => p.Name).OrderBy(n => n));
+
+            var unknown = await server.Client.GetAsync("/ReportDesigner/GetReportDesignerModel?reportUrl=Nope");
+            Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);
+            Assert.Contains("Sorry, there was an error.", await unknown.Content.ReadAsStringAsync());
         }
 
         [Fact]
