@@ -1,17 +1,17 @@
-using System.IO;
+using System;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading.Tasks;
-using DevExpress.XtraReports.UI;
-using DevExpress.XtraReports.Web.Extensions;
+using System.Xml.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using VALNOTEC.BELROTIX.Estimator.Reports.Definitions;
 using Xunit;
 
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
 {
     /// <summary>
-    /// The report designer's model and the report storage it works on.
+    /// The report designer's model and the report designer's requests (/DXXRD) on the report storage.
     /// </summary>
     [Collection(ReportsServer.Collection)]
     public class ReportDesignerTests
@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             var text = model["dataSources"].Single(d => (string)d["name"] == "ProposalText");
             var summaries = text["fields"].Single(f => (string)f["name"] == "SummaryText");
             Assert.Contains("SummarySOW", summaries["fields"].Select(f => (string)f["name"]));
-            Assert.Equal(new[] { "Bid Cost Worksheet", "Estimate Text", "Travel Detail" }, ((JObject)model["reportUrls"]).Properties().Select(p => p.Name).OrderBy(n => n));
+            Assert.Subset(((JObject)model["reportUrls"]).Properties().Select(p => p.Name).ToHashSet(), new[] { "Bid Cost Worksheet", "Estimate Text", "Travel Detail" }.ToHashSet());
 
             var unknown = await server.Client.GetAsync("/ReportDesigner/GetReportDesignerModel?reportUrl=Nope");
             Assert.Equal(HttpStatusCode.InternalServerError, unknown.StatusCode);
@@ -41,23 +41,30 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         }
 
         [Fact]
-        public void SavesAndLoadsReportLayouts()
+        public async Task SavesReportLayoutsThroughTheDesigner()
         {
-            var storage = ReportStorageWebExtension.Current;
-            var report = new TravelDetail { DisplayName = "My Travel" };
+            var opened = await server.DesignerJson("getData", new JObject { ["reportUrl"] = "Travel Detail" }.ToString());
+            Assert.True((bool)opened["success"], opened.ToString());
+            var layout = JsonConvert.DeserializeXNode((string)opened["result"]["reportLayout"]);
+            Assert.Contains("TaskGrouping", layout.Root.Element("Parameters").Elements("Item").Select(p => (string)p.Attribute("Name")));
+            var title = layout.Descendants().Single(e => (string)e.Attribute("Text") == "Travel Detail");
 
-            var url = storage.SetNewData(report, "My Travel");
-            XtraReport loaded;
-            using (var stream = new MemoryStream(storage.GetData(url)))
-            {
-                loaded = XtraReport.FromStream(stream, true);
-            }
+            title.SetAttributeValue("Text", "Travel Detail (revised)");
+            var saved = await server.DesignerJson("setData", Save(layout, "Travel Detail"));
+            title.SetAttributeValue("Text", "Trip Summary");
+            var added = await server.DesignerJson("setNewData", Save(layout, "Trip Summary"));
+            var refused = await server.DesignerJson("setData", Save(layout, "Unknown"));
 
-            Assert.Contains(url, storage.GetUrls().Keys);
-            Assert.IsType<TravelDetail>(loaded);
-            Assert.Equal("ProposalTravel", ((TravelDetail)loaded).ModelName);
-            Assert.Equal("TravelEstimateData", loaded.AllControls<DetailReportBand>().Single().DataMember);
-            Assert.Throws<VALNOTEC.BELROTIX.Reports.Storage.ReportNotFoundException>(() => storage.SetData(report, "Unknown"));
+            Assert.Equal("Travel Detail", (string)saved["result"]);
+            var url = (string)added["result"];
+            var model = JObject.Parse(await server.Client.GetStringAsync("/ReportDesigner/GetReportDesignerModel?reportUrl=" + Uri.EscapeDataString(url)));
+            Assert.Contains(url, ((JObject)model["reportUrls"]).Properties().Select(p => p.Name));
+            Assert.Contains("\"Trip Summary\"", (string)(await server.DesignerJson("getData", new JObject { ["reportUrl"] = url }.ToString()))["result"]["reportLayout"]);
+            Assert.Contains("\"Travel Detail (revised)\"", (string)(await server.DesignerJson("getData", new JObject { ["reportUrl"] = "Travel Detail" }.ToString()))["result"]["reportLayout"]);
+            Assert.Equal("NotFound", (string)refused["result"]["codeText"]);
         }
+
+        private static string Save(XDocument layout, string url) =>
+            new JObject { ["reportLayout"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(layout.ToString())), ["reportUrl"] = url }.ToString();
     }
 }

@@ -55,6 +55,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             var response = await Viewer(actionKey, arg);
             return JObject.Parse(await response.Content.ReadAsStringAsync());
         }
+
+        /// <summary>Sends a report designer action (/DXXRD) and returns its JSON answer.</summary>
+        public async Task<JObject> DesignerJson(string actionKey, string arg)
+        {
+            var response = await Client.PostAsync("/DXXRD", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["actionKey"] = actionKey,
+                ["arg"] = Uri.EscapeDataString(arg)
+            }));
+            return JObject.Parse(await response.Content.ReadAsStringAsync());
+        }
     }
 
     [CollectionDefinition(ReportsServer.Collection)]

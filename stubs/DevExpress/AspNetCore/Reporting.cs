@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using DevExpress.AspNetCore.Reporting.Native;
+using DevExpress.AspNetCore.Reporting.ReportDesigner.Native.Services;
 using DevExpress.AspNetCore.Reporting.WebDocumentViewer.Native.Services;
 using DevExpress.DataAccess.Web;
 using DevExpress.XtraPrinting.WebClientUIControl.DataContracts;
@@ -57,6 +58,7 @@ namespace DevExpress.AspNetCore
             services.TryAddSingleton<IDataSourceFieldListService, DataSourceFieldListService>();
             services.TryAddSingleton<IDataSourcesJSContentGenerator, DataSourcesJSContentGenerator>();
             services.TryAddScoped<IWebDocumentViewerMvcControllerService, WebDocumentViewerMvcControllerService>();
+            services.TryAddScoped<IReportDesignerMvcControllerService, ReportDesignerMvcControllerService>();
             return services;
         }
 
@@ -215,7 +217,7 @@ namespace DevExpress.AspNetCore.Reporting.WebDocumentViewer.Native.Services
 
         private static string ReadId(string arg) => arg == null ? null : ActionHelper.Read<string>(arg);
 
-        private static async Task<NameValueCollection> ReadValues(HttpRequest request)
+        internal static async Task<NameValueCollection> ReadValues(HttpRequest request)
         {
             var values = new NameValueCollection();
             foreach (var item in request.Query)
@@ -232,10 +234,10 @@ namespace DevExpress.AspNetCore.Reporting.WebDocumentViewer.Native.Services
             return values;
         }
 
-        private static HttpActionResultBase Json<T>(T value) =>
+        internal static HttpActionResultBase Json<T>(T value) =>
             new JsonHttpActionResult<T>(new JsonResultWrapper<T> { Result = value, Success = true }, HttpStatusCode.OK);
 
-        private static HttpActionResultBase Error(string message) =>
+        internal static HttpActionResultBase Error(string message) =>
             new JsonHttpActionResult<object>(new JsonResultWrapper<object> { Success = false, Error = message }, HttpStatusCode.BadRequest);
     }
 }
