@@ -62,6 +62,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             Assert.Contains("\"Trip Summary\"", (string)(await server.DesignerJson("getData", new JObject { ["reportUrl"] = url }.ToString()))["result"]["reportLayout"]);
             Assert.Contains("\"Travel Detail (revised)\"", (string)(await server.DesignerJson("getData", new JObject { ["reportUrl"] = "Travel Detail" }.ToString()))["result"]["reportLayout"]);
             Assert.Equal("NotFound", (string)refused["result"]["codeText"]);
+
+            var preview = await server.DesignerJson("initializePreview", Save(layout, url));
+            Assert.True((bool)preview["success"], preview.ToString());
+            Assert.Contains("TaskGrouping", preview["result"]["parametersInfo"]["parameters"].Select(p => (string)p["name"]));
         }
 
         private static string Save(XDocument layout, string url) =>

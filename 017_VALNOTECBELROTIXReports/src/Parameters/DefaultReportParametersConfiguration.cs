@@ -124,8 +124,8 @@ namespace VALNOTEC.BELROTIX.Reports.Parameters
                 var ds = dataComponent as ObjectDataSource;
                 if (ds != null)
                 {
-                    // Add throws on two object data sources with the same name.
-                    result.Add(ds.Name, ds);
+                    // Of two object data sources with the same name, the one added to the report last is used.
+                    result[ds.Name] = ds;
                 }
             }
 
