@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Specialized;
 using System.Threading.Tasks;
 
 using DevExpress.AspNetCore.Reporting.ReportDesigner.Native.Services;
@@ -33,7 +32,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Controllers
         {
             try
             {
-                var collection = await GetRequestValueCollection();
+                var collection = await CustomWebDocumentViewerController.GetRequestValueCollection(Request);
                 var context = await hookService.ProcessHook(ReportWebHookType.ReportDesigner, collection);
                 var actionResult = context.GetResult();
                 if (actionResult != null)
@@ -50,27 +49,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Controllers
                 var actionResult = ex.CreateResult();
                 return new ActionResultWrapper(actionResult);
             }
-        }
-
-        private async Task<NameValueCollection> GetRequestValueCollection()
-        {
-            System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues>> sourceCollection = null;
-            if (Request.Method == "GET")
-            {
-                sourceCollection = Request.Query;
-            }
-            else
-            {
-                var form = await Request.ReadFormAsync();
-                sourceCollection = form;
-            }
-
-            var collection = new NameValueCollection();
-            foreach (var item in sourceCollection)
-            {
-                collection[item.Key] = item.Value;
-            }
-            return collection;
         }
     }
 }

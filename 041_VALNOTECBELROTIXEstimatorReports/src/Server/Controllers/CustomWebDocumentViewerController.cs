@@ -38,7 +38,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Controllers
         {
             try
             {
-                var collection = await GetRequestValueCollection();
+                var collection = await GetRequestValueCollection(Request);
                 var context = await hookService.ProcessHook(ReportWebHookType.WebDocumentViewer, collection);
                 var actionResult = context.GetResult();
                 if (actionResult != null)
@@ -57,16 +57,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Controllers
             }
         }
 
-        private async Task<NameValueCollection> GetRequestValueCollection()
+        internal static async Task<NameValueCollection> GetRequestValueCollection(HttpRequest request)
         {
             System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues>> sourceCollection = null;
-            if (Request.Method == "GET")
+            if (request.Method == "GET")
             {
-                sourceCollection = Request.Query;
+                sourceCollection = request.Query;
             }
             else
             {
-                var form = await Request.ReadFormAsync();
+                var form = await request.ReadFormAsync();
                 sourceCollection = form;
             }
 
