@@ -400,16 +400,24 @@ namespace VALNOTEC.ProPricer.Model
 			public SummaryFieldValue? this[string definitionName]
 			{
 				get { return this[Find(definitionName)]; }
-				set { this[Find(definitionName)] = value; }
+				set
+				{
+					// A null value under an unknown name has no field to clear and passes.
+					var definition = Find(definitionName, !value.HasValue);
+					if (definition != null)
+						this[definition] = value;
+				}
 			}
 
-			private SummaryFieldDefinition Find(string definitionName)
+			private SummaryFieldDefinition Find(string definitionName, bool nullIfUnknown = false)
 			{
 				foreach (var definition in Parent.ParentProposal.SummaryFieldDefinitions.Items())
 				{
 					if (string.Equals(definition.Name, definitionName, StringComparison.OrdinalIgnoreCase))
 						return definition;
 				}
+				if (nullIfUnknown)
+					return null;
 				throw new System.Collections.Generic.KeyNotFoundException(definitionName);
 			}
 
