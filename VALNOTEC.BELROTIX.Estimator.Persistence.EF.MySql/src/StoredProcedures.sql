@@ -5,9 +5,10 @@
 -- every copied row gets a new id, and every id column of the copies that names a copied row is
 -- pointed at that row's copy. CopyIdMap holds the old and new ids of one copy per connection.
 -- A copied proposal or template takes its workflow along (steps, admins, step users, and the
--- step assignments and overrides of its elements and tasks); a copied proposal also gets new
--- activity feeds, which the domain records the copy in. Access tags and locks are not copied:
--- the domain adds them for the new items.
+-- step assignments and overrides of its elements and tasks). Every element and task a copy
+-- writes gets a new activity feed (a copied proposal its own too), followed by the user the copy
+-- names, which the domain records the copy in. Access tags and locks are not copied: the domain
+-- adds them for the new items.
 
 CREATE TABLE IF NOT EXISTS CopyIdMap (
     CopyId BIGINT UNSIGNED NOT NULL,
@@ -229,16 +230,40 @@ BEGIN
     CALL CopyMappedContent();
 END //
 
+-- Gives the mapped elements and tasks (and with pProposal the mapped proposal) copies of their
+-- activity feeds, each followed by the given user only (none: no follower).
+CREATE OR REPLACE PROCEDURE CopyFeeds(IN pUser CHAR(36), IN pProposal BOOLEAN)
+BEGIN
+    IF pProposal THEN
+        CALL CopyCollect('ProposalActivity', 'ProposalId');
+    END IF;
+    CALL CopyCollect('PBSActivity', 'PBSId');
+    CALL CopyCollect('TaskActivity', 'TaskId');
+    CALL CopyRows('ProposalActivity', NULL);
+    CALL CopyRows('PBSActivity', NULL);
+    CALL CopyRows('TaskActivity', NULL);
+    IF pUser IS NOT NULL THEN
+        INSERT INTO ProposalFollower (ProposalActivityId, FollowerId)
+        SELECT m.NewId, pUser FROM CopyIdMap m JOIN ProposalActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+        INSERT INTO PBSFollower (PBSActivityId, FollowerId)
+        SELECT m.NewId, pUser FROM CopyIdMap m JOIN PBSActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+        INSERT INTO TaskFollower (TaskActivityId, FollowerId)
+        SELECT m.NewId, pUser FROM CopyIdMap m JOIN TaskActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+    END IF;
+END //
+
 -- Copies a template into a new template. One row: source id, new id, new name.
 CREATE OR REPLACE PROCEDURE CopyProposalTemplate(IN SourceId CHAR(36), IN TemplateId CHAR(36), IN Name VARCHAR(255),
-    IN Description VARCHAR(255))
+    IN Description VARCHAR(255), IN UserId CHAR(36))
 BEGIN
     DECLARE vSource CHAR(36) DEFAULT SourceId;
     DECLARE vTarget CHAR(36) DEFAULT TemplateId;
     DECLARE vName VARCHAR(255) DEFAULT Name;
     DECLARE vDescription VARCHAR(255) DEFAULT Description;
+    DECLARE vUser CHAR(36) DEFAULT UserId;
 
     CALL CopyProposalRow(vSource, vTarget, vName, NULL, vDescription, TRUE);
+    CALL CopyFeeds(vUser, FALSE);
 
     SELECT p.Id AS SourceTemplateId, n.Id AS NewTemplateId, n.Name AS NewTemplateName
       FROM Proposal p JOIN Proposal n ON n.Id = vTarget
@@ -255,6 +280,7 @@ BEGIN
     DECLARE vName VARCHAR(255) DEFAULT Name;
 
     CALL CopyProposalRow(vSource, vTarget, vName, NULL, NULL, TRUE);
+    CALL CopyFeeds(NULL, FALSE);
 
     SELECT p.Id AS TemplateId, n.Id AS NewId, n.Name AS NewName
       FROM Proposal p JOIN Proposal n ON n.Id = vTarget
@@ -307,19 +333,7 @@ BEGIN
     DECLARE vUser CHAR(36) DEFAULT UserId;
 
     CALL CopyProposalRow(vSource, vTarget, vName, vVersion, vDescription, FALSE);
-
-    CALL CopyCollect('ProposalActivity', 'ProposalId');
-    CALL CopyCollect('PBSActivity', 'PBSId');
-    CALL CopyCollect('TaskActivity', 'TaskId');
-    CALL CopyRows('ProposalActivity', NULL);
-    CALL CopyRows('PBSActivity', NULL);
-    CALL CopyRows('TaskActivity', NULL);
-    INSERT INTO ProposalFollower (ProposalActivityId, FollowerId)
-    SELECT m.NewId, vUser FROM CopyIdMap m JOIN ProposalActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
-    INSERT INTO PBSFollower (PBSActivityId, FollowerId)
-    SELECT m.NewId, vUser FROM CopyIdMap m JOIN PBSActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
-    INSERT INTO TaskFollower (TaskActivityId, FollowerId)
-    SELECT m.NewId, vUser FROM CopyIdMap m JOIN TaskActivity a ON a.Id = m.NewId WHERE m.CopyId = CONNECTION_ID();
+    CALL CopyFeeds(vUser, TRUE);
 
     CALL CopyResults(TRUE);
 
@@ -327,11 +341,12 @@ BEGIN
 END //
 
 -- Creates a proposal from a template, with the given due date, calendar settings, and period
--- (start, end and date type) or duration. One row: template id, new id, new name.
+-- (start, end and date type) or duration; the domain opens the proposal's own activity feed.
+-- One row: template id, new id, new name.
 CREATE OR REPLACE PROCEDURE CreateProposalFromTemplate(IN TemplateId CHAR(36), IN ProposalId CHAR(36), IN Name VARCHAR(255),
     IN Version VARCHAR(255), IN Description VARCHAR(255), IN DueDate DATETIME(6), IN Timescale TINYINT UNSIGNED,
     IN FiscalStartMonth TINYINT UNSIGNED, IN FiscalYearDefinition TINYINT UNSIGNED, IN StartDate DATETIME(6),
-    IN EndDate DATETIME(6), IN DateType TINYINT UNSIGNED, IN Duration INT)
+    IN EndDate DATETIME(6), IN DateType TINYINT UNSIGNED, IN Duration INT, IN UserId CHAR(36))
 BEGIN
     DECLARE vSource CHAR(36) DEFAULT TemplateId;
     DECLARE vTarget CHAR(36) DEFAULT ProposalId;
@@ -346,10 +361,12 @@ BEGIN
     DECLARE vEndDate DATETIME(6) DEFAULT EndDate;
     DECLARE vDateType TINYINT UNSIGNED DEFAULT DateType;
     DECLARE vDuration INT DEFAULT Duration;
+    DECLARE vUser CHAR(36) DEFAULT UserId;
 
     SET @SkipLibraries = TRUE;
     CALL CopyProposalRow(vSource, vTarget, vName, vVersion, vDescription, FALSE);
     SET @SkipLibraries = NULL;
+    CALL CopyFeeds(vUser, FALSE);
 
     UPDATE Proposal p
        SET p.DueDate = vDueDate, p.Timescale = vTimescale, p.FiscalStartMonth = vFiscalStartMonth,
@@ -369,7 +386,7 @@ END //
 -- aliases and trips of the copied elements, and the estimates of the copied tasks.
 CREATE OR REPLACE PROCEDURE CopyProposalBreakdownStructure(IN SourceId CHAR(36), IN NewId CHAR(36), IN ParentId CHAR(36),
     IN Name VARCHAR(255), IN Description VARCHAR(255), IN CopyChildren BOOLEAN, IN CopyTasks BOOLEAN,
-    IN CopyResources BOOLEAN, IN CopyTrips BOOLEAN, IN CopyEstimates BOOLEAN)
+    IN CopyResources BOOLEAN, IN CopyTrips BOOLEAN, IN CopyEstimates BOOLEAN, IN UserId CHAR(36))
 BEGIN
     DECLARE vSource CHAR(36) DEFAULT SourceId;
     DECLARE vTarget CHAR(36) DEFAULT NewId;
@@ -377,6 +394,7 @@ BEGIN
     DECLARE vName VARCHAR(255) DEFAULT Name;
     DECLARE vDescription VARCHAR(255) DEFAULT Description;
     DECLARE vChildren BOOLEAN DEFAULT CopyChildren;
+    DECLARE vUser CHAR(36) DEFAULT UserId;
 
     DELETE FROM CopyIdMap WHERE CopyId = CONNECTION_ID();
     INSERT INTO CopyIdMap (CopyId, OldId, NewId) VALUES (CONNECTION_ID(), vSource, vTarget);
@@ -393,6 +411,7 @@ BEGIN
 
     CALL CopyCollectContent(FALSE, CopyTasks, CopyResources, CopyTrips, CopyEstimates);
     CALL CopyMappedContent();
+    CALL CopyFeeds(vUser, FALSE);
 
     UPDATE ProposalBreakdownStructure e
        SET e.Name = vName, e.Description = IFNULL(vDescription, e.Description), e.ParentId = vParent

@@ -10,6 +10,10 @@ using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
@@ -201,6 +205,45 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             return await services.GetRequiredService<ICreateResourceAliasService>().CreateAsync(EntityId.NextId(),
                 new ResourceAliasAggregateInfo(await FindProposalAsync(services, proposal), await services.GetRequiredService<IProposalBreakdownStructureRepository>().FindByAsync(pbs)),
                 new StandardName(name), identity, ResourceAliasType.Direct);
+        }
+
+        /// <summary>
+        /// Locks and unlocks the task, comments on it and renames it, and reads back the lock
+        /// released, the comment on its feed and the new name.
+        /// </summary>
+        public async Task EditTaskAsync(EntityId user, EntityId task)
+        {
+            await RunAsync(user, async (services, recorders) =>
+                recorders.Add(await services.GetRequiredService<ILockTaskService>().LockAsync(await FindTaskAsync(services, task))));
+            await RunAsync(user, async (services, recorders) =>
+                recorders.Add(await services.GetRequiredService<IUnlockTaskService>().UnlockAsync(await FindTaskAsync(services, task))));
+            Assert.False((await ReadAsync(user, async services =>
+                await services.GetRequiredService<ILockRepository>().ResolveLockInfoCollectionAsync(await FindTaskAsync(services, task)))).Any());
+
+            await RunAsync(user, async (services, recorders) =>
+            {
+                var feed = await services.GetRequiredService<ITaskActivityRepository>().FindBySourceAsync(task);
+                var response = await services.GetRequiredService<ICreateTaskCommentService>()
+                    .CreateCommentAsync(feed, new CommentReplyInfo(EntityId.NextId(), new Content("Checked."), user, Zone));
+                services.GetRequiredService<ITaskCommentRepository>().Create(response.Comment);
+                if (response.FollowerAdded)
+                    services.GetRequiredService<ITaskActivityRepository>().Update(feed);
+                recorders.Add(response.Comment);
+                recorders.Add(feed);
+            });
+            var name = new StandardName(Unique("Renamed"));
+            await RunAsync(user, async (services, recorders) =>
+            {
+                var found = await FindTaskAsync(services, task);
+                await services.GetRequiredService<IRenameTaskService>().RenameAsync(found, name);
+                await services.GetRequiredService<ITaskRepository>().UpdateAsync(found);
+                recorders.Add(found);
+            });
+
+            var (renamed, comments) = await ReadAsync(user, async services => (await FindTaskAsync(services, task),
+                await services.GetRequiredService<ITaskCommentRepository>().FindByActivityAsync((await services.GetRequiredService<ITaskActivityRepository>().FindBySourceAsync(task)).Id)));
+            Assert.Equal(name, renamed.Name);
+            Assert.Equal("Checked.", Assert.Single(comments).Content);
         }
 
         public static Task<Proposal> FindProposalAsync(IServiceProvider services, EntityId proposal) =>

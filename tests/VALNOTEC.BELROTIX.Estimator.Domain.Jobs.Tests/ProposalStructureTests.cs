@@ -4,7 +4,9 @@ using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Template.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Template.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
+using VALNOTEC.BELROTIX.Estimator.SharedKernel.Copy;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
@@ -86,6 +88,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                 await services.GetService<IMoveProposalBreakdownStructureService>().MoveAsync(
                     await repository.FindByAsync(new EntityId(other)), await repository.FindByAsync(new EntityId(sub)));
             }));
+
+            var copied = await host.RunAsync(user, async (services, recorders) =>
+            {
+                var results = await services.GetService<IProposalBreakdownStructureRepository>().CopyAsync(user, new EntityId(other), EntityId.NextId(), null,
+                    new PBSName("3 Test"), null, true, true, false, false, false);
+                var found = await DomainHost.FindProposalAsync(services, proposal);
+                recorders.Add(TemplateTests.Recorder(services.GetService<ICopyPBSService>().GenerateCopyDomainEvents(
+                    await services.GetService<IUserRepository>().FindByIdAsync(user), found, found, results)));
+                return results.Single(r => r.ResultType == CopyResultType.Task).NewId;
+            });
+            await host.EditTaskAsync(user, new EntityId(copied));
         }
 
         [Fact]

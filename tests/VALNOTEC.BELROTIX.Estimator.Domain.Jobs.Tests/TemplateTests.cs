@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
+using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Template.Model;
@@ -25,6 +26,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         public async Task A_template_made_from_a_proposal_and_copied_gives_a_new_proposal_with_its_structure()
         {
             var user = await host.CreateUserAsync();
+            await host.AssignTagsAsync(user, user, await host.CreateTagAsync(user));
             var source = await host.CreateProposalAsync(user);
             var pbs = await host.CreatePBSAsync(user, source, "1 Engineering");
             await host.CreateTaskAsync(user, source, pbs, "1.1 Design");
@@ -49,9 +51,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             var proposal = EntityId.NextId();
             await host.RunAsync(user, async (services, recorders) =>
             {
-                var period = new Period(new DateTime(2028, 1, 1), new DateTime(2028, 12, 31), TimeUnit.Month);
+                var period = new Period(new DateTime(2027, 1, 1), new DateTime(2027, 12, 31), TimeUnit.Month);
                 var results = await services.GetService<IProposalRepository>().CreateFromTemplate(copy, proposal,
-                    new ProposalName(DomainHost.Unique("From template"), "1"), new StandardText("From template"), new DateTime(2028, 12, 31),
+                    new ProposalName(DomainHost.Unique("From template"), "1"), new StandardText("From template"), new DateTime(2027, 12, 31),
                     Timescale.Month, FiscalStartMonth.JanThruDec, FiscalYearDefinition.FirstMonth, period, 12, user);
                 var created = await DomainHost.FindProposalAsync(services, proposal);
                 recorders.Add(Recorder(services.GetService<ICreateProposalFromTemplateService>().GenerateCreationDomainEvents(created, results)));
@@ -61,6 +63,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                 (await services.GetService<IProposalBreakdownStructureRepository>().FindAllAsync(proposal), await services.GetService<ITaskRepository>().FindAllAsync(proposal)));
             Assert.Equal("1 Engineering", Assert.Single(elements).Name.Value);
             Assert.Equal("1.1 Design", Assert.Single(tasks).Name.Value);
+
+            var copyFeed = await host.ReadAsync(user, async services => await services.GetService<ITaskActivityRepository>().FindBySourceAsync(
+                Assert.Single(await services.GetService<ITaskRepository>().FindAllAsync(copy)).Id));
+            Assert.Contains(copyFeed.GetFollowers(), f => f.User == user);
+            await host.EditTaskAsync(user, Assert.Single(tasks).Id);
+            await host.CreateTaskAsync(user, proposal, Assert.Single(elements).Id);
+            Assert.Equal(2, (await host.ReadAsync(user, services => services.GetService<ITaskRepository>().FindAllAsync(proposal))).Count());
         }
 
         internal static IDomainEventRecorder Recorder(DomainEvent[] events)

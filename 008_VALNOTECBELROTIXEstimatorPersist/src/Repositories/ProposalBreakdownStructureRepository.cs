@@ -205,7 +205,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         /// <summary>
         /// Copies the element in the database (stored procedure CopyProposalBreakdownStructure),
-        /// with what the flags ask for; one row per copied element and task.
+        /// with what the flags ask for; one row per copied element and task, and per new activity
+        /// feed of these, which the user follows.
         /// </summary>
         public async Task<IEnumerable<CopyResult>> CopyAsync(EntityId userId, EntityId sourceId, EntityId newId, EntityId parentId, PBSName newPBSName, StandardText newDescription, bool copyChildren, bool copyTasks, bool copyResources, bool copyTrips, bool copyEstimates)
         {
@@ -237,6 +238,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 cmd.Parameters.Add(CreateDbParameter(cmd, "@CopyResources", copyResources));
                 cmd.Parameters.Add(CreateDbParameter(cmd, "@CopyTrips", copyTrips));
                 cmd.Parameters.Add(CreateDbParameter(cmd, "@CopyEstimates", copyEstimates));
+                cmd.Parameters.Add(CreateDbParameter(cmd, "@UserId", userId.Value));
 
                 Context.Database.OpenConnection();
 

@@ -264,7 +264,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
 		/// <summary>
 		/// Creates the proposal from the template with its content in the database (stored
-		/// procedure CreateProposalFromTemplate), with the given dates and calendar settings.
+		/// procedure CreateProposalFromTemplate), with the given dates and calendar settings; its
+		/// elements and tasks get activity feeds that the user follows.
 		/// </summary>
 		public async Task<IEnumerable<CreateResult>> CreateFromTemplate(EntityId templateId, EntityId id, ProposalName name, StandardText description, DateTime dueDate, Timescale timescale, FiscalStartMonth fiscalStartMonth, FiscalYearDefinition fiscalYearDefinition, Period period, int duration, EntityId userId)
 		{
@@ -296,6 +297,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@EndDate", period?.EndDate, true));
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@DateType", period == null ? (object)null : (byte)period.DateType, true));
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@Duration", duration));
+				cmd.Parameters.Add(CreateDbParameter(cmd, "@UserId", userId?.Value, true));
 
 				Context.Database.OpenConnection();
 

@@ -47,6 +47,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 				// The description is optional, so it is the only parameter marked nullable; a
 				// missing description is sent as a database null.
 				cmd.Parameters.Add(CreateDbParameter(cmd, "@Description", newDescription?.Value, true));
+				cmd.Parameters.Add(CreateDbParameter(cmd, "@UserId", userId.Value));
 
 				// The connection must be open before the reader executes; the context keeps it
 				// open afterwards.
