@@ -161,7 +161,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Include(a => a.IndirectPool)
                 .Include(a => a.RateBand)
                 .Include(a => a.AccountingCalendar)
-                .Include(a => a.ResourceFields)
+                .Include(a => a.ResourceFields).ThenInclude(f => f.ResourceFieldValue)
                 .Include(a => a.LocalResourceCustomFields)
                 .AsSplitQuery();
         }

@@ -57,8 +57,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         public async Task<IEnumerable<TaggableComponent>> FindAllByProposalAsync(EntityId proposalId)
         {
-            // Loads all PBS components of the proposal with their tasks; tasks are taken from
-            // these rows, so a task is returned only if its PBS has a component.
+            // Loads the proposal's own component and all PBS components of the proposal with their
+            // tasks; tasks are taken from these rows, so a task is returned only if its PBS has a component.
+            var proposalDto = await this.Context.ProposalTaggableComponentSet
+               .Include(p => p.Proposal)
+               .Include(p => p.Tags)
+               .SingleOrDefaultAsync(p => p.SourceId == proposalId.Value);
+
             var pbsesDtos = await this.Context.PBSTaggableComponentSet
                .Include(p => p.Tags)
                .Include(p => p.TaskTaggables).ThenInclude(t => t.Tags)
@@ -73,7 +78,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             var tasks = tasksDtos.Select(taskDto => TaggableComponent.Factory.CreateFrom(DataHelper.GetSnapshot(taskDto)));
 
-            return pbses.Concat(tasks).ToList();
+            var proposal = proposalDto == null ? Enumerable.Empty<TaggableComponent>() : new[] { TaggableComponent.Factory.CreateFrom(DataHelper.GetSnapshot(proposalDto)) };
+
+            return proposal.Concat(pbses).Concat(tasks).ToList();
         }
 
         public async Task<bool> HasTagsAsync(EntityId proposal)

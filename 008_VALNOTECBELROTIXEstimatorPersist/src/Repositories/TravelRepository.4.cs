@@ -273,14 +273,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Include(t => t.Resource)
                 .Include(t => t.IndirectPool)
                 .Include(t => t.RateBand)
-                .Include(t => t.ResourceFields)
+                .Include(t => t.ResourceFields).ThenInclude(f => f.ResourceFieldValue)
                 .Include(t => t.LocalResourceCustomFields)
                 .Include(t => t.ExpenseResourceFields)
                 .Include(t => t.ExpenseLocalResourceCustomFields)
                 .Include(t => t.Expenses).ThenInclude(e => e.Resource)
                 .Include(t => t.Expenses).ThenInclude(e => e.IndirectPool)
                 .Include(t => t.Expenses).ThenInclude(e => e.RateBand)
-                .Include(t => t.Expenses).ThenInclude(e => e.ResourceFields)
+                .Include(t => t.Expenses).ThenInclude(e => e.ResourceFields).ThenInclude(f => f.ResourceFieldValue)
                 .Include(t => t.Expenses).ThenInclude(e => e.LocalResourceCustomFields)
                 .AsSplitQuery();
         }

@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
         {
             // Containers and tasks use the proposal-specific user check instead of the default
             // chain.
-            if(node.Component.Type == ComponentType.Proposal || node.Component.Type == ComponentType.Task)
+            if(node.Component.Type == ComponentType.Proposal || node.Component.Type == ComponentType.ProposalTemplate || node.Component.Type == ComponentType.Task)
             {
                 return ProposalValidator;
             }
@@ -76,7 +76,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
         protected override bool HasSameTagsAsMaster(Node node)
         {
             // proposal and tasks don't depend on their masters to exist
-            if(node.Component.Type == ComponentType.Proposal || node.Component.Type == ComponentType.Task)
+            if(node.Component.Type == ComponentType.Proposal || node.Component.Type == ComponentType.ProposalTemplate || node.Component.Type == ComponentType.Task)
             {
                 return false;
             }

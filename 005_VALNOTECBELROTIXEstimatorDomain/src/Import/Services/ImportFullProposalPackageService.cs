@@ -153,14 +153,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services {
                     result.AddRecorder(pbs.Success);
                     pbsImportedEvents.Add(new ProposalBreakdownStructureImported(pbs.Success));
 
-                    result.AddRecorder(await this.pbsBOEService.ImportAsync(package.PBS, generalInfo.TextLinkType));
-                    result.AddRecorder(await this.pbsSOWService.ImportAsync(package.PBS, generalInfo.TextLinkType));
+                    var pbsInfo = sharedInfo.PBS.Find(pbs.Success.Id.Value);
+                    result.AddRecorder(await this.pbsBOEService.ImportAsync(pbsInfo, generalInfo.TextLinkType));
+                    result.AddRecorder(await this.pbsSOWService.ImportAsync(pbsInfo, generalInfo.TextLinkType));
 
-                    foreach (var attachment in await this.pbsBOEAttachmentService.ImportAsync(package.PBS.BOEAttachments, pbs.Success.Id, generalInfo.TextLinkType)) {
+                    foreach (var attachment in await this.pbsBOEAttachmentService.ImportAsync(pbsInfo.BOEAttachments, pbs.Success.Id, generalInfo.TextLinkType)) {
                         result.AddRecorder(attachment);
                     }
 
-                    foreach (var attachment in await this.pbsSOWAttachmentService.ImportAsync(package.PBS.SOWAttachments, pbs.Success.Id, generalInfo.TextLinkType)) {
+                    foreach (var attachment in await this.pbsSOWAttachmentService.ImportAsync(pbsInfo.SOWAttachments, pbs.Success.Id, generalInfo.TextLinkType)) {
                         result.AddRecorder(attachment);
                     }
 

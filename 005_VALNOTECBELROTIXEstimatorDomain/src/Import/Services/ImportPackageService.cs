@@ -76,13 +76,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
                 {
                     result.AddRecorder(pbs.Success);
                     pbsImportedEvents.Add(new ProposalManagement.Model.DomainEvents.ProposalBreakdownStructureImported(pbs.Success));
-                    result.AddRecorder(await importPBSBOEService.ImportAsync(package.PBS, targetInfo.GeneralInfo.TextLinkType));
-                    result.AddRecorder(await importPBSSOWService.ImportAsync(package.PBS, targetInfo.GeneralInfo.TextLinkType));
-                    foreach (var attachment in await importPBSBOEAttachmentService.ImportAsync(package.PBS.BOEAttachments, pbs.Success.Id, targetInfo.GeneralInfo.TextLinkType))
+                    var pbsInfo = sharedInfo.PBS.Find(pbs.Success.Id.Value);
+                    result.AddRecorder(await importPBSBOEService.ImportAsync(pbsInfo, targetInfo.GeneralInfo.TextLinkType));
+                    result.AddRecorder(await importPBSSOWService.ImportAsync(pbsInfo, targetInfo.GeneralInfo.TextLinkType));
+                    foreach (var attachment in await importPBSBOEAttachmentService.ImportAsync(pbsInfo.BOEAttachments, pbs.Success.Id, targetInfo.GeneralInfo.TextLinkType))
                     {
                         result.AddRecorder(attachment);
                     }
-                    foreach (var attachment in await importPBSSOWAttachmentService.ImportAsync(package.PBS.SOWAttachments, pbs.Success.Id, targetInfo.GeneralInfo.TextLinkType))
+                    foreach (var attachment in await importPBSSOWAttachmentService.ImportAsync(pbsInfo.SOWAttachments, pbs.Success.Id, targetInfo.GeneralInfo.TextLinkType))
                     {
                         result.AddRecorder(attachment);
                     }

@@ -103,12 +103,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     var isResourceInHours = (string)(resourceAlias.Identity.RateBand.HasValue ? resourceAlias.Identity.RateBand.InputType : resourceAlias.Identity.Resource.InputType) == "Hours";
                     bool isEquivalentHeads = isResourceInHours ? estimate.IsEquivalentHeads : false;
 
+                    var duration = new SharedKernel.ValueObjects.Duration(task.Duration.Value, new SharedKernel.ValueObjects.DurationConstraint(task.Duration.Value.Value));
                     SpreadInfo spreadInfo;
                     // A loading spread needs no curve, so Curve and CurveType are ignored and the
                     // library is not searched.
                     if (estimate.Method == SpreadMethod.Load)
                     {
-                        spreadInfo = SpreadInfo.Factory.Create(CurveInfo.Empty, estimate.Method, estimate.Amount, task.Duration);
+                        spreadInfo = SpreadInfo.Factory.Create(CurveInfo.Empty, estimate.Method, estimate.Amount, duration);
                     }
                     else
                     {
@@ -118,7 +119,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                         {
                             throw new CurveNotFoundException(curveKey.Name);
                         }
-                        spreadInfo = SpreadInfo.Factory.Create(curveInfo, estimate.Method, estimate.Amount, task.Duration);
+                        spreadInfo = SpreadInfo.Factory.Create(curveInfo, estimate.Method, estimate.Amount, duration);
                     }
 
                     var resourceEstimate = ResourceEstimate.Factory.Create(
