@@ -51,6 +51,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
 
                 var resources = services.GetService<IResourceLibraryRepository>();
                 var resourceLibrary = await resources.FindByProposalAsync(proposal);
+                var fields = services.GetService<IResourceFieldLibraryRepository>();
+                var fieldLibrary = await fields.FindByProposalAsync(proposal);
+                fieldLibrary.Sync(new[]
+                {
+                    new ResourceFieldSyncDTO
+                    {
+                        Name = new StandardName("Region"), DataType = new StandardName("Text"), Position = new Position(0),
+                        Values = { new ResourceFieldValueSyncDTO { Name = new SpecialFieldValueName("East"), Description = new StandardText("East") } }
+                    }
+                });
+                fields.Update(fieldLibrary);
                 var table = services.GetService<ISyncTravelRateTableService>().Sync(proposal, null,
                     new TravelRateTableSyncDTO
                     {
@@ -58,12 +69,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                         DaysPerWeek = new DaysPerWeek(5), DaysPerMonth = new DaysPerMonth(30), Timescale = TimeUnit.None,
                         Elements = new List<TravelRateElementSyncDTO> { element }
                     },
-                    destinationLibrary, resourceLibrary,
-                    await services.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal), expenseLibrary);
+                    destinationLibrary, resourceLibrary, fieldLibrary, expenseLibrary);
                 services.GetService<ITravelRateTableRepository>().Create(table);
                 resources.Update(resourceLibrary);
 
                 recorders.Add(expenseLibrary);
+                recorders.Add(fieldLibrary);
                 recorders.Add(destinationLibrary);
                 recorders.Add(table);
             });
@@ -112,6 +123,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             Assert.Equal(3, (short)updated.People);
             Assert.Equal(1500d, updated.Amount);
             Assert.Equal(10.71, Assert.Single(updated.Expenses).Quantity, 6);
+
+            // A resource field set on the trip is stored and the trip loads again with it.
+            var region = (await host.ReadAsync(user, services => services.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal))).GetResourceFieldBy(new StandardName("Region"));
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var travel = await services.GetService<ITravelRepository>().FindByAsync(read.Travel);
+                await services.GetService<IUpdateTravelResourceFieldService>().UpdateAsync(travel, region.Id, region.GetValueBy(new SpecialFieldValueName("East")).Id);
+                await services.GetService<ITravelRepository>().UpdateAsync(travel);
+                recorders.Add(travel);
+            });
+
+            var trip = await host.ReadAsync(user, services => services.GetService<ITravelRepository>().FindByAsync(read.Travel));
+            Assert.Equal(region.GetValueBy(new SpecialFieldValueName("East")).Id, trip.Identity.GetResourceFieldInfo(region.Id).Value);
         }
     }
 }
