@@ -10,6 +10,8 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
+using VALNOTEC.BELROTIX.Estimator.Domain.Template.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Template.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
@@ -125,6 +127,39 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             Assert.False(await CanAccess(bob));
             await host.AssignTagsAsync(ana, bob, tag);
             Assert.True(await CanAccess(bob));
+        }
+
+        [Fact]
+        public async Task A_template_tagged_with_the_users_tags_gains_and_loses_a_tag()
+        {
+            var ana = await host.CreateUserAsync();
+            var (a, b, c) = (await host.CreateTagAsync(ana), await host.CreateTagAsync(ana), await host.CreateTagAsync(ana));
+            await host.AssignTagsAsync(ana, ana, a, b);
+            var template = await host.RunAsync(ana, async (services, recorders) =>
+            {
+                var created = await services.GetService<ICreateProposalTemplateService>().CreateAsync(new TemplateName(DomainHost.Unique("Template")), new StandardText("Template"));
+                services.GetService<IProposalTemplateRepository>().Create(created);
+                recorders.Add(created);
+                return created.Id;
+            });
+            await host.AssignTagsAsync(ana, ana, a, b, c);
+
+            async System.Threading.Tasks.Task<EntityId[]> TagsAsync() =>
+                (await host.ReadAsync(ana, services => services.GetService<ITaggableComponentRepository>().FindBySourceAsync(template, ComponentType.ProposalTemplate)))
+                    .Tags.Select(t => t.Tag).OrderBy(t => t.Value).ToArray();
+            Task UpdateAsync(params EntityId[] tags) => host.RunAsync(ana, async (services, recorders) =>
+            {
+                var component = await services.GetService<ITaggableComponentRepository>().FindBySourceAsync(template, ComponentType.ProposalTemplate);
+                recorders.AddRange((await services.GetService<IUpdateProposalTemplateTagsService>().UpdateAsync(template,
+                    services.GetService<ITaggableProcessHelperService>().GetModifications(component, tags),
+                    await services.GetService<ITaggableUserRepository>().FindBySourceAsync(ana))).Aggregates);
+            });
+
+            Assert.Equal(new[] { a, b }.OrderBy(t => t.Value), await TagsAsync());
+            await UpdateAsync(a, b, c);
+            Assert.Equal(new[] { a, b, c }.OrderBy(t => t.Value), await TagsAsync());
+            await UpdateAsync(a, c);
+            Assert.Equal(new[] { a, c }.OrderBy(t => t.Value), await TagsAsync());
         }
     }
 }
