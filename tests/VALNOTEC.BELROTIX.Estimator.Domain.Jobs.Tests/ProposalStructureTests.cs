@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal.Sync;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services;
 using VALNOTEC.BELROTIX.Estimator.Domain.Template.Model;
@@ -111,12 +113,32 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             var task = await host.CreateTaskAsync(user, proposal, pbs);
             await host.CreateTaskAsync(user, proposal, await host.CreatePBSAsync(user, proposal, parent: pbs));
             await host.SyncLibrariesAsync(user, proposal);
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var fields = await services.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal);
+                await services.GetService<ISyncResourceFieldService>().Sync(fields, new[] { new ResourceFieldSyncDTO { Name = new StandardName("Region"), DataType = new StandardName("Text"),
+                    Position = new Position(0), Values = { new ResourceFieldValueSyncDTO { Name = new SpecialFieldValueName("North"), Description = new StandardText("North") } } } });
+                services.GetService<IResourceFieldLibraryRepository>().Update(fields);
+                recorders.Add(fields);
+            });
+
+            // ENG in the region North.
+            async System.Threading.Tasks.Task<ResourceAlias> CreateAliasAsync(IServiceProvider services, string name)
+            {
+                var region = (await services.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal)).ResolveResourceFieldInfoBy(new StandardName("Region"), new SpecialFieldValueName("North"));
+                var identity = ResourceIdentity.Factory.Create((await services.GetService<IResourceLibraryRepository>().FindByProposalAsync(proposal)).GetResourceInfo(new StandardName("ENG")),
+                    IndirectPoolInfo.Empty, RateBandInfo.Empty, new[] { region }, null, AccountingCalendarInfo.Empty);
+                return await services.GetService<ICreateResourceAliasService>().CreateAsync(EntityId.NextId(), new ResourceAliasAggregateInfo(await DomainHost.FindProposalAsync(services, proposal),
+                    await services.GetService<IProposalBreakdownStructureRepository>().FindByAsync(pbs)), new StandardName(name), identity, ResourceAliasType.Direct);
+            }
 
             await host.RunAsync(user, async (services, recorders) =>
             {
-                var alias = await host.CreateAliasAsync(services, proposal, pbs, "Engineer");
-                await services.GetService<IResourceAliasRepository>().CreateAsync(alias);
-                recorders.Add(alias);
+                foreach (var alias in new[] { await CreateAliasAsync(services, "Engineer"), await CreateAliasAsync(services, "Designer") })
+                {
+                    await services.GetService<IResourceAliasRepository>().CreateAsync(alias);
+                    recorders.Add(alias);
+                }
             });
             await host.RunAsync(user, async (services, recorders) =>
             {
@@ -137,7 +159,22 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
             Assert.Equal(6, spread.Count);
             Assert.All(spread, v => Assert.Equal(100d, v.Value));
             await Assert.ThrowsAsync<ResourceAliasDuplicatedException>(() => host.RunAsync(user, (services, recorders) =>
-                host.CreateAliasAsync(services, proposal, pbs, "Engineer")));
+                CreateAliasAsync(services, "Engineer")));
+
+            var batched = EntityId.NextId();
+            var batch = await host.RunAsync(user, async (services, recorders) =>
+            {
+                var result = await services.GetService<ICreateBatchResourceEstimateDurationService>().CreateBatchAsync(new[]
+                {
+                    new CreateInnerBatchResourceEstimateDurationData(batched, (await DomainHost.FindTaskAsync(services, task)).Name, new StandardName("Designer"),
+                        300d, null, CurveType.System, SpreadMethod.Load, new DurationValue(4), new DurationOffset(1), false, null)
+                }, proposal, user);
+                recorders.AddRange(result.Success.Select(s => s.Aggregate));
+                return result;
+            });
+            Assert.Empty(batch.Failed.Select(f => f.Exception));
+            var stored = await host.ReadAsync(user, services => services.GetService<IResourceEstimateRepository>().FindByAsync(batched));
+            Assert.Equal((6, 4, 1), (stored.Duration.Constraint.Value, stored.Duration.Value.Value, stored.Duration.Offset.Value));
 
             var template = EntityId.NextId();
             await host.RunAsync(user, async (services, recorders) =>
