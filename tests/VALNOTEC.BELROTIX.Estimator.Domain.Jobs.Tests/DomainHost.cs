@@ -196,17 +196,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
                 recorders.Add(curves);
             });
 
-        public async Task<ResourceAlias> CreateAliasAsync(IServiceProvider services, EntityId proposal, EntityId pbs, string name)
-        {
-            var library = await services.GetRequiredService<IResourceLibraryRepository>().FindByProposalAsync(proposal);
-            var identity = ResourceIdentity.Factory.Create(library.GetResourceInfo(new StandardName("ENG")), IndirectPoolInfo.Empty, RateBandInfo.Empty,
-                null, null, AccountingCalendarInfo.Empty);
-
-            return await services.GetRequiredService<ICreateResourceAliasService>().CreateAsync(EntityId.NextId(),
-                new ResourceAliasAggregateInfo(await FindProposalAsync(services, proposal), await services.GetRequiredService<IProposalBreakdownStructureRepository>().FindByAsync(pbs)),
-                new StandardName(name), identity, ResourceAliasType.Direct);
-        }
-
         /// <summary>
         /// Locks and unlocks the task, comments on it and renames it, and reads back the lock
         /// released, the comment on its feed and the new name.
