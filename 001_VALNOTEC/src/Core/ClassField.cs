@@ -63,6 +63,13 @@ namespace VALNOTEC.Core {
             ILGenerator getGenerator = getMethod.GetILGenerator();
             getGenerator.Emit(OpCodes.Ldarg_0);
             getGenerator.Emit(OpCodes.Ldfld, field);
+            if (field.FieldType != valueType) {
+                if (field.FieldType.IsValueType) {
+                    // Only a Nullable<TValue> field gets here; boxed, it is a TValue or null.
+                    getGenerator.Emit(OpCodes.Box, field.FieldType);
+                }
+                getGenerator.Emit(OpCodes.Unbox_Any, valueType);
+            }
             getGenerator.Emit(OpCodes.Ret);
             GetValue = (Func<TComponent, TValue>)getMethod.CreateDelegate(typeof(Func<TComponent, TValue>));
 
@@ -70,6 +77,12 @@ namespace VALNOTEC.Core {
             ILGenerator setGenerator = setMethod.GetILGenerator();
             setGenerator.Emit(OpCodes.Ldarg_0);
             setGenerator.Emit(OpCodes.Ldarg_1);
+            if (valueType.IsValueType && field.FieldType != valueType) {
+                setGenerator.Emit(OpCodes.Box, valueType);
+                if (field.FieldType.IsValueType) {
+                    setGenerator.Emit(OpCodes.Unbox_Any, field.FieldType);
+                }
+            }
             // Stfld does not honour readonly, so even readonly fields are overwritten through this
             // delegate.
             setGenerator.Emit(OpCodes.Stfld, field);
