@@ -361,7 +361,7 @@ namespace VALNOTEC.Core {
                 if (minValue < 5) {
                     return 3;
                 }
-                return 5;
+                return minValue < 6 ? 5 : 7;
             }
 
             // 2 * 3 = 6
