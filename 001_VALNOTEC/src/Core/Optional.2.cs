@@ -62,7 +62,7 @@ namespace VALNOTEC.Core
         public override string ToString()
         {
             // An empty Optional yields null rather than an empty string.
-            return hasValue ? value.ToString() : null;
+            return hasValue && value != null ? value.ToString() : null;
         }
 
         public override int GetHashCode()
