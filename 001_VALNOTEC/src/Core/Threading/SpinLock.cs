@@ -186,17 +186,26 @@ namespace VALNOTEC.Core.Threading
       // The caller's own read hold is dropped first. If other readers remain, the caller queues as
       // a writer and can be overtaken, so data read under the read lock may have changed by the
       // time this returns.
-      if (--owners != 0)
+      try
       {
-        WaitForWriteLock(millisecondsTimeout);
+        if (--owners != 0)
+        {
+          WaitForWriteLock(millisecondsTimeout);
+        }
+        else if (numWriteWaiters != 0)
+        {
+          // With no other readers but writers waiting, this thread joins the writer queue and sets
+          // the auto-reset event, so it competes with the queued writers for the next turn.
+          numWriteWaiters++;
+          writeEvent.Set();
+          WaitOnEvent(writeEvent, ref numWriteWaiters, millisecondsTimeout);
+        }
       }
-      else if (numWriteWaiters != 0)
+      catch
       {
-        // With no other readers but writers waiting, this thread joins the writer queue and sets
-        // the auto-reset event, so it competes with the queued writers for the next turn.
-        numWriteWaiters++;
-        writeEvent.Set();
-        WaitOnEvent(writeEvent, ref numWriteWaiters, millisecondsTimeout);
+        // On timeout the caller gets its read hold back before the exception propagates.
+        AcquireReaderLock(ref acquiredLockType);
+        throw;
       }
 
       owners = -1;
