@@ -53,7 +53,11 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Authorization
             // not by the raw handle the client sends.
             string ReferenceTokenHashed = ReferenceTokenHashGenerator.GetHashedKey(tokenHandler, "reference_token");
             var reference = await grantRepository.FindByKey(ReferenceTokenHashed);
-            // Throws if no grant matches the handle, since reference is then null.
+            // Returns an empty id if no grant matches the handle.
+            if (reference == null)
+            {
+                return Guid.Empty;
+            }
             return new Guid(reference.SubjectId);
         }
 

@@ -72,6 +72,11 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Authorization
             // the scheme itself is never checked.
             var tokenHandler = AuthenticationHeaderValue.Parse(authorizationHeader).Parameter;
             var userId = await service.GetUserByHandler(tokenHandler);
+            // A token that no grant matches has no user and is denied.
+            if (userId == Guid.Empty)
+            {
+                return false;
+            }
 
             var context = new AccessControlContext(feature, userId);
 
