@@ -96,8 +96,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
                 var user = this.userService.GetUser(data.UserId).Result;
 
                 var token = this.serializer.Deserialize<ExtendedToken>(data.Data);
-                // The client is dereferenced below, so a grant whose client id is no longer in the
-                // store throws and fails the whole list.
+                // A grant whose client id is no longer in the store yields a null client and a
+                // null ClientName.
                 var client = this.clientStore.FindClientByIdAsync(token.ClientId).Result;
 
                 // Browser and OS fields stay null when the token carries no user agent.
@@ -118,7 +118,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
                     UserName = user?.Name ?? "(User Deleted)",
                     ExpiresOn = expiresOn.ToDateTimeOffset(),
                     GrantedOn = grantedOn.ToDateTimeOffset(),
-                    ClientName = client.ClientName,
+                    ClientName = client?.ClientName,
                     GrantType = data.Type,
                     UserAgent = token.UserAgent,
                     Browser = ua?.UA.Family,
