@@ -586,8 +586,13 @@ namespace VALNOTEC.ProPricer.Configuration
 
             // The old file is deleted only after the new file was saved, so a failed write leaves
             // the old one in place.
-            if (previousNameFound)
-                File.Delete(PreviousDbConfigPath); //removes previous file
+            if (previousNameFound && File.Exists(DbConfigPath))
+            {
+                int savedHeader = 0;
+                ReadDbConfig(DbConfigPath, ref savedHeader); //throws if the new file cannot be read back
+                if (savedHeader == currentHeader)
+                    File.Delete(PreviousDbConfigPath); //removes previous file
+            }
         }
         
         private XmlDocument ReadDbConfig(string path, ref int header, bool readHeader = true)
