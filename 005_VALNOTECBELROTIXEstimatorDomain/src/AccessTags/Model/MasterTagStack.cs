@@ -39,7 +39,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
 
         public Node Pop()
         {
-            return masters.Pop();
+            Node popped = masters.Pop();
+            if (Any())
+            {
+                previous = masters.Count > 1 ? masters.ElementAt(1) : masters.Peek();
+            }
+            return popped;
         }
 
         public Node Peek()
