@@ -85,6 +85,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
             {
                 masters.Pop();
             }
+
+            if (pbs.Component == Info.Component)
+            {
+                isProcessingTarget = false;
+            }
         }
 
         public override void Visit(TaskNode task)
