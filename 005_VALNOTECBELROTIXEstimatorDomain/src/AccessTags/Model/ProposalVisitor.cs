@@ -101,11 +101,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
 
             bool updated = Process(pbs, Info.Add, Info.Remove);
 
-            // The node is pushed in Visit with its new tags; if it was pushed in Enter but is now
+            // The node stays pushed with its new tags; if it was pushed in Enter but is now
             // empty, it is popped so children do not compare against it.
             if (pbs.Component.Tags.Any())
             {
-                masters.Push(pbs);
+                if (masters.Peek().Component != pbs.Component)
+                {
+                    masters.Push(pbs);
+                }
             }
             else if (masters.Peek().Component == pbs.Component)
             {
