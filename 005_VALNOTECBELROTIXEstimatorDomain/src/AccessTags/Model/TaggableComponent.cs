@@ -54,9 +54,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
             // Proposals and templates never have a container, so moving one is rejected.
             if (Type == ComponentType.Proposal || Type == ComponentType.ProposalTemplate)
                 throw new ArgumentException();
-            // This checks the current container, not the argument, so a null newContainer passes
-            // and clears the container.
-            if (container == null)
+            // A null newContainer is rejected, so the container is never cleared.
+            if (newContainer == null)
                 throw new ArgumentNullException(nameof(newContainer));
 
             if (container == newContainer)
