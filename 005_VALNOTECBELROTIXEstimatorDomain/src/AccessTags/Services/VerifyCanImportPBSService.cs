@@ -41,6 +41,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
             // The user is looked up by the dispatcher context's UserId, and a user with no tags
             // always gets false.
             var user = await userRepository.FindBySourceAsync(ctx.UserId);
+            if (user == null)
+            {
+                return false;
+            }
+
             var userTags = user.Tags.Select(t => t.Tag);
 
             var matchTags = pbsTags.Intersect(userTags);
