@@ -106,9 +106,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             // one follower.
             foreach (var associatedUser in associatedUsers.Distinct())
             {
-                // There is no null check here, unlike the override handler, so a missing user
-                // throws a NullReferenceException.
+                // A user that cannot be found is skipped.
                 var user = await userRepository.FindByIdAsync(associatedUser.User);
+
+                if (user == null)
+                {
+                    continue;
+                }
 
                 followers.Add(new Follower(user.Id, user.Name));
             }
