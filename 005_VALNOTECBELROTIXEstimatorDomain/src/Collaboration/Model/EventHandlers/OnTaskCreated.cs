@@ -102,8 +102,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
 
             foreach (var associatedUser in associatedUsers.Distinct())
             {
-                // There is no null check, so a deleted user causes a NullReferenceException.
+                // Users who no longer exist are skipped.
                 var user = await userRepository.FindByIdAsync(associatedUser.User);
+
+                if(user == null)
+                {
+                    continue;
+                }
 
                 followers.Add(new Follower(user.Id, user.Name));
             }
