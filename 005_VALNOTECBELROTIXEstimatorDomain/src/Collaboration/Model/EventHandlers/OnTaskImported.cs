@@ -75,6 +75,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             foreach (var associatedUser in associatedUsers)
             {
                 var user = await repository.FindByIdAsync(associatedUser.User);
+                if (user == null)
+                {
+                    continue;
+                }
                 followers.Add(new Follower(user.Id, user.Name));
             }
             // Adds the importing user only if no step user already has the same id.
