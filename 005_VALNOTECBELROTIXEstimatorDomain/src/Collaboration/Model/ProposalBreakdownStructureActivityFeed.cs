@@ -147,9 +147,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
             if (follower == null) {
                 throw new ArgumentNullException("follower");
             }
-            // Joining removes the exclusion, but only an entry equal in both User and Name; a
-            // stale Name leaves the user excluded.
-            excludedFollowers.RemoveWhere(f=>f == follower);
+            // Joining removes every exclusion for the user, whatever its Name.
+            excludedFollowers.RemoveWhere(f=>f.User == follower.User);
         }
 
         public void Remove(Follower follower) {
@@ -342,9 +341,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
 
         void IActivityFeedCache.AddRange(IEnumerable<KeyValuePair<object, object>> collection)
         {
-            // Only succeeds if the sequence is really of the typed pair; a general object pair
-            // sequence fails the cast.
-            AddRange((IEnumerable<KeyValuePair<EntityId, PBSActivityFeedInfo>>)collection);
+            // Each pair's key and value are cast directly, so wrong types throw
+            // InvalidCastException.
+            AddRange(collection.Select(p => new KeyValuePair<EntityId, PBSActivityFeedInfo>(
+                (EntityId)p.Key, (PBSActivityFeedInfo)p.Value)));
         }
 
         bool IActivityFeedCache.Exists(object id) => Exists((EntityId)id);
