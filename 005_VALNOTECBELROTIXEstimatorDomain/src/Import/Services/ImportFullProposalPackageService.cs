@@ -274,7 +274,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services {
                             .FirstOrDefault(e => e.Success.Task == estimateResult.Success.Task && e.Success.Alias == estimateResult.Success.Alias) ;
 
                         if (duplicated != null) {
-                            var task = pbsTasks.Find(t => t.Id == estimateResult.Success.Task).Name;
+                            var task = (pbsTasks.Find(t => t.Id == estimateResult.Success.Task) ?? taskResult.Success).Name;
                             var alias = pbsAliases.Find(a => a.Id == estimateResult.Success.Alias).Name;
 
                             var verification = new ResourceEstimateVerification(estimateResult.Success, task, alias);
