@@ -139,6 +139,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
             }
 
             PBSInfo parent = pbsCollection.Find((Guid)pbs.Parent);
+            // A parent id that is not in the collection fails the element. A parent re-pointed to
+            // an existing element is still found, because its skip takes that element's id.
+            if (parent == null)
+            {
+                return ImportPBSResult.Factory.Fail(pbs, name.Value + " parent doesn't exists in SharedInfo");
+            }
+
             // The parent is imported first so the child can refer to its id; a parent that already
             // exists comes back as Skip, and its id is used.
             var parentImportResult = await ImportCoreAsync(parent, pbsCollection, totalPBSImported, proposal, textLink, results, validExistingPBSByTags);
