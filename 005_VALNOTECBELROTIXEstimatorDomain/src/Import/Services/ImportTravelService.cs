@@ -71,6 +71,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
             
             var travelExpenseImportResult = await ProcessTravelExpensesAsync(this.provider, travelInfo.Expenses, proposal.Id);
 
+            if (travelExpenseImportResult.HasError)
+            {
+                return ImportTravelResult.Factory.Fail(travelInfo, travelExpenseImportResult.Error);
+            }
+
             var travel = Travel.Factory.Import(new EntityId(travelInfo.Id), proposal.Id, new EntityId(travelInfo.PBS.Id), new StandardName(travelInfo.Name), travelSourceData.Destination, identity, travelExpenseImportResult.Success);
 
             // A skipped travel is still built above, but only its info is returned with the skip
