@@ -97,7 +97,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 Destination = GetDestinationSnapshot(),
                 Resource = GetResourceSnapshot(),
                 ResourceFields = new List<ResourceIdentitySnapshot.ResourceFieldSnapshot>(GetResourceFieldSnapshots()),
-                Comment = comment.Value,
+                Comment = comment?.Value,
                 ElementExpenses = elementExpenses?.Values.Select(e => e.GetSnapshot()).ToList()
             };
 
