@@ -304,7 +304,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
                             e.AccountingCalendar.HasValue ? AccountingCalendarInfo.Create(
                                 relocator.SourceData.AccountingCalendars.Resolve(e.AccountingCalendar.Id.Value),
-                                e.RateBand.Conflicted
+                                e.AccountingCalendar.Conflicted
                             ) : AccountingCalendarInfo.Empty,
 
                             e.BTLPosition
