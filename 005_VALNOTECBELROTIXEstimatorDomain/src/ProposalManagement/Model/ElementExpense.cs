@@ -26,8 +26,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         public ElementExpense(EntityId expense, RateInfo ratesInfo, RateInfo ratesInfo2, RateInfo ratesInfo3, bool isDefaultRateOverride,
             bool isDefaultRate2Override = false, bool isDefaultRate3Override = false, ResourceInfo resource = null, IEnumerable<ResourceFieldInfo> resourceFields=null)
         {
-            // Only the expense id is required; the rates may be null, but the first rate set is
-            // read without a check when a snapshot is taken.
+            // Only the expense id is required; the rates may be null, and a missing rate set
+            // gives an empty snapshot.
             this.expense = expense ?? throw new ArgumentNullException(nameof(expense));
             this.isDefaultRateOverride = isDefaultRateOverride;
             this.isDefaultRate2Override = isDefaultRate2Override;
@@ -98,7 +98,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 IsDefaultRateOverride = isDefaultRateOverride,
                 IsDefaultRate2Override = isDefaultRate2Override,
                 IsDefaultRate3Override = isDefaultRate3Override,
-                RateInfo = ratesInfo.GetSnapshot(),
+                RateInfo = ratesInfo != null ? ratesInfo.GetSnapshot() : new RateInfoSnapshot(),
                 RateInfo2 = ratesInfo2 != null ? ratesInfo2.GetSnapshot() : new RateInfoSnapshot(),
                 RateInfo3 = ratesInfo3 != null ? ratesInfo3.GetSnapshot() : new RateInfoSnapshot(),
                 Resource = GetResourceSnapshot(),
