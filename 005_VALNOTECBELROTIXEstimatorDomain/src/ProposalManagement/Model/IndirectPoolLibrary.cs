@@ -189,10 +189,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             foreach (var element in this.elements.Values)
             {
-                // Compares names with ==, while the name lookups in the first loop ignore case. A
-                // pool that matched only by case-insensitive name would still be marked conflicted
-                // here.
-                if (!sourceData.Any(d => d.IndirectPool == element.Name))
+                // Compares names ignoring case, the same way as the name lookups in the first loop.
+                if (!sourceData.Any(d => string.Equals(d.IndirectPool, element.Name, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     newConflictData.Add(element);
                 }
