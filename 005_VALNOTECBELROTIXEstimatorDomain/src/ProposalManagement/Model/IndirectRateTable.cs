@@ -150,7 +150,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 foreach (var e in snapshot.Elements)
                 {
                     var pool = IndirectPoolInfo.CreateFrom(e.IndirectPool);
-                    var rates = e.RatesInfo.Select(i => IndirectRateInfo.Factory.CreateFrom(i));
+                    var rates = e.RatesInfo.Select(i => IndirectRateInfo.Factory.CreateFrom(i)).ToList();
 
                     elements.Add(new IndirectRateTableElement(pool, rates));
                 }
