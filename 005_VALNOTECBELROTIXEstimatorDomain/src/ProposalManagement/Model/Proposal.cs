@@ -430,8 +430,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         public TimeUnit DateType => this.dateType;
 
         /// <summary>
-        /// Rebuilds the current period with the new date type through UpdatePeriod. That call needs
-        /// a period already set and records period and duration events.
+        /// Rebuilds the current period, when there is one, with the new date type through
+        /// UpdatePeriod, which records period and duration events.
         /// </summary>
         public void Update(TimeUnit dateType)
         {
@@ -439,7 +439,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             this.dateType = dateType;
 
-            this.UpdatePeriod(new Period(this.period.StartDate, this.period.EndDate, dateType));
+            if (HasPeriod)
+                this.UpdatePeriod(new Period(this.period.StartDate, this.period.EndDate, dateType));
 
             RaiseOnChanged();
         }
