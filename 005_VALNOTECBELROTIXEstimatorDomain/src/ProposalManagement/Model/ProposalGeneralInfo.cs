@@ -367,7 +367,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
           taskIdSortType = source.taskIdSortType,
 
           textLinkType = source.textLinkType,
-          accountingCalendar = source.accountingCalendar.IsNull ?
+          accountingCalendar = source.accountingCalendar == null || source.accountingCalendar.IsNull ?
             NullableId.Null :
             NullableId.Create(
               relocator.SourceData.AccountingCalendars.Resolve(source.AccountingCalendar.Value)
