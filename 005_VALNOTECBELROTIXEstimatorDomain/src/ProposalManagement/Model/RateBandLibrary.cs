@@ -152,10 +152,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             var data = new List<RateBand>();
             foreach (var rateBand in this.rateBands.Values)
             {
-                // Matches names with ==, which is case-sensitive, while the lookups in the first
-                // loop ignore case. A source name that differs only in case updates the band and
-                // then marks that same band conflicted.
-                if (!sourceData.Any(d => d.RateBand == rateBand.Name)) data.Add(rateBand);
+                // Matches names ignoring case, the same way the lookups in the first loop do.
+                if (!sourceData.Any(d => string.Equals(d.RateBand, rateBand.Name, StringComparison.InvariantCultureIgnoreCase))) data.Add(rateBand);
             }
             return data;
         }
