@@ -64,14 +64,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 		}
 
 		/// <summary>
-		/// Reads every headline's value, so a null slot throws a null reference here.
+		/// Reads every headline's value; a null slot gives a null entry.
 		/// </summary>
 		public ReportSettingsSnapshot GetSnapshot()
 		{
 			var snapshot = new ReportSettingsSnapshot
 			{
 				ReportFooter = this.reportFooter.Value,
-				HeadLines = this.headLines.Select(x => x.Value).ToArray()
+				HeadLines = this.headLines.Select(x => x?.Value).ToArray()
 			};
 			return snapshot;
 		}
