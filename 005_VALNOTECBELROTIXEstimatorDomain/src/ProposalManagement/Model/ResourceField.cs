@@ -206,7 +206,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             var currentDataValues = values.Values.OrderBy(v => v.Name.Value).ToList();
             foreach (var value in currentDataValues)
             {
-                var sourceValue = sourceData.FirstOrDefault(v => (ValueObject<SpecialFieldValueName>)v.Name == (ValueObject<SpecialFieldValueName>)value.Name);
+                var sourceValue = sourceData.FirstOrDefault(v => string.Equals(v.Name, value.Name, StringComparison.InvariantCultureIgnoreCase));
                 if (sourceValue != null)
                 {
                     sourceData.Remove(sourceValue);
