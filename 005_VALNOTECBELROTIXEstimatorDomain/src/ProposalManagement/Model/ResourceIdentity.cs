@@ -209,23 +209,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             // The definition is the key. A field with a known definition replaces its value, and
             // an unknown one is added.
             resourceFields.TryGetValue(resourceField.Definition, out ResourceFieldInfo preValue);
+            var fields = new Dictionary<EntityId, ResourceFieldInfo>(resourceFields);
 
             if (preValue != null)
             {
                 identityValidator.Update(preValue, resourceField);
-                resourceFields[resourceField.Definition] = resourceField;
+                fields[resourceField.Definition] = resourceField;
             }
             else
             {
                 // A field that was not there before is passed as both the old and the new value,
                 // since there is nothing earlier to compare against.
                 identityValidator.Update(resourceField, resourceField);
-                resourceFields.Add(resourceField.Definition, resourceField);
+                fields.Add(resourceField.Definition, resourceField);
             }
 
-            // The field has already been written into this instance's dictionary. The new identity
+            // The field has been written into a copy of this instance's dictionary. The new identity
             // copies the dictionary's values into its own.
-            identity = Factory.Create(resource, indirectPool, rateBand, resourceFields.Values, localFields.Values, accountingCalendar);
+            identity = Factory.Create(resource, indirectPool, rateBand, fields.Values, localFields.Values, accountingCalendar);
             identity.Register(listener);
 
             // Unlike the other updates, this one always produces a new identity and an event, even
@@ -249,9 +250,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
                 return;
             }
 
-            resourceFields.Remove(definition);
+            var fields = new Dictionary<EntityId, ResourceFieldInfo>(resourceFields);
+            fields.Remove(definition);
 
-            identity = Factory.Create(resource, indirectPool, rateBand, resourceFields.Values, localFields.Values, accountingCalendar);
+            identity = Factory.Create(resource, indirectPool, rateBand, fields.Values, localFields.Values, accountingCalendar);
             identity.Register(listener);
 
             // A null current value with a non-null previous one tells the listener that the field
@@ -296,17 +298,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             }
 
             localFields.TryGetValue(localField.Definition, out LocalResourceFieldInfo preValue);
+            var fields = new Dictionary<EntityId, LocalResourceFieldInfo>(localFields);
 
             if (preValue != null)
             {
-                localFields[localField.Definition] = localField;
+                fields[localField.Definition] = localField;
             }
             else
             {
-                localFields.Add(localField.Definition, localField);
+                fields.Add(localField.Definition, localField);
             }
 
-            identity = Factory.Create(resource, indirectPool, rateBand, resourceFields.Values, localFields.Values, accountingCalendar);
+            identity = Factory.Create(resource, indirectPool, rateBand, resourceFields.Values, fields.Values, accountingCalendar);
             identity.Register(listener);
 
             identity.RaiseOnLocalFieldChanged(localField, preValue, sourceId);
@@ -323,9 +326,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             // Unlike RemoveResourceField, this always builds a new identity, but it raises the
             // event only when something was actually removed.
-            localFields.Remove(definition);
+            var fields = new Dictionary<EntityId, LocalResourceFieldInfo>(localFields);
+            fields.Remove(definition);
 
-            identity = Factory.Create(resource, indirectPool, rateBand, resourceFields.Values, localFields.Values, accountingCalendar);
+            identity = Factory.Create(resource, indirectPool, rateBand, resourceFields.Values, fields.Values, accountingCalendar);
             identity.Register(listener);
 
             if (preValue != null)
