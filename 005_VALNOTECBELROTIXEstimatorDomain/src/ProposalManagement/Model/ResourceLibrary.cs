@@ -177,8 +177,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             foreach (Sync::DirectRateElementSyncDTO data in sourceData)
             {
-                // The lookup ignores case here, but GetNewConflictedData compares names with ==,
-                // so a resource matched here only by case is still moved to conflicts afterwards.
+                // The lookup ignores case here, as does GetNewConflictedData, so a resource matched
+                // here only by case stays active afterwards.
                 Resource resource = GetResourceBy(data.Resource);
                 if (resource != null)
                 {
@@ -227,7 +227,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             var newConflicts = new List<Resource>();
             foreach (Resource resource in resources.Values)
             {
-                bool isOld = sourceData.Any(d => d.Resource == resource.Name);
+                bool isOld = sourceData.Any(d => string.Equals(resource.Name, d.Resource, StringComparison.InvariantCultureIgnoreCase));
                 if (!isOld)
                 {
                     newConflicts.Add(resource);
