@@ -124,9 +124,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             if (this.identity == identity) return;
 
-            // The new identity is not registered here; only the fresh expense identities below are
-            // registered to this travel.
+            // The new identity is registered here, as are the fresh expense identities below, so
+            // this travel listens to all of them.
             this.identity = identity;
+            this.identity.Register(this);
 
             foreach (var e in expenses.Values)
             {
