@@ -25,7 +25,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
         private DaysPerWeek daysPerWeek;
         private bool isConflicted;
         private TimeUnit timescale;
-        IDictionary<EntityId, DestinationElement> destinations;
+        IDictionary<EntityId, DestinationElement> destinations = new Dictionary<EntityId, DestinationElement>();
         DateTime lastSync;
 
         private TravelRateTable(EntityId id,
