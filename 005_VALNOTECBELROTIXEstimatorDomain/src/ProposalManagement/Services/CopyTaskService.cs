@@ -98,6 +98,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                 }
             }
 
+            await EnsureCanCopyTaskTagsAsync(sourceTask, targetPBS);
+
             var targetTask = Task.Factory.CopyFrom(
                 source: sourceTask,
                 id: targetId,
