@@ -175,11 +175,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         private bool HasAccess(EntityId task, IEnumerable<TagInfo> userTags, IEnumerable<TaggableComponent> taggables)
         {
             var tagsTaggable = taggables.FirstOrDefault(t => t.Source == task);
-            while (!tagsTaggable.Tags.Any())
+            while (tagsTaggable != null && !tagsTaggable.Tags.Any())
             {
                 tagsTaggable = taggables.FirstOrDefault(t => t.Id == tagsTaggable.Container);
             }
-            return tagsTaggable.Tags.Intersect(userTags).Any();
+            return tagsTaggable != null && tagsTaggable.Tags.Intersect(userTags).Any();
         }
     }
 }
