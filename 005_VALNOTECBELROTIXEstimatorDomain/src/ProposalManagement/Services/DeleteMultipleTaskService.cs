@@ -22,7 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
     /// </summary>
     protected override void EnsureCanDelete(Func<FeatureId, PermissionSet, bool> permissionResolver)
     {
-      if (!permissionResolver(FeatureId.Tasks, PermissionSet.Delete))
+      if (permissionResolver == null || !permissionResolver(FeatureId.Tasks, PermissionSet.Delete))
       {
         throw new EstimatorActivityForbiddenException();
       }
