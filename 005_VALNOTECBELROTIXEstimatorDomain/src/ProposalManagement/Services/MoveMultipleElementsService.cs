@@ -71,29 +71,37 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
             var aliasRelocator = new GuidRelocator();
             var travelRelocator = new GuidRelocator();
 
-            // Aliases and trips are processed before tasks, so the relocators already hold their
-            // mappings when the estimates are repointed.
-            if(info.HasAliases) {
-                EnsureCanMoveAliases(permissionResolver);
-                aliasesResult = await MoveAliasesAsync(info.Aliases, info.Tasks, aliasRelocator, aliasRepository, aliasEstimateRepository);
-            }
+            Dictionary<EntityId, ResourceEstimate> aliasEstimates = null;
+            Dictionary<EntityId, TravelEstimate> travelEstimates = null;
 
-            if(info.HasTrips) {
+            if(info.HasAliases)
+                EnsureCanMoveAliases(permissionResolver);
+            if(info.HasTrips)
                 EnsureCanMoveTrips(permissionResolver);
-                tripsResult = await MoveTripsAsync(info.Trips, info.Tasks, travelRelocator, travelRepository, travelEstimateRepository);
-            }
 
             if(info.HasTasks) {
-                var aliasEstimates = (await GetAliasEstimatesAsync(info.Tasks, aliasEstimateRepository)).ToDictionary(e => e.Id);
-                var travelEstimates = (await GetTravelEstimatesAsync(info.Tasks, travelEstimateRepository)).ToDictionary(e => e.Id);
+                aliasEstimates = (await GetAliasEstimatesAsync(info.Tasks, aliasEstimateRepository)).ToDictionary(e => e.Id);
+                travelEstimates = (await GetTravelEstimatesAsync(info.Tasks, travelEstimateRepository)).ToDictionary(e => e.Id);
 
                 // Estimate permissions are required only when the moved tasks actually carry
                 // estimates of that kind.
                 EnsureCanMoveTasks(permissionResolver, aliasEstimates.Count > 0, travelEstimates.Count > 0);
-                // Tag compatibility is checked after aliases and trips have already been written,
-                // so a failure here leaves those earlier changes in place.
+                // Tag compatibility is checked before aliases and trips are written, so a failure
+                // here leaves nothing changed.
                 await EnsureTargetPBSHasCompatibleTagsAsync(info.TargetPBS, info.Tasks, provider);
+            }
 
+            // Aliases and trips are processed before tasks, so the relocators already hold their
+            // mappings when the estimates are repointed.
+            if(info.HasAliases) {
+                aliasesResult = await MoveAliasesAsync(info.Aliases, info.Tasks, aliasRelocator, aliasRepository, aliasEstimateRepository);
+            }
+
+            if(info.HasTrips) {
+                tripsResult = await MoveTripsAsync(info.Trips, info.Tasks, travelRelocator, travelRepository, travelEstimateRepository);
+            }
+
+            if(info.HasTasks) {
                 // Tasks are moved before estimates are repointed, and the estimates were loaded
                 // before the move, while they still referenced the moved tasks.
                 tasksResult = await MoveTasksAsync(info.Tasks, taskRepository);
@@ -345,10 +353,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
             aliasesResult.Deleted.AddRange(copyAliasResult.Deleted);
 
             // Every relocated source id, whether from the alias step or the urgent step, repoints
-            // the first estimate found for that alias.
+            // every estimate found for that alias.
             foreach(var aliasId in aliasRelocator.Sources) {
-                var estimate = aliasEstimates.Values.FirstOrDefault(e => e.Alias.Value == aliasId);
-                if(estimate != null) {
+                foreach(var estimate in aliasEstimates.Values.Where(e => e.Alias.Value == aliasId).ToList()) {
                     estimate.Move((EntityId)aliasRelocator.Resolve(aliasId));
                     // The dictionary is keyed by estimate id, so writing back replaces the entry
                     // without changing the set that is saved.
@@ -395,8 +402,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services {
             // Estimates are repointed only for trips the relocator knows about; estimates of trips
             // moved in place keep their trip id, which stays valid.
             foreach(var travelId in travelRelocator.Sources) {
-                var estimate = travelEstimates.Values.FirstOrDefault(e => e.Travel.Value == travelId);
-                if(estimate != null) {
+                foreach(var estimate in travelEstimates.Values.Where(e => e.Travel.Value == travelId).ToList()) {
                     estimate.Move((EntityId)travelRelocator.Resolve(travelId));
                     travelEstimates[estimate.Id] = estimate;
                 }
