@@ -88,11 +88,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                         var key = weightService.GetCurveKey(info.Spread.Info.Curve.Id.Value);
                         // This sums the per-period values the distribution actually produces, so
                         // the total reflects that calculation and can differ from the rounded
-                        // amount; the unrounded amount is passed here.
+                        // amount; the rounded amount and task-shifted duration are passed here.
+                        Duration duration = new Duration(
+                            value: info.Spread.Info.Duration.Value,
+                            offset: info.Spread.Info.Duration.Offset.Value + info.TaskOffset,
+                            constraint: (DurationConstraint)info.Spread.Info.Duration.Constraint + info.TaskOffset);
                         foreach (var pair in LoadingCurveDistribution(
-                            info.Spread.Info.Amount,
+                            amount,
                             key,
-                            info.Spread.Info.Duration,
+                            duration,
                             info.Period,
                             info.Timescale,
                             info.Precision.Value))
