@@ -361,9 +361,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
           return 0;
         }
 
-        // When the monthly rate applies, whole months are removed first, so weeks count only the
-        // remainder. For example, 40 days leaves 10, which is 1 week, or 7 days.
-        return UseMonthlyRate
+        // When the monthly rate or monthly quantity applies, whole months are removed first, so weeks
+        // count only the remainder. For example, 40 days leaves 10, which is 1 week, or 7 days.
+        return UseMonthlyRate || EnableMonthlyQty
           ? Math.Floor((Days - (Months * DaysPerMonth)) / DaysPerWeek) * DaysPerWeek
           : Math.Floor(Days / DaysPerWeek) * DaysPerWeek;
 
@@ -379,7 +379,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
           return 0;
         }
 
-        return UseMonthlyRate
+        return UseMonthlyRate || EnableMonthlyQty
           ? Math.Floor((Days - (Months * DaysPerMonth)) / DaysPerWeek)
           : Math.Floor(Days / DaysPerWeek);
       }
