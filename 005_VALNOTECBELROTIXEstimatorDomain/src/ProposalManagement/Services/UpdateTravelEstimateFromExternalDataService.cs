@@ -239,17 +239,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
                     // overloads without a rate.
                     if (travelRateTable.Timescale == VALNOTEC.ProPricer.Data.TimeUnit.Monthly)
                     {
-                        // The || short-circuits: once the first rate reports a change, rates 2 and
-                        // 3 are not attempted for that expense. Rates 2 and 3 apply only to
+                        // Each rate is attempted for the expense, whether or not an earlier one
+                        // reported a change. Rates 2 and 3 apply only to
                         // rental-car expenses.
-                        rowUpdated = estimate.UpdateExpenseRate(sourceElement.Expense, sourceElement.RatesInfo.DefaultRate) ||
-                            (expenseDefinition.Type.IsRentalCar() && estimate.UpdateExpenseRate2(sourceElement.Expense, sourceElement.RatesInfo2.DefaultRate)) ||
+                        rowUpdated = estimate.UpdateExpenseRate(sourceElement.Expense, sourceElement.RatesInfo.DefaultRate) |
+                            (expenseDefinition.Type.IsRentalCar() && estimate.UpdateExpenseRate2(sourceElement.Expense, sourceElement.RatesInfo2.DefaultRate)) |
                             (expenseDefinition.Type.IsRentalCar() && estimate.UpdateExpenseRate3(sourceElement.Expense, sourceElement.RatesInfo3.DefaultRate));
                     }
                     else
                     {
-                        rowUpdated = estimate.UpdateExpenseRate(sourceElement.Expense) ||
-                            (expenseDefinition.Type.IsRentalCar() && estimate.UpdateExpenseRate2(sourceElement.Expense)) ||
+                        rowUpdated = estimate.UpdateExpenseRate(sourceElement.Expense) |
+                            (expenseDefinition.Type.IsRentalCar() && estimate.UpdateExpenseRate2(sourceElement.Expense)) |
                             (expenseDefinition.Type.IsRentalCar() && estimate.UpdateExpenseRate3(sourceElement.Expense));
                     }
 
