@@ -50,9 +50,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.SystemSettings.Model
 
         protected override IEnumerable<object> GetValueObjectAttributes()
         {
-            // Equality compares the footer and the array object, not the headline values one by
-            // one.
-            return new List<object> { reportFooter, headLines };
+            // Equality compares the footer and the headline values one by one.
+            var attributes = new List<object> { reportFooter };
+            attributes.AddRange(headLines);
+            return attributes;
         }
 
         public ReportOptionsSnapshot GetSnapshot()
@@ -60,7 +61,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.SystemSettings.Model
             return new ReportOptionsSnapshot
             {
                 ReportFooter = reportFooter.Value,
-                HeadLines = headLines.Select(x => x.Value).ToArray()
+                HeadLines = headLines.Select(x => x?.Value).ToArray()
             };
         }
     }
