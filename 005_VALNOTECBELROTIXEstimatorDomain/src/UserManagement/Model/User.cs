@@ -10,7 +10,7 @@ using StandardName = VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects.Stand
 namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
     /// <summary>
     /// Aggregate root for a user account; either a password or an external id is kept, chosen by
-    /// the login type fixed at construction.
+    /// the current login type.
     /// </summary>
     public sealed class User : AggregateRoot, ITaggableSource {
         private EmailAddress email;
@@ -52,8 +52,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
             this.disabled = disabled;
             this.loginType = loginType;
             this.securityRoleId = securityRoleId;
-            // Strategies are picked once from the initial login type; changing LoginType later
-            // does not replace them.
+            // Strategies are picked from the login type here and replaced when LoginType changes.
             this.passwordStrategy = GetUserPasswordStrategyFor(loginType);
             this.externalIdStrategy = GetUserExternalIdStrategyFor(loginType);
         }
@@ -123,10 +122,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model {
         public UserLoginType LoginType { get { return this.loginType; } }
 
         public void Update(UserLoginType loginType) {
-            // Only the stored type changes; the password and external id strategies chosen in the
-            // constructor stay as they were.
+            // The password and external id strategies follow the new login type.
             if(this.loginType == loginType) { return; }
             this.loginType = loginType;
+            this.passwordStrategy = GetUserPasswordStrategyFor(loginType);
+            this.externalIdStrategy = GetUserExternalIdStrategyFor(loginType);
         }
 
         public UserExternalId ExternalId { get { return this.externalId; } }
