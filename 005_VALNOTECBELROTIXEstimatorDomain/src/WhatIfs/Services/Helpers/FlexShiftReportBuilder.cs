@@ -274,7 +274,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
         task.Duration.Offset, newProposalPeriod.GetDuration().Value);
 
       Duration estimatedIntervalDuration = new Duration(futureIntervalDuration.Value - estimate.Duration.Offset,
-        task.Duration.Offset, futureIntervalDuration.Value.Value);
+        estimate.Duration.Offset, futureIntervalDuration.Value.Value);
 
       IDurationConverterService durationConverter = this.provider.GetService<IDurationConverterService>();
       Period futureEstimatePeriod = durationConverter.ConvertFrom(futureIntervalDuration, newProposalPeriod);
