@@ -141,15 +141,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
     }
 
     /// <summary>
-    /// Unlike the pool lookup, the conflicted lookup here has no ?. so an id missing from both
-    /// lists throws NullReferenceException.
+    /// Like the pool lookup, both lookups use ?. so an id missing from both lists yields a null
+    /// name.
     /// </summary>
     private ResourceChangesReportItemValue GetRateBand(ResourceChangesItemResult item, RateBandLibrary library)
     {
       var rateBandName = string.IsNullOrEmpty(item.Settings.RateBand.Value)
         ? null
         : library.GetRateBandBy(new EntityId(Guid.Parse(item.Settings.RateBand.Value)))?.Name.Value ??
-          library.GetConflictedRateBandBy(new EntityId(Guid.Parse(item.Settings.RateBand.Value))).Name.Value;
+          library.GetConflictedRateBandBy(new EntityId(Guid.Parse(item.Settings.RateBand.Value)))?.Name.Value;
       return
         new ResourceChangesReportItemValue()
         {
@@ -159,15 +159,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
     }
 
     /// <summary>
-    /// Same rule as GetRateBand: an id absent from both the regular and conflicted calendars throws
-    /// rather than returning null.
+    /// Same rule as GetRateBand: an id absent from both the regular and conflicted calendars yields
+    /// a null name.
     /// </summary>
     private ResourceChangesReportItemValue GetAccountingCalendar(ResourceChangesItemResult item, AccountingCalendarLibrary library)
     {
       var accountingCalendarName = string.IsNullOrEmpty(item.Settings.AccountingCalendar.Value)
         ? null
         : library.GetAccountingCalendarBy(new EntityId(Guid.Parse(item.Settings.AccountingCalendar.Value)))?.Name.Value ??
-          library.GetConflictedAccountingCalendarBy(new EntityId(Guid.Parse(item.Settings.AccountingCalendar.Value))).Name.Value;
+          library.GetConflictedAccountingCalendarBy(new EntityId(Guid.Parse(item.Settings.AccountingCalendar.Value)))?.Name.Value;
       return
         new ResourceChangesReportItemValue()
         {
@@ -177,8 +177,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
     }
 
     /// <summary>
-    /// One output entry per input field, in input order; an unknown field id gives a null Name, but
-    /// a concrete value then fails on the null field.
+    /// One output entry per input field, in input order; an unknown field id gives a null Name, and
+    /// a concrete value then gives a null Value.
     /// </summary>
     private List<ResourceChangesReportResourceFieldInfo> GetExternalResourceFields(List<ResourceChangesResourceFieldInfoParameter> source, ResourceFieldLibrary rfLibrary)
     {
@@ -200,9 +200,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services.Helpers
           var value =
             string.IsNullOrEmpty(item.Value.Value)
             ? null
-            : externalResourceField.GetValueBy(new EntityId(Guid.Parse(item.Value.Value)))
-              ?? externalResourceField.GetConflictedValueBy(new EntityId(Guid.Parse(item.Value.Value)));
-          resourceField.Value.Value = (string)value.Name;
+            : externalResourceField?.GetValueBy(new EntityId(Guid.Parse(item.Value.Value)))
+              ?? externalResourceField?.GetConflictedValueBy(new EntityId(Guid.Parse(item.Value.Value)));
+          resourceField.Value.Value = value == null ? null : (string)value.Name;
         }
 
         resourceFields.Add(resourceField);
