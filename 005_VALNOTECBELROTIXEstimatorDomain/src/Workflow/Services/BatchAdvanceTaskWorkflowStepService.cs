@@ -83,7 +83,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
                     // A step override with a non-null user list replaces the step's own assignees
                     // for this task only, even if that list is empty.
                     var associatedUsers = stepOverride?.AssociatedUsers != null ? stepOverride.AssociatedUsers : currentStep.AssociatedUsers;
-                    if (!userIsAdmin && !associatedUsers.Any(a => a.User == context.UserId))
+                    var isAdminForStep = userIsAdmin && currentStep.Workflow.Equals(workflow.Id);
+                    if (!isAdminForStep && !associatedUsers.Any(a => a.User == context.UserId))
                         throw new UserCantAdvanceByAssociatedUserException();
 
                     // The next step is found by position, so a task on position 3 moves to
