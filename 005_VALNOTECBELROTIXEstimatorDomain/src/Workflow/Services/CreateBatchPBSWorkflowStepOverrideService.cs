@@ -57,8 +57,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
       // Finally process the overrides
       foreach (CreatePBSWorkflowOverride stepOverride in overrides)
       {
-        // Users stay null when none are given, so CreatePBS receives null here but an empty
-        // sequence in the other overload.
+        // Users stay null when none are given, so CreatePBS receives null here as in the
+        // other overload.
         IEnumerable<AssociatedUser> users = null;
         if (stepOverride.AssociatedUsers != null)
         {
@@ -111,9 +111,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
         EntityId pbsId = overridePair.Key;
         foreach (CreatePBSWorkflowOverride stepOverride in overridePair.Value)
         {
-          // Starts empty rather than null, so an override with no users passes an empty sequence
-          // to CreatePBS.
-          IEnumerable<AssociatedUser> users = Enumerable.Empty<AssociatedUser>();
+          // Starts null, so an override with no users passes null to CreatePBS as in the
+          // other overload.
+          IEnumerable<AssociatedUser> users = null;
           if (stepOverride.AssociatedUsers != null)
           {
             // User checks still run inside the loop, so an unknown or repeated user fails after
