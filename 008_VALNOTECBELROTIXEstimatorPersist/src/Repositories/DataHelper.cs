@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
@@ -88,12 +90,48 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return null;
             }
 
-            var bf = new BinaryFormatter();
+            var bf = new BinaryFormatter { Binder = new CustomDataBinder(typeof(T).Assembly) };
             using (var ms = new MemoryStream(storedData))
             {
                 var data = (T[])bf.Deserialize(ms);
 
                 return data;
+            }
+        }
+
+        private sealed class CustomDataBinder : SerializationBinder
+        {
+            private readonly Assembly _allowedAssembly;
+
+            public CustomDataBinder(Assembly allowedAssembly)
+            {
+                _allowedAssembly = allowedAssembly;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName, true);
+                if (IsAllowed(type))
+                {
+                    return type;
+                }
+
+                throw new SerializationException("Type is not allowed in custom data: " + typeName);
+            }
+
+            private bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+
+                if (type.Assembly == _allowedAssembly || type == typeof(string))
+                {
+                    return true;
+                }
+
+                return type.IsValueType && (!type.IsGenericType || type.GetGenericArguments().All(IsAllowed));
             }
         }
         #endregion
