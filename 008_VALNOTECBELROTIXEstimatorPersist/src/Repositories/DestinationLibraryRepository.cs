@@ -83,7 +83,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories {
             UpdateDestinations(data.Id, snapshot);
 
             destinationLibrary.LastSync = snapshot.LastSync;
-            Context.DestinationLibrarySet.Update(destinationLibrary);
+            if(Context.Entry(destinationLibrary).State != EntityState.Added) {
+                Context.DestinationLibrarySet.Update(destinationLibrary);
+            }
         }
 
         public virtual void Delete(DestinationLibrary data) {
@@ -225,7 +227,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories {
             }
 
             if(updateDestinations.Count > 0) {
-                Context.DestinationSet.UpdateRange(updateDestinations);
+                Context.DestinationSet.UpdateRange(updateDestinations.Where(d => Context.Entry(d).State != EntityState.Added));
             }
 
             // Removing an entity that is still only Added makes EF Core detach it rather than
