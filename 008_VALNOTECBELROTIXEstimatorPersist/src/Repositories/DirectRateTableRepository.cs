@@ -146,7 +146,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             // SingleOrDefaultAsync throws if a proposal has more than one direct rate table, so at
             // most one per proposal is assumed.
-            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value);
+            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value)
+                      ?? Context.ChangeTracker.Entries<DirectRateTableData>()
+                          .SingleOrDefault(e => e.State == EntityState.Added && e.Entity.ProposalId == proposal.Value)?.Entity;
             if (drt == null)
             {
                 return conflictedIds;
@@ -777,11 +779,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 if (snapshot.Rates == null || snapshot.Rates.Count == 0)
                 {
-                    // If the container has no rates at all, the method stops here, and later
-                    // snapshots in the list are not processed.
+                    // If the container has no rates at all, there is nothing to remove, and the
+                    // next snapshot in the list is processed.
                     if (container.Rates == null || container.Rates.Count == 0)
                     {
-                        return;
+                        continue;
                     }
                     var dto = container.Rates.FirstOrDefault(i => i.IndirectElement == snapshot.IndirectElement);
                     if (dto != null)
