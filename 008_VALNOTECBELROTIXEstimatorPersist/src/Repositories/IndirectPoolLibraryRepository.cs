@@ -170,18 +170,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         private void CreateIndirectPools(EntityId indirectPoolLibraryId, IndirectPoolLibrarySnapshot snapshot)
         {
-            // Only when both lists are null is there nothing to add; if just one is null, the
-            // Select on it throws.
+            // Only when both lists are null is there nothing to add; if just one is null, it is
+            // treated as empty.
             if(snapshot.IndirectPools == null && snapshot.ConflictedIndirectPools == null)
             {
                 return;
             }
-            var indirectPools = snapshot.IndirectPools.Select(i =>
+            var indirectPools = snapshot.IndirectPools?.Select(i =>
                 {
                    var data = i.GetData();
                    data.IndirectPoolLibraryId = (Guid)indirectPoolLibraryId;
                    return data;
-                }).ToList();
+                }).ToList() ?? new List<IndirectPoolData>();
+            if(snapshot.ConflictedIndirectPools != null)
             indirectPools.AddRange(snapshot.ConflictedIndirectPools.Select(i => {
                var data = i.GetData();
                data.IndirectPoolLibraryId = (Guid)indirectPoolLibraryId;
