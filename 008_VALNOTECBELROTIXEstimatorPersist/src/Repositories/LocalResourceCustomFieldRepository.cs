@@ -74,12 +74,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return true;
             }
 
-            // Unsaved added fields are matched by name only, not by proposal, so a pending field
-            // in another proposal also counts as a match.
+            // Unsaved added fields are matched by name and proposal.
             return Context
                 .ChangeTracker
                 .Entries<LocalResourceCustomFieldData>()
-                .Any(e => e.State == Microsoft.EntityFrameworkCore.EntityState.Added && e.Entity.Name == name.Value);
+                .Any(e => e.State == Microsoft.EntityFrameworkCore.EntityState.Added && e.Entity.Name == name.Value && e.Entity.ProposalDataId == proposal.Value);
         }
 
         /// <summary>
@@ -173,15 +172,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Select(r => LocalResourceCustomField.Factory.CreateFrom(DataHelper.GetSnapshot(r)))
                 .ToListAsync();
 
-            // Unsaved added fields are returned only when the database yields no fields for the
-            // proposal; otherwise pending additions are left out of the result.
-            if (fields == null || !fields.Any())
+            // Unsaved added fields are appended to the fields the database yields for the
+            // proposal.
+            if (fields != null)
             {
                 // Fields from the change tracker keep tracking order, unlike the database results,
                 // which are sorted by Position.
-                fields = (from e in Context.ChangeTracker.Entries<LocalResourceCustomFieldData>()
+                fields.AddRange(from e in Context.ChangeTracker.Entries<LocalResourceCustomFieldData>()
                           where e.State == Microsoft.EntityFrameworkCore.EntityState.Added && e.Entity.ProposalDataId == proposal.Value && !deleted.Contains(e.Entity)
-                          select LocalResourceCustomField.Factory.CreateFrom(DataHelper.GetSnapshot(e.Entity))).ToList();
+                          select LocalResourceCustomField.Factory.CreateFrom(DataHelper.GetSnapshot(e.Entity)));
             }
 
             return fields;
