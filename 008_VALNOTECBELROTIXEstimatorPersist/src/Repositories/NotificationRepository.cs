@@ -150,7 +150,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         h.taskEvent.TaskActivityId == activity.Value).AsEnumerable()
                         .Select(r => new { EventInfoSnapshot = DataHelper.GetSnapshot(r.taskEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification)) })
-                        .Where(r => (r.EventInfoSnapshot.Data as Domain.Collaboration.Model.Data.TaskReplyAddedData).Comment == replyId.Value)
+                        .Where(r => (r.EventInfoSnapshot.Data as Domain.Collaboration.Model.Data.TaskReplyAddedData).Reply == replyId.Value)
                         .Select(r => r.Notification);
             }
             if (type == Data.Collaboration.ActivityType.PBS)
@@ -162,7 +162,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         h.pbsEvent.PBSActivityId == activity.Value).AsEnumerable()
                         .Select(r => new { EventInfoSnapshot = DataHelper.GetSnapshot(r.pbsEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification)) })
-                        .Where(r => (r.EventInfoSnapshot.Data as Domain.Collaboration.Model.Data.ProposalBreakdownStructureReplyAddedData).Comment == replyId.Value)
+                        .Where(r => (r.EventInfoSnapshot.Data as Domain.Collaboration.Model.Data.ProposalBreakdownStructureReplyAddedData).Reply == replyId.Value)
                         .Select(r => r.Notification);
             }
             throw new ArgumentException();
