@@ -37,7 +37,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             // The projection leaves out Content, so the file bytes are not read when an attachment
             // is looked up for removal.
-            var data = await Context.PBSAttachmentContentSet
+            var data = Context.PBSAttachmentContentSet.Local.FirstOrDefault(t => t.Id == pbsBOEAttachment.Id.Value)
+                 ?? await Context.PBSAttachmentContentSet
                  .Select(x => new PBSAttachmentContentData()
                  {
                      Id = x.Id,
@@ -47,7 +48,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                  Size = x.Size
                  })
                  .SingleOrDefaultAsync(t => t.Id == pbsBOEAttachment.Id.Value);
-            Context.PBSAttachmentContentSet.Remove(data);
+            if (data != null)
+                Context.PBSAttachmentContentSet.Remove(data);
         }
 
         public async Task<bool> NameExistsAsync(Guid pbs, string fileName)
@@ -220,6 +222,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // is raised.
             if (item != null && sourceContent != null)
             {
+                item.Size = sourceContent.Size;
                 item.Content = sourceContent?.Content;
             }
 
