@@ -140,14 +140,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (pbsBOE.Size == null)
                 return null;
             PBSContentData content= null;
-            // An entity already edited in this context wins over the database, so unsaved content
+            // An entity already added or edited in this context wins over the database, so unsaved content
             // from UpdateAsync or CopyContentAsync is returned rather than the stored copy.
             var trackedContent = Context.ChangeTracker.Entries<PBSContentData>()
-                .Any(e => e.State == EntityState.Modified && e.Entity.Id == pbsBOE.Id.Value);
+                .Any(e => (e.State == EntityState.Modified || e.State == EntityState.Added) && e.Entity.Id == pbsBOE.Id.Value);
             if (trackedContent)
             {
                 content = Context.ChangeTracker.Entries<PBSContentData>().FirstOrDefault(e =>
-                    e.State == EntityState.Modified && e.Entity.Id == pbsBOE.Id.Value && e.Entity.Size > 0)?.Entity;
+                    (e.State == EntityState.Modified || e.State == EntityState.Added) && e.Entity.Id == pbsBOE.Id.Value && e.Entity.Size > 0)?.Entity;
             }
             else
             {
