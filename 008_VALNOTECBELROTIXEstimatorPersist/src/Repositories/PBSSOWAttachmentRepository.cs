@@ -59,6 +59,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                   .SingleOrDefaultAsync(t => t.Id == pbsSOWAttachment.Id.Value)
                   .ConfigureAwait(false);
 
+         if (contentData == null)
+         {
+            // Covers an attachment added earlier in the same unit of work that is not yet in the
+            // database.
+            contentData = Context.ChangeTracker.Entries<PBSAttachmentContentData>()
+               .FirstOrDefault(e => e.State == Microsoft.EntityFrameworkCore.EntityState.Added && e.Entity.Id == pbsSOWAttachment.Id.Value)?.Entity;
+         }
+
+         if (contentData == null) return;
+
          Context.PBSAttachmentContentSet.Remove(contentData);
       }
 
