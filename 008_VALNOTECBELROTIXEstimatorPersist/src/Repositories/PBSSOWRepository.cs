@@ -135,11 +135,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 return null;
             }
-            // Unsaved edits win: if the change tracker holds a modified entry for this id, the
-            // database is not queried, and a modified entry with empty or null size yields null
+            // Unsaved edits win: if the change tracker holds a modified or added entry for this id, the
+            // database is not queried, and such an entry with empty or null size yields null
             // rather than falling back to stored content.
-            var document = Context.ChangeTracker.Entries<PBSContentData>().Any(e => e.State == EntityState.Modified && e.Entity.Id == pbsSOW.Id.Value) ? 
-                Context.ChangeTracker.Entries<PBSContentData>().FirstOrDefault(e => e.State == EntityState.Modified && e.Entity.Id == pbsSOW.Id.Value && e.Entity.Size != null && e.Entity.Size > 0)?.Entity
+            var document = Context.ChangeTracker.Entries<PBSContentData>().Any(e => (e.State == EntityState.Modified || e.State == EntityState.Added) && e.Entity.Id == pbsSOW.Id.Value) ? 
+                Context.ChangeTracker.Entries<PBSContentData>().FirstOrDefault(e => (e.State == EntityState.Modified || e.State == EntityState.Added) && e.Entity.Id == pbsSOW.Id.Value && e.Entity.Size != null && e.Entity.Size > 0)?.Entity
                         :
                 await Context.PBSContentSet.AsNoTracking().FirstOrDefaultAsync(c => c.Id == pbsSOW.Id.Value && c.Size != null && c.Size > (long?)0);
 
