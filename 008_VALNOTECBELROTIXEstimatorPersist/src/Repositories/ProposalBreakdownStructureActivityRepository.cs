@@ -159,11 +159,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             cache = cache ?? new ProposalBreakdownStructureActivityFeedCache();
 
-            // If the cache holds any feed of this proposal, the whole cache content is returned,
-            // including feeds of other proposals that may share the cache.
+            // If the cache holds any feed of this proposal, the cached feeds of this proposal are
+            // returned.
             if (cache.Any(e => e.Value.ProposalId == proposalId))
             {
-                return cache.Elements.Select(e => e.Data);
+                return cache.Elements.Where(e => e.ProposalId == proposalId).Select(e => e.Data);
             }
 
             // Read without tracking. These entities are only turned into snapshots.
@@ -204,8 +204,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Data = f
             })));
 
-            // Returns everything in the cache, not only the feeds just loaded.
-            return cache.Elements.Select(e => e.Data);
+            // Returns the cached feeds of this proposal.
+            return cache.Elements.Where(e => e.ProposalId == proposalId).Select(e => e.Data);
         }
 
         public virtual async Task<IEnumerable<Tuple<ProposalBreakdownStructureActivityFeed, ProposalBreakdownStructure>>> FindByPBSListAsync(
@@ -229,7 +229,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             var pbsData = pbsList.ToDictionary(pbs => pbs.Id.Value);
             var cmd = Context.PBSActivitySet.AsNoTracking().Where(a => ids.Any(id => id == a.PBSId));
 
-            await cmd.ForEachAsync(async a =>
+            foreach (var a in await cmd.ToListAsync())
             {
                 // No user resolver is passed, so these snapshots are built without resolving user
                 // names.
@@ -237,7 +237,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 results.Add(new Tuple<ProposalBreakdownStructureActivityFeed, ProposalBreakdownStructure>(
                     ProposalBreakdownStructureActivityFeed.Factory.CreateFrom(snapshot),
                     pbsData[a.PBSId]));
-            });
+            }
 
             return results;
         }
@@ -405,7 +405,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
         private void DeleteNotifications(IEnumerable<ProposalBreakdownStructureActivityFeed> feeds)
         {
-            var ids = feeds.Select(f => f.Id.Value);
+            var ids = feeds.Select(f => f.Source.Value);
 
             var root = Context.ProposalBreakdownStructureSet
                 .Where(p => ids.Any(id => id == p.Id))
