@@ -58,6 +58,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             }
 
+            if (dataRead == null)
+            {
+                return null;
+            }
+
             var retScheme = ProposalGeneralInfo.Factory.CreateFrom(DataHelper.GetSnapshot(dataRead));
 
             cache.Add(retScheme.Id, retScheme);
