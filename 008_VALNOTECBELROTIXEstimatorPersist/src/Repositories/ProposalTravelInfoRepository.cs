@@ -38,7 +38,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
 
             // If neither the database nor the local added entries hold a row for the proposal,
-            // snapshotData stays null here.
+            // snapshotData stays null here and null is returned.
+            if (snapshotData == null)
+            {
+                return null;
+            }
+
             return ProposalTravelInfo.Factory.CreateFrom(snapshotData.GetSnapshot());
         }
 
