@@ -167,7 +167,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (snapshot.RateBands == null && snapshot.ConflictedRateBands == null)
                 return;
 
-            var rateBands = snapshot.RateBands.Select(r =>
+            var rateBands = snapshot.RateBands?.Select(r =>
             {
                 var data = r.GetData();
                 // Each band is tied to its library here, so rows are linked whatever id the band
@@ -175,17 +175,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 data.RateBandLibraryId = rateBandLibraryId;
                 return data;
             })
-                                              .ToList();
+                                              .ToList() ?? new List<RateBandData>();
 
             // Conflicted bands go into the same set as regular ones and differ only by the flag
             // set here.
-            rateBands.AddRange(snapshot.ConflictedRateBands.Select(r =>
+            rateBands.AddRange(snapshot.ConflictedRateBands?.Select(r =>
             {
                 var data = r.GetData();
                 data.RateBandLibraryId = rateBandLibraryId;
                 data.Conflicted = true;
                 return data;
-            }));
+            }) ?? Enumerable.Empty<RateBandData>());
 
             Context.RateBandSet.AddRange(rateBands);
         }
