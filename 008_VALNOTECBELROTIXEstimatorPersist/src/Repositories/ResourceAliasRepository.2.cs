@@ -120,19 +120,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // These loads put the rows into the change tracker. FindAsync in the merge steps can
             // then resolve related entities from the tracker instead of making one round trip per
             // key.
-            await Task.WhenAll(
-                context.Set<ResourceData>().Where(resourcefilter).LoadAsync(),
-                context.Set<IndirectPoolData>().Where(poolfilter).LoadAsync(),
-                context.Set<RateBandData>().Where(regionfilter).LoadAsync(),
-                context.Set<AliasResourceFieldInfoData>().Where(fieldfilter).LoadAsync(),
-                context.Set<AccountingCalendarData>().Where(calendarfilter).LoadAsync(),
+            await context.Set<ResourceData>().Where(resourcefilter).LoadAsync();
+            await context.Set<IndirectPoolData>().Where(poolfilter).LoadAsync();
+            await context.Set<RateBandData>().Where(regionfilter).LoadAsync();
+            await context.Set<AliasResourceFieldInfoData>().Where(fieldfilter).LoadAsync();
+            await context.Set<AccountingCalendarData>().Where(calendarfilter).LoadAsync();
 
-                dbset.Where(rmadfilter).LoadAsync(),
-                context.Set<IndirectPoolData>().Where(irmadfilter).LoadAsync(),
-                context.Set<RateBandData>().Where(brmadfilter).LoadAsync(),
-                context.Set<AliasResourceFieldInfoData>().Where(frmadfilter).LoadAsync(),
-                context.Set<AccountingCalendarData>().Where(crmadfilter).LoadAsync()
-            );
+            await dbset.Where(rmadfilter).LoadAsync();
+            await context.Set<IndirectPoolData>().Where(irmadfilter).LoadAsync();
+            await context.Set<RateBandData>().Where(brmadfilter).LoadAsync();
+            await context.Set<AliasResourceFieldInfoData>().Where(frmadfilter).LoadAsync();
+            await context.Set<AccountingCalendarData>().Where(crmadfilter).LoadAsync();
 
             // This runs a database query at this point. Every stored alias with no resource is
             // removed in the same save, whether or not the client sent it.
