@@ -109,11 +109,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 .Distinct()
                 .ToList();
 
-            // The query itself has no proposal condition. Selection is left to ExtendedFilter,
+            // The queries are limited to this proposal. Further selection is left to ExtendedFilter,
             // which also receives the tracked localIds.
             List<Guid> aliasFieldResourceAltRateBandIds = (await Context.AliasResourceFieldInfoSet.AsNoTracking()
                 .Include(e => e.ResourceAlias)
                 .ThenInclude(e => e.ProposalBreakdownStructure)
+                .Where(e => e.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value)
                 .Select(bs => new
                 {
                     bs.ResourceAliasId,
@@ -127,6 +128,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             List<Guid> travelAliasFieldResourceAltRateBandIds = (await Context.TravelResourceFieldInfoSet.AsNoTracking()
                 .Include(e => e.Travel)
                 .ThenInclude(e => e.ProposalBreakdownStructure)
+                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value)
                 .Select(bs => new
                 {
                     ResourceAliasId = bs.TravelId,
@@ -139,7 +141,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             var fieldRateBandIds = aliasFieldResourceAltRateBandIds.Concat(travelAliasFieldResourceAltRateBandIds);
 
-            IEnumerable<Guid> rateBandsToRemove = conflictedIdList.Concat(localIds).Concat(fieldRateBandIds.Select(id => id)).Distinct();
+            IEnumerable<Guid> rateBandsToRemove = localIds.Concat(fieldRateBandIds.Select(id => id)).Distinct();
 
             // The result is a new list, so callers never see their input sequence modified.
             var entityIds = conflictedIds.ToList();
