@@ -144,11 +144,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (cache == null) cache = new TaskActivityFeedCache();
 
             // If any cached feed belongs to this proposal, the whole proposal is treated as loaded
-            // and no query runs. The result is every element in the cache, so feeds cached for
-            // other proposals are returned as well.
+            // and no query runs. The result is the cached elements tagged with this proposal.
             if (cache.Any(e => e.Value.ProposalId == proposalId))
             {
-                return cache.Elements.Select(e => e.Data);
+                return cache.Elements.Where(e => e.ProposalId == proposalId).Select(e => e.Data);
             }
 
             var caches = await Context.TaskActivitySet
@@ -179,7 +178,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // cache.
             cache.AddRange( feeds.Select(f => new KeyValuePair<EntityId, TaskActivityFeedInfo>(f.Id, new TaskActivityFeedInfo { ProposalId = proposalId, Data = f})));
 
-            return cache.Elements.Select(e => e.Data);
+            return cache.Elements.Where(e => e.ProposalId == proposalId).Select(e => e.Data);
 
         }
 
@@ -198,10 +197,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             var ids = tasks.Select(t => t.Id.Value);
             var taskData = tasks.ToDictionary(pbs => pbs.Id.Value);
 
-            await Context.TaskActivitySet
+            var activities = await Context.TaskActivitySet
                 .AsNoTracking()
                 .Where(a => ids.Any(id => id == a.TaskId))
-                .ForEachAsync(async a =>
+                .ToListAsync();
+            foreach (var a in activities)
                 {
                     
                     // No user resolver is passed, so names of users in these snapshots are not
@@ -210,7 +210,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     // Keyed by task identifier; a duplicate task identifier in the input makes
                     // ToDictionary above throw ArgumentException.
                     result.Add(new Tuple<TaskActivityFeed, Domain.ProposalManagement.Model.Task>(TaskActivityFeed.Factory.CreateFrom(snapshot), taskData[a.TaskId]));
-                });
+                }
 
             return result;
         }
