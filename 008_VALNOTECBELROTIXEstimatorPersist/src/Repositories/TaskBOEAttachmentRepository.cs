@@ -239,6 +239,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // If either attachment is not found, the copy does nothing and raises no error.
             if (taskBOEAttachmentData != null && sourceContent != null)
             {
+                taskBOEAttachmentData.Size = sourceContent.Size;
                 taskBOEAttachmentData.Content = sourceContent?.Content;
             }
         }
