@@ -133,6 +133,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // No travel table for the proposal means nothing can reference the conflicted ids, so
             // all of them are reported as unused.
             var trt = await Context.TravelRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value);
+            // See if this is one we are adding here
+            if (trt == null)
+                trt = Context.ChangeTracker.Entries<TravelRateTableData>().SingleOrDefault(e => e.State == EntityState.Added && e.Entity.ProposalId == proposal.Value)?.Entity;
             if (trt == null)
                 return conflictedIds;
 
