@@ -22,6 +22,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
 
             var data = await Context.WorkflowSet
+              .Include(w => w.WorkflowAdmins)
               .SingleOrDefaultAsync(w => w.Id == id.Value);
 
             if (data == null)
