@@ -282,13 +282,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 case WorkflowLinkType.PBS:
                 {
                     var dataQuery = await this.Context.WorkflowStepPBSAssignmentSet.Where(t => ids.Contains(t.SourceId)).ToListAsync();                    
-                    if (dataQuery.Count == 0)
                     {
-                        // The tracked-but-unsaved entries are consulted only when the database
-                        // returned nothing at all. If even one source already has a stored row,
-                        // pending entries for the other sources are not included in the result.
-                        dataQuery = this.Context.ChangeTracker.Entries<WorkflowStepPBSAssignmentData>()
-                            .Where(e => e.State == EntityState.Added && ids.Contains(e.Entity.SourceId)).Select(e => e.Entity).ToList();
+                        // Tracked-but-unsaved entries are added for every source that has no
+                        // stored row; a stored row wins when both exist for the same source.
+                        var storedSources = dataQuery.Select(d => d.SourceId).ToList();
+                        dataQuery.AddRange(this.Context.ChangeTracker.Entries<WorkflowStepPBSAssignmentData>()
+                            .Where(e => e.State == EntityState.Added && ids.Contains(e.Entity.SourceId) && !storedSources.Contains(e.Entity.SourceId)).Select(e => e.Entity).ToList());
                     }
                     if (dataQuery != null)
                     {
@@ -299,10 +298,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 case WorkflowLinkType.Task:
                 {
                     var dataQuery = await this.Context.WorkflowStepTaskAssignmentSet.Where(t => ids.Contains(t.SourceId)).ToListAsync();
-                    if (dataQuery.Count == 0)
                     {
-                        dataQuery = this.Context.ChangeTracker.Entries<WorkflowStepTaskAssignmentData>()
-                            .Where(e => e.State == EntityState.Added && ids.Contains(e.Entity.SourceId)).Select(e => e.Entity).ToList();
+                        var storedSources = dataQuery.Select(d => d.SourceId).ToList();
+                        dataQuery.AddRange(this.Context.ChangeTracker.Entries<WorkflowStepTaskAssignmentData>()
+                            .Where(e => e.State == EntityState.Added && ids.Contains(e.Entity.SourceId) && !storedSources.Contains(e.Entity.SourceId)).Select(e => e.Entity).ToList());
                     }
                     if (dataQuery != null)
                     {
