@@ -153,7 +153,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             // SingleAsync throws when no override has this id, so updating an override that was
             // never created fails rather than inserting.
-            var pbsOverride = await this.Context.WorkflowStepPBSOverrideSet.SingleAsync(w => w.Id == stepOverride.Id.Value);
+            var pbsOverride = await this.Context.WorkflowStepPBSOverrideSet.Include(w => w.WorkflowPBSOverrideAssociatedUsers)
+                .SingleAsync(w => w.Id == stepOverride.Id.Value);
             var snapshot = stepOverride.GetSnapshot();
 
             // Users whose id is not among the snapshot's associated users are removed before
@@ -187,7 +188,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (stepOverride.Type != WorkflowLinkType.Task)
                 throw new InvalidOperationException();
 
-            var taskOverride = await this.Context.WorkflowStepTaskOverrideSet.SingleAsync(w => w.Id == stepOverride.Id.Value);
+            var taskOverride = await this.Context.WorkflowStepTaskOverrideSet.Include(w => w.WorkflowTaskOverrideAssociatedUsers)
+                .SingleAsync(w => w.Id == stepOverride.Id.Value);
             var snapshot = stepOverride.GetSnapshot();
 
             if (taskOverride.WorkflowTaskOverrideAssociatedUsers != null)
