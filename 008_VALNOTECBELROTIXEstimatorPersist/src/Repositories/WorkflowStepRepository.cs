@@ -145,7 +145,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 Context
                     .WorkflowStepSet
                     .Include(w => w.Workflow)
-                    .Include(w => w.Workflow)
+                    .Include(w => w.WorkflowStepAssociatedUsers)
                     .Where(w => w.Workflow.ProposalId == proposalId.Value)
                     .ToListAsync();
             
