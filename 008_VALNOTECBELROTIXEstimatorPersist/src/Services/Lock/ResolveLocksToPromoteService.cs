@@ -32,6 +32,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
                 await Context.TaskLockSet.Include(t => t.TaskData)
                     .Where(t => filter.Contains(t.TaskData.ProposalBreakdownStructureId))
                     .Select(t => t.LockId)
+                    .Distinct()
                     .ToArrayAsync();
 
             // With no task locks there is nothing to load, and the second query is skipped.
@@ -54,9 +55,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
                 .Where(l => promoteLocks.Contains(l.Id))
                 .ToArrayAsync();
             
-            // A lock id with no matching lock row, or the same lock held on several tasks, makes
-            // the counts differ. Either case fails the whole call rather than promoting a partial
-            // set.
+            // A lock id with no matching lock row makes the counts differ. That case fails the
+            // whole call rather than promoting a partial set.
             if (promoteLocks.Length != locksToPromoteData.Length)
             {
                 throw new InvalidOperationException("Invalid locks to promote");
