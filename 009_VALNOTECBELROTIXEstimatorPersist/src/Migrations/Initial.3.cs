@@ -626,6 +626,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                 constraints: table =>
                 {
                     table.PrimaryKey("PK_UserProfiles", x => x.RowID);
+                    table.UniqueConstraint("AK_UserProfiles_UserID", x => x.UserID);
                 });
 
             migrationBuilder.CreateTable(
