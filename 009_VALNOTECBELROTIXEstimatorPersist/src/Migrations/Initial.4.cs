@@ -40,6 +40,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                 "PK_Rates_RateBand_RateBandId",
                 "Rates");
 
+            migrationBuilder.DropTable(
+                "PBSFollower");
+
+            migrationBuilder.DropTable(
+                "RateBandTableElement");
+
             // Any rows in RateBand are lost here, and Down recreates the table empty.
             migrationBuilder.DropTable(
                 "RateBand");
