@@ -16,7 +16,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
         {
             migrationBuilder.DropIndex("IX_ContactInformation_Address_ProposalId", "ContactInformation");
             migrationBuilder.DropColumn("Discriminator", "ContactInformation");
-            migrationBuilder.DropColumn("ProposalId", "ContactInformation");
             migrationBuilder.DropColumn("Discriminator", "ClaimInformation");
             migrationBuilder.DropColumn("ProposalId", "ClaimInformation");
             migrationBuilder.DropColumn("Discriminator", "Address");
@@ -64,7 +63,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
             // The restored columns are non-nullable, so rows that exist at rollback get these
             // defaults instead of the values they held before Up ran.
             migrationBuilder.AddColumn<string>("Discriminator", "ContactInformation", nullable: false, defaultValue: "Main");
-            migrationBuilder.AddColumn<Guid>("ProposalId", "ContactInformation", nullable: false, defaultValue: new Guid("00000000-0000-0000-0000-000000000000"));
             migrationBuilder.AddColumn<string>("Discriminator", "ClaimInformation", nullable: false, defaultValue: "Applicant");
             migrationBuilder.AddColumn<Guid>("ProposalId", "ClaimInformation", nullable: false, defaultValue: new Guid("00000000-0000-0000-0000-000000000000"));
             migrationBuilder.AddColumn<string>("Discriminator", "Address", nullable: false, defaultValue: "Present");
