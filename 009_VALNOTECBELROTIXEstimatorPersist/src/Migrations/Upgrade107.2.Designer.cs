@@ -562,7 +562,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<bool?>("ConsumptionOptional")
                         .HasColumnType("bit");
 
-                    b.Property<decimal?>("GlobalDeliveryRatio")
+                    b.Property<decimal>("GlobalDeliveryRatio")
                         .HasColumnType("decimal(18,2)");
 
                     b.Property<decimal?>("IdentifierRatio")
@@ -577,14 +577,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<int?>("NumberOfReferences")
                         .HasColumnType("int");
 
-                    b.Property<decimal?>("ClusterDeliveryRatio")
+                    b.Property<decimal>("ClusterDeliveryRatio")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<decimal?>("IdentifierDeliveryRatio")
+                    b.Property<decimal>("IdentifierDeliveryRatio")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<int?>("Quarter")
-                        .HasColumnType("int");
+                    b.Property<string>("Quarter")
+                        .HasColumnType("nvarchar(max)");
 
                     b.Property<DateTime>("Version")
                         .IsRowVersion()
@@ -730,8 +730,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("EntryTransfer")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<string>("EstimatedEntryValue")
-                        .HasColumnType("nvarchar(max)");
+                    b.Property<decimal?>("EstimatedEntryValue")
+                        .HasColumnType("decimal(18,2)");
 
                     b.Property<DateTime?>("EstimatedTOP")
                         .HasColumnType("datetime2");
