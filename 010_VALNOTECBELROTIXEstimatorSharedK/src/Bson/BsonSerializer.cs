@@ -3,6 +3,7 @@ using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 
 namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Bson
 {
@@ -20,6 +21,8 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Bson
             using (var reader = new BsonDataReader(stream))
             {
                 var jsonSerializer = new JsonSerializer();
+                reader.ReadRootValueAsArray = jsonSerializer.ContractResolver.ResolveContract(typeof(T)) is JsonArrayContract
+                    || typeof(JArray).IsAssignableFrom(typeof(T));
                 return jsonSerializer.Deserialize<T>(reader);
             }
         }
