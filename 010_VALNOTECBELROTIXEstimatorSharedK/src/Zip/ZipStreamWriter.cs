@@ -25,20 +25,18 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Zip
                         {
                             using (var writer = new StreamWriter(zip.CreateEntry(entry.Name, CompressionLevel.Optimal).Open()))
                             {
-                                // Data is treated as a format string, so braces in the text must
-                                // be escaped or the call throws.
-                                writer.WriteLine(string.Format(entry.Data, entry));
+                                // Data is written verbatim.
+                                writer.Write(entry.Data);
                             }
                         }
                         else
                         {
                             ZipArchiveEntry dest = zip.CreateEntry(entry.Name, CompressionLevel.Optimal);
-                            var source = new MemoryStream(entry.Content);
+                            var source = new MemoryStream(entry.Content ?? new byte[0]);
                             using (BinaryWriter writer = new BinaryWriter(dest.Open()))
                             {
-                                // Content must not be null when Data is empty, or the write
-                                // throws.
-                                writer.Write(entry.Content);
+                                // A null Content is written as an empty entry.
+                                writer.Write(entry.Content ?? new byte[0]);
                             }
                         }
                     }
