@@ -275,9 +275,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
                 this.ErrorsManager.SafeAction("Creating Proposal Notes", () => AddNotes(target, source.Notes));
                 this.ErrorsManager.SafeAction("Creating Summary Fields", () => CreateSummaryFields(target, source.SummaryFieldDefinitions));
                 this.ErrorsManager.SafeAction("Creating Proposal Resource Fields", () => CreateResourceFields(target, source.ResourceFieldDefinitions));
-                // The value list for the SOW and BOE text elements is always read from the first
-                // summary field definition in the request, whatever field TextLinkField names.
-                this.ErrorsManager.SafeAction("Setting Summary Field Text", () => SetSummaryFieldText(target, source.TextLinkField, source.SummaryFieldDefinitions[0].ValueList));
+                // The value list for the SOW and BOE text elements is read from the summary field
+                // definition in the request that TextLinkField names.
+                this.ErrorsManager.SafeAction("Setting Summary Field Text", () => SetSummaryFieldText(target, source.TextLinkField, source.SummaryFieldDefinitions?.FirstOrDefault(d => d != null && d.Name == source.TextLinkField)?.ValueList ?? new Dictionary<string, SummaryFieldInfoDTO>()));
                 // This checkpoint stops before tasks are built if any property, override, note or
                 // field step failed. Tasks look up summary fields, resource fields and rate tables
                 // set above, so building them on a half-set proposal would only add follow-on
@@ -834,10 +834,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
                 return;
             }
 
-            // The direct rate table is read with no null check, so adding resources expects the
-            // proposal to have a direct rate table. Rate bands are only assigned when that table
-            // has a band rate table.
-            bool hasBandRateTable = proposal.DirectRateTable.GetBandRateTable() != null;
+            // Adding resources still expects the proposal to have a direct rate table. Rate bands
+            // are only assigned when that table has a band rate table.
+            bool hasBandRateTable = proposal.DirectRateTable != null && proposal.DirectRateTable.GetBandRateTable() != null;
             this.AddResources(target, task.Resources, hasBandRateTable);
         }
 
@@ -1049,7 +1048,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
                 return;
             }
 
-            bool hasBandRateTable = proposal.DirectRateTable.GetBandRateTable() != null;
+            bool hasBandRateTable = proposal.DirectRateTable != null && proposal.DirectRateTable.GetBandRateTable() != null;
             this.AddTravelAssignments(target, task.Travels, hasBandRateTable);
         }
 
@@ -1224,6 +1223,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             catch
             {
                 overrideRate.CancelEdit();
+                throw;
             }
         }
 
@@ -1263,6 +1263,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             catch
             {
                 overrideRate.CancelEdit();
+                throw;
             }
         }
 
@@ -1312,6 +1313,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             catch
             {
                 burdenOverride.CancelEdit();
+                throw;
             }
         }
 
@@ -1359,6 +1361,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
             catch
             {
                 travelOverride.CancelEdit();
+                throw;
             }
         }
 
