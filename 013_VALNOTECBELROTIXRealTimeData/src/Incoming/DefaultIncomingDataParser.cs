@@ -32,8 +32,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
             result.Token = GetPropertyValue(request, "Token");
             result.SerializedPayload = GetSerializedPayload(request);
 
-            // The handler is checked only after Token and Payload are read, so a missing Payload
-            // fails first.
+            // The handler is checked only after Token and Payload are read.
             if (string.IsNullOrEmpty(result.Handler))
             {
                 throw new IncomingDataException("No handler specified.");
@@ -56,8 +55,8 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
 
         private string GetSerializedPayload(JObject request)
         {
-            // A missing Payload gives a null token and throws here.
-            return GetProperty(request, "Payload").ToString();
+            // A missing Payload gives a null token and a null serialized payload.
+            return GetProperty(request, "Payload")?.ToString();
         }
 
         private JToken GetProperty(JObject request, string propertyName)
