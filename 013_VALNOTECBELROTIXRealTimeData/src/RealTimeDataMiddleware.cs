@@ -1,5 +1,6 @@
 using VALNOTEC.BELROTIX.RealTimeData.Sockets;
 using Microsoft.AspNetCore.Http;
+using System.IO;
 using System.Net.WebSockets;
 using System.Threading.Tasks;
 
@@ -36,33 +37,54 @@ namespace VALNOTEC.BELROTIX.RealTimeData
 
             webSocketHandler.OnConnected(socket);
 
-            // The callback is async but Receive takes an Action, so each handler call is not
-            // awaited and the loop reads the next frame while it may still run.
-            await Receive(socket, async (result, buffer) =>
+            // Each handler call is awaited before the loop reads the next frame.
+            try
             {
-                if (result.MessageType == WebSocketMessageType.Text)
+                await Receive(socket, async (result, buffer) =>
                 {
-                    await webSocketHandler.Receive(socket, result, buffer);
-                }
-                else if (result.MessageType == WebSocketMessageType.Close)
-                {
-                    await webSocketHandler.OnDisconnected(socket);
-                }
-            });
+                    if (result.MessageType == WebSocketMessageType.Text)
+                    {
+                        await webSocketHandler.Receive(socket, result, buffer);
+                    }
+                    else if (result.MessageType == WebSocketMessageType.Close)
+                    {
+                        await webSocketHandler.OnDisconnected(socket);
+                    }
+                });
+            }
+            catch (WebSocketException)
+            {
+                await webSocketHandler.OnDisconnected(socket);
+            }
         }
 
         private async Task Receive(WebSocket socket,
-            System.Action<WebSocketReceiveResult, byte[]> handleMessage)
+            System.Func<WebSocketReceiveResult, byte[], Task> handleMessage)
         {
             // One 8192-byte buffer per connection is reused for every frame. A longer text message
-            // arrives in several frames, and each frame is handled as a message of its own.
+            // arrives in several frames, which are joined and handled as one message.
             var buffer = new byte[8192];
-            // The loop stops once a close frame moves the socket out of the Open state.
-            while (socket.State == WebSocketState.Open)
+            using (var stream = new MemoryStream())
             {
-                var message = await socket.ReceiveAsync(new System.ArraySegment<byte>(buffer),
-                    System.Threading.CancellationToken.None);
-                handleMessage(message, buffer);
+                // The loop stops once a close frame moves the socket out of the Open state.
+                while (socket.State == WebSocketState.Open)
+                {
+                    var message = await socket.ReceiveAsync(new System.ArraySegment<byte>(buffer),
+                        System.Threading.CancellationToken.None);
+                    if (message.MessageType == WebSocketMessageType.Close)
+                    {
+                        await handleMessage(message, buffer);
+                        continue;
+                    }
+                    stream.Write(buffer, 0, message.Count);
+                    if (!message.EndOfMessage)
+                    {
+                        continue;
+                    }
+                    var whole = stream.ToArray();
+                    stream.SetLength(0);
+                    await handleMessage(new WebSocketReceiveResult(whole.Length, message.MessageType, true), whole);
+                }
             }
         }
     }
