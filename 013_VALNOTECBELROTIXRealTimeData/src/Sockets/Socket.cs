@@ -13,6 +13,8 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Sockets
     {
         private WebSocket source;
 
+        private readonly System.Threading.SemaphoreSlim sendLock = new System.Threading.SemaphoreSlim(1, 1);
+
         private Socket(Guid id, WebSocket socket)
         {
             // An empty Guid would collide as a key and a null source would fail on the first send,
@@ -45,7 +47,15 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Sockets
             }
 
             var bytes = Encoding.UTF8.GetBytes(message);
-            await this.source.SendAsync(new System.ArraySegment<byte>(bytes, 0, bytes.Length), WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            await this.sendLock.WaitAsync();
+            try
+            {
+                await this.source.SendAsync(new System.ArraySegment<byte>(bytes, 0, bytes.Length), WebSocketMessageType.Text, true, System.Threading.CancellationToken.None);
+            }
+            finally
+            {
+                this.sendLock.Release();
+            }
         }
 
         public async Task CloseAsync()
