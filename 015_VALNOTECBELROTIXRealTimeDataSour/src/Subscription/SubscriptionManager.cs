@@ -17,6 +17,8 @@ namespace VALNOTEC.BELROTIX.RealTimeData.SourceSubscription.Subscription
         /// </summary>
         private ConcurrentDictionary<Subscription, Subscription> items;
 
+        private readonly object getOrAddLock = new object();
+
         public SubscriptionManager()
         {
             items = new ConcurrentDictionary<Subscription, Subscription>();
@@ -26,18 +28,21 @@ namespace VALNOTEC.BELROTIX.RealTimeData.SourceSubscription.Subscription
             => items.Values;
 
         /// <summary>
-        /// The lookup and the add are not atomic; two concurrent callers may each build a
-        /// Subscription, and only the one TryAdd accepts gets the removal handler.
+        /// The lookup and the add run under one lock, so concurrent callers for the same pair
+        /// share the single stored Subscription.
         /// </summary>
         public Subscription GetOrAddSubscription(RealTimeDataSource source, string targetId)
         {
-            Subscription result = GetSubscription(source, targetId);
-            if (result == null)
+            lock (getOrAddLock)
             {
-                result = new Subscription(source, targetId);
-                Add(result);
+                Subscription result = GetSubscription(source, targetId);
+                if (result == null)
+                {
+                    result = new Subscription(source, targetId);
+                    Add(result);
+                }
+                return result;
             }
-            return result;
         }
 
         public Subscription GetSubscription(RealTimeDataSource source, string targetId)
