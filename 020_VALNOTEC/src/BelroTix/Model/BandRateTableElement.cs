@@ -326,7 +326,7 @@ namespace VALNOTEC.ProPricer.Model
 
 		private bool CanChangeElementInOverrideTable(bool deleting, RateBand rateBand, RateType rateType, Currency currency)
 		{
-			// Determine if the RateBand/RateType/Currency have changed since loading, only validate
+			// Determine if the RateBand/RateType/Currency have changed since loading; except on delete, only validate
 			// if they have, otherwise changing the description will be flagged as if the object is
 			// overriden elsewhere.
 			bool ShouldValidate()
@@ -340,6 +340,9 @@ namespace VALNOTEC.ProPricer.Model
 					return false;
 				// A new row in a persisted table is always checked, as an Add.
 				if (!(IsPersistent()))
+					return true;
+				// Deleting a persisted row is always checked.
+				if (deleting)
 					return true;
 
 				var oDB = editContext?.OriginalDataBuffer;
@@ -465,12 +468,12 @@ namespace VALNOTEC.ProPricer.Model
 					foreach (var baseElement in pending.GetAt(i).compositeRates.baseElements.items)
 					{
 						// A base whose rate band has no row in the table gives null here, and
-						// reading its data buffer would throw.
+						// is skipped.
 						var baseRate = baseElement.GetElement();
 						if (baseRate == element)
 							return true;
 						// Direct bases have no bases of their own, so only composites are queued.
-						if (baseRate.dataBuffer.Type == BandRateTableElementType.Composite)
+						if (baseRate != null && baseRate.dataBuffer.Type == BandRateTableElementType.Composite)
 							pending.Put(baseRate);
 					}
 				}
@@ -1822,10 +1825,12 @@ namespace VALNOTEC.ProPricer.Model
 				internal double CalculateRate(TimeFrame period)
 				{
 					double rate = 0;
-					// A base with no rate band, or whose rate is undefined for the period, adds 0.
-					if (dataBuffer.RateBand != null)
+					// A base with no rate band, with no row for its band, or whose rate is
+					// undefined for the period, adds 0.
+					var element = dataBuffer.RateBand != null ? GetElement() : null;
+					if (element != null)
 					{
-						var bandRate = GetElement().GetRate(period);
+						var bandRate = element.GetRate(period);
 						if (bandRate.IsDefined)
 							rate = bandRate.Value * dataBuffer.Factor;
 					}
