@@ -319,9 +319,9 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 						}
 					}
 					// For a persisted definition whose type is unchanged, the server's answer
-					// replaces the locally computed length rather than being combined with it.
+					// is combined with the locally computed length and the larger one is used.
 					byte ? lengthOrPrecision = GetMinLengthOrPrecision ( ) ;
-					return (byte)(lengthOrPrecision != null ? lengthOrPrecision .GetValueOrDefault ( ) : minLength) ;
+					return (byte)(lengthOrPrecision != null && lengthOrPrecision .GetValueOrDefault ( ) > minLength ? lengthOrPrecision .GetValueOrDefault ( ) : minLength) ;
 				}
 				// For non-text types the bound comes from the standard value list rather than from
 				// record values.
@@ -360,10 +360,10 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 						}
 					}
 				}
-				// As with length, the server's result wins over the local scan when one is
+				// As with length, the larger of the server's result and the local scan is
 				// returned.
 				byte ? lengthOrPrecision = GetMinLengthOrPrecision ( ) ;
-				return (byte)(lengthOrPrecision != null ? lengthOrPrecision .GetValueOrDefault ( ) : minPrecision) ;
+				return (byte)(lengthOrPrecision != null && lengthOrPrecision .GetValueOrDefault ( ) > minPrecision ? lengthOrPrecision .GetValueOrDefault ( ) : minPrecision) ;
 			}
 			
 			/// <summary>
