@@ -574,9 +574,8 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
     {
       var parent = IsSingleItemManager ? ParentManager.ResolveItem() : ParentManager.ResolveCore(id);
       var item = ResolveItemCore(parent);
-      // No null check here: if the parent cannot load content, item stays null and this line
-      // throws.
-      if (item.Id == id)
+      // If the parent cannot load content, item stays null and null is returned.
+      if (item != null && item.Id == id)
         return item;
       else
         return null;
