@@ -109,10 +109,14 @@ namespace VALNOTEC.ProPricer.Model
             {
                 Factor currentFactor = item.Factor;
                 // Factors belong to a library; across libraries the matching factor is looked up
-                // by name, and a missing one gives null.
+                // by name, and a missing one stops the copy.
                 if (!ReferenceEquals(this.Parent.Library, target.Parent.Library))
                 {
                     currentFactor = target.Parent.Library.Factors.Find(currentFactor.Name);
+                    if (currentFactor == null)
+                    {
+                        throw new ProPricerException(String.Format(BOPropertyExceptionMessage.Factor_NotInFactorTable, item.Factor.Name));
+                    }
                 }
 
                 FactorRateOverride targetOverride = target.CreateOverride(currentFactor);
