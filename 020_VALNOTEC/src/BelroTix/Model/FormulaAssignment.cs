@@ -819,7 +819,7 @@ namespace VALNOTEC.ProPricer.Model
                         if (region.End > opEnd)
                             throw new ProPricerException(string.Format(BOExceptionMessage.
                                     FormulaIncompleteMessage, region.RegionText));
-                        region.End = opStart - 1;
+                        region.End = opEnd - 1;
                     }
                     else
                     {
