@@ -91,8 +91,8 @@ namespace VALNOTEC.ProPricer.Model.General
         #region Busines Object Descriptor
 
         /// <summary>
-        /// Only name and description are resolved here; the text property is not matched in this
-        /// lookup and falls through to the base descriptor.
+        /// Name, description and text are resolved here; any other property falls through to the
+        /// base descriptor.
         /// </summary>
         internal sealed class Descriptor : BODescriptor
         {
@@ -106,6 +106,11 @@ namespace VALNOTEC.ProPricer.Model.General
                 if (propertyId == Properties.DescriptionProperty.GetDescriptor().Id)
                 {
                     return Properties.DescriptionProperty.GetDescriptor();
+                }
+
+                if (propertyId == Properties.TextProperty.GetDescriptor().Id)
+                {
+                    return Properties.TextProperty.GetDescriptor();
                 }
 
                 return base.GetPropertyDescriptor(propertyId);
