@@ -232,7 +232,7 @@ namespace VALNOTEC.ProPricer.Model
 						else
 						{
 							Resource resource = info.Resource as Resource;
-							if (resource != null && resourceSet.Put(resource))
+							if (resource != null && directRateTable != null && resourceSet.Put(resource))
 								CheckCurrency(GetCurrency(resource));
 						}
 					}
