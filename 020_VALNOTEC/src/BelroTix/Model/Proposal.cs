@@ -181,7 +181,7 @@ namespace VALNOTEC.ProPricer.Model
 
         public ResourceInfoMap ResourceInfoMap
         {
-            get { return this.subEntityManager.ResourceInfoMap.ResolveItem(this); }
+            get { return SubEntityManager.ResourceInfoMap.ResolveItem(this); }
         }
 
         public SectionBInfo SectionBInfo
@@ -191,7 +191,7 @@ namespace VALNOTEC.ProPricer.Model
 
         public SummaryFieldMap SummaryFieldMap
         {
-            get { return this.subEntityManager.SummaryFieldMap.ResolveItem(this); }
+            get { return SubEntityManager.SummaryFieldMap.ResolveItem(this); }
         }
 
         public SummaryFieldTextInfo SOW
@@ -206,7 +206,7 @@ namespace VALNOTEC.ProPricer.Model
 
         public SummaryFieldTextInfo GetTextInfo(TaskTextCategory type)
         {
-            return this.subEntityManager.SummaryFieldTextInfo.ResolveItem(this, type);
+            return SubEntityManager.SummaryFieldTextInfo.ResolveItem(this, type);
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
