@@ -27,9 +27,9 @@ namespace VALNOTEC.ProPricer.Model
 		public bool IsCurrent
 		{
 			get { return parentCollection.Current == this; }
-			// Setting false clears the collection's current table even when this table is not the
+			// Setting false clears the collection's current table only when this table is the
 			// current one.
-			set { parentCollection.SetCurrent(value ? this : null); }
+			set { if (value || parentCollection.Current == this) parentCollection.SetCurrent(value ? this : null); }
 		}
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
