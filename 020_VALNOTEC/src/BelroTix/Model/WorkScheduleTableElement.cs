@@ -372,13 +372,16 @@ namespace VALNOTEC.ProPricer.Model
 					else if (!component.dataBuffer.Months.AnyInside(new(TimeFrame.FromMonth(period.Year, 1), 12)))
 					{
 						// A cleared month implies an earlier entry, which set monthly input and so
-						// created the year entry. The index is therefore expected to be valid
-						// here.
+						// created the year entry. The year entry may have been cleared since, so
+						// the index is checked first.
 						var index = component.dataBuffer.Years.IndexOfKey(year);
-						var info = component.dataBuffer.Years.GetAt(index).Value;
-						info.MonthlyInput = false;
+						if (index >= 0)
+						{
+							var info = component.dataBuffer.Years.GetAt(index).Value;
+							info.MonthlyInput = false;
 
-						component.dataBuffer.Years.SetValueAt(index, info);
+							component.dataBuffer.Years.SetValueAt(index, info);
+						}
 					}
 
 					component.OnHoursDataChanged();
