@@ -292,7 +292,7 @@ namespace VALNOTEC.ProPricer.Client.Model.Core.Features {
 		ProposalViewTotals = 97,
 		[Feature( FeatureId.ProposalFeatures )]
 		ProposalProcessLog = 98,
-		[Feature( FeatureId.ProposalWhatIfs )]
+		[Feature( FeatureId.ProposalFeatures )]
 		ProposalPivotTable = 99,
 		[Feature( FeatureId.ProposalFeatures )]
 		ProposalBuildTitleTable = 100,
