@@ -85,10 +85,11 @@ namespace VALNOTEC.ProPricer.Data.Core.DTO
 			{
 				foreach (var itemId in otherDeleteSet.Items)
 				{
-					// FindIndex is used directly in RemoveAt, so each Id in the other delete set
-					// is expected to exist in the current items.
+					// An Id in the other delete set may not exist in the current items, in which
+					// case there is nothing to remove.
 					var index = items.Items.FindIndex(itemId);
-					items.Items.RemoveAt(index);
+					if (index >= 0)
+						items.Items.RemoveAt(index);
 				}
 			}
 
