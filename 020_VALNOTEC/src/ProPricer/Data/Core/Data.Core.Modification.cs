@@ -261,8 +261,8 @@ namespace VALNOTEC.ProPricer.Data.Core {
 				: base( id, data ) {}
 			/// <summary>
 			/// Merges into the newest text info update or create reached by the scan. Only FieldId
-			/// is copied onto an existing record. New records are added to an update, and also to a
-			/// create, because allowAdd is not checked in MergeTo.
+			/// is copied onto an existing record. New records are added to an update only; records
+			/// that a create lacks stay in this update, which is then queued at the end.
 			/// </summary>
 			internal override void AddTo( ModificationList target ) {
 				for ( int k = target.items.Count-1; k>=0; k-- ) {
@@ -275,19 +275,23 @@ namespace VALNOTEC.ProPricer.Data.Core {
 					var otherCreate = item as SummaryFieldTextInfoCreate;
 					if ( otherCreate!=null ) {
 						MergeTo( ref otherCreate.dataSet, false );
-						return;
+						if ( dataSet.Count==0 ) return;
+						break;
 					}
 					if ( !CanSafeApplyBefore( item ) ) break;
 				}
 				target.items.Add( this );
 			}
 			private void MergeTo( ref DataContainer<DataRecord<DTO.SummaryFieldTextInfoData>> targetDataSet, Boolean allowAdd ) {
+				var remaining = new DataContainer<DataRecord<DTO.SummaryFieldTextInfoData>>( 0 );
 				foreach ( var source in this.dataSet ) {
 					int pos = targetDataSet.Items.FindIndex( source.Id );
 					if ( pos>=0 ) {
 						targetDataSet[pos].Data.FieldId = source.Data.FieldId;
-					} else targetDataSet.Add( source );
+					} else if ( allowAdd ) targetDataSet.Add( source );
+					else remaining.Add( source );
 				}
+				if ( !allowAdd ) this.dataSet = remaining;
 			}
 			private bool CanSafeApplyBefore( Modification other ) {
 				var create = other as IEntityCreate;
