@@ -4,6 +4,7 @@ namespace VALNOTEC.ProPricer.Data.Core
     using VALNOTEC.Core.IO;
     using VALNOTEC.Core.Collections;
     using System.IO;
+    using System.Runtime.Serialization;
 
     internal static class DataUnitSerializer
 	{
@@ -1125,7 +1126,31 @@ namespace VALNOTEC.ProPricer.Data.Core
 		public static void Deserialize<T>(this DataUnitReader reader, out T value)
 		{
 			var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+			formatter.Binder = new RestrictedBinder(typeof(T));
 			value = (T)formatter.Deserialize(reader.Stream);
+		}
+
+		private sealed class RestrictedBinder : SerializationBinder
+		{
+			private readonly Type _expected;
+
+			public RestrictedBinder(Type expected)
+			{
+				_expected = expected;
+			}
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, false);
+				Type element = type;
+				while (element != null && element.IsArray)
+					element = element.GetElementType();
+				if (element != null && (_expected.IsAssignableFrom(element) || element.Assembly == typeof(DataUnitSerializer).Assembly || element.IsPrimitive || element == typeof(string) ||
+					element == typeof(decimal) || element == typeof(DateTime) ||
+					element.FullName.StartsWith("System.Collections.ListDictionaryInternal", StringComparison.Ordinal)))
+					return type;
+				throw new SerializationException("Type not allowed: " + typeName);
+			}
 		}
 
 		public static void Write(this DataUnitWriter writer, Exception value)
