@@ -256,6 +256,10 @@ namespace VALNOTEC.ProPricer.Data.Core
         {
             if (containsLibraryModifications && modifiedLibraryId != libraryId)
                 throw new InvalidOperationException();
+
+            // A proposal library must belong to the proposal already recorded, if any.
+            if (libraryId != DataConstants.GlobalLibraryId)
+                EnsureValidProposalModification(libraryId);
         }
 
         private void EnsureValidProposalModification(EntityId proposalId)
