@@ -61,7 +61,7 @@ namespace VALNOTEC.ProPricer.Data.Core
             int count = reader.ReadInt32();
             this.items = new List<ServerCommand>(count);
             for (int index = 0; index < count; ++index)
-                this.items.Add(Read(reader));
+                this.Add(Read(reader));
         }
 
         internal override void WriteResult(DataUnitWriter writer)
