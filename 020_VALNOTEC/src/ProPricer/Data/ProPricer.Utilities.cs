@@ -344,7 +344,7 @@ namespace VALNOTEC.ProPricer.Data
         }
         /// <summary>
         /// Only day and month frames are supported, and month frames shift directly. A day frame
-        /// always lands inside the shifted month: since (Day - 1) / Day &lt; 1, the rounded offset
+        /// always lands inside the shifted month: since (Day - 1) / (days in month) &lt; 1, the rounded offset
         /// stays below that month's length.
         /// </summary>
         public TimeFrame ShiftMonths(int months)
@@ -358,7 +358,7 @@ namespace VALNOTEC.ProPricer.Data
             // perform the shift
             var shiftedFrame = outerFrame.Shift(months);
             // offset the original day by the relative change in days
-            var offset = (int)Math.Round((double)(Day - 1) * shiftedFrame.End.Day / (this.End.Day));
+            var offset = (int)Math.Round((double)(Day - 1) * shiftedFrame.End.Day / (outerFrame.End.Day));
             return new TimeFrame(shiftedFrame.Start, TimeUnit.Day).Shift(offset);
         }
         private TimeFrame ShiftCore(int units)
