@@ -93,6 +93,8 @@ namespace VALNOTEC.ProPricer.General
                         prevEnd = i + 1;
                     }
 
+                    braceStart = -1;
+
                     isEndBrace = false;
                 }
 
