@@ -107,9 +107,9 @@ namespace VALNOTEC.ProPricer.General
 
             if (unit == TimeUnit.Quarter)
             {
-                // The quarter number is placed inside the format string, so "Q3/MM/yyyy" for
-                // August 2021 prints "Q3/08/2021"; the literal Q is not a format specifier.
-                dateFormat = $"Q{GetQuarterFromMonth(date.Month).ToString(formatProvider)}/{GetFormat(TimeUnit.Month, formatProvider)}";
+                // The quarter number is placed inside the format string, so "Q3/yyyy" for
+                // August 2021 prints "Q3/2021"; the literal Q is not a format specifier.
+                dateFormat = $"Q{GetQuarterFromMonth(date.Month).ToString(formatProvider)}/{GetFormat(TimeUnit.Year, formatProvider)}";
             }
             else
             {
@@ -387,9 +387,9 @@ namespace VALNOTEC.ProPricer.General
             // Analyze result
             if (date != default)
             {
-                year = date.Year;
-                month = date.Month;
-                day = date.Day;
+                year = formatInfo.Calendar.GetYear(date);
+                month = formatInfo.Calendar.GetMonth(date);
+                day = formatInfo.Calendar.GetDayOfMonth(date);
             }
             else
             {
