@@ -94,6 +94,7 @@ namespace VALNOTEC.ProPricer.General
                         {
                             var to = Items[x].to;
                             target = target.Substring(0, offset) + to + target.Substring(offset + count);
+                            left = target.Length - offset;
 
                             // Scanning resumes after the inserted text while the remaining items
                             // are still tried at the same offset.
