@@ -228,8 +228,11 @@ namespace VALNOTEC.ProPricer.Model
 			{
 				var target = (AssetBurdenPoolOverride)component;
 
-				// Value is read directly, so a missing share fails here rather than as a
-				// mismatched sum. The required rules are expected to catch that case.
+				// A missing share is left to the required rules, so the sum is checked only
+				// when all three shares are set.
+				if (!target.dataBuffer.Land.HasValue || !target.dataBuffer.Building.HasValue || !target.dataBuffer.Equipment.HasValue)
+					return true;
+
 				var land = target.dataBuffer.Land.Value;
 				var building = target.dataBuffer.Building.Value;
 				var equipment = target.dataBuffer.Equipment.Value;
