@@ -230,9 +230,9 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			public override IBOPropertyDescriptor GetPropertyDescriptor(BOPropertyId propertyId)
 			{
-				// TaskType has no case here and falls through to the base descriptor.
 				if (propertyId == PropertyIds.TaskSelection) return Properties.TaskSelectionProperty.GetDescriptor();
 				else if (propertyId == PropertyIds.Position) return Properties.PositionProperty.GetDescriptor();
+				else if (propertyId == PropertyIds.TaskType) return Properties.TaskTypeProperty.GetDescriptor();
 
 				return base.GetPropertyDescriptor(propertyId);
 			}
