@@ -219,6 +219,8 @@ namespace VALNOTEC.ProPricer.Model
 			RegularReport parent = this.RegularReport;
 			// Access is checked against the referenced regular report, not the batch report that
 			// owns the element.
+			if (parent == null)
+				return PermissionSet.Full;
 			return (parent.GetPermissions() & PermissionSet.Access) != 0 ? PermissionSet.Full : PermissionSet.Empty;
 		}
 
