@@ -98,9 +98,8 @@ namespace VALNOTEC.ProPricer.Model
                 // Assumes a resource group is set, which the required rule enforces.
                 target.ResourceGroupId = dataBuffer.ResourceGroup.Id;
                 target.BaseLevel = dataBuffer.BaseLevel;
-                // When there is no factor, FactorId is left unassigned, so the target keeps
-                // whatever value it already had.
-                if(dataBuffer.Factor != null) target.FactorId = dataBuffer.Factor.Id;
+                // When there is no factor, FactorId is set to null.
+                target.FactorId = dataBuffer.Factor != null ? dataBuffer.Factor.Id : (EntityId?)null;
             }
             if ((target.DataFlags & CoreDataFlags.Detail2) != 0)
                 target.BaseFilterItems = baseFilterItems.GetContent();
