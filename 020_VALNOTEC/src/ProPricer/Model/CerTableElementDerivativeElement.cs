@@ -32,9 +32,11 @@ namespace VALNOTEC.ProPricer.Model {
 			dataBuffer.Resource = ParentLibrary.Resources.Resolve (source.Resource.Id.Value);
 			dataBuffer.ResourceFields.UpdateContent(source.Resource.Fields.Data, source.Rules, CoreDataFlags.ResourceFields);
 			dataBuffer.DefaultFactor = source.DefaultFactor;
-			// A missing factor id leaves the buffer's factor untouched rather than clearing it.
+			// A missing factor id clears the buffer's factor.
 			if (source.FactorId.HasValue) {
 				dataBuffer.Factor = ParentLibrary.Factors.Resolve (source.FactorId.Value);
+			} else {
+				dataBuffer.Factor = null;
 			}
 		}
 
@@ -43,10 +45,12 @@ namespace VALNOTEC.ProPricer.Model {
 			target.Resource.Id = dataBuffer.Resource.Id;
 			dataBuffer.ResourceFields.PushContent(ref target.Resource.Fields.Data, ref target.Rules, CoreDataFlags.ResourceFields);
 			target.DefaultFactor = dataBuffer.DefaultFactor;
-			// With no own factor, FactorId is left as it was in the target, so the element falls
+			// With no own factor, FactorId is cleared in the target, so the element falls
 			// back to the parent's factor.
 			if (dataBuffer.Factor != null) {
 				target.FactorId = dataBuffer.Factor.Id;
+			} else {
+				target.FactorId = null;
 			}
 		}
 
