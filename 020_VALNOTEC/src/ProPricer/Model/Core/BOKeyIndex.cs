@@ -342,7 +342,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 					// The Optional wrapper lets a key that is itself default or null be told apart
 					// from the hash-code-only lookup.
 					this.key = key.GetValueOrDefault();
-					this.hashKey = target.GetHashKey(key.GetValueOrDefault());
+					this.hashKey = target.IsActive ? target.GetHashKey(key.GetValueOrDefault()) : 0;
 				}
 				else
 				{
