@@ -3099,7 +3099,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                 if(parent.Table == null && parent.FallbackTable == null)
                     return null;
 
-                var element = parent.Table.Elements.Find(item);
+                var element = parent.Table?.Elements.Find(item);
                 // When the band is missing from the main table, the fallback table is consulted,
                 // unless the two are the same table.
                 if(element == null && parent.FallbackTable != null && parent.Table != parent.FallbackTable)
@@ -3655,7 +3655,9 @@ namespace VALNOTEC.ProPricer.Model.Core
             private MapBuffer<ValueTuple<Travel, TravelExpenseDefinition, TimeFrame>, double> cache;
 
             internal TravelRateManager(CallaTiaManager parent) : base(parent)
-            { }
+            {
+                cache = new MapBuffer<ValueTuple<Travel, TravelExpenseDefinition, TimeFrame>, double>();
+            }
 
             internal override bool Update()
             {
