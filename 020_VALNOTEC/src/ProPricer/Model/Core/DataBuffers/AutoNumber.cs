@@ -30,7 +30,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
       get
       {
         AutoNumber.PendingValueList.Entry entry = PendingValues.Last;
-        return entry == null ? Value : entry.Value;
+        return entry == null ? Value : Math.Max(Value, entry.Value);
       }
     }
 
