@@ -761,8 +761,8 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 		/// <summary>
 		/// On proposal, SOW and BOE targets, any default that grants item access has its ItemEdit
-		/// bit XOR-flipped. A default that already includes ItemEdit therefore loses it, and one
-		/// without it gains it.
+		/// bit cleared. A default that already includes ItemEdit therefore loses it, and one
+		/// without it stays without it.
 		/// </summary>
 		protected override BasePermissionSet GetDefaultBasePermissions(SecurityTargetInfo target, BasePermissionSet baseCategorySet)
 		{
@@ -773,7 +773,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 				case SecurityTarget.TaskSOW:
 				case SecurityTarget.TaskBOE:
 					if ((permissions & BasePermissionSet.ItemAccess) != 0)
-						permissions ^= BasePermissionSet.ItemEdit;
+						permissions &= ~BasePermissionSet.ItemEdit;
 					break;
 			}
 			return permissions;
