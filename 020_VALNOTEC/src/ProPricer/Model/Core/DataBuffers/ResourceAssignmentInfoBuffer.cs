@@ -87,7 +87,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
         internal void InitializeDefaults()
         {
-            // Fee is not reset here or in Clear, so it survives both.
+            // Fee is not reset here, so it survives; Clear resets it.
             this.Identity.InitializeDefaults();
         }
 
@@ -99,6 +99,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
         internal void Clear()
         {
             this.Identity.Clear();
+            this.Fee = null;
         }
 
         private Workspace Workspace
