@@ -64,10 +64,9 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 				target.Decimals = Decimals;
 				target.Options = Options;
 			}
-			// When there is no default value, DefaultValueId is left as it is on the target rather
-			// than cleared.
-			if ( target.GetDataFlags( CoreDataFlags.Master1 ) && DefaultValue != null )
-				target.DefaultValueId = DefaultValue.SafeGetId();
+			// When there is no default value, DefaultValueId is cleared on the target.
+			if ( target.GetDataFlags( CoreDataFlags.Master1 ) )
+				target.DefaultValueId = DefaultValue != null ? DefaultValue.SafeGetId() : (EntityId?)null;
 		}
 
 		internal bool MasterDataEquals( ResourceFieldDefinitionDataBuffer other ) =>
