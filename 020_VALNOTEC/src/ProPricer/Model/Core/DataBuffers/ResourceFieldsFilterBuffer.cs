@@ -165,9 +165,9 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers {
 		}
 		internal void PushContent(ref DataContainer<EntityId> targetValues, ref DataContainer<ResourceFieldFilterText> targetTextValues, CoreDataFlags dataFlags) {
 			if ((dataFlags & manager.DataFlag) != CoreDataFlags.None) {
-				// targetValues is recreated here, but targetTextValues is appended to and keeps
-				// its earlier entries.
+				// targetValues and targetTextValues are both recreated here.
 				targetValues = new DataContainer<EntityId>(manager.ItemCount);
+				targetTextValues = new DataContainer<ResourceFieldFilterText>(manager.ItemCount);
 				int itemCount = manager.ItemCount;
 				for (int i = 0; i < itemCount; i++) {
 					int valueIndex = manager.ValueIndex(i);
