@@ -163,9 +163,9 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers {
 		}
 		internal void PushContent(ref DataContainer<EntityId> targetValues, ref DataContainer<ResourceFieldRuleData> targetRules, CoreDataFlags dataFlags) {
 			if ((dataFlags & manager.DataFlag) != CoreDataFlags.None) {
-				// targetValues is recreated, while targetRules is appended to and keeps its
-				// earlier entries.
+				// targetValues and targetRules are both recreated.
 				targetValues = new DataContainer<EntityId>(manager.ItemCount);
+				targetRules = new DataContainer<ResourceFieldRuleData>(manager.ItemCount);
 				int itemCount = manager.ItemCount;
 				for (int i = 0; i < itemCount; i++) {
 					int valueIndex = manager.ValueIndex(i);
