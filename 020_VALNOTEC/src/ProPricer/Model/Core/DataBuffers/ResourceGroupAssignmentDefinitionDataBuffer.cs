@@ -198,6 +198,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
                 ResourceFields.Clear();
                 ResourceAssignmentFields.InitializeDefaults();
                 BurdenPool = null;
+                Fee = null;
                 RateBand = null;
                 Calendar = null;
                 Currency = null;
