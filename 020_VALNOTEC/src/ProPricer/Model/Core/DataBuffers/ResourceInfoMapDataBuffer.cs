@@ -1129,7 +1129,8 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 			IEnumerable<IResourceInfoValue> GetValue(ResourceInfoMapField target = null)
 			{
-				var valueObject = values?.Invoke((target = target ?? @field));
+				target = target ?? @field;
+				var valueObject = values?.Invoke(target);
 				if(valueObject == null)
 				{
 					// No value means the empty value, allowed only when the field does not require
