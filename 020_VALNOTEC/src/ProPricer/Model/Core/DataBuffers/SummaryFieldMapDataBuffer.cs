@@ -755,11 +755,14 @@ partial class SummaryFieldMapDataBuffer   // SummaryFieldDefinition
                 return node.SelectedValues.Count == 1;
             }
 
-            // Assumes the task's values are already selected along the whole base path: Find and
-            // IndexOfKey are not checked for a miss.
-            var current = baseNodes.Find(path[depth])!;
+            // A task whose values are not selected along the whole base path is skipped.
+            var current = baseNodes.Find(path[depth]);
+            if (current is null)
+                return false;
             var value2 = current.Field.GetListValue(source);
             int index = current.SelectedValues.IndexOfKey(value2);
+            if (index < 0)
+                return false;
             var nodes = current.SelectedValues.GetAt(index).Value;
             if (Process(source, ref nodes, depth + 1 /* nested recursion over descending fields*/))
                 current.SelectedValues.SetValueAt(index, nodes);
@@ -1197,7 +1200,7 @@ partial class SummaryFieldMapDataBuffer   // SummaryFieldDefinition
                     default:
                         for (int i = node.SelectedValues.Count - 1; i >= 0; i--)
                         {
-                            if (!node.SelectedValues.GetAt(i).Key!.IsAccessible())
+                            if (node.SelectedValues.GetAt(i).Key is { } key && !key.IsAccessible())
                                 node.SelectedValues.RemoveAt(i);
                         }
                         break;
