@@ -191,15 +191,15 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
             {
                 // An assembly's unit cost only matters when Override is set. If the two Override
                 // values differ, this returns true because MasterDataEquals already sees the
-                // Override change. If neither is overridden, it returns false, so the master flag
-                // is set whenever an assembly is compared.
+                // Override change. If neither is overridden, the cost is ignored and it returns
+                // true.
                 if (EntityType == MaterialType.Assembly)
                 {
                     if (x.Override != y.Override) 
                         return true;
                     
                     if (!x.Override) 
-                        return false;
+                        return true;
                 }
 
                 return x.Currency == y.Currency
