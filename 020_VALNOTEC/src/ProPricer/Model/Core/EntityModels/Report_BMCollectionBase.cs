@@ -157,10 +157,14 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
          protected override void OnChanged(CoreCollectionChangedEventArgs e)
          {
             base.OnChanged(e);
-            // During disposal the shared container is not told of changes; outside disposal the
-            // field is used without a null check, so it must already exist here.
+            // During disposal the shared container is not told of changes; outside disposal it is
+            // told only when it has already been created.
             if (!this.StateIs(StateFlags.Disposing))
-               this.Parent.reports.ContentChanged(e);
+            {
+               ReportCollection others = this.Parent.reports;
+               if (others != null)
+                  others.ContentChanged(e);
+            }
          }
 
 
