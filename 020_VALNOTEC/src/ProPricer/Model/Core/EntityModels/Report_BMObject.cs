@@ -245,11 +245,12 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
                return false;
 
             // A name only has to be unique among reports of the same type; a batch and a regular
-            // report may share a name. Any match found by Find counts as a clash.
-            if ((VALNOTEC.ProPricer.Data.ReportType.Batch == VALNOTEC.ProPricer.Model.Core.EntityModels.Report<TCollection, TObject>.EntityType ?
+            // report may share a name. Any match found by Find, other than this report, counts as a clash.
+            var match = (VALNOTEC.ProPricer.Data.ReportType.Batch == VALNOTEC.ProPricer.Model.Core.EntityModels.Report<TCollection, TObject>.EntityType ?
                this.Parent.Reports.BatchReports.AsReport<BatchReport>() :
                this.Parent.Reports.RegularReports.AsReport<RegularReport>())
-               .Find(this.dataBuffer.Name) != null)
+               .Find(this.dataBuffer.Name);
+            if (match != null && !object.ReferenceEquals(match, this))
             {
                // The error message includes the name that clashed.
                sender.SetErrorInfo(this, ref errorInfo,
