@@ -46,11 +46,10 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
 				loader.Execute();
 
 				// Rebuilds the value index from scratch after loading, so slot i of valueIndex
-				// holds the item at target.items[i] and that item's valueIndex is i. Only the
-				// count of the permutation is read here.
+				// holds the item at target.items[permutation[i]] and that item's valueIndex is i.
 				for (int i = 0; i < permutation.Count; i++)
 				{
-					TObject item = target.items[i];
+					TObject item = target.items[permutation[i]];
 					item.valueIndex = i;
 					target.valueIndex[i] = item;
 				}
