@@ -132,8 +132,8 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
       }
 
       /// <summary>
-      /// Optional ids are written only when the buffer holds a value, so a null reference leaves
-      /// whatever id the target already had.
+      /// Optional ids are written from the buffer as they are, so a null reference clears the id
+      /// in the target.
       /// </summary>
       protected override void PushContent(ref TData target)
       {
@@ -142,34 +142,19 @@ namespace VALNOTEC.ProPricer.Model.Core.EntityModels
         dataBuffer.ResourceFields.PushContent(ref target.ResourceAssignmentInfo.Identity.ResourceFields.Data, ref target.ResourceFieldRules);
         dataBuffer.ResourceAssignmentFields.PushContent(ref target.ResourceAssignmentInfo.Identity.Fields.Data, ref target.ResourceAssignmentFieldRules);
 
-        if(dataBuffer.BurdenPool is {} burdenPool)
-        {
-          target.ResourceAssignmentInfo.Identity.BurdenPoolId = burdenPool.Id;
-        }
+        target.ResourceAssignmentInfo.Identity.BurdenPoolId = dataBuffer.BurdenPool?.Id;
 
-        if(dataBuffer.Calendar is {} calendar)
-        {
-          target.ResourceAssignmentInfo.Identity.CalendarId = calendar.Id;
-        }
+        target.ResourceAssignmentInfo.Identity.CalendarId = dataBuffer.Calendar?.Id;
 
-        if(dataBuffer.RateBand is {} rateBand)
-        {
-          target.ResourceAssignmentInfo.Identity.RateBandId = rateBand.Id;
-        }
+        target.ResourceAssignmentInfo.Identity.RateBandId = dataBuffer.RateBand?.Id;
 
         target.ResourceAssignmentInfo.Fee = dataBuffer.Fee;
 
-        if(dataBuffer.Currency is {} currency)
-        {
-          target.ResourceAssignmentInfo.Identity.CurrencyId = currency.Id;
-        }
+        target.ResourceAssignmentInfo.Identity.CurrencyId = dataBuffer.Currency?.Id;
 
         target.DefaultFactor = dataBuffer.DefaultFactor;
 
-        if(dataBuffer.Factor is {} factor)
-        {
-          target.FactorId = factor.Id;
-        }
+        target.FactorId = dataBuffer.Factor?.Id;
       }
 
       /// <summary>
