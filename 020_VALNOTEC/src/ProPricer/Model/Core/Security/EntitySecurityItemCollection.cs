@@ -169,13 +169,13 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
         }
 
         /// <summary>
-        /// Key 1 is tested first, so if both keys are the sentinel the result is -1, not 0.
+        /// Key 1 is tested first; if both keys are the sentinel the result is 0.
         /// </summary>
         protected override int CompareKeysCore(object key1, object key2)
         {
             if (key1 == NewEntityKey) // Default.
             {
-                return -1;
+                return key2 == NewEntityKey ? 0 : -1;
             }
             if (key2 == NewEntityKey) // Default
             {
