@@ -227,6 +227,13 @@ namespace VALNOTEC.ProPricer.Model.Core.Security
             if (key1 == key2)
                 return 0;
 
+            // A null key sorts before any non-null key, so CompareKeysCore never sees null.
+            if (key1 == null)
+                return -1;
+
+            if (key2 == null)
+                return 1;
+
             return CompareKeysCore(key1, key2);
         }
 
