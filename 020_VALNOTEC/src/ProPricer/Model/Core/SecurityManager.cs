@@ -54,7 +54,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                 if (target == SecurityTarget.Proposal_PermissionInfo
                     || target == SecurityTarget.Proposal_TaskPermissionInfo)
                 {
-                    if (CurrentUser.IsCreatorOrOwnerOf(context.Proposal))
+                    if (CurrentUser != null && CurrentUser.IsCreatorOrOwnerOf(context.Proposal))
                         return info.ItemSet;
                 }
                 else
@@ -62,7 +62,7 @@ namespace VALNOTEC.ProPricer.Model.Core
                     // For project permission info, only the project's creator gets the full set.
                     if (target == SecurityTarget.ProjectPermissionInfo)
                     {
-                        if (CurrentUser.IsCreatorOf(context.Project))
+                        if (CurrentUser != null && CurrentUser.IsCreatorOf(context.Project))
                             return info.ItemSet;
                     }
                 }
