@@ -195,11 +195,10 @@ namespace VALNOTEC.ProPricer.Model
         protected override void PushContent(DirectRateTableData target)
         {
             base.PushContent(target);
-            // A missing link leaves BandRateTableId as it already is in the target rather than
-            // writing null into it.
-            if (target.dataFlags[CoreDataFlags.Master] && dataBuffer.BandRateTable != null)
+            // A missing link writes null into BandRateTableId.
+            if (target.dataFlags[CoreDataFlags.Master])
             {
-                target.BandRateTableId = (EntityId?)dataBuffer.BandRateTable.Id;
+                target.BandRateTableId = dataBuffer.BandRateTable == null ? null : (EntityId?)dataBuffer.BandRateTable.Id;
             }
         }
 
