@@ -270,7 +270,7 @@ namespace VALNOTEC.ProPricer.Model
 
 				// Leaving Hours is checked only in that direction; switching to Hours needs no
 				// check here.
-				if (dataBuffer.RateType != RateType.Hours && target.dataBuffer.RateType == RateType.Hours)
+				if (((bandElement != null) ? bandElement.RateType : dataBuffer.RateType) != RateType.Hours && target.CoreGetActualRateType() == RateType.Hours)
 					ResourceRateTableElement.EnsureCanSwitchFromHours(target);
 
 				if (dataBuffer.RateBand != target.dataBuffer.RateBand)
