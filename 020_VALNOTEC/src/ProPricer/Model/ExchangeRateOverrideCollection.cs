@@ -181,7 +181,8 @@ namespace VALNOTEC.ProPricer.Model
          if (value != null)
             return value.GetActualRateInternal(period);
 
-         return Table.GetRateInternal(currency, period);
+         var table = Table;
+         return table != null ? table.GetRateInternal(currency, period) : null;
       }
 
       public double? GetActualRate(Currency from, Currency to, TimeFrame? period = null)
