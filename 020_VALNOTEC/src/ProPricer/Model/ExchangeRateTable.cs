@@ -18,9 +18,9 @@ namespace VALNOTEC.ProPricer.Model
         public bool IsCurrent
         {
             get { return this.parentCollection.Current == this; }
-            // Setting false clears the collection's current table, even if a different table is
-            // current.
-            set { this.parentCollection.SetCurrent(value ? this : null); }
+            // Setting false clears the collection's current table only if this table is the
+            // current one.
+            set { if (value || this.parentCollection.Current == this) this.parentCollection.SetCurrent(value ? this : null); }
         }
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
