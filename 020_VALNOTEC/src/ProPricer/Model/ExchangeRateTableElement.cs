@@ -455,7 +455,7 @@ namespace VALNOTEC.ProPricer.Model
 				#region Private Constructors
 
 				private CurrencyProperty()
-					: base(null)
+					: base(PropertyIds.Currency)
 				{
 				}
 
