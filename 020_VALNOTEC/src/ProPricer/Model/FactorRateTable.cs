@@ -125,7 +125,7 @@ namespace VALNOTEC.ProPricer.Model
         public bool IsCurrent
         {
             get { return this.parentCollection.Current == this; }
-            set { this.parentCollection.SetCurrent(value ? this : null); }
+            set { if (value || this.IsCurrent) this.parentCollection.SetCurrent(value ? this : null); }
         }
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
