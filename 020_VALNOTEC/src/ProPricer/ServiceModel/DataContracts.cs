@@ -106,7 +106,7 @@ namespace VALNOTEC.ProPricer.ServiceModel
 			get
 			{
 				using (var stream = new System.IO.MemoryStream(ErrorData))
-					return (Exception)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+					return (Exception)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new Data.Core.DataUnitSerializer.RestrictedBinder(typeof(Exception)) }.Deserialize(stream);
 			}
 		}
 	}

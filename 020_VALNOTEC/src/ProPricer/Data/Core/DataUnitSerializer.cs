@@ -1130,7 +1130,7 @@ namespace VALNOTEC.ProPricer.Data.Core
 			value = (T)formatter.Deserialize(reader.Stream);
 		}
 
-		private sealed class RestrictedBinder : SerializationBinder
+		internal sealed class RestrictedBinder : SerializationBinder
 		{
 			private readonly Type _expected;
 
