@@ -311,7 +311,7 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
             var shifted = mthFirst.Shift(months);
             // Scales the day position to the target month length: day 31 of 31 moved into a 30-day
             // month gives round(30*30/31) = 29 days shifted.
-            var day = (int)Math.Round((timeFrame.Value.Day - 1) * (double)shifted.End.Day / timeFrame.Value.End.Day);
+            var day = (int)Math.Round((timeFrame.Value.Day - 1) * (double)shifted.End.Day / mthFirst.End.Day);
             var result = new ProPricer.Data.TimeFrame(shifted.Start, ProPricer.Data.TimeUnit.MonthlyEndDate);
 
             return result.Shift(day);
