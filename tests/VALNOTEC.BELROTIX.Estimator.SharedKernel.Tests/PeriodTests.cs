@@ -59,6 +59,14 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Tests
         }
 
         [Fact]
+        public void Shifting_a_mid_month_end_date_period_keeps_the_day_in_proportion_to_the_month()
+        {
+            var period = new Period(new DateTime(2024, 1, 15), new DateTime(2024, 1, 15), TimeUnit.MonthlyEndDate);
+
+            Assert.Equal(new DateTime(2024, 2, 14), period.ShiftMonths(1).StartDate);
+        }
+
+        [Fact]
         public void Converting_days_to_a_year_keeps_the_fiscal_shift()
         {
             var days = new TimePeriod(TimeUnit.Day, new DateTime(2023, 11, 1), new DateTime(2024, 2, 29));
