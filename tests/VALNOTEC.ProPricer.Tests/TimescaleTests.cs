@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.General;
 using Xunit;
 
 namespace VALNOTEC.ProPricer.Tests
@@ -25,6 +28,22 @@ namespace VALNOTEC.ProPricer.Tests
             TimeFrame shifted = TimeFrame.FromDay(2024, 1, 31).ShiftMonths(1);
 
             Assert.Equal(TimeFrame.FromDay(2024, 2, 29), shifted);
+        }
+
+        [Fact]
+        public void ShiftingAMidMonthDayByMonthsKeepsItsPlaceInTheMonth()
+        {
+            TimeFrame shifted = TimeFrame.FromDay(2024, 1, 15).ShiftMonths(1);
+
+            Assert.Equal(TimeFrame.FromDay(2024, 2, 14), shifted);
+        }
+
+        [Fact]
+        public void AFormattedQuarterParsesBackToItsFirstDay()
+        {
+            string text = PPDate.Format(new DateTime(2021, 8, 1), TimeUnit.Quarter, CultureInfo.InvariantCulture);
+
+            Assert.Equal(new DateTime(2021, 7, 1), PPDate.Parse(text, TimeUnit.Quarter, CultureInfo.InvariantCulture));
         }
     }
 }
