@@ -135,9 +135,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             // attempt to find the content data in the context
             var content = Context.ChangeTracker.Entries<TaskContentData>()
-                .Any(e => e.State == EntityState.Modified && e.Entity.Id == taskSOW.Id.Value)
+                .Any(e => (e.State == EntityState.Modified || e.State == EntityState.Added) && e.Entity.Id == taskSOW.Id.Value)
                 ? (Context.ChangeTracker.Entries<TaskContentData>()
-                    .FirstOrDefault(e => e.State == EntityState.Modified
+                    .FirstOrDefault(e => (e.State == EntityState.Modified || e.State == EntityState.Added)
                                       && e.Entity.Id == taskSOW.Id.Value && e.Entity.Size != null && e.Entity.Size > 0))?.Entity
                 : await Context.TaskContentSet
                         .AsNoTracking()
