@@ -218,7 +218,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 throw new ArgumentNullException(nameof(conflictedIds));
             }
-            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value);
+            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value)
+                      ?? Context.ChangeTracker.Entries<DirectRateTableData>()
+                          .SingleOrDefault(e => e.State == EntityState.Added && e.Entity.ProposalId == proposal.Value)?.Entity;
             if (drt == null)
             {
                 return conflictedIds;
@@ -273,7 +275,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 throw new ArgumentNullException(nameof(conflictedIds));
             }
-            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value);
+            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value)
+                      ?? Context.ChangeTracker.Entries<DirectRateTableData>()
+                          .SingleOrDefault(e => e.State == EntityState.Added && e.Entity.ProposalId == proposal.Value)?.Entity;
             if (drt == null)
             {
                 return conflictedIds;
@@ -328,7 +332,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             {
                 throw new ArgumentNullException(nameof(conflictedIds));
             }
-            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value);
+            var drt = await Context.DirectRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value)
+                      ?? Context.ChangeTracker.Entries<DirectRateTableData>()
+                          .SingleOrDefault(e => e.State == EntityState.Added && e.Entity.ProposalId == proposal.Value)?.Entity;
             if (drt == null)
             {
                 return conflictedIds;

@@ -187,6 +187,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // as unused.
             var trt = await Context.TravelRateTableSet.AsNoTracking().SingleOrDefaultAsync(t => t.ProposalId == proposal.Value);
             if (trt == null)
+                trt = Context.ChangeTracker.Entries<TravelRateTableData>().SingleOrDefault(e => e.State == EntityState.Added && e.Entity.ProposalId == proposal.Value)?.Entity;
+            if (trt == null)
                 return conflictedIds;
 
             // STEP 1 - CHECK RESOURCE FIELDS
