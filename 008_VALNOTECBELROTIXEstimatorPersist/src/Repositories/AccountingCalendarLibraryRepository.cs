@@ -115,7 +115,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // reconciled separately just above.
             library_data.LastSync = snapshot.LastSync;
 
-            Context.AccountingCalendarLibrarySet.Update(library_data);
+            if (Context.Entry(library_data).State != EntityState.Added)
+            {
+                Context.AccountingCalendarLibrarySet.Update(library_data);
+            }
         }
         #region [ Library ]
         private void CreateAccountingCalendars(EntityId AccountingCalendarLibraryId, AccountingCalendarLibrarySnapshot snapshot)
@@ -260,7 +263,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (dataToUpdate.Count > 0)
             {
-                Context.AccountingCalendarSet.UpdateRange(dataToUpdate);
+                Context.AccountingCalendarSet.UpdateRange(dataToUpdate.Where(d => Context.Entry(d).State != EntityState.Added));
             }
 
             if (dict.Count > 0)

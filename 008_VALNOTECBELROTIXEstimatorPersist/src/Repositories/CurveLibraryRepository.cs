@@ -82,7 +82,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // LastSync is copied only after the curves are reconciled. It is the only library
             // field written here.
             curveLibrary.LastSync = snapshot.LastSync;
-            Context.CurveLibrarySet.Update(curveLibrary);
+            if (Context.Entry(curveLibrary).State != EntityState.Added)
+                Context.CurveLibrarySet.Update(curveLibrary);
         }
 
         #endregion
@@ -235,7 +236,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             if (curvesCreated.Count > 0)
                 Context.CurveSet.AddRange(curvesCreated);
             if (curvesModified.Count > 0)
-                Context.CurveSet.UpdateRange(curvesModified);
+                Context.CurveSet.UpdateRange(curvesModified.Where(c => Context.Entry(c).State != EntityState.Added));
             // Curves missing from the snapshot are deleted, so a snapshot whose lists are both
             // empty removes every curve of the library.
             if (currentCurves.Count > 0)

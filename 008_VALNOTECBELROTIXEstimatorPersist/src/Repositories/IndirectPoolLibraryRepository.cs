@@ -86,7 +86,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // only tracked until the context is saved.
             UpdateIndirectPools(data.Id, snapshot);
             existingData.LastSync = snapshot.LastSync;
-            Context.IndirectPoolLibrarySet.Update(existingData);
+            if(Context.Entry(existingData).State != EntityState.Added)
+            {
+                Context.IndirectPoolLibrarySet.Update(existingData);
+            }
         }
 			
 		public virtual void Delete(IndirectPoolLibrary data)
@@ -253,7 +256,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             if(updatedIndirectPools.Count > 0)
             {
-                Context.IndirectPoolSet.UpdateRange(updatedIndirectPools);
+                Context.IndirectPoolSet.UpdateRange(updatedIndirectPools.Where(i => Context.Entry(i).State != EntityState.Added));
             }
             if(indirectPools.Count > 0)
             {

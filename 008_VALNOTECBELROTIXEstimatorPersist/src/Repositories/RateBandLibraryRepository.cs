@@ -103,7 +103,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             rateBandLibrary.LastSync = snapshot.LastSync;
 
-            Context.RateBandLibrarySet.Update(rateBandLibrary);
+            if (Context.Entry(rateBandLibrary).State != EntityState.Added)
+                Context.RateBandLibrarySet.Update(rateBandLibrary);
         }
 
         public virtual void Delete(RateBandLibrary data)
@@ -260,7 +261,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (updatedRateBands.Count > 0)
             {
-                Context.RateBandSet.UpdateRange(updatedRateBands);
+                Context.RateBandSet.UpdateRange(updatedRateBands.Where(r => Context.Entry(r).State != EntityState.Added));
             }
 
             if (rateBands.Count > 0)

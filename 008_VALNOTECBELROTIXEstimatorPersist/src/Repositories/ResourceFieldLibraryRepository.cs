@@ -123,7 +123,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // Only LastSync is copied from the snapshot onto the library row. Other library
             // columns are left as stored.
             resourceFieldLibrary.LastSync = snapshot.LastSync;
-            Context.ResourceFieldLibrarySet.Update(resourceFieldLibrary);
+            if (Context.Entry(resourceFieldLibrary).State != EntityState.Added)
+            {
+                Context.ResourceFieldLibrarySet.Update(resourceFieldLibrary);
+            }
         }
 
         public virtual void Delete(ResourceFieldLibrary data)
@@ -318,7 +321,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (resourceFieldsToUpdate.Count > 0)
             {
-                Context.ResourceFieldSet.UpdateRange(resourceFieldsToUpdate);
+                Context.ResourceFieldSet.UpdateRange(resourceFieldsToUpdate.Where(f => Context.Entry(f).State != EntityState.Added));
             }
 
             // The six info sets that refer to a removed field are cleared before the fields
@@ -430,7 +433,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (valuesToUpdate.Count > 0)
             {
-                Context.ResourceFieldValueSet.UpdateRange(valuesToUpdate);
+                Context.ResourceFieldValueSet.UpdateRange(valuesToUpdate.Where(v => Context.Entry(v).State != EntityState.Added));
             }
 
             // The same cleanup applies per value. Info rows pointing at a dropped value,

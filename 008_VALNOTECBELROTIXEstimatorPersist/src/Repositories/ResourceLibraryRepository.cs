@@ -94,7 +94,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // loaded.
             libraryData.LastSync = snapshot.LastSync;
 
-            Context.ResourceLibrarySet.Update(libraryData);
+            if (Context.Entry(libraryData).State != EntityState.Added)
+            {
+                Context.ResourceLibrarySet.Update(libraryData);
+            }
         }
 
         public virtual void Delete(ResourceLibrary data)
@@ -256,7 +259,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if(resourcesToUpdate.Count > 0)
             {
-                Context.ResourceSet.UpdateRange(resourcesToUpdate);
+                Context.ResourceSet.UpdateRange(resourcesToUpdate.Where(r => Context.Entry(r).State != EntityState.Added));
             }
 
             if(resources.Count > 0)

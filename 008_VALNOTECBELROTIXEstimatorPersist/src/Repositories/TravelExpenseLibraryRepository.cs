@@ -70,7 +70,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // Only LastSync is copied onto the library row. Its other stored fields keep their
             // values.
             landLibraryData.LastSync = snapshot.LastSync;
-            Context.TravelExpenseLibrarySet.Update(landLibraryData);
+            if (Context.Entry(landLibraryData).State != EntityState.Added)
+            {
+                Context.TravelExpenseLibrarySet.Update(landLibraryData);
+            }
         }
 
         private TravelExpenseDefinitionLibraryData GetTravelExpenseLibraryData(Guid libraryId)
@@ -178,7 +181,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             if (expensesToUpdate.Count > 0)
             {
-                this.Context.TravelExpenseDefinitionSet.UpdateRange(expensesToUpdate);
+                this.Context.TravelExpenseDefinitionSet.UpdateRange(expensesToUpdate.Where(e => Context.Entry(e).State != EntityState.Added));
             }
 
             // Records that refer to the deleted definitions are removed in the same unit of work
