@@ -44,6 +44,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
          // The projection leaves out Content so the file bytes are not read just to find the row.
          var contentData =
+            Context.PBSAttachmentContentSet.Local.FirstOrDefault(t => t.Id == pbsSOWAttachment.Id.Value) ??
             await
                Context.PBSAttachmentContentSet
                   .Select(
@@ -58,14 +59,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         })
                   .SingleOrDefaultAsync(t => t.Id == pbsSOWAttachment.Id.Value)
                   .ConfigureAwait(false);
-
-         if (contentData == null)
-         {
-            // Covers an attachment added earlier in the same unit of work that is not yet in the
-            // database.
-            contentData = Context.ChangeTracker.Entries<PBSAttachmentContentData>()
-               .FirstOrDefault(e => e.State == Microsoft.EntityFrameworkCore.EntityState.Added && e.Entity.Id == pbsSOWAttachment.Id.Value)?.Entity;
-         }
 
          if (contentData == null) return;
 

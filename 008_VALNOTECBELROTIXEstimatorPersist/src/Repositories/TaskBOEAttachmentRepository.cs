@@ -43,7 +43,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
 
             // The projection leaves out Content so that a delete does not load the file bytes.
-            var taskBOEAttachmentData = await Context.TaskAttachmentContentSet
+            var taskBOEAttachmentData = Context.TaskAttachmentContentSet.Local.FirstOrDefault(t => t.Id == taskBOEAttachment.Id.Value)
+                                        ?? await Context.TaskAttachmentContentSet
                                             .Select(x => new TaskAttachmentContentData()
                                             {
                                                 Id = x.Id,
@@ -53,7 +54,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                                                 Size = x.Size
                                             })
                                             .SingleOrDefaultAsync(t => t.Id == taskBOEAttachment.Id.Value);
-            Context.TaskAttachmentContentSet.Remove(taskBOEAttachmentData);
+            if (taskBOEAttachmentData != null)
+                Context.TaskAttachmentContentSet.Remove(taskBOEAttachmentData);
         }
 
         public async Task<bool> NameExistsAsync(Guid task, string fileName)

@@ -41,7 +41,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             // The projection loads only the metadata columns, leaving Content out; the projected
             // entity is not tracked, so it is attached when passed to Remove.
-            var taskAttachmentData = await this.Context.TaskAttachmentContentSet
+            var taskAttachmentData = this.Context.TaskAttachmentContentSet.Local.FirstOrDefault(t => t.Id == taskSOWAttachment.Id.Value)
+                 ?? await this.Context.TaskAttachmentContentSet
                  .Select(x => new TaskAttachmentContentData()
                  {
                      Id = x.Id,
@@ -51,8 +52,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                      Size = x.Size
                  })
                 .SingleOrDefaultAsync(t => t.Id == taskSOWAttachment.Id.Value);
-            // When no row matches, taskAttachmentData is null and Remove throws.
-            this.Context.TaskAttachmentContentSet.Remove(taskAttachmentData);
+            if (taskAttachmentData != null)
+                this.Context.TaskAttachmentContentSet.Remove(taskAttachmentData);
         }
 
         public async Task<bool> NameExistsAsync(Guid task, string fileName)
