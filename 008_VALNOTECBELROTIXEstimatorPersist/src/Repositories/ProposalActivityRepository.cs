@@ -270,15 +270,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // ToDictionary throws if two proposals share an id.
             var proposalData = proposals.ToDictionary(p => p.Id.Value);
 
-            await Context.ProposalActivitySet.AsNoTracking()
+            foreach (var a in await Context.ProposalActivitySet.AsNoTracking()
                 .Where(a => proposalData.Keys.Any(id => id == a.ProposalId))
-                .ForEachAsync(async (a) =>
+                .ToListAsync())
                 {
                     var snapshot = await a.GetSnapshotAsync(null);
                     result.Add(new Tuple<ProposalActivityFeed, Proposal>(
                         ProposalActivityFeed.Factory.CreateFrom(snapshot),
                         proposalData[a.ProposalId]));
-                });
+                }
 
             return result;
 		}
