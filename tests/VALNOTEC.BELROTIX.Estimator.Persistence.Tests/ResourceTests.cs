@@ -106,5 +106,27 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
             Assert.Equal(new[] { unused }, await database.ReadAsync(p =>
                 p.GetRequiredService<ITravelRepository>().GetUnusedDestinationIdsAsync(s.Proposal.Id, new[] { new EntityId(library.Destination), unused })));
         }
+
+        [Fact]
+        public async Task Destination_library_created_and_updated_in_one_scope_is_saved()
+        {
+            var proposal = await ProposalTests.CreateProposalAsync(database, "Xi");
+            var snapshot = new DestinationLibrarySnapshot
+            {
+                Id = Guid.NewGuid(), ProposalId = proposal.Id.Value,
+                Destinations = new List<DestinationSnapshot> { new DestinationSnapshot { Id = Guid.NewGuid(), Name = "DAY", Description = "Dayton" } }
+            };
+            await database.InScopeAsync(p =>
+            {
+                var repository = p.GetRequiredService<IDestinationLibraryRepository>();
+                repository.Create(DestinationLibrary.Factory.CreateFrom(snapshot));
+                snapshot.LastSync = new DateTime(2024, 1, 1);
+                repository.Update(DestinationLibrary.Factory.CreateFrom(snapshot));
+                return Task.CompletedTask;
+            });
+
+            var read = await database.ReadAsync(p => p.GetRequiredService<IDestinationLibraryRepository>().FindByProposalAsync(proposal.Id));
+            Assert.Equal(new DateTime(2024, 1, 1), read.LastSync);
+        }
     }
 }
