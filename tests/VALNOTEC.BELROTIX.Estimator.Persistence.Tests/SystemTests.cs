@@ -88,6 +88,23 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
+        public async Task Workflow_found_by_id_has_its_admins()
+        {
+            var proposal = Proposal.Factory.CreateFrom(ProposalTests.NewProposal("Omicron", "1"));
+            var workflow = Workflow.Factory.Create(new EntityId(Guid.NewGuid()), proposal.Id, WorkflowLinkType.Task, new[] { new WorkflowAdmin(database.UserId) });
+            await database.InScopeAsync(p =>
+            {
+                p.GetRequiredService<IProposalRepository>().Create(proposal);
+                p.GetRequiredService<IWorkflowRepository>().Create(workflow);
+                return Task.CompletedTask;
+            });
+
+            var read = await database.ReadAsync(p => p.GetRequiredService<IWorkflowRepository>().FindByIdAsync(workflow.Id));
+
+            Assert.Equal(database.UserId, read.AdminUsers.Single().User);
+        }
+
+        [Fact]
         public async Task Activity_feed_and_comments_are_saved_and_read_back()
         {
             var proposal = await ProposalTests.CreateProposalAsync(database, "Kappa");
