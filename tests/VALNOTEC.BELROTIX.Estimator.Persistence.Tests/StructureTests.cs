@@ -90,6 +90,23 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
+        public async Task Content_of_a_new_BOE_is_loaded_before_saving()
+        {
+            var s = await CreateStructureAsync(database, "Nu");
+
+            var content = await database.ReadAsync(async p =>
+            {
+                var repository = p.GetRequiredService<IPBSBOERepository>();
+                var boe = PBSBOE.Factory.Create(new EntityId(Guid.NewGuid()), s.Child.Id);
+                await repository.CreateAsync(boe);
+                await repository.UpdateAsync(new PBSBOEContent(boe.Id, new byte[] { 6, 7 }));
+                return await repository.LoadAsync(await repository.FindByIdAsync(boe.Id.Value));
+            });
+
+            Assert.Equal(new byte[] { 6, 7 }, content.Content);
+        }
+
+        [Fact]
         public async Task Proposal_and_breakdown_structure_copies_take_their_elements_and_tasks()
         {
             var s = await CreateStructureAsync(database, "Mu");
