@@ -86,6 +86,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             foreach (AssociatedUser associatedUser in associatedUsers)
             {
                 User user = await userRepository.FindByIdAsync(associatedUser.User);
+                if (user == null)
+                {
+                    continue;
+                }
                 followers.Add(new Follower(user.Id, user.Name));
             }
 

@@ -86,9 +86,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model.EventHandlers
             var followers = new List<Follower>();
             foreach (var associatedUser in associatedUsers)
             {
-                // A user id that finds no user is not checked here, so user.Id would throw on
-                // null.
+                // A user id that finds no user is skipped.
                 var user = await repository.FindByIdAsync(associatedUser.User);
+                if (user == null)
+                {
+                    continue;
+                }
                 followers.Add(new Follower(user.Id, user.Name));
             }
             // The current user is appended only when not already a step user, so no one follows
