@@ -134,7 +134,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
 
         void IActivityFeedCache.AddRange(IEnumerable<KeyValuePair<object, object>> collection)
         {
-            AddRange((IEnumerable<KeyValuePair<EntityId, ProposalActivityFeed>>)collection);
+            AddRange(collection.Select(p => new KeyValuePair<EntityId, ProposalActivityFeed>(
+                (EntityId)p.Key, (ProposalActivityFeed)p.Value)));
         }
 
         bool IActivityFeedCache.Exists(object id) => Exists((EntityId)id);

@@ -148,7 +148,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
 
         void IActivityFeedCache.AddRange(IEnumerable<KeyValuePair<object, object>> collection)
         {
-            AddRange((IEnumerable<KeyValuePair<EntityId, TaskActivityFeedInfo>>)collection);
+            AddRange(collection.Select(p => new KeyValuePair<EntityId, TaskActivityFeedInfo>(
+                (EntityId)p.Key, (TaskActivityFeedInfo)p.Value)));
         }
 
         bool IActivityFeedCache.Exists(object id) => Exists((EntityId)id);
