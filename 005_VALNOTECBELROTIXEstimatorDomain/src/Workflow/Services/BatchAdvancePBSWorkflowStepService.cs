@@ -88,7 +88,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services {
                     // only when the override has a user list. Otherwise the step's list applies.
                     var associatedUsers = stepOverride?.AssociatedUsers != null ? stepOverride.AssociatedUsers : currentStep.AssociatedUsers;
 
-                    if( !userIsAdmin ) {
+                    var isAdminForStep = userIsAdmin && currentStep.Workflow.Equals( workflow.Id );
+
+                    if( !isAdminForStep ) {
                         if( !associatedUsers.Any( a => a.User == context.UserId ) ) {
                             throw new UserCantAdvanceByAssociatedUserException();
                         }

@@ -83,7 +83,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
                     // A non-null user list on a task-specific step override wins over the step's
                     // own assignees, even when it is empty.
                     var associatedUsers = stepOverride?.AssociatedUsers != null ? stepOverride.AssociatedUsers : currentStep.AssociatedUsers;
-                    if (!userIsAdmin && !associatedUsers.Any(a => a.User == context.UserId))
+                    var isAdminForStep = userIsAdmin && currentStep.Workflow.Equals(workflow.Id);
+                    if (!isAdminForStep && !associatedUsers.Any(a => a.User == context.UserId))
                         throw new UserCantOverrideByAssociatedUserException();
 
                     // The target step is looked up by id only; nothing here checks that it belongs

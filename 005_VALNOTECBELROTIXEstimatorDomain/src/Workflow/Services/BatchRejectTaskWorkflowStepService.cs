@@ -78,9 +78,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
                     // with only a due date still falls back to the step's own users.
                     var associatedUsers = workflowOverride?.AssociatedUsers != null ?
                         workflowOverride.AssociatedUsers : currentStep.AssociatedUsers;
-                    // Admins can reject any task, but other users must be associated with the step
-                    // the task is currently on.
-                    if (!userIsAdmin)
+                    // Admins can reject any task of this workflow, but other users must be
+                    // associated with the step the task is currently on.
+                    var isAdminForStep = userIsAdmin && currentStep.Workflow.Equals(workflow.Id);
+                    if (!isAdminForStep)
                     {
                         if (!associatedUsers.Any(a => a.User == context.UserId))
                             throw new UserCantRejectByAssociatedUserException();
