@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Services;
@@ -21,6 +22,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             var visitor = new ProposalVisitor(new UpdateInfo(component, new[] { userTag }, add: new[] { otherTag }), new TaggableEditContext());
 
             Assert.Throws<AssignNotSupportedByUserTagsException>(() => tree.Accept(visitor));
+        }
+
+        [Fact]
+        public void A_breakdown_tag_edit_leaves_the_element_after_the_target_alone()
+        {
+            var (first, second) = (EntityId.NextId(), EntityId.NextId());
+            var proposal = TaggableComponent.Factory.CreateProposal(EntityId.NextId(), EntityId.NextId(), new[] { new TagInfo(first), new TagInfo(second) });
+            var target = TaggableComponent.Factory.CreatePBS(EntityId.NextId(), EntityId.NextId(), proposal.Id, proposal.Id, new[] { new TagInfo(first) });
+            var sibling = TaggableComponent.Factory.CreatePBS(EntityId.NextId(), EntityId.NextId(), proposal.Id, proposal.Id, new[] { new TagInfo(first) });
+            var tree = ProposalNode.Factory.Create(proposal);
+            tree.Add(PBSNode.Factory.Create(target));
+            tree.Add(PBSNode.Factory.Create(sibling));
+            var context = new TaggableEditContext();
+
+            tree.Accept(new PBSVisitor(new UpdateInfo(target, new[] { first, second }, add: new[] { second }), context));
+
+            Assert.Equal(new[] { target }, context.GetUpdated());
+            Assert.Equal(new[] { first }, sibling.Tags.Select(t => t.Tag));
         }
 
         [Fact]
