@@ -116,6 +116,23 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             Assert.IsType<SystemFollowerRemoved>(Assert.Single(feed.GetEvents()));
         }
 
+        [Fact]
+        public void A_user_renamed_after_leaving_the_system_feed_can_join_it_again()
+        {
+            var feed = SystemActivityFeed.Factory.CreateFrom(new SystemActivitySnapshot
+            {
+                Id = Guid.NewGuid(),
+                Source = Guid.NewGuid(),
+                Followers = new ActivityFeedSnapshot.FollowerSnapshot[0]
+            });
+            var user = EntityId.NextId();
+            feed.Remove(new Follower(user, new StandardName("Ana")));
+
+            feed.Add(new Follower(user, new StandardName("Ana Lee")));
+
+            Assert.False(feed.IsExcluded(user));
+        }
+
         private sealed class UserRepositoryStub : IUserRepository
         {
             private readonly User user;
