@@ -147,7 +147,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             // Runs only after every source entry is applied, so destinations added or restored
             // above are checked too. A destination counts as conflicted when no source entry has
-            // exactly the same name; this test is case-sensitive, unlike the lookups above.
+            // the same name, ignoring case as the lookups above do.
             foreach (var conflictedDestination in GetNewConflictedData(sourceData))
             {
                 this.conflictedDestinations.Add(conflictedDestination.Id, conflictedDestination);
@@ -176,7 +176,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
 
             foreach (var destination in this.destinations.Values)
             {
-                var notMatch = !sourceData.Any(d => d.TravelName == destination.Name);
+                var notMatch = !sourceData.Any(d => string.Equals(d.TravelName, destination.Name, StringComparison.InvariantCultureIgnoreCase));
                 if (notMatch)
                 {
                     conflictedDataSyncs.Add(destination);
