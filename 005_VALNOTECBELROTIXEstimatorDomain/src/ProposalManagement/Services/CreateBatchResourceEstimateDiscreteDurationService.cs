@@ -164,14 +164,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         private bool HasAccess(EntityId task, IEnumerable<TagInfo> userTags, IEnumerable<TaggableComponent> taggables)
         {
             var tagsTaggable = taggables.FirstOrDefault(t => t.Source == task);
-            // The climb assumes the task has a taggable component and that some ancestor carries
-            // tags, since FirstOrDefault yields null when no match is found.
-            while (!tagsTaggable.Tags.Any())
+            // A task without a taggable component, or with no ancestor carrying tags, gives no
+            // access.
+            while (tagsTaggable != null && !tagsTaggable.Tags.Any())
             {
                 tagsTaggable = taggables.FirstOrDefault(t => t.Id == tagsTaggable.Container);
             }
 
-            return tagsTaggable.Tags.Intersect(userTags).Any();
+            return tagsTaggable != null && tagsTaggable.Tags.Intersect(userTags).Any();
         }
     }
 }

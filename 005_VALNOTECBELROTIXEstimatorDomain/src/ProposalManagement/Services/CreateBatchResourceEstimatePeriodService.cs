@@ -178,11 +178,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         {
             var tagsTaggable = taggables.FirstOrDefault(t => t.Source == task);
 
-            // The walk assumes every chain of containers ends at a component with tags.
-            while (!tagsTaggable.Tags.Any())
+            // A chain of containers that ends without a component with tags gives no access.
+            while (tagsTaggable != null && !tagsTaggable.Tags.Any())
                 tagsTaggable = taggables.FirstOrDefault(t => t.Id == tagsTaggable.Container);
 
-            return tagsTaggable.Tags.Intersect(userTags).Any();
+            return tagsTaggable != null && tagsTaggable.Tags.Intersect(userTags).Any();
         }
     }
 }
