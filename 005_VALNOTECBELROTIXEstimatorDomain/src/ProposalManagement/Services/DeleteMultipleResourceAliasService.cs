@@ -18,7 +18,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         /// </summary>
         protected override void EnsureCanDelete(Func<FeatureId, PermissionSet, bool> permissionResolver)
         {
-            if(!permissionResolver(FeatureId.Resources, PermissionSet.Delete))
+            if(permissionResolver == null || !permissionResolver(FeatureId.Resources, PermissionSet.Delete))
                 throw new EstimatorActivityForbiddenException();
         }
     }

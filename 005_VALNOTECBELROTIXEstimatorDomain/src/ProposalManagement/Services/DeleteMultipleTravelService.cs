@@ -23,7 +23,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
         {
             // Deleting travels needs delete permission on the travel feature; any single check
             // failure stops the whole multiple delete before anything is removed.
-            if (!permissionResolver(FeatureId.Travels, PermissionSet.Delete))
+            if (permissionResolver == null || !permissionResolver(FeatureId.Travels, PermissionSet.Delete))
             {
                 throw new EstimatorActivityForbiddenException();
             }
