@@ -98,6 +98,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         }
 
         [Fact]
+        public void A_rental_car_with_month_and_week_quantities_counts_the_weeks_after_the_months()
+        {
+            var calculator = new TravelEstimateExpenseCostCalculator(
+                new TravelRateTableSnapshot { DaysPerWeek = 7, DaysPerMonth = 30, EnableWeeklyRentalCarQuantity = true, EnableMonthlyRentalCarQuantity = true },
+                new ProposalTravelInfoSnapshot { PeoplePerCar = 1 });
+            calculator.Set(null, null, new TravelExpenseDefinitionSnapshot { Id = Guid.NewGuid(), Name = "Car", Type = TravelExpenseType.RentalCar }, 1, 40);
+
+            var cost = calculator.GetCostInfo();
+
+            Assert.Equal(new double?[] { 3, 1, 1 }, new double?[] { cost.Quantity, cost.Quantity2, cost.Quantity3 });
+        }
+
+        [Fact]
         public async Task Aliases_locked_by_another_user_are_not_written_and_are_raised_together()
         {
             var ana = User.Factory.CreateExternal(EntityId.NextId(), new EmailAddress("ana@example.com"), new StandardName("Ana"),
