@@ -111,6 +111,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         }
 
         [Fact]
+        public void A_resource_named_again_in_other_case_stays_in_the_library_on_sync()
+        {
+            var library = ResourceLibrary.Factory.Create(EntityId.NextId(), EntityId.NextId());
+            library.Sync(new[] { NewResourceRow("ENG") });
+
+            library.Sync(new[] { NewResourceRow("Eng") });
+
+            Assert.False(library.HasConflictedResources);
+            Assert.False(library.GetResourceInfo(new StandardName("ENG")).Conflicted);
+        }
+
+        [Fact]
         public async Task Aliases_locked_by_another_user_are_not_written_and_are_raised_together()
         {
             var ana = User.Factory.CreateExternal(EntityId.NextId(), new EmailAddress("ana@example.com"), new StandardName("Ana"),
@@ -148,6 +160,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             Assert.Equal(new[] { ownLocked }, e.GetSucceededItems(new[] { ownLocked, otherLocked }));
             Assert.False(manager.ExceptionHandler.HasExceptions);
         }
+
+        private static VALNOTEC.BELROTIX.Estimator.Data.Proposal.Sync.DirectRateElementSyncDTO NewResourceRow(string name) =>
+            new VALNOTEC.BELROTIX.Estimator.Data.Proposal.Sync.DirectRateElementSyncDTO
+            {
+                Resource = new StandardName(name), Description = new StandardText(name), ResourceType = new StandardName("Labor"), RateType = new StandardName("Hourly")
+            };
 
         private static ResourceAlias NewAlias(string name) =>
             ResourceAlias.Factory.Create(EntityId.NextId(), EntityId.NextId(), EntityId.NextId(), new StandardName(name),
