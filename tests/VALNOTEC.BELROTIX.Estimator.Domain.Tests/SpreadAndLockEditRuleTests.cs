@@ -123,6 +123,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         }
 
         [Fact]
+        public void A_field_set_on_an_identity_leaves_the_earlier_identity_as_it_was()
+        {
+            var before = ResourceIdentity.Factory.Create(ResourceInfo.Empty, IndirectPoolInfo.Empty, RateBandInfo.Empty, null, null, AccountingCalendarInfo.Empty);
+            var field = LocalResourceFieldInfo.Create(EntityId.NextId(), EntityId.NextId());
+
+            before.UpdateLocalField(field, out var after);
+
+            Assert.Null(before.GetLocalField(field.Definition));
+            Assert.NotEqual(before, after);
+        }
+
+        [Fact]
         public async Task Aliases_locked_by_another_user_are_not_written_and_are_raised_together()
         {
             var ana = User.Factory.CreateExternal(EntityId.NextId(), new EmailAddress("ana@example.com"), new StandardName("Ana"),
