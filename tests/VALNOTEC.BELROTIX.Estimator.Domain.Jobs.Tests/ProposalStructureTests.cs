@@ -104,6 +104,48 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Jobs.Tests
         }
 
         [Fact]
+        public async Task Tasks_moved_to_another_breakdown_element_take_every_estimate_of_their_alias_along()
+        {
+            var user = await host.CreateUserAsync();
+            var proposal = await host.CreateProposalAsync(user);
+            EntityId source = await host.CreatePBSAsync(user, proposal), target = await host.CreatePBSAsync(user, proposal);
+            var tasks = new[] { await host.CreateTaskAsync(user, proposal, source), await host.CreateTaskAsync(user, proposal, source) };
+            await host.SyncLibrariesAsync(user, proposal);
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var pbs = await services.GetService<IProposalBreakdownStructureRepository>().FindByAsync(source);
+                var alias = await services.GetService<ICreateResourceAliasService>().CreateAsync(EntityId.NextId(), new ResourceAliasAggregateInfo(await DomainHost.FindProposalAsync(services, proposal), pbs),
+                    new StandardName("Engineer"), ResourceIdentity.Factory.Create((await services.GetService<IResourceLibraryRepository>().FindByProposalAsync(proposal)).GetResourceInfo(new StandardName("ENG")),
+                        IndirectPoolInfo.Empty, RateBandInfo.Empty, null, null, AccountingCalendarInfo.Empty), ResourceAliasType.Direct);
+                await services.GetService<IResourceAliasRepository>().CreateAsync(alias);
+                recorders.Add(alias);
+            });
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var pbs = await services.GetService<IProposalBreakdownStructureRepository>().FindByAsync(source);
+                var alias = await services.GetService<IResourceAliasRepository>().FindByNameAsync(source, new StandardName("Engineer"));
+                foreach (var task in tasks)
+                {
+                    var estimate = await services.GetService<ICreateResourceEstimateService>().CreateAsync(new ResourceEstimateAggregateInfo(pbs, await DomainHost.FindTaskAsync(services, task), alias, false), 600d);
+                    await services.GetService<IResourceEstimateRepository>().CreateAsync(estimate);
+                    recorders.Add(estimate);
+                }
+            });
+
+            await host.RunAsync(user, async (services, recorders) =>
+            {
+                var moving = new[] { await DomainHost.FindTaskAsync(services, tasks[0]), await DomainHost.FindTaskAsync(services, tasks[1]) };
+                var result = await services.GetService<IMoveMultipleElementsService>().MoveAsync(new MoveElementsInfo(await DomainHost.FindProposalAsync(services, proposal),
+                    await services.GetService<IProposalBreakdownStructureRepository>().FindByAsync(target), moving, new ResourceAlias[0], new Travel[0]), (feature, permission) => true);
+                recorders.AddRange(result.Success.Select(s => s.Aggregate));
+            });
+
+            var copy = await host.ReadAsync(user, services => services.GetService<IResourceAliasRepository>().FindByNameAsync(target, new StandardName("Engineer")));
+            var estimates = await host.ReadAsync(user, services => services.GetService<IResourceEstimateRepository>().FindByTasksAsync(tasks));
+            Assert.Equal(new[] { copy.Id, copy.Id }, estimates.Select(e => e.Alias));
+        }
+
+        [Fact]
         public async Task An_alias_takes_an_estimate_spread_over_its_task_a_second_alias_of_that_name_is_refused_and_the_proposal_and_its_template_are_deleted()
         {
             var user = await host.CreateUserAsync();
