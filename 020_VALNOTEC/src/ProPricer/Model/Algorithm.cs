@@ -28,12 +28,13 @@ namespace VALNOTEC.ProPricer.Model
 			get
 			{
 				// Current is tracked by the parent collection. Setting this to false clears the
-				// current item even if another algorithm is current.
+				// current item only if this algorithm is current.
 				return this == parentCollection.Current;
 			}
 			set
 			{
-				parentCollection.SetCurrent(value ? this : null);
+				if (value || this == parentCollection.Current)
+					parentCollection.SetCurrent(value ? this : null);
 			}
 		}
 
