@@ -34,8 +34,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Events
         public async Task Handle(PersistedGrantRemovedEvent @event)
         {
             var realTimeDataPushEventsService = serviceProvider.GetRequiredService<RealTimeDataPushEventsService>();
-            // The removed grant is still mapped in full, so its client must still resolve or the
-            // delete notice throws.
+            // The removed grant is still mapped in full; a client no longer in the store leaves
+            // its client name null.
             var realTimeDataInfo = await GetRealTimeDataInfo(@event.Grant);
             await realTimeDataPushEventsService.OnDeleteAsync(realTimeDataInfo);
         }

@@ -158,7 +158,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
                 GrantedOn = grantedOn.ToDateTimeOffset(),
                 ExpiresOn = expiresOn.ToDateTimeOffset(),
                 GrantType = grant.Type,
-                ClientName = client.ClientName,
+                ClientName = client?.ClientName,
                 UserId = grant.SubjectId.ToGuid().ToString(),
                 UserName = user?.Name ?? "(User Deleted)",
                 UserEmail = user?.Email ?? "(User Deleted)",
