@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using IdentityServer4.Models;
 using IdentityServer4.Stores;
@@ -46,6 +47,16 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
             Assert.Equal(new Infrastructure.NotEnoughRightsException().Message, JToken.Parse(await data.Content.ReadAsStringAsync()).ToString());
             var revoke = await plain.PostAsync("/Sessions/Revoke", AuthorizationServer.Json(new { ActiveSessions = new[] { "any" } }));
             Assert.Equal(new Infrastructure.NotEnoughRightsException().Message, JToken.Parse(await revoke.Content.ReadAsStringAsync()).ToString());
+        }
+
+        [Fact]
+        public async Task The_sessions_page_token_has_no_rights_on_the_licensing_api()
+        {
+            using var client = server.CreateClient(await server.GetTokenAsync(server.Administrator));
+            var page = WebUtility.HtmlDecode(await (await client.PostAsync("/Sessions/Revoke", AuthorizationServer.Json(new { ActiveSessions = new string[0] }))).Content.ReadAsStringAsync());
+            using var pageToken = server.CreateClient(Regex.Match(page, "data-token=\"([^\"]+)\"").Groups[1].Value);
+            var data = await pageToken.GetAsync("/Licensing/GetLicensingData");
+            Assert.Equal(new Infrastructure.NotEnoughRightsException().Message, JToken.Parse(await data.Content.ReadAsStringAsync()).ToString());
         }
 
         [Fact]
