@@ -8,7 +8,12 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using IdentityServer4.Models;
+using IdentityServer4.Stores;
+using IdentityServer4.Stores.Serialization;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using VALNOTEC.BELROTIX.AuthorizationServer.Model;
 using Xunit;
 
 namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
@@ -38,6 +43,31 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
             var revoked = JObject.Parse(await (await client.PostAsync("/Sessions/Revoke", AuthorizationServer.Json(new { ActiveSessions = new[] { otherKey } }))).Content.ReadAsStringAsync());
             Assert.Equal(otherKey, (string)revoked["success"].Single());
             Assert.DoesNotContain(JArray.Parse(await client.GetStringAsync("/Sessions/GetActiveSessions")), s => (string)s["key"] == otherKey);
+        }
+
+        [Fact]
+        public async Task A_session_whose_client_is_gone_is_still_listed()
+        {
+            var key = "retired-" + Guid.NewGuid().ToString("N");
+            using var scope = server.Services.CreateScope();
+            var store = scope.ServiceProvider.GetRequiredService<IPersistedGrantStore>();
+            var token = new ExtendedToken("access_token") { ClientId = "retired", CreationTime = DateTime.UtcNow, Lifetime = 3600 };
+            await store.StoreAsync(new PersistedGrant
+            {
+                Key = key, Type = "reference_token", ClientId = "retired", SubjectId = server.PlainUser.Id.ToString(),
+                CreationTime = token.CreationTime, Expiration = token.CreationTime.AddSeconds(3600),
+                Data = scope.ServiceProvider.GetRequiredService<IPersistentGrantSerializer>().Serialize(token)
+            });
+            try
+            {
+                using var client = server.CreateClient(await server.GetTokenAsync(server.Administrator));
+                var listed = JArray.Parse(await client.GetStringAsync("/Sessions/GetActiveSessions")).Single(s => (string)s["key"] == key);
+                Assert.Null((string)listed["clientName"]);
+            }
+            finally
+            {
+                await store.RemoveAsync(key);
+            }
         }
 
         [Fact]
@@ -82,6 +112,26 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
                 await host.StopAsync();
                 Assert.True((bool)reply["success"], reply.ToString());
             }
+        }
+
+        [Fact]
+        public async Task A_message_without_handler_or_payload_is_a_bad_request()
+        {
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri(server.Url.Replace("http:", "ws:") + "/events"), CancellationToken.None);
+            await SendAsync(socket, new { Token = "none" });
+            Assert.Equal("No handler specified.", (string)(await ReceiveAsync(socket))["message"]);
+        }
+
+        [Fact]
+        public async Task A_message_sent_in_two_frames_is_read_as_one()
+        {
+            using var socket = new ClientWebSocket();
+            await socket.ConnectAsync(new Uri(server.Url.Replace("http:", "ws:") + "/events"), CancellationToken.None);
+            var message = Encoding.UTF8.GetBytes(JObject.FromObject(new { Handler = "Unknown", Payload = new { } }).ToString());
+            await socket.SendAsync(new ArraySegment<byte>(message, 0, 5), WebSocketMessageType.Text, false, CancellationToken.None);
+            await socket.SendAsync(new ArraySegment<byte>(message, 5, message.Length - 5), WebSocketMessageType.Text, true, CancellationToken.None);
+            Assert.Equal("No matching handler found.", (string)(await ReceiveAsync(socket))["message"]);
         }
 
         private async Task RevokeAsync(string token)
