@@ -130,11 +130,12 @@ namespace VALNOTEC.ProPricer.Model
             {
                 return parentCollection.Current == this;
             }
-            // Setting the property to false clears the current table of the collection even when
-            // this table is not the current one.
+            // Setting the property to false clears the current table of the collection only when
+            // this table is the current one.
             set
             {
-                parentCollection.SetCurrent(value ? this : null);
+                if (value || parentCollection.Current == this)
+                    parentCollection.SetCurrent(value ? this : null);
             }
         }
 

@@ -448,8 +448,8 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			get => parentCollection.Current == this;
 
-			// Setting this to false clears the current table even when another table is current.
-			set => parentCollection.SetCurrent(value ? this : null);
+			// Setting this to false clears the current table only when this table is current.
+			set { if (value || parentCollection.Current == this) parentCollection.SetCurrent(value ? this : null); }
 		}
 
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
