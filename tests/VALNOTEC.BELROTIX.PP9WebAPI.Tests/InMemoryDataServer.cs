@@ -17,7 +17,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
     /// A data server session kept in memory: the model's commands go through their wire form and run in-process
     /// against the entities the test adds, so a workspace can be opened without a data server.
     /// </summary>
-    internal sealed class InMemoryDataServer : IDataServerClientSession, IServerContext, IDataProviderServices
+    internal sealed class InMemoryDataServer : IDataServerClientSession, IServerContext, IServerLockManager, IDataProviderServices
     {
         private readonly List<Entry> entries = new List<Entry>();
 
@@ -95,8 +95,11 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
 
         #region IServerContext
 
-        IServerLockManager IServerContext.LockManager { get { throw Unsupported(); } }
-        void IServerContext.ApplyModifications(ModificationList modifications) { throw Unsupported(); }
+        IServerLockManager IServerContext.LockManager { get { return this; } }
+        /// <summary>
+        /// Saved changes are accepted and not kept: the entities stay as the test added them.
+        /// </summary>
+        void IServerContext.ApplyModifications(ModificationList modifications) { }
         IDataProvider IServerContext.DataProvider { get { return this; } }
         IObjectUsageInfoProvider IServerContext.UsageInfoProvider { get { throw Unsupported(); } }
         ProposalContent IServerContext.OpenProposal(EntityId id) { throw Unsupported(); }
@@ -107,6 +110,17 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
         void IServerContext.AcquireProposalExclusiveAccess(EntityId id) { throw Unsupported(); }
         void IServerContext.ReleaseProposalExclusiveAccess(EntityId id) { throw Unsupported(); }
         bool IServerContext.ValidateWinUser(string userName, string password) { throw Unsupported(); }
+
+        #endregion
+
+        #region IServerLockManager
+
+        /// <summary>
+        /// Every lock is granted.
+        /// </summary>
+        LockConflictInfo IServerLockManager.PutLocks(IEnumerable<Lock> items) { return null; }
+        void IServerLockManager.UpdateLocks(IEnumerable<LockKey> downgradeKeys, IEnumerable<LockKey> releaseKeys) { }
+        void IServerLockManager.ReleaseAllLocks() { }
 
         #endregion
 

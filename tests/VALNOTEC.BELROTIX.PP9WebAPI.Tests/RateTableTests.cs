@@ -19,15 +19,17 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
         private static readonly EntityId Library = DataConstants.GlobalLibraryId;
 
         private readonly InMemoryDataServer server = new InMemoryDataServer();
+        private readonly EntityId roleId;
         private readonly EntityId userId;
+        private readonly EntityId currencyId;
         private readonly EntityId burdenRateTableId;
         private readonly EntityId burdenPoolId;
 
         public RateTableTests()
         {
-            var roleId = server.Add<Role>(Library, new RoleData { Name = "Estimators" });
+            roleId = server.Add<Role>(Library, new RoleData { Name = "Estimators" });
             userId = server.Add<User>(Library, new UserData { Name = "estimator", RoleId = roleId });
-            var currencyId = server.Add<Currency>(Library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
+            currencyId = server.Add<Currency>(Library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
             server.Add<Library>(Library, default(EntityId), new LibraryData { CurrencyId = currencyId });
 
             var algorithmId = server.Add<Algorithm>(Library, new AlgorithmData
@@ -126,6 +128,25 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
             Assert.Equal(0, airfare.RateInfo.DefaultRate);
             Assert.Null(airfare.RateInfo2.DefaultRate);
             Assert.Empty(airfare.RateInfo2.Rates);
+        }
+
+        [Fact]
+        public void ClearingCurrentOnAnotherExchangeRateTableKeepsTheCurrentTable()
+        {
+            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
+            {
+                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.ExchangeRateTable, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit } }),
+                EntitySet = new DataContainer<EntityPermissionData>(0),
+            });
+            server.Add<ExchangeRateTable>(Library, new ExchangeRateTableData { Name = "Exchange 2024", BaseCurrencyId = currencyId });
+            server.Add<ExchangeRateTable>(Library, new ExchangeRateTableData { Name = "Exchange 2025", BaseCurrencyId = currencyId });
+            var tables = server.OpenWorkspace(userId).GlobalLibrary.ExchangeRateTables;
+            var current = tables.Items().First();
+
+            current.IsCurrent = true;
+            tables.Items().Last().IsCurrent = false;
+
+            Assert.Same(current, tables.Current);
         }
 
         [Fact]
