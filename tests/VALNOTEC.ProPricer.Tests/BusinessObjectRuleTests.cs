@@ -1,3 +1,8 @@
+using System.Linq;
+using VALNOTEC.BELROTIX.PP9WebAPI.Tests;
+using VALNOTEC.ProPricer.Data;
+using VALNOTEC.ProPricer.Data.Core;
+using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
@@ -29,6 +34,32 @@ namespace VALNOTEC.ProPricer.Tests
             number.Value = 6;
 
             Assert.Equal(7, number.Next());
+        }
+
+        [Fact]
+        public void RenamedReportKeepsItsUniqueNameRule()
+        {
+            // A report's name only has to differ from the other reports; the report itself is no clash.
+            var library = DataConstants.GlobalLibraryId;
+            var server = new InMemoryDataServer();
+            var roleId = server.Add<Role>(library, new RoleData { Name = "Estimators" });
+            var userId = server.Add<User>(library, new UserData { Name = "estimator", RoleId = roleId });
+            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
+            {
+                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.RegularReport, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit } }),
+                EntitySet = new DataContainer<EntityPermissionData>(0),
+            });
+            var currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
+            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            server.Add<ReportDefaults>(library, default(EntityId), new ReportDefaultsData());
+            var categoryId = server.Add<ReportCategory>(library, new ReportCategoryData { Name = "Costs" });
+            server.Add<Report>(library, new ReportData { Name = "Costs", CategoryId = categoryId });
+            var report = server.OpenWorkspace(userId).Reports.RegularReports.Items().Single();
+
+            report.BeginEdit();
+            report.Name = "Costs by task";
+
+            Assert.Empty(report.BrokenRules.Select(rule => rule.ErrorMessage));
         }
     }
 }
