@@ -877,6 +877,7 @@ namespace VALNOTEC.ProPricer.Model.General
                 catch
                 {
                     if (!editStarted && IsEditing()) CancelEdit();
+                    else if (!editStarted) ExitEditMode(BOEditOperationResult.Abort);
                     throw;
                 }
             }
