@@ -93,7 +93,7 @@ namespace VALNOTEC.ProPricer.Model.General
 		)
 		{
 			using (var scope = OpenAccessibleScope())
-				return GetDistributionInternal(type, ignoreLevel);
+				return GetDistributionInternal(type, ignoreLevel).ToList();
 		}
 
 		/// <summary>
@@ -155,7 +155,7 @@ namespace VALNOTEC.ProPricer.Model.General
 			if (factor != 1)
 			{
 				// Lazy projection: the factor and actual checks run when the caller enumerates,
-				// after the accessible scope in GetDistribution has closed.
+				// so GetDistribution materializes it inside the accessible scope.
 				amounts =
 				(
 					from item in amounts
