@@ -128,7 +128,7 @@ namespace VALNOTEC.ProPricer.Model
                 
                     if(propertyId==PropertyIds.BaseUnitCost    ) return BaseUnitCostProperty.GetDescriptor();
                     if(propertyId==PropertyIds.CostSource      ) return CostSourceProperty.GetDescriptor();
-                    if(propertyId==PropertyIds.MatCostRule     ) return MatCostSourceProperty.GetDescriptor();
+                    if(propertyId==PropertyIds.MatCostSource   ) return MatCostSourceProperty.GetDescriptor();
                     if(propertyId==PropertyIds.CostRule        ) return CostRuleProperty.GetDescriptor();
                 if(propertyId==PropertyIds.MatCostRule     ) return MatCostRuleProperty.GetDescriptor();
 
