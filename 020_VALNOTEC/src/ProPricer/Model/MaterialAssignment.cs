@@ -289,6 +289,7 @@ namespace VALNOTEC.ProPricer.Model
                     {
                         throw new ArgumentException();
                     }
+                    this.ClearCostInfo(true, true);
                     this.ClearCostRuleInfo(true, true);
                 }
                 else
