@@ -576,11 +576,12 @@ namespace VALNOTEC.ProPricer.Model
 			{
 				var component = Owner;
 
-				// For a calculable spread, undo is delegated to the main spread instead of copying
-				// from the original buffer.
+				// For a derived view, undo is delegated to the main spread instead of copying
+				// from the original buffer; a linked main spread is rebuilt from the parent.
 				if (IsCalculable())
 				{
-					component.Spread.UndoCore();
+					if (isResourceSpread)
+						component.Spread.UndoCore();
 					return;
 				}
 
