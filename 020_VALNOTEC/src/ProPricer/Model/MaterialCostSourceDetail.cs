@@ -700,9 +700,9 @@ namespace VALNOTEC.ProPricer.Model
 			foreach (var costDetail in parentCollection.items)
 			{
 				// Siblings with an equal FromQty are skipped, so duplicates do not bound each
-				// other; the range rule reports them as overlaps. Every sibling must have a
-				// FromQty, or Value throws.
-				if (costDetail != this && dataBuffer.FromQty.Value < costDetail.dataBuffer.FromQty.Value)
+				// other; the range rule reports them as overlaps. Details without a FromQty are
+				// skipped.
+				if (costDetail != this && dataBuffer.FromQty.HasValue && costDetail.dataBuffer.FromQty.HasValue && dataBuffer.FromQty.Value < costDetail.dataBuffer.FromQty.Value)
 				{
 					if (lowestFromQty == null || lowestFromQty.Value > costDetail.dataBuffer.FromQty.Value)
 						lowestFromQty = costDetail.dataBuffer.FromQty.Value;
