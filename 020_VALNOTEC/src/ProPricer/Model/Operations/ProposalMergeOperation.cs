@@ -694,7 +694,7 @@ namespace VALNOTEC.ProPricer.Model.Operations
 					// assignment is overwritten.
 					return true;
 				case ProductMergeOption.PromptOnDuplicate:
-					return !MergeController.SkipDuplicateProduct(source, target);
+					return target == null || !MergeController.SkipDuplicateProduct(source, target);
 			}
 			
 			throw new InvalidOperationException();
