@@ -25,7 +25,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
                 // Marks the slot as produced by a formula in the direct path. The emitted path
                 // sets this flag only for element types that support a rate.
                 context.BurdenCostUsed[Index] = true;
-                context.BurdenCost[Index] = Source.Evaluate(context);
+                context.BurdenCost[Index] = Source.Evaluate(context) * context.BurdenCapFactor[Index];
             }
         }
 
