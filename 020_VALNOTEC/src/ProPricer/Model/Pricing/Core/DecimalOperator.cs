@@ -58,14 +58,14 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
             public Negation(DecimalExpression operand) : base(Operators.Minus, operand) { }
 
             /// <summary>
-            /// When the result is not constant, NegateCore is applied to it. For a Negation this
-            /// removes the double minus, so -(-x) becomes x.
+            /// When the result is not constant, NegateCore is applied to the operand. For an inner
+            /// Negation this removes the double minus, so -(-x) becomes x.
             /// </summary>
             protected override Expression OptimizeCore()
             {
                 var result = (DecimalExpression)base.OptimizeCore();
                 if (!result.IsConstant())
-                    result = result.NegateCore();
+                    result = Operand.NegateCore();
                 return result;
             }
 
