@@ -210,10 +210,10 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 		private BooleanConstant(bool value) { Value = value; }
 		public override bool IsConstant() { return true; }
 		/// <summary>
-		/// Constants always go through the shared True and False instances or reference equality,
-		/// so this is never expected to run.
+		/// Constants always go through the shared True and False instances, so different
+		/// references here hold different values.
 		/// </summary>
-		protected override bool EqualsCore(Expression other) { throw InvalidOperationException(); }
+		protected override bool EqualsCore(Expression other) { return Value == ((BooleanConstant)other).Value; }
 
 		protected override Expression OptimizeCore()
 		{
@@ -336,7 +336,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 		public readonly string Value;
 		private TextConstant(string value) { Value = value; }
 		public override bool IsConstant() { return true; }
-		protected override bool EqualsCore(Expression other) { throw InvalidOperationException(); }
+		protected override bool EqualsCore(Expression other) { return string.Equals(Value, ((TextConstant)other).Value); }
 
 		protected override Expression OptimizeCore()
 		{
