@@ -223,6 +223,11 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Core
 			{
 				StringSection[] line = lines[i];
 
+				if (line.Length != 0 && line[line.Length - 1].StartsWith(CommentStart))
+				{
+					Array.Resize(ref line, line.Length - 1);
+				}
+
 				if (line.Length == 0 || line[0].StartsWith(CommentStart))
 				{
 					continue;
