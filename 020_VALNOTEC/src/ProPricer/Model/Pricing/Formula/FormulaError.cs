@@ -71,9 +71,9 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Formula
             Description = description;
             Line = line;
             Range = range;
-            // A negative offset places the cursor at range.End, which is measured from the line
-            // start, not from Range.Start.
-            Offset = offset >= 0 ? offset : range.End;
+            // A negative offset places the cursor at range.End, expressed relative to
+            // Range.Start.
+            Offset = offset >= 0 ? offset : range.End - range.Start;
         }
 
         #endregion
