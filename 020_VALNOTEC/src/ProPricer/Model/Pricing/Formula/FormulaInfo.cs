@@ -311,8 +311,8 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Formula
             bool resetTabs = (tabMarker != "\t");
 
             StringBuilder sb = new StringBuilder();
-            // Returns null when base options are None or the formula failed to parse (Code is
-            // null). In that case no Base wrapping is done.
+            // Returns null when base options are Explicit or the formula failed to parse (Code is
+            // null). In that case Base calls are written as they stand, none added or removed.
             BaseProcessor baseProcessor = BaseProcessor.Prepare(this, sb, baseOptions);
 
             for (int k = 0; k < Lines.Count; k++)
@@ -495,7 +495,7 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Formula
 
             public static BaseProcessor Prepare(FormulaInfo source, StringBuilder target, FormulaBaseOptions options)
             {
-                if (options == FormulaBaseOptions.None || source.Code == null)
+                if (options == FormulaBaseOptions.Explicit || source.Code == null)
                 {
                     return null;
                 }
