@@ -102,6 +102,10 @@ namespace VALNOTEC.ProPricer.Model.Pricing.Source
 
             // Moving 1 to 3 shifts the items at 2 and 3 down to 1 and 2, then places the item at
             // 3. Each step reports its own old index.
+            // The moved item first takes the index Count, which no reference uses (a base may be
+            // -1 or -2), so references remapped for the shifted items never share an index with
+            // its own.
+            UpdatePosition(item, value: Count);
             if (value > oldValue)
             {
                 for (var index = oldValue; index < value; index++)
