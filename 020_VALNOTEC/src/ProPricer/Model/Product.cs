@@ -283,13 +283,18 @@ namespace VALNOTEC.ProPricer.Model
 
                 // The second pass writes only the main assembly reference. Narrowing the flags to
                 // Master1 keeps the master data from being written twice. The flags are put back
-                // afterwards, but not if PushUpdateCommand throws.
+                // afterwards, even if PushUpdateCommand throws.
                 var originalModificationFlags = editContext.ModificationFlags;
                 editContext.ModificationFlags = CoreDataFlags.Master1;
 
-                PushUpdateCommand(transaction);
-
-                editContext.ModificationFlags = originalModificationFlags;
+                try
+                {
+                    PushUpdateCommand(transaction);
+                }
+                finally
+                {
+                    editContext.ModificationFlags = originalModificationFlags;
+                }
             }
             else
             {
