@@ -500,13 +500,14 @@ namespace VALNOTEC.ProPricer.Model
         }
 
         /// <summary>
-        /// The required check comes before the length check, because the length check reads
-        /// value.Length and would fail on a null that is allowed.
+        /// The required check comes before the length check, which reads value.Length and so
+        /// is skipped for a null that is allowed.
         /// </summary>
         private void EnsurePlanTextValid(string value, BOPlainTextPropertyDescriptor<Proposal> descriptor)
         {
             EnsureRequired(value, descriptor);
-            EnsureMaxLength(value, descriptor);
+            if (value != null)
+                EnsureMaxLength(value, descriptor);
         }
 
         private void EnsureMaxLength(string value, BOPlainTextPropertyDescriptor<Proposal> descriptor)
