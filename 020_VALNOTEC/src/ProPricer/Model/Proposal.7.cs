@@ -365,11 +365,6 @@ namespace VALNOTEC.ProPricer.Model
                 {
                     var directRateTable = component.dataBuffer.DirectRateTable;
 
-                    // Without a direct rate table no resource carries a cost rate, so there is
-                    // nothing that could conflict with the new currency.
-                    if (directRateTable is null)
-                        return;
-
                     var travelRateTable = component.dataBuffer.TravelRateTable;
 
                     // Timescaled travel rates are refused as soon as any task has a travel
@@ -393,8 +388,9 @@ namespace VALNOTEC.ProPricer.Model
                     // A direct rate element counts as a cost rate through its band when it has
                     // one, and through its own rate type only when it has none. The resources
                     // collected here are the ones whose cost rates would end up in a different
-                    // currency from the proposal.
-                    var costResources = new VALNOTEC.Core.Collections.Set<Resource>(directRateTable.Elements.ItemsCore().Where(item => item.GetRateBand() is not null ? costRateBands!.Contains(item.GetRateBand()!) : item.RateType!.IsCostRate()).Select(item => item.Resource!));
+                    // currency from the proposal. Without a direct rate table no resource carries a
+                    // cost rate, so the set is empty.
+                    var costResources = new VALNOTEC.Core.Collections.Set<Resource>(directRateTable is not null ? directRateTable.Elements.ItemsCore().Where(item => item.GetRateBand() is not null ? costRateBands!.Contains(item.GetRateBand()!) : item.RateType!.IsCostRate()).Select(item => item.Resource!) : Enumerable.Empty<Resource>());
 
                     #region Autogroups
                     // Derivative resources of autogroups are checked only when autogroups are
