@@ -152,6 +152,11 @@ namespace VALNOTEC.ProPricer.Model
 							if (resource.DataBuffer.Currency != null)
 								throw BOPropertyExceptions.InvalidValue(component, this, value.Value, string.Format(BOPropertyExceptionMessage.Proposal_DisableMulticurrencyAutogroup, resource.DataBuffer.Resource.Name));
 
+					foreach (var allocation in component.ResourceAllocations.items)
+						foreach (var item in allocation.Items.items)
+							if (item.DataBuffer.Info.Currency != null)
+								throw BOPropertyExceptions.InvalidValue(component, this, value.Value, string.Format(BOPropertyExceptionMessage.Proposal_DisableMulticurrencyResource, ((INameProvider)item.DataBuffer.Info.Resource).Name));
+
 					foreach (var task in component.Tasks.items)
 					{
 						foreach (var assignment in task.Resources.items)
