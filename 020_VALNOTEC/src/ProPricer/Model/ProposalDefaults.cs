@@ -1584,9 +1584,9 @@ namespace VALNOTEC.ProPricer.Model
 			}
 
 			/// <summary>
-			/// This property's data is available under the Master1 flag.
+			/// This property's data is available under the Master flag.
 			/// </summary>
-			protected override CoreDataFlags CoreDataAvailableFlags => CoreDataFlags.Master1;
+			protected override CoreDataFlags CoreDataAvailableFlags => CoreDataFlags.Master;
 
 			protected override BOPropertyValue<CerTable> CoreGetValue(ProposalDefaults component)
 			{
