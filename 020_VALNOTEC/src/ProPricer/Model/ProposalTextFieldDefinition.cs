@@ -342,7 +342,7 @@ namespace VALNOTEC.ProPricer.Model
 
             // Construction
             private ValueProperty()
-                : base(PropertyIds.DefaultValue)
+                : base(PropertyIds.Value)
             {
             }
 
