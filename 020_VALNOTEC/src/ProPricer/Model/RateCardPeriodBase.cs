@@ -706,8 +706,13 @@ namespace VALNOTEC.ProPricer.Model {
 
 				protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context) {
 					// The cost is read-only when the element type does not support actual values.
-					// This dereferences the algorithm and Position without null checks.
-					return BOPropertyAttribute.Create(true, !context.Proposal.Algorithm.BurdenCostElements[Position.Value].Type.SupportsActual());
+					// Without an index, an algorithm or a position in range, it is read-only.
+					var algorithm = context.Proposal.Algorithm;
+
+					if (!Id.HasIndex || algorithm == null || Position.Value < 0 || Position.Value >= algorithm.BurdenCostElements.Count)
+						return BOPropertyAttribute.Create(true, true);
+
+					return BOPropertyAttribute.Create(true, !algorithm.BurdenCostElements[Position.Value].Type.SupportsActual());
 				}
 
 				protected override bool CoreIsReadOnly(RateCardPeriodBase component) {
