@@ -220,11 +220,12 @@ namespace VALNOTEC.ProPricer.Model
 		sealed class Descriptor : BODescriptor
 		{
 			/// <summary>
-			/// BaseDate is not mapped here and falls through to the base lookup, as does any other
-			/// identifier.
+			/// Any identifier not mapped here falls through to the base lookup.
 			/// </summary>
 			public override IBOPropertyDescriptor GetPropertyDescriptor(BOPropertyId propertyId)
 			{
+				if (propertyId == PropertyIds.BaseDate)
+					return BaseDateProperty.GetDescriptor();
 				if (propertyId == PropertyIds.BaseRate)
 					return BaseRateProperty.GetDescriptor();
 				if (propertyId == PropertyIds.Factor)
