@@ -293,7 +293,7 @@ namespace VALNOTEC.ProPricer.Model
             }
         }
 
-        public TimePeriod ConstrainingPeriod { get { return this.Task.Period; } }
+        public TimePeriod ConstrainingPeriod { get { return this.effectivePeriod; } }
         public TimePeriod TimescaledConstrainingPeriod { get { return this.Task.TimescaledPeriod; } }
         public IPeriodProvider ConstrainingPeriodSource { get { return this.Task; } }
 
