@@ -54,8 +54,8 @@ namespace VALNOTEC.ProPricer.Model
 
         public String GetText()
         {
-            // Unlike ToString, this expects a value whenever the rule is not Match.
-            return rule == ResourceFieldRuleType.Match ? BOPropertyUtils.ToSystemName(MiscTexts.Match.Value) : value.GetText();
+            // Like ToString, this returns null when the rule is not Match and there is no value.
+            return rule == ResourceFieldRuleType.Match ? BOPropertyUtils.ToSystemName(MiscTexts.Match.Value) : value?.GetText();
         }
 
         public override String ToString()
