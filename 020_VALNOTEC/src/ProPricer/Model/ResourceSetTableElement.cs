@@ -389,8 +389,10 @@ public sealed class ResourceSetTableElement : BusinessEntity<ResourceSetTable, R
                     continue;
 
                 // Can be null when no element exists for the row's resource set; such a null is
-                // still put into the visited set.
+                // skipped.
                 var resourceSetTableElement = this.GetElement(resourceSet);
+                if (resourceSetTableElement == null)
+                    continue;
 
                 if (visited.Put(resourceSetTableElement))
                     yield return resourceSetTableElement;
