@@ -626,8 +626,9 @@ namespace VALNOTEC.ProPricer.Model
 		public void AddValue(object value)
 		{
 			// Goes through the Value property on both read and write, so adding an item runs the
-			// same preprocessing, validation and rounding as a direct assignment.
-			var newValue = Value;
+			// same preprocessing, validation and rounding as a direct assignment. An item with no
+			// values yet starts from an empty value of the comparand's type.
+			var newValue = Properties.ValueProperty.GetDescriptor().GetPropertyValue(this).GetValueOrDefault(new Value(Comparand.ValueType));
 			newValue.AddValue(value);
 
 			Value = newValue;
