@@ -99,6 +99,8 @@ namespace VALNOTEC.ProPricer.Model
                 if (propertyId == PropertyIds.DirectRateDecimals) return DirectRateDecimalsProperty.GetDescriptor();
                 if (propertyId == PropertyIds.ScheduledRateDisplayDecimals) return ScheduledRateDisplayDecimalsProperty.GetDescriptor();
                 if (propertyId == PropertyIds.LearningCurveType) return LearningCurveTypeProperty.GetDescriptor();
+                if (propertyId == PropertyIds.EnableChat) return EnableChatProperty.GetDescriptor();
+                if (propertyId == PropertyIds.EnableChangeLog) return EnableChangeLogProperty.GetDescriptor();
                 if (propertyId == PropertyIds.LoginOptions) return LoginOptionsProperty.GetDescriptor();
                 if (propertyId == PropertyIds.EnableMultiCommit) return EnableMultiCommitProperty.GetDescriptor();
                 if (propertyId == PropertyIds.QuantityCommit) return QuantityCommitProperty.GetDescriptor();
