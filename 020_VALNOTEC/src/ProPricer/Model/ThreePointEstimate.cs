@@ -1206,10 +1206,9 @@ namespace VALNOTEC.ProPricer.Model
 
 		private void InvalidateFilter()
 		{
-			// The cached filter is dropped only while the buffer holds a valid resource filter.
-			// While the buffer is invalid, the last built filter stays in place and keeps being
-			// used by Matches.
-			if (filter != null && dataBuffer.HasValidResourceFilter())
+			// The cached filter is always dropped. It is rebuilt on next use, or stays null while
+			// the buffer has no valid resource filter.
+			if (filter != null)
 			{
 				filter = null;
 			}
