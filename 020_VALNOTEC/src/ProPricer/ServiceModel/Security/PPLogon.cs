@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Security.Principal;
 using System.Security.Cryptography;
+using System.Runtime.Serialization;
 
 using VALNOTEC.ProPricer.Client;
 using VALNOTEC.ProPricer.Data;
@@ -73,8 +74,21 @@ namespace VALNOTEC.ProPricer.ServiceModel.Security
 		static T ReadToken<T>(Stream stream)
 		{
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+			bf.Binder = new TokenBinder<T>();
 			object result = bf.Deserialize(stream);
 			return (T)result;
+		}
+		sealed class TokenBinder<T> : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type expected = typeof(T);
+				if (typeName == expected.FullName && assemblyName == expected.Assembly.FullName)
+				{
+					return expected;
+				}
+				throw new SerializationException();
+			}
 		}
 		internal static T ReadToken<T>(Stream stream, ICryptoTransform decryptor)
 		{
