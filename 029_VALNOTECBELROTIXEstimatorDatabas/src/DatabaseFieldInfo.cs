@@ -30,8 +30,8 @@ namespace VALNOTEC.BELROTIX.Estimator.DatabaseSetup.Abstractions
         }
         public override int GetHashCode()
         {
-            // Hashing the name with its case can differ for names that Equals treats as equal.
-            return Name.GetHashCode();
+            // Hash the name the same way Equals compares it, ignoring case.
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Name);
         }
         public bool Equals(DatabaseFieldInfo other)
         {
