@@ -94,9 +94,10 @@ namespace VALNOTEC.BELROTIX.Estimator.DatabaseSetup.Abstractions
                 throw new Exception($"Field {field.Name} does not exist.");
             }
             var fieldValue = new DatabaseFieldValue(field, value);
-            // Inserts at the field's defined position, so values added out of order can end up
-            // shifted. Adding the same field twice leaves duplicates.
-            fieldValues.Insert(currentIndex, fieldValue);
+            // Inserts after the values of fields defined earlier, so values keep the defined order.
+            // Adding the same field twice leaves duplicates.
+            var insertAt = fieldValues.Count(v => parent.GetFieldIndex(v.Field) < currentIndex);
+            fieldValues.Insert(insertAt, fieldValue);
         }
         public object GetValue(DatabaseFieldInfo field)
         {
