@@ -58,6 +58,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
             }
 
             var data = VALNOTEC.BELROTIX.Estimator.Reports.DataUtils.GetRunTimeData(parameter);
+            if (data == null)
+            {
+                return string.Empty;
+            }
             var proposalIdField = data.Data.Group.GetField("DisclosureCostProposalId");
             // Assumes a ProposalSelection parameter exists; if it does not, the .Value access
             // throws.
