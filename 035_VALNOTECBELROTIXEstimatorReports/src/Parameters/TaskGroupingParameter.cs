@@ -42,10 +42,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
 			// already set stay in place.
 			if (value is object[] array)
 			{
+				var positions = new List<int>();
 				foreach (var v in array)
 				{
 					// Elements go through their text, so both boxed ints and numeric strings work.
 					int position = int.Parse(v.ToString());
+					positions.Add(position);
+				}
+				items.Clear();
+				foreach (var position in positions)
+				{
 					AddItem(position);
 				}
 			}
