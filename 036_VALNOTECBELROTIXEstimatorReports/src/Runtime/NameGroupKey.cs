@@ -26,6 +26,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
 
             // A null Name sorts after a non-null one. Ordering uses the current culture through
             // string.CompareTo.
+            if (otherKey.Name == null)
+                return -1;
             return Name?.CompareTo(otherKey.Name) ?? 1;
         }
 
