@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Globalization;
 using System.Reflection;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel;
@@ -127,9 +128,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.WebApi
                     result += "&";
                 }
 
-                // Values are not URL-encoded and use ToString with the current culture, so dates
-                // appear in local culture format.
-                result = result + property.Name + "=" + value.ToString();
+                // Values are URL-encoded and formatted with the invariant culture.
+                result = result + property.Name + "=" +
+                         Uri.EscapeDataString(Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty);
             }
 
             // An object whose properties are all null yields an empty string, not a bare "?".
