@@ -15,6 +15,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Authorization
     }
     public class TokenValidationService
     {
+        private static readonly HttpClient sharedClient = new HttpClient();
         private readonly HttpClient client;
         private readonly TokenValidationOptions options;
 
@@ -22,7 +23,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Authorization
         {
             options = optionsAccessor?.Value ?? throw new ArgumentNullException(nameof(optionsAccessor));
             
-            client = new HttpClient();
+            client = sharedClient;
         }
 
         public async Task<bool> Validate(string token)
