@@ -37,7 +37,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
         /// </summary>
         public void Aggregate(DataGroupValues other)
         {
-            for (int i = 0; i < values.Length - 1; i++)
+            for (int i = 0; i < values.Length; i++)
             {
                 var current = values[i];
                 var otherV = other[i];
