@@ -56,7 +56,15 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
 
         public DataValue(double value) : this(DataValueType.Double)
         {
-            storage.DecimalValue = (decimal)value;
+            try
+            {
+                storage.DecimalValue = (decimal)value;
+            }
+            catch (OverflowException)
+            {
+                // NaN, infinities and magnitudes beyond the decimal range have no decimal form.
+                this = Undefined;
+            }
         }
 
         public DataValue(decimal value) : this(DataValueType.Double)
