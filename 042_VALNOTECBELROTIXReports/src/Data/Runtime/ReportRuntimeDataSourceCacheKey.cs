@@ -15,8 +15,8 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
 
 		public bool Equals(ReportRuntimeDataSourceCacheKey other)
 		{
-			// Equality goes through StringUtils.IsMatch while the hash uses plain GetHashCode; two
-			// keys that match but differ in their raw strings can land in different hash buckets.
+			// Equality goes through StringUtils.IsMatch; the hash ignores letter case so that
+			// keys differing only in case land in the same hash bucket.
 			return other != null && StringUtils.IsMatch(ReportName, other.ReportName) && StringUtils.IsMatch(DataSourceName, other.DataSourceName);
 		}
 
@@ -24,7 +24,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
 
 		public override int GetHashCode()
 		{
-			return HashHelper.Combine(ReportName.GetHashCode(), DataSourceName.GetHashCode());
+			return HashHelper.Combine(StringComparer.OrdinalIgnoreCase.GetHashCode(ReportName), StringComparer.OrdinalIgnoreCase.GetHashCode(DataSourceName));
 		}
 
 		/// <summary>
