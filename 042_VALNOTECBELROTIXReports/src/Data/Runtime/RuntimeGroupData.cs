@@ -292,7 +292,10 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime {
 
         public void Add(RuntimeGroupData item) => AddData(item);
 
-        public void Clear() => items.Clear();
+        public void Clear() {
+            items.Clear();
+            ListChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.Reset, -1));
+        }
 
         public bool Contains(RuntimeGroupData item) => items.Contains(item);
 
@@ -416,7 +419,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime {
 
         public void Remove(object value) => Remove(value as RuntimeGroupData);
 
-        public void CopyTo(Array array, int index) => CopyTo(array as RuntimeGroupData[], index);
+        public void CopyTo(Array array, int index) => ((ICollection)items).CopyTo(array, index);
 
         #endregion
 
