@@ -57,7 +57,7 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
             // values are stored as strings.
             foreach (ReportParameterDefinition p in model.GetParameters()) {
                 if ( p.IsSetting && parameters.TryGetValue(p.Name, out var rawValue)) {
-                    settings[p.Name] = rawValue.ToString();
+                    settings[p.Name] = rawValue?.ToString();
                 }
             }
 
