@@ -26,7 +26,7 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
         {
         }
 
-        protected override Task ProcessCore(ReportWebHookContext context, OpenSubreportContract request)
+        protected override async Task ProcessCore(ReportWebHookContext context, OpenSubreportContract request)
         {
             // The storage service must be registered before this hook can read report data.
             if (!ReportStorageWebService.IsRegister) {
@@ -47,9 +47,9 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
                     if (report is IReportModelNameProvider nameProvider) {
                         var modelName = nameProvider.ModelName;
                         var model = reportModelStore.Get(modelName);
-                        // The returned task is not awaited, so this call can still be running when
+                        // The returned task is awaited, so parameters are configured before
                         // the layout is serialized.
-                        dataSourceBuilder.Configure(report, model, null);
+                        await dataSourceBuilder.Configure(report, model, null);
                     }
 
                     System.Collections.Generic.IDictionary<object, string> dictionary;
@@ -93,8 +93,6 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
             else {
                 throw new Exception("Invalid URL");
             }
-
-            return Task.CompletedTask;
         }
     }
 }
