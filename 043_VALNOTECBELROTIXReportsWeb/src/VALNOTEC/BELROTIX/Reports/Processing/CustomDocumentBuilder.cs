@@ -93,6 +93,7 @@ namespace VALNOTEC.BELROTIX.Reports.Processing
                 {
                     // A Cancel result from the processor stops printing without logging an error.
                     e.Cancel = true;
+                    CleanUp(report);
                 }
             }
             catch (Exception exception)
