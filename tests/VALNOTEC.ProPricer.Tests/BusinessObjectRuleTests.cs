@@ -61,5 +61,42 @@ namespace VALNOTEC.ProPricer.Tests
 
             Assert.Empty(report.BrokenRules.Select(rule => rule.ErrorMessage));
         }
+
+        [Fact]
+        public void PriceBreakWithoutAFromQuantityLeavesTheOtherBreakOpenEnded()
+        {
+            // A quote's second price break starts with no from quantity; the first break's upper bound stays open.
+            var library = DataConstants.GlobalLibraryId;
+            var server = new InMemoryDataServer();
+            var roleId = server.Add<Role>(library, new RoleData { Name = "Buyers" });
+            var userId = server.Add<User>(library, new UserData { Name = "buyer", RoleId = roleId });
+            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
+            {
+                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.MaterialCostSource, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit } }),
+                EntitySet = new DataContainer<EntityPermissionData>(0),
+            });
+            var currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
+            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            server.Add<MaterialLibrary>(library, default(EntityId), new MaterialLibraryData());
+            var materialId = server.Add<Material>(library, new MaterialData { Name = "Bolt", Type = MaterialType.Part, MakeBuy = MakeBuy.Buy });
+            server.Add<MaterialCostSource>(materialId, new MaterialCostSourceData
+            {
+                Name = "Acme",
+                Type = MaterialCostSourceType.Quote,
+                CurrencyId = currencyId,
+                CostDetails = new DataContainer<MaterialCostSourceData.CostDetail>(new[] { new MaterialCostSourceData.CostDetail { FromQty = 1, UnitCost = 10 } }),
+            });
+            var materials = server.OpenWorkspace(userId).GlobalLibrary.MaterialLibraries.CommonLibrary.Materials;
+            materials.Open();
+            var costSources = materials.Items().Single().CostSources;
+            costSources.Open();
+            var quote = costSources.Quotes.Items().Single();
+
+            quote.BeginEdit();
+            var first = quote.CostDetails.Items().Single();
+            quote.CostDetails.AddNew();
+
+            Assert.Null(first.ToQty);
+        }
     }
 }
