@@ -6,6 +6,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Pricing.Source;
 using Xunit;
 
 namespace VALNOTEC.ProPricer.Tests
@@ -97,6 +98,27 @@ namespace VALNOTEC.ProPricer.Tests
             quote.CostDetails.AddNew();
 
             Assert.Null(first.ToQty);
+        }
+
+        [Fact]
+        public void MovedBurdenElementLeavesTheDefinitionsOnTheElementsTheyUsed()
+        {
+            // X: base -1 and factor C; Y: base B and factor D. Moving B behind D gives A, C, D, B.
+            var algorithm = Algorithm("", "A", "B", "C", "D");
+            var x = algorithm.COMDefinitions.AddNew(); x.Name = "X"; x.BasePosition = -1; x.FactorPosition = 2;
+            var y = algorithm.COMDefinitions.AddNew(); y.Name = "Y"; y.BasePosition = 1; y.FactorPosition = 3;
+
+            algorithm.BurdenCostElements[1].Position = 3;
+
+            Assert.Equal(new int?[] { -1, 1, 3, 2 }, new[] { x.BasePosition, x.FactorPosition, y.BasePosition, y.FactorPosition });
+        }
+
+        private static AlgorithmSource Algorithm(string formula, params string[] elementNames)
+        {
+            var algorithm = new AlgorithmSource { Formula = formula };
+            foreach (var name in elementNames)
+                algorithm.BurdenCostElements.AddNew().Name = name;
+            return algorithm;
         }
     }
 }
