@@ -6,6 +6,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Pricing.Excel;
 using VALNOTEC.ProPricer.Model.Pricing.Source;
 using Xunit;
 
@@ -111,6 +112,22 @@ namespace VALNOTEC.ProPricer.Tests
             algorithm.BurdenCostElements[1].Position = 3;
 
             Assert.Equal(new int?[] { -1, 1, 3, 2 }, new[] { x.BasePosition, x.FactorPosition, y.BasePosition, y.FactorPosition });
+        }
+
+        [Fact]
+        public void SpreadsheetFormulaOfANegatedRateKeepsItsMinusSign()
+        {
+            // The rate is cell D1, so the cost of -{OH} is -D1.
+            var algorithm = Algorithm("[OH] = -{OH}", "OH", "Price");
+            algorithm.BurdenCostElements[1].Type = BurdenCostElementType.Price;
+            algorithm.TotalPriceElement = algorithm.BurdenCostElements[1];
+            var buffer = new ExcelPricingCalculator(algorithm).CreateBuffer();
+            buffer.Hours = buffer.DirectRate = buffer.BurdenRate[0] = 0;
+            buffer.BurdenRateReference[0] = "D1";
+
+            buffer.Calculate();
+
+            Assert.Equal("-D1", buffer.BurdenCost[0].Formula);
         }
 
         private static AlgorithmSource Algorithm(string formula, params string[] elementNames)
