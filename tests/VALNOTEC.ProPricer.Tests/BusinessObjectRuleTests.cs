@@ -7,6 +7,7 @@ using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Pricing.Excel;
+using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using VALNOTEC.ProPricer.Model.Pricing.Source;
 using Xunit;
 
@@ -128,6 +129,16 @@ namespace VALNOTEC.ProPricer.Tests
             buffer.Calculate();
 
             Assert.Equal("-D1", buffer.BurdenCost[0].Formula);
+        }
+
+        [Fact]
+        public void RefreshedFormulaTextKeepsAnExplicitBase()
+        {
+            var formula = new FormulaInfo(Algorithm("[OH] = Base({Amount}) * {OH} * 2", "OH"));
+
+            formula.UpdateText();
+
+            Assert.Equal("[OH] = Base({Amount}) * {OH} * 2", formula.Text);
         }
 
         private static AlgorithmSource Algorithm(string formula, params string[] elementNames)
