@@ -6,6 +6,7 @@ using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
+using VALNOTEC.ProPricer.Model.Pricing.Core;
 using VALNOTEC.ProPricer.Model.Pricing.Excel;
 using VALNOTEC.ProPricer.Model.Pricing.Formula;
 using VALNOTEC.ProPricer.Model.Pricing.Source;
@@ -139,6 +140,14 @@ namespace VALNOTEC.ProPricer.Tests
             formula.UpdateText();
 
             Assert.Equal("[OH] = Base({Amount}) * {OH} * 2", formula.Text);
+        }
+
+        [Fact]
+        public void PP89FormulaLineWithATrailingCommentCompiles()
+        {
+            var algorithm = new AlgorithmData { Name = "Labor", Formula = "HR * LR = DD 'direct cost", CompiledFormula = new short[0] };
+
+            Assert.Equal("DirectCost = (Hours * DirectRate);", PP89Compiler.Invoke(algorithm).Code.ToString());
         }
 
         private static AlgorithmSource Algorithm(string formula, params string[] elementNames)
