@@ -216,7 +216,7 @@ namespace VALNOTEC.ProPricer.Model
 		}
 
 		/// <summary>
-		/// After a commit, a new entity becomes stored; a stored entity left empty goes back to New
+		/// After a commit, a new entity that is not empty becomes stored; an entity left empty is New
 		/// with a null id, matching the delete issued by OnSave. On cancel, a new entity drops the
 		/// id it got when editing began.
 		/// </summary>
@@ -227,7 +227,7 @@ namespace VALNOTEC.ProPricer.Model
 			switch (editResult)
 			{
 				case BOEditOperationResult.Commit:
-					if (this.IsNew())
+					if (this.IsNew() && !this.dataBuffer.IsEmpty())
 					{
 						this.SetStateFlags(StateFlags.New, false);
 					}

@@ -254,7 +254,7 @@ namespace VALNOTEC.ProPricer.Model
             }
             else
             {
-                if (IsNew())
+                if (IsNew() && !dataBuffer.IsEmpty())
                     SetStateFlags(StateFlags.New, false);
 
                 else if (dataBuffer.IsEmpty())
