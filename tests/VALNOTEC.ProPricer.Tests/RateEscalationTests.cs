@@ -25,6 +25,15 @@ namespace VALNOTEC.ProPricer.Tests
             Assert.Equal(112.36, source.CalculateRate(offset, table), 9);
         }
 
+        [Fact]
+        public void AnOverrideEscalationFindsItsBaseDateByItsId()
+        {
+            // Binding by id, as the generic property access does, reaches the required base date.
+            var property = BODescriptor.GetDescriptor<RateEscalationOverride>().GetPropertyDescriptor(PropertyIds.BaseDate);
+
+            Assert.Same(RateEscalationOverride.BaseDateProperty.GetDescriptor(), property);
+        }
+
         private sealed class Escalation : IRateEscalationCore
         {
             public Escalation(TimeFrame baseDate, double? baseRate, int step, double factor)
