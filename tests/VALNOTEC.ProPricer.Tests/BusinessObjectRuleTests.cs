@@ -67,6 +67,30 @@ namespace VALNOTEC.ProPricer.Tests
         }
 
         [Fact]
+        public void AValueIsAddedToACriterionThatHasNone()
+        {
+            // A new criterion on the proposal name takes its first value through AddValue.
+            var library = DataConstants.GlobalLibraryId;
+            var server = new InMemoryDataServer();
+            var roleId = server.Add<Role>(library, new RoleData { Name = "Estimators" });
+            var userId = server.Add<User>(library, new UserData { Name = "estimator", RoleId = roleId });
+            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
+            {
+                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.ProposalSelection, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit | BasePermissionSet.ContainerAccess | BasePermissionSet.ContainerAdd } }),
+                EntitySet = new DataContainer<EntityPermissionData>(0),
+            });
+            var currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
+            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            var selection = server.OpenWorkspace(userId).ProposalSelections.AddNew();
+
+            var criterion = selection.Criteria.AddNew();
+            criterion.Field = ProposalSelection.Fields.Name;
+            criterion.AddValue("Alpha");
+
+            Assert.Equal(new object[] { "Alpha" }, criterion.Value.ToArray());
+        }
+
+        [Fact]
         public void PriceBreakWithoutAFromQuantityLeavesTheOtherBreakOpenEnded()
         {
             // A quote's second price break starts with no from quantity; the first break's upper bound stays open.
