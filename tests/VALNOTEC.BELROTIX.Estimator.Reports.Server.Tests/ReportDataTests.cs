@@ -62,6 +62,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         }
 
         [Fact]
+        public async Task GroupsByTheTaskGroupingGivenAsAList()
+        {
+            var data = await Read("Proposal", new Dictionary<string, object>
+            {
+                ["ProposalSelection"] = SampleData.ProposalId.ToString(),
+                ["TaskGrouping"] = new object[] { "-1" }
+            });
+
+            var rows = data.DataCollection.SelectMany(r => r.GetChildren("EstimateData"));
+            Assert.Equal("T1|T1|T2|T3|T3|T4|T5|T6", string.Join("|", rows.Select(r => r.Values[r.Group.GetField("Summary")].ToString())));
+        }
+
+        [Fact]
         public async Task RefusesATextReportWithNoTextToPrint()
         {
             var error = await Assert.ThrowsAsync<NoDataToPrintException>(() => Read("ProposalText", new Dictionary<string, object>
