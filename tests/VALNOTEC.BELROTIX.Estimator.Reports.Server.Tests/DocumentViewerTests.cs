@@ -1,5 +1,9 @@
+using System;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using SampleData = VALNOTEC.BELROTIX.Estimator.Reports.Data.Source.Data;
@@ -94,6 +98,20 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             Assert.Contains("Lodging", page);
             Assert.Contains("120.00", page);
             Assert.Contains(">1 / 1<", page);
+        }
+
+        [Fact]
+        public async Task BuildsAtTotalPriceALayoutWithoutTheDisclosureCostList()
+        {
+            var opened = await server.DesignerJson("getData", new JObject { ["reportUrl"] = "Travel Detail" }.ToString());
+            var layout = JsonConvert.DeserializeXNode((string)opened["result"]["reportLayout"]);
+            layout.Descendants().Where(e => (string)e.Attribute("Name") == "DisclosureCostList").Remove();
+            var saved = new JObject { ["reportLayout"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(layout.ToString())), ["reportUrl"] = "Travel Without Disclosure List" };
+            var url = (string)(await server.DesignerJson("setNewData", saved.ToString()))["result"];
+
+            var document = await Build(url, new JObject { ["TaskGrouping"] = -1, ["DisclosureFormat"] = 2 });
+
+            Assert.Contains("Lodging", await Page(document, 0));
         }
 
         private async Task<string> Build(string report, JObject parameters)
