@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -51,6 +52,37 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.WebApi.Tests
             Assert.Contains("Drafter", content);
             Assert.Contains("40.00", content);
             Assert.Contains("4,000", content);
+        }
+
+        [Fact]
+        public async Task BuildsAReportForADateRangeUnderADayFirstCulture()
+        {
+            var proposal = (await server.Database.CreateProposalAsync("Sonar refit", "T200", "Hull survey",
+                ("Surveyor", 80))).ToString();
+            var client = server.CreateClient("token");
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                var opened = await ReportsServerWithWebApi.Viewer(client, "openReport", "Bid Cost Worksheet?ProposalSelection=" + proposal);
+                var build = new JObject
+                {
+                    ["reportId"] = opened["result"]["reportId"],
+                    ["parameters"] = new JObject { ["ProposalSelection"] = proposal, ["TaskGrouping"] = -1,
+                        ["StartDate"] = "2026-12-31", ["EndDate"] = "2027-06-30" }
+                };
+                var started = await ReportsServerWithWebApi.Viewer(client, "startBuild", build);
+                Assert.True((bool)started["success"], started.ToString());
+
+                var page = await ReportsServerWithWebApi.Viewer(client, "getPage",
+                    new JObject { ["documentId"] = started["result"]["documentId"], ["pageIndex"] = 0 });
+                Assert.Contains("Surveyor", WebUtility.HtmlDecode((string)page["result"]["content"]));
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = culture;
+                CultureInfo.CurrentCulture = culture ?? CultureInfo.InvariantCulture;
+            }
         }
 
         [Fact]
