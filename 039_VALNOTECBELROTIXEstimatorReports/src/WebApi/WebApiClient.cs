@@ -17,6 +17,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.WebApi
     /// </summary>
     public class WebApiClient
     {
+        // Every instance sends through one handler and its connections; it keeps no cookies, as the users differ.
+        private static readonly HttpClientHandler sharedHandler = new HttpClientHandler { UseCookies = false };
         private readonly HttpClient client;
         private readonly IAccessTokenProvider tokenProvider;
 
@@ -37,7 +39,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.WebApi
             }
 
             var baseAdress = new Uri(options.WebApiUrl);
-            client = new HttpClient{BaseAddress = baseAdress};
+            client = new HttpClient(sharedHandler, false){BaseAddress = baseAdress};
             client.AcceptJson();
         }
 

@@ -11,6 +11,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming.Services
     /// </summary>
     public class TokenValidationService : ITokenValidationService
     {
+        private static readonly HttpClient sharedClient = new HttpClient();
         private readonly HttpClient client;
         private readonly TokenValidationOptions options;
 
@@ -23,8 +24,8 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming.Services
             }
 
             this.options = options;
-            // One HttpClient is kept for the service's lifetime and reused for every call.
-            this.client = new HttpClient();
+            // One HttpClient is shared by every instance and reused for every call.
+            this.client = sharedClient;
         }
 
         public async Task<bool> Validate(string token)
