@@ -79,6 +79,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         }
 
         [Fact]
+        public async Task RefusesToBuildWithANullProposal()
+        {
+            var opened = await server.ViewerJson("openReport", "Travel Detail");
+            var build = new JObject { ["reportId"] = opened["result"]["reportId"], ["parameters"] = new JObject { ["ProposalSelection"] = null } };
+
+            var started = await server.ViewerJson("startBuild", build.ToString());
+
+            Assert.False((bool)started["success"]);
+            Assert.Equal("ParameterValidation", (string)started["result"]["codeText"]);
+        }
+
+        [Fact]
         public async Task BuildsTheTextsOfTheProposal()
         {
             var document = await Build("Estimate Text", new JObject { ["PrintSOW"] = true });
