@@ -45,16 +45,7 @@ namespace VALNOTEC.ProPricer.Tests
         {
             // A report's name only has to differ from the other reports; the report itself is no clash.
             var library = DataConstants.GlobalLibraryId;
-            var server = new InMemoryDataServer();
-            var roleId = server.Add<Role>(library, new RoleData { Name = "Estimators" });
-            var userId = server.Add<User>(library, new UserData { Name = "estimator", RoleId = roleId });
-            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
-            {
-                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.RegularReport, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit } }),
-                EntitySet = new DataContainer<EntityPermissionData>(0),
-            });
-            var currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
-            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            var server = Server(SecurityItemId.RegularReport, BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit, out var userId, out _);
             server.Add<ReportDefaults>(library, default(EntityId), new ReportDefaultsData());
             var categoryId = server.Add<ReportCategory>(library, new ReportCategoryData { Name = "Costs" });
             server.Add<Report>(library, new ReportData { Name = "Costs", CategoryId = categoryId });
@@ -70,17 +61,7 @@ namespace VALNOTEC.ProPricer.Tests
         public void AValueIsAddedToACriterionThatHasNone()
         {
             // A new criterion on the proposal name takes its first value through AddValue.
-            var library = DataConstants.GlobalLibraryId;
-            var server = new InMemoryDataServer();
-            var roleId = server.Add<Role>(library, new RoleData { Name = "Estimators" });
-            var userId = server.Add<User>(library, new UserData { Name = "estimator", RoleId = roleId });
-            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
-            {
-                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.ProposalSelection, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit | BasePermissionSet.ContainerAccess | BasePermissionSet.ContainerAdd } }),
-                EntitySet = new DataContainer<EntityPermissionData>(0),
-            });
-            var currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
-            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            var server = Server(SecurityItemId.ProposalSelection, BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit | BasePermissionSet.ContainerAccess | BasePermissionSet.ContainerAdd, out var userId, out _);
             var selection = server.OpenWorkspace(userId).ProposalSelections.AddNew();
 
             var criterion = selection.Criteria.AddNew();
@@ -95,16 +76,7 @@ namespace VALNOTEC.ProPricer.Tests
         {
             // A quote's second price break starts with no from quantity; the first break's upper bound stays open.
             var library = DataConstants.GlobalLibraryId;
-            var server = new InMemoryDataServer();
-            var roleId = server.Add<Role>(library, new RoleData { Name = "Buyers" });
-            var userId = server.Add<User>(library, new UserData { Name = "buyer", RoleId = roleId });
-            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
-            {
-                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = SecurityItemId.MaterialCostSource, Permissions = BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit } }),
-                EntitySet = new DataContainer<EntityPermissionData>(0),
-            });
-            var currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
-            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            var server = Server(SecurityItemId.MaterialCostSource, BasePermissionSet.ItemAccess | BasePermissionSet.ItemEdit, out var userId, out var currencyId);
             server.Add<MaterialLibrary>(library, default(EntityId), new MaterialLibraryData());
             var materialId = server.Add<Material>(library, new MaterialData { Name = "Bolt", Type = MaterialType.Part, MakeBuy = MakeBuy.Buy });
             server.Add<MaterialCostSource>(materialId, new MaterialCostSourceData
@@ -172,6 +144,23 @@ namespace VALNOTEC.ProPricer.Tests
             var algorithm = new AlgorithmData { Name = "Labor", Formula = "HR * LR = DD 'direct cost", CompiledFormula = new short[0] };
 
             Assert.Equal("DirectCost = (Hours * DirectRate);", PP89Compiler.Invoke(algorithm).Code.ToString());
+        }
+
+        // A server whose global library is in USD, and a user whose role holds the permissions on the item.
+        private static InMemoryDataServer Server(SecurityItemId item, BasePermissionSet permissions, out EntityId userId, out EntityId currencyId)
+        {
+            var library = DataConstants.GlobalLibraryId;
+            var server = new InMemoryDataServer();
+            var roleId = server.Add<Role>(library, new RoleData { Name = "Estimators" });
+            userId = server.Add<User>(library, new UserData { Name = "estimator", RoleId = roleId });
+            server.Add<RolePermissionInfo>(roleId, default(EntityId), new PermissionInfoData
+            {
+                BaseSet = new DataContainer<BasePermissionData>(new[] { new BasePermissionData { ItemId = item, Permissions = permissions } }),
+                EntitySet = new DataContainer<EntityPermissionData>(0),
+            });
+            currencyId = server.Add<Currency>(library, new CurrencyData { Name = "USD", Symbol = "$", Decimals = 2, Type = CurrencyType.System, Enabled = true });
+            server.Add<Library>(library, default(EntityId), new LibraryData { CurrencyId = currencyId });
+            return server;
         }
 
         private static AlgorithmSource Algorithm(string formula, params string[] elementNames)
