@@ -1,6 +1,6 @@
-// Stands in for the PP9 data center and data server services (not in the repository): the server side of 020's
+// Stands in for the PP9 data center and data server services (not in the repository): the server side of VALNOTEC.ProPricer's
 // VALNOTEC.ProPricer.ServiceModel contract. The data center answers its version and its configured data servers;
-// a data server session opens on one of them and logs regular users on through 020's PPLogon exchange. The data
+// a data server session opens on one of them and logs regular users on through VALNOTEC.ProPricer's PPLogon exchange. The data
 // commands of a logged-on session (proposal data, large objects, chat) are not served: this stand-in holds no
 // ProPricer database, and answers them with a DataServerFault.
 using System;

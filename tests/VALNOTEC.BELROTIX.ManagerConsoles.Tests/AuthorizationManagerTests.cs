@@ -9,7 +9,7 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
 {
     public class AuthorizationManagerTests
     {
-        private const string SettingsFile = "002_VALNOTECBELROTIXAuthorizationSer/appsettings.json";
+        private const string SettingsFile = "VALNOTEC.BELROTIX.AuthorizationServer/appsettings.json";
 
         private static int Start(string[] args) => new AuthController().Run(args);
 

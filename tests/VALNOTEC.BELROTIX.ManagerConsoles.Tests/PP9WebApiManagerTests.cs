@@ -8,7 +8,7 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
 {
     public class PP9WebApiManagerTests
     {
-        private const string ConfigFile = "012_VALNOTECBELROTIXPP9WebAPI/Web.config";
+        private const string ConfigFile = "VALNOTEC.BELROTIX.PP9WebAPI/Web.config";
         private const string WellFormedKey = "AAAAA-BBBBBB-CCCCCC-DDDDD-EEEEEE";
 
         private static int Start(string[] args) => new PP9Controller().Run(args);

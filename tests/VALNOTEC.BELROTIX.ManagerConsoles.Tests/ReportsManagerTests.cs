@@ -9,7 +9,7 @@ namespace VALNOTEC.BELROTIX.ManagerConsoles.Tests
 {
     public class ReportsManagerTests
     {
-        private const string SettingsFile = "041_VALNOTECBELROTIXEstimatorReports/appsettings.json";
+        private const string SettingsFile = "VALNOTEC.BELROTIX.Estimator.Reports.Server/appsettings.json";
 
         private static int Start(string[] args) => new ReportsController().Run(args);
 

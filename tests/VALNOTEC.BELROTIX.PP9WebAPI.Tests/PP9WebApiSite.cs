@@ -15,7 +15,7 @@ using Xunit;
 namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
 {
     /// <summary>
-    /// The PP9 data server stand-in and the PP9 Web API site (012/start.sh: nginx and Mono's FastCGI server), started
+    /// The PP9 data server stand-in and the PP9 Web API site (PP9WebAPI/start.sh: nginx and Mono's FastCGI server), started
     /// once for the tests and stopped after them.
     /// </summary>
     public sealed class PP9WebApiSite : IDisposable
@@ -39,11 +39,11 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
             var dataServerConfig = ConfigurationManager.OpenExeConfiguration(dataServerExe);
             dataServerConfig.AppSettings.Settings["ServerPort"].Value = DataServerPort;
             dataServerConfig.Save();
-            var shippedSite = Path.Combine(root, "012_VALNOTECBELROTIXPP9WebAPI");
+            var shippedSite = Path.Combine(root, "VALNOTEC.BELROTIX.PP9WebAPI");
             var site = Path.Combine(runFolder, "site");
             CopyFolder(Path.Combine(shippedSite, "bin"), Path.Combine(site, "bin"));
             File.Copy(Path.Combine(shippedSite, "Global.asax"), Path.Combine(site, "Global.asax"));
-            // The port set in Web.config as the PP9 Web API manager (027) writes it.
+            // The port set in Web.config as the PP9 Web API manager writes it.
             var webConfig = new XmlDocument();
             webConfig.Load(Path.Combine(shippedSite, "Web.config"));
             webConfig.SelectSingleNode("/configuration/applicationSettings/VALNOTEC.BELROTIX.PP9WebAPI.Properties.Settings/setting[@name='ServerPort']/value").InnerText = DataServerPort;
@@ -121,7 +121,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
 
         private Tuple<int, string> RunStartScript(string argument)
         {
-            var info = new ProcessStartInfo("/bin/sh", "\"" + Path.Combine(root, "012_VALNOTECBELROTIXPP9WebAPI", "start.sh") + "\" \"" + argument + "\"")
+            var info = new ProcessStartInfo("/bin/sh", "\"" + Path.Combine(root, "VALNOTEC.BELROTIX.PP9WebAPI", "start.sh") + "\" \"" + argument + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -158,7 +158,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Tests
         private static string FindRepositoryRoot()
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(folder.FullName, "012_VALNOTECBELROTIXPP9WebAPI")))
+            while (!Directory.Exists(Path.Combine(folder.FullName, "VALNOTEC.BELROTIX.PP9WebAPI")))
             {
                 folder = folder.Parent;
             }
