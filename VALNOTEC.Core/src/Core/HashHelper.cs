@@ -6,8 +6,8 @@ namespace VALNOTEC.Core
 	{
 		private const int shift = 4;
 
-		public static int GetHashCode<T>(T value) { return (int)(((object)value == null) ? 0 : value.GetHashCode()); }
-		public static int GetHashCode<T>(T value, IEqualityComparer<T> provider) { return (int)(((object)value == null) ? 0 : provider == null ? value.GetHashCode() : provider.GetHashCode(value)); }
+		public static int GetHashCode<T>(T value) { return ((object)value == null) ? 0 : value.GetHashCode(); }
+		public static int GetHashCode<T>(T value, IEqualityComparer<T> provider) { return ((object)value == null) ? 0 : provider == null ? value.GetHashCode() : provider.GetHashCode(value); }
 
 		/// <summary>
 		/// The seed is the argument count, so Combine(a, b) and Combine(a, b, c) differ even when

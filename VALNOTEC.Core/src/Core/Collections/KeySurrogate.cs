@@ -79,7 +79,7 @@ namespace VALNOTEC.Core.Collections {
         /// </summary>
         private class CompareHelper<TKey, TValue> {
             internal static readonly CompareHelper<TKey, TValue> Instance
-                = (CompareHelper<TKey, TValue>)CreateInstance();
+                = CreateInstance();
 
             private static CompareHelper<TKey, TValue> CreateInstance() {
                 var keyType = typeof(TKey);
