@@ -43,7 +43,7 @@ namespace VALNOTEC.ProPricer.Configuration
 				string cleanServerAddress = serveraddress.Trim('\0');
 				int intPort;
 				if (!Int32.TryParse(cleanPort, out intPort))
-					intPort = 8093;
+					intPort = DbConfigurationManager.DefaultServerPort;
 				Client.ClientConfiguration config = new Client.ClientConfiguration();
 				config.ConnectionName = cleanConnectionName;
 				config.ServerPort = intPort;

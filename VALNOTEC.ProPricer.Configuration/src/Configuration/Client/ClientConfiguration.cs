@@ -23,7 +23,7 @@ namespace VALNOTEC.ProPricer.Configuration.Client
         public ClientConfiguration()
         {
             LoadConfiguration();
-            ServerPort = 8093;
+            ServerPort = DbConfigurationManager.DefaultServerPort;
         }
 
         public ClientConfiguration(string serverName, int serverPort, string connectionName)
