@@ -233,7 +233,7 @@ namespace VALNOTEC.Core {
         /// <returns>Индекс комбинации заданных битов.</returns>
         public static int BitCombinationIndex(this int bits, int combination) {
             int index = 0;
-            int flag = 1;
+            int indexBit = 1;
 
             // Пока не прочитан последний бит
             //      Перейти к следующему биту, исключив предыдущий из маски для получения позиции бита
@@ -246,9 +246,9 @@ namespace VALNOTEC.Core {
                 int bit = FirstBitMask(bits);
 
                 if ((combination & bit) != 0) {
-                    index |= flag;
+                    index |= indexBit;
                 }
-                flag <<= 1;
+                indexBit <<= 1;
                 // Clearing the processed bit ensures the loop ends after one pass per set bit.
                 bits ^= bit;
             }
