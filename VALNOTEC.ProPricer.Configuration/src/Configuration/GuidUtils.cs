@@ -24,9 +24,9 @@ namespace VALNOTEC.ProPricer.Configuration
 			byte[] buffer = value.ToByteArray();
 			StringBuilder builder = new StringBuilder();
 
-			foreach (byte num in buffer)
+			foreach (byte guidByte in buffer)
 			{
-				builder.Append(num.ToString("X2"));
+				builder.Append(guidByte.ToString("X2"));
 			}
 			return builder.ToString();
 		}
