@@ -516,7 +516,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 		}
 
 		private Period RelocateDistribution(SpreadCalculationInfo info, ISpreadContainer container, Period oldEstimatePeriod, Period oldConstraintPeriod, Period newConstraintPeriod, Proposal proposal) {
-			// (8) It's not possible to show outside values so relocating.
+			// It's not possible to show outside values so relocating.
 			var newEstimatePeriod = RelocatePeriod(oldEstimatePeriod, newConstraintPeriod, proposal.Timescale, container.DiscreteAmount > 0);
 
 			// A new curve replaces the estimate's shape but keeps its total, which is measured
@@ -526,13 +526,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 				container.SetAmount(amount, parameters.CurveInfo, SpreadMethod.WeightedAvg);
 			}
 
-			// (8.2) The old estimated time period is inside the new time period limits.
+			// The old estimated time period is inside the new time period limits.
 			if (oldEstimatePeriod == newEstimatePeriod) {
 				AdjustEstimateDuration(container, oldConstraintPeriod, newConstraintPeriod, proposal.Timescale, proposal.FiscalOffset);
 				return newEstimatePeriod;
 			}
 
-			// (8.3) All or part of the old values were relocated to buffer periods.
+			// All or part of the old values were relocated to buffer periods.
 			if (container.Info.Method != SpreadMethod.Variable) {
 				SetSpreadPeriod(container, newEstimatePeriod, newConstraintPeriod);
 			} else if (oldConstraintPeriod.GetDuration() != newConstraintPeriod.GetDuration() || info.Timescale.Unit() != proposal.DateType) {
@@ -601,7 +601,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services {
 			return Math.Min(offset, length - 1);
 		}
 
-		// (3.2.3.3) Buffer Distribution
+		// Buffer Distribution
 		private void UpdateBufferPeriods(ISpreadContainer target, IEnumerable<SpreadValue> spreadValues, ProposalResourceDecimalPrecision precision) {
 			bool running = false;
 			double e1 = 0, e2 = 0, e3 = 0;
