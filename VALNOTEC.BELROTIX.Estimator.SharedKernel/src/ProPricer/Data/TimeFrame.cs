@@ -90,7 +90,7 @@ namespace VALNOTEC.ProPricer.Data
 		public static readonly TimeFrame Undefined = new TimeFrame();
 		public static TimeFrame Default(TimeUnit unit)
 		{
-			if ((byte)unit == 0)
+			if (unit == TimeUnit.Undefined)
 				return TimeFrame.Undefined;
 			EnsureValidUnit(unit);
 			return new TimeFrame(ToData(0, unit));
@@ -194,7 +194,7 @@ namespace VALNOTEC.ProPricer.Data
 		{
 			// Undefined maps to TimePeriod.Undefined; any other frame becomes a period of one
 			// unit.
-			if ((byte)Unit == 0)
+			if (Unit == TimeUnit.Undefined)
 				return TimePeriod.Undefined;
 			return new TimePeriod(this, 1);
 		}
