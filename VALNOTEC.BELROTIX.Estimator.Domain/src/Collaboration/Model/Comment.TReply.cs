@@ -119,13 +119,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model
         private ReplySnapshot[] GetReplySnapshot()
         {
             int index = 0;
-            var reply = new ReplySnapshot[replies.Count];
-            foreach (var reply1 in replies.Values)
+            var snapshots = new ReplySnapshot[replies.Count];
+            foreach (var reply in replies.Values)
             {
-                reply[index] = reply1.GetSnapshot();
+                snapshots[index] = reply.GetSnapshot();
                 ++index;
             }
-            return reply;
+            return snapshots;
         }
 
 

@@ -96,22 +96,22 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services {
             IList<Travel> pbsTravels)
         {
             string name = travelInfo.Name;
-            int c1 = 0;
-            int c2 = 0;
+            int openIndex = 0;
+            int closeIndex = 0;
 
             Travel fromDb = pbsTravels.FirstOrDefault(t => t.Name.Value == travelInfo.Name);
             while (fromDb != null && (fromDb.Destination != destination || !fromDb.Identity.Equals(identity)))
             {
-                c1 = name.LastIndexOf('(');
-                c2 = name.LastIndexOf(')');
-                int b;
+                openIndex = name.LastIndexOf('(');
+                closeIndex = name.LastIndexOf(')');
+                int number;
                 // When the name ends in a number in parentheses, that number is raised by one.
                 // Otherwise " (1)" is appended, so "Trip" becomes "Trip (1)". The loop then checks
                 // the new name again, so it runs until a free or matching name is found.
-                if (c2 > c1 && int.TryParse(name.Substring(c1 + 1, c2 - c1 - 1), out b))
+                if (closeIndex > openIndex && int.TryParse(name.Substring(openIndex + 1, closeIndex - openIndex - 1), out number))
                 {
-                    name = name.Remove(c1);
-                    name = string.Format("{0} ({1})", name, ++b);
+                    name = name.Remove(openIndex);
+                    name = string.Format("{0} ({1})", name, ++number);
                 }
                 else
                 {

@@ -93,8 +93,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
 
             foreach (var info in infos)
             {
-                var info2 = library.ResolveResourceFieldInfoBy((StandardName)info.Key, (SpecialFieldValueName)info.Value);
-                if (info2 != null) result.Add(info2);
+                var resolvedInfo = library.ResolveResourceFieldInfoBy((StandardName)info.Key, (SpecialFieldValueName)info.Value);
+                if (resolvedInfo != null) result.Add(resolvedInfo);
             }
 
             return result;

@@ -42,10 +42,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             var resourceFields = alias.Identity.GetResourceFieldInfoList().Select(x => new KeyValuePair<EntityId, EntityId>(x.Definition, x.Value));
             var localFields = alias.Identity.GetLocalFieldInfoList().Select(x => new KeyValuePair<EntityId, EntityId>(x.Definition, x.Value));
 
-            var data2 = new IdentityData(alias.Proposal, resourceIdentity, indirectId, rateBandIdentity, resourceFields, localFields, NullableId.Create(data.Id));
+            var identityData = new IdentityData(alias.Proposal, resourceIdentity, indirectId, rateBandIdentity, resourceFields, localFields, NullableId.Create(data.Id));
 
             // Any validation error aborts before the alias is modified.
-            var validation = await provider.GetService<IValidateAliasIdentityDataService>().ValidateAsync(data2);
+            var validation = await provider.GetService<IValidateAliasIdentityDataService>().ValidateAsync(identityData);
             if (validation.HasErrors)
                 throw new InvalidOperationException("Invalid Identity Data");
 

@@ -32,12 +32,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             // library unsaved.
             if (conflictedIds.Count() == 0) return DomainEventResponse.Empty;
 
-            var repository2 = provider.GetService<IResourceAliasRepository>();
-            conflictedIds = await repository2.GetUnusedAccountingCalendarIdsAsync(@event.Library.Proposal, conflictedIds);
+            var aliasRepository = provider.GetService<IResourceAliasRepository>();
+            conflictedIds = await aliasRepository.GetUnusedAccountingCalendarIdsAsync(@event.Library.Proposal, conflictedIds);
             if (conflictedIds.Count() == 0) return DomainEventResponse.Empty;
 
-            var repository3 = provider.GetService<IProposalGeneralInfoRepository>();
-            conflictedIds = await repository3.GetUnusedAccountingCalendarIdsAsync(@event.Library.Proposal, conflictedIds);
+            var generalInfoRepository = provider.GetService<IProposalGeneralInfoRepository>();
+            conflictedIds = await generalInfoRepository.GetUnusedAccountingCalendarIdsAsync(@event.Library.Proposal, conflictedIds);
             if (conflictedIds.Count() == 0) return DomainEventResponse.Empty;
 
             // The library from the event is changed in place and saved, so Empty is returned even

@@ -28,10 +28,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.EventHandl
             conflictedIds = await repository.GetUnusedCurveIdsAsync(@event.Library.Proposal, conflictedIds);
             if (conflictedIds.Count() == 0) return DomainEventResponse.Empty;
 
-            var repository2 = provider.GetService<ITravelEstimateRepository>();
+            var travelEstimateRepository = provider.GetService<ITravelEstimateRepository>();
             // Travel estimates only see ids resource estimates left unused, so the result is the
             // intersection of both unused sets.
-            conflictedIds = await repository2.GetUnusedCurveIdsAsync(@event.Library.Proposal, conflictedIds);
+            conflictedIds = await travelEstimateRepository.GetUnusedCurveIdsAsync(@event.Library.Proposal, conflictedIds);
             if (conflictedIds.Count() == 0) return DomainEventResponse.Empty;
 
             // The event's own library is changed and saved; the response stays Empty either way.
