@@ -26,7 +26,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
         public void Add(Guid id, PBSInfo pbs, TaskInfo task, ImportFullProposalAliasInfo alias, EstimateDistributionInfo distribution, bool isEquivalentHeads, double? fee)
         {
             var estimate = ImportFullProposalEstimateInfo.Factory.Create(id, pbs, task, alias, distribution, isEquivalentHeads, fee);
-            estimates.Add(estimate as IImportFullProposalAliasEstimateInfo);
+            estimates.Add(estimate);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
         public void Add(Guid id, PBSInfo pbs, TaskInfo task, ImportFullProposalAliasInfo alias, KeyValuePair<int, double>[] values, bool isEquivalentHeads, double? fee)
         {
             var estimate = ImportFullProposalDiscreteEstimateInfo.Factory.Create(id, pbs, task, alias, values, isEquivalentHeads, fee);
-            estimates.Add(estimate as IImportFullProposalAliasEstimateInfo);
+            estimates.Add(estimate);
         }
 
         /// <summary>

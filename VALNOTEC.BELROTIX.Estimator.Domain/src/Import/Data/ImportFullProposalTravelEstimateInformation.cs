@@ -143,13 +143,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Data
         public void Add(Guid id, PBSInfo pbs, TaskInfo task, ImportFullProposalTravelInfo travel, EstimateDistributionInfo distribution, TravelEstimateCostDetailInfo costDetailInfo, double? fee)
         {
             var estimate = ImportFullProposalTravelEstimateInfo.Factory.Create(id, pbs, task, travel, distribution, costDetailInfo, fee);
-            estimates.Add(estimate as IImportFullProposalTravelEstimateInfo);
+            estimates.Add(estimate);
         }
 
         public void Add(Guid id, PBSInfo pbs, TaskInfo task, ImportFullProposalTravelInfo travel, KeyValuePair<int, double>[] values, TravelEstimateCostDetailInfo costDetailInfo, double? fee)
         {
             var estimate = ImportFullProposalTravelDiscreteEstimateInfo.Factory.Create(id, pbs, task, travel, values, costDetailInfo, fee);
-            estimates.Add(estimate as IImportFullProposalTravelEstimateInfo);
+            estimates.Add(estimate);
         }
 
         /// <summary>

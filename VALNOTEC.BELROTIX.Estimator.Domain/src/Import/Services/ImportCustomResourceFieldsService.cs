@@ -60,7 +60,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
                     proposalId,
                     fieldDefinition.Name,
                     EnumUtils.AsEnum<LocalResourceCustomFieldSortOrder>(fieldDefinition.SortOrder).Value,
-                    (byte)++counter
+                    ++counter
                     );
 
                 // Get values for current field

@@ -320,7 +320,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Import.Services
                 // The exception reports which tasks were saved and which failed. Each failed
                 // task's staged aliases and travels are removed, it gets a failed record, and it
                 // is dropped from succeddedTasks.
-                List<ProposalManagement.Model.Task> succeededItems = e.GetSucceededItems(pbsTasks).Select(t => (ProposalManagement.Model.Task)t).ToList();
+                List<ProposalManagement.Model.Task> succeededItems = e.GetSucceededItems(pbsTasks).ToList();
                 foreach (EditException exception in e.GetExceptions())
                 {
                     // Single throws unless exactly one kept task has the failing id.

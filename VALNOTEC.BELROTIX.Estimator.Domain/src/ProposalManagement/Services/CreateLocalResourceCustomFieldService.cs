@@ -50,7 +50,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Services
             // skip it.
             if (isProposal)
             {
-                var sourceResourceLibrary = await provider.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync((EntityId)proposal);
+                var sourceResourceLibrary = await provider.GetService<IResourceFieldLibraryRepository>().FindByProposalAsync(proposal);
                 // A custom field may not reuse the standard name of a field in the proposal's
                 // resource field library.
                 if (sourceResourceLibrary.GetResourceFieldBy(new SharedKernel.ValueObjects.StandardName(name.Value)) != null)
