@@ -89,8 +89,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Services
         // Resolves all the users that exactly match the provided tags.
         private static async Task<IEnumerable<TaggableUser>> ResolveUsersWithTagsAsync(IEnumerable<EntityId> tags, IServiceProvider provider)
         {
-            var users = await provider.GetService<ITaggableUserRepository>().FindByTagsAsync(tags);
-            return users;
+            return await provider.GetService<ITaggableUserRepository>().FindByTagsAsync(tags);
         }
 
         // Validates that the tags exist.

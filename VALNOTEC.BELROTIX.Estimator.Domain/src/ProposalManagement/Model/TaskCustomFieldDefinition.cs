@@ -325,12 +325,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model {
             /// through ImportValue.
             /// </summary>
             public static TaskCustomFieldDefinition ImportTextDefinition(EntityId id, EntityId proposalId, TaskCustomFieldName name, TaskCustomFieldSortOrder sortOrder, byte position, bool required) {
-                var definition = new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Text, position, required) { sortOrder = sortOrder };
-                return definition;
+                return new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Text, position, required) { sortOrder = sortOrder };
             }
             public static TaskCustomFieldDefinition ImportDateDefinition(EntityId id, EntityId proposalId, TaskCustomFieldName name, byte position, bool required) {
-                var definition = new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Date, position, required) { sortOrder = TaskCustomFieldSortOrder.Alphabetic };
-                return definition;
+                return new TaskCustomFieldDefinition(id, proposalId, name, TaskCustomFieldDataType.Date, position, required) { sortOrder = TaskCustomFieldSortOrder.Alphabetic };
             }
         }
         #endregion Factory

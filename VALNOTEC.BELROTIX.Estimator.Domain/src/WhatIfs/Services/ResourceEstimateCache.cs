@@ -20,8 +20,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.WhatIfs.Services
 
 		protected async override Task<IEnumerable<ResourceEstimate>> GetAllItems(EntityId proposalId)
 		{
-			var items = await repository.FindAllAsync(proposalId);	
-			return items;
+			return await repository.FindAllAsync(proposalId);
 		}
 
 		protected override EntityId GetTargetKey(ResourceEstimate item)

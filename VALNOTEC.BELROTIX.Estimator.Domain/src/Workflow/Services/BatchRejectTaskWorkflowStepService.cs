@@ -141,8 +141,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
         private async Task<SecurityRole> GetUserSecurityRole(EntityId securityRole)
         {
             var securityRoleRepository = this.provider.GetService<ISecurityRoleRepository>();
-            var role = await securityRoleRepository.FindByAsync(securityRole);
-            return role;
+            return await securityRoleRepository.FindByAsync(securityRole);
         }
 
         /// <summary>
