@@ -18,7 +18,7 @@ namespace VALNOTEC.ProPricer.Data
 		/// </summary>
 		private static TimeUnit GetUnit(uint data) { return (TimeUnit)(byte)data; }
 		private static int GetOffset(uint data) { return (int)(data >> 8); }
-		private static uint ToData(int offset, TimeUnit unit) { return (uint)(((int)offset << 8) | (byte)unit); }
+		private static uint ToData(int offset, TimeUnit unit) { return (uint)((offset << 8) | (byte)unit); }
 		private static uint YearData(DateTime time) { return TimeFrame.ToData(YearOffset(time), TimeUnit.Year); }
 		private static uint QuarterData(DateTime time) { return TimeFrame.ToData(QuarterOffset(time), TimeUnit.Quarter); }
 		private static uint MonthData(DateTime time) { return TimeFrame.ToData(MonthOffset(time), TimeUnit.Month); }
