@@ -86,9 +86,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
                 throw new Exception("PBS field not found.");
             }
 
-            // This condition holds only when the data type is 1 and the field has a TitleTable, so
-            // a field of type 1 with no title table adds no elements here.
-            if (FLEXPBSField.DataType == (ProPricer.Data.SummaryFieldDataType)1 && (FLEXPBSField.DataType != (ProPricer.Data.SummaryFieldDataType)1 || FLEXPBSField.TitleTable != null))
+            // This condition holds only when the data type is Text and the field has a TitleTable, so
+            // a Text field with no title table adds no elements here.
+            if (FLEXPBSField.DataType == ProPricer.Data.SummaryFieldDataType.Text && (FLEXPBSField.DataType != ProPricer.Data.SummaryFieldDataType.Text || FLEXPBSField.TitleTable != null))
             {
                 ImportDataStorage storage = context.Storage;
                 foreach (Title title in FLEXPBSField.TitleTable.Elements.Items(false, false))
@@ -203,9 +203,9 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             IEnumerable<DTO.PBSAttachmentDTO> CESummaryFieldValueAttachments = this.ProcessPBSAttachments(attachment2);
             IEnumerable<DTO.PBSAttachmentDTO> Docs = this.ProcessPBSAttachments(attachment);
 
-            // The first flag is true only for type 1 fields that have a title table. The second
-            // flag is true when the type is not 3 and the sort type is 2.
-            return ImportPBSHelper.AddPBS(ImportPBSHelper.CreateCESummaryFieldValueFrom(value), context.Storage, pbs.DataType == (ProPricer.Data.SummaryFieldDataType)1 && pbs.TitleTable != null, (int)SummaryFieldDataType.Text, pbs.DataType != (ProPricer.Data.SummaryFieldDataType)3 && pbs.SortType == (ProPricer.Data.SummaryFieldSortType)2, costManagerAttachment, internalAttachment, CESummaryFieldValueAttachments, Docs);
+            // The first flag is true only for Text fields that have a title table. The second
+            // flag is true when the type is not Date and the sort type is Numeric.
+            return ImportPBSHelper.AddPBS(ImportPBSHelper.CreateCESummaryFieldValueFrom(value), context.Storage, pbs.DataType == ProPricer.Data.SummaryFieldDataType.Text && pbs.TitleTable != null, (int)SummaryFieldDataType.Text, pbs.DataType != ProPricer.Data.SummaryFieldDataType.Date && pbs.SortType == ProPricer.Data.SummaryFieldSortType.Numeric, costManagerAttachment, internalAttachment, CESummaryFieldValueAttachments, Docs);
         }
 
         private IEnumerable<DTO.PBSAttachmentDTO> ProcessPBSAttachments(AttachmentCollection attachments)
@@ -252,7 +252,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
         {
             TaskCustomFieldResults results = new TaskCustomFieldResults(context.Storage);
             // A mapped source field that is missing from the proposal fails the whole import.
-            // Fields or values of type 0 are skipped instead.
+            // Undefined fields and empty values are skipped instead.
             foreach (Contract.CustomFieldMap customField in context.Mappings.CustomTaskFields)
             {
                 SummaryFieldDefinition definition = definitions.Find((EntityId)customField.Source);
@@ -291,12 +291,12 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
 
         private bool CanProcessSummaryFieldDefinition(SummaryFieldDefinition definition)
         {
-            return definition.DataType != 0;
+            return definition.DataType != SummaryFieldDataType.Undefined;
         }
 
         private bool CanProcessTaskSummaryFieldValue(SummaryFieldValue summaryFieldValue)
         {
-            return summaryFieldValue.Type != 0;
+            return summaryFieldValue.Type != SummaryFieldValueType.Empty;
         }
 
         private void ProcessTaskResources(ImportProposalContext context, Task task, Guid cacheTaskId, Guid cachePBSId)
