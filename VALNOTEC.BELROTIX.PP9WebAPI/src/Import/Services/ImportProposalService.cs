@@ -130,13 +130,13 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
             TaskCustomFieldResults result = this.ProcessTaskCustomFields(context, task, proposal.SummaryFieldDefinitions);
             SummaryFieldTextElement FLEXTaskInternalDoc = task.GetAssociatedTextElement(TaskTextCategory.BOE);
             SummaryFieldTextElement FLEXTaskCostManagerDoc = task.GetAssociatedTextElement(TaskTextCategory.SOW);
-            AttachmentCollection attachment = this.ResolveTaskAttachments(FLEXTaskInternalDoc, context.Mappings.TextLinkType);
-            AttachmentCollection attachment2 = this.ResolveTaskAttachments(FLEXTaskCostManagerDoc, context.Mappings.TextLinkType);
+            AttachmentCollection internalDocAttachments = this.ResolveTaskAttachments(FLEXTaskInternalDoc, context.Mappings.TextLinkType);
+            AttachmentCollection costManagerDocAttachments = this.ResolveTaskAttachments(FLEXTaskCostManagerDoc, context.Mappings.TextLinkType);
 
             // The task is stored before its resources and travel, because those need the task id
             // it returns.
             DTO.TaskDTO taskDto = context.Storage.AddTask(pbsId, task.Name, task.Description, taskOffset, taskDuration, task.Quantity, this.ResolveTaskText(FLEXTaskInternalDoc, context.Mappings.TextLinkType), this.ResolveTaskText(FLEXTaskCostManagerDoc, context.Mappings.TextLinkType),
-                task.Fee, result.GetValues(), result.GetDates(), this.ProcessTaskAttachments(attachment), this.ProcessTaskAttachments(attachment2));
+                task.Fee, result.GetValues(), result.GetDates(), this.ProcessTaskAttachments(internalDocAttachments), this.ProcessTaskAttachments(costManagerDocAttachments));
             this.ProcessTaskResources(context, task, taskDto.Id, pbsId);
             this.ProcessTaskTravels(context, task, taskDto.Id, pbsId);
         }
@@ -196,16 +196,16 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services
 
             SummaryFieldTextElement FLEXTaskInternalDoc = task.GetAssociatedTextElement(TaskTextCategory.BOE);
             SummaryFieldTextElement FLEXTaskCostManagerDoc = task.GetAssociatedTextElement(TaskTextCategory.SOW);
-            AttachmentCollection attachment = this.ResolvePBSAttachments(FLEXTaskInternalDoc, pbs);
-            AttachmentCollection attachment2 = this.ResolvePBSAttachments(FLEXTaskCostManagerDoc, pbs);
+            AttachmentCollection internalDocAttachments = this.ResolvePBSAttachments(FLEXTaskInternalDoc, pbs);
+            AttachmentCollection costManagerDocAttachments = this.ResolvePBSAttachments(FLEXTaskCostManagerDoc, pbs);
             string costManagerAttachment = this.ResolvePBSText(FLEXTaskCostManagerDoc, pbs);
             string internalAttachment = this.ResolvePBSText(FLEXTaskInternalDoc, pbs);
-            IEnumerable<DTO.PBSAttachmentDTO> CESummaryFieldValueAttachments = this.ProcessPBSAttachments(attachment2);
-            IEnumerable<DTO.PBSAttachmentDTO> Docs = this.ProcessPBSAttachments(attachment);
+            IEnumerable<DTO.PBSAttachmentDTO> sowAttachments = this.ProcessPBSAttachments(costManagerDocAttachments);
+            IEnumerable<DTO.PBSAttachmentDTO> boeAttachments = this.ProcessPBSAttachments(internalDocAttachments);
 
             // The first flag is true only for Text fields that have a title table. The second
             // flag is true when the type is not Date and the sort type is Numeric.
-            return ImportPBSHelper.AddPBS(ImportPBSHelper.CreateCESummaryFieldValueFrom(value), context.Storage, pbs.DataType == ProPricer.Data.SummaryFieldDataType.Text && pbs.TitleTable != null, (int)SummaryFieldDataType.Text, pbs.DataType != ProPricer.Data.SummaryFieldDataType.Date && pbs.SortType == ProPricer.Data.SummaryFieldSortType.Numeric, costManagerAttachment, internalAttachment, CESummaryFieldValueAttachments, Docs);
+            return ImportPBSHelper.AddPBS(ImportPBSHelper.CreateCESummaryFieldValueFrom(value), context.Storage, pbs.DataType == ProPricer.Data.SummaryFieldDataType.Text && pbs.TitleTable != null, (int)SummaryFieldDataType.Text, pbs.DataType != ProPricer.Data.SummaryFieldDataType.Date && pbs.SortType == ProPricer.Data.SummaryFieldSortType.Numeric, costManagerAttachment, internalAttachment, sowAttachments, boeAttachments);
         }
 
         private IEnumerable<DTO.PBSAttachmentDTO> ProcessPBSAttachments(AttachmentCollection attachments)
