@@ -993,7 +993,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
                     // month. Example: task starting in year Y+2 in month 9, fiscal year period
                     // starting in year Y, fiscal start month 7 gives 2 + 1 = 3.
                     var fiscalYearOffset = task.Parent.FiscalYearDefinition != FiscalYearDefinition.LastMonth ? 
-                        0 : ((int)task.Period.Start.Value.Year - (int)task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
+                        0 : (task.Period.Start.Value.Year - task.Parent.FiscalYearPeriod.Start.Value.Year) + (task.Parent.FiscalStartMonth < task.Period.Start.Value.Month ? 1 : 0);
 
                     // Distribution keys are measured from this origin. Non-yearly timescales use
                     // the task start, with day periods first converted to months so keys and
