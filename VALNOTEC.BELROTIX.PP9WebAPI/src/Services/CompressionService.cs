@@ -22,14 +22,12 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
         public async static Task<byte[]> CompressAsync<T>(T data)
         {
             var jsonData = Serialize(data);
-            var compressedBytes = await CompressCoreAsync(Encoding.UTF8.GetBytes(jsonData));
-            return compressedBytes;
+            return await CompressCoreAsync(Encoding.UTF8.GetBytes(jsonData));
         }
 
         public static string Serialize<T>(T objectToSerialize)
         {
-            var jsonData = JsonConvert.SerializeObject(objectToSerialize, SerializerSettings);
-            return jsonData;
+            return JsonConvert.SerializeObject(objectToSerialize, SerializerSettings);
         }
 
         /// <summary>
@@ -38,16 +36,14 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
         public static string SerializeForUri<T>(T objectToSerialize)
         {
             var jsonData = Serialize(objectToSerialize);
-            var result = Uri.EscapeDataString(jsonData);
-            return result;
+            return Uri.EscapeDataString(jsonData);
         }
 
         public async static Task<T> DecompressAsync<T>(byte[] data)
         {
             var decompressedBytes = await DecompressCoreAsync(data);
             var jsonData = Encoding.UTF8.GetString(decompressedBytes);
-            T returned = Deserialize<T>(jsonData);
-            return returned;
+            return Deserialize<T>(jsonData);
         }
 
         public static T Deserialize<T>(string data)

@@ -57,8 +57,7 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Services
 
         private static RichEditDocumentServer CreateRTFControl()
         {
-            RichEditDocumentServer rtfControl = new RichEditDocumentServer();
-            return rtfControl;
+            return new RichEditDocumentServer();
         }
 
         /// <summary>

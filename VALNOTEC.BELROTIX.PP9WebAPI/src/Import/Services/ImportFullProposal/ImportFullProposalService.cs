@@ -1080,9 +1080,8 @@ namespace VALNOTEC.BELROTIX.PP9WebAPI.Import.Services.ImportFullProposal
 
         private AttachmentCollection ResolvePBSAttachments(string textLink, SummaryFieldDefinition FLEXPBSField, SummaryFieldTextElement textElement)
         {
-            var attachCollection = textLink == FLEXPBSField.Name && FLEXPBSField == textElement?.Field ?
+            return textLink == FLEXPBSField.Name && FLEXPBSField == textElement?.Field ?
                  textElement.Attachments : null;
-            return attachCollection;
         }
 
         /// <summary>
