@@ -247,7 +247,6 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
         /// для информирования о наступлении указанного события.
         /// </summary>
         /// <param name="context">Контекст операции.</param>
-        /// <seealso cref="!:#51730">7.3.29 Процедура OnCurrentUserAllowedTagsChanging</seealso>
         internal override void OnCurrentUserAllowedTagsChanging(CurrentUserAllowedTagsChangeContext context)
         {
             // The global library is notified before the base handling runs. This line assumes
