@@ -138,22 +138,22 @@ namespace VALNOTEC.ProPricer.Model
             }
             else if (e.Reason.IsItemRemoved())
             {
-                IResourceInfoValue item2 = (IResourceInfoValue)e.Item;
-                if (newItems.Remove(item2))
+                IResourceInfoValue removedItem = (IResourceInfoValue)e.Item;
+                if (newItems.Remove(removedItem))
                 {
                     return false;
                 }
             }
             else if (e.Reason.IsItemChanged())
             {
-                IResourceInfoValue item3 = (IResourceInfoValue)e.Item;
-                if (item3.IsNew())
+                IResourceInfoValue changedItem = (IResourceInfoValue)e.Item;
+                if (changedItem.IsNew())
                 {
                     return false;
                 }
-                if (newItems.Remove(item3))
+                if (newItems.Remove(changedItem))
                 {
-                    e = CoreCollectionChangedEventArgs.ItemAdded(item3);
+                    e = CoreCollectionChangedEventArgs.ItemAdded(changedItem);
                 }
             }
             else if (e.Reason.IsReset())
@@ -162,17 +162,17 @@ namespace VALNOTEC.ProPricer.Model
                 // accessible are dropped, then every still-new value is hidden again.
                 for (int i = newItems.Count - 1; i >= 0; i--)
                 {
-                    BusinessObject item4 = (BusinessObject)newItems.GetAt(i);
-                    if (item4.ParentCollection == source && (!item4.IsNew() || !item4.IsAccessible()))
+                    BusinessObject hiddenItem = (BusinessObject)newItems.GetAt(i);
+                    if (hiddenItem.ParentCollection == source && (!hiddenItem.IsNew() || !hiddenItem.IsAccessible()))
                     {
                         newItems.RemoveAt(i);
                     }
                 }
-                foreach (IResourceInfoValue item5 in source.ItemsCore())
+                foreach (IResourceInfoValue sourceItem in source.ItemsCore())
                 {
-                    if (item5.IsNew())
+                    if (sourceItem.IsNew())
                     {
-                        newItems.Add(item5);
+                        newItems.Add(sourceItem);
                     }
                 }
             }

@@ -732,10 +732,10 @@ namespace VALNOTEC.ProPricer.Model
         {
             if (!this.dataState.IsTotalCostValid)
             {
-                double num1;
+                double totalCost;
                 if (!this.dataBuffer.IsCostProvider())
                 {
-                    num1 = this.GetChildrenCost((Func<MaterialAssignment, double>)(child => child.GetTotalCost()));
+                    totalCost = this.GetChildrenCost((Func<MaterialAssignment, double>)(child => child.GetTotalCost()));
                 }
                 else
                 {
@@ -744,29 +744,29 @@ namespace VALNOTEC.ProPricer.Model
                     // converted at its own exchange rate.
                     if (this.dataBuffer.PerPeriodEscalationFactors() && this.dataBuffer.Task != null)
                     {
-                        num1 = 0.0;
+                        totalCost = 0.0;
                         foreach (KeyValuePair<TimeFrame, double> keyValuePair in this.DirectSpread)
-                            num1 += this.GetEscalatedCost(keyValuePair.Key) * keyValuePair.Value * instance.GetRate(keyValuePair.Key);
+                            totalCost += this.GetEscalatedCost(keyValuePair.Key) * keyValuePair.Value * instance.GetRate(keyValuePair.Key);
                     }
                     else if (instance.IsConstant || this.dataBuffer.Task == null)
                     {
                         // Single-rate case: unit cost 10, start quantity 50, escalation 1.0 and
                         // rate 1 give 500, before the target and volume factors are applied below.
-                        num1 = this.dataBuffer.UnitCost.Value * this.dataBuffer.TotalMfgStartQty * this.dataBuffer.GetEscalationFactor() * instance.GetDefaultRate();
+                        totalCost = this.dataBuffer.UnitCost.Value * this.dataBuffer.TotalMfgStartQty * this.dataBuffer.GetEscalationFactor() * instance.GetDefaultRate();
                     }
                     else
                     {
                         // Rates vary by period, so the escalated unit cost is applied to each
                         // period's spread amount at that period's rate.
                         double constantFactor = this.dataBuffer.UnitCost.Value * this.dataBuffer.GetEscalationFactor();
-                        num1 = Enumerable.Sum<KeyValuePair<TimeFrame, double>>((IEnumerable<KeyValuePair<TimeFrame, double>>)this.DirectSpread,
+                        totalCost = Enumerable.Sum<KeyValuePair<TimeFrame, double>>((IEnumerable<KeyValuePair<TimeFrame, double>>)this.DirectSpread,
                             (Func<KeyValuePair<TimeFrame, double>, double>)(period => constantFactor * period.Value * instance.GetRate(period.Key)));
                     }
                     // Target and volume factors scale every provider branch equally, so they are
                     // applied once here.
-                    num1 *= this.dataBuffer.GetTargetFactor() * this.dataBuffer.GetVolumeFactor();
+                    totalCost *= this.dataBuffer.GetTargetFactor() * this.dataBuffer.GetVolumeFactor();
                 }
-                this.dataState.TotalCost = num1;
+                this.dataState.TotalCost = totalCost;
                 this.dataState.IsTotalCostValid = true;
             }
             return this.dataState.TotalCost;
@@ -776,14 +776,14 @@ namespace VALNOTEC.ProPricer.Model
         {
             if (!this.dataState.IsExtendedListPriceValid)
             {
-                double num1;
+                double listPrice;
                 if (!this.dataBuffer.IsCostProvider())
                 {
-                    num1 = this.GetChildrenCost((Func<MaterialAssignment, double>)(child => child.GetExtendedListPrice()));
+                    listPrice = this.GetChildrenCost((Func<MaterialAssignment, double>)(child => child.GetExtendedListPrice()));
                 }
                 else
                 {
-                    num1 = this.GetTotalCost();
+                    listPrice = this.GetTotalCost();
                 }
                 // Associated costs are added only when a task is set, and only those flagged
                 // LinkQty, at their direct most-likely cost.
@@ -796,11 +796,11 @@ namespace VALNOTEC.ProPricer.Model
                         {
                             Model.General.CostInfo cost = manager.GetCost(associatedCost, null, null, BurdenBaseInfo.None, true, EstimateType.MostLikely);
                             if (cost != null)
-                                num1 += cost.DirectCost;
+                                listPrice += cost.DirectCost;
                         }
                     }
                 }
-                this.dataState.ExtendedListPrice = num1;
+                this.dataState.ExtendedListPrice = listPrice;
                 this.dataState.IsExtendedListPriceValid = true;
             }
             return this.dataState.ExtendedListPrice;

@@ -772,11 +772,11 @@ namespace VALNOTEC.ProPricer.Model
 		{
 			if (x.ResourceDecimals == y.ResourceDecimals)
 			{
-				int? num = x.ScheduledRateDecimals;
-				int? num2 = y.ScheduledRateDecimals;
+				int? xScheduledRateDecimals = x.ScheduledRateDecimals;
+				int? yScheduledRateDecimals = y.ScheduledRateDecimals;
 				// A nullable value matches only when both values and their HasValue states are
 				// equal. This makes null differ from 0.
-				if (num.GetValueOrDefault() == num2.GetValueOrDefault() && num.HasValue == num2.HasValue && x.ContractType == y.ContractType && x.FeeBase == y.FeeBase && x.TaskIdLabel == y.TaskIdLabel && x.TaskIdType == y.TaskIdType && x.TaskIdSortType == y.TaskIdSortType && x.TaskIdMaxLength == y.TaskIdMaxLength && x.ResourceIdType == y.ResourceIdType && x.EnableActivities == y.EnableActivities && x.ActivitiesLimitToLabor == y.ActivitiesLimitToLabor && x.ApplyTaskSecurity == y.ApplyTaskSecurity && x.MaterialCostRuleSet == y.MaterialCostRuleSet && x.FormulaDifferenceValidation == y.FormulaDifferenceValidation && x.AutoProtectTripEdits == y.AutoProtectTripEdits && x.PeoplePerCar == y.PeoplePerCar && x.MiscQtyFormula == y.MiscQtyFormula && x.PerDiemFirstDay == y.PerDiemFirstDay && x.PerDiemLastDay == y.PerDiemLastDay && x.PerDiemSingleDay == y.PerDiemSingleDay && x.EnableThreePointEstimate == y.EnableThreePointEstimate && x.TPEBestCaseFactor == y.TPEBestCaseFactor && x.TPEWorstCaseFactor == y.TPEWorstCaseFactor && x.CerTable == y.CerTable && x.EnableProcessLog == y.EnableProcessLog && x.EnableProcessLogCopy == y.EnableProcessLogCopy && x.LaborResDisplay == y.LaborResDisplay)
+				if (xScheduledRateDecimals.GetValueOrDefault() == yScheduledRateDecimals.GetValueOrDefault() && xScheduledRateDecimals.HasValue == yScheduledRateDecimals.HasValue && x.ContractType == y.ContractType && x.FeeBase == y.FeeBase && x.TaskIdLabel == y.TaskIdLabel && x.TaskIdType == y.TaskIdType && x.TaskIdSortType == y.TaskIdSortType && x.TaskIdMaxLength == y.TaskIdMaxLength && x.ResourceIdType == y.ResourceIdType && x.EnableActivities == y.EnableActivities && x.ActivitiesLimitToLabor == y.ActivitiesLimitToLabor && x.ApplyTaskSecurity == y.ApplyTaskSecurity && x.MaterialCostRuleSet == y.MaterialCostRuleSet && x.FormulaDifferenceValidation == y.FormulaDifferenceValidation && x.AutoProtectTripEdits == y.AutoProtectTripEdits && x.PeoplePerCar == y.PeoplePerCar && x.MiscQtyFormula == y.MiscQtyFormula && x.PerDiemFirstDay == y.PerDiemFirstDay && x.PerDiemLastDay == y.PerDiemLastDay && x.PerDiemSingleDay == y.PerDiemSingleDay && x.EnableThreePointEstimate == y.EnableThreePointEstimate && x.TPEBestCaseFactor == y.TPEBestCaseFactor && x.TPEWorstCaseFactor == y.TPEWorstCaseFactor && x.CerTable == y.CerTable && x.EnableProcessLog == y.EnableProcessLog && x.EnableProcessLogCopy == y.EnableProcessLogCopy && x.LaborResDisplay == y.LaborResDisplay)
 				{
 					return x.Curve == y.Curve;
 				}

@@ -113,14 +113,14 @@ namespace VALNOTEC.ProPricer.Model.Core.Managers
 				return item;
 			else
 			{
-				var item2 = this.CompositeRateTable.TryResolve(id, true);
-				if (item2 != null)
-					return item2;
+				var compositeRateTable = this.CompositeRateTable.TryResolve(id, true);
+				if (compositeRateTable != null)
+					return compositeRateTable;
 				else
 				{
-					var item3 = this.TMRateTable.TryResolve(id, true);  
-					if (item3 != null)
-						return item3;
+					var tmRateTable = this.TMRateTable.TryResolve(id, true);  
+					if (tmRateTable != null)
+						return tmRateTable;
 				}
 			}
 			return null;
