@@ -43,8 +43,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 		internal void UpdateContent(CustomFieldDefinitionData source)
 		{
-			bool flag = source.dataFlags[CoreDataFlags.Master];
-			if (flag)
+			if (source.dataFlags[CoreDataFlags.Master])
 			{
 				this.Name = source.Name;
 				this.DataType = source.DataType;
@@ -66,8 +65,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 		internal void PushContent(CustomFieldDefinitionData target)
 		{
-			bool flag = target.dataFlags[CoreDataFlags.Master];
-			if (flag)
+			if (target.dataFlags[CoreDataFlags.Master])
 			{
 				target.Name = this.Name;
 				target.DataType = this.DataType;
@@ -76,8 +74,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 				target.Options = this.Options;
 			}
 			// A null default leaves DefaultValueId untouched on the target.
-			bool flag2 = target.GetDataFlags(CoreDataFlags.Master1) && this.DefaultValue != null;
-			if (flag2)
+			if (target.GetDataFlags(CoreDataFlags.Master1) && this.DefaultValue != null)
 			{
 				target.DefaultValueId = this.DefaultValue.SafeGetId();
 			}
@@ -114,24 +111,21 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			CustomFieldDataType dataType = this.DataType;
 			// Leaving a text-like type clears MaxLength. Entering one resets it to 255. For
 			// example, going Number to Text clears Decimals and then sets MaxLength to 255.
-			bool flag = oldValue.IsTextValueType() && !dataType.IsTextValueType();
-			if (flag)
+			if (oldValue.IsTextValueType() && !dataType.IsTextValueType())
 			{
 				this.MaxLength = null;
 				this.Owner.ValidationManager.Invalidate(PropertyIds.MaxLength);
 			}
 			// Decimals and the list options are reset by the old type. New defaults are applied
 			// afterwards by the new type, so Number to Number ends with Decimals at 0.
-			bool flag2 = oldValue == CustomFieldDataType.Number;
-			if (flag2)
+			if (oldValue == CustomFieldDataType.Number)
 			{
 				this.Decimals = null;
 				this.Owner.ValidationManager.Invalidate(PropertyIds.Decimals);
 			}
 			else
 			{
-				bool flag3 = oldValue == CustomFieldDataType.List;
-				if (flag3)
+				if (oldValue == CustomFieldDataType.List)
 				{
 					this.AddToList = false;
 					this.Owner.ValidationManager.Invalidate(PropertyIds.AddToList);
@@ -141,18 +135,15 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 					this.Owner.ValidationManager.Invalidate(PropertyIds.DefaultValue);
 				}
 			}
-			bool flag4 = !oldValue.IsTextValueType() && dataType.IsTextValueType();
-			if (flag4)
+			if (!oldValue.IsTextValueType() && dataType.IsTextValueType())
 			{
 				this.MaxLength = new byte?(byte.MaxValue);
 			}
-			bool flag5 = dataType == CustomFieldDataType.Number;
-			if (flag5)
+			if (dataType == CustomFieldDataType.Number)
 			{
 				this.Decimals = new byte?(0);
 			}
-			bool flag6 = dataType == CustomFieldDataType.List;
-			if (flag6)
+			if (dataType == CustomFieldDataType.List)
 			{
 				this.AddToList = true;
 				this.PromptToAdd = true;

@@ -76,17 +76,14 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 						this.TitleTable = other;
 					}
 				}
-				bool flag2 = source.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master3];
-				if (flag2)
+				if (source.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master3])
 				{
 					this.UpdateBaseField(source.BaseFieldId);
 				}
-				bool flag3 = source.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master2];
-				if (flag3)
+				if (source.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master2])
 				{
 					// Values are not pushed back into the owner while it is still initializing.
-					bool flag4 = !this.Owner.StateIs(VALNOTEC.ProPricer.Model.General.StateFlags.Initializing);
-					if (flag4)
+					if (!this.Owner.StateIs(VALNOTEC.ProPricer.Model.General.StateFlags.Initializing))
 					{
 						this.Owner.UpdateValues(source);
 					}
@@ -114,13 +111,11 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			base.PushContent(target);
 			// A null title table leaves TitleTableId untouched on the target, so the target keeps
 			// whatever it held before.
-			bool flag = target.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master] && this.TitleTable != null;
-			if (flag)
+			if (target.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master] && this.TitleTable != null)
 			{
 				target.TitleTableId = new VALNOTEC.ProPricer.Data.EntityId?(this.TitleTable.Id);
 			}
-			bool flag2 = target.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master3] && this.BaseField != null;
-			if (flag2)
+			if (target.dataFlags[VALNOTEC.ProPricer.Data.Core.CoreDataFlags.Master3] && this.BaseField != null)
 			{
 				target.BaseFieldId = new VALNOTEC.ProPricer.Data.EntityId?(this.BaseField.Id);
 			}
@@ -140,26 +135,22 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			SummaryFieldDefinition owner = this.Owner;
 			// The data type is frozen once any task holds a value for this field. The checks run
 			// in order, so the first matching rule decides which message is raised.
-			bool flag = owner.ValueBuffer.Count != 0;
-			if (flag)
+			if (owner.ValueBuffer.Count != 0)
 			{
 				string message = BOPropertyExceptionMessage.InvalidValue_CannotChangeSummaryFieldDataType;
 				throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue(owner, sender, value, message, false);
 			}
-			bool flag2 = owner.HasRelations();
-			if (flag2)
+			if (owner.HasRelations())
 			{
 				string message = BOPropertyExceptionMessage.InvalidValue_CannotChangeCorrelatedSummaryFieldDataType;
 				throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue(owner, sender, value, message, false);
 			}
-			bool flag3 = owner.ParentProposal.SectionBInfo.SummaryField == owner;
-			if (flag3)
+			if (owner.ParentProposal.SectionBInfo.SummaryField == owner)
 			{
 				string message = BOPropertyExceptionMessage.InvalidValue_CannotChangeSummaryFieldDataTypeSectionB;
 				throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue(owner, sender, value, message, false);
 			}
-			bool flag4 = owner.UsedInTaskTexts();
-			if (flag4)
+			if (owner.UsedInTaskTexts())
 			{
 				string message = BOPropertyExceptionMessage.InvalidValue_CannotChangeSummaryFieldDataTypeTaskText;
 				throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue(owner, sender, value, message, false);
@@ -171,8 +162,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			base.OnDataTypeChanged(oldValue);
 			// Title table and Validate only apply to text fields. Leaving text drops both and
 			// invalidates their validation state.
-			bool flag = oldValue == VALNOTEC.ProPricer.Data.SummaryFieldDataType.Text;
-			if (flag)
+			if (oldValue == VALNOTEC.ProPricer.Data.SummaryFieldDataType.Text)
 			{
 				this.TitleTable = null;
 				this.Validate = false;
@@ -197,8 +187,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 						num--;
 					}
 				}
-				bool flag = num != 0;
-				if (flag)
+				if (num != 0)
 				{
 					string message = BOPropertyExceptionMessage.SummaryFieldDefinition_CannotBeRequired;
 					throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue(owner, VALNOTEC.ProPricer.Model.General.SummaryFieldDefinitionCore.Properties.RequiredProperty.GetDescriptor(), true, message, false);
@@ -207,8 +196,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			else
 			{
 				// The Section B summary field must stay required.
-				bool flag2 = owner.ParentProposal.SectionBInfo.SummaryField == owner;
-				if (flag2)
+				if (owner.ParentProposal.SectionBInfo.SummaryField == owner)
 				{
 					string message = BOPropertyExceptionMessage.SummaryFieldDefinition_CannotClearRequired;
 					throw VALNOTEC.ProPricer.Model.General.BOPropertyExceptions.InvalidValue(owner, VALNOTEC.ProPricer.Model.General.SummaryFieldDefinitionCore.Properties.RequiredProperty.GetDescriptor(), false, message, false);
@@ -227,12 +215,10 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 			foreach (string text in this.Owner.GetTextValues(this.TitleTable, this.Validate))
 			{
 				byte b2 = (byte)text.Length;
-				bool flag = b < b2;
-				if (flag)
+				if (b < b2)
 				{
 					b = b2;
-					bool flag2 = b >= 255;
-					if (flag2)
+					if (b >= 255)
 					{
 						break;
 					}

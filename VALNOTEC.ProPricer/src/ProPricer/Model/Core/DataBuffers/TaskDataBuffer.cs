@@ -153,8 +153,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 				foreach (WorkflowRole workflowRole in this.Roles.GetInternalIterator())
 				{
 					WorkflowRoleUser value;
-					bool flag = workflowRole.RoleUserBuffer.TryGetValue(this.owner, out value);
-					if (flag)
+					if (workflowRole.RoleUserBuffer.TryGetValue(this.owner, out value))
 					{
 						workflowRole.RoleUserBuffer.Add(newOwner, value);
 					}
@@ -198,14 +197,12 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 						setBuffer.Add(parent);
 					}
 					// When every role was set, the count check skips the reverse sweep.
-					bool flag2 = roles.CoreCount != setBuffer.Count;
-					if (flag2)
+					if (roles.CoreCount != setBuffer.Count)
 					{
 						for (int i = roles.CoreCount - 1; i >= 0; i--)
 						{
 							WorkflowRole workflowRole = roles.CoreGetAt(i);
-							bool flag3 = !setBuffer.Contains(workflowRole);
-							if (flag3)
+							if (!setBuffer.Contains(workflowRole))
 							{
 								workflowRole.SetRoleUser(this.owner, null);
 							}
@@ -226,8 +223,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 					foreach (WorkflowRole workflowRole in roles.GetInternalIterator())
 					{
 						WorkflowRoleUser workflowRoleUser;
-						bool flag2 = workflowRole.RoleUserBuffer.TryGetValue(this.owner, out workflowRoleUser);
-						if (flag2)
+						if (workflowRole.RoleUserBuffer.TryGetValue(this.owner, out workflowRoleUser))
 						{
 							target.WorkflowRoleUsers.Add(workflowRoleUser.Id);
 						}
@@ -237,20 +233,17 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 			internal bool DataEquals(WorkflowRoleUserCollection other)
 			{
-				bool flag = !object.ReferenceEquals(this.Roles, other.Roles);
-				if (flag)
+				if (!object.ReferenceEquals(this.Roles, other.Roles))
 				{
 					return false;
 				}
 				// The same owner compares equal without scanning. Different owners compare each
 				// role's user by reference.
-				bool flag2 = !object.ReferenceEquals(this.owner, other.owner);
-				if (flag2)
+				if (!object.ReferenceEquals(this.owner, other.owner))
 				{
 					foreach (WorkflowRole workflowRole in this.Roles.GetInternalIterator())
 					{
-						bool flag3 = !object.ReferenceEquals(workflowRole.GetRoleUser(this.owner), workflowRole.GetRoleUser(other.owner));
-						if (flag3)
+						if (!object.ReferenceEquals(workflowRole.GetRoleUser(this.owner), workflowRole.GetRoleUser(other.owner)))
 						{
 							return false;
 						}
@@ -302,8 +295,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 				foreach (SummaryFieldDefinition summaryFieldDefinition in this.Definitions.GetInternalIterator())
 				{
 					SummaryFieldValue value;
-					bool flag = summaryFieldDefinition.ValueBuffer.TryGetValue(this.owner, out value);
-					if (flag)
+					if (summaryFieldDefinition.ValueBuffer.TryGetValue(this.owner, out value))
 					{
 						summaryFieldDefinition.ValueBuffer.Add(newOwner, value);
 					}
@@ -341,8 +333,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 						SummaryFieldValueType type = dataRecord.Data.Type;
 						// Records typed None are skipped, so their definition ends up cleared by
 						// the sweep below.
-						bool flag2 = type != SummaryFieldValueType.Empty;
-						if (flag2)
+						if (type != SummaryFieldValueType.Empty)
 						{
 							SummaryFieldDefinition summaryFieldDefinition = definitions.Resolve(dataRecord.Id);
 							SummaryFieldValue value;
@@ -362,8 +353,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 								string name = (string)data.Value;
 								// Text sent for a list field is looked up by name in the value
 								// list instead of being stored as free text.
-								bool flag3 = summaryFieldDefinition.DataBuffer.DataType == SummaryFieldDataType.List;
-								if (flag3)
+								if (summaryFieldDefinition.DataBuffer.DataType == SummaryFieldDataType.List)
 								{
 									value = summaryFieldDefinition.ValueList.Find(name);
 								}
@@ -394,14 +384,12 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 							setBuffer.Add(summaryFieldDefinition);
 						}
 					}
-					bool flag4 = definitions.CoreCount != setBuffer.Count;
-					if (flag4)
+					if (definitions.CoreCount != setBuffer.Count)
 					{
 						for (int i = definitions.CoreCount - 1; i >= 0; i--)
 						{
 							SummaryFieldDefinition summaryFieldDefinition2 = definitions.CoreGetAt(i);
-							bool flag5 = !setBuffer.Contains(summaryFieldDefinition2);
-							if (flag5)
+							if (!setBuffer.Contains(summaryFieldDefinition2))
 							{
 								summaryFieldDefinition2.SetValue(this.owner, null);
 							}
@@ -420,8 +408,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 					foreach (SummaryFieldDefinition summaryFieldDefinition in definitions.GetInternalIterator())
 					{
 						SummaryFieldValue value;
-						bool flag = summaryFieldDefinition.ValueBuffer.TryGetValue(this.owner, out value);
-						if (flag)
+						if (summaryFieldDefinition.ValueBuffer.TryGetValue(this.owner, out value))
 						{
 							target.SummaryFields.Add(new SummaryFieldData(value).ToDataRecord(summaryFieldDefinition.Id));
 						}
@@ -431,13 +418,11 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 
 			internal bool DataEquals(SummaryFieldCollection other)
 			{
-				bool flag = !object.ReferenceEquals(this.Definitions, other.Definitions);
-				if (flag)
+				if (!object.ReferenceEquals(this.Definitions, other.Definitions))
 				{
 					return false;
 				}
-				bool flag2 = !object.ReferenceEquals(this.owner, other.owner);
-				if (flag2)
+				if (!object.ReferenceEquals(this.owner, other.owner))
 				{
 					foreach (SummaryFieldDefinition summaryFieldDefinition in this.Definitions.GetInternalIterator())
 					{
@@ -445,8 +430,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 						SummaryFieldValue? value2 = summaryFieldDefinition.GetValue(other.owner);
 						// Two missing values are equal. A present value is equal only to a
 						// present, equal value.
-						bool flag3 = value.HasValue != value2.HasValue || (value.HasValue && value.GetValueOrDefault() != value2.GetValueOrDefault());
-						if (flag3)
+						if (value.HasValue != value2.HasValue || (value.HasValue && value.GetValueOrDefault() != value2.GetValueOrDefault()))
 						{
 							return false;
 						}
