@@ -289,8 +289,8 @@ namespace VALNOTEC.ProPricer.Client
 		private DatabaseCompatibilityException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			CurrentVersion = (string)info.GetString("currentVersion");
-			ExpectedVersion = (string)info.GetString("expectedVersion");
+			CurrentVersion = info.GetString("currentVersion");
+			ExpectedVersion = info.GetString("expectedVersion");
 			IsDatabaseOlder = (bool)info.GetBoolean("isDatabaseOlder");
 		}
 	}
@@ -338,7 +338,7 @@ namespace VALNOTEC.ProPricer.Client
 		private DatabaseInaccessibleException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			DatabaseException = (string)info.GetString("databaseException");
+			DatabaseException = info.GetString("databaseException");
 		}
 	}
 

@@ -205,7 +205,7 @@ namespace VALNOTEC.ProPricer.Model
 
         public string BaseLevel
         {
-            get { return (string)BaseLevelProperty.GetDescriptor().GetValue(this); }
+            get { return BaseLevelProperty.GetDescriptor().GetValue(this); }
             set { BaseLevelProperty.GetDescriptor().SetValue(this, value); }
         }
 

@@ -118,7 +118,7 @@ namespace VALNOTEC.ProPricer.Model
         /// </remarks>
         public string Name
         {
-            get { return (string)Properties.NameProperty.GetDescriptor().GetValue(this); }
+            get { return Properties.NameProperty.GetDescriptor().GetValue(this); }
             set { Properties.NameProperty.GetDescriptor().SetValue(this, value); }
         }
 

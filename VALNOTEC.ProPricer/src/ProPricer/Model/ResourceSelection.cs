@@ -520,7 +520,7 @@ namespace VALNOTEC.ProPricer.Model {
 				/// <summary>
 				/// The description is the definition name itself.
 				/// </summary>
-				public override string Description(IComponentContext context) => (string)definitionName;
+				public override string Description(IComponentContext context) => definitionName;
 
 				/// <summary>
 				/// Proposal definitions are searched before library ones. A null Proposal or

@@ -992,7 +992,7 @@ namespace VALNOTEC.ProPricer.Model
             /// </summary>
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             /// <summary>
@@ -1073,7 +1073,7 @@ namespace VALNOTEC.ProPricer.Model
             /// </summary>
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             protected override bool CoreIsReadOnly(SystemSettings component)
@@ -1130,7 +1130,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             /// <summary>
@@ -1228,7 +1228,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             /// <summary>
@@ -1616,7 +1616,7 @@ namespace VALNOTEC.ProPricer.Model
             /// </summary>
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(false);
+                return BOPropertyAttribute.Dynamic(false);
             }
 
             /// <summary>
@@ -1703,7 +1703,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             /// <summary>
@@ -1763,7 +1763,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             protected override bool CoreIsReadOnly(SystemSettings component)
@@ -1875,7 +1875,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             /// <summary>
@@ -1967,7 +1967,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             /// <summary>
@@ -2026,7 +2026,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             protected override bool CoreIsReadOnly(SystemSettings component)
@@ -2082,7 +2082,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             protected override bool CoreIsReadOnly(SystemSettings component)
@@ -2136,7 +2136,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             protected override bool CoreIsReadOnly(SystemSettings component)
@@ -2190,7 +2190,7 @@ namespace VALNOTEC.ProPricer.Model
 
             protected override BOPropertyAttribute<bool> CoreIsReadOnly(IComponentContext context)
             {
-                return (BOPropertyAttribute<bool>)BOPropertyAttribute.Dynamic(true);
+                return BOPropertyAttribute.Dynamic(true);
             }
 
             protected override bool CoreIsReadOnly(SystemSettings component)
