@@ -15,7 +15,7 @@ namespace VALNOTEC.ProPricer.Model.Core.DataBuffers
 		/// Twelve weights, one for each index 0..11; GetLoadingCurveAmount in SpreadBuffer reads
 		/// exactly these twelve.
 		/// </summary>
-		internal double[] Weights = new double[12];
+		internal double[] Weights = new double[Curve.WeightCount];
 
 		#endregion
 
