@@ -24,7 +24,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
         /// Copied from RequireAuthorization. When false, every message is let through without a
         /// token check.
         /// </summary>
-        private bool canAuthenticate;
+        private bool requireAuthorization;
 
         public DefaultIncomingDataHandlerInvoker(
             IOptions<RealTimeDataOptions> options,
@@ -41,7 +41,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
             this.incomingDataParser = incomingDataParser;
             this.messageService = messageService;
             this.tokenValidator = tokenValidator;
-            this.canAuthenticate = options.Value.RequireAuthorization;
+            this.requireAuthorization = options.Value.RequireAuthorization;
         }
 
         public void InvokeOnDisconnectHandlers(Socket source)
@@ -69,16 +69,16 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
                     return;
                 }
 
-                var handlerInfo = handlerFactory.Create(data.HandlerInfo);
-                if (handlerInfo == null)
+                var handler = handlerFactory.Create(data.HandlerInfo);
+                if (handler == null)
                 {
                     throw new IncomingDataException(data.Handler, "No handler found.");
                 }
 
-                payload = payloadFactory.Create(handlerInfo.DataType, data.SerializedPayload);
+                payload = payloadFactory.Create(handler.DataType, data.SerializedPayload);
                 // Handle is called synchronously; its exceptions fall to the general catch and
                 // produce an Error reply.
-                handlerInfo.Handle(source, payload);
+                handler.Handle(source, payload);
 
                 await this.messageService.SendSucessResultResponse(source, data.Handler, payload);
             }
@@ -94,7 +94,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData.Incoming
 
         private async Task<bool> Authorize(string token)
         {
-            var canPass = !this.canAuthenticate;
+            var canPass = !this.requireAuthorization;
             if(!canPass)
             {
                 canPass = await this.tokenValidator.Validate(token);
