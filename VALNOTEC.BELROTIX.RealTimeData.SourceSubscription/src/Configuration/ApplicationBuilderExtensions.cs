@@ -14,8 +14,8 @@ namespace VALNOTEC.BELROTIX.RealTimeData.SourceSubscription.Configuration
         /// </summary>
         public static IApplicationBuilder ConfigureSourceSubscription(this IApplicationBuilder app, IServiceProvider serviceProvider)
         {
-            IIncomingDataHandlerManager handlerFactory = serviceProvider.GetRequiredService<IIncomingDataHandlerManager>();
-            handlerFactory.LoadFrom(typeof(Subscribe).Assembly);
+            IIncomingDataHandlerManager handlerManager = serviceProvider.GetRequiredService<IIncomingDataHandlerManager>();
+            handlerManager.LoadFrom(typeof(Subscribe).Assembly);
             return app;
         }
     }
