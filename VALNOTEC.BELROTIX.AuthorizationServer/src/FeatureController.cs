@@ -217,10 +217,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
         /// </summary>
         protected async Task<bool> IsUserAuthenticated()
         {
-            string cookie = await GetCookieAuthenticationSchemeAsync();
-            if (cookie == null) { return false; }
+            string scheme = await GetCookieAuthenticationSchemeAsync();
+            if (scheme == null) { return false; }
 
-            var result = await authenticationService.AuthenticateAsync(HttpContext, cookie);
+            var result = await authenticationService.AuthenticateAsync(HttpContext, scheme);
             return result.Succeeded;
         }
 

@@ -15,8 +15,8 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
 
         public async Task ValidateAsync(ResourceOwnerPasswordValidationContext context)
         {
-            var existUser = await userService.ValidateCredentials(context.UserName, context.Password);
-            if (existUser)
+            var isValid = await userService.ValidateCredentials(context.UserName, context.Password);
+            if (isValid)
             {
                 var user = await userService.GetUserByEmail(context.UserName);
                 context.Result = new IdentityServer4.Validation.GrantValidationResult(user.Id.ToString(), "pwd", DateTime.UtcNow, userService.GetUserClaims(user));

@@ -47,7 +47,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Configuration
                 {
                     // Each child of "APIResources" supplies Name, DisplayName, a Claims list of
                     // user claim types and a Secrets list.
-                    var azureStorageApiResource = new ApiResource(
+                    var apiResource = new ApiResource(
                         resource["Name"],
                         resource["DisplayName"],
                         resource.GetSection("Claims").GetChildren().Select(v => v.Value).ToList())
@@ -56,7 +56,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Configuration
                                 .Select(v => new Secret(v.Value.Sha256())).ToList()
                         };
 
-                    apiResources.Add(azureStorageApiResource);
+                    apiResources.Add(apiResource);
                 }
             }
             return apiResources;

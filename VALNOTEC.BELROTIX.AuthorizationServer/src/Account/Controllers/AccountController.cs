@@ -174,7 +174,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Account.Controllers
                         {
                             // Redirigir a la pantalla de ingreso de registration key.
                             logger.LogInformation("Login POST. Can't login and redirect to registration key page");
-                            var vmRk = accountService.BuildRegistrationKeyViewModelAsync(user.Id, null, null, false);
+                            var vmRk = accountService.BuildRegistrationKeyViewModel(user.Id, null, null, false);
 
                             return View(AccountStrings.RegistrationKeyName, vmRk);
                         }
@@ -283,7 +283,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Account.Controllers
                             {
                                 // Redirigir a la pantalla de carga de Registration key.
                                 logger.LogInformation("ExternalLogin. Can't login and redirect to registration key page");
-                                var vmRk = accountService.BuildRegistrationKeyViewModelAsync(user.Id, null, returnUrl, true);
+                                var vmRk = accountService.BuildRegistrationKeyViewModel(user.Id, null, returnUrl, true);
                                 string userIdEnc = Encrypt.EncryptString(user.Id.ToString());
 
                                 return RedirectToAction(AccountStrings.RegistrationKeyName, new { returnUrl = returnUrl, userId = userIdEnc, isExternalLogin = true });
@@ -549,14 +549,14 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Account.Controllers
 
                 logger.LogInformation("Registration Key GET.");
 
-                var vm = accountService.BuildRegistrationKeyViewModelAsync(decryptedUserId, null, null, false);
+                var vm = accountService.BuildRegistrationKeyViewModel(decryptedUserId, null, null, false);
 
                 return View(AccountStrings.RegistrationKeyName, vm);
             }
             catch (Exception ex)
             {
                 logger.LogInformation("Registration Key GET. Exception");
-                var vm = accountService.BuildRegistrationKeyViewModelAsync(decryptedUserId, ex.Message, null, false);
+                var vm = accountService.BuildRegistrationKeyViewModel(decryptedUserId, ex.Message, null, false);
 
                 return View(vm);
             }

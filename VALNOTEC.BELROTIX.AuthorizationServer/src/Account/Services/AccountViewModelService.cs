@@ -160,7 +160,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Account.Services
             return vm;
         }
 
-        public RegistrationKeyModel BuildRegistrationKeyViewModelAsync(Guid userId, string messageError, string returnUrl, bool isExternalLogin)
+        public RegistrationKeyModel BuildRegistrationKeyViewModel(Guid userId, string messageError, string returnUrl, bool isExternalLogin)
         {
             return new RegistrationKeyModel
             {
