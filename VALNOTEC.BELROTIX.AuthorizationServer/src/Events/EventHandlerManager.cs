@@ -26,10 +26,10 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Events
 
             var assembly = typeof(AuthorizationEvent).GetTypeInfo().Assembly;
 
-            var asystemEvents = assembly.GetTypes().Where(IsEventhandler);
-            var aentryAssemblyEvents = entryAssembly.GetTypes().Where(IsEventhandler);
+            var assemblyEventHandlers = assembly.GetTypes().Where(IsEventhandler);
+            var entryAssemblyEventHandlers = entryAssembly.GetTypes().Where(IsEventhandler);
 
-            this.handlers = asystemEvents.Concat(aentryAssemblyEvents).Distinct().ToList();
+            this.handlers = assemblyEventHandlers.Concat(entryAssemblyEventHandlers).Distinct().ToList();
         }
 
         public IEnumerable<Type> GetEventHandlers() => handlers;

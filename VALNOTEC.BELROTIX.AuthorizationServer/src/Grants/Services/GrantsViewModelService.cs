@@ -28,7 +28,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
         private readonly ISecurityTokenCreationService tokenCreator;
         private readonly ISessionService sessionService;
         private readonly EstimatorDatabaseContext dbContext;
-        private readonly Parser userAgentParset = Parser.GetDefault();
+        private readonly Parser userAgentParser = Parser.GetDefault();
 
         public GrantsViewModelService(IUserService userService,
           IClientStore clientStore,
@@ -51,13 +51,13 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
         /// </summary>
         public async Task<ActiveSessionsDTO> BuildGrantsViewModel()
         {
-            var gratnsViewModels = await this.BuildGrantsActiveSessionDTO();
+            var grantsViewModels = await this.BuildGrantsActiveSessionDTO();
 
             var grantsViewModel = new ActiveSessionsDTO
             {
                 SessionId = await this.sessionService.GetCurrentSession(),
                 Token = this.tokenCreator.CreateToken(),
-                Grants = gratnsViewModels
+                Grants = grantsViewModels
             };
 
             return grantsViewModel;
@@ -101,7 +101,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
                 var client = this.clientStore.FindClientByIdAsync(token.ClientId).Result;
 
                 // Browser and OS fields stay null when the token carries no user agent.
-                var ua = token.UserAgent != null ? this.userAgentParset.Parse(token.UserAgent) : null;
+                var ua = token.UserAgent != null ? this.userAgentParser.Parse(token.UserAgent) : null;
 
                 // CreationTime ticks are re-labelled as UTC without conversion, so CreationTime is
                 // taken to already hold UTC.
@@ -150,7 +150,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Grants.Services
             var grantedOn = new ZoneTimestamp(Timestamp.LoadFromUtc(new DateTime(token.CreationTime.Ticks, DateTimeKind.Utc)), defaultZone);
             var expiresOn = grantedOn.Value.PlusSeconds(token.Lifetime);
 
-            var ua = token.UserAgent != null ? this.userAgentParset.Parse(token.UserAgent) : null;
+            var ua = token.UserAgent != null ? this.userAgentParser.Parse(token.UserAgent) : null;
 
             return new ActiveSessionDTO
             {
