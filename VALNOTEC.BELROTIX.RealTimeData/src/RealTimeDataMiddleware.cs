@@ -32,8 +32,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData
 
             // The request stays in this middleware for the connection's whole life, because Invoke
             // only returns once the receive loop ends.
-            WebSocket ws = await context.WebSockets.AcceptWebSocketAsync();
-            var socket = ws;
+            WebSocket socket = await context.WebSockets.AcceptWebSocketAsync();
 
             webSocketHandler.OnConnected(socket);
 
