@@ -47,8 +47,7 @@ namespace VALNOTEC.BELROTIX.RealTimeData.SourceSubscription.Subscription
 
         public Subscription GetSubscription(RealTimeDataSource source, string targetId)
         {
-            Subscription result = Find(source, targetId);
-            return result;
+            return Find(source, targetId);
         }
 
         public void Add(Subscription item)
