@@ -168,8 +168,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
 
         public async Task<int> GetCount()
         {
-            var items = await context.GrantSet.CountAsync();            
-            return items;
+            return await context.GrantSet.CountAsync();
         }
 
     }

@@ -30,9 +30,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
                 hostDomain = hostDomain.ToLowerInvariant();
             }
 
-            var result = $"{protocol}://{hostDomain}/events";
-
-            return result;
+            return $"{protocol}://{hostDomain}/events";
         }
     }
 }

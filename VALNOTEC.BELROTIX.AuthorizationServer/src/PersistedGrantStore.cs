@@ -26,20 +26,17 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
 
         public async Task<PersistedGrant> GetAsync(string key)
         {
-            var model = await repository.FindByKey(key);
-            return model;
+            return await repository.FindByKey(key);
         }
 
         public async Task<PersistedGrant> GetByExistingAsync(string user, string session)
         {
-            var model = await repository.FindByExistingAsync(user, session);
-            return model;
+            return await repository.FindByExistingAsync(user, session);
         }
 
         public async Task<IEnumerable<PersistedGrant>> GetAllAsync(string subjectId)
         {
-            var items = await repository.GetAll(subjectId);
-            return items;
+            return await repository.GetAll(subjectId);
         }
 
         public async Task RemoveAsync(string key)
@@ -66,8 +63,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer
 
         public async Task<IEnumerable<PersistedGrant>> GetAllAsync()
         {
-            var items = await repository.GetAll();
-            return items;
+            return await repository.GetAll();
         }
     }
 

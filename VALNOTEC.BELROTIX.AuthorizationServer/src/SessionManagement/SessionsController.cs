@@ -59,9 +59,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.SessionManagement
             bool allowed = await Authorize();
             if (!allowed) { throw new EstimatorUnauthorizeException(); }
 
-            IEnumerable<ActiveSessionDTO> response = await this.GetIndexList();
-
-            return response;
+            return await this.GetIndexList();
         }
 
         private async Task<IEnumerable<ActiveSessionDTO>> GetIndexList()
