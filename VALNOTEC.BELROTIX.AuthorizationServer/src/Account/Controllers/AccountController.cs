@@ -636,7 +636,7 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Account.Controllers
 
                         logger.LogInformation("ExternalLogin - Redirect to ExternalLoginCallback");
 
-                        return Redirect(Url.Action("ExternalLoginCallback"));
+                        return Redirect(Url.Action(AccountStrings.ExternalLoginCallbackName));
                     }
                     else
                     {
