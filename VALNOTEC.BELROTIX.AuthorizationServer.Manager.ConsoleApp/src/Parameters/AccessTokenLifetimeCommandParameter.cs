@@ -20,9 +20,9 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Manager.ConsoleApp.Parameters
                 return;
             }
 
-            var defaultValue = 0;
+            var minutes = 0;
             // Accepts only positive integers: "30" passes, while "0", "-5" or "1.5" throw.
-            if (!Int32.TryParse(value, out defaultValue) || defaultValue <= 0)
+            if (!Int32.TryParse(value, out minutes) || minutes <= 0)
             {
                 throw new ArgumentException("Invalid lifetime number.");
             }
