@@ -67,7 +67,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldTypeId,
                     Name = "Type",
-                    Position = -100,
+                    Position = DataConsts.ResourceField.ResourceTypePosition,
                     ProposalId = Guid.Empty,
                     Type = ResourceFieldType.Entity
                 },
@@ -75,7 +75,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldResourceId,
                     Name = "Resource",
-                    Position = -90,
+                    Position = DataConsts.ResourceField.ResourceNamePosition,
                     ProposalId = Guid.Empty,
                     Type = ResourceFieldType.Entity
                 },
@@ -83,7 +83,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldClassId,
                     Name = "Class",
-                    Position = -80,
+                    Position = DataConsts.ResourceField.ResourceClassPosition,
                     ProposalId = Guid.Empty,
                     Type =ResourceFieldType.Entity
                 },
@@ -91,7 +91,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldIndirectPoolId,
                     Name = "Indirect Pool",
-                    Position = -70,
+                    Position = DataConsts.ResourceField.BurdenPoolPosition,
                     ProposalId = Guid.Empty,
                     Type =ResourceFieldType.Entity
                 },
@@ -99,7 +99,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldRateBandId,
                     Name = "Rate Band",
-                    Position = -50,
+                    Position = DataConsts.ResourceField.RateBandPosition,
                     ProposalId = Guid.Empty,
                     Type =ResourceFieldType.Entity
                 },
@@ -107,7 +107,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldSourceTypeId,
                     Name = "Source Type",
-                    Position = -40,
+                    Position = DataConsts.ResourceField.SourceTypePosition,
                     ProposalId = Guid.Empty,
                     Type= ResourceFieldType.Entity
                 },
@@ -115,7 +115,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 {
                     Id = Fields.ResourceFieldAccountingCalendarId,
                     Name = "Accounting Calendar",
-                    Position = -30,
+                    Position = DataConsts.ResourceField.AccountingCalendarPosition,
                     ProposalId = Guid.Empty,
                     Type = ResourceFieldType.Entity
                 },
