@@ -1,3 +1,5 @@
+using VALNOTEC.BELROTIX.Estimator.Reports.Data;
+
 namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
 {
 	public class TaskGroupingItem
@@ -12,8 +14,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
 		/// <summary>
 		/// Position -1 marks the task itself, -2 the PBS, and 0 or more a custom field index.
 		/// </summary>
-		public bool IsTask => Position == -1;
-		public bool IsPBS => Position == -2;
+		public bool IsTask => Position == DataConsts.TaskCustomField.TaskPosition;
+		public bool IsPBS => Position == DataConsts.TaskCustomField.PBSPosition;
 		public bool IsCustomField => Position > -1;
 	}
 }
