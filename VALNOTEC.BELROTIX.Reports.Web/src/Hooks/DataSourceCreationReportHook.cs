@@ -98,13 +98,13 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
             var reportInfo = reportProviderService.GetReport(context, reportToPreview.ReportId, reportToPreview.ReportUrl);
 
             var report = reportInfo.Report;
-            var reportuhendia = activeWebDocumentViewerReportResolver.Resolve(reportInfo.Report.DisplayName);
+            var resolvedReport = activeWebDocumentViewerReportResolver.Resolve(reportInfo.Report.DisplayName);
 
             // Copies every component of the resolved report into the opened report's storage
             // before parameters are configured.
-            for (var i = 0; i < reportuhendia.ComponentStorage.Count; i++)
+            for (var i = 0; i < resolvedReport.ComponentStorage.Count; i++)
             {
-                var component = reportuhendia.ComponentStorage[i];
+                var component = resolvedReport.ComponentStorage[i];
                 report.ComponentStorage.Add(component);
             }
 
