@@ -163,14 +163,14 @@ namespace VALNOTEC.BELROTIX.Reports.Data
             RuntimeGroupDataCollection targetData,
             string filterExpression)
         {
-            var fitlered = new ExpressionEvaluator(properties, filterExpression).Filter(targetData);
+            var filtered = new ExpressionEvaluator(properties, filterExpression).Filter(targetData);
             // An empty filter result is treated as an error instead of yielding an empty report.
-            if (fitlered.Count == 0)
+            if (filtered.Count == 0)
             {
                 throw new NoDataToPrintException();
             }
 
-            return this.CreateDataCollection(fitlered, targetData.Group);
+            return this.CreateDataCollection(filtered, targetData.Group);
         }
 
         private RuntimeGroupDataCollection CreateDataCollection(ICollection filteredData, DataGroup group)
