@@ -63,9 +63,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
 				{
 					position = intValue;
 				}
-				else if (value is string whatever)
+				else if (value is string text)
 				{
-					position = int.Parse(whatever.ToString());
+					position = int.Parse(text.ToString());
 				}
 
 				if (position != null)
