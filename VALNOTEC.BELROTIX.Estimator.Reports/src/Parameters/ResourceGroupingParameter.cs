@@ -513,8 +513,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
             // the parameter keeps its designed type and settings.
             if (sources.ContainsKey("TaskCustomFields"))
             {
-                var customFatasource = sources["TaskCustomFields"];
-                var dataSource = await context.GetDataSource(customFatasource.Name);
+                var taskCustomFieldsSource = sources["TaskCustomFields"];
+                var dataSource = await context.GetDataSource(taskCustomFieldsSource.Name);
 
                 // Users pick by custom field name, but the stored value is the field's position,
                 // and the list is sorted by that position.
