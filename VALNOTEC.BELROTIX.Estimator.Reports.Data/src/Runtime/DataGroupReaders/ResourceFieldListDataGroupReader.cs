@@ -121,11 +121,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime.DataGroupReaders
                 },
                };
             // The base result is cast with "as". If the loader returns something other than
-            // IEnumerable<ResourceField>, getData becomes null and AddRange throws.
-            var getData = await base.GetDataFromSourceCore(context) as IEnumerable<ResourceField>;
+            // IEnumerable<ResourceField>, loadedFields becomes null and AddRange throws.
+            var loadedFields = await base.GetDataFromSourceCore(context) as IEnumerable<ResourceField>;
             // Loaded fields are appended after the built-in ones. A loaded field that shares a
             // name and proposal with another gets an equal group key.
-            result.AddRange(getData);
+            result.AddRange(loadedFields);
             return result;
         }
 
