@@ -51,7 +51,7 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
             
             // A request without parameters gets an empty dictionary, so the lookups below find
             // nothing and no settings are copied.
-            var parameters = (Dictionary<string, object>) request.Parameters ?? new Dictionary<string, object>();
+            var parameters = request.Parameters ?? new Dictionary<string, object>();
             var settings = new Dictionary<string, string>();
             // Only parameters marked as settings and present in the request become settings; their
             // values are stored as strings.
