@@ -42,7 +42,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Processing
                 // Bands are tracked by Name, so two bands that share a name count as one.
                 if (printedBands.ContainsKey(band.Name))
                 {
-                    ((CancelEventArgs)e).Cancel = true;
+                    e.Cancel = true;
                 }
                 else
                 {
