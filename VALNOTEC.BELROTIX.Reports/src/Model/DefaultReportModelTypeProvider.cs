@@ -32,8 +32,7 @@ namespace VALNOTEC.BELROTIX.Reports.Model
         {
             // GetTypes throws ReflectionTypeLoadException if any type in the assembly fails to
             // load.
-            var types = assemblyProvider.GetTargetAssmebly().GetTypes().Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(ReportModel)));
-            return types;
+            return assemblyProvider.GetTargetAssmebly().GetTypes().Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(ReportModel)));
         }
 
         public IEnumerable<Type> GetAll()

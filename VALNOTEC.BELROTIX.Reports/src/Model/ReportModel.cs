@@ -40,8 +40,7 @@ namespace VALNOTEC.BELROTIX.Reports.Model
         {
             var structure = this.GetDataStructure(context);
             var groupLoaderStore = this.GetDataGroupReaderStore();
-            var reader = this.GetDataReaderCore(structure, groupLoaderStore);
-            return reader;
+            return this.GetDataReaderCore(structure, groupLoaderStore);
         }
 
         protected abstract DataReader GetDataReaderCore(DataSourceStructure structure, IDataGroupReaderStore groupStore);

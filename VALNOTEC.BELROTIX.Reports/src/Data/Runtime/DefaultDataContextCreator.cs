@@ -19,8 +19,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime {
         /// </summary>
         public IDataContext Create(ReportModel model, Dictionary<string, object> parameterValues, Dictionary<string, string> settings) {
             var parameters = parameterService.GetParameters(model, parameterValues);
-            var dataContext = new DataContext(model, parameters, settings);
-            return dataContext;
+            return new DataContext(model, parameters, settings);
         }
 
     }
