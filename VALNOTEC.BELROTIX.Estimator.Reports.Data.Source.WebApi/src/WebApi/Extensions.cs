@@ -19,8 +19,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.WebApi
         public static async Task<T> ReadAsJsonAsync<T>(this HttpContent content)
         {
             var json = await content.ReadAsStringAsync();
-            var result = JsonConvert.DeserializeObject<T>(json, SerializerSettings);
-            return result;
+            return JsonConvert.DeserializeObject<T>(json, SerializerSettings);
         }
 
         public static HttpClient AcceptJson(this HttpClient client)
