@@ -49,8 +49,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Authorization
         {
             if (StringUtils.IsPresent(options.Authority))
             {
-                var discovery = await client.GetDiscoveryDocumentAsync(options.Authority);
-                return discovery;
+                return await client.GetDiscoveryDocumentAsync(options.Authority);
             }
 
             return null;
