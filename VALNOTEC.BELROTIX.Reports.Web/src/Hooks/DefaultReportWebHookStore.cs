@@ -20,7 +20,7 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
 
         private void LoadHooks(ITargetAssemblyProvider assemblyProvider)
         {
-            var types = GeHookTypes(assemblyProvider);
+            var types = GetHookTypes(assemblyProvider);
             foreach (var type in types)
             {
                 var info = type.GetHookInfo();
@@ -35,7 +35,7 @@ namespace VALNOTEC.BELROTIX.Reports.Web.Hooks
             }
         }
 
-        private IEnumerable<Type> GeHookTypes(ITargetAssemblyProvider assemblyProvider)
+        private IEnumerable<Type> GetHookTypes(ITargetAssemblyProvider assemblyProvider)
         {
             var result = new List<Type>();
             // Scans this library's assembly first and then the target assembly, so a target hook
