@@ -26,13 +26,13 @@ namespace VALNOTEC.BELROTIX.Reports.Processing
 
         private void Load(ITargetAssemblyProvider assemblyProvider)
         {
-            foreach (var type in this.GeProcessorTypes(assemblyProvider))
+            foreach (var type in this.GetProcessorTypes(assemblyProvider))
             {
                 this.items.Add(type);
             }
         }
 
-        private IEnumerable<Type> GeProcessorTypes(ITargetAssemblyProvider assemblyProvider)
+        private IEnumerable<Type> GetProcessorTypes(ITargetAssemblyProvider assemblyProvider)
         {
             // Only concrete types that implement IReportProcessor directly or through a base are
             // picked up; GetTypes throws if any type in the assembly cannot be loaded.
