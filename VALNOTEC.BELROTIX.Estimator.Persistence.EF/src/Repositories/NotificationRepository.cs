@@ -122,7 +122,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return this.Context.SystemEventInfoSet.Join(this.Context.NotificationSet,
                         systemEvent => systemEvent.Id, notification => notification.ActivityEventId,
                         (systemEvent, notification) => new { systemEvent, notification }).Where(
-                        h => (int)h.systemEvent.DataType == 3 &&
+                        h => (int)h.systemEvent.DataType == (int)Data.Collaboration.EventType.SystemReplyAdded &&
                         h.systemEvent.SystemActivityId == activity.Value).AsEnumerable()
                         .Select(r => new { EventInfoSnapshot = DataHelper.GetSnapshot(r.systemEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -134,7 +134,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return this.Context.ProposalEventInfoSet.Join(this.Context.NotificationSet,
                         proposalEvent => proposalEvent.Id, notification => notification.ActivityEventId,
                         (proposalEvent, notification) => new { proposalEvent, notification }).Where(
-                        h => (int)h.proposalEvent.DataType == 17 &&
+                        h => (int)h.proposalEvent.DataType == (int)Data.Collaboration.EventType.ProposalReplyAdded &&
                         h.proposalEvent.ProposalActivityId == activity.Value).AsEnumerable()
                         .Select(r => new { EventInfoSnapshot = DataHelper.GetSnapshot(r.proposalEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification)) })
@@ -146,7 +146,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return this.Context.TaskEventInfoSet.Join(this.Context.NotificationSet,
                         taskEvent => taskEvent.Id, notification => notification.ActivityEventId,
                         (taskEvent, notification) => new { taskEvent, notification }).Where(
-                        h => (int)h.taskEvent.DataType == 39 &&
+                        h => (int)h.taskEvent.DataType == (int)Data.Collaboration.EventType.TaskReplyAdded &&
                         h.taskEvent.TaskActivityId == activity.Value).AsEnumerable()
                         .Select(r => new { EventInfoSnapshot = DataHelper.GetSnapshot(r.taskEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification)) })
@@ -158,7 +158,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 return this.Context.PBSEventInfoSet.Join(this.Context.NotificationSet,
                         pbsEvent => pbsEvent.Id, notification => notification.ActivityEventId,
                         (pbsEvent, notification) => new { pbsEvent, notification }).Where(
-                        h => (int)h.pbsEvent.DataType == 28 &&
+                        h => (int)h.pbsEvent.DataType == (int)Data.Collaboration.EventType.ProposalBreakdownStructureReplyAdded &&
                         h.pbsEvent.PBSActivityId == activity.Value).AsEnumerable()
                         .Select(r => new { EventInfoSnapshot = DataHelper.GetSnapshot(r.pbsEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification)) })
@@ -180,7 +180,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 IEnumerable<Notification> systemReply = this.Context.SystemEventInfoSet.Join(this.Context.NotificationSet,
                         systemEvent => systemEvent.Id, notification => notification.ActivityEventId,
                         (systemEvent, notification) => new { systemEvent, notification }).Where(
-                        h => (int) h.systemEvent.DataType == 1 &&
+                        h => (int) h.systemEvent.DataType == (int)Data.Collaboration.EventType.SystemCommentCreated &&
                         h.systemEvent.SystemActivityId == activity.Value).AsEnumerable()
                         .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.systemEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -196,7 +196,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 IEnumerable<Notification> systemReplyAdded = this.Context.SystemEventInfoSet.Join(this.Context.NotificationSet,
                         systemEvent => systemEvent.Id, notification => notification.ActivityEventId,
                         (systemEvent, notification) => new { systemEvent, notification }).Where(
-                        h => (int)h.systemEvent.DataType == 3 &&
+                        h => (int)h.systemEvent.DataType == (int)Data.Collaboration.EventType.SystemReplyAdded &&
                         h.systemEvent.SystemActivityId == activity.Value).AsEnumerable()
                         .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.systemEvent),
                             Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -213,7 +213,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     .Join(this.Context.NotificationSet,
                         proposalEvent => proposalEvent.Id, notification => notification.ActivityEventId,
                         (proposalEvent, notification) => new { proposalEvent, notification })
-                        .Where(h => (int) h.proposalEvent.DataType == 15 && 
+                        .Where(h => (int) h.proposalEvent.DataType == (int)Data.Collaboration.EventType.ProposalCommentCreated && 
                         h.proposalEvent.ProposalActivityId == activity.Value).AsEnumerable()
                     .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.proposalEvent),
                     Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -226,7 +226,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     .Join(this.Context.NotificationSet,
                         proposalEvent => proposalEvent.Id, notification => notification.ActivityEventId,
                         (proposalEvent, notification) => new { proposalEvent, notification })
-                        .Where(h => (int)h.proposalEvent.DataType == 17 &&
+                        .Where(h => (int)h.proposalEvent.DataType == (int)Data.Collaboration.EventType.ProposalReplyAdded &&
                         h.proposalEvent.ProposalActivityId == activity.Value).AsEnumerable()
                     .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.proposalEvent),
                     Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -240,7 +240,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     .Join(this.Context.NotificationSet,
                         taskEvent => taskEvent.Id, notification => notification.ActivityEventId,
                         (taskEvent, notification) => new { taskEvent, notification })
-                        .Where(h => (int)h.taskEvent.DataType == 37 && 
+                        .Where(h => (int)h.taskEvent.DataType == (int)Data.Collaboration.EventType.TaskCommentCreated && 
                         h.taskEvent.TaskActivityId == activity.Value).AsEnumerable()
                     .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.taskEvent),
                     Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -253,7 +253,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     .Join(this.Context.NotificationSet,
                         taskEvent => taskEvent.Id, notification => notification.ActivityEventId,
                         (taskEvent, notification) => new { taskEvent, notification })
-                        .Where(h => (int)h.taskEvent.DataType == 39 &&
+                        .Where(h => (int)h.taskEvent.DataType == (int)Data.Collaboration.EventType.TaskReplyAdded &&
                         h.taskEvent.TaskActivityId == activity.Value).AsEnumerable()
                     .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.taskEvent),
                     Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -267,7 +267,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     .Join(this.Context.NotificationSet,
                         pbsEvent => pbsEvent.Id, notification => notification.ActivityEventId,
                         (pbsEvent, notification) => new { pbsEvent, notification })
-                        .Where(h => (int)h.pbsEvent.DataType == 26 &&
+                        .Where(h => (int)h.pbsEvent.DataType == (int)Data.Collaboration.EventType.ProposalBreakdownStructureCommentCreated &&
                         h.pbsEvent.PBSActivityId == activity.Value).AsEnumerable()
                     .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.pbsEvent),
                     Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})
@@ -280,7 +280,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                     .Join(this.Context.NotificationSet,
                         pbsEvent => pbsEvent.Id, notification => notification.ActivityEventId,
                         (pbsEvent, notification) => new { pbsEvent, notification })
-                        .Where(h => (int)h.pbsEvent.DataType == 28 &&
+                        .Where(h => (int)h.pbsEvent.DataType == (int)Data.Collaboration.EventType.ProposalBreakdownStructureReplyAdded &&
                         h.pbsEvent.PBSActivityId == activity.Value).AsEnumerable()
                     .Select(r => new {EventInfoSnapshot = DataHelper.GetSnapshot(r.pbsEvent),
                     Notification = Notification.Factory.CreateFrom(DataHelper.GetSnapshot(r.notification))})

@@ -76,7 +76,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
          // Only rows of Type 2 count, so attachments of other types that share this set never
          // block a name. Comparison is exact on PBS id and file name.
          var cnt = await this.Context.PBSAttachmentContentSet.AsNoTracking()
-            .AnyAsync(ta => ta.PBSDataId == pbs && ta.Type == 2 && ta.FileName == fileName)
+            .AnyAsync(ta => ta.PBSDataId == pbs && ta.Type == (int)Data.Proposal.ContentType.SOW && ta.FileName == fileName)
             .ConfigureAwait(false);
 
          if (cnt) return true;
@@ -87,7 +87,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
          return this.Context.ChangeTracker.Entries<PBSAttachmentContentData>()
             .Any(e => e.State == Microsoft.EntityFrameworkCore.EntityState.Added &&
                       e.Entity.PBSDataId == pbs &&
-                      e.Entity.Type == 2 &&
+                      e.Entity.Type == (int)Data.Proposal.ContentType.SOW &&
                       e.Entity.FileName == fileName);
       }
 
@@ -164,7 +164,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                            ProposalDataId = x.ProposalBreakdownStructureData.ProposalDataId,
                         }
                      })
-                  .Where(sow => sow.ProposalBreakdownStructureData.ProposalDataId == proposal && sow.Type == 2)
+                  .Where(sow => sow.ProposalBreakdownStructureData.ProposalDataId == proposal && sow.Type == (int)Data.Proposal.ContentType.SOW)
                   .Select(sow => PBSSOWAttachment.Factory.CreateFrom(sow.GetSnapshot()))
                   .ToListAsync()
                   .ConfigureAwait(false);
@@ -191,7 +191,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                         FileName = x.FileName,
                         Size = x.Size
                      })
-                  .Where(sow => sow.PBSDataId == pbsId && sow.Type == 2)
+                  .Where(sow => sow.PBSDataId == pbsId && sow.Type == (int)Data.Proposal.ContentType.SOW)
                   .Select(sow => PBSSOWAttachment.Factory.CreateFrom(sow.GetSnapshot()))
                   .ToListAsync()
                   .ConfigureAwait(false);

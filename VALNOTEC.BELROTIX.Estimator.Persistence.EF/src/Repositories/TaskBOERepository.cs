@@ -19,14 +19,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             // try to find data in the local cache
             var result = Context.TaskContentSet.Local.Select(x => new TaskContentData { Id = x.Id, TaskDataId = x.TaskDataId, Type = x.Type, Size = x.Size })
-                                                     .FirstOrDefault(t => t.TaskDataId == taskId && t.Type == 1);
+                                                     .FirstOrDefault(t => t.TaskDataId == taskId && t.Type == (int)Data.Proposal.ContentType.BOE);
 
             if (result == null)
             {
                 result = await Context.TaskContentSet
                         .Include(t => t.TaskData)
                         .Select(x => new TaskContentData { Id = x.Id, TaskDataId = x.TaskDataId, Type = x.Type, Size = x.Size })
-                        .FirstOrDefaultAsync(t => t.TaskDataId == taskId && t.Type == 1);
+                        .FirstOrDefaultAsync(t => t.TaskDataId == taskId && t.Type == (int)Data.Proposal.ContentType.BOE);
             }
 
             return result == null
@@ -38,13 +38,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
         {
             // try to find data in the local cache
             var result = Context.TaskContentSet.Local.Select(x => new TaskContentData { Id = x.Id, TaskDataId = x.TaskDataId, Type = x.Type, Size = x.Size })
-                                                     .FirstOrDefault(t => t.Id == id && t.Type == 1);
+                                                     .FirstOrDefault(t => t.Id == id && t.Type == (int)Data.Proposal.ContentType.BOE);
 
             if (result == null)
             {
                 result = await Context.TaskContentSet
                     .Select(x => new TaskContentData { Id = x.Id, TaskDataId = x.TaskDataId, Type = x.Type, Size = x.Size })
-                    .FirstOrDefaultAsync(t => t.Id == id && t.Type == 1);
+                    .FirstOrDefaultAsync(t => t.Id == id && t.Type == (int)Data.Proposal.ContentType.BOE);
             }
 
             return result == null
@@ -110,7 +110,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                                            }
                                        })
                                        .Where(t => t.TaskData.ProposalBreakdownStructure.ProposalDataId == proposal &&
-                                                        t.Type == 1)
+                                                        t.Type == (int)Data.Proposal.ContentType.BOE)
                                        .Select(t => TaskBOE.Factory.CreateFrom(t.GetSnapshot()))
                                        .ToListAsync();
         }

@@ -101,7 +101,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             // Only users with login type 1 are matched, so an external id stored on a user of
             // another login type yields null.
-            var result = await Context.UserSet.SingleOrDefaultAsync(u => u.LoginType == 1 && u.ExternalId == externalId);
+            var result = await Context.UserSet.SingleOrDefaultAsync(u => u.LoginType == (int)Data.UserManagement.UserLoginType.Windows && u.ExternalId == externalId);
 
             if (result == null) return null;
 

@@ -31,7 +31,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services
                      .AnyAsync(
                      t =>
                             t.ProposalBreakdownStructureData.ProposalDataId == proposal.Value
-                         && t.Type == 1
+                         && t.Type == (int)ContentType.BOE
                          && t.Size != null
                          && t.Size > 0
                          && t.Content != empty);
