@@ -170,13 +170,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             }
             else
             {
-                foreach (TaskCustomFieldValueData dto2 in dto.TaskCustomFieldValues)
+                foreach (TaskCustomFieldValueData valueData in dto.TaskCustomFieldValues)
                 {
                     TaskCustomFieldValueSnapshot snap = new TaskCustomFieldValueSnapshot
                     {
-                        Definition = dto2.TaskCustomFieldDefinitionId,
-                        ListValue = dto2.TaskCustomFieldDefinitionListValueId,
-                        Date = dto2.Date
+                        Definition = valueData.TaskCustomFieldDefinitionId,
+                        ListValue = valueData.TaskCustomFieldDefinitionListValueId,
+                        Date = valueData.Date
                     };
                     result.Add(snap);
                 }

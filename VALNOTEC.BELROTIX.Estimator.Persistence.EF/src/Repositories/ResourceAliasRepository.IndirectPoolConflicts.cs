@@ -36,9 +36,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                      && ExtendedFilter(e.Entity.Id, e.Entity.IndirectPoolId, conflictedIds, null, sourceId))
                 .Select(e => e.Entity.IndirectPoolId.Value).Distinct().ToList();
 
-            var staffs = await Context.ResourceAliasSet.AsNoTracking().Include(e => e.ProposalBreakdownStructure).Where(e => e.ProposalBreakdownStructure.ProposalDataId == proposal.Value).Select(e => new { e.Id, e.IndirectPoolId }).ToArrayAsync();
+            var aliasPools = await Context.ResourceAliasSet.AsNoTracking().Include(e => e.ProposalBreakdownStructure).Where(e => e.ProposalBreakdownStructure.ProposalDataId == proposal.Value).Select(e => new { e.Id, e.IndirectPoolId }).ToArrayAsync();
 
-            var selectIds = staffs.Where(e => ExtendedFilter(e.Id, e.IndirectPoolId, conflictedIds, localIds, sourceId)).Distinct();
+            var selectIds = aliasPools.Where(e => ExtendedFilter(e.Id, e.IndirectPoolId, conflictedIds, localIds, sourceId)).Distinct();
 
             var poolIds = selectIds.Select(e => e.IndirectPoolId.Value);
 
@@ -50,9 +50,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             var travelExpenses = await Context.TravelExpenseSet.AsNoTracking().Include(e => e.Travel).ThenInclude(t => t.ProposalBreakdownStructure).Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == proposal.Value
                && conflictedIdList.Any(id => id == e.IndirectPoolId.Value)).Select(e => e.IndirectPoolId).Distinct().ToListAsync();
 
-            var tids = travels.Concat(travelExpenses);
+            var travelPoolIds = travels.Concat(travelExpenses);
 
-            var ids = poolIds.Concat(localIds).Concat(tids.Select(id => id.Value)).Distinct();
+            var ids = poolIds.Concat(localIds).Concat(travelPoolIds.Select(id => id.Value)).Distinct();
 
             // Starts from all input identifiers and removes the referenced ones, so input order
             // and duplicates are kept for the unreferenced ones.
