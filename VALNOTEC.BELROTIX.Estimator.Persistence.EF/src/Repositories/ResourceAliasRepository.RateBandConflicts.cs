@@ -36,7 +36,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // Rows are materialized before ExtendedFilter runs because it is a .NET method that EF
             // Core cannot translate to SQL.
             IEnumerable<Guid> resourceAltRateBandIds = (await Context.ResourceAliasSet.AsNoTracking().Include(e => e.ProposalBreakdownStructure)
-                .Where(e => e.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value)
+                .Where(e => e.ProposalBreakdownStructure.ProposalDataId == proposal.Value)
                 .Select(e => new
                 {
                     e.Id,
@@ -50,14 +50,14 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // The Any over conflictedIdList is translated into an IN list, so only conflicted rate
             // bands are fetched.
             List<Guid?> travelRateBandIds = await Context.TravelSet.AsNoTracking().Include(e => e.ProposalBreakdownStructure)
-                .Where(e => e.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value && conflictedIdList.Any(id => id == e.RateBandId.Value))
+                .Where(e => e.ProposalBreakdownStructure.ProposalDataId == proposal.Value && conflictedIdList.Any(id => id == e.RateBandId.Value))
                 .Select(e => e.RateBandId)
                 .Distinct()
                 .ToListAsync();
 
             List<Guid?> travelExpenseRateBandIds = await Context.TravelExpenseSet.AsNoTracking()
             .Include(e => e.Travel).ThenInclude(t => t.ProposalBreakdownStructure)
-                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value && conflictedIdList.Any(id => id == e.RateBandId.Value))
+                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == proposal.Value && conflictedIdList.Any(id => id == e.RateBandId.Value))
                 .Select(e => e.RateBandId)
                 .Distinct()
                 .ToListAsync();
@@ -103,7 +103,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // ProposalBreakdownStructure must be loaded before the filter reads them.
             var localIds = Context.ChangeTracker.Entries<AliasResourceFieldInfoData>()
              .Where(i => i.State == Microsoft.EntityFrameworkCore.EntityState.Added
-               && i.Entity.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value
+               && i.Entity.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == proposal.Value
                && ExtendedFilter(i.Entity.ResourceAliasId, i.Entity.ResourceFieldValueId, conflictedIds, sourceId: sourceId))
                 .Select(e => e.Entity.ResourceFieldValueId)
                 .Distinct()
@@ -114,7 +114,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             List<Guid> aliasFieldResourceAltRateBandIds = (await Context.AliasResourceFieldInfoSet.AsNoTracking()
                 .Include(e => e.ResourceAlias)
                 .ThenInclude(e => e.ProposalBreakdownStructure)
-                .Where(e => e.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value)
+                .Where(e => e.ResourceAlias.ProposalBreakdownStructure.ProposalDataId == proposal.Value)
                 .Select(bs => new
                 {
                     bs.ResourceAliasId,
@@ -128,7 +128,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             List<Guid> travelAliasFieldResourceAltRateBandIds = (await Context.TravelResourceFieldInfoSet.AsNoTracking()
                 .Include(e => e.Travel)
                 .ThenInclude(e => e.ProposalBreakdownStructure)
-                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == (Guid)proposal.Value)
+                .Where(e => e.Travel.ProposalBreakdownStructure.ProposalDataId == proposal.Value)
                 .Select(bs => new
                 {
                     ResourceAliasId = bs.TravelId,
