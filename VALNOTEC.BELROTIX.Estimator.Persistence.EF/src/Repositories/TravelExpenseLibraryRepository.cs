@@ -106,8 +106,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
             // Definitions that are tracked locally but unsaved are merged with the queried rows.
             // The comparer treats two rows as one when both Id and library id match, so a row both
             // loaded and tracked appears once.
-            var result = local.Union(queried, new TravelExpenseDefinitionDataComparer()).ToList();
-            return result;
+            return local.Union(queried, new TravelExpenseDefinitionDataComparer()).ToList();
         }
 
         private class TravelExpenseDefinitionDataComparer : IEqualityComparer<TravelExpenseDefinitionData>
