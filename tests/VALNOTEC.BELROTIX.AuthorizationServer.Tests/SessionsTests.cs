@@ -13,6 +13,7 @@ using IdentityServer4.Stores;
 using IdentityServer4.Stores.Serialization;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using VALNOTEC.BELROTIX.AuthorizationServer.Events;
 using VALNOTEC.BELROTIX.AuthorizationServer.Model;
 using Xunit;
 
@@ -132,6 +133,33 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Tests
             await socket.SendAsync(new ArraySegment<byte>(message, 0, 5), WebSocketMessageType.Text, false, CancellationToken.None);
             await socket.SendAsync(new ArraySegment<byte>(message, 5, message.Length - 5), WebSocketMessageType.Text, true, CancellationToken.None);
             Assert.Equal("No matching handler found.", (string)(await ReceiveAsync(socket))["message"]);
+        }
+
+        [Fact]
+        public async Task A_handler_that_cannot_be_created_does_not_stop_the_others()
+        {
+            var provider = new ServiceCollection().AddSingleton<IEventHandlerManager, EventHandlerManager>().BuildServiceProvider();
+            var manager = provider.GetRequiredService<IEventHandlerManager>();
+            manager.AddEventHandler(typeof(UncreatableHandler));
+            manager.AddEventHandler(typeof(CountingHandler));
+            var raised = new CountedEvent();
+
+            await new EventHandlerInvoker(provider).Raise(raised);
+            Assert.Equal(1, raised.Handled);
+        }
+
+        public class CountedEvent : AuthorizationEvent { public int Handled; }
+
+        public class UncreatableHandler : IEventHandler<CountedEvent>
+        {
+            public UncreatableHandler(IServiceProvider services) => throw new InvalidOperationException();
+            public Task Handle(CountedEvent @event) => Task.CompletedTask;
+        }
+
+        public class CountingHandler : IEventHandler<CountedEvent>
+        {
+            public CountingHandler(IServiceProvider services) { }
+            public Task Handle(CountedEvent @event) { @event.Handled++; return Task.CompletedTask; }
         }
 
         private async Task RevokeAsync(string token)

@@ -28,13 +28,13 @@ namespace VALNOTEC.BELROTIX.AuthorizationServer.Events
             {
                 if (handler.GetInterfaces().Any(x => x.GetTypeInfo().IsGenericType && x.GetGenericTypeDefinition() == typeof(IEventHandler<>) && x.GenericTypeArguments[0] == key))
                 {
-                    // Each matching handler is created fresh per raise and must have a public
-                    // constructor taking a single IServiceProvider.
-                    dynamic instance = Activator.CreateInstance(handler, new object[] { this.serviceProvider });
                     try
                     {
-                        // Any exception from a handler is swallowed, so one failing handler
-                        // neither stops the others nor reaches the caller.
+                        // Each matching handler is created fresh per raise and must have a public
+                        // constructor taking a single IServiceProvider.
+                        dynamic instance = Activator.CreateInstance(handler, new object[] { this.serviceProvider });
+                        // Any exception from creating or running a handler is swallowed, so one
+                        // failing handler neither stops the others nor reaches the caller.
                         await instance.Handle(@event);
                     }   
                     catch
