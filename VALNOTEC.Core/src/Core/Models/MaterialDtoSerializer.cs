@@ -49,6 +49,8 @@ namespace VALNOTEC.Core.Models
             switch (materialType)
             {
                 case MaterialType.HikBackPlay:
+                    material = new HikBackDeviceMaterial();
+                    break;
                 case MaterialType.HikRealPlay:
                     material = new HikMaterial();
                     break;
