@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
 using VALNOTEC.BELROTIX.Estimator.Data.Lock;
@@ -14,6 +15,7 @@ using VALNOTEC.BELROTIX.Estimator.Domain.Lock.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.UserManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model.DomainEvents;
+using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
 
@@ -65,6 +67,31 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             Assert.Equal(2, events.Length);
             Assert.IsType<WorkflowLinkTypeUpdated>(events[0]);
             Assert.IsType<Workflow.Model.DomainEvents.WorkflowDisabled>(events[1]);
+        }
+
+        [Fact]
+        public async Task A_task_step_override_without_users_records_no_user_change_for_one_task_or_by_name()
+        {
+            var step = new WorkflowStep(EntityId.NextId(), EntityId.NextId(), EntityId.NextId(), new StandardName("Review"), null, 1, false, null, null, false);
+            var created = new List<WorkflowStepOverride>();
+            var service = new CreateBatchTaskWorkflowStepOverrideService(new Provider(new Dictionary<Type, object>
+            {
+                [typeof(IWorkflowStepRepository)] = Fake<IWorkflowStepRepository>((name, args) => Task.FromResult(step)),
+                [typeof(IWorkflowStepOverrideRepository)] = Fake<IWorkflowStepOverrideRepository>((name, args) =>
+                {
+                    created.Add((WorkflowStepOverride)args[0]);
+                    return Task.CompletedTask;
+                })
+            }));
+            var task = EntityId.NextId();
+            var taskName = new StandardName("Design");
+
+            await service.CreateBatchAsync(task, new[] { new CreateTaskWorkflowOverride(step.Id, null, null) });
+            await service.CreateBatchAsync(EntityId.NextId(), new Dictionary<StandardName, EntityId> { [taskName] = task },
+                new[] { new CreateMultipleTaskWorkflowOverride(taskName, new[] { new CreateTaskWorkflowOverride(step.Id, null, null) }) });
+
+            Assert.Equal(2, created.Count);
+            Assert.All(created, o => Assert.Null(Assert.IsType<WorkflowStepTaskOverrideUpdated>(Assert.Single(o.GetEvents())).Previous));
         }
 
         [Fact]
@@ -152,6 +179,29 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             public void Create(User user) => throw new NotSupportedException();
             public void Update(User user) => throw new NotSupportedException();
             public void Delete(User user) => throw new NotSupportedException();
+        }
+
+        private static T Fake<T>(Func<string, object[], object> answer)
+        {
+            var fake = DispatchProxy.Create<T, FakeProxy>();
+            ((FakeProxy)(object)fake).Answer = answer;
+            return fake;
+        }
+
+        public class FakeProxy : DispatchProxy
+        {
+            public Func<string, object[], object> Answer { get; set; }
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args) => Answer(targetMethod.Name, args);
+        }
+
+        private sealed class Provider : IServiceProvider
+        {
+            private readonly IDictionary<Type, object> services;
+
+            public Provider(IDictionary<Type, object> services) => this.services = services;
+
+            public object GetService(Type serviceType) => services.TryGetValue(serviceType, out var service) ? service : null;
         }
     }
 }

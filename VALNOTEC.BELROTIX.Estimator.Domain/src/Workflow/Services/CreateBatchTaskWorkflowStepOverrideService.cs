@@ -103,10 +103,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Services
                 var taskId = taskOverride.Key;
                 foreach (var stepOverride in taskOverride.Value)
                 {
-                    // In this overload a null user list becomes an empty list, not null. So the
-                    // override always sets the users, possibly to none, which is not the same as
-                    // the single-task overload.
-                    IEnumerable<AssociatedUser> associatedUsers = Enumerable.Empty<AssociatedUser>();
+                    // As in the single-task overload, null users reach the factory unchanged, so
+                    // the override records that no users were set, not that they were set to none.
+                    IEnumerable<AssociatedUser> associatedUsers = null;
                     if (stepOverride.AssociatedUsers != null)
                     {
                         associatedUsers = await ValidateUsersAsync(stepOverride.AssociatedUsers);
