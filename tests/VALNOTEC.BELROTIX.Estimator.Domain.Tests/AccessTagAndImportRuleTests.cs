@@ -43,6 +43,25 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         }
 
         [Fact]
+        public void A_task_tag_edit_is_checked_against_its_own_container_and_not_a_tagged_sibling_before_it()
+        {
+            var (first, second) = (EntityId.NextId(), EntityId.NextId());
+            var proposal = TaggableComponent.Factory.CreateProposal(EntityId.NextId(), EntityId.NextId(), new[] { new TagInfo(first), new TagInfo(second) });
+            var sibling = TaggableComponent.Factory.CreatePBS(EntityId.NextId(), EntityId.NextId(), proposal.Id, proposal.Id, new[] { new TagInfo(first) });
+            var container = TaggableComponent.Factory.CreatePBS(EntityId.NextId(), EntityId.NextId(), proposal.Id, proposal.Id);
+            var task = TaggableComponent.Factory.CreateTask(EntityId.NextId(), EntityId.NextId(), container.Id, proposal.Id);
+            var containerNode = PBSNode.Factory.Create(container);
+            containerNode.Add(TaskNode.Factory.Create(task));
+            var tree = ProposalNode.Factory.Create(proposal);
+            tree.Add(PBSNode.Factory.Create(sibling));
+            tree.Add(containerNode);
+
+            tree.Accept(new TaskVisitor(new UpdateInfo(task, new[] { first, second }, add: new[] { second }), new TaggableEditContext()));
+
+            Assert.Equal(new[] { second }, task.Tags.Select(t => t.Tag));
+        }
+
+        [Fact]
         public void An_imported_task_field_may_not_take_the_breakdown_name()
         {
             var sharedInfo = new ImportFullProposalSharedInfo();

@@ -8,7 +8,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
 {
     public sealed class TaskVisitor:TaskBaseVisitor
     {
-        private Node master;
+        private MasterTagStack masters = new MasterTagStack();
 
         public TaskVisitor(UpdateInfo update, IEditContext editContext) : base(update, editContext)
         {
@@ -19,7 +19,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
         /// </summary>
         protected override Node GetMasterOf(Node node)
         {
-            return master;
+            return masters.Peek();
         }
 
         public override void Enter(ProposalNode proposal)
@@ -30,7 +30,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
                 throw new InvalidOperationException();
             }
 
-            master = proposal;
+            masters.Push(proposal);
         }
 
         public override void Enter(PBSNode pbs)
@@ -38,7 +38,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model
             // An untagged PBS node keeps the earlier tagged ancestor as the source.
             if (pbs.Component.Tags.Any())
             {
-                master = pbs;
+                masters.Push(pbs);
+            }
+        }
+
+        public override void Leave(PBSNode pbs)
+        {
+            // Only tagged nodes were pushed, so the top is popped only when it belongs to this
+            // node.
+            if (pbs.Component == masters.Peek().Component)
+            {
+                masters.Pop();
             }
         }
 
