@@ -5,6 +5,9 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
+using VALNOTEC.BELROTIX.Estimator.Persistence.EF;
+using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
+using VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
@@ -105,6 +108,24 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
             var unused = new EntityId(Guid.NewGuid());
             Assert.Equal(new[] { unused }, await database.ReadAsync(p =>
                 p.GetRequiredService<ITravelRepository>().GetUnusedDestinationIdsAsync(s.Proposal.Id, new[] { new EntityId(library.Destination), unused })));
+        }
+
+        [Fact]
+        public async Task Trips_of_new_travel_estimates_are_resolved_for_every_task()
+        {
+            EntityId first = new EntityId(Guid.NewGuid()), second = new EntityId(Guid.NewGuid());
+            EntityId firstTrip = new EntityId(Guid.NewGuid()), secondTrip = new EntityId(Guid.NewGuid());
+            using (var scope = database.Provider.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<EstimatorDatabaseContext>();
+                context.TravelEstimateSet.Add(new TravelEstimateData { Id = Guid.NewGuid(), TaskId = first.Value, TravelId = firstTrip.Value });
+                context.TravelEstimateSet.Add(new TravelEstimateData { Id = Guid.NewGuid(), TaskId = second.Value, TravelId = secondTrip.Value });
+
+                var related = await new TripResolver().ResolveAsync(context, first, second);
+
+                Assert.Equal(firstTrip, related.GetLocksFrom(first).Single().Key);
+                Assert.Equal(secondTrip, related.GetLocksFrom(second).Single().Key);
+            }
         }
 
         [Fact]

@@ -30,20 +30,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Services.Lock
                         new KeyValuePair<EntityId, LockAggregateType>((EntityId)a.Entity.TravelId, LockAggregateType.Trip)))
                         .ToArray();
 
-            // Containers are checked in the order given, and only the first with added travel
-            // estimates is returned; later ones are ignored.
+            // Containers are checked in the order given, and each with added travel estimates gets
+            // the trips of those estimates.
+            var result = new RelatedAggregateCollection();
             foreach (EntityId container in containers)
             {
                 KeyValuePair<Guid, KeyValuePair<EntityId, LockAggregateType>>[] items = collection.Where(d => d.Key == (Guid)container).ToArray();
 
                 if (items.Any())
                 {
-                    return new RelatedAggregateCollection(container, items.Select(d => d.Value));
+                    result.Add(container, items.Select(d => d.Value));
                 }
             }
 
-            // When no container matches, the owner is the default id and the list is empty.
-            return new RelatedAggregateCollection(default, Array.Empty<KeyValuePair<EntityId, LockAggregateType>>());
+            // When no container matches, the collection is empty.
+            return result;
         }
     }
 }
