@@ -8,9 +8,11 @@ using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Collaboration.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.EditManager;
 using VALNOTEC.BELROTIX.Estimator.Domain.Import.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.SystemSettings.Model;
+using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.EditManager.AssociatedUsers;
 using VALNOTEC.BELROTIX.Estimator.Domain.Workflow.Model;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF;
 using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
@@ -102,6 +104,21 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
             var read = await database.ReadAsync(p => p.GetRequiredService<IWorkflowRepository>().FindByIdAsync(workflow.Id));
 
             Assert.Equal(database.UserId, read.AdminUsers.Single().User);
+        }
+
+        [Fact]
+        public async Task Element_of_a_proposal_without_a_workflow_row_has_no_workflow_validation()
+        {
+            var proposal = Proposal.Factory.CreateFrom(ProposalTests.NewProposal("Pi", "1"));
+            await database.InScopeAsync(p =>
+            {
+                p.GetRequiredService<IProposalRepository>().Create(proposal);
+                return Task.CompletedTask;
+            });
+            var element = ProposalBreakdownStructure.Factory.Create(new EntityId(Guid.NewGuid()), proposal.Id, new ElementName("1 Pi"));
+
+            Assert.False(await database.ReadAsync(p =>
+                p.GetRequiredService<IWorkflowAssociatedUserEditManagerRepository>().HasWorkflowValidationAsync(element, EditAction.Update)));
         }
 
         [Fact]

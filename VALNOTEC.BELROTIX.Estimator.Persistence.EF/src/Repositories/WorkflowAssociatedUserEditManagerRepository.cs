@@ -148,7 +148,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
             var workflow = await Context.WorkflowSet.FirstOrDefaultAsync(w => w.ProposalId == proposalId.Value);
             
-            if (workflow.LinkType == (int)WorkflowLinkType.Disabled)
+            if (workflow == null || workflow.LinkType == (int)WorkflowLinkType.Disabled)
             {
                 return false;
             }
