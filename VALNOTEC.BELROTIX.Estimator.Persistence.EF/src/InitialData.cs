@@ -9,8 +9,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF
 {
     /// <summary>
     /// The rows a new Estimator database starts with: the single company and report defaults rows
-    /// (their stores only update them) and the system activity feed (fixed id
-    /// SystemActivityRepository.FeedId). Rows already there are kept.
+    /// (their stores update them, adding one when it is missing) and the system activity feed
+    /// (fixed id SystemActivityRepository.FeedId). Rows already there are kept.
     /// </summary>
     public static class InitialData
     {

@@ -164,5 +164,25 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
             Assert.Equal("VALNOTEC Estimating", read.Name.Value);
             Assert.True(await database.ReadAsync(p => p.GetRequiredService<EstimatorDatabaseContext>().ImportReportSet.AnyAsync(r => r.ProposalDataId == proposal.Id.Value)));
         }
+
+        [Fact]
+        public async Task Company_and_report_defaults_are_added_when_no_row_is_stored()
+        {
+            await database.InScopeAsync(async p =>
+            {
+                var context = p.GetRequiredService<EstimatorDatabaseContext>();
+                context.CompanyDataSet.RemoveRange(await context.CompanyDataSet.ToListAsync());
+                context.ReportDefaultsSet.RemoveRange(await context.ReportDefaultsSet.ToListAsync());
+            });
+            var options = new ReportOptions(new ReportFooter("Confidential"), Enumerable.Range(0, 4).Select(_ => new HeadLine(string.Empty)).ToArray());
+            await database.InScopeAsync(async p =>
+            {
+                await p.GetRequiredService<ICompanyDefaultsRepository>().UpdateAsync(CompanyDefaults.Factory.Create(new EntityId(Guid.NewGuid()), new CompanyName("VALNOTEC")));
+                await p.GetRequiredService<IReportDefaultsRepository>().UpdateAsync(ReportDefaults.Factory.Create(new EntityId(Guid.NewGuid()), options));
+            });
+
+            Assert.Equal("VALNOTEC", (await database.ReadAsync(p => p.GetRequiredService<ICompanyDefaultsRepository>().GetAsync())).Name.Value);
+            Assert.Equal("Confidential", (await database.ReadAsync(p => p.GetRequiredService<IReportDefaultsRepository>().GetAsync())).Settings.ReportFooter.Value);
+        }
     }
 }

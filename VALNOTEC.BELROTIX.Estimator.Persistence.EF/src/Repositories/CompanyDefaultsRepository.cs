@@ -34,10 +34,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 throw new System.ArgumentNullException("companyDefaults");
 
             // Maps onto the single stored row, which is then saved with the context; if no row
-            // exists, null is passed on to the mapper.
+            // exists, one is added.
             var companyDataModel = await Context.CompanyDataSet.SingleOrDefaultAsync();
 
-            DataHelper.Map(companyDataModel, companyDefaults.GetSnapshot());
+            if (companyDataModel == null)
+                Context.CompanyDataSet.Add(DataHelper.GetData(companyDefaults.GetSnapshot()));
+            else
+                DataHelper.Map(companyDataModel, companyDefaults.GetSnapshot());
         }
     }
 }

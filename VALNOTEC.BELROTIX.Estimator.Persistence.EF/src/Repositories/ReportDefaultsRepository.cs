@@ -34,10 +34,13 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 throw new System.ArgumentNullException("reportDefaults");
 
             // Maps onto the single stored row, which is then saved with the context; if no row
-            // exists, null is passed on to the mapper.
+            // exists, one is added.
             var reportDataModel = await Context.ReportDefaultsSet.SingleOrDefaultAsync();
 
-            DataHelper.Map(reportDataModel, reportDefaults.GetSnapshot());
+            if (reportDataModel == null)
+                Context.ReportDefaultsSet.Add(DataHelper.GetData(reportDefaults.GetSnapshot()));
+            else
+                DataHelper.Map(reportDataModel, reportDefaults.GetSnapshot());
         }
     }
 }
