@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using VALNOTEC.BELROTIX.Estimator.Data.Collaboration;
 using VALNOTEC.BELROTIX.Estimator.Data.Lock;
@@ -74,10 +73,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         {
             var step = new WorkflowStep(EntityId.NextId(), EntityId.NextId(), EntityId.NextId(), new StandardName("Review"), null, 1, false, null, null, false);
             var created = new List<WorkflowStepOverride>();
-            var service = new CreateBatchTaskWorkflowStepOverrideService(new Provider(new Dictionary<Type, object>
+            var service = new CreateBatchTaskWorkflowStepOverrideService(new SpreadAndLockEditRuleTests.Provider(new Dictionary<Type, object>
             {
-                [typeof(IWorkflowStepRepository)] = Fake<IWorkflowStepRepository>((name, args) => Task.FromResult(step)),
-                [typeof(IWorkflowStepOverrideRepository)] = Fake<IWorkflowStepOverrideRepository>((name, args) =>
+                [typeof(IWorkflowStepRepository)] = SpreadAndLockEditRuleTests.Fake<IWorkflowStepRepository>((name, args) => Task.FromResult(step)),
+                [typeof(IWorkflowStepOverrideRepository)] = SpreadAndLockEditRuleTests.Fake<IWorkflowStepOverrideRepository>((name, args) =>
                 {
                     created.Add((WorkflowStepOverride)args[0]);
                     return Task.CompletedTask;
@@ -179,29 +178,6 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             public void Create(User user) => throw new NotSupportedException();
             public void Update(User user) => throw new NotSupportedException();
             public void Delete(User user) => throw new NotSupportedException();
-        }
-
-        private static T Fake<T>(Func<string, object[], object> answer)
-        {
-            var fake = DispatchProxy.Create<T, FakeProxy>();
-            ((FakeProxy)(object)fake).Answer = answer;
-            return fake;
-        }
-
-        public class FakeProxy : DispatchProxy
-        {
-            public Func<string, object[], object> Answer { get; set; }
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => Answer(targetMethod.Name, args);
-        }
-
-        private sealed class Provider : IServiceProvider
-        {
-            private readonly IDictionary<Type, object> services;
-
-            public Provider(IDictionary<Type, object> services) => this.services = services;
-
-            public object GetService(Type serviceType) => services.TryGetValue(serviceType, out var service) ? service : null;
         }
     }
 }

@@ -184,7 +184,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
                 ResourceIdentity.Factory.Create(ResourceInfo.Empty, IndirectPoolInfo.Empty, RateBandInfo.Empty, null, null, AccountingCalendarInfo.Empty),
                 ResourceAliasType.Direct);
 
-        private static T Fake<T>(Func<string, object[], object> answer)
+        internal static T Fake<T>(Func<string, object[], object> answer)
         {
             var fake = DispatchProxy.Create<T, FakeProxy>();
             ((FakeProxy)(object)fake).Answer = answer;
@@ -198,7 +198,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
             protected override object Invoke(MethodInfo targetMethod, object[] args) => Answer(targetMethod.Name, args);
         }
 
-        private sealed class Provider : IServiceProvider
+        internal sealed class Provider : IServiceProvider
         {
             private readonly IDictionary<Type, object> services;
 
