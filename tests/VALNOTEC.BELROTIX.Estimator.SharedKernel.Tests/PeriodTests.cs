@@ -67,6 +67,17 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.Tests
         }
 
         [Fact]
+        public void Shifting_a_monthly_period_leaves_the_original_unchanged()
+        {
+            var period = new Period(new DateTime(2024, 1, 1), new DateTime(2024, 3, 31), TimeUnit.Month);
+
+            var shifted = period.ShiftMonths(2);
+
+            Assert.Equal(new DateTime(2024, 3, 1), shifted.StartDate);
+            Assert.Equal(new DateTime(2024, 1, 1), period.StartDate);
+        }
+
+        [Fact]
         public void Converting_days_to_a_year_keeps_the_fiscal_shift()
         {
             var days = new TimePeriod(TimeUnit.Day, new DateTime(2023, 11, 1), new DateTime(2024, 2, 29));

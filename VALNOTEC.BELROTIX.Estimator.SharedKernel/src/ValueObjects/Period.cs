@@ -275,8 +275,7 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
 		}
 
         /// <summary>
-        /// Also replaces this instance's own time period, so the receiver changes as well as the
-        /// result.
+        /// Returns the shifted period; this instance keeps its own time period.
         /// </summary>
         public Period ShiftMonths(int months)
         {
@@ -284,16 +283,17 @@ namespace VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects
                 && timePeriod.Unit != ProPricer.Data.TimeUnit.MonthlyEndDate)
                 throw new NotSupportedException();
 
+            var shifted = timePeriod;
             if(timePeriod.Unit == ProPricer.Data.TimeUnit.Monthly)
-                timePeriod = timePeriod.Shift(months);
+                shifted = timePeriod.Shift(months);
             else if(months != 0)
-                timePeriod = new ProPricer.Data.TimePeriod(
+                shifted = new ProPricer.Data.TimePeriod(
                     ProPricer.Data.TimeUnit.MonthlyEndDate,
                     ShiftMonths(timePeriod.Start, months),
                     ShiftMonths(timePeriod.End, months)
                 );
 
-            return new Period(timePeriod);
+            return new Period(shifted);
         }
 
         ProPricer.Data.TimeFrame? ShiftMonths(ProPricer.Data.TimeFrame? timeFrame, int months)
