@@ -98,6 +98,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.Tests
         }
 
         [Fact]
+        public void A_flex_shifted_proposal_reports_its_previous_period()
+        {
+            var previous = new Period(new DateTime(2021, 1, 1), new DateTime(2021, 3, 31), TimeUnit.Month);
+            var proposal = Proposal.Factory.CreateFrom(new ProposalSnapshot { Id = Guid.NewGuid(), Name = "P", Version = "1", Description = "P",
+                Duration = 3, StartDate = previous.StartDate, EndDate = previous.EndDate, DateType = TimeUnit.Month });
+
+            proposal.FlexShift(previous.Shift(2));
+
+            var changed = Assert.IsType<ProposalManagement.Model.DomainEvents.ProposalPeriodChanged>(Assert.Single(proposal.GetEvents()));
+            Assert.Equal(previous, changed.Previous);
+        }
+
+        [Fact]
         public void A_rental_car_with_month_and_week_quantities_counts_the_weeks_after_the_months()
         {
             var calculator = new TravelEstimateExpenseCostCalculator(

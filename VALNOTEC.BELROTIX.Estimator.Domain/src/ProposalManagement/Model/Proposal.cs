@@ -290,11 +290,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model
             if (period is null) throw new ArgumentNullException(nameof(period));
             if (this.period == period) return;
 
+            var p = this.period;
             this.period = period;
             this.duration = period.GetDuration();
 
-            var p = this.period;
-            // The event receives the new period, whereas UpdatePeriod passes the old one.
+            // The event receives the previous period, as in UpdatePeriod.
             base.Record(new ProposalPeriodChanged(this, p));
         }
 
