@@ -146,6 +146,24 @@ namespace VALNOTEC.ProPricer.Tests
             Assert.Equal("DirectCost = (Hours * DirectRate);", PP89Compiler.Invoke(algorithm).Code.ToString());
         }
 
+        [Fact]
+        public void DisposedMaterialCostRuleSetIsClearedFromTheProposal()
+        {
+            // Once the deleted rule set goes away, the proposal no longer holds it and saves no link to it.
+            var server = Server(SecurityItemId.Proposal, BasePermissionSet.ItemAccess, out var userId, out var currencyId);
+            server.Add<ReportDefaults>(DataConstants.GlobalLibraryId, default(EntityId), new ReportDefaultsData());
+            var ruleSetId = server.Add<MaterialCostRuleSet>(default(EntityId), new MaterialCostRuleSetData { Name = "Standard" });
+            server.Add<Proposal>(default(EntityId), new ProposalData { Name = "Bid", CurrencyId = currencyId, MaterialCostRuleSetId = ruleSetId });
+            var workspace = server.OpenWorkspace(userId);
+            var ruleSet = workspace.MaterialCostRuleSets.Items().Single();
+            var proposal = workspace.Proposals.Items(true, true).Single();
+            Assert.Same(ruleSet, proposal.MaterialCostRuleSet);
+
+            ruleSet.Dispose();
+
+            Assert.Null(proposal.MaterialCostRuleSet);
+        }
+
         // A server whose global library is in USD, and a user whose role holds the permissions on the item.
         private static InMemoryDataServer Server(SecurityItemId item, BasePermissionSet permissions, out EntityId userId, out EntityId currencyId)
         {

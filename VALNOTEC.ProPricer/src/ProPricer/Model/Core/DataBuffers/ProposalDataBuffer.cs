@@ -981,6 +981,7 @@ internal override void OnClearTargetReferences(BusinessObject target)
 	ClearField(ref tpeWorstCaseDirectRateTable);
 	ClearField(ref tpeWorstCaseBandRateTable);
 	ClearField(ref tpeWorstCaseBurdenRateTable);
+	ClearField(ref materialCostRuleSet);
 	ClearField(ref calendar);
 	ClearField(ref curve);
 }
