@@ -4,6 +4,7 @@ using VALNOTEC.ProPricer.Data;
 using VALNOTEC.ProPricer.Data.Core;
 using VALNOTEC.ProPricer.Data.Core.DTO;
 using VALNOTEC.ProPricer.Model;
+using VALNOTEC.ProPricer.Model.Core;
 using VALNOTEC.ProPricer.Model.Core.DataBuffers;
 using VALNOTEC.ProPricer.Model.General;
 using VALNOTEC.ProPricer.Model.Pricing.Core;
@@ -164,6 +165,18 @@ namespace VALNOTEC.ProPricer.Tests
             Assert.Null(proposal.MaterialCostRuleSet);
         }
 
+        [Fact]
+        public void ResourceFieldRulesOfAnEntityIndexTheLibrarysFieldDefinitions()
+        {
+            var server = Server(SecurityItemId.MaterialCostRuleSet, BasePermissionSet.ItemAccess, out var userId, out _);
+            server.Add<MaterialCostRuleSet>(default(EntityId), new MaterialCostRuleSetData { Name = "Standard" });
+            var workspace = server.OpenWorkspace(userId);
+
+            var rules = new RuleSetFieldRules(workspace.MaterialCostRuleSets.Items().Single());
+
+            Assert.Same(workspace.GlobalLibrary.ResourceFieldDefinitions, rules.Definitions);
+        }
+
         // A server whose global library is in USD, and a user whose role holds the permissions on the item.
         private static InMemoryDataServer Server(SecurityItemId item, BasePermissionSet permissions, out EntityId userId, out EntityId currencyId)
         {
@@ -187,6 +200,15 @@ namespace VALNOTEC.ProPricer.Tests
             foreach (var name in elementNames)
                 algorithm.BurdenCostElements.AddNew().Name = name;
             return algorithm;
+        }
+
+        private sealed class RuleSetFieldRules : ResourceFieldsRules<MaterialCostRuleSet, MaterialCostRuleSet>
+        {
+            public RuleSetFieldRules(MaterialCostRuleSet parent) : base(parent) { }
+
+            protected override MaterialCostRuleSet GetEntity() => parent;
+
+            protected override ResourceFieldValueRulePropertyDescriptorBase<MaterialCostRuleSet> GetFieldDescriptor() => null;
         }
     }
 }

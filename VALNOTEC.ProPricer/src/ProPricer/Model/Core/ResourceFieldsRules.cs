@@ -15,8 +15,8 @@ namespace VALNOTEC.ProPricer.Model.Core
 		}
 
 		/// <summary>
-		/// Unlike the filters and collections, these rules read definitions from the proposal, not
-		/// from the library.
+		/// Like the filters, these rules read definitions from the library of the entity's
+		/// component context.
 		/// </summary>
 		public override IResourceFieldDefinitionCollection<IResourceFieldDefinition> Definitions
 		{
@@ -24,7 +24,7 @@ namespace VALNOTEC.ProPricer.Model.Core
 			get
 			{
 				Contract.Ensures(Contract.Result<IResourceFieldDefinitionCollection<IResourceFieldDefinition>>() != null);
-				return GetEntity().ComponentContext.Proposal.ResourceFieldDefinitions;
+				return GetEntity().ComponentContext.Library.ResourceFieldDefinitions;
 			}
 		}
 	}
@@ -38,8 +38,8 @@ namespace VALNOTEC.ProPricer.Model.Core
 		}
 
 		/// <summary>
-		/// Single-parameter rules still read from the library through GetContext(), unlike the
-		/// two-parameter form that uses the proposal.
+		/// Single-parameter rules reach the library through GetContext() rather than
+		/// ComponentContext.
 		/// </summary>
 		public override IResourceFieldDefinitionCollection<IResourceFieldDefinition> Definitions
 		{
