@@ -549,13 +549,16 @@ namespace VALNOTEC.ProPricer.Model
 				// since nothing else will use it.
 				if (element.IsDisposed())
 				{
-					targetData.Dispose();
+					targetData?.Dispose();
 					return;
 				}
 
 				// The buffer is restored before the state switch; SwitchToNew clears content only
-				// when the element is not already new.
-				element.RestoreDataBuffer(targetData);
+				// when the element is not already new. A new element kept no original buffer.
+				if (targetData != null)
+				{
+					element.RestoreDataBuffer(targetData);
+				}
 				if (targetIsNew)
 				{
 					element.SwitchToNew();
@@ -570,7 +573,7 @@ namespace VALNOTEC.ProPricer.Model
 
 			protected override void OnDispose()
 			{
-				targetData.Dispose();
+				targetData?.Dispose();
 			}
 
 			/// <summary>
