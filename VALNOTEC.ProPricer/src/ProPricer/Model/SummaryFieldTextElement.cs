@@ -130,8 +130,8 @@ namespace VALNOTEC.ProPricer.Model
 		{ }
 
 		/// <summary>
-		/// A new element only gets an id once an edit starts; a cancelled edit gives it back to
-		/// Null in DisposeEditContext.
+		/// A new element only gets an id once an edit starts; a cancelled edit, or one committed
+		/// without content, gives it back to Null in DisposeEditContext.
 		/// </summary>
 		protected override void InitializeEditContext()
 		{
@@ -149,7 +149,7 @@ namespace VALNOTEC.ProPricer.Model
 		protected override void DisposeEditContext(BOEditOperationResult editResult)
 		{
 			base.DisposeEditContext(editResult);
-			if (editResult != BOEditOperationResult.Commit)
+			if (editResult != BOEditOperationResult.Commit || !dataBuffer.HasContent && IsNew())
 			{
 				if (IsNew())
 				{
