@@ -73,6 +73,15 @@ namespace VALNOTEC.ProPricer.Tests
         }
 
         [Fact]
+        public void EmptyFieldValueIsLessThanAValueButNotThanEmpty()
+        {
+            var lessThan = Selection.Comparators.Int32.LessThan;
+
+            Assert.True(lessThan.Matches(null, (object)5));
+            Assert.False(lessThan.Matches(null, (object)null));
+        }
+
+        [Fact]
         public void PriceBreakWithoutAFromQuantityLeavesTheOtherBreakOpenEnded()
         {
             // A quote's second price break starts with no from quantity; the first break's upper bound stays open.

@@ -1171,10 +1171,10 @@ namespace VALNOTEC.ProPricer.Model.General
 
             public override bool Matches(BOPropertyValue<TValue> value1, BOPropertyValue<TValue> value2)
             {
-                // An empty field value counts as less-than only when the comparand is also empty,
+                // An empty field value counts as less-than only when the comparand is not empty,
                 // and a non-empty value is never less than an empty comparand.
                 if (value1.IsEmpty)
-                    return value2.IsEmpty;
+                    return !value2.IsEmpty;
                 if (value2.IsEmpty)
                     return false;
 
