@@ -67,6 +67,17 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         }
 
         [Fact]
+        public async Task GroupsTheResourcesInnermostPastAResourceFieldThatIsNotFound()
+        {
+            var grouping = new JArray(ReportItemDefinitions.Fields.ResourceFieldTypeId.ToString(), Guid.NewGuid().ToString(), ReportItemDefinitions.Fields.ResourceFieldResourceId.ToString());
+            var document = await Build("Bid Cost Worksheet", new JObject { ["TaskGrouping"] = -1, ["ResourceGrouping"] = grouping });
+
+            var page = await Page(document, 0);
+            Assert.Contains("Total Labor", page);
+            Assert.DoesNotContain("Total Resource 1", page);
+        }
+
+        [Fact]
         public async Task RefusesToBuildWithoutAProposal()
         {
             var opened = await server.ViewerJson("openReport", "Travel Detail");

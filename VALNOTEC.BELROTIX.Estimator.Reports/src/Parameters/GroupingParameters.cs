@@ -75,6 +75,9 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Parameters
             var typeField = dataSource.Data.Group.GetField("ResourceFieldType");
             var nameField = dataSource.Data.Group.GetField("ResourceFieldName");
 
+            // Only the keys that resolve to a field get a band, so only they count as levels.
+            count = items.Count(value => { GetFields(dataSource, value, keyField, nameField, typeField, out string field, out _); return field.IsPresent(); });
+
             // Levels are handed out from the top down. With the template at level 1 and three
             // items, the new headers get levels 3, 2 and 1, in item order. The first item becomes
             // the outermost group, and the item that lands back on the template's own level is the
