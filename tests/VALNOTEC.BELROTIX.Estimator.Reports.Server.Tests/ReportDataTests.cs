@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime;
+using VALNOTEC.BELROTIX.Estimator.Reports.Parameters;
 using VALNOTEC.BELROTIX.Reports;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
@@ -72,6 +74,16 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
 
             var rows = data.DataCollection.SelectMany(r => r.GetChildren("EstimateData"));
             Assert.Equal("T1|T1|T2|T3|T3|T4|T5|T6", string.Join("|", rows.Select(r => r.Values[r.Group.GetField("Summary")].ToString())));
+        }
+
+        [Fact]
+        public void KeepsAnEmptyBracketPairAsTextBeforeATitleMacro()
+        {
+            var data = new UserTitleDefinitionDataProvider();
+            data.AddData("Report Name", "Bid");
+            var provider = new UserTitleDefinitionMacroProvider { Expression = "[] - [Report Name]" };
+
+            Assert.Equal("[] - Bid", provider.Format(data));
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
                     continue;
                 }
                 var matchLength = searchOffset - macroStart + 1;
-                // An empty "[]" is kept as literal text, and the search goes on for a new "]".
+                // An empty "[]" is kept as literal text, and the search starts over at the next "[".
                 if(matchLength != 2)
                 {
                     var dispayedMacroName = format.Substring(macroStart, matchLength);
@@ -57,6 +57,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Data.Runtime
                     macroStart = -1;
                     copiedTo = searchOffset + 1;
                 }
+                macroStart = -1;
                 isVarNameStart = false;
             }
 
