@@ -8,6 +8,7 @@ using VALNOTEC.BELROTIX.Estimator.Reports.Parameters;
 using VALNOTEC.BELROTIX.Reports;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
+using VALNOTEC.BELROTIX.Reports.Descriptors.Groups;
 using VALNOTEC.BELROTIX.Reports.Model;
 using SampleData = VALNOTEC.BELROTIX.Estimator.Reports.Data.Source.Data;
 
@@ -87,6 +88,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         }
 
         [Fact]
+        public async Task ReadsNoDataForAGroupWhoseLoaderHasNone()
+        {
+            Assert.Null(await new NoDataGroupReader().GetData(null));
+        }
+
+        [Fact]
         public async Task RefusesATextReportWithNoTextToPrint()
         {
             var error = await Assert.ThrowsAsync<NoDataToPrintException>(() => Read("ProposalText", new Dictionary<string, object>
@@ -116,6 +123,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             Assert.False((bool)opened["success"], opened.ToString());
             Assert.Equal("NotFound", (string)opened["result"]["codeText"]);
             Assert.Equal("Definition", (string)opened["result"]["sourceText"]);
+        }
+
+        private class NoDataGroupReader : DataGroupReader<string>, IDataLoader
+        {
+            public NoDataGroupReader() : base(new DataGroup(new DataGroupDescriptor("None", "None"))) { }
+            protected override GroupKey CreateKey(string source, IDataContext context) => null;
+            protected override DataValue ReadValue(DataField field, string source, IDataReaderContext dataReaderContext, IDataContext context) => DataValue.Undetermined;
+            protected override IDataLoader GetDataLoader(IDataContext context) => this;
+            Task<object> IDataLoader.GetData(IDataContext context) => Task.FromResult<object>(null);
         }
 
         private async Task<DataSource> Read(string modelName, Dictionary<string, object> parameters)

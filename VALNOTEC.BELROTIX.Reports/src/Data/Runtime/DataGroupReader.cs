@@ -152,8 +152,8 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
         }
 
         /// <summary>
-        /// Validation runs before the null check. Loaded data must be a TData, a collection of
-        /// TData, or whatever a derived class accepts.
+        /// Null data, which means there is nothing to read, passes validation. Other loaded data
+        /// must be a TData, a collection of TData, or whatever a derived class accepts.
         /// </summary>
         protected sealed override async Task<object> GetDataCore(IDataContext context)
         {
@@ -176,7 +176,7 @@ namespace VALNOTEC.BELROTIX.Reports.Data.Runtime
 
         protected void IsSourceDataValid(object data)
         {
-            if (!IsSourceDataValidCore(data))
+            if (data != null && !IsSourceDataValidCore(data))
             {
                 throw new InvalidCastException();
             }
