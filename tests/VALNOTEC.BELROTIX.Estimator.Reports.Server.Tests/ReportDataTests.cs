@@ -8,6 +8,7 @@ using VALNOTEC.BELROTIX.Estimator.Reports.Parameters;
 using VALNOTEC.BELROTIX.Reports;
 using VALNOTEC.BELROTIX.Reports.Data;
 using VALNOTEC.BELROTIX.Reports.Data.Runtime;
+using VALNOTEC.BELROTIX.Reports.Data.Schema;
 using VALNOTEC.BELROTIX.Reports.Descriptors.Groups;
 using VALNOTEC.BELROTIX.Reports.Model;
 using SampleData = VALNOTEC.BELROTIX.Estimator.Reports.Data.Source.Data;
@@ -116,6 +117,15 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
         }
 
         [Fact]
+        public void ListsEachReportModelUnderTheNameItIsFoundBy()
+        {
+            var store = new DefaultReportModelStore(new DefaultReportModelTypeProvider(new TestAssembly()));
+
+            Assert.Equal("Named", store.GetAll().Single().Name);
+            Assert.IsType<NamedModel>(store.Get("Named"));
+        }
+
+        [Fact]
         public async Task RefusesToOpenAMissingReport()
         {
             var opened = await server.ViewerJson("openReport", "Unknown Report?ProposalSelection=" + SampleData.ProposalId);
@@ -132,6 +142,19 @@ namespace VALNOTEC.BELROTIX.Estimator.Reports.Server.Tests
             protected override DataValue ReadValue(DataField field, string source, IDataReaderContext dataReaderContext, IDataContext context) => DataValue.Undetermined;
             protected override IDataLoader GetDataLoader(IDataContext context) => this;
             Task<object> IDataLoader.GetData(IDataContext context) => Task.FromResult<object>(null);
+        }
+
+        [ReportModelName("Named")]
+        private class NamedModel : ReportModel
+        {
+            public NamedModel(string name) : base(name) { }
+            protected override DataSourceStructure GetDataStructureCore() => null;
+            protected override DataReader GetDataReaderCore(DataSourceStructure structure, IDataGroupReaderStore groupStore) => null;
+        }
+
+        private class TestAssembly : ITargetAssemblyProvider
+        {
+            public System.Reflection.Assembly GetTargetAssmebly() => typeof(NamedModel).Assembly;
         }
 
         private async Task<DataSource> Read(string modelName, Dictionary<string, object> parameters)

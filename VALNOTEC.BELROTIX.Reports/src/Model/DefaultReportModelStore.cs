@@ -40,9 +40,9 @@ namespace VALNOTEC.BELROTIX.Reports.Model
 
             foreach (var type in this.modelTypeService.GetAll())
             {
-                // The name here comes from the type name with its suffix cut off, not from
-                // ReportModelNameAttribute. It can differ from the key used by Get.
-                var name = ReportModel.GetName(type);
+                // The same name Get looks the type up by: ReportModelNameAttribute's, else the
+                // type name with its suffix cut off.
+                var name = type.GetReportModelName();
 
                 var model = this.CreateReportModel(name, type);
 
