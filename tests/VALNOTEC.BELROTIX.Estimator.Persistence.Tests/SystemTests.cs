@@ -144,6 +144,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
+        public async Task Activity_feed_that_is_not_stored_is_found_as_null()
+        {
+            Assert.Null(await database.ReadAsync(p => p.GetRequiredService<IProposalActivityRepository>().FindByAsync(new EntityId(Guid.NewGuid()))));
+        }
+
+        [Fact]
         public async Task Settings_and_import_reports_are_saved_and_read_back()
         {
             var proposal = await ProposalTests.CreateProposalAsync(database, "Lambda");

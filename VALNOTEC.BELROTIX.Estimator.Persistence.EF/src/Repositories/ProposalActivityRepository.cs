@@ -342,7 +342,7 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
 			// Find can return an already tracked entity whose Followers were never loaded, so it
 			// is reloaded with Followers included.
-			if (src.Followers == null)
+			if (src != null && src.Followers == null)
 			{
 				src = await Context.ProposalActivitySet
 					.Include(a => a.Followers)
