@@ -150,6 +150,12 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
         }
 
         [Fact]
+        public async Task Activity_feed_of_a_proposal_without_one_is_found_as_null()
+        {
+            Assert.Null(await database.ReadAsync(p => p.GetRequiredService<IProposalActivityRepository>().FindByProposalAsync(new EntityId(Guid.NewGuid()))));
+        }
+
+        [Fact]
         public async Task Settings_and_import_reports_are_saved_and_read_back()
         {
             var proposal = await ProposalTests.CreateProposalAsync(database, "Lambda");

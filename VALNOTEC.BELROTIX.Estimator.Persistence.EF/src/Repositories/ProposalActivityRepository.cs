@@ -249,6 +249,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 			var activity = await Context.ProposalActivitySet
                 .Include(a => a.Followers)
                 .AsNoTracking().SingleOrDefaultAsync(a => a.ProposalId == proposalId.Value);
+			if (activity == null)
+				return null;
 			Func<EntityId, Task<StandardName>> usernameGetter = async (userId) =>
 			{
 				// Each follower name is read with its own query, without caching. SingleAsync
