@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using VALNOTEC.BELROTIX.Estimator.Data.AccessTags;
+using VALNOTEC.BELROTIX.Estimator.Data.Proposal;
 using VALNOTEC.BELROTIX.Estimator.Data.Workflow;
 using VALNOTEC.BELROTIX.Estimator.Domain.AccessTags.Model;
 using VALNOTEC.BELROTIX.Estimator.Domain.Authorization.Model;
@@ -19,6 +20,7 @@ using VALNOTEC.BELROTIX.Estimator.Persistence.EF.DataModel;
 using VALNOTEC.BELROTIX.Estimator.SharedKernel.ValueObjects;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
+using ModelTask = VALNOTEC.BELROTIX.Estimator.Domain.ProposalManagement.Model.Task;
 
 namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
 {
@@ -119,6 +121,28 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.Tests
 
             Assert.False(await database.ReadAsync(p =>
                 p.GetRequiredService<IWorkflowAssociatedUserEditManagerRepository>().HasWorkflowValidationAsync(element, EditAction.Update)));
+        }
+
+        [Fact]
+        public async Task Items_of_stored_and_new_tasks_are_checked_together_under_an_element_workflow()
+        {
+            var s = await StructureTests.CreateStructureAsync(database, "Sigma");
+            await database.InScopeAsync(async p =>
+                (await p.GetRequiredService<EstimatorDatabaseContext>().WorkflowSet.SingleAsync(w => w.ProposalId == s.Proposal.Id.Value)).LinkType = (byte)WorkflowLinkType.PBS);
+            var task = ModelTask.Factory.CreateFrom(new TaskSnapshot
+            {
+                Id = Guid.NewGuid(), Proposal = s.Proposal.Id.Value, ProposalBreakdownStructure = s.Child.Id.Value, Name = "T2 Sigma", Quantity = 1,
+                Duration = new TaskSnapshot.DurationSnapshot { Constraint = 12, Offset = 0, Duration = 6 }
+            });
+            var sows = new[] { TaskSOW.Factory.Create(new EntityId(Guid.NewGuid()), s.Task.Id), TaskSOW.Factory.Create(new EntityId(Guid.NewGuid()), task.Id) };
+
+            var verifications = await database.ReadAsync(async p =>
+            {
+                await p.GetRequiredService<ITaskRepository>().CreateAsync(task);
+                return await p.GetRequiredService<IWorkflowAssociatedUserEditManagerRepository>().IsAssociatedUserAsync(database.UserId, sows);
+            });
+
+            Assert.All(sows, sow => Assert.True(verifications.GetVerification(sow).IsAssociated));
         }
 
         [Fact]

@@ -429,11 +429,11 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
                     var tasks = await Context.TaskSet.Where(t => taskIds.Contains(t.Id)).ToDictionaryAsync(t => t.Id);
 
-                    // Unsaved tasks are looked up only when none of the requested tasks is stored.
-                    if (tasks.Count == 0)
+                    // Unsaved tasks are added when some of the requested tasks are not stored.
+                    if (tasks.Count < taskIds.Count)
                     {
-                        tasks = this.Context.ChangeTracker.Entries<TaskData>().Where(
-                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity).ToDictionary(t => t.Id);
+                        tasks = tasks.Values.Concat(this.Context.ChangeTracker.Entries<TaskData>().Where(
+                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity)).ToDictionary(t => t.Id);
                     }
 
                     // Indexing throws if an item's task was found neither in the store nor among
@@ -451,10 +451,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
                     var tasks = await Context.TaskSet.Where(t => taskIds.Contains(t.Id)).ToDictionaryAsync(t => t.Id);
 
-                    if (tasks.Count == 0)
+                    if (tasks.Count < taskIds.Count)
                     {
-                        tasks = this.Context.ChangeTracker.Entries<TaskData>().Where(
-                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity).ToDictionary(t => t.Id);
+                        tasks = tasks.Values.Concat(this.Context.ChangeTracker.Entries<TaskData>().Where(
+                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity)).ToDictionary(t => t.Id);
                     }
 
                     return aggregates.Select(a => new AggregateInfo
@@ -470,10 +470,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
                     var tasks = await Context.TaskSet.Where(t => taskIds.Contains(t.Id)).ToDictionaryAsync(t => t.Id);
 
-                    if (tasks.Count == 0)
+                    if (tasks.Count < taskIds.Count)
                     {
-                        tasks = this.Context.ChangeTracker.Entries<TaskData>().Where(
-                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity).ToDictionary(t => t.Id);
+                        tasks = tasks.Values.Concat(this.Context.ChangeTracker.Entries<TaskData>().Where(
+                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity)).ToDictionary(t => t.Id);
                     }
 
                     return aggregates.Select(a => new AggregateInfo
@@ -489,10 +489,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
                     var tasks = await Context.TaskSet.Where(t => taskIds.Contains(t.Id)).ToDictionaryAsync(t => t.Id);
 
-                     if (tasks.Count == 0)
+                     if (tasks.Count < taskIds.Count)
                     {
-                        tasks = this.Context.ChangeTracker.Entries<TaskData>().Where(
-                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity).ToDictionary(t => t.Id);
+                        tasks = tasks.Values.Concat(this.Context.ChangeTracker.Entries<TaskData>().Where(
+                            e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity)).ToDictionary(t => t.Id);
                     }
 
                     return aggregates.Select(a => new AggregateInfo
@@ -555,10 +555,10 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
 
                         var tasks = await Context.TaskSet.Where(t => taskIds.Contains(t.Id)).ToDictionaryAsync(t => t.Id);
 
-                        if (tasks.Count == 0)
+                        if (tasks.Count < taskIds.Count)
                         {
-                            tasks = this.Context.ChangeTracker.Entries<TaskData>().Where(
-                                e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity).ToDictionary(t => t.Id);
+                            tasks = tasks.Values.Concat(this.Context.ChangeTracker.Entries<TaskData>().Where(
+                                e => e.State == EntityState.Added && taskIds.Contains(e.Entity.Id)).Select(e => e.Entity)).ToDictionary(t => t.Id);
                         }
 
                         return aggregates.Select(a => new AggregateInfo
