@@ -146,18 +146,18 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.Repositories
                 source => (e => e.Resource = source as ResourceData, "Resource")
             );
 
-            // Value is read directly, so this step expects every staged alias to have a pool id.
-            MergeTransform(ra, dbset.Except(ra), (e, l) => e.IndirectPoolId == l.IndirectPoolId, (e) => e.IndirectPoolId.Value,
+            // An alias without a pool, rate band or calendar id passes a null key, which finds none.
+            MergeTransform(ra, dbset.Except(ra), (e, l) => e.IndirectPoolId == l.IndirectPoolId, (e) => e.IndirectPoolId,
                 source => context.Set<IndirectPoolData>().FindAsync(source),
                 source => (e => e.Pool = source as IndirectPoolData, "Pool")
             );
 
-            MergeTransform(ra, dbset.Except(ra), (e, l) => e.RateBandId == l.RateBandId, (e) => e.RateBandId.Value,
+            MergeTransform(ra, dbset.Except(ra), (e, l) => e.RateBandId == l.RateBandId, (e) => e.RateBandId,
                 source => context.Set<RateBandData>().FindAsync(source),
                 source => (e => e.Region = source as RateBandData, "Region")
             );
 
-            MergeTransform(ra, dbset.Except(ra), (e, l) => e.AccountingCalendarId == l.AccountingCalendarId, (e) => e.AccountingCalendarId.Value,
+            MergeTransform(ra, dbset.Except(ra), (e, l) => e.AccountingCalendarId == l.AccountingCalendarId, (e) => e.AccountingCalendarId,
                 source => context.Set<AccountingCalendarData>().FindAsync(source),
                 source => (e => e.Calendar = source as AccountingCalendarData, "Calendar")
             );
