@@ -400,8 +400,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("BudgetLineReferenceValue")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("MonthValue")
                         .HasColumnType("decimal(18,2)");
@@ -427,8 +427,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("BudgetLineReferenceValueNetPrice")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("MonthValueNetPrice")
                         .HasColumnType("decimal(18,2)");
@@ -454,8 +454,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("ChannelCompanyMaterialPriceMissingCompany")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("MaterialListPrice")
                         .HasColumnType("decimal(18,2)");
@@ -493,8 +493,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("ImpactValueMC")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("SHAE")
                         .HasColumnType("decimal(18,2)");
@@ -514,8 +514,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                         .ValueGeneratedOnAdd()
                         .HasColumnType("uniqueidentifier");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("ListPrice")
                         .HasColumnType("decimal(18,2)");
@@ -568,8 +568,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("IdentifierRatio")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal>("MaterialDeliveryRatio")
                         .HasColumnType("decimal(18,2)");
@@ -616,8 +616,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("MissingPriceChannelCompany")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("OriginalPriceAmount")
                         .HasColumnType("decimal(18,2)");
@@ -649,8 +649,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<decimal?>("ImpactValueMC")
                         .HasColumnType("decimal(18,2)");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("SHAE")
                         .HasColumnType("decimal(18,2)");
@@ -751,8 +751,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<bool>("IdentifierAppliedCRP")
                         .HasColumnType("bit");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<bool>("MaterialDeliveryApplied")
                         .HasColumnType("bit");
@@ -859,8 +859,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                         .ValueGeneratedOnAdd()
                         .HasColumnType("uniqueidentifier");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<decimal?>("MaterialListPriceChannelCompanyCurrent")
                         .HasColumnType("decimal(18,2)");
@@ -904,8 +904,8 @@ namespace VALNOTEC.BELROTIX.Estimator.Persistence.EF.SqlServer.Migrations
                     b.Property<int?>("DCLNP")
                         .HasColumnType("int");
 
-                    b.Property<DateTime?>("LastModifiedBy_Id")
-                        .HasColumnType("datetime2");
+                    b.Property<Guid?>("LastModifiedBy_Id")
+                        .HasColumnType("uniqueidentifier");
 
                     b.Property<Guid?>("MaterialChannelEntityId")
                         .HasColumnType("uniqueidentifier");
